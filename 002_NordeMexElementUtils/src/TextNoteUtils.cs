@@ -1,0 +1,56 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+
+namespace NordeMex.ElementUtils
+{
+    public static class TextNoteUtils
+    {
+        /// <summary>
+        /// Returns null if any parameter read or font construction throws.
+        /// </summary>
+        public static Font GetFont(Element tnt)
+        {
+            Font font = null;
+            try
+            {
+                string fontName = ParameterUtils.GetParameterValueString(tnt, BuiltInParameter.TEXT_FONT);
+                double fontSize = ParameterUtils.GetParameterValueAsDoubleNotNullable(tnt, BuiltInParameter.TEXT_SIZE);
+                // Multiplies the size parameter by 12 and the font is built in inches, so a value
+                // of 0.01 becomes 0.12 in.
+                double fontSize2 = fontSize * 12.0; //REVIT TEXT FONT TO REAL FONT SIZE
+
+                // Blank names and "Revittext" fall back to Arial so the Font has a concrete
+                // family.
+                if (string.IsNullOrWhiteSpace(fontName) || fontName == "Revittext")
+                    fontName = "Arial";
+
+                FontStyle fs = FontStyle.Regular;
+                Boolean bold = ParameterUtils.GetParameterValueAsBooleanNotNullable(tnt, BuiltInParameter.TEXT_STYLE_BOLD);
+                Boolean ita = ParameterUtils.GetParameterValueAsBooleanNotNullable(tnt, BuiltInParameter.TEXT_STYLE_ITALIC);
+                Boolean under = ParameterUtils.GetParameterValueAsBooleanNotNullable(tnt, BuiltInParameter.TEXT_STYLE_UNDERLINE);
+                // Style flags are OR-ed, so any combination of bold, italic and underline is kept.
+                if (bold) fs = fs | FontStyle.Bold;
+                if (ita) fs = fs | FontStyle.Italic;
+                if (under) fs = fs | FontStyle.Underline;
+
+
+                font = new Font(fontName, Convert.ToSingle(fontSize2), fs,
+                        GraphicsUnit.Inch);
+            }
+            catch
+            {
+            }
+            return font;
+        }
+
+        public static SizeF GetTextWidth(Font font, string text)
+        {
+            // Measures with Windows Forms text rendering, returning both width and height despite
+            // the name.
+            System.Drawing.SizeF textSize = TextRenderer.MeasureText(text, font);
+            return textSize;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace FenveRex.Extentions.Common.Controls.RoomData.HellperClasses
+{
+    public partial class RoomWalls
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using FenveRex.Extentions.Common.Controls;
+
+namespace FenveRex.Extentions.Common.Interfaces
+{
+    /// <summary>
+    /// Wires the controller to the given browser.
+    /// </summary>
+    public interface IFormModifyElementsGroupingByParametersController
+    {
+        void InitController(ref ElementBrowser elementBrowser);
+    }
+}

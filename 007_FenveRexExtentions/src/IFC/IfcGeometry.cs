@@ -1,0 +1,894 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Mechanical;
+using Autodesk.Revit.DB.Plumbing;
+using NordeMex.DebugUtilities;
+using NordeMex.ElementUtils;
+using NordeMex.Geometry;
+using FenveRex.Extentions.Common.StorageClasses;
+using FenveRex.UnitUtilities;
+using NordeMex.Utilities;
+using Microsoft.VisualBasic;
+using NordeMex.GlobalConstants;
+
+namespace FenveRex.Extentions.IFC
+{
+	public class IfcGeometry
+	{
+		/// <summary>
+		/// Entry point. Returns null if the element is not a FamilyInstance of the given category,
+		/// if no shape is recognised, or if any step throws. Which shape reader runs is chosen only
+		/// by how many faces the geometry has.
+		/// </summary>
+		public static InsertElementData GetInsertElementData(Element element, BuiltInCategory category, bool recalculateThickness = false)
+		{
+			FamilyInstance familyInstance = element as FamilyInstance;
+			try
+			{
+				if (familyInstance != null && familyInstance.Category.Id.IntegerValue == (int)category)
+				{
+					InsertElementData result = null;
+					List<Face> facesAll = FaceUtils.GetFacesAll(familyInstance);
+					// Four faces: two cylindrical faces (plus two caps) are read as a round
+					// segment, and four planar faces as a rectangular tube with open ends. With
+					// four faces in total, both tests cannot pass at once.
+					if (facesAll.Count == 4)
+					{
+						IEnumerable<Face> cylindricalFace = from item in facesAll
+							let cil = item as CylindricalFace
+							where (GeometryObject)cil != (GeometryObject)null
+							select item;
+						if (cylindricalFace.Count<Face>() == 2)
+						{
+							result = IfcGeometry.GetShape_Round_Revit(familyInstance, facesAll);
+						}
+						IEnumerable<Face> rectangularFace = from item in facesAll
+							let pf = item as PlanarFace
+							where (GeometryObject)pf != (GeometryObject)null
+							select item;
+						if (rectangularFace.Count<Face>() == 4)
+						{
+							result = IfcGeometry.GetShape_Rectangular(familyInstance, facesAll);
+						}
+					}
+					else if (facesAll.Count == 6)
+					{
+						// Six faces are read as a closed rectangular box.
+						result = IfcGeometry.GetShape_Rectangular(familyInstance, facesAll);
+					}
+					else
+					{
+						// Any other face count goes to the generic round reader, which works only
+						// from straight edges.
+						result = IfcGeometry.GetShape_Round(familyInstance, facesAll);
+					}
+					// Thickness correction runs after the shape is known, because the duct
+					// insulation parameter it uses depends on the shape.
+					if (recalculateThickness)
+					{
+						IfcGeometry.CorrectThickness(ref result, element.Document);
+					}
+					return result;
+				}
+			}
+			catch (Exception ex)
+			{
+				DebugUtils.WriteLine(" aaaa  ", new object[] {
+					ex
+				});
+			}
+			return null;
+		}
+		/// <summary>
+		/// Uses the same face-count rules as GetInsertElementData, but returns only the shape. On
+		/// null input, no faces or any failure it returns Shape.None.
+		/// </summary>
+		public static Common.StorageClasses.Shape GetShapeForFamilySymbol(FamilySymbol familySymbol)
+		{
+			bool flag = familySymbol != null;
+			if (flag)
+			{
+				try
+				{
+					List<Face> facesAll = FaceUtils.GetFacesAll(familySymbol);
+					bool flag2 = facesAll != null && facesAll.Count > 0;
+					if (flag2)
+					{
+						InsertElementData insertElementData = null;
+						if (facesAll.Count == 4)
+						{
+							IEnumerable<Face> cylindricalFace = from item in facesAll
+								let cil = item as CylindricalFace
+								where (GeometryObject)cil != (GeometryObject)null
+								select item;
+							bool flag3 = cylindricalFace.Count<Face>() == 2;
+							if (flag3)
+							{
+								insertElementData = IfcGeometry.GetShape_Round_Revit(familySymbol, facesAll);
+							}
+							IEnumerable<Face> rectangularFace = from item in facesAll
+								let pf = item as PlanarFace
+								where (GeometryObject)pf != (GeometryObject)null
+								select item;
+							bool flag4 = rectangularFace.Count<Face>() == 4;
+							if (flag4)
+							{
+								insertElementData = IfcGeometry.GetShape_Rectangular(familySymbol, facesAll);
+							}
+						}
+						else
+						{
+							bool flag5 = facesAll.Count == 6;
+							if (flag5)
+							{
+								insertElementData = IfcGeometry.GetShape_Rectangular(familySymbol, facesAll);
+							}
+							else
+							{
+								insertElementData = IfcGeometry.GetShape_Round(familySymbol, facesAll);
+							}
+						}
+						bool flag6 = insertElementData != null;
+						if (flag6)
+						{
+							return insertElementData.Shape;
+						}
+					}
+				}
+				catch
+				{
+				}
+			}
+			return Common.StorageClasses.Shape.None;
+		}
+		/// <summary>
+		/// Shapes without a case here, such as None, map to Invalid.
+		/// </summary>
+		public static ConnectorProfileType GetConnectorProfileTypeByIFCShape(Common.StorageClasses.Shape shape)
+		{
+			switch (shape)
+			{
+				case Common.StorageClasses.Shape.Undefined:
+				{
+					return ConnectorProfileType.Invalid;
+				}
+				case Common.StorageClasses.Shape.Rectangular:
+				{
+					return ConnectorProfileType.Rectangular;
+				}
+				case Common.StorageClasses.Shape.Round:
+				{
+					return ConnectorProfileType.Round;
+				}
+				case Common.StorageClasses.Shape.Oval:
+				{
+					return ConnectorProfileType.Oval;
+				}
+			}
+			return ConnectorProfileType.Invalid;
+		}
+		/// <summary>
+		/// Removes insulation from both sizes, then rounds them to the document's display units.
+		/// Rounding runs even when no insulation value is found.
+		/// </summary>
+		private static void CorrectThickness(ref InsertElementData result, Document doc)
+		{
+			double num = 0.0;
+			// The parameter set is created lazily from this document the first time it is needed.
+			bool flag = ConstantsIfc.ParameterSet == null;
+			if (flag)
+			{
+				ConstantsIfc.InitDefault(doc);
+			}
+			bool flag2 = result.Category == BuiltInCategory.OST_PipeCurves;
+			if (flag2)
+			{
+				// The stored value is per side, so it is doubled to cover both sides. The default
+				// of -1 gives a negative total, which skips the subtraction below. For example, a
+				// size of 0.50 ft with 0.05 ft insulation becomes 0.40 ft.
+				num = ConstantsIfc.ParameterSet.GetValueDouble1(ConstantsIfc.PipeInsulationThickness_ParameterName, -1.0) * 2.0;
+			}
+			else
+			{
+				bool flag3 = result.Category == BuiltInCategory.OST_DuctCurves;
+				if (flag3)
+				{
+					switch (result.Shape)
+					{
+						case Common.StorageClasses.Shape.Rectangular:
+						{
+							num = ConstantsIfc.ParameterSet.GetValueDouble1(ConstantsIfc.DuctInsulationThicknessRectangular_ParameterName, -1.0) * 2.0;
+							break;
+						}
+						case Common.StorageClasses.Shape.Round:
+						{
+							num = ConstantsIfc.ParameterSet.GetValueDouble1(ConstantsIfc.DuctInsulationThicknessRound_ParameterName, -1.0) * 2.0;
+							break;
+						}
+						case Common.StorageClasses.Shape.Oval:
+						{
+							num = ConstantsIfc.ParameterSet.GetValueDouble1(ConstantsIfc.DuctInsulationThicknessOval_ParameterName, -1.0) * 2.0;
+							break;
+						}
+						default:
+						{
+							break;
+						}
+					}
+				}
+			}
+			// A category or shape that sets no thickness leaves the total at 0, so the sizes are
+			// only rounded.
+			bool flag4 = num >= 0.0;
+			if (flag4)
+			{
+				double num2 = result.Dimention0 - num;
+				// A subtraction is kept only if the result stays above 0.001. Thick insulation
+				// therefore never drives a size to zero or below; the size is left as it was.
+				bool flag5 = num2 > 0.001;
+				if (flag5)
+				{
+					result.Dimention0 = num2;
+				}
+				double num3 = result.Dimention1 - num;
+				bool flag6 = num3 > 0.001;
+				if (flag6)
+				{
+					result.Dimention1 = num3;
+				}
+			}
+			result.Dimention0 = IfcGeometry.RoundDimention(doc, result.Category, result.Dimention0);
+			result.Dimention1 = IfcGeometry.RoundDimention(doc, result.Category, result.Dimention1);
+		}
+		/// <summary>
+		/// Generic round reader. It works from edges that tessellate to exactly two points, so
+		/// curved edges are ignored. It returns null unless exactly two distinct edge lengths
+		/// exist.
+		/// </summary>
+		private static InsertElementData GetShape_Round(Element element, List<Face> faces)
+		{
+			try
+			{
+				InsertElementData insertElementData = new InsertElementData();
+				PlaneData planeData = new PlaneData();
+				List<PointsPair> list = new List<PointsPair>();
+				List<Face>.Enumerator enumerator = faces.GetEnumerator();
+				try
+				{
+					while (enumerator.MoveNext())
+					{
+						Face item = enumerator.Current;
+						foreach (EdgeArray item2 in item.EdgeLoops)
+						{
+							foreach (Edge item3 in item2)
+							{
+								List<XYZ> list2 = item3.Tessellate().ToList();
+								bool flag = list2.Count == 2;
+								if (flag)
+								{
+									list.Add(new PointsPair(list2[0], list2[1]));
+								}
+							}
+						}
+					}
+				}
+				finally
+				{
+					enumerator.Dispose();
+				}
+				// Lengths are rounded to 3 decimals before Distinct, so small numeric noise does
+				// not create extra lengths. They are sorted longest first.
+				List<double> distances = (from item in list
+					let dist = item.GetDistance(3)
+					orderby dist descending
+					select dist).Distinct<double>().ToList<double>();
+				bool flag2 = distances.Count != 2;
+				InsertElementData result;
+				if (flag2)
+				{
+					result = null;
+				}
+				else
+				{
+					PointsPair pointsPair = null;
+					List<PointsPair> list3 = (from item in list
+						let dist = item.GetDistance(3)
+						where dist == distances[0]
+						select item).ToList<PointsPair>();
+					pointsPair = list3[0];
+					XYZ xyz = (pointsPair.Point1 - pointsPair.Point0).Normalize();
+					// If the longest edge is less than twice the second length, it may not run
+					// along the axis. For example, with lengths 1.0 and 0.6, 1.0 - 0.6 < 0.6. In
+					// that case the axis is taken from the largest group of edges that share one
+					// direction.
+					bool flag3 = distances[0] - distances[1] < distances[1];
+					if (flag3)
+					{
+						// Grouping is by the collinear flag (true or false), so there are at most
+						// two groups. The bigger group is taken as the axis direction.
+						var source = from item in list
+							let vec = item.GetVector()
+							let collinear = VectorUtils.IsCollinearVectors(vec, xyz, 0.001)
+							group item by collinear into g
+							let first = g.FirstOrDefault<PointsPair>()
+							let firstDist = first.GetDistance(3)
+							let c = g.Count<PointsPair>()
+							orderby c descending
+							select new
+							{
+								firstDist,
+								g.Key,
+								c,
+								first
+							};
+						var largestGroup = source.FirstOrDefault();
+						bool flag4 = largestGroup != null && largestGroup.firstDist != distances[0];
+						if (flag4)
+						{
+							pointsPair = largestGroup.first;
+							xyz = (pointsPair.Point1 - pointsPair.Point0).Normalize();
+						}
+					}
+					// These are the two end planes, normal to the axis and passing through each
+					// end of the chosen edge. Only edges that lie wholly in one plane count as cap
+					// edges for that end.
+					Plane plane = new Plane(xyz, pointsPair.Point0);
+					Plane plane2 = new Plane(xyz.Negate(), pointsPair.Point1);
+					foreach (PointsPair lineBoundPair in list)
+					{
+						XYZ xyz2 = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point0);
+						XYZ xyz3 = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point1);
+						XYZ xyz4 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point0);
+						XYZ xyz5 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point1);
+						bool flag5 = lineBoundPair.Point0.DistanceTo(xyz2) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz3) < 0.001;
+						if (flag5)
+						{
+							planeData.AddItem(0, plane, lineBoundPair.Point0);
+							planeData.AddItem(0, plane, lineBoundPair.Point1);
+						}
+						else
+						{
+							bool flag6 = lineBoundPair.Point0.DistanceTo(xyz4) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz5) < 0.001;
+							if (flag6)
+							{
+								planeData.AddItem(1, plane2, lineBoundPair.Point0);
+								planeData.AddItem(1, plane2, lineBoundPair.Point1);
+							}
+						}
+					}
+					// The midpoint of each end's collected points gives one axis end point. This
+					// needs both ends to have cap edges.
+					List<XYZ> midlePoints = planeData.GetMidlePoints();
+					XYZ start = planeData.Items[0].Points[0];
+					XYZ farthest = (from item in planeData.Items[0].Points
+						let dist = start.DistanceTo(item)
+						orderby dist descending
+						select item).First<XYZ>();
+					insertElementData.LocationPoints = new PointsPair(midlePoints[0], midlePoints[1]);
+					// The size is the largest distance from the first cap point to the others on
+					// the same end, which approximates the diameter.
+					insertElementData.Dimention0 = start.DistanceTo(farthest);
+					insertElementData.Shape = Common.StorageClasses.Shape.Round;
+					insertElementData.Category = (BuiltInCategory)element.Category.Id.IntegerValue;
+					result = insertElementData;
+				}
+				return result;
+			}
+			catch (Exception ex)
+			{
+				DebugUtils.WriteLine(" aaaa  ", new object[] {
+					ex
+				});
+			}
+			return null;
+		}
+		/// <summary>
+		/// Round reader for a body with two cylindrical faces and two flat caps. The axis comes
+		/// from the straight seam edges of the cylinders, and the caps give the diameter. If there
+		/// are not exactly two planar faces, the returned object holds only default values.
+		/// </summary>
+		private static InsertElementData GetShape_Round_Revit(Element element, List<Face> faces)
+		{
+			try
+			{
+				InsertElementData insertElementData = new InsertElementData();
+				PlaneData planeData = new PlaneData();
+				PointsPair pointsPair = null;
+				IEnumerable<Face> enumerable = from item in faces
+					let cil = item as CylindricalFace
+					where (GeometryObject)cil != (GeometryObject)null
+					select item;
+				bool flag = enumerable.Count<Face>() == 2;
+				if (flag)
+				{
+					List<PointsPair> list = new List<PointsPair>();
+					foreach (Face item in enumerable)
+					{
+						foreach (EdgeArray item2 in item.EdgeLoops)
+						{
+							foreach (Edge item3 in item2)
+							{
+								List<XYZ> list2 = item3.Tessellate().ToList();
+								bool flag2 = list2.Count == 2;
+								if (flag2)
+								{
+									list.Add(new PointsPair(list2[0], list2[1]));
+								}
+							}
+						}
+					}
+					List<double> distances = (from item in list
+						let dist = item.GetDistance(3)
+						orderby dist descending
+						select dist).Distinct<double>().ToList<double>();
+					// The longest straight seam edge is taken as the axis, on the assumption that
+					// it runs end to end.
+					List<PointsPair> list3 = (from item in list
+						let dist = item.GetDistance(3)
+						where dist == distances[0]
+						select item).ToList<PointsPair>();
+					pointsPair = list3[0];
+				}
+				IEnumerable<Face> enumerable2 = from item in faces
+					let pf = item as PlanarFace
+					where (GeometryObject)pf != (GeometryObject)null
+					select item;
+				bool condition = enumerable2.Count<Face>() == 2;
+				if (condition)
+				{
+					List<PointsPair> list4 = new List<PointsPair>();
+					foreach (Face item4 in enumerable2)
+					{
+						foreach (EdgeArray item5 in item4.EdgeLoops)
+						{
+							foreach (Edge item6 in item5)
+							{
+								List<XYZ> list5 = item6.Tessellate().ToList();
+								// Cap edges are arcs that tessellate to more than two points. Each
+								// is reduced to its first and last point, so those chord ends can
+								// be tested against the end planes.
+								bool flag4 = list5.Count > 2;
+								if (flag4)
+								{
+									list4.Add(new PointsPair(list5[0], list5[list5.Count - 1]));
+								}
+							}
+						}
+					}
+					XYZ xyz = (pointsPair.Point1 - pointsPair.Point0).Normalize();
+					Plane plane = new Plane(xyz, pointsPair.Point0);
+					Plane plane2 = new Plane(xyz.Negate(), pointsPair.Point1);
+					foreach (PointsPair lineBoundPair in list4)
+					{
+						XYZ xyz2 = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point0);
+						XYZ xyz3 = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point1);
+						XYZ xyz4 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point0);
+						XYZ xyz5 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point1);
+						bool flag5 = lineBoundPair.Point0.DistanceTo(xyz2) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz3) < 0.001;
+						if (flag5)
+						{
+							planeData.AddItem(0, plane, lineBoundPair.Point0);
+							planeData.AddItem(0, plane, lineBoundPair.Point1);
+						}
+						else
+						{
+							bool flag6 = lineBoundPair.Point0.DistanceTo(xyz4) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz5) < 0.001;
+							if (flag6)
+							{
+								planeData.AddItem(1, plane2, lineBoundPair.Point0);
+								planeData.AddItem(1, plane2, lineBoundPair.Point1);
+							}
+						}
+					}
+					List<XYZ> midlePoints = planeData.GetMidlePoints();
+					XYZ start = planeData.Items[0].Points[0];
+					XYZ farthest = (from item in planeData.Items[0].Points
+						let dist = start.DistanceTo(item)
+						orderby dist descending
+						select item).First<XYZ>();
+					insertElementData.LocationPoints = new PointsPair(midlePoints[0], midlePoints[1]);
+					insertElementData.Dimention0 = start.DistanceTo(farthest);
+					insertElementData.Shape = Common.StorageClasses.Shape.Round;
+					insertElementData.Category = (BuiltInCategory)element.Category.Id.IntegerValue;
+				}
+				return insertElementData;
+			}
+			catch (Exception ex)
+			{
+				DebugUtils.WriteLine(" aaaa  ", new object[] {
+					ex
+				});
+			}
+			return null;
+		}
+		/// <summary>
+		/// Rectangular reader. It expects 2 distinct edge lengths (one axis length plus a square
+		/// section) or 3 (axis plus two sides). Otherwise it returns null.
+		/// </summary>
+		private static InsertElementData GetShape_Rectangular(Element element, List<Face> faces)
+		{
+			try
+			{
+				// A direction found from touching neighbours, or from face normals, takes priority
+				// over "longest edge is the axis". This matters for fittings shorter than their
+				// width.
+				XYZ xyz = IfcGeometry.GetEadgeVector(element, faces);
+				PlaneData planeData = new PlaneData();
+				InsertElementData insertElementData = new InsertElementData();
+				List<PointsPair> list = new List<PointsPair>();
+				List<Face>.Enumerator enumerator = faces.GetEnumerator();
+				try
+				{
+					while (enumerator.MoveNext())
+					{
+						Face item = enumerator.Current;
+						foreach (EdgeArray item2 in item.EdgeLoops)
+						{
+							foreach (Edge item3 in item2)
+							{
+								List<XYZ> list2 = item3.Tessellate().ToList();
+								bool flag = list2.Count == 2;
+								if (flag)
+								{
+									list.Add(new PointsPair(list2[0], list2[1]));
+								}
+							}
+						}
+					}
+				}
+				finally
+				{
+					enumerator.Dispose();
+				}
+				List<double> distances = (from item in list
+					let dist = item.GetDistance(3)
+					orderby dist descending
+					select dist).Distinct<double>().ToList<double>();
+				double left = 0.0;
+				double dim = 0.0;
+				PointsPair pointsPair = null;
+				bool flag2 = distances.Count == 3 || distances.Count == 2;
+				if (flag2)
+				{
+					List<PointsPair> list3 = (from item in list
+						let dist = item.GetDistance(3)
+						where dist == distances[0]
+						select item).ToList<PointsPair>();
+					pointsPair = list3[0];
+					XYZ vector = (pointsPair.Point1 - pointsPair.Point0).Normalize();
+					bool flag3 = xyz != null;
+					if (flag3)
+					{
+						vector = xyz;
+						var source = (from item in list
+							let vect = item.GetVector()
+							let dist = item.GetDistance(3)
+							where VectorUtils.IsCollinearVectors(vector, vect, 0.001)
+							select new
+							{
+								dist,
+								item
+							}).ToList();
+						// The first edge parallel to the known direction defines the axis. Its
+						// length is removed from the list, so the remaining lengths are the
+						// section sides.
+						pointsPair = source[0].item;
+						vector = (pointsPair.Point1 - pointsPair.Point0).Normalize();
+						double pairDistance = source[0].dist;
+						foreach (double num in distances)
+						{
+							bool flag4 = Math.Abs(num - pairDistance) < 0.001;
+							if (flag4)
+							{
+								distances.Remove(num);
+								break;
+							}
+						}
+					}
+					else
+					{
+						// With no known direction, the longest length is treated as the axis
+						// length.
+						distances.RemoveAt(0);
+					}
+					Plane plane = new Plane(vector, pointsPair.Point0);
+					Plane plane2 = new Plane(vector.Negate(), pointsPair.Point1);
+					List<PointsPair> list4 = (from item in list
+						let dist = item.GetDistance(3)
+						where dist == distances[0]
+						select item).ToList<PointsPair>();
+					// The first remaining length gives one side. The end planes only find edges of
+					// that length lying on the ends.
+					left = list4[0].GetDistance(-1);
+					foreach (PointsPair lineBoundPair in list4)
+					{
+						XYZ xyz2 = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point0);
+						XYZ xyz3 = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point1);
+						XYZ xyz4 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point0);
+						XYZ xyz5 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point1);
+						bool flag5 = lineBoundPair.Point0.DistanceTo(xyz2) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz3) < 0.001;
+						if (flag5)
+						{
+							planeData.AddItem(0, plane, lineBoundPair.Point0);
+							planeData.AddItem(0, plane, lineBoundPair.Point1);
+						}
+						else
+						{
+							bool flag6 = lineBoundPair.Point0.DistanceTo(xyz4) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz5) < 0.001;
+							if (flag6)
+							{
+								planeData.AddItem(1, plane2, lineBoundPair.Point0);
+								planeData.AddItem(1, plane2, lineBoundPair.Point1);
+							}
+						}
+					}
+					List<XYZ> midlePoints = planeData.GetMidlePoints();
+					// Two lengths left means two different sides. One length left means a square,
+					// so both sizes take the same value.
+					bool flag7 = distances.Count == 2;
+					if (flag7)
+					{
+						List<PointsPair> list5 = (from item in list
+							let dist = item.GetDistance(3)
+							where dist == distances[1]
+							select item).ToList<PointsPair>();
+						dim = list5[0].GetDistance(-1);
+					}
+					else
+					{
+						bool flag8 = left > 0.001;
+						if (flag8)
+						{
+							dim = left;
+						}
+						else
+						{
+							bool flag9 = dim > 0.001;
+							if (flag9)
+							{
+								left = dim;
+							}
+						}
+					}
+					insertElementData.LocationPoints = new PointsPair(midlePoints[0], midlePoints[1]);
+					insertElementData.Dimention0 = left;
+					insertElementData.Dimention1 = dim;
+					insertElementData.Shape = Common.StorageClasses.Shape.Rectangular;
+					insertElementData.Category = (BuiltInCategory)element.Category.Id.IntegerValue;
+					return insertElementData;
+				}
+			}
+			catch (Exception ex)
+			{
+				DebugUtils.WriteLine(" aaaa  ", new object[] {
+					ex
+				});
+			}
+			return null;
+		}
+		/// <summary>
+		/// Returns the axis direction, or null if none can be found.
+		/// </summary>
+		private static XYZ GetEadgeVector(Element element, List<Face> faces)
+		{
+			try
+			{
+				bool flag = faces.Count == 6;
+				if (flag)
+				{
+					// Six faces: a unit-length ray is cast from each face centre along its normal.
+					// A face counts as a connection face if some element near the bounding box is
+					// hit within 0.001 of that centre.
+					List<Element> elementsByBoundingBoxXYZ = CollectorUtils.GetElementsByBoundingBoxXYZ(element, true);
+					List<PlanarFace> list = new List<PlanarFace>(0);
+					List<Face>.Enumerator enumerator = faces.GetEnumerator();
+					try
+					{
+						while (enumerator.MoveNext())
+						{
+							Face face = enumerator.Current;
+							PlanarFace planarFace = face as PlanarFace;
+							bool flag2 = (GeometryObject)planarFace != (GeometryObject)null;
+							if (flag2)
+							{
+								XYZ normal = planarFace.Normal;
+								XYZ mp = FaceUtils.GetMiddlePointOfFace(face);
+								Line line = LineUtils.NewLineBound(mp, mp + normal * 1.0);
+								List<Element>.Enumerator enumerator2 = elementsByBoundingBoxXYZ.GetEnumerator();
+								try
+								{
+									while (enumerator2.MoveNext())
+									{
+										Element element2 = enumerator2.Current;
+										List<XYZ> list2 = IntersectionUtils.FindIntersectionsMethod(line, element2);
+										IEnumerable<XYZ> enumerable = from item in list2
+											let dist = mp.DistanceTo(item)
+											where dist < 0.001
+											select item;
+										bool flag3 = enumerable.Count<XYZ>() > 0;
+										if (flag3)
+										{
+											list.Add(planarFace);
+										}
+									}
+								}
+								finally
+								{
+									enumerator2.Dispose();
+								}
+							}
+						}
+					}
+					finally
+					{
+						enumerator.Dispose();
+					}
+					// All connection faces must have parallel normals; if they do not, no
+					// direction is returned. With no connection faces, it also returns null.
+					bool flag4 = list.Count > 0;
+					if (flag4)
+					{
+						XYZ normal2 = list[0].Normal;
+						List<PlanarFace>.Enumerator enumerator3 = list.GetEnumerator();
+						try
+						{
+							while (enumerator3.MoveNext())
+							{
+								PlanarFace normB = enumerator3.Current;
+								bool flag5 = !VectorUtils.IsCollinearVectors(normal2, normB.Normal, 0.001);
+								if (flag5)
+								{
+									return null;
+								}
+							}
+						}
+						finally
+						{
+							enumerator3.Dispose();
+						}
+						return normal2;
+					}
+				}
+				else
+				{
+					bool flag6 = faces.Count == 4;
+					if (flag6)
+					{
+						// Four faces: the first face's normal is crossed with the normal of a face
+						// at a right angle to it (1.5707963267948966 radians). The result is along
+						// the tube axis. This needs faces[0] to be planar.
+						PlanarFace facePlanar = faces[0] as PlanarFace;
+						bool flag7 = (GeometryObject)facePlanar != (GeometryObject)null;
+						if (flag7)
+						{
+							XYZ faceVector = facePlanar.Normal;
+							var source = from item in faces
+								let pff = item as PlanarFace
+								let norm = (GeometryObject)pff != (GeometryObject)null ? pff.Normal : null
+								let angle = (GeometryObject)pff != (GeometryObject)null ? faceVector.AngleTo(pff.Normal) : 0.0
+								where norm != null && Math.Abs(1.5707963267948966 - angle) < 0.001
+								select new
+								{
+									norm,
+									item
+								};
+							XYZ vector = source.First().norm.CrossProduct(faceVector);
+							return vector;
+						}
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				DebugUtils.WriteLine(" aaaa  ", new object[] {
+					ex
+				});
+			}
+			return null;
+		}
+		/// <summary>
+		/// Metric values are rounded to whole millimetres, and duct values to steps of 10 mm. For
+		/// example, 247.3 mm becomes 247 for a pipe and about 250 for a duct. Imperial values are
+		/// rounded to whole inches. Any other display unit system gives 0.
+		/// </summary>
+		private static double RoundDimention(Document document, BuiltInCategory category, double value)
+		{
+			double result = 0.0;
+			DisplayUnit displayUnitSystem = document.DisplayUnitSystem;
+			switch (displayUnitSystem)
+			{
+				case DisplayUnit.METRIC:
+				{
+					// Sizes are in internal units and are converted to display units before
+					// rounding, then converted back.
+					double num = MyUnit.CovertFromAPI(DisplayUnitType.DUT_MILLIMETERS, value);
+					double num2 = Math.Round(num, 0);
+					bool flag = category == BuiltInCategory.OST_DuctCurves;
+					if (flag)
+					{
+						num2 = DoubleUtilities.RoundOff(num, 10.0);
+					}
+					result = MyUnit.CovertToAPI(num2, DisplayUnitType.DUT_MILLIMETERS);
+					break;
+				}
+				case DisplayUnit.IMPERIAL:
+				{
+					double num3 = MyUnit.CovertFromAPI(DisplayUnitType.DUT_DECIMAL_INCHES, value);
+					double num4 = Math.Round(num3, 0);
+					result = MyUnit.CovertToAPI(num4, DisplayUnitType.DUT_DECIMAL_INCHES);
+					break;
+				}
+			}
+			return result;
+		}
+		private static void GetWidthHeigt(Document document, ref double width, ref double heigt, PointsPair lbp)
+		{
+			Line line = lbp.ToLine(document);
+			bool flag = LineUtils.IsLineVertical(line) == TriState.True;
+			if (flag)
+			{
+				heigt = lbp.GetDistance(-1);
+			}
+			else
+			{
+				bool flag2 = CurveUtils.IsHorizontal(line);
+				if (flag2)
+				{
+					width = lbp.GetDistance(-1);
+				}
+			}
+		}
+		/// <summary>
+		/// Reports whether a native MEP curve of the same category has its location-curve midpoint
+		/// within 0.001 internal units of the fitting's axis midpoint. Null input, unreadable
+		/// geometry or an error gives false.
+		/// </summary>
+		public static bool ContainsMepCurve(FamilyInstance element, BuiltInCategory bic)
+		{
+			try
+			{
+				bool flag = element == null;
+				if (flag)
+				{
+					return false;
+				}
+				InsertElementData insertElementData = IfcGeometry.GetInsertElementData(element, bic, false);
+				bool flag2 = insertElementData != null;
+				if (flag2)
+				{
+					XYZ middlePoint = PointUtils.GetMiddlePoint(insertElementData.LocationPoints.Point0, insertElementData.LocationPoints.Point1);
+					// Only elements found at that point are checked, which keeps the search local.
+					FilteredElementCollector filteredElementCollectorByPointContains = FilteredElementCollectorUtils.GetFilteredElementCollectorByPointContains(((Element)element).Document, middlePoint);
+					using (IEnumerator<Element> enumerator = filteredElementCollectorByPointContains.GetEnumerator())
+					{
+						while (enumerator.MoveNext())
+						{
+							Element current = enumerator.Current;
+							bool flag3 = current is MEPCurve && current.Category.Id.IntegerValue == (int)bic;
+							if (flag3)
+							{
+								Curve locationCurveCurve = LocationUtils.GetLocationCurveCurve(current);
+								XYZ middlePointOfCurve = CurveUtils.GetMiddlePointOfCurve(locationCurveCurve);
+								double num = middlePoint.DistanceTo(middlePointOfCurve);
+								bool flag4 = num < 0.001;
+								if (flag4)
+								{
+									return true;
+								}
+							}
+						}
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				DebugUtils.WriteLine(" aaaa  ", new object[] {
+					ex
+				});
+			}
+			return false;
+		}
+	}
+}

@@ -1,0 +1,423 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using FenveRex.Extentions.Common;
+using Microsoft.VisualBasic;
+using Microsoft.VisualBasic.Devices;
+
+namespace FenveRex.Extentions.Utilities 
+{
+	
+	
+	/// <summary>
+	/// Creates shared parameters in a shared parameter file and binds them to categories in a
+	/// project document, reporting conflicts with existing bindings through message boxes.
+	/// </summary>
+	internal class MySharedParameters_vz
+	{
+		/// <summary>
+		/// Describes one shared parameter to create. ParameterGroup defaults to INVALID and
+		/// InstanceParameter to true unless a constructor sets them.
+		/// </summary>
+		public class Definition
+		{
+			public string Name;
+
+			public ParameterType ParameterType;
+
+			public BuiltInParameterGroup ParameterGroup = BuiltInParameterGroup.INVALID;
+
+			public CategorySet Categories;
+
+			public bool InstanceParameter = true;
+
+			public bool Visible = true;
+
+			public Definition(string Name, ParameterType ParameterType, CategorySet Categories)
+			{
+				this.Name = Name;
+				this.ParameterType = ParameterType;
+				this.Categories = Categories;
+				this.Visible = true;
+			}
+
+			public Definition(string Name, ParameterType ParameterType, CategorySet Categories, bool Visible)
+			{
+				this.Name = Name;
+				this.ParameterType = ParameterType;
+				this.Categories = Categories;
+				this.Visible = Visible;
+			}
+
+			public Definition(string Name, ParameterType ParameterType, BuiltInParameterGroup ParameterGroup, CategorySet Categories, bool Visible)
+			{
+				this.Name = Name;
+				this.ParameterType = ParameterType;
+				this.ParameterGroup = ParameterGroup;
+				this.Categories = Categories;
+				this.Visible = Visible;
+			}
+
+			public Definition(string Name, ParameterType ParameterType, BuiltInParameterGroup ParameterGroup, bool InstanceParameter, CategorySet Categories, bool Visible)
+			{
+				this.Name = Name;
+				this.ParameterType = ParameterType;
+				this.ParameterGroup = ParameterGroup;
+				this.InstanceParameter = InstanceParameter;
+				this.Categories = Categories;
+				this.Visible = Visible;
+			}
+		}
+
+		/// <summary>
+		/// When DeleteIfExist is false, the file is reused unless a listed parameter's visibility
+		/// disagrees with paramDefs; when true, a fresh empty file is requested. The group is
+		/// created if missing.
+		/// </summary>
+		private static DefinitionGroup CreateParametersDefinitionGroup(UIApplication app, string FileName, string GroupName, Dictionary<string, Definition> paramDefs, ref bool DeleteIfExist)
+		{
+			DefinitionFile definitionFile = null;
+			if (!DeleteIfExist)
+			{
+				definitionFile = AccessOrCreateExternalSharedParameterFile(app, FileName, paramDefs);
+			}
+			else
+			{
+				definitionFile = AccessOrCreateExternalSharedParameterFile(app, FileName, DeleteIfExist);
+			}
+			if (definitionFile == null)
+			{
+				return null;
+			}
+			DefinitionGroups groups = definitionFile.Groups;
+			DefinitionGroup definitionGroup = groups[GroupName];
+			if (definitionGroup == null)
+			{
+				groups.Create(GroupName);
+				definitionGroup = groups[GroupName];
+			}
+			return definitionGroup;
+		}
+
+		/// <summary>
+		/// Runs at most twice: the first pass reuses the file; if an existing binding of the right
+		/// type lacks required categories, it retries with a recreated file. Afterwards each
+		/// parameter is either newly bound or has its missing categories added.
+		/// </summary>
+		public static void CreateSharedParameters(UIApplication app, string FileName, string GroupName, Dictionary<string, Definition> paramDefs, Document oDocument = null, bool RecreateParameterList = true)
+		{
+			FormProgressThread.ProgressComment("Creating shared parameters file");
+			bool flag = false;
+			bool flag2 = false;
+			DefinitionGroup definitionGroup;
+			Dictionary<string, CategorySet> dictionary;
+			Dictionary<string, Dictionary<int, ElementBinding>> binddings;
+			Dictionary<string, Dictionary<int, Autodesk.Revit.DB.Definition>> defs;
+			while (true)
+			{
+				definitionGroup = CreateParametersDefinitionGroup(app, FileName, GroupName, paramDefs, ref flag);
+				if (definitionGroup == null)
+				{
+					return;
+				}
+				dictionary = new Dictionary<string, CategorySet>();
+				binddings = new Dictionary<string, Dictionary<int, ElementBinding>>();
+				defs = new Dictionary<string, Dictionary<int, Autodesk.Revit.DB.Definition>>();
+				foreach (Definition value in paramDefs.Values)
+				{
+					dictionary[value.Name] = new CategorySet();
+					binddings[value.Name] = new Dictionary<int, ElementBinding>();
+					defs[value.Name] = new Dictionary<int, Autodesk.Revit.DB.Definition>();
+				}
+				FormProgressThread.ProgressComment("Checking shared parameters");
+				DefinitionBindingMapIterator definitionBindingMapIterator = null;
+				// Reads existing bindings from oDocument when given, else from the active
+				// document.
+				definitionBindingMapIterator = ((oDocument == null) ? app.ActiveUIDocument.Document.ParameterBindings.ForwardIterator() : oDocument.ParameterBindings.ForwardIterator());
+				while (definitionBindingMapIterator.MoveNext())
+				{
+					Binding binding = definitionBindingMapIterator.Current as Binding;
+					Autodesk.Revit.DB.Definition key = definitionBindingMapIterator.Key;
+					string name = key.Name;
+					if (paramDefs.ContainsKey(name) && binding is ElementBinding)
+					{
+						ElementBinding elementBinding = binding as ElementBinding;
+						foreach (Category category in elementBinding.Categories)
+						{
+							if (!dictionary[name].Contains(category))
+							{
+								dictionary[name].Insert(category);
+							}
+						}
+						// Bindings and definitions are keyed by insertion count, so index 0 is the
+						// first binding found for that name.
+						binddings[name][binddings[name].Count] = (binding as ElementBinding);
+						defs[name][defs[name].Count] = key;
+					}
+				}
+				FormProgressThread.ProgressComment("Creating shared parameters");
+				// After the second pass the loop always exits, even if bindings still miss
+				// categories.
+				if (flag || CheckBindings(paramDefs, binddings, defs, dictionary))
+				{
+					break;
+				}
+				flag = true;
+			}
+			foreach (Definition value2 in paramDefs.Values)
+			{
+				if (binddings[value2.Name].Count > 0)
+				{
+					// Only the first existing definition's type is compared; a mismatch is
+					// reported and the parameter is skipped, not rebound.
+					if (defs[value2.Name][0].ParameterType != value2.ParameterType)
+					{
+						Interaction.MsgBox("Shared parameter '" + value2.Name + "' already exists and has a wrong type.\r\n'" + value2.Name + "' must be type of '" + value2.ParameterType.ToString() + "'.\r\nDelete this parameter and run configuration one more time.", MsgBoxStyle.Exclamation, "Error");
+						continue;
+					}
+					bool flag3 = false;
+					string text = "";
+					Definition definition = value2;
+					CategorySet categorySet = app.Application.Create.NewCategorySet();
+					foreach (Category category2 in value2.Categories)
+					{
+						if (!dictionary[value2.Name].Contains(category2))
+						{
+							text = text + category2.Name + "\r\n";
+							flag3 = true;
+							categorySet.Insert(category2);
+						}
+					}
+					if (flag3)
+					{
+						bool flag4 = false;
+						try
+						{
+							// Definition is the same object as value2, so this overwrites the
+							// caller's Categories with only the missing ones.
+							definition.Categories = categorySet;
+							flag4 = InsertParameterBindings(app, oDocument, definitionGroup, definition);
+							flag2 = true;
+						}
+						catch (Exception)
+						{
+						}
+						finally
+						{
+							// Runs also when the insert threw, because the failure flag stays
+							// false.
+							if (!flag4)
+							{
+								Interaction.MsgBox("Unable to add categories to existing shared parameter.\r\nShared parameter '" + value2.Name + "' already exists.\r\n\r\nDelete parameter and run configuration one more time or add these categories to parameter:\r\n" + text, MsgBoxStyle.Exclamation, "Error");
+							}
+						}
+					}
+				}
+				else
+				{
+					InsertParameterBindings(app, oDocument, definitionGroup, value2);
+					flag2 = true;
+				}
+			}
+			FormProgressThread.ProgressComment("");
+			try
+			{
+				// When something was bound in the active document, the same parameters are also
+				// applied to a new project made from the DefaultTemplate named in the host
+				// executable's ini file, and that project is closed without saving. The recursive
+				// call passes a document, so it does not recurse again.
+				if (RecreateParameterList && flag2 && oDocument == null)
+				{
+					string fileName = Process.GetCurrentProcess().MainModule.FileName;
+					// Swaps the executable's extension for "ini", e.g. C:\App\host.exe becomes
+					// C:\App\host.ini.
+					fileName = fileName.Substring(0, fileName.LastIndexOf(".") + 1) + "ini";
+					if (File.Exists(fileName))
+					{
+						IniReader iniReader = new IniReader(fileName);
+						string text2 = iniReader.ReadString("Directories", "DefaultTemplate", "");
+						if (!string.IsNullOrEmpty(text2))
+						{
+							text2 = Path.Combine(Path.GetDirectoryName(fileName), text2);
+							if (File.Exists(text2))
+							{
+								oDocument = app.Application.NewProjectDocument(text2);
+								CreateSharedParameters(app, FileName, GroupName, paramDefs, oDocument, true);
+								oDocument.Close(false);
+							}
+						}
+					}
+				}
+			}
+			catch (Exception)
+			{
+			}
+		}
+
+		private static bool CheckBindings(Dictionary<string, Definition> paramDefs, Dictionary<string, Dictionary<int, ElementBinding>> pBindings, Dictionary<string, Dictionary<int, Autodesk.Revit.DB.Definition>> pDefs, Dictionary<string, CategorySet> pCatsBinded)
+		{
+			foreach (Definition value in paramDefs.Values)
+			{
+				if (pBindings[value.Name].Count > 0 && pDefs[value.Name][0].ParameterType == value.ParameterType)
+				{
+					bool flag = false;
+					string text = "";
+					foreach (Category category in value.Categories)
+					{
+						if (!pCatsBinded[value.Name].Contains(category))
+						{
+							text = text + category.Name + "\r\n";
+							flag = true;
+						}
+					}
+					if (flag)
+					{
+						return false;
+					}
+				}
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// Reuses a definition of the same name in the group, creating it only when absent, then
+		/// binds it as instance or type per paramDef. Returns false when the document refuses the
+		/// insert.
+		/// </summary>
+		private static bool InsertParameterBindings(UIApplication app, Document doc, DefinitionGroup informationCollection, Definition paramDef)
+		{
+			Autodesk.Revit.DB.Definition definition = informationCollection.Definitions[paramDef.Name];
+			if (definition == null)
+			{
+				informationCollection.Definitions.Create(paramDef.Name, paramDef.ParameterType, paramDef.Visible);
+				definition = informationCollection.Definitions[paramDef.Name];
+			}
+			ElementBinding elementBinding = null;
+			if (paramDef.InstanceParameter)
+			{
+				elementBinding = app.Application.Create.NewInstanceBinding(paramDef.Categories);
+			}
+			else
+			{
+				elementBinding = app.Application.Create.NewTypeBinding(paramDef.Categories);
+			}
+			bool result = false;
+			if (doc == null)
+			{
+				result = app.ActiveUIDocument.Document.ParameterBindings.Insert(definition, elementBinding, paramDef.ParameterGroup);
+			}
+			else
+			{
+				result = doc.ParameterBindings.Insert(definition, elementBinding, paramDef.ParameterGroup);
+			}
+			return result;
+		}
+
+		public static DefinitionFile AccessOrCreateExternalSharedParameterFile(Application app, string SharedParameterFileName)
+		{
+			DefinitionFile result = null;
+			string fileName = ApplicationData.GetFileName(SharedParameterFileName, false);
+			Computer computer = new Computer();
+			// Creates an empty Unicode file when none exists, so the host can open it as a shared
+			// parameter file.
+			if (!computer.FileSystem.FileExists(fileName))
+			{
+				computer.FileSystem.WriteAllText(fileName, string.Empty, false, Encoding.Unicode);
+			}
+			app.SharedParametersFilename = fileName;
+			result = app.OpenSharedParameterFile();
+			return result;
+		}
+
+		public static DefinitionFile AccessOrCreateExternalSharedParameterFile(UIApplication app, string SharedParameterFileName, bool DeleteIfExist)
+		{
+			DefinitionFile result = null;
+			string fileName = ApplicationData.GetFileName(SharedParameterFileName, DeleteIfExist);
+			Computer computer = new Computer();
+			if (!computer.FileSystem.FileExists(fileName))
+			{
+				computer.FileSystem.WriteAllText(fileName, string.Empty, false, Encoding.Unicode);
+			}
+			app.Application.SharedParametersFilename = fileName;
+			result = app.Application.OpenSharedParameterFile();
+			return result;
+		}
+
+		/// <summary>
+		/// Reuses the existing file unless one of its parameter lines lists a parameter from
+		/// paramDefs with a different visibility, in which case a fresh empty file is written and
+		/// used instead.
+		/// </summary>
+		public static DefinitionFile AccessOrCreateExternalSharedParameterFile(UIApplication app, string SharedParameterFileName, Dictionary<string, Definition> paramDefs)
+		{
+			DefinitionFile result = null;
+			string fileName = ApplicationData.GetFileName(SharedParameterFileName, false);
+			Computer computer = new Computer();
+			if (!computer.FileSystem.FileExists(fileName))
+			{
+				computer.FileSystem.WriteAllText(fileName, string.Empty, false, Encoding.Unicode);
+			}
+			else
+			{
+				bool flag = false;
+				StreamReader streamReader = new StreamReader(fileName);
+			    string text;
+			    do
+				{
+					text = streamReader.ReadLine();
+					if (text == null)
+					{
+						break;
+					}
+					// Only lines after the first line starting with *PARAM are treated as
+					// parameter rows.
+					if (flag)
+					{
+						string[] array = text.Split("\t".ToCharArray());
+						// Only rows with exactly seven tab-separated fields are checked; the name
+						// is field 2 and visibility field 6, where only 1 means visible.
+						if (array.Length == 7)
+						{
+							bool flag2 = false;
+							int num = Convert.ToInt32(array[6]);
+							if (num == 0)
+							{
+								flag2 = false;
+							}
+							else if (num == 1)
+							{
+								flag2 = true;
+							}
+							string text2 = array[2];
+							if (!paramDefs.ContainsKey(text2) || flag2 == paramDefs[text2].Visible)
+							{
+								continue;
+							}
+							// The reader is closed before the replacement file is written, so the
+							// file is not held open during the write.
+							streamReader.Close();
+							fileName = ApplicationData.GetFileName(SharedParameterFileName, true);
+							computer.FileSystem.WriteAllText(fileName, string.Empty, false, Encoding.Unicode);
+							break;
+						}
+					}
+					if (text.Length >= 6 && text.Substring(0, 6).ToUpper() == "*PARAM")
+					{
+						flag = true;
+					}
+				}
+				while (text != null);
+				streamReader.Close();
+			}
+			app.Application.SharedParametersFilename = fileName;
+			result = app.Application.OpenSharedParameterFile();
+			return result;
+		}
+	}
+ 
+}

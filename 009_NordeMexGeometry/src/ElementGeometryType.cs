@@ -1,0 +1,12 @@
+namespace NordeMex.Geometry
+{
+    /// <summary>
+    /// Kind of geometry found on an element.
+    /// </summary>
+    public enum ElementGeometryType
+    {
+        Undefined = 0,
+        Solid = 1,
+        Instance = 2
+    }
+}

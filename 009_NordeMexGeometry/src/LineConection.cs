@@ -1,0 +1,12 @@
+namespace NordeMex.Geometry
+{
+    /// <summary>
+    /// Which end of a line is connected.
+    /// </summary>
+    public enum LineConection
+    {
+        Undefined = 0,
+        Start = 1,
+        End = 2,
+    }
+}

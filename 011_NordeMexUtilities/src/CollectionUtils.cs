@@ -1,0 +1,48 @@
+using System.Collections;
+using System.Collections.Generic;
+
+namespace NordeMex.Utilities
+{
+    /// <summary>
+    /// Null and empty are treated alike by every check here, so callers cannot tell a missing
+    /// collection from one with no items.
+    /// </summary>
+    public static class CollectionUtils
+    {
+        public static bool IsNullOrEmpty(ICollection collection)
+        {
+            if ((collection == null) || (collection.Count == 0))
+            {
+                return true;
+            }
+            return false;
+        }
+        public static bool IsNullOrEmptyIList(IList collection)
+        {
+            if ((collection == null) || (collection.Count == 0))
+            {
+                return true;
+            }
+            return false;
+        }
+        public static bool IsNullOrEmpty<T>(ICollection<T> collection)
+        {
+            if ((collection == null) || (collection.Count == 0))
+            {
+                return true;
+            }
+            return false;
+        }
+        /// <summary>
+        /// Despite the name, a null dictionary also counts as empty.
+        /// </summary>
+        public static bool IsEmpty(IDictionary dictionary)
+        {
+            if ((dictionary == null) || (dictionary.Count == 0))
+            {
+                return true;
+            }
+            return false;
+        }
+    }
+}

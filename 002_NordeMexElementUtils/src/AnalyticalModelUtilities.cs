@@ -9,12 +9,10 @@ using Autodesk.Revit.Creation;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using Autodesk.Revit.DB.Visual;
 using Autodesk.Revit.UI.Selection;
 
 using NordeMex.DebugUtilities;
 using NordeMex.Geometry;
-using NordeMex.GlobalConstants;
 using NordeMex.Utilities;
 using NordeMex.ElementUtils.StorageClasses;
 
@@ -61,9 +59,9 @@ namespace NordeMex.ElementUtils
 
                 // Grows the box before building the outline, so nodes lying on the element's edges
                 // still intersect it.
-                bb.Expand3();
+                BoundingBoxUtils.Expand3(bb, 0.01);
 
-                Outline outL = bb.GetOutline();
+                Outline outL = BoundingBoxUtils.GetOutline(bb);
 
                 if (outL == null)
                     return null;

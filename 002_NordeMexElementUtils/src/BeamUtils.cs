@@ -91,7 +91,7 @@ namespace NordeMex.ElementUtils
                     if (parameter != null)
                         return parameter.AsDouble();
 
-                    var oBeamType = oBeam.GetObjectType();
+                    var oBeamType = CollectorUtils.GetObjectType(oBeam);
                     if (oBeamType != null)
                     {
                         parameter = ParameterUtils.GetParameter(oBeamType, "h");
@@ -152,7 +152,7 @@ namespace NordeMex.ElementUtils
                         return parameter.AsDouble();
                     }
 
-                    var oBeamType = oBeam.GetObjectType();
+                    var oBeamType = CollectorUtils.GetObjectType(oBeam);
                     if (oBeamType != null)
                     {
                         parameter = ParameterUtils.GetParameter(oBeamType, "h");
@@ -210,7 +210,7 @@ namespace NordeMex.ElementUtils
                     if (parameter != null)
                         return parameter.AsDouble();
 
-                    var oBeamType = oBeam.GetObjectType();
+                    var oBeamType = CollectorUtils.GetObjectType(oBeam);
                     if (oBeamType != null)
                     {
                         parameter = ParameterUtils.GetParameter(oBeamType, "b");
@@ -265,7 +265,7 @@ namespace NordeMex.ElementUtils
                         return parameter.AsDouble();
                     }
 
-                    var oBeamType = oBeam.GetObjectType();
+                    var oBeamType = CollectorUtils.GetObjectType(oBeam);
                     if (oBeamType != null)
                     {
                         parameter = ParameterUtils.GetParameter(oBeamType, "b");
@@ -355,7 +355,7 @@ namespace NordeMex.ElementUtils
                         return;
                     }
 
-                    var oBeamType = oBeam.GetObjectType();
+                    var oBeamType = CollectorUtils.GetObjectType(oBeam);
                     if (oBeamType != null)
                     {
                         parameter = ParameterUtils.GetParameter(oBeamType, "h");
@@ -418,7 +418,7 @@ namespace NordeMex.ElementUtils
                         return;
                     }
 
-                    var oBeamType = oBeam.GetObjectType();
+                    var oBeamType = CollectorUtils.GetObjectType(oBeam);
                     if (oBeamType != null)
                     {
                         parameter = ParameterUtils.GetParameter(oBeamType, "b");
@@ -548,7 +548,7 @@ namespace NordeMex.ElementUtils
         private static double GetBeamTopZDirectionMoveCoef(Element e)
         {
             double res = 0;
-            int val = ParameterUtils.GetParameterValueAsInteger(e, BuiltInParameter.Z_JUSTIFICATION);
+            int val = ParameterUtils.GetParameterValueAsInteger(e, BuiltInParameter.Z_JUSTIFICATION, 0);
             if (val == 1 || val == 2)
                 res = 0.5;
             else if (val == 0)
@@ -569,7 +569,7 @@ namespace NordeMex.ElementUtils
         {
 
             double res = 0;
-            int val = ParameterUtils.GetParameterValueAsInteger(e, BuiltInParameter.Z_JUSTIFICATION);
+            int val = ParameterUtils.GetParameterValueAsInteger(e, BuiltInParameter.Z_JUSTIFICATION, 0);
             if (val == 1 || val == 2)
                 res = -0.5;
             else if (val == 0)
@@ -754,7 +754,7 @@ namespace NordeMex.ElementUtils
         /// </summary>
         public static double GetWidthByName(FamilyInstance oFamilyInstance)
         {
-            string strValue = Resources.mlWidth;
+            string strValue = Properties.Resources.mlWidth;
             char delimiter = ';';
             string[] strParameterVariants = strValue.Split(delimiter);
             Parameter elementParameter = null;
@@ -777,7 +777,7 @@ namespace NordeMex.ElementUtils
         #region GetHeightByName
         public static double GetHeightByName(FamilyInstance oFamilyInstance)
         {
-            string strValue = Resources.mlHeight;
+            string strValue = Properties.Resources.mlHeight;
             char delimiter = ';';
             string[] strParameterVariants = strValue.Split(delimiter);
             Parameter elementParameter = null;
@@ -1088,7 +1088,7 @@ namespace NordeMex.ElementUtils
 
             LocationPoint loc = element.Location as LocationPoint;
 
-            Level level = element.Level();
+            Level level = LevelUtils.Level(element);
             XYZ puntoBeam = new XYZ(loc.Point.X, loc.Point.Y, loc.Point.Z + Height + GetBeamH(optimalBeam) - level.Elevation);
 
             FamilyInstance fi = uiApp.ActiveUIDocument.Document.Create.NewFamilyInstance(puntoBeam, optimalBeam, level, StructuralType.Beam);
@@ -1141,7 +1141,7 @@ namespace NordeMex.ElementUtils
         {
             if (fi != null)
             {
-                fi.MoveElementToRefresh();
+                TransformationUtils.MoveElementToRefresh(fi);
 
                 double ang = fi.FacingOrientation.AngleOnPlaneTo(direction, XYZ.BasisZ);
                 if (ang > 0.001 && !DoubleUtilities.IsDoublesEqual(ang, 2 * Math.PI))
@@ -1150,7 +1150,7 @@ namespace NordeMex.ElementUtils
 
                     ElementTransformUtils.RotateElement(fi.Document, fi.Id, beamLine, ang);
 
-                    fi.MoveElementToRefresh();
+                    TransformationUtils.MoveElementToRefresh(fi);
 
                     ang = fi.FacingOrientation.AngleOnPlaneTo(direction, XYZ.BasisZ);
                     if (ang > 0.001 && !DoubleUtilities.IsDoublesEqual(ang, 2 * Math.PI))
@@ -1158,7 +1158,7 @@ namespace NordeMex.ElementUtils
                         beamLine = LineUtils.NewLineUnbound(CurveUtils.GetEndPoint(LocationUtils.GetLocationCurveCurve(fi), 0), XYZ.BasisZ);
                         ElementTransformUtils.RotateElement(fi.Document, fi.Id, beamLine, ang);
 
-                        fi.MoveElementToRefresh();
+                        TransformationUtils.MoveElementToRefresh(fi);
                     }
 
                 }
@@ -1782,7 +1782,7 @@ namespace NordeMex.ElementUtils
         {
             List<Line> BeamEdges = new List<Line>();
 
-            GeometryElement geoE = oMainBeam.GetGeometryElement(appCreate, null, true, false, ViewDetailLevel.Fine);
+            GeometryElement geoE = GeometryObjectUtils.GetGeometryElement(oMainBeam, appCreate, null, true, false, ViewDetailLevel.Fine);
 
             if (geoE != null)
             {
@@ -1819,7 +1819,7 @@ namespace NordeMex.ElementUtils
                     }
                     if (geoO != null && geoO as GeometryInstance != null)
                     {
-                        GeometryElement geometryElement = geoO.GetInstanceGeometryElementFromGeometryInstance();
+                        GeometryElement geometryElement = GeometryObjectUtils.GetInstanceGeometryElementFromGeometryInstance(geoO);
 
                         if (geometryElement != null)
                         {
@@ -1873,7 +1873,7 @@ namespace NordeMex.ElementUtils
         {
             if (oMainLine != null && oBeam != null && appCreate != null)
             {
-                GeometryElement geoE = oBeam.GetGeometryElement(appCreate, null, true, false, ViewDetailLevel.Fine);
+                GeometryElement geoE = GeometryObjectUtils.GetGeometryElement(oBeam, appCreate, null, true, false, ViewDetailLevel.Fine);
 
                 if (geoE != null)
                 {
@@ -1903,7 +1903,7 @@ namespace NordeMex.ElementUtils
                         }
                         if (geoO != null && geoO as GeometryInstance != null)
                         {
-                            GeometryElement geometryElement = geoO.GetInstanceGeometryElementFromGeometryInstance();
+                            GeometryElement geometryElement = GeometryObjectUtils.GetInstanceGeometryElementFromGeometryInstance(geoO);
 
                             if (geometryElement != null)
                             {
@@ -2021,7 +2021,7 @@ namespace NordeMex.ElementUtils
             }
             catch { }
 
-            if (!CollectionUtils.IsNullOrEmpty(oBeamSymTypes))
+            if (!CollectionUtils.IsNullOrEmpty<FamilySymbol>(oBeamSymTypes))
             {
                 oBeamSymTypes = oBeamSymTypes.OrderBy(x => x.Family.Name, new AlphanumComparatorFast<string>())
                 .ThenBy(x => x.Name, new AlphanumComparatorFast<string>()).ToList();

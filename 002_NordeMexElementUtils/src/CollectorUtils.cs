@@ -11,7 +11,6 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using NordeMex.Utilities;
 using NordeMex.Geometry;
-using NordeMex.GlobalConstants;
 using Ac.Mui;
 
 namespace NordeMex.ElementUtils
@@ -1298,7 +1297,7 @@ namespace NordeMex.ElementUtils
             {
                 FilteredElementCollector collector = new FilteredElementCollector(document);
                 List<Family> families = collector.OfClass(typeof(Family)).Cast<Family>().ToList();
-                if (!CollectionUtils.IsNullOrEmpty(families))
+                if (!CollectionUtils.IsNullOrEmpty<Family>(families))
                 {
                     return families.Find(f => f.Name == familyName);
                 }

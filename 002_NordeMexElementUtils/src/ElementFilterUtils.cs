@@ -114,18 +114,18 @@ namespace NordeMex.ElementUtils
                 // Mutates the caller's list: symbols whose Family is null are removed from
                 // familySymbols itself, so later Family.Name reads cannot throw. An empty or null
                 // input returns an empty list.
-                if (familySymbols.IsNullOrEmpty() == false)
+                if (CollectionUtils.IsNullOrEmpty<FamilySymbol>(familySymbols) == false)
                 {
                     // 移除家族為空的族群項
                     familySymbols.RemoveAll(x => x.Family == null);
 
-                    if (familySymbols.IsNullOrEmpty() == false)
+                    if (CollectionUtils.IsNullOrEmpty<FamilySymbol>(familySymbols) == false)
                     {
                         // 保留指定材料類型的族群項
                         filteredSymbols = familySymbols.FindAll(x => x.Family.StructuralMaterialType == materialType);
 
-                        if (filteredSymbols.IsNullOrEmpty() == false &&
-                            familyNamePartList.IsNullOrEmpty() == false)
+                        if (CollectionUtils.IsNullOrEmpty<FamilySymbol>(filteredSymbols) == false &&
+                            CollectionUtils.IsNullOrEmpty<string>(familyNamePartList) == false)
                         {
                             // 保留家族名稱以指定字串開頭的族群項
                             filteredSymbols = filteredSymbols.FindAll(x => familyNamePartList.Any(f => x.Family.Name.StartsWith(f)));
@@ -134,8 +134,8 @@ namespace NordeMex.ElementUtils
                         // Name filters apply in sequence, so a symbol must match both lists. An
                         // empty or null prefix list skips that step and keeps every symbol.
                         // StartsWith here is culture-sensitive and case-sensitive.
-                        if (filteredSymbols.IsNullOrEmpty() == false &&
-                            familySymbolPartList.IsNullOrEmpty() == false)
+                        if (CollectionUtils.IsNullOrEmpty<FamilySymbol>(filteredSymbols) == false &&
+                            CollectionUtils.IsNullOrEmpty<string>(familySymbolPartList) == false)
                         {
                             // 保留類型名稱以指定字串開頭的族群項
                             filteredSymbols = filteredSymbols.FindAll(x => familySymbolPartList.Any(f => x.Name.StartsWith(f)));

@@ -52,7 +52,7 @@ namespace NordeMex.ElementUtils
                 XYZ pmax = null;
                 // ArrangePoints4Outline sorts the two points into a min and a max corner, so the
                 // caller may pass them in either order.
-                NordeMex.Geometry.BoundingBoxUtils.ArrangePoints4Outline(document.Application, point0, point1, out pmin, out pmax);
+                NordeMex.Geometry.BoundingBoxUtils.ArrangePoints4Outline(document.Application, point0, point1, ref pmin, ref pmax);
                 XYZ eCorner = pmin;
                 // Only the max corner is raised, so a negative distanceUp lowers the top of the
                 // box and can make it invalid.
@@ -116,7 +116,7 @@ namespace NordeMex.ElementUtils
                 FilteredElementCollector collector = null;
                 XYZ pmin = null;
                 XYZ pmax = null;
-                NordeMex.Geometry.BoundingBoxUtils.ArrangePoints4Outline(document.Application, point0, point1, out pmin, out pmax);
+                NordeMex.Geometry.BoundingBoxUtils.ArrangePoints4Outline(document.Application, point0, point1, ref pmin, ref pmax);
                 XYZ eCorner = pmin;
                 XYZ sCorner = pmax;
 

@@ -2,7 +2,6 @@ namespace NordeMex.ElementUtils
 {
     using FenveRex.UnitUtilities;
     using NordeMex.DebugUtilities;
-    using NordeMex.GlobalConstants;
     using NordeMex.Utilities;
     using Autodesk.Revit.DB;
     using Autodesk.Revit.DB.Architecture;

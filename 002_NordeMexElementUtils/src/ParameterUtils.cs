@@ -1,7 +1,6 @@
 using FenveRex.UnitUtilities;
 using NordeMex.DebugUtilities;
 using NordeMex.ElementUtils.Properties;
-using NordeMex.GlobalConstants.Constants;
 using NordeMex.Utilities;
 using NordeMex.Utilities.Comparers;
 using Autodesk.Revit.DB;
@@ -554,7 +553,7 @@ namespace NordeMex.ElementUtils
             {
                 // The lookup goes only to the type element and never checks the instance itself.
                 // Exceptions are logged, and null is returned.
-                Element typeElement = element.GetObjectTypeAsElement();
+                Element typeElement = ElementInfoUtils.GetObjectTypeAsElement(element);
                 if (typeElement != null)
                 {
                     Parameter parameterType = typeElement.get_Parameter(parameterName);
@@ -610,7 +609,7 @@ namespace NordeMex.ElementUtils
                 Parameter paramObj = GetParameter(element, builtInParameter);
                 if (paramObj == null)
                 {
-                    Element typeElement = element.GetObjectTypeAsElement();
+                    Element typeElement = ElementInfoUtils.GetObjectTypeAsElement(element);
 
                     if (typeElement != null)//this is for instance beam > beam type > get parameter from beam type
                     {
@@ -658,7 +657,7 @@ namespace NordeMex.ElementUtils
                     return paramObj;
                 }
 
-                Element typeElement = element.GetObjectTypeAsElement();
+                Element typeElement = ElementInfoUtils.GetObjectTypeAsElement(element);
 
                 if (typeElement != null)
                 {
@@ -1377,7 +1376,7 @@ namespace NordeMex.ElementUtils
                         // Plain numbers are parsed first and assumed to be in the parameter's
                         // display unit. Only text that is not a plain number, such as a value with
                         // a unit suffix, goes through the document's unit formatting.
-                        if (DoubleUtilities.TryParse((string)value, ref d))
+                        if (DoubleUtilities.TryParse((string)value, out d))
                         {
                             // ConvertToInternalUnits works on the DisplayUnitType, so it depends
                             // on the parameter having one. For unitless doubles the conversion is
@@ -1553,7 +1552,7 @@ namespace NordeMex.ElementUtils
             {
                 // The type is tried only when the instance lacks the name. A found but read-only
                 // instance parameter is not retried on the type.
-                Element typeElement = element.GetObjectTypeAsElement();
+                Element typeElement = ElementInfoUtils.GetObjectTypeAsElement(element);
                 if (typeElement != null)//this is for instance beam > beam type > get parameter from beam type
                 {
                     p = typeElement.get_Parameter(parameterName);
@@ -1786,7 +1785,7 @@ namespace NordeMex.ElementUtils
                 // type parameter when that is what was read.
                 if (value == null)
                 {
-                    Element e = _element.GetObjectTypeAsElement();
+                    Element e = ElementInfoUtils.GetObjectTypeAsElement(_element);
                     if (e != null)
                     {
                         p = e.get_Parameter(ParameterName);
@@ -2333,7 +2332,7 @@ namespace NordeMex.ElementUtils
                     if (value is string)
                     {
                         double d = 0;
-                        if (DoubleUtilities.TryParse((string)value, ref d))
+                        if (DoubleUtilities.TryParse((string)value, out d))
                         {
                             d = ConvertToInternalUnits(d, parameter.DisplayUnitType);
                             familyDoc.FamilyManager.Set(parameter, d);

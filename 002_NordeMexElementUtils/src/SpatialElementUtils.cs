@@ -5,12 +5,8 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using NordeMex.Geometry;
 using NordeMex.DebugUtilities;
-using NordeMex.Utilities.Structs;
-using NordeMex.Utilities.Collections;
 using NordeMex.Utilities;
-using NordeMex.Utilities.Enums;
 using Autodesk.Revit.DB.Structure;
-using NordeMex.GlobalConstants;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Architecture;
 

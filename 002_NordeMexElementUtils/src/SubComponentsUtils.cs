@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using NordeMex.Geometry.Utils;
-using NordeMex.Utilities.Linq;
 using NordeMex.DebugUtilities;
 namespace NordeMex.ElementUtils
 {
@@ -435,7 +433,7 @@ namespace NordeMex.ElementUtils
         public static ElementSet GetSubComponentsAsElementSet(FamilyInstance fi)
         {
             List<Element> elements = GetSubComponents(fi);
-            return elements.ConvertToElementSet();
+            return GeneralUtils.ConvertToElementSet(elements);
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using UI = Autodesk.Revit.UI;
 using RevitAPI = Autodesk.Revit.DB;
 using NordeMex.DebugUtilities;
 using NordeMex.ElementUtils;
-using NordeMex.GlobalConstants;
 
 
 namespace NordeMex.ElementUtils

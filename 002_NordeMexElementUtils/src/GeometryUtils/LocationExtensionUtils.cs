@@ -20,16 +20,16 @@ namespace NordeMex.ElementUtils.GeometryUtils
                 {
                     return null;
                 }
-                var curve = element.GetLocationCurveCurve();
+                var curve = LocationUtils.GetLocationCurveCurve(element);
                 if (element.Category.Id.IntegerValue == GlobalConstantsCategories.GenericModel)
                 {
                     try
                     {
-                        var height = element.GetParameterValueAsDoubleNotNullable(BuiltInParameter.INSTANCE_ELEVATION_PARAM);
+                        var height = ParameterUtils.GetParameterValueAsDoubleNotNullable(element, BuiltInParameter.INSTANCE_ELEVATION_PARAM);
                         var p1 = curve.GetEndPoint(0);
                         var p2 = curve.GetEndPoint(1);
                         // Example: ends at Z 0 and Z 2 with an elevation of 3 become Z 3 and Z 5.
-                        var line = LineUtils.NewLineBound(p1.GetXYZWithZ(p1.Z + height), p2.GetXYZWithZ(p2.Z + height));
+                        var line = LineUtils.NewLineBound(PointUtils.GetXYZWithZ(p1, p1.Z + height), PointUtils.GetXYZWithZ(p2, p2.Z + height));
                         return line;
                     }
                     catch
@@ -65,15 +65,15 @@ namespace NordeMex.ElementUtils.GeometryUtils
                 {
                     return null;
                 }
-                var curve = element.GetLocationCurveCurve();
+                var curve = LocationUtils.GetLocationCurveCurve(element);
                 if (element.Category.Id.IntegerValue == GlobalConstantsCategories.GenericModel)
                 {
                     try
                     {
-                        var height = element.GetParameterValueAsDoubleNotNullable(BuiltInParameter.INSTANCE_ELEVATION_PARAM);
+                        var height = ParameterUtils.GetParameterValueAsDoubleNotNullable(element, BuiltInParameter.INSTANCE_ELEVATION_PARAM);
                         var p1 = curve.GetEndPoint(0);
                         var p2 = curve.GetEndPoint(1);
-                        var line = LineUtils.NewLineBound(p1.GetXYZWithZ(p1.Z + height), p2.GetXYZWithZ(p2.Z + height));
+                        var line = LineUtils.NewLineBound(PointUtils.GetXYZWithZ(p1, p1.Z + height), PointUtils.GetXYZWithZ(p2, p2.Z + height));
                         return line;
                     }
                     catch
@@ -108,18 +108,18 @@ namespace NordeMex.ElementUtils.GeometryUtils
             {
                 Element copy = null;
                 Document document = pipe.Document;
-                var lineOld = pipe.GetLocationCurveCurve() as Line;
+                var lineOld = LocationUtils.GetLocationCurveCurve(pipe) as Line;
                 var p = lineOld.GetEndPoint(0);
                 var transform = point1 - p;
-                copy = pipe.CopyElement(transform);
+                copy = TransformationUtils.CopyElement(pipe, transform);
                 if (copy != null)
                 {
-                    LocationCurve locationCurve = copy.GetLocationCurve();
+                    LocationCurve locationCurve = LocationUtils.GetLocationCurve(copy);
                     Line lineNew = LineUtils.NewLineBound(point1, point2);
                     locationCurve.Curve = lineNew;
                 }
 
-                document.RegenerateWithRefreshActiveView();
+                DocumentRefreshUtils.RegenerateWithRefreshActiveView(document);
 
                 return copy;
             }
@@ -155,18 +155,18 @@ namespace NordeMex.ElementUtils.GeometryUtils
             {
                 Element copy = null;
                 Document document = element.Document;
-                Curve lc = element.GetLocationCurveCurve();  
+                Curve lc = LocationUtils.GetLocationCurveCurve(element);  
                 XYZ lc1 = lc.GetEndPoint(0);
                 XYZ lc2 = lc.GetEndPoint(1);
 
-                XYZ prjPoint = lc.GetPointProjected(point);
+                XYZ prjPoint = ProjectionUtils.GetPointProjected(lc, point);
 
                 // The point must lie on the curve, within 0.001 feet in internal units, and must
                 // not sit on either end. Splitting at an end would leave a zero-length line.
                 if ( prjPoint.DistanceTo(point) < 0.001 && prjPoint.DistanceTo(lc1) > 0.001 && prjPoint.DistanceTo(lc2) > 0.001)
                 {
-                    var lineOld = element.GetLocationCurveCurve() as Line;
-                    LocationCurve locationCurve = element.GetLocationCurve();
+                    var lineOld = LocationUtils.GetLocationCurveCurve(element) as Line;
+                    LocationCurve locationCurve = LocationUtils.GetLocationCurve(element);
                     if (lineOld != null)
                     {
                         // Change Line
@@ -174,19 +174,19 @@ namespace NordeMex.ElementUtils.GeometryUtils
                         locationCurve.Curve = newLine;
                         // Regenerates before copying, so the copy is made from the shortened
                         // original.
-                        document.RegenerateDocument();
+                        DocumentRefreshUtils.RegenerateDocument(document);
 
                         // Copy Line
                         XYZ point1 = newLine.GetEndPoint(1) - newLine.GetEndPoint(0);
-                        copy = element.CopyElement(point1);
+                        copy = TransformationUtils.CopyElement(element, point1);
                         if (copy != null)
                         {
-                            LocationCurve locationCurve1 = copy.GetLocationCurve();
+                            LocationCurve locationCurve1 = LocationUtils.GetLocationCurve(copy);
                             Line lineNew = LineUtils.NewLineBound(prjPoint, lc2);
                             locationCurve1.Curve = lineNew;
                         }
 
-                        document.RegenerateDocument();
+                        DocumentRefreshUtils.RegenerateDocument(document);
                     }
                 }
 

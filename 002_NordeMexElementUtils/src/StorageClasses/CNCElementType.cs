@@ -1,4 +1,3 @@
-using Autodesk.Revit.Utility;
 using RevitAPI = Autodesk.Revit.DB;
 
 namespace NordeMex.ElementUtils.StorageClasses

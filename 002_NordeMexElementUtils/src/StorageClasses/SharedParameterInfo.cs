@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Ac.Mui.Alert;
 using DebugUtils = NordeMex.DebugUtilities.DebugUtils;
 using NordeMex.ElementUtils;
 namespace NordeMex.ElementUtils.StorageClasses

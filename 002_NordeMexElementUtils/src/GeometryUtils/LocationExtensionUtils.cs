@@ -213,7 +213,7 @@ namespace NordeMex.ElementUtils.GeometryUtils
                 FamilySymbol familySymbol = symbol as FamilySymbol;
                 if (familySymbol != null && familySymbol.Family != null)
                 {
-                    FamilyHostingBehavior fhb = familySymbol.Family.GetFamilyHostingBehavior();
+                    FamilyHostingBehavior fhb = HostUtils.GetFamilyHostingBehavior(familySymbol.Family);
 
                     if (fhb == FamilyHostingBehavior.None)
                     {

@@ -141,7 +141,7 @@ namespace NordeMex.ElementUtils.StorageClasses
                                             {
                                                 if (typeBinding.Categories.Size > 0)
                                                 {
-                                                    itemToAdd.Categories = (typeBinding.Categories.ConvertToList());
+                                                    itemToAdd.Categories = (GeneralUtils.ConvertToList(typeBinding.Categories));
                                                 }
                                             }
                                         }
@@ -153,7 +153,7 @@ namespace NordeMex.ElementUtils.StorageClasses
                                         {
                                             if (instanceBinding.Categories.Size > 0)
                                             {
-                                                itemToAdd.Categories = (instanceBinding.Categories.ConvertToList());
+                                                itemToAdd.Categories = (GeneralUtils.ConvertToList(instanceBinding.Categories));
                                             }
                                         }
 

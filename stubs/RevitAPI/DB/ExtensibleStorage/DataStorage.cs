@@ -1,0 +1,8 @@
+// Stand-in for Autodesk.Revit.DB.ExtensibleStorage.DataStorage: an element of the document that
+// exists only to hold entities.
+namespace Autodesk.Revit.DB.ExtensibleStorage
+{
+    public class DataStorage : Element
+    {
+    }
+}

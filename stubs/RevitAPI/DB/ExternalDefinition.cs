@@ -1,0 +1,25 @@
+// Stand-in for Autodesk.Revit.DB.ExternalDefinition: one parameter of a shared-parameter file.
+using System;
+
+namespace Autodesk.Revit.DB
+{
+    public class ExternalDefinition : Definition
+    {
+        internal ExternalDefinition(Guid guid, string name, string dataType, string dataCategory, bool visible) : base(name)
+        {
+            GUID = guid;
+            DataType = dataType;
+            DataCategory = dataCategory;
+            Visible = visible;
+        }
+
+        public Guid GUID { get; }
+
+        public bool Visible { get; }
+
+        // The DATATYPE and DATACATEGORY columns as the file holds them.
+        internal string DataType { get; }
+
+        internal string DataCategory { get; }
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for Autodesk.Revit.DB.TypeBinding: the parameter is bound to the types of the binding's
+// categories.
+namespace Autodesk.Revit.DB
+{
+    public class TypeBinding : ElementBinding
+    {
+        public TypeBinding() : base(null)
+        {
+        }
+
+        public TypeBinding(CategorySet categorySet) : base(categorySet)
+        {
+        }
+    }
+}

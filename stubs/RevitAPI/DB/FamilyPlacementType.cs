@@ -1,0 +1,10 @@
+// Stand-in for Autodesk.Revit.DB.FamilyPlacementType: how a family is placed (the host's numeric values).
+namespace Autodesk.Revit.DB
+{
+    public enum FamilyPlacementType
+    {
+        CurveBased = 5,
+        CurveBasedDetail = 6,
+        CurveDrivenStructural = 7
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for Autodesk.Revit.DB.FamilySymbol: a type of a family.
+namespace Autodesk.Revit.DB
+{
+    public class FamilySymbol : ElementType
+    {
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for Autodesk.Revit.DB.TextAlignFlags: text alignment flags (the host's numeric values).
+namespace Autodesk.Revit.DB
+{
+    public enum TextAlignFlags
+    {
+        TEF_ALIGN_RIGHT = 256
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for Autodesk.Revit.DB.ViewFamily: the family of a view type (the host's numeric values).
+namespace Autodesk.Revit.DB
+{
+    public enum ViewFamily
+    {
+        Invalid = 101,
+        ThreeDimensional = 102
+    }
+}

@@ -1,7 +1,23 @@
-// Stand-in for Autodesk.Revit.DB.CompoundStructure: the layers of a wall, floor or roof type.
+// Stand-in for Autodesk.Revit.DB.CompoundStructure: the layers of a wall, floor or roof type, from
+// the exterior (top) inwards.
+using System.Collections.Generic;
+
 namespace Autodesk.Revit.DB
 {
     public class CompoundStructure
     {
+        private readonly List<CompoundStructureLayer> layers = new List<CompoundStructureLayer>();
+
+        public static CompoundStructure CreateSimpleCompoundStructure(IList<CompoundStructureLayer> layers)
+        {
+            var structure = new CompoundStructure();
+            structure.layers.AddRange(layers);
+            return structure;
+        }
+
+        public IList<CompoundStructureLayer> GetLayers()
+        {
+            return new List<CompoundStructureLayer>(layers);
+        }
     }
 }

@@ -3,5 +3,17 @@ namespace Autodesk.Revit.DB
 {
     public class CompoundStructureLayer
     {
+        public CompoundStructureLayer(double width, MaterialFunctionAssignment function, ElementId materialId)
+        {
+            Width = width;
+            Function = function;
+            MaterialId = materialId;
+        }
+
+        public double Width { get; set; }
+
+        public MaterialFunctionAssignment Function { get; set; }
+
+        public ElementId MaterialId { get; set; }
     }
 }

@@ -3,5 +3,6 @@ namespace Autodesk.Revit.DB
 {
     public class FamilySymbol : ElementType
     {
+        public Family Family { get; set; }
     }
 }

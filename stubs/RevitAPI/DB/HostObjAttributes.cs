@@ -1,7 +1,20 @@
-// Stand-in for Autodesk.Revit.DB.HostObjAttributes: the type of a host object, with its compound structure.
+// Stand-in for Autodesk.Revit.DB.HostObjAttributes: the type of a host object, with its compound
+// structure.
 namespace Autodesk.Revit.DB
 {
     public class HostObjAttributes : ElementType
     {
+        private CompoundStructure structure;
+
+        public CompoundStructure GetCompoundStructure()
+        {
+            return structure;
+        }
+
+        // Stand-in only: the type's layers (the model file gives them).
+        public void SetCompoundStructure(CompoundStructure structure)
+        {
+            this.structure = structure;
+        }
     }
 }

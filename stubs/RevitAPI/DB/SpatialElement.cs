@@ -1,7 +1,108 @@
-// Stand-in for Autodesk.Revit.DB.SpatialElement: a room, space or area, bounded by boundary segments.
+// Stand-in for Autodesk.Revit.DB.SpatialElement: a room, space or area on a level, bounded by loops
+// of boundary segments (the outer loop first), from its level plus a base offset up to its upper
+// limit level (its own level when none is set) plus a limit offset.
+using System.Collections.Generic;
+using System.Linq;
+
 namespace Autodesk.Revit.DB
 {
     public class SpatialElement : Element
     {
+        internal readonly List<IList<BoundarySegment>> Boundary = new List<IList<BoundarySegment>>();
+
+        public Level Level
+        {
+            get { return Document == null ? null : Document.GetElement(LevelId) as Level; }
+        }
+
+        public double Area
+        {
+            get
+            {
+                if (Boundary.Count == 0)
+                    return 0;
+                double outer = System.Math.Abs(SignedArea(Boundary[0]));
+                return outer - Boundary.Skip(1).Sum(loop => System.Math.Abs(SignedArea(loop)));
+            }
+        }
+
+        public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options)
+        {
+            return Boundary.Select(loop => (IList<BoundarySegment>)loop.ToList()).ToList();
+        }
+
+        // Stand-in only: a boundary loop (the model file gives them; the outer loop comes first).
+        public void AddBoundaryLoop(IEnumerable<Curve> curves)
+        {
+            Boundary.Add(curves.Select(c => new BoundarySegment(c, ElementId.InvalidElementId)).ToList());
+        }
+
+        // Kept here for rooms and spaces, which show them as UpperLimit, BaseOffset and LimitOffset.
+        internal Level UpperLimitLevel { get; set; }
+
+        internal double BaseOffsetValue { get; set; }
+
+        internal double LimitOffsetValue { get; set; } = 8.0;
+
+        internal double BottomElevation
+        {
+            get { return (Level == null ? 0 : Level.Elevation) + BaseOffsetValue; }
+        }
+
+        internal double TopElevation
+        {
+            get
+            {
+                Level top = UpperLimitLevel ?? Level;
+                return (top == null ? 0 : top.Elevation) + LimitOffsetValue;
+            }
+        }
+
+        // Inside in plan (even-odd over the loops) and between the bottom and the top.
+        internal bool Contains(XYZ point)
+        {
+            if (Boundary.Count == 0 || point.Z < BottomElevation || point.Z > TopElevation)
+                return false;
+            bool inside = false;
+            foreach (var loop in Boundary)
+            {
+                var corners = Corners(loop);
+                for (int i = 0, j = corners.Count - 1; i < corners.Count; j = i++)
+                {
+                    XYZ a = corners[i], b = corners[j];
+                    if ((a.Y > point.Y) != (b.Y > point.Y) && point.X < (b.X - a.X) * (point.Y - a.Y) / (b.Y - a.Y) + a.X)
+                        inside = !inside;
+                }
+            }
+            return inside;
+        }
+
+        internal static T AtPoint<T>(Document document, XYZ point, Phase phase) where T : SpatialElement
+        {
+            return document.Elements.OfType<T>()
+                .Where(s => phase == null || s.CreatedPhaseId == phase.Id)
+                .FirstOrDefault(s => s.Contains(point));
+        }
+
+        // The loop as a polygon: each segment's curve tessellated, its last point dropped.
+        private static List<XYZ> Corners(IList<BoundarySegment> loop)
+        {
+            var corners = new List<XYZ>();
+            foreach (var segment in loop)
+            {
+                var points = segment.Curve.Tessellate();
+                corners.AddRange(points.Take(points.Count - 1));
+            }
+            return corners;
+        }
+
+        private static double SignedArea(IList<BoundarySegment> loop)
+        {
+            var corners = Corners(loop);
+            double area = 0;
+            for (int i = 0, j = corners.Count - 1; i < corners.Count; j = i++)
+                area += (corners[j].X + corners[i].X) * (corners[j].Y - corners[i].Y);
+            return area / 2;
+        }
     }
 }

@@ -1,7 +1,9 @@
-// Stand-in for Autodesk.Revit.DB.SpatialElementBoundaryOptions: how room and space boundaries are computed.
+// Stand-in for Autodesk.Revit.DB.SpatialElementBoundaryOptions: how room and space boundaries are
+// computed.
 namespace Autodesk.Revit.DB
 {
     public class SpatialElementBoundaryOptions
     {
+        public SpatialElementBoundaryLocation SpatialElementBoundaryLocation { get; set; } = SpatialElementBoundaryLocation.Finish;
     }
 }

@@ -3,5 +3,8 @@ namespace Autodesk.Revit.DB
 {
     public class TextNote : Element
     {
+        public double Width { get; set; }
+
+        public double Height { get; set; }
     }
 }

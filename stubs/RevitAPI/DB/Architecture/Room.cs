@@ -5,5 +5,27 @@ namespace Autodesk.Revit.DB.Architecture
 {
     public class Room : SpatialElement
     {
+        public Level UpperLimit
+        {
+            get { return UpperLimitLevel; }
+            set { UpperLimitLevel = value; }
+        }
+
+        public double BaseOffset
+        {
+            get { return BaseOffsetValue; }
+            set { BaseOffsetValue = value; }
+        }
+
+        public double LimitOffset
+        {
+            get { return LimitOffsetValue; }
+            set { LimitOffsetValue = value; }
+        }
+
+        public bool IsPointInRoom(XYZ point)
+        {
+            return Contains(point);
+        }
     }
 }

@@ -5,5 +5,6 @@ namespace Autodesk.Revit.DB.Mechanical
 {
     public class Zone : Element
     {
+        public bool IsDefaultZone { get; set; }
     }
 }

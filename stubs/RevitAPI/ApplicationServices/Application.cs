@@ -1,0 +1,28 @@
+// Stand-in for the host's Autodesk.Revit.ApplicationServices.Application (Revit): the application
+// the documents belong to; OpenDocumentFile opens a stand-in model file (see DB/ModelFile).
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+
+namespace Autodesk.Revit.ApplicationServices
+{
+    public class Application
+    {
+        private readonly List<Document> _documents = new List<Document>();
+
+        public string VersionNumber { get { return "2019"; } }
+        public string VersionName { get { return "Autodesk Revit 2019"; } }
+        public string VersionBuild { get { return "stand-in"; } }
+        public string Username { get { return System.Environment.UserName; } }
+
+        // Stand-in only: the documents opened so far.
+        public IList<Document> OpenDocuments { get { return _documents; } }
+
+        public Document OpenDocumentFile(string modelPathName)
+        {
+            var document = ModelFile.Read(modelPathName);
+            document.Application = this;
+            _documents.Add(document);
+            return document;
+        }
+    }
+}

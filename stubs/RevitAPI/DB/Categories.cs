@@ -1,0 +1,55 @@
+// Stand-in for the host's Autodesk.Revit.DB.Categories (Revit): the document's categories, by
+// built-in category or by name. Every member of BuiltInCategory is there; a model file may rename one.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class Categories : IEnumerable<Category>
+    {
+        private readonly Dictionary<int, Category> _byId = new Dictionary<int, Category>();
+
+        internal Categories()
+        {
+            foreach (BuiltInCategory bic in Enum.GetValues(typeof(BuiltInCategory)))
+            {
+                if (bic == BuiltInCategory.INVALID || _byId.ContainsKey((int)bic)) continue;
+                _byId[(int)bic] = new Category(new ElementId(bic), Category.DefaultName(bic));
+            }
+        }
+
+        public int Size { get { return _byId.Count; } }
+        public bool IsEmpty { get { return _byId.Count == 0; } }
+
+        public Category get_Item(BuiltInCategory categoryId) { return Find((int)categoryId); }
+
+        public Category get_Item(string name)
+        {
+            return _byId.Values.FirstOrDefault(c => c.Name == name);
+        }
+
+        internal Category Find(int id)
+        {
+            Category category;
+            return _byId.TryGetValue(id, out category) ? category : null;
+        }
+
+        public bool Contains(string name) { return get_Item(name) != null; }
+
+        // Stand-in only: the loader adds a category that BuiltInCategory does not name, or renames one.
+        public Category Define(int id, string name)
+        {
+            Category category;
+            if (!_byId.TryGetValue(id, out category))
+                _byId[id] = category = new Category(new ElementId(id), name);
+            else if (!string.IsNullOrEmpty(name))
+                category.Name = name;
+            return category;
+        }
+
+        public IEnumerator<Category> GetEnumerator() { return _byId.Values.GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+}

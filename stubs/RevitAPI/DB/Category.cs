@@ -1,0 +1,40 @@
+// Stand-in for the host's Autodesk.Revit.DB.Category (Revit): a category of elements, held by the
+// document's Settings.Categories.
+using System.Text.RegularExpressions;
+
+namespace Autodesk.Revit.DB
+{
+    public class Category
+    {
+        public Category(ElementId id, string name)
+        {
+            Id = id;
+            Name = name;
+        }
+
+        public ElementId Id { get; private set; }
+        public string Name { get; set; }
+        public Category Parent { get; set; }
+        public bool HasMaterialQuantities { get; set; }
+        public bool AllowsBoundParameters { get; set; } = true;
+
+        public static Category GetCategory(Document document, BuiltInCategory categoryId)
+        {
+            return document.Settings.Categories.get_Item(categoryId);
+        }
+
+        public static Category GetCategory(Document document, ElementId categoryId)
+        {
+            return categoryId == null ? null : document.Settings.Categories.Find(categoryId.IntegerValue);
+        }
+
+        // The name a category shows when the model file gives none: the member name without its
+        // prefix, words split ("OST_GenericModel" -> "Generic Model").
+        internal static string DefaultName(BuiltInCategory bic)
+        {
+            string name = bic.ToString();
+            if (name.StartsWith("OST_")) name = name.Substring(4);
+            return Regex.Replace(name, "(?<=[a-z])(?=[A-Z])", " ").Replace('_', ' ');
+        }
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the host's Autodesk.Revit.DB.Definition (Revit): the name and kind of a parameter.
+namespace Autodesk.Revit.DB
+{
+    public abstract class Definition
+    {
+        protected Definition(string name) { Name = name; }
+
+        public string Name { get; private set; }
+    }
+}

@@ -1,0 +1,154 @@
+// Stand-in for the host's Autodesk.Revit.DB.Document (Revit): an in-memory store of elements, opened
+// from a model file (see ModelFile for its format) and saved back to one. Changes need an open
+// transaction, as in the host; a transaction that rolls back restores the elements and their values.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class Document
+    {
+        private readonly Dictionary<int, Element> _elements = new Dictionary<int, Element>();
+        private int _nextId = 1;
+
+        public Document()
+        {
+            Settings = new Settings();
+            Title = "Untitled";
+            PathName = string.Empty;
+        }
+
+        public Autodesk.Revit.ApplicationServices.Application Application { get; internal set; }
+        public string Title { get; set; }
+        public string PathName { get; internal set; }
+        public Settings Settings { get; private set; }
+        public bool IsFamilyDocument { get; set; }
+        public bool IsWorkshared { get { return false; } }
+        public bool IsModifiable { get { return OpenTransaction != null; } }
+        public bool IsReadOnly { get { return false; } }
+
+        internal Transaction OpenTransaction { get; set; }
+        internal TransactionGroup OpenGroup { get; set; }
+
+        public Element GetElement(ElementId id)
+        {
+            Element element;
+            return id != null && _elements.TryGetValue(id.IntegerValue, out element) ? element : null;
+        }
+
+        public Element GetElement(string uniqueId)
+        {
+            return _elements.Values.FirstOrDefault(e => e.UniqueId == uniqueId);
+        }
+
+        public Element GetElement(Reference reference)
+        {
+            return reference == null ? null : GetElement(reference.ElementId);
+        }
+
+        public ICollection<ElementId> Delete(ElementId elementId)
+        {
+            return Delete(new List<ElementId> { elementId });
+        }
+
+        public ICollection<ElementId> Delete(ICollection<ElementId> elementIds)
+        {
+            EnsureModifiable();
+            var deleted = new List<ElementId>();
+            foreach (var id in elementIds)
+            {
+                Element element;
+                if (id == null || !_elements.TryGetValue(id.IntegerValue, out element)) continue;
+                _elements.Remove(id.IntegerValue);
+                deleted.Add(id);
+            }
+            return deleted;
+        }
+
+        public void Regenerate() { }
+
+        public void Save()
+        {
+            if (string.IsNullOrEmpty(PathName))
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document has no file to save to.");
+            ModelFile.Write(this, PathName);
+        }
+
+        public void SaveAs(string filepath)
+        {
+            ModelFile.Write(this, filepath);
+            PathName = filepath;
+            Title = System.IO.Path.GetFileNameWithoutExtension(filepath);
+        }
+
+        public bool Close() { return Close(false); }
+        public bool Close(bool saveModified) { if (saveModified) Save(); return true; }
+
+        // Stand-in only: puts an element in the store (the model file, element creation and tests use
+        // it). An element without an id gets the next free one.
+        public T AddElement<T>(T element) where T : Element
+        {
+            if (element.Id == null) element.Id = new ElementId(_nextId);
+            _nextId = Math.Max(_nextId, element.Id.IntegerValue + 1);
+            if (string.IsNullOrEmpty(element.UniqueId)) element.UniqueId = Guid.NewGuid().ToString() + "-" + element.Id.IntegerValue.ToString("x8");
+            element.Document = this;
+            _elements[element.Id.IntegerValue] = element;
+            return element;
+        }
+
+        // Stand-in only: every element of the store, in id order.
+        public IEnumerable<Element> Elements { get { return _elements.Values.OrderBy(e => e.Id.IntegerValue); } }
+
+        internal void EnsureModifiable()
+        {
+            if (!IsModifiable)
+                throw new Autodesk.Revit.Exceptions.ModificationOutsideTransactionException();
+        }
+
+        // What a rollback needs: which elements there were, their names, categories and parameter values.
+        internal object TakeSnapshot()
+        {
+            return _elements.Values.Select(e => new ElementState(e)).ToList();
+        }
+
+        internal void Restore(object snapshot)
+        {
+            _elements.Clear();
+            foreach (var state in (List<ElementState>)snapshot)
+            {
+                state.Apply();
+                _elements[state.Element.Id.IntegerValue] = state.Element;
+            }
+        }
+
+        private class ElementState
+        {
+            private readonly string _name;
+            private readonly ElementId _categoryId;
+            private readonly List<KeyValuePair<Parameter, object>> _values;
+
+            public ElementState(Element element)
+            {
+                Element = element;
+                _name = element.Name;
+                _categoryId = element.CategoryId;
+                _values = element.ParameterList.Select(p => new KeyValuePair<Parameter, object>(p, p.RawValue)).ToList();
+            }
+
+            public Element Element { get; private set; }
+
+            public void Apply()
+            {
+                Element.Name = _name;
+                Element.CategoryId = _categoryId;
+                Element.ParameterList.Clear();
+                foreach (var pair in _values)
+                {
+                    pair.Key.RawValue = pair.Value;
+                    Element.ParameterList.Add(pair.Key);
+                }
+            }
+        }
+    }
+}

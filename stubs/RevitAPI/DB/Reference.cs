@@ -1,0 +1,17 @@
+// Stand-in for the host's Autodesk.Revit.DB.Reference (Revit): a reference to an element, as picks return it.
+namespace Autodesk.Revit.DB
+{
+    public class Reference
+    {
+        public Reference(Element element) : this(element.Id) { }
+
+        internal Reference(ElementId elementId)
+        {
+            ElementId = elementId;
+            LinkedElementId = ElementId.InvalidElementId;
+        }
+
+        public ElementId ElementId { get; private set; }
+        public ElementId LinkedElementId { get; private set; }
+    }
+}

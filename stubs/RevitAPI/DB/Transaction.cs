@@ -1,0 +1,76 @@
+// Stand-in for the host's Autodesk.Revit.DB.Transaction (Revit): while started, the document may be
+// changed; RollBack (or disposing it unfinished) restores the elements and values it had at Start.
+using System;
+
+namespace Autodesk.Revit.DB
+{
+    public class Transaction : IDisposable
+    {
+        private readonly Document _document;
+        private string _name;
+        private object _snapshot;
+        private TransactionStatus _status = TransactionStatus.Uninitialized;
+
+        public Transaction(Document document) : this(document, null) { }
+
+        public Transaction(Document document, string name)
+        {
+            _document = document;
+            _name = name;
+        }
+
+        public bool IsValidObject { get { return true; } }
+
+        public string GetName() { return _name; }
+        public void SetName(string name) { _name = name; }
+        public TransactionStatus GetStatus() { return _status; }
+        public bool HasStarted() { return _status != TransactionStatus.Uninitialized; }
+        public bool HasEnded() { return _status == TransactionStatus.Committed || _status == TransactionStatus.RolledBack; }
+
+        public TransactionStatus Start(string name)
+        {
+            _name = name;
+            return Start();
+        }
+
+        public TransactionStatus Start()
+        {
+            if (string.IsNullOrEmpty(_name))
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The transaction has no name.");
+            if (_status == TransactionStatus.Started || _document.OpenTransaction != null)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("A transaction is already open in the document.");
+            _snapshot = _document.TakeSnapshot();
+            _document.OpenTransaction = this;
+            _status = TransactionStatus.Started;
+            return _status;
+        }
+
+        public TransactionStatus Commit()
+        {
+            EnsureStarted();
+            _document.OpenTransaction = null;
+            _status = TransactionStatus.Committed;
+            return _status;
+        }
+
+        public TransactionStatus RollBack()
+        {
+            EnsureStarted();
+            _document.Restore(_snapshot);
+            _document.OpenTransaction = null;
+            _status = TransactionStatus.RolledBack;
+            return _status;
+        }
+
+        public void Dispose()
+        {
+            if (_status == TransactionStatus.Started) RollBack();
+        }
+
+        private void EnsureStarted()
+        {
+            if (_status != TransactionStatus.Started)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The transaction has not been started.");
+        }
+    }
+}

@@ -1,0 +1,28 @@
+// Stand-in for the host's Autodesk.Revit.UI.UIDocument (Revit): a document as the user sees it,
+// with the user's selection.
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+
+namespace Autodesk.Revit.UI
+{
+    public class UIDocument
+    {
+        public UIDocument(Document document)
+        {
+            Document = document;
+            Selection = new Selection.Selection(document);
+        }
+
+        public Document Document { get; private set; }
+        public Selection.Selection Selection { get; private set; }
+
+        public void RefreshActiveView() { }
+
+        public void ShowElements(ElementId elementId) { ShowElements(new List<ElementId> { elementId }); }
+
+        public void ShowElements(ICollection<ElementId> elementIds)
+        {
+            System.Console.WriteLine("[host] show elements: " + string.Join(", ", elementIds));
+        }
+    }
+}

@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.UI;
+
+namespace Example
+{
+    /// <summary>
+    /// Example.exe MODEL.xml COMMAND [picks...] [--out OUT.xml] [--addin MANIFEST] [--close-after SECONDS]
+    /// Opens the model, loads the add-in from its manifest (by default FenveRex.Extentions.addin next to
+    /// this program), runs the command of the push button named COMMAND with the picks (element ids)
+    /// queued, prints the result and message, and saves the model to OUT.xml. COMMAND "--list" prints
+    /// the push buttons. With --close-after, forms still open after that many seconds are closed, as a
+    /// user would close them (for runs under Xvfb with no one at the screen).
+    /// </summary>
+    internal static class Program
+    {
+        [STAThread]
+        private static int Main(string[] args)
+        {
+            var rest = new List<string>(args);
+            string output = TakeOption(rest, "--out");
+            string manifest = TakeOption(rest, "--addin") ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FenveRex.Extentions.addin");
+            string closeAfter = TakeOption(rest, "--close-after");
+            if (rest.Count < 2)
+            {
+                Console.Error.WriteLine("usage: Example.exe MODEL.xml COMMAND|--list [picks...] [--out OUT.xml] [--addin MANIFEST] [--close-after SECONDS]");
+                return 2;
+            }
+
+            var host = new Host(rest[0]);
+            host.LoadAddIns(manifest);
+            if (rest[1] == "--list")
+            {
+                foreach (PushButton button in host.Buttons)
+                    Console.WriteLine(button.Name + "\t" + button.ToolTip);
+                return 0;
+            }
+            host.QueuePicks(rest.Skip(2).Select(int.Parse));
+            if (closeAfter != null)
+                CloseFormsAfter(int.Parse(closeAfter));
+
+            string message;
+            Result result = host.Run(rest[1], out message);
+            while (Application.OpenForms.Count > 0)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            Console.WriteLine("Result: " + result + (string.IsNullOrEmpty(message) ? string.Empty : "\nMessage: " + message));
+
+            host.Shutdown();
+            if (output != null)
+            {
+                host.Document.SaveAs(output);
+                Console.WriteLine("Saved: " + output);
+            }
+            return result == Result.Succeeded ? 0 : 1;
+        }
+
+        private static string TakeOption(List<string> args, string name)
+        {
+            int i = args.IndexOf(name);
+            if (i < 0 || i + 1 >= args.Count) return null;
+            string value = args[i + 1];
+            args.RemoveRange(i, 2);
+            return value;
+        }
+
+        private static void CloseFormsAfter(int seconds)
+        {
+            var timer = new Timer { Interval = Math.Max(1, seconds) * 1000 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Reverse().ToList())
+                    form.Close();
+            };
+            timer.Start();
+        }
+    }
+}

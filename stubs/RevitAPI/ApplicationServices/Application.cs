@@ -9,10 +9,7 @@ namespace Autodesk.Revit.ApplicationServices
     {
         private readonly List<Document> _documents = new List<Document>();
 
-        public string VersionNumber { get { return "2019"; } }
         public string VersionName { get { return "Autodesk Revit 2019"; } }
-        public string VersionBuild { get { return "stand-in"; } }
-        public string Username { get { return System.Environment.UserName; } }
 
         // Stand-in only: the documents opened so far.
         public IList<Document> OpenDocuments { get { return _documents; } }

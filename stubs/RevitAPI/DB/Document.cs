@@ -26,7 +26,6 @@ namespace Autodesk.Revit.DB
         public bool IsFamilyDocument { get; set; }
         public bool IsWorkshared { get { return false; } }
         public bool IsModifiable { get { return OpenTransaction != null; } }
-        public bool IsReadOnly { get { return false; } }
 
         internal Transaction OpenTransaction { get; set; }
         internal TransactionGroup OpenGroup { get; set; }

@@ -20,7 +20,11 @@ namespace Autodesk.Revit.DB
         public virtual string UniqueId { get; set; }
         public virtual string Name { get; set; }
         public ElementId OwnerViewId { get; set; } = ElementId.InvalidElementId;
-        public bool IsValidObject { get { return Document != null && Document.GetElement(Id) == this; } }
+        public bool ViewSpecific { get { return OwnerViewId.IntegerValue != -1; } }
+        public virtual ElementId LevelId { get; set; } = ElementId.InvalidElementId;
+        public ElementId GroupId { get; set; } = ElementId.InvalidElementId;
+        public ElementId AssemblyInstanceId { get; set; } = ElementId.InvalidElementId;
+        public ElementId CreatedPhaseId { get; set; } = ElementId.InvalidElementId;
 
         public virtual Category Category
         {
@@ -31,6 +35,19 @@ namespace Autodesk.Revit.DB
         public ElementId CategoryId { get { return _categoryId; } set { _categoryId = value ?? ElementId.InvalidElementId; } }
 
         public virtual ElementId GetTypeId() { return _typeId; }
+
+        public bool CanHaveTypeAssigned() { return !(this is ElementType) && _typeId.IntegerValue != -1; }
+
+        // Gives the element another type of the same kind (category); the host does the same.
+        public virtual ElementId ChangeTypeId(ElementId typeId)
+        {
+            var type = Document.GetElement(typeId) as ElementType;
+            if (type == null || !CanHaveTypeAssigned() || type.CategoryId != CategoryId)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The type cannot be assigned to this element.");
+            Document.EnsureModifiable();
+            _typeId = typeId;
+            return Id;
+        }
 
         // Stand-in only: the element's type (the model file gives it).
         public void SetTypeId(ElementId typeId) { _typeId = typeId ?? ElementId.InvalidElementId; }
@@ -66,10 +83,7 @@ namespace Autodesk.Revit.DB
             return _parameters.FirstOrDefault(p => p.Definition.Name == name);
         }
 
-        public IList<Parameter> GetParameters(string name)
-        {
-            return _parameters.Where(p => p.Definition.Name == name).ToList();
-        }
+        public IList<Parameter> GetOrderedParameters() { return _parameters.ToList(); }
 
         // Stand-in only: gives the element a parameter (the model file and tests use it).
         public Parameter AddParameter(string name, StorageType storageType, object value,

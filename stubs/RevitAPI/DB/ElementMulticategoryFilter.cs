@@ -25,8 +25,6 @@ namespace Autodesk.Revit.DB
             Inverted = inverted;
         }
 
-        public ICollection<ElementId> GetCategoryIds() { return _categoryIds.Select(i => new ElementId(i)).ToList(); }
-
         internal override bool Matches(Element element) { return _categoryIds.Contains(element.CategoryId.IntegerValue); }
     }
 }

@@ -13,7 +13,7 @@ namespace Autodesk.Revit.DB
     {
         private readonly Document _document;
         private readonly List<Func<Element, bool>> _filters = new List<Func<Element, bool>>();
-        private IEnumerable<Element> _source;
+        private readonly IEnumerable<Element> _source;
 
         public FilteredElementCollector(Document document)
         {
@@ -52,27 +52,9 @@ namespace Autodesk.Revit.DB
             return Add(e => !ids.Contains(e.Id));
         }
 
-        public FilteredElementCollector UnionWith(FilteredElementCollector other)
-        {
-            var mine = ToElements();
-            var theirs = other.ToElements();
-            _source = mine.Concat(theirs.Where(e => !mine.Contains(e))).ToList();
-            _filters.Clear();
-            _filters.Add(e => true);
-            return this;
-        }
-
-        public FilteredElementCollector IntersectWith(FilteredElementCollector other)
-        {
-            var theirs = new HashSet<ElementId>(other.ToElementIds());
-            return Add(e => theirs.Contains(e.Id));
-        }
-
         public IList<Element> ToElements() { return Passing().ToList(); }
         public ICollection<ElementId> ToElementIds() { return Passing().Select(e => e.Id).ToList(); }
         public Element FirstElement() { return Passing().FirstOrDefault(); }
-        public ElementId FirstElementId() { var e = FirstElement(); return e == null ? ElementId.InvalidElementId : e.Id; }
-        public int GetElementCount() { return Passing().Count(); }
 
         public IEnumerator<Element> GetEnumerator() { return Passing().GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }

@@ -8,10 +8,8 @@ namespace Autodesk.Revit.DB
         internal Reference(ElementId elementId)
         {
             ElementId = elementId;
-            LinkedElementId = ElementId.InvalidElementId;
         }
 
         public ElementId ElementId { get; private set; }
-        public ElementId LinkedElementId { get; private set; }
     }
 }

@@ -12,10 +12,7 @@ namespace Autodesk.Revit.DB
 
         public SubTransaction(Document document) { _document = document; }
 
-        public bool IsValidObject { get { return true; } }
         public TransactionStatus GetStatus() { return _status; }
-        public bool HasStarted() { return _status != TransactionStatus.Uninitialized; }
-        public bool HasEnded() { return _status == TransactionStatus.Committed || _status == TransactionStatus.RolledBack; }
 
         public TransactionStatus Start()
         {

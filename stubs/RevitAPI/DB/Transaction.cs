@@ -19,13 +19,10 @@ namespace Autodesk.Revit.DB
             _name = name;
         }
 
-        public bool IsValidObject { get { return true; } }
 
         public string GetName() { return _name; }
         public void SetName(string name) { _name = name; }
         public TransactionStatus GetStatus() { return _status; }
-        public bool HasStarted() { return _status != TransactionStatus.Uninitialized; }
-        public bool HasEnded() { return _status == TransactionStatus.Committed || _status == TransactionStatus.RolledBack; }
 
         public TransactionStatus Start(string name)
         {

@@ -3,6 +3,6 @@ namespace Autodesk.Revit.UI
 {
     public abstract class RibbonButton : RibbonItem
     {
-        protected RibbonButton(ButtonData data) : base(data) { ItemText = data.Text; }
+        protected RibbonButton(ButtonData data) : base(data) { }
     }
 }

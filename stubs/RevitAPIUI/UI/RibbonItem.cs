@@ -10,9 +10,6 @@ namespace Autodesk.Revit.UI
         }
 
         public string Name { get; private set; }
-        public string ItemText { get; set; }
         public string ToolTip { get; set; }
-        public bool Enabled { get; set; } = true;
-        public bool Visible { get; set; } = true;
     }
 }

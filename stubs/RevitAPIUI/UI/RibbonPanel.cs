@@ -11,9 +11,6 @@ namespace Autodesk.Revit.UI
         internal RibbonPanel(string name) { Name = name; }
 
         public string Name { get; private set; }
-        public string Title { get; set; }
-        public bool Enabled { get; set; } = true;
-        public bool Visible { get; set; } = true;
 
         public RibbonItem AddItem(RibbonItemData itemData)
         {

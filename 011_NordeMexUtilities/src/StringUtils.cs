@@ -1,0 +1,116 @@
+using System;
+
+namespace NordeMex.Utilities
+{
+    /// <summary>
+    /// Text helpers for file names and type-name suffixes.
+    /// </summary>
+    public class StringUtils
+    {
+        /// <summary>
+        /// Removes the characters '&lt;' and '&gt;' from a file name; the path stays as given.
+        /// </summary>
+        public static string PrepareFileName(string fileName)
+        {
+            string newName = fileName;
+            newName = newName.Replace("<", "");
+            newName = newName.Replace(">", "");
+            return newName;
+        }
+
+        /// <summary>
+        /// The text after the last separator in the name, or an empty string when the name holds
+        /// no separator.
+        /// </summary>
+        public static string getSymbolsAfterSeparator(string name, string separator)
+        {
+            if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(separator))
+            {
+                return string.Empty;
+            }
+            int index = name.LastIndexOf(separator, StringComparison.Ordinal);
+            if (index < 0)
+            {
+                return string.Empty;
+            }
+            return name.Substring(index + separator.Length);
+        }
+
+        /// <summary>
+        /// True when the text is made only of lower-case letters.
+        /// </summary>
+        public static bool IsLower(string text)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                return false;
+            }
+            foreach (char c in text)
+            {
+                if (!char.IsLetter(c) || !char.IsLower(c))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// True when the text is made only of upper-case letters.
+        /// </summary>
+        public static bool IsUpper(string text)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                return false;
+            }
+            foreach (char c in text)
+            {
+                if (!char.IsLetter(c) || !char.IsUpper(c))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Upper-case letters to their number in alphabetic order, counted like spreadsheet
+        /// columns: A = 1, Z = 26, AA = 27.
+        /// </summary>
+        public static int LetterToNumber(string letters)
+        {
+            return LettersToNumber(letters, 'A');
+        }
+
+        /// <summary>
+        /// Lower-case letters to their number: a = 1, z = 26, aa = 27.
+        /// </summary>
+        public static int LetterToNumberLower(string letters)
+        {
+            return LettersToNumber(letters, 'a');
+        }
+
+        private static int LettersToNumber(string letters, char first)
+        {
+            int number = 0;
+            foreach (char c in letters)
+            {
+                number = number * 26 + (c - first + 1);
+            }
+            return number;
+        }
+
+        /// <summary>
+        /// True when the text starts with the given beginning (ordinal, case-sensitive).
+        /// </summary>
+        public static bool CompareByLeft(string text, string start)
+        {
+            if (text == null || start == null || text.Length < start.Length)
+            {
+                return false;
+            }
+            return string.CompareOrdinal(text, 0, start, 0, start.Length) == 0;
+        }
+    }
+}

@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Tests.Part004
 {
+    [Collection("WinForms")]
     public class RatingControlTests
     {
         internal static void Pump()

@@ -1,6 +1,7 @@
 // Stand-in for the review web service (WebServiceMail) that part 004 calls: runs ReviewServer
-// on 127.0.0.1 until Enter is pressed or the input closes.
+// on 127.0.0.1 until the process is stopped.
 using System;
+using System.Threading;
 
 namespace ReviewService
 {
@@ -18,7 +19,7 @@ namespace ReviewService
             {
                 server.Start();
                 Console.WriteLine("Review service on " + server.Url + ", reviews kept in " + file);
-                Console.ReadLine();
+                Thread.Sleep(Timeout.Infinite);
             }
             return 0;
         }

@@ -14,6 +14,10 @@ namespace Autodesk.Revit.ApplicationServices
         // Stand-in only: the documents opened so far.
         public IList<Document> OpenDocuments { get { return _documents; } }
 
+        public string SharedParametersFilename { get; set; }
+
+        public DefinitionFile OpenSharedParameterFile() { return DefinitionFile.Open(SharedParametersFilename); }
+
         public Document OpenDocumentFile(string modelPathName)
         {
             var document = ModelFile.Read(modelPathName);

@@ -84,6 +84,10 @@ namespace Autodesk.Revit.DB
         public bool Close() { return Close(false); }
         public bool Close(bool saveModified) { if (saveModified) Save(); return true; }
 
+        public BindingMap ParameterBindings { get; } = new BindingMap();
+
+        public Autodesk.Revit.Creation.Document Create { get { return new Autodesk.Revit.Creation.Document(this); } }
+
         // Stand-in only: puts an element in the store (the model file, element creation and tests use
         // it). An element without an id gets the next free one.
         public T AddElement<T>(T element) where T : Element

@@ -86,8 +86,6 @@ namespace Autodesk.Revit.DB
 
         public BindingMap ParameterBindings { get; } = new BindingMap();
 
-        public Autodesk.Revit.Creation.Document Create { get { return new Autodesk.Revit.Creation.Document(this); } }
-
         // Stand-in only: puts an element in the store (the model file, element creation and tests use
         // it). An element without an id gets the next free one.
         public T AddElement<T>(T element) where T : Element

@@ -1,7 +1,0 @@
-// Stand-in for Autodesk.Revit.DB.Wall: a wall.
-namespace Autodesk.Revit.DB
-{
-    public class Wall : HostObject
-    {
-    }
-}

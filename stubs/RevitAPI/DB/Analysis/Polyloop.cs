@@ -1,0 +1,20 @@
+// Stand-in for Autodesk.Revit.DB.Analysis.Polyloop (Revit API): a closed polygon given by its corners.
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB.Analysis
+{
+    public class Polyloop
+    {
+        private readonly List<XYZ> _points;
+
+        /// <summary>Stand-in only: the corners in order (the loop closes back to the first).</summary>
+        public Polyloop(IEnumerable<XYZ> points)
+        {
+            _points = new List<XYZ>(points);
+        }
+
+        public int NumberOfPoints => _points.Count;
+
+        public IList<XYZ> GetPoints() => new List<XYZ>(_points);
+    }
+}

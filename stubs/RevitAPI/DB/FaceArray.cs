@@ -1,0 +1,28 @@
+// Stand-in for Autodesk.Revit.DB.FaceArray (Revit API): the faces of a solid.
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+namespace Autodesk.Revit.DB
+{
+    public class FaceArray : IEnumerable
+    {
+        private readonly List<Face> _items = new List<Face>();
+
+        public FaceArray() { }
+
+        internal FaceArray(IEnumerable<Face> items) { _items.AddRange(items); }
+
+        public int Size => _items.Count;
+        public bool IsEmpty => _items.Count == 0;
+
+        [IndexerName("Items")]
+        public Face this[int index] { get => _items[index]; set => _items[index] = value; }
+
+        public Face get_Item(int index) => _items[index];
+        public void Append(Face item) => _items.Add(item);
+        public void Clear() => _items.Clear();
+        public FaceArrayIterator ForwardIterator() => new FaceArrayIterator(_items);
+        public IEnumerator GetEnumerator() => ForwardIterator();
+    }
+}

@@ -1,0 +1,90 @@
+// Stand-in for Autodesk.Revit.DB.GeometryCreationUtilities (Revit API): builds solids; here the
+// extrusion of planar profile loops made of lines and arcs.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public static class GeometryCreationUtilities
+    {
+        /// <summary>
+        /// Pushes the profile (one outer loop, any holes) along the direction by the distance.
+        /// Faces: bottom, top, then one side per profile curve; edges are shared between faces.
+        /// </summary>
+        public static Solid CreateExtrusionGeometry(IList<CurveLoop> profileLoops, XYZ extrusionDir, double extrusionDist)
+        {
+            if (profileLoops == null || profileLoops.Count == 0)
+                throw new ArgumentException("The profile has no loops.");
+            if (extrusionDist <= 0 || extrusionDir.IsZeroLength())
+                throw new ArgumentException("The extrusion needs a direction and a positive distance.");
+            if (profileLoops.Any(l => l.IsOpen()))
+                throw new ArgumentException("The profile loops must be closed.");
+            XYZ dir = extrusionDir.Normalize();
+            XYZ shift = dir * extrusionDist;
+            Plane profilePlane = profileLoops[0].GetPlane();
+            XYZ n = profilePlane.Normal.DotProduct(dir) < 0 ? profilePlane.Normal.Negate() : profilePlane.Normal;
+            if (Math.Abs(n.DotProduct(dir)) < 1e-9)
+                throw new ArgumentException("The direction lies in the profile's plane.");
+
+            // Outer loop first and counter-clockwise about n, holes clockwise.
+            List<List<Curve>> loops = profileLoops.Select(l => l.ToList())
+                .OrderByDescending(l => Math.Abs(GeometryMath.SignedArea(GeometryMath.LoopPoints(l), n))).ToList();
+            for (int i = 0; i < loops.Count; i++)
+            {
+                bool ccw = GeometryMath.SignedArea(GeometryMath.LoopPoints(loops[i]), n) > 0;
+                if (ccw != (i == 0))
+                {
+                    loops[i].Reverse();
+                    loops[i] = loops[i].Select(GeometryMath.Reversed).ToList();
+                }
+            }
+            Transform up = Transform.CreateTranslation(shift);
+            var bottomLoops = new List<List<Edge>>();
+            var topLoops = new List<List<Edge>>();
+            var sides = new List<Face>();
+            var edges = new List<Edge>();
+            foreach (List<Curve> loop in loops)
+            {
+                List<Edge> bottom = loop.Select(c => new Edge(c)).ToList();
+                List<Edge> top = loop.Select(c => new Edge(c.CreateTransformed(up))).ToList();
+                List<Edge> rising = loop.Select(c => new Edge(Line.CreateBound(c.GetEndPoint(0), c.GetEndPoint(0) + shift))).ToList();
+                for (int j = 0; j < loop.Count; j++)
+                {
+                    var sideLoop = new List<Edge> { bottom[j], rising[(j + 1) % loop.Count], top[j], rising[j] };
+                    sides.Add(SideFace(loop[j], dir, extrusionDist, sideLoop));
+                }
+                bottomLoops.Add(bottom);
+                topLoops.Add(top);
+                edges.AddRange(bottom.Concat(top).Concat(rising));
+            }
+            XYZ origin = loops[0][0].GetEndPoint(0);
+            var faces = new List<Face>
+            {
+                new PlanarFace(new Plane(n.Negate(), origin), bottomLoops),
+                new PlanarFace(new Plane(n, origin + shift), topLoops)
+            };
+            faces.AddRange(sides);
+            List<double> areas = loops.Select(l => Math.Abs(GeometryMath.SignedArea(GeometryMath.LoopPoints(l), n))).ToList();
+            double volume = (areas[0] - areas.Skip(1).Sum()) * extrusionDist * n.DotProduct(dir);
+            return new Solid(faces, edges, volume);
+        }
+
+        private static Face SideFace(Curve curve, XYZ dir, double dist, List<Edge> loop)
+        {
+            if (curve is Line line)
+            {
+                XYZ outward = line.Direction.CrossProduct(dir);
+                if (outward.GetLength() < 1e-9)
+                    throw new ArgumentException("A profile line runs along the extrusion direction.");
+                return new PlanarFace(new Plane(outward, line.GetEndPoint(0)), new[] { loop });
+            }
+            if (curve is Arc arc && arc.Normal.CrossProduct(dir).GetLength() < 1e-9)
+            {
+                Arc along = arc.Normal.DotProduct(dir) > 0 ? arc : (Arc)GeometryMath.Reversed(arc);
+                return new CylindricalFace(along, dist, new[] { loop });
+            }
+            throw new NotSupportedException("The stand-in extrudes lines, and arcs along their axis, only.");
+        }
+    }
+}

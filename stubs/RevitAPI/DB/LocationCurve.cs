@@ -1,0 +1,14 @@
+// Stand-in for Autodesk.Revit.DB.LocationCurve (Revit API): an element placed along a curve.
+namespace Autodesk.Revit.DB
+{
+    public class LocationCurve : Location
+    {
+        /// <summary>Stand-in only: the element's location line.</summary>
+        public LocationCurve(Curve curve)
+        {
+            Curve = curve;
+        }
+
+        public Curve Curve { get; set; }
+    }
+}

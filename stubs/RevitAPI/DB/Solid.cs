@@ -1,0 +1,30 @@
+// Stand-in for Autodesk.Revit.DB.Solid (Revit API): a closed body given by its faces and the edges they share.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class Solid : GeometryObject
+    {
+        internal Solid(IEnumerable<Face> faces, IEnumerable<Edge> edges, double volume)
+        {
+            Faces = new FaceArray(faces);
+            Edges = new EdgeArray(edges);
+            Volume = volume;
+        }
+
+        public FaceArray Faces { get; }
+        public EdgeArray Edges { get; }
+        public double Volume { get; }
+        public double SurfaceArea => Faces.Cast<Face>().Sum(f => f.Area);
+
+        internal override GeometryObject TransformedBy(Transform transform)
+        {
+            var map = new Dictionary<Edge, Edge>();
+            Edge Map(Edge e) => map.TryGetValue(e, out Edge n) ? n : (map[e] = (Edge)e.TransformedBy(transform));
+            List<Face> faces = Faces.Cast<Face>().Select(f => f.TransformedWith(transform, Map)).ToList();
+            double scale = System.Math.Abs(transform.BasisX.TripleProduct(transform.BasisY, transform.BasisZ));
+            return new Solid(faces, Edges.Cast<Edge>().Select(Map).ToList(), Volume * scale);
+        }
+    }
+}

@@ -50,7 +50,7 @@ namespace NordeMex.Geometry
 			SketchPlane newSketchPlane = PlaneUtils.NewSketchPlane(oDocument, basePlane);
 
 			//Create line between first and second XYZ
-			Line line = LineUtils.NewLine(XYZ1, XYZ2);
+			Line line = LineUtils.NewLine(XYZ1, XYZ2, true);
 
 			//Create model line line
 			return CreationDoc.NewModelCurve(line, newSketchPlane) as ModelLine;
@@ -485,7 +485,7 @@ namespace NordeMex.Geometry
 
 			Autodesk.Revit.Creation.Application appDoc = document.Application.Create;
 
-			Line line = LineUtils.NewLine(startPoint, endPoint);
+			Line line = LineUtils.NewLine(startPoint, endPoint, true);
 			Curve newCurve = line;
 			// The plane is horizontal through the start point, so the line must lie in that plane.
 			var basePlane = appDoc.NewPlane(XYZ.BasisZ, startPoint);

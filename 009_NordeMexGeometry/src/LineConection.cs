@@ -8,5 +8,7 @@ namespace NordeMex.Geometry
         Undefined = 0,
         Start = 1,
         End = 2,
+        TopToDown = 3,
+        DownToTop = 4,
     }
 }

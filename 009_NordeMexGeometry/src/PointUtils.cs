@@ -13,7 +13,7 @@ namespace NordeMex.Geometry
     /// Static helpers over Revit XYZ points; most methods swallow exceptions and return null,
     /// false, 0 or a default instead of throwing.
     /// </summary>
-    public class PointUtils
+    public static class PointUtils
     {
         /// <summary>
         /// Compares each coordinate with DoubleUtilities tolerance; a null argument throws inside
@@ -70,7 +70,7 @@ namespace NordeMex.Geometry
 
             return null;
         }
-        public static XYZ CloneXYZ(XYZ xYZ)
+        public static XYZ CloneXYZ(this XYZ xYZ)
         {
             return new XYZ(xYZ.X, xYZ.Y, xYZ.Z);
         }
@@ -304,7 +304,7 @@ namespace NordeMex.Geometry
         /// <summary>
         /// Returns p unchanged, including null, when a new point cannot be built.
         /// </summary>
-        public static XYZ GetXYZWithZ(XYZ p, double z)
+        public static XYZ GetXYZWithZ(this XYZ p, double z)
         {
             if (p != null)
             {

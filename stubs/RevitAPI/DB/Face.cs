@@ -16,6 +16,9 @@ namespace Autodesk.Revit.DB
             EdgeLoops = new EdgeArrayArray(loops.Select(l => new EdgeArray(l)));
         }
 
+        /// <summary>Set when the face comes from an element's geometry asked for with ComputeReferences.</summary>
+        public Reference Reference { get; internal set; }
+
         public abstract double Area { get; }
 
         /// <summary>The nearest point of the face, or null when the point does not project onto it.</summary>

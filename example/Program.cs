@@ -12,8 +12,9 @@ namespace Example
     /// Opens the model, loads the add-in from its manifest (by default FenveRex.Extentions.addin next to
     /// this program), runs the command of the push button named COMMAND with the picks (element ids)
     /// queued, prints the result and message, and saves the model to OUT.xml. COMMAND "--list" prints
-    /// the push buttons. With --close-after, forms still open after that many seconds are closed, as a
-    /// user would close them (for runs under Xvfb with no one at the screen).
+    /// the push buttons. The exit code is 1 when the command failed. With --close-after, forms still
+    /// open after that many seconds are closed, as a user would close them (for runs under Xvfb with
+    /// no one at the screen).
     /// </summary>
     internal static class Program
     {
@@ -57,7 +58,7 @@ namespace Example
                 host.Document.SaveAs(output);
                 Console.WriteLine("Saved: " + output);
             }
-            return result == Result.Succeeded ? 0 : 1;
+            return result == Result.Failed ? 1 : 0;
         }
 
         private static string TakeOption(List<string> args, string name)

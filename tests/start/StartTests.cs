@@ -83,6 +83,7 @@ namespace Tests.Start
                     closer.Start();
                     ((Button)form.Controls.Find("buttonSendReview", true)[0]).PerformClick();
                     closer.Stop();
+                    form.Close();
                 };
                 user.Start();
 

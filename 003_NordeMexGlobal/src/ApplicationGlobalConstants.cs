@@ -6,7 +6,11 @@ namespace NordeMex.Global
     public enum FormDialogType
     {
         Modal,
-        Modeless
+        Modeless,
+        /// <summary>
+        /// The spelling that most callers use; the same value as Modeless.
+        /// </summary>
+        Modless = Modeless,
     }
     /// <summary>
     /// Enum of Different Exit Codes that form can return
@@ -44,6 +48,14 @@ namespace NordeMex.Global
         ReselectXmlFile = 60, // Xml file selection
         DeleteFrame = 70,
         ShowElements = 71,
+        NonSaved = 48,
+        OK_Exit = 49,
+        Retry = 50,
+        Grow = 51,
+        SwitchPoints = 52,
+        OptimizeView = 53,
+        ConfigurationWasChanged = 54,
+        AnotherElementGroping = 55,
     }
 
     public enum ElementsExtractResult
@@ -51,6 +63,11 @@ namespace NordeMex.Global
         OK,
         Canceled,
         NoElements,
+        ExtractSucceded,
+        ExtractFailed,
+        NoData,
+        TaskIsCanceled,
+        UserCanceledCategorySelection,
     }
 
     public enum RevitProduct

@@ -7,7 +7,6 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using Autodesk.Revit.DB.ExtensibleStorage;
 using NordeMex.DebugUtilities;
 
 namespace NordeMex.Geometry

@@ -11,6 +11,12 @@ namespace Autodesk.Revit.ApplicationServices
 
         public string VersionName { get { return "Autodesk Revit 2019"; } }
 
+        // The factory of geometry objects.
+        public Autodesk.Revit.Creation.Application Create { get; } = new Autodesk.Revit.Creation.Application();
+
+        // Revit's shortest allowed curve: 1/32 inch, in feet.
+        public double ShortCurveTolerance { get { return Line.ShortCurveTolerance; } }
+
         // Stand-in only: the documents opened so far.
         public IList<Document> OpenDocuments { get { return _documents; } }
 

@@ -20,6 +20,11 @@ namespace Autodesk.Revit.DB
         }
 
         public Autodesk.Revit.ApplicationServices.Application Application { get; internal set; }
+        // The factories that create elements in this document (project and family).
+        public Autodesk.Revit.Creation.Document Create { get { return new Autodesk.Revit.Creation.Document(this); } }
+        public Autodesk.Revit.Creation.FamilyItemFactory FamilyCreate { get { return new Autodesk.Revit.Creation.FamilyItemFactory(this); } }
+        // Stand-in only: set by the host (and tests); the view the user works in.
+        public View ActiveView { get; set; }
         public string Title { get; set; }
         public string PathName { get; internal set; }
         public Settings Settings { get; private set; }

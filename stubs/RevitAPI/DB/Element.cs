@@ -26,6 +26,62 @@ namespace Autodesk.Revit.DB
         public ElementId AssemblyInstanceId { get; set; } = ElementId.InvalidElementId;
         public ElementId CreatedPhaseId { get; set; } = ElementId.InvalidElementId;
 
+        // Stand-in only: the host sets it; the model file and tests give it.
+        public Location Location { get; set; }
+
+        // Stand-in only: the element's geometry (solids, curves, instances), as the model file or a
+        // test gives it; get_Geometry hands it out.
+        public IList<GeometryObject> GeometryObjects { get; } = new List<GeometryObject>();
+
+        // Null when the element holds no geometry. References are handed to the faces when asked for.
+        public GeometryElement get_Geometry(Options options)
+        {
+            if (GeometryObjects.Count == 0) return null;
+            if (options != null && options.ComputeReferences)
+                foreach (var face in Faces()) face.Reference = face.Reference ?? new Reference(this);
+            return new GeometryElement(GeometryObjects);
+        }
+
+        // The box around the element's geometry, or else its location; null when it has neither.
+        public BoundingBoxXYZ get_BoundingBox(View view)
+        {
+            var points = new List<XYZ>();
+            foreach (var o in GeometryObjects)
+                points.AddRange(GeometryPoints(o));
+            if (points.Count == 0 && Location is LocationPoint) points.Add(((LocationPoint)Location).Point);
+            if (points.Count == 0 && Location is LocationCurve) points.AddRange(((LocationCurve)Location).Curve.Tessellate());
+            if (points.Count == 0) return null;
+            return new BoundingBoxXYZ
+            {
+                Min = new XYZ(points.Min(p => p.X), points.Min(p => p.Y), points.Min(p => p.Z)),
+                Max = new XYZ(points.Max(p => p.X), points.Max(p => p.Y), points.Max(p => p.Z))
+            };
+        }
+
+        public GeometryObject GetGeometryObjectFromReference(Reference reference)
+        {
+            return Faces().FirstOrDefault(f => f.Reference == reference);
+        }
+
+        private IEnumerable<Face> Faces()
+        {
+            foreach (var o in GeometryObjects)
+            {
+                var solids = o is GeometryInstance ? ((GeometryInstance)o).GetSymbolGeometry().OfType<Solid>() : new[] { o as Solid };
+                foreach (var solid in solids.Where(x => x != null))
+                    foreach (Face face in solid.Faces) yield return face;
+            }
+        }
+
+        private static IEnumerable<XYZ> GeometryPoints(GeometryObject o)
+        {
+            if (o is Solid) return ((Solid)o).Edges.Cast<Edge>().SelectMany(e => e.Tessellate());
+            if (o is Curve) return ((Curve)o).Tessellate();
+            if (o is Point) return new[] { ((Point)o).Coord };
+            if (o is GeometryInstance) return ((GeometryInstance)o).GetInstanceGeometry().SelectMany(GeometryPoints);
+            return Enumerable.Empty<XYZ>();
+        }
+
         public virtual Category Category
         {
             get { return Document == null ? null : Document.Settings.Categories.Find(_categoryId.IntegerValue); }

@@ -70,6 +70,17 @@ namespace Autodesk.Revit.DB
             return new Solid(faces, edges, volume);
         }
 
+        /// <summary>Stand-in only: the box between two corners (model files give such boxes).</summary>
+        internal static Solid CreateBox(XYZ min, XYZ max)
+        {
+            XYZ a = min, b = new XYZ(max.X, min.Y, min.Z), c = new XYZ(max.X, max.Y, min.Z), d = new XYZ(min.X, max.Y, min.Z);
+            var loop = CurveLoop.Create(new List<Curve> { Line.CreateBound(a, b), Line.CreateBound(b, c), Line.CreateBound(c, d), Line.CreateBound(d, a) });
+            Solid box = CreateExtrusionGeometry(new List<CurveLoop> { loop }, XYZ.BasisZ, max.Z - min.Z);
+            box.BoxMin = min;
+            box.BoxMax = max;
+            return box;
+        }
+
         private static Face SideFace(Curve curve, XYZ dir, double dist, List<Edge> loop)
         {
             if (curve is Line line)

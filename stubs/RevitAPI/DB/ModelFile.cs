@@ -10,12 +10,18 @@
 //                                                         element's type id; other attributes optional
 //       <param name="Width" storage="Double" value="0.656" bip="WALL_ATTR_WIDTH_PARAM"
 //              readonly="true" guid="..." />               storage: StorageType (Double, Integer,
-//     </element>                                          String, ElementId); value: invariant culture,
-//   </model>                                              an element id for ElementId; bip: the
+//                                                         String, ElementId); value: invariant culture,
+//                                                         an element id for ElementId; bip: the
 //                                                         BuiltInParameter member name, if built in
+//       <location point="1 2 0" rotation="0" />           optional: a LocationPoint (rotation in
+//       <location start="0 0 0" end="5 0 0" />            radians about Z), or a LocationCurve (a line)
+//       <box min="0 0 0" max="2 1 3" />                   optional, repeatable: a box solid; for a
+//     </element>                                          FamilyInstance the family's own geometry
+//   </model>                                              (about its origin), placed by its transform
 //
 // Lengths, areas and the like are in the host's internal units (feet, square feet, radians).
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -59,6 +65,7 @@ namespace Autodesk.Revit.DB
                         ParseValue(storage, (string)p.Attribute("value")), bip, (bool?)p.Attribute("readonly") ?? false);
                     if (p.Attribute("guid") != null) parameter.GUID = new Guid((string)p.Attribute("guid"));
                 }
+                ReadGeometry(e, element);
                 document.AddElement(element);
             }
             return document;
@@ -92,9 +99,49 @@ namespace Autodesk.Revit.DB
                     if (parameter.IsShared) p.Add(new XAttribute("guid", parameter.GUID));
                     e.Add(p);
                 }
+                WriteGeometry(element, e);
                 root.Add(e);
             }
             new XDocument(root).Save(path);
+        }
+
+        private static void ReadGeometry(XElement e, Element element)
+        {
+            var location = e.Element("location");
+            if (location != null && location.Attribute("point") != null)
+                element.Location = new LocationPoint(ParseXYZ((string)location.Attribute("point")), (double?)location.Attribute("rotation") ?? 0);
+            else if (location != null)
+                element.Location = new LocationCurve(Line.CreateBound(ParseXYZ((string)location.Attribute("start")), ParseXYZ((string)location.Attribute("end"))));
+            var boxes = e.Elements("box").Select(b => (GeometryObject)GeometryCreationUtilities.CreateBox(
+                ParseXYZ((string)b.Attribute("min")), ParseXYZ((string)b.Attribute("max")))).ToList();
+            if (boxes.Count > 0 && element is Instance)
+                element.GeometryObjects.Add(new GeometryInstance(new GeometryElement(boxes), ((Instance)element).GetTransform()));
+            else
+                foreach (var box in boxes) element.GeometryObjects.Add(box);
+        }
+
+        private static void WriteGeometry(Element element, XElement e)
+        {
+            var point = element.Location as LocationPoint;
+            var curve = element.Location as LocationCurve;
+            if (point != null)
+                e.Add(new XElement("location", new XAttribute("point", FormatXYZ(point.Point)), new XAttribute("rotation", FormatValue(point.Rotation))));
+            else if (curve != null && curve.Curve is Line && curve.Curve.IsBound)
+                e.Add(new XElement("location", new XAttribute("start", FormatXYZ(curve.Curve.GetEndPoint(0))), new XAttribute("end", FormatXYZ(curve.Curve.GetEndPoint(1)))));
+            var objects = element.GeometryObjects.SelectMany(o => o is GeometryInstance ? ((GeometryInstance)o).GetSymbolGeometry() : (IEnumerable<GeometryObject>)new[] { o });
+            foreach (var solid in objects.OfType<Solid>().Where(s => s.BoxMin != null))
+                e.Add(new XElement("box", new XAttribute("min", FormatXYZ(solid.BoxMin)), new XAttribute("max", FormatXYZ(solid.BoxMax))));
+        }
+
+        private static XYZ ParseXYZ(string text)
+        {
+            var v = text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(t => double.Parse(t, CultureInfo.InvariantCulture)).ToArray();
+            return new XYZ(v[0], v[1], v[2]);
+        }
+
+        private static string FormatXYZ(XYZ p)
+        {
+            return string.Join(" ", new[] { p.X, p.Y, p.Z }.Select(v => FormatValue(v)));
         }
 
         private static Element CreateElement(string className)

@@ -13,6 +13,10 @@ namespace Autodesk.Revit.DB
             Volume = volume;
         }
 
+        // Stand-in only: the corners of a box solid that a model file gave (to write it back).
+        internal XYZ BoxMin { get; set; }
+        internal XYZ BoxMax { get; set; }
+
         public FaceArray Faces { get; }
         public EdgeArray Edges { get; }
         public double Volume { get; }

@@ -48,5 +48,17 @@ namespace Tests.Part009
             Assert.True(CurveUtils.AreParallel(L(0, 0, 4, 0), L(4, 1, 0, 1)));
             Assert.Equal(1, CurveUtils.GetDistanceBetweenParallelLines(null, L(0, 0, 4, 0), L(4, 1, 0, 1)), 9);
         }
+
+        [Fact]
+        public void CurvesCrossAtPointsInOrder()
+        {
+            Assert.True(IntersectionUtils.GetCurvesIntersectionPoint(L(0, 0, 4, 4), L(0, 4, 4, 0)).IsAlmostEqualTo(new XYZ(2, 2, 0)));
+            Assert.Null(IntersectionUtils.GetCurvesIntersectionPoint(L(0, 0, 4, 0), L(0, 1, 4, 1)));
+            Assert.Null(IntersectionUtils.GetCurvesIntersectionPoint(L(0, 0, 1, 0), L(3, -1, 3, 1)));
+            Assert.NotNull(IntersectionUtils.GetIntersectPointFirst(LineUtils.MakeLineUnbound(L(0, 0, 1, 0)), LineUtils.MakeLineUnbound(L(3, -1, 3, 1))));
+            Arc arc = Arc.Create(new XYZ(1, 0, 0), new XYZ(-1, 0, 0), new XYZ(0, 1, 0));
+            Assert.True(IntersectionUtils.GetIntersectPointFirst(L(-2, 0.5, 2, 0.5), arc).IsAlmostEqualTo(new XYZ(-System.Math.Sqrt(0.75), 0.5, 0)));
+            Assert.True(IntersectionUtils.IsCurvesIntersectingInSubsetOrEqual(L(1, 0, 2, 0), L(0, 0, 4, 0)));
+        }
     }
 }

@@ -6,5 +6,7 @@ namespace Autodesk.Revit.DB
         protected Definition(string name) { Name = name; }
 
         public string Name { get; private set; }
+        public ParameterType ParameterType { get; internal set; }
+        public UnitType UnitType { get { return UnitUtils.GetUnitType(ParameterType); } }
     }
 }

@@ -27,6 +27,12 @@ namespace Autodesk.Revit.DB
         public bool IsWorkshared { get { return false; } }
         public bool IsModifiable { get { return OpenTransaction != null; } }
 
+        // The document's unit settings (see Units for how the model file gives them).
+        internal Units UnitSettings { get; set; } = new Units();
+
+        public Units GetUnits() { return UnitSettings.Copy(); }
+        public DisplayUnit DisplayUnitSystem { get { return UnitSettings.System; } }
+
         internal Transaction OpenTransaction { get; set; }
         internal TransactionGroup OpenGroup { get; set; }
 

@@ -9,10 +9,12 @@
 //                                                         BuiltInCategory name or number; type: the
 //                                                         element's type id; other attributes optional
 //       <param name="Width" storage="Double" value="0.656" bip="WALL_ATTR_WIDTH_PARAM"
-//              readonly="true" guid="..." />               storage: StorageType (Double, Integer,
+//              readonly="true" guid="..." type="Length" /> storage: StorageType (Double, Integer,
 //     </element>                                          String, ElementId); value: invariant culture,
-//   </model>                                              an element id for ElementId; bip: the
-//                                                         BuiltInParameter member name, if built in
+//     <Units system="metric">...</Units>                  an element id for ElementId; bip: the
+//   </model>                                              BuiltInParameter member name, if built in;
+//                                                         type: the ParameterType member name;
+//                                                         Units: optional, see Units for its format
 //
 // Lengths, areas and the like are in the host's internal units (feet, square feet, radians).
 using System;
@@ -33,6 +35,7 @@ namespace Autodesk.Revit.DB
                 Title = (string)root.Attribute("title") ?? Path.GetFileNameWithoutExtension(path),
                 PathName = Path.GetFullPath(path)
             };
+            document.UnitSettings = Units.FromXml(root.Element("Units"));
             foreach (var c in root.Elements("category"))
                 document.Settings.Categories.Define(ParseCategory((string)c.Attribute("id")), (string)c.Attribute("name"));
             foreach (var e in root.Elements("element"))
@@ -58,6 +61,8 @@ namespace Autodesk.Revit.DB
                     var parameter = element.AddParameter((string)p.Attribute("name") ?? bip.ToString(), storage,
                         ParseValue(storage, (string)p.Attribute("value")), bip, (bool?)p.Attribute("readonly") ?? false);
                     if (p.Attribute("guid") != null) parameter.GUID = new Guid((string)p.Attribute("guid"));
+                    if (p.Attribute("type") != null)
+                        parameter.Definition.ParameterType = (ParameterType)Enum.Parse(typeof(ParameterType), (string)p.Attribute("type"));
                 }
                 document.AddElement(element);
             }
@@ -67,6 +72,7 @@ namespace Autodesk.Revit.DB
         public static void Write(Document document, string path)
         {
             var root = new XElement("model", new XAttribute("title", document.Title ?? string.Empty));
+            root.Add(document.UnitSettings.ToXml());
             foreach (var category in document.Settings.Categories.Where(c => !Enum.IsDefined(typeof(BuiltInCategory), c.Id.IntegerValue)))
                 root.Add(new XElement("category", new XAttribute("id", category.Id.IntegerValue), new XAttribute("name", category.Name)));
             foreach (var element in document.Elements)
@@ -90,6 +96,7 @@ namespace Autodesk.Revit.DB
                     if (bip != BuiltInParameter.INVALID) p.Add(new XAttribute("bip", bip));
                     if (parameter.IsReadOnly) p.Add(new XAttribute("readonly", true));
                     if (parameter.IsShared) p.Add(new XAttribute("guid", parameter.GUID));
+                    if (parameter.Definition.ParameterType != ParameterType.Invalid) p.Add(new XAttribute("type", parameter.Definition.ParameterType));
                     e.Add(p);
                 }
                 root.Add(e);

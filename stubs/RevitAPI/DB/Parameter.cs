@@ -25,6 +25,10 @@ namespace Autodesk.Revit.DB
         public Guid GUID { get; set; }
         public bool UserModifiable { get { return !IsReadOnly; } }
         public bool HasValue { get { return _value != null; } }
+        public DisplayUnitType DisplayUnitType
+        {
+            get { return Element.Document.GetUnits().GetFormatOptions(Definition.UnitType).DisplayUnits; }
+        }
 
         public ElementId Id
         {

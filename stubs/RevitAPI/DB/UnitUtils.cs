@@ -171,6 +171,18 @@ namespace Autodesk.Revit.DB
             return value * Math.Pow(Foot, info.LengthExponent) / info.Size;
         }
 
+        /// <summary>
+        /// The unit type of a parameter type (Definition.UnitType): the one of the same name, such as
+        /// HVACAirflow and UT_HVAC_Airflow; UT_Undefined for types without units, such as Text.
+        /// </summary>
+        internal static UnitType GetUnitType(ParameterType parameterType)
+        {
+            foreach (UnitType unitType in Enum.GetValues(typeof(UnitType)))
+                if (unitType.ToString().Substring(3).Replace("_", "").Equals(parameterType.ToString(), StringComparison.OrdinalIgnoreCase))
+                    return unitType;
+            return UnitType.UT_Undefined;
+        }
+
         /// <summary>The discipline of a unit type, read from its name.</summary>
         public static UnitGroup GetUnitGroup(UnitType unitType)
         {

@@ -131,7 +131,7 @@ namespace Autodesk.Revit.DB
         {
             DisplayUnitInfo info;
             if (!table.TryGetValue(dut, out info))
-                throw new ArgumentException("The stand-in has no conversion for " + dut + ".", "displayUnitType");
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The stand-in has no conversion for " + dut + ".");
             return info;
         }
 
@@ -187,7 +187,7 @@ namespace Autodesk.Revit.DB
         public static UnitGroup GetUnitGroup(UnitType unitType)
         {
             if (unitType == UnitType.UT_Undefined || unitType == UnitType.UT_Custom)
-                throw new ArgumentException("unitType is an invalid unit type.", "unitType");
+                throw new Autodesk.Revit.Exceptions.ArgumentException("unitType is an invalid unit type.");
             string name = unitType.ToString();
             if (name.StartsWith("UT_HVAC"))
                 return UnitGroup.HVAC;

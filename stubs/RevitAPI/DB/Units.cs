@@ -23,7 +23,7 @@ namespace Autodesk.Revit.DB
         {
             FormatOptions fo;
             if (!formats.TryGetValue(unitType, out fo))
-                throw new ArgumentException("The units have no format options for " + unitType + ".", "unitType");
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The units have no format options for " + unitType + ".");
             return fo.Copy();
         }
 

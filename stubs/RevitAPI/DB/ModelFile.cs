@@ -9,15 +9,18 @@
 //                                                         BuiltInCategory name or number; type: the
 //                                                         element's type id; other attributes optional
 //       <param name="Width" storage="Double" value="0.656" bip="WALL_ATTR_WIDTH_PARAM"
-//              readonly="true" guid="..." />               storage: StorageType (Double, Integer,
+//              readonly="true" guid="..." type="Length" /> storage: StorageType (Double, Integer,
 //                                                         String, ElementId); value: invariant culture,
 //                                                         an element id for ElementId; bip: the
-//                                                         BuiltInParameter member name, if built in
+//                                                         BuiltInParameter member name, if built in;
+//                                                         type: the ParameterType member name
 //       <location point="1 2 0" rotation="0" />           optional: a LocationPoint (rotation in
 //       <location start="0 0 0" end="5 0 0" />            radians about Z), or a LocationCurve (a line)
 //       <box min="0 0 0" max="2 1 3" />                   optional, repeatable: a box solid; for a
 //     </element>                                          FamilyInstance the family's own geometry
-//   </model>                                              (about its origin), placed by its transform
+//                                                         (about its origin), placed by its transform
+//     <Units system="metric">...</Units>                  optional, see Units for its format
+//   </model>
 //
 // Lengths, areas and the like are in the host's internal units (feet, square feet, radians).
 using System;
@@ -39,6 +42,7 @@ namespace Autodesk.Revit.DB
                 Title = (string)root.Attribute("title") ?? Path.GetFileNameWithoutExtension(path),
                 PathName = Path.GetFullPath(path)
             };
+            document.UnitSettings = Units.FromXml(root.Element("Units"));
             foreach (var c in root.Elements("category"))
                 document.Settings.Categories.Define(ParseCategory((string)c.Attribute("id")), (string)c.Attribute("name"));
             foreach (var e in root.Elements("element"))
@@ -64,6 +68,8 @@ namespace Autodesk.Revit.DB
                     var parameter = element.AddParameter((string)p.Attribute("name") ?? bip.ToString(), storage,
                         ParseValue(storage, (string)p.Attribute("value")), bip, (bool?)p.Attribute("readonly") ?? false);
                     if (p.Attribute("guid") != null) parameter.GUID = new Guid((string)p.Attribute("guid"));
+                    if (p.Attribute("type") != null)
+                        parameter.Definition.ParameterType = (ParameterType)Enum.Parse(typeof(ParameterType), (string)p.Attribute("type"));
                 }
                 ReadGeometry(e, element);
                 document.AddElement(element);
@@ -74,6 +80,7 @@ namespace Autodesk.Revit.DB
         public static void Write(Document document, string path)
         {
             var root = new XElement("model", new XAttribute("title", document.Title ?? string.Empty));
+            root.Add(document.UnitSettings.ToXml());
             foreach (var category in document.Settings.Categories.Where(c => !Enum.IsDefined(typeof(BuiltInCategory), c.Id.IntegerValue)))
                 root.Add(new XElement("category", new XAttribute("id", category.Id.IntegerValue), new XAttribute("name", category.Name)));
             foreach (var element in document.Elements)
@@ -97,6 +104,7 @@ namespace Autodesk.Revit.DB
                     if (bip != BuiltInParameter.INVALID) p.Add(new XAttribute("bip", bip));
                     if (parameter.IsReadOnly) p.Add(new XAttribute("readonly", true));
                     if (parameter.IsShared) p.Add(new XAttribute("guid", parameter.GUID));
+                    if (parameter.Definition.ParameterType != ParameterType.Invalid) p.Add(new XAttribute("type", parameter.Definition.ParameterType));
                     e.Add(p);
                 }
                 WriteGeometry(element, e);

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text;
 using Tallenex.Products;
 using FenveRex.NetworkLicense.Classes.Util;
+using Mui = Tallenex.Mui;
 
 namespace FenveRex.NetworkLicense.Classes
 {

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using System.Net.NetworkInformation;
 
-using Tallenex.Revit.Menu;
 using Tallenex.Mui;
 
 using Tallenex.Products;

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using FenveRex.NetworkLicense.Classes;
+using Tallenex.Products;
 
 namespace FenveRex.NetworkLicense.ExtentionFunctions
 {

@@ -3,6 +3,7 @@ using System.Text;
 using System.Xml.Serialization;
 using FenveRex.NetworkLicense.ExtentionFunctions;
 using System.Windows.Forms;
+using Tallenex.Products;
 
 namespace FenveRex.NetworkLicense.ExtentionFunctions
 {

@@ -14,7 +14,9 @@ namespace Tallenex.Products
         public static List<InstallParameter> Read()
         {
             var parameters = new List<InstallParameter>();
-            string path = Path.Combine(Path.GetDirectoryName(typeof(PackageSettings).Assembly.Location), FileName);
+            // CodeBase, not Location: a test runner may run a shadow copy of this assembly.
+            string folder = Path.GetDirectoryName(new Uri(typeof(PackageSettings).Assembly.CodeBase).LocalPath);
+            string path = Path.Combine(folder, FileName);
             if (!File.Exists(path))
                 return parameters;
             foreach (string raw in File.ReadAllLines(path))

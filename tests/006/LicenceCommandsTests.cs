@@ -1,0 +1,120 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using Autodesk.Revit.UI;
+using FenveRex.NetworkLicense.Classes;
+using FenveRex.NetworkLicense.Commands;
+using FenveRex.NetworkLicense.ExtentionFunctions;
+using Xunit;
+
+namespace Tests.Part006
+{
+    [Collection("006 licence")]
+    public class LicenceCommandsTests : LicenceHost
+    {
+        private void SetLocation(string folder)
+        {
+            Run(new CommandLicenseFileLocation(), f => { Find<TextBox>(f, "textBoxLocation").Text = folder; Click(f, "buttonOK"); });
+        }
+
+        [Fact]
+        public void LicenceServerCommandsRefuseAndSayWhy()
+        {
+            Assert.Equal(Result.Cancelled, Run(new CommandCheckOutLicence()));
+            Assert.Equal(new[] { "messageRunSetNetworkLicenseServer" }, Messages);
+
+            string status = null;
+            Run(new CommandSetNetworkLicenceServer(), f =>
+            {
+                Find<TextBox>(f, "textBoxAddress").Text = "http://localhost:8080/";
+                Click(f, "buttonOK");
+                status = Find<Label>(f, "labelStatus").Text;
+                Click(f, "buttonCancel");
+            });
+            Assert.Equal("The licence server does not answer.", status);
+            Run(new CommandCheckOutLicence());
+            Assert.Equal(new[] { "messageRunSetNetworkLicenseServer" }, Messages);
+        }
+
+        [Fact]
+        public void LicenceLocationIsSavedReadBackAndJudged()
+        {
+            SetLocation(Share);
+            Assert.Contains("messageCantFindLicenceFile", Assert.Single(Messages));
+            Assert.Equal(Share, ApplicationData.DeserializeXml(typeof(string), "LicenceLocation.xml"));
+            Assert.Equal(Share, new NetworkLicenseLocationManager().GetNetworkLicenceLocation());
+            Assert.Equal(LicenceFile, NetworkLicenseManager.OpenUserLicense().LicensePath);
+
+            File.WriteAllText(LicenceFile, "");
+            SetLocation(Share);
+            Assert.Empty(Messages);
+
+            SetLocation(Path.Combine(Share, "missing"));
+            Assert.Contains("messageCantFindLocation", Assert.Single(Messages));
+        }
+
+        [Fact]
+        public void ReleaseTimeIsSet()
+        {
+            Run(new CommandLicenseReleaseTime(), f =>
+            {
+                Find<NumericUpDown>(f, "numericHours").Value = 1;
+                Find<NumericUpDown>(f, "numericMinutes").Value = 30;
+                Click(f, "buttonOK");
+            });
+            Assert.Equal(90, NetworkLicenseManager.OpenUserLicense().ReleaseTimeMinutes);
+
+            // No release time at all is refused and nothing is kept.
+            Run(new CommandLicenseReleaseTime(), f =>
+            {
+                Find<NumericUpDown>(f, "numericHours").Value = 0;
+                Find<NumericUpDown>(f, "numericMinutes").Value = 0;
+                Click(f, "buttonOK");
+                Click(f, "buttonCancel");
+            });
+            Assert.Equal(new[] { "messageReleaseTimeTooShort" }, Messages);
+            Assert.Equal(90, NetworkLicenseManager.OpenUserLicense().ReleaseTimeMinutes);
+        }
+
+        [Fact]
+        public void GetLicenseRefusesAndSaysWhy()
+        {
+            Assert.Equal(Result.Cancelled, Run(new CommandGetLicense()));
+            Assert.Equal(new[] { "messageLicenceLocationNotSet" }, Messages);
+
+            SetLocation(Share);
+            Run(new CommandGetLicense());
+            Assert.Contains("messageCantFindLicenceFile", Assert.Single(Messages));
+
+            // A licence file alone gives no licence: the licence server must confirm it, and it refuses.
+            File.WriteAllText(LicenceFile, "");
+            Run(new CommandGetLicense());
+            Assert.Equal(new[] { "messageRunSetNetworkLicenseServer" }, Messages);
+            Assert.False(NetworkLicenseManager.IsFileLocked(LicenceFile));
+        }
+
+        [Fact]
+        public void ReleaseLicenseWithNoneHeldSaysSo()
+        {
+            Assert.Equal(Result.Cancelled, Run(new CommandReleaseLicense()));
+            Assert.Equal(new[] { "messageNoLicenceToRelease" }, Messages);
+        }
+
+        [Fact]
+        public void CheckForFreeLicenseReportsTheLicenceFile()
+        {
+            SetLocation(Share);
+            Run(new CommandCheckForFreeLicense());
+            Assert.Contains("messageCantFindLicenceFile", Assert.Single(Messages));
+
+            File.WriteAllText(LicenceFile, "");
+            Run(new CommandCheckForFreeLicense());
+            Assert.Equal(new[] { "messageFreeLicenceCount" }, Messages);
+
+            // Another user holds the licence file.
+            using (new FileStream(LicenceFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                Run(new CommandCheckForFreeLicense());
+            Assert.Equal(new[] { "messageLicenceFileIsBeingUsed" }, Messages);
+        }
+    }
+}

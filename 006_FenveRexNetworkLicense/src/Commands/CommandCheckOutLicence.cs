@@ -1,3 +1,4 @@
+using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
@@ -6,6 +7,7 @@ namespace FenveRex.NetworkLicense.Commands
     /// <summary>
     /// Checks a license out of the license server
     /// </summary>
+    [Transaction(TransactionMode.ReadOnly)]
     public class CommandCheckOutLicence : IExternalCommand
     {
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)

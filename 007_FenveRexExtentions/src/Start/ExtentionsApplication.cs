@@ -1,5 +1,6 @@
 using System.Reflection;
 using Autodesk.Revit.UI;
+using FenveRex.NetworkLicense.Commands;
 
 namespace FenveRex.Extentions.Start
 {
@@ -17,6 +18,16 @@ namespace FenveRex.Extentions.Start
             string assemblyPath = Assembly.GetExecutingAssembly().Location;
 
             AddButton(panel, assemblyPath, "Rate", "Rate", typeof(RateCommand), "Rate the add-in and send a review.");
+
+            // Part 006's network licence commands live in its own assembly.
+            string licensePath = typeof(CommandGetLicense).Assembly.Location;
+            AddButton(panel, licensePath, "SetNetworkLicenceServer", "Licence server", typeof(CommandSetNetworkLicenceServer), "Set the address of the licence server.");
+            AddButton(panel, licensePath, "CheckOutLicence", "Check out licence", typeof(CommandCheckOutLicence), "Check a licence out of the licence server.");
+            AddButton(panel, licensePath, "LicenseFileLocation", "Licence location", typeof(CommandLicenseFileLocation), "Set the shared folder that holds the network licence file.");
+            AddButton(panel, licensePath, "LicenseReleaseTime", "Release time", typeof(CommandLicenseReleaseTime), "Set the time without use after which the network licence is released.");
+            AddButton(panel, licensePath, "GetLicense", "Get licence", typeof(CommandGetLicense), "Check the network licence out of the licence file.");
+            AddButton(panel, licensePath, "ReleaseLicense", "Release licence", typeof(CommandReleaseLicense), "Release the network licence this machine holds.");
+            AddButton(panel, licensePath, "CheckForFreeLicense", "Free licence?", typeof(CommandCheckForFreeLicense), "Tell whether the network licence is free.");
             return Result.Succeeded;
         }
 

@@ -3,7 +3,6 @@ using System.IO;
 using System.Windows.Forms;
 using Autodesk.Revit.UI;
 using FenveRex.NetworkLicense.Classes;
-using FenveRex.NetworkLicense.Commands;
 using FenveRex.NetworkLicense.ExtentionFunctions;
 using Xunit;
 
@@ -14,17 +13,17 @@ namespace Tests.Part006
     {
         private void SetLocation(string folder)
         {
-            Run(new CommandLicenseFileLocation(), f => { Find<TextBox>(f, "textBoxLocation").Text = folder; Click(f, "buttonOK"); });
+            Run("LicenseFileLocation", f => { Find<TextBox>(f, "textBoxLocation").Text = folder; Click(f, "buttonOK"); });
         }
 
         [Fact]
         public void LicenceServerCommandsRefuseAndSayWhy()
         {
-            Assert.Equal(Result.Cancelled, Run(new CommandCheckOutLicence()));
+            Assert.Equal(Result.Cancelled, Run("CheckOutLicence"));
             Assert.Equal(new[] { "messageRunSetNetworkLicenseServer" }, Messages);
 
             string status = null;
-            Run(new CommandSetNetworkLicenceServer(), f =>
+            Run("SetNetworkLicenceServer", f =>
             {
                 Find<TextBox>(f, "textBoxAddress").Text = "http://localhost:8080/";
                 Click(f, "buttonOK");
@@ -32,7 +31,7 @@ namespace Tests.Part006
                 Click(f, "buttonCancel");
             });
             Assert.Equal("The licence server does not answer.", status);
-            Run(new CommandCheckOutLicence());
+            Run("CheckOutLicence");
             Assert.Equal(new[] { "messageRunSetNetworkLicenseServer" }, Messages);
         }
 
@@ -56,7 +55,7 @@ namespace Tests.Part006
         [Fact]
         public void ReleaseTimeIsSet()
         {
-            Run(new CommandLicenseReleaseTime(), f =>
+            Run("LicenseReleaseTime", f =>
             {
                 Find<NumericUpDown>(f, "numericHours").Value = 1;
                 Find<NumericUpDown>(f, "numericMinutes").Value = 30;
@@ -65,7 +64,7 @@ namespace Tests.Part006
             Assert.Equal(90, NetworkLicenseManager.OpenUserLicense().ReleaseTimeMinutes);
 
             // No release time at all is refused and nothing is kept.
-            Run(new CommandLicenseReleaseTime(), f =>
+            Run("LicenseReleaseTime", f =>
             {
                 Find<NumericUpDown>(f, "numericHours").Value = 0;
                 Find<NumericUpDown>(f, "numericMinutes").Value = 0;
@@ -79,16 +78,16 @@ namespace Tests.Part006
         [Fact]
         public void GetLicenseRefusesAndSaysWhy()
         {
-            Assert.Equal(Result.Cancelled, Run(new CommandGetLicense()));
+            Assert.Equal(Result.Cancelled, Run("GetLicense"));
             Assert.Equal(new[] { "messageLicenceLocationNotSet" }, Messages);
 
             SetLocation(Share);
-            Run(new CommandGetLicense());
+            Run("GetLicense");
             Assert.Contains("messageCantFindLicenceFile", Assert.Single(Messages));
 
             // A licence file alone gives no licence: the licence server must confirm it, and it refuses.
             File.WriteAllText(LicenceFile, "");
-            Run(new CommandGetLicense());
+            Run("GetLicense");
             Assert.Equal(new[] { "messageRunSetNetworkLicenseServer" }, Messages);
             Assert.False(NetworkLicenseManager.IsFileLocked(LicenceFile));
         }
@@ -96,7 +95,7 @@ namespace Tests.Part006
         [Fact]
         public void ReleaseLicenseWithNoneHeldSaysSo()
         {
-            Assert.Equal(Result.Cancelled, Run(new CommandReleaseLicense()));
+            Assert.Equal(Result.Cancelled, Run("ReleaseLicense"));
             Assert.Equal(new[] { "messageNoLicenceToRelease" }, Messages);
         }
 
@@ -104,16 +103,16 @@ namespace Tests.Part006
         public void CheckForFreeLicenseReportsTheLicenceFile()
         {
             SetLocation(Share);
-            Run(new CommandCheckForFreeLicense());
+            Run("CheckForFreeLicense");
             Assert.Contains("messageCantFindLicenceFile", Assert.Single(Messages));
 
             File.WriteAllText(LicenceFile, "");
-            Run(new CommandCheckForFreeLicense());
+            Run("CheckForFreeLicense");
             Assert.Equal(new[] { "messageFreeLicenceCount" }, Messages);
 
             // Another user holds the licence file.
             using (new FileStream(LicenceFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
-                Run(new CommandCheckForFreeLicense());
+                Run("CheckForFreeLicense");
             Assert.Equal(new[] { "messageLicenceFileIsBeingUsed" }, Messages);
         }
     }

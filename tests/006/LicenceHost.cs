@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Autodesk.Revit.UI;
+using Example;
 using Xunit;
 
 namespace Tests.Part006
@@ -15,7 +16,7 @@ namespace Tests.Part006
     }
 
     /// <summary>
-    /// Runs part 006's commands as the host does, with a fresh application data folder and shared folder,
+    /// Runs part 006's commands by the names of their ribbon buttons, as the host example does, with a fresh application data folder and shared folder,
     /// answering their dialogs and collecting the message boxes they show.
     /// </summary>
     public abstract class LicenceHost : IDisposable
@@ -25,12 +26,16 @@ namespace Tests.Part006
         private readonly string previousConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
         protected readonly string Share;
         protected readonly List<string> Messages = new List<string>();
+        private readonly Host host;
 
         protected LicenceHost()
         {
             Share = Directory.CreateDirectory(Path.Combine(root, "share")).FullName;
             // The user's application data folder (Mono reads it from XDG_CONFIG_HOME).
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(root, "config")).FullName);
+            string folder = AppDomain.CurrentDomain.BaseDirectory;
+            host = new Host(Path.Combine(folder, "data", "start.xml"));
+            host.LoadAddIns(Path.Combine(folder, "FenveRex.Extentions.addin"));
         }
 
         public void Dispose()
@@ -39,8 +44,8 @@ namespace Tests.Part006
             try { Directory.Delete(root, true); } catch { }
         }
 
-        /// <summary>Runs the command; answer acts on each of its own dialogs; message boxes are closed and kept.</summary>
-        protected Result Run(IExternalCommand command, Action<Form> answer = null)
+        /// <summary>Runs the command of the ribbon button; answer acts on each of its own dialogs; message boxes are closed and kept.</summary>
+        protected Result Run(string button, Action<Form> answer = null)
         {
             Messages.Clear();
             var seen = new HashSet<Form>();
@@ -64,8 +69,8 @@ namespace Tests.Part006
                     }
                 };
                 timer.Start();
-                string message = null;
-                return command.Execute(new ExternalCommandData(), ref message, null);
+                string message;
+                return host.Run(button, out message);
             }
         }
 

@@ -24,7 +24,7 @@ namespace FenveRex.NetworkLicense.SerializableObjects
         public DateTime LastRunTime = DateTime.MinValue;
 
         /// <summary>
-        /// A new user license, pointing at the license location the package was installed with (if any)
+        /// A new user license, pointing at (and saved with) the license location the package was installed with, if any
         /// </summary>
         public static UserLicence CreateDefaultUserLicense()
         {

@@ -20,12 +20,23 @@ namespace Autodesk.Revit.DB
         }
 
         public Autodesk.Revit.ApplicationServices.Application Application { get; internal set; }
+        // The factories that create elements in this document (project and family).
+        public Autodesk.Revit.Creation.Document Create { get { return new Autodesk.Revit.Creation.Document(this); } }
+        public Autodesk.Revit.Creation.FamilyItemFactory FamilyCreate { get { return new Autodesk.Revit.Creation.FamilyItemFactory(this); } }
+        // Stand-in only: set by the host (and tests); the view the user works in.
+        public View ActiveView { get; set; }
         public string Title { get; set; }
         public string PathName { get; internal set; }
         public Settings Settings { get; private set; }
         public bool IsFamilyDocument { get; set; }
         public bool IsWorkshared { get { return false; } }
         public bool IsModifiable { get { return OpenTransaction != null; } }
+
+        // The document's unit settings (see Units for how the model file gives them).
+        internal Units UnitSettings { get; set; } = new Units();
+
+        public Units GetUnits() { return UnitSettings.Copy(); }
+        public DisplayUnit DisplayUnitSystem { get { return UnitSettings.System; } }
 
         internal Transaction OpenTransaction { get; set; }
         internal TransactionGroup OpenGroup { get; set; }
@@ -85,6 +96,11 @@ namespace Autodesk.Revit.DB
         public bool Close(bool saveModified) { if (saveModified) Save(); return true; }
 
         public BindingMap ParameterBindings { get; } = new BindingMap();
+
+        public Architecture.Room GetRoomAtPoint(XYZ point) { return GetRoomAtPoint(point, null); }
+        public Architecture.Room GetRoomAtPoint(XYZ point, Phase phase) { return SpatialElement.AtPoint<Architecture.Room>(this, point, phase); }
+        public Mechanical.Space GetSpaceAtPoint(XYZ point) { return GetSpaceAtPoint(point, null); }
+        public Mechanical.Space GetSpaceAtPoint(XYZ point, Phase phase) { return SpatialElement.AtPoint<Mechanical.Space>(this, point, phase); }
 
         // Stand-in only: puts an element in the store (the model file, element creation and tests use
         // it). An element without an id gets the next free one.

@@ -1,7 +1,13 @@
-// Stand-in for Autodesk.Revit.DB.ScheduleSortGroupField: a sorting or grouping field of a schedule.
+// Stand-in for Autodesk.Revit.DB.ScheduleSortGroupField: a field a schedule sorts or groups by.
 namespace Autodesk.Revit.DB
 {
     public class ScheduleSortGroupField
     {
+        public ScheduleSortGroupField(ScheduleFieldId fieldId)
+        {
+            FieldId = fieldId;
+        }
+
+        public ScheduleFieldId FieldId { get; set; }
     }
 }

@@ -4,6 +4,9 @@ namespace Autodesk.Revit.DB
     public enum ViewFamily
     {
         Invalid = 101,
-        ThreeDimensional = 102
+        ThreeDimensional = 102,
+        FloorPlan = 109,
+        CeilingPlan = 111,
+        StructuralPlan = 120
     }
 }

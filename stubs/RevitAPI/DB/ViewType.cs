@@ -5,8 +5,11 @@ namespace Autodesk.Revit.DB
     {
         Undefined = 0,
         FloorPlan = 1,
+        CeilingPlan = 2,
         ThreeD = 4,
         Schedule = 5,
-        DrawingSheet = 6
+        DrawingSheet = 6,
+        EngineeringPlan = 115,
+        Section = 117
     }
 }

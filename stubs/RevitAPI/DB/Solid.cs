@@ -1,0 +1,34 @@
+// Stand-in for Autodesk.Revit.DB.Solid (Revit API): a closed body given by its faces and the edges they share.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class Solid : GeometryObject
+    {
+        internal Solid(IEnumerable<Face> faces, IEnumerable<Edge> edges, double volume)
+        {
+            Faces = new FaceArray(faces);
+            Edges = new EdgeArray(edges);
+            Volume = volume;
+        }
+
+        // Stand-in only: the corners of a box solid that a model file gave (to write it back).
+        internal XYZ BoxMin { get; set; }
+        internal XYZ BoxMax { get; set; }
+
+        public FaceArray Faces { get; }
+        public EdgeArray Edges { get; }
+        public double Volume { get; }
+        public double SurfaceArea => Faces.Cast<Face>().Sum(f => f.Area);
+
+        internal override GeometryObject TransformedBy(Transform transform)
+        {
+            var map = new Dictionary<Edge, Edge>();
+            Edge Map(Edge e) => map.TryGetValue(e, out Edge n) ? n : (map[e] = (Edge)e.TransformedBy(transform));
+            List<Face> faces = Faces.Cast<Face>().Select(f => f.TransformedWith(transform, Map)).ToList();
+            double scale = System.Math.Abs(transform.BasisX.TripleProduct(transform.BasisY, transform.BasisZ));
+            return new Solid(faces, Edges.Cast<Edge>().Select(Map).ToList(), Volume * scale);
+        }
+    }
+}

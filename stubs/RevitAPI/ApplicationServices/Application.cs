@@ -20,6 +20,16 @@ namespace Autodesk.Revit.ApplicationServices
         // Stand-in only: the documents opened so far.
         public IList<Document> OpenDocuments { get { return _documents; } }
 
+        public DocumentSet Documents
+        {
+            get
+            {
+                var set = new DocumentSet();
+                foreach (var document in _documents) set.Insert(document);
+                return set;
+            }
+        }
+
         public string SharedParametersFilename { get; set; }
 
         public DefinitionFile OpenSharedParameterFile() { return DefinitionFile.Open(SharedParametersFilename); }

@@ -23,6 +23,9 @@ namespace Autodesk.Revit.DB
         public int Size { get { return _byId.Count; } }
         public bool IsEmpty { get { return _byId.Count == 0; } }
 
+        [System.Runtime.CompilerServices.IndexerName("ItemByBuiltInCategory")]
+        public Category this[BuiltInCategory categoryId] { get { return get_Item(categoryId); } }
+
         public Category get_Item(BuiltInCategory categoryId) { return Find((int)categoryId); }
 
         public Category get_Item(string name)

@@ -18,6 +18,18 @@ namespace Autodesk.Revit.DB
         public bool HasMaterialQuantities { get; set; }
         public bool AllowsBoundParameters { get; set; } = true;
 
+        public CategoryNameMap SubCategories { get; } = new CategoryNameMap();
+
+        public bool CanAddSubcategory { get { return Parent == null; } }
+
+        // Whether the category shows in a view (a view's hidden categories).
+        public bool get_Visible(View view) { return view == null || !view.HiddenCategoryIds.Contains(Id); }
+
+        public void set_Visible(View view, bool visible)
+        {
+            if (visible) view.HiddenCategoryIds.Remove(Id); else view.HiddenCategoryIds.Add(Id);
+        }
+
         public static Category GetCategory(Document document, BuiltInCategory categoryId)
         {
             return document.Settings.Categories.get_Item(categoryId);

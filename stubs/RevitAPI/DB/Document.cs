@@ -102,6 +102,31 @@ namespace Autodesk.Revit.DB
         public Mechanical.Space GetSpaceAtPoint(XYZ point) { return GetSpaceAtPoint(point, null); }
         public Mechanical.Space GetSpaceAtPoint(XYZ point, Phase phase) { return SpatialElement.AtPoint<Mechanical.Space>(this, point, phase); }
 
+        public PhaseArray Phases
+        {
+            get
+            {
+                var phases = new PhaseArray();
+                foreach (var phase in Elements.OfType<Phase>()) phases.Append(phase);
+                return phases;
+            }
+        }
+
+        public ProjectInfo ProjectInformation { get { return Elements.OfType<ProjectInfo>().FirstOrDefault(); } }
+
+        // Family documents: the family the document defines, and its parameters and types.
+        public Family OwnerFamily { get { return IsFamilyDocument ? Elements.OfType<Family>().FirstOrDefault() : null; } }
+
+        public FamilyManager FamilyManager { get { return IsFamilyDocument ? (_familyManager ?? (_familyManager = new FamilyManager(this))) : null; } }
+
+        private FamilyManager _familyManager;
+
+        // Stand-in only: a document is never workshared here, so it has no central model.
+        public ModelPath GetWorksharingCentralModelPath()
+        {
+            throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not workshared.");
+        }
+
         // Stand-in only: puts an element in the store (the model file, element creation and tests use
         // it). An element without an id gets the next free one.
         public T AddElement<T>(T element) where T : Element

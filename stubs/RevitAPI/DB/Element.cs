@@ -39,6 +39,8 @@ namespace Autodesk.Revit.DB
             if (GeometryObjects.Count == 0) return null;
             if (options != null && options.ComputeReferences)
                 foreach (var face in Faces()) face.Reference = face.Reference ?? new Reference(this);
+            foreach (var instance in GeometryObjects.OfType<GeometryInstance>())
+                instance.Symbol = instance.Symbol ?? Document?.GetElement(GetTypeId()) as ElementType;
             return new GeometryElement(GeometryObjects);
         }
 
@@ -171,6 +173,16 @@ namespace Autodesk.Revit.DB
             else if (Location is LocationCurve)
                 copy.Location = new LocationCurve(((LocationCurve)Location).Curve);
             return copy;
+        }
+
+        public Parameter get_Parameter(string name) { return LookupParameter(name); }
+
+        // The materials its parameters name (paint is not modelled).
+        public ICollection<ElementId> GetMaterialIds(bool returnPaintMaterials)
+        {
+            if (returnPaintMaterials || Document == null) return new List<ElementId>();
+            return _parameters.Where(p => p.StorageType == StorageType.ElementId && Document.GetElement(p.AsElementId()) is Material)
+                .Select(p => p.AsElementId()).Distinct().ToList();
         }
 
         internal List<Parameter> ParameterList { get { return _parameters; } }

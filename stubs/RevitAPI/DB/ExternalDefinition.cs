@@ -11,6 +11,7 @@ namespace Autodesk.Revit.DB
             DataType = dataType;
             DataCategory = dataCategory;
             Visible = visible;
+            ParameterType = ParseParameterType(dataType);
         }
 
         public Guid GUID { get; }
@@ -21,5 +22,17 @@ namespace Autodesk.Revit.DB
         internal string DataType { get; }
 
         internal string DataCategory { get; }
+
+        // The file writes a parameter type in capitals without separators (YESNO, HVAC_DENSITY).
+        private static ParameterType ParseParameterType(string dataType)
+        {
+            string key = (dataType ?? string.Empty).Replace("_", string.Empty);
+            foreach (ParameterType type in System.Enum.GetValues(typeof(ParameterType)))
+            {
+                if (string.Equals(type.ToString(), key, System.StringComparison.OrdinalIgnoreCase))
+                    return type;
+            }
+            return ParameterType.Invalid;
+        }
     }
 }

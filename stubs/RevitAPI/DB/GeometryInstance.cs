@@ -23,5 +23,8 @@ namespace Autodesk.Revit.DB
 
         internal override GeometryObject TransformedBy(Transform transform) =>
             new GeometryInstance(_symbolGeometry, transform.Multiply(Transform));
+
+        // The family symbol whose geometry this is.
+        public ElementType Symbol { get; set; }
     }
 }

@@ -12,5 +12,16 @@ namespace Autodesk.Revit.DB
 
         public BuiltInParameter BuiltInParameter { get; private set; }
         public bool Visible { get; set; } = true;
+
+        public bool VariesAcrossGroups { get; private set; }
+
+        // The groups whose members' values of this parameter were made to differ (none here: values
+        // are per element already).
+        public System.Collections.Generic.ICollection<ElementId> SetAllowVaryBetweenGroups(Document document, bool allowVaryBetweenGroups)
+        {
+            document.EnsureModifiable();
+            VariesAcrossGroups = allowVaryBetweenGroups;
+            return new System.Collections.Generic.List<ElementId>();
+        }
     }
 }

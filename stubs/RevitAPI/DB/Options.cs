@@ -6,5 +6,6 @@ namespace Autodesk.Revit.DB
         public bool ComputeReferences { get; set; }
         public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Medium;
         public bool IncludeNonVisibleObjects { get; set; }
+        public View View { get; set; }
     }
 }

@@ -11,5 +11,14 @@ namespace Autodesk.Revit.DB
         }
 
         public ElementId ElementId { get; private set; }
+
+        // Where the pick hit, for references from a point pick.
+        public XYZ GlobalPoint { get; internal set; }
+
+        public string ConvertToStableRepresentation(Document document)
+        {
+            Element element = document.GetElement(ElementId);
+            return element == null ? ElementId.ToString() : element.UniqueId;
+        }
     }
 }

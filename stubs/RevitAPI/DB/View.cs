@@ -73,5 +73,11 @@ namespace Autodesk.Revit.DB
             DetailLevel = viewTemplate.DetailLevel;
             Scale = viewTemplate.Scale;
         }
+
+        internal readonly System.Collections.Generic.HashSet<ElementId> HiddenCategoryIds = new System.Collections.Generic.HashSet<ElementId>();
+
+        public bool GetVisibility(Category category) { return category.get_Visible(this); }
+
+        public void SetVisibility(Category category, bool visible) { category.set_Visible(this, visible); }
     }
 }

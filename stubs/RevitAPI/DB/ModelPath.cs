@@ -1,0 +1,14 @@
+// Stand-in for Autodesk.Revit.DB.ModelPath: the path of a model (a central model of a workshared
+// document).
+namespace Autodesk.Revit.DB
+{
+    public class ModelPath
+    {
+        internal ModelPath(string path)
+        {
+            Path = path;
+        }
+
+        internal string Path { get; }
+    }
+}

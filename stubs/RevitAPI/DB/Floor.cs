@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class Floor : Element
+    public class Floor : CeilingAndFloor
     {
         public double SpanDirectionAngle { get; set; }
 
@@ -23,5 +23,18 @@ namespace Autodesk.Revit.DB
         }
 
         public XYZ GetNormalAtVerticalProjectionPoint(XYZ point, FloorFace floorFace) => Face(floorFace)?.Normal;
+
+        internal readonly System.Collections.Generic.List<ElementId> SpanDirectionSymbolIds = new System.Collections.Generic.List<ElementId>();
+
+        public FloorType FloorType
+        {
+            get { return Document == null ? null : Document.GetElement(GetTypeId()) as FloorType; }
+            set { SetTypeId(value.Id); }
+        }
+
+        public System.Collections.Generic.IList<ElementId> GetSpanDirectionSymbolIds()
+        {
+            return SpanDirectionSymbolIds.FindAll(id => Document.GetElement(id) != null);
+        }
     }
 }

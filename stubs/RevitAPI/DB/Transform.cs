@@ -87,5 +87,11 @@ namespace Autodesk.Revit.DB
                 return inv;
             }
         }
+
+        public bool AlmostEqual(Transform right)
+        {
+            return Origin.IsAlmostEqualTo(right.Origin) && BasisX.IsAlmostEqualTo(right.BasisX)
+                && BasisY.IsAlmostEqualTo(right.BasisY) && BasisZ.IsAlmostEqualTo(right.BasisZ);
+        }
     }
 }

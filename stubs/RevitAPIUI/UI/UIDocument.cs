@@ -16,6 +16,15 @@ namespace Autodesk.Revit.UI
         public Document Document { get; private set; }
         public Selection.Selection Selection { get; private set; }
 
+        public View ActiveView { get { return Document.ActiveView; } set { Document.ActiveView = value; } }
+
+        public void ShowElements(ElementSet elements)
+        {
+            var ids = new List<ElementId>();
+            foreach (Element element in elements) ids.Add(element.Id);
+            ShowElements(ids);
+        }
+
         public void RefreshActiveView() { }
 
         public void ShowElements(ElementId elementId) { ShowElements(new List<ElementId> { elementId }); }

@@ -10,5 +10,10 @@ namespace Autodesk.Revit.UI.Selection
         {
             return new SelElementSet();
         }
+
+        public void Add(Element element)
+        {
+            Insert(element);
+        }
     }
 }

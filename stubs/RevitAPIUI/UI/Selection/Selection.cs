@@ -12,16 +12,45 @@ namespace Autodesk.Revit.UI.Selection
     {
         private readonly Document _document;
         private readonly Queue<ElementId> _picks = new Queue<ElementId>();
-        private List<ElementId> _selected = new List<ElementId>();
+        private readonly SelElementSet _selected = new SelElementSet();
+        private readonly Queue<XYZ> _points = new Queue<XYZ>();
 
         public Selection(Document document) { _document = document; }
 
         // Stand-in only: the host queues the element ids that the next picks return.
         public void QueuePick(ElementId elementId) { _picks.Enqueue(elementId); }
 
-        public ICollection<ElementId> GetElementIds() { return _selected.ToList(); }
+        public ICollection<ElementId> GetElementIds() { return _selected.Cast<Element>().Select(e => e.Id).ToList(); }
 
-        public void SetElementIds(ICollection<ElementId> elementIds) { _selected = elementIds.ToList(); }
+        public void SetElementIds(ICollection<ElementId> elementIds)
+        {
+            _selected.Clear();
+            foreach (var id in elementIds)
+                _selected.Insert(_document.GetElement(id));
+        }
+
+        // The selected elements (the older form of the selection); changing the set changes the selection.
+        public SelElementSet Elements
+        {
+            get { return _selected; }
+            set
+            {
+                _selected.Clear();
+                foreach (Element element in value)
+                    _selected.Insert(element);
+            }
+        }
+
+        // Stand-in only: the host queues the points that the next point picks return.
+        public void QueuePoint(XYZ point) { _points.Enqueue(point); }
+
+        public XYZ PickPoint(ObjectSnapTypes snapSettings, string statusPrompt)
+        {
+            Prompt(statusPrompt);
+            if (_points.Count == 0)
+                throw new Autodesk.Revit.Exceptions.OperationCanceledException("The user aborted the pick operation.");
+            return _points.Dequeue();
+        }
 
         public Reference PickObject(ObjectType objectType) { return PickObject(objectType, null); }
 
@@ -34,6 +63,32 @@ namespace Autodesk.Revit.UI.Selection
             if (element == null)
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The picked element is not in the document.");
             return new Reference(element);
+        }
+
+        // Picks the filter does not allow are passed over, as the host does not let the user take them.
+        public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt)
+        {
+            Prompt(statusPrompt);
+            while (_picks.Count > 0)
+            {
+                var element = _document.GetElement(_picks.Dequeue());
+                if (element != null && (selectionFilter == null || selectionFilter.AllowElement(element)))
+                    return new Reference(element);
+            }
+            throw new Autodesk.Revit.Exceptions.OperationCanceledException("The user aborted the pick operation.");
+        }
+
+        public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt)
+        {
+            Prompt(statusPrompt);
+            var picked = new List<Reference>();
+            while (_picks.Count > 0)
+            {
+                var element = _document.GetElement(_picks.Dequeue());
+                if (element != null && (selectionFilter == null || selectionFilter.AllowElement(element)))
+                    picked.Add(new Reference(element));
+            }
+            return picked;
         }
 
         public IList<Reference> PickObjects(ObjectType objectType) { return PickObjects(objectType, null); }

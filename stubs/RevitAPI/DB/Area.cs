@@ -1,0 +1,7 @@
+// Stand-in for Autodesk.Revit.DB.Area: an area of an area plan.
+namespace Autodesk.Revit.DB
+{
+    public class Area : SpatialElement
+    {
+    }
+}

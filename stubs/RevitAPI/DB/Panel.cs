@@ -1,0 +1,7 @@
+// Stand-in for Autodesk.Revit.DB.Panel: a curtain panel.
+namespace Autodesk.Revit.DB
+{
+    public class Panel : FamilyInstance
+    {
+    }
+}

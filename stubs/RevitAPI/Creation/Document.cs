@@ -14,5 +14,45 @@ namespace Autodesk.Revit.Creation
             var line = new ModelCurve { GeometryCurve = geometryCurve, SketchPlane = sketchPlane, OwnerViewId = areaView.Id };
             return OwnerDocument.AddElement(line);
         }
+
+        // The elements become the group's members.
+        public Group NewGroup(System.Collections.Generic.ICollection<ElementId> elementIds)
+        {
+            OwnerDocument.EnsureModifiable();
+            var group = OwnerDocument.AddElement(new Group { Name = "Group 1", CategoryId = new ElementId(BuiltInCategory.OST_IOSModelGroups) });
+            foreach (ElementId id in elementIds)
+            {
+                Element member = OwnerDocument.GetElement(id);
+                if (member == null)
+                    throw new Autodesk.Revit.Exceptions.ArgumentException("An element of the group is not in the document.");
+                member.GroupId = group.Id;
+                group.MemberIds.Add(id);
+            }
+            return group;
+        }
+
+        public Autodesk.Revit.DB.Mechanical.Space NewSpace(Level level, UV point)
+        {
+            return NewSpace(level, null, point);
+        }
+
+        // A space at the point on the level; it takes the boundary of the room of that phase that
+        // holds the point there, and is unbounded when there is none.
+        public Autodesk.Revit.DB.Mechanical.Space NewSpace(Level level, Phase phase, UV point)
+        {
+            OwnerDocument.EnsureModifiable();
+            var space = new Autodesk.Revit.DB.Mechanical.Space { LevelId = level.Id, CategoryId = new ElementId(BuiltInCategory.OST_MEPSpaces), Name = "Space" };
+            if (phase != null)
+                space.CreatedPhaseId = phase.Id;
+            Autodesk.Revit.DB.Architecture.Room room = OwnerDocument.GetRoomAtPoint(new XYZ(point.U, point.V, level.Elevation + 0.5), phase);
+            if (room != null)
+            {
+                space.Boundary.AddRange(room.Boundary);
+                space.UpperLimitLevel = room.UpperLimitLevel;
+                space.LimitOffsetValue = room.LimitOffsetValue;
+                space.BaseOffsetValue = room.BaseOffsetValue;
+            }
+            return OwnerDocument.AddElement(space);
+        }
     }
 }

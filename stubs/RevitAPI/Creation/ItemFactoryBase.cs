@@ -33,5 +33,42 @@ namespace Autodesk.Revit.Creation
             plane.CategoryId = new ElementId(BuiltInCategory.OST_CLines);
             return OwnerDocument.AddElement(plane);
         }
+
+        // A view-specific instance (an annotation or detail item) at the point in the view.
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, View specView)
+        {
+            OwnerDocument.EnsureModifiable();
+            FamilyInstance instance = symbol is AnnotationSymbolType ? new AnnotationSymbol() : new FamilyInstance();
+            instance.OwnerViewId = specView.Id;
+            return Place(instance, location, symbol, ElementId.InvalidElementId, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+        }
+
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Level level, Autodesk.Revit.DB.Structure.StructuralType structuralType)
+        {
+            OwnerDocument.EnsureModifiable();
+            return Place(new FamilyInstance(), location, symbol, level.Id, structuralType);
+        }
+
+        public System.Collections.Generic.ICollection<ElementId> NewFamilyInstances2(System.Collections.Generic.List<FamilyInstanceCreationData> dataList)
+        {
+            var ids = new System.Collections.Generic.List<ElementId>();
+            foreach (var data in dataList)
+                ids.Add(NewFamilyInstance(data.Location, data.Symbol, data.Level, data.StructuralType).Id);
+            return ids;
+        }
+
+        // Placed at the point in the symbol's category, on the level.
+        private FamilyInstance Place(FamilyInstance instance, XYZ location, FamilySymbol symbol, ElementId levelId, Autodesk.Revit.DB.Structure.StructuralType structuralType)
+        {
+            if (symbol == null || OwnerDocument.GetElement(symbol.Id) == null)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The symbol is not in the document.");
+            instance.Location = new LocationPoint(location);
+            instance.CategoryId = symbol.CategoryId;
+            instance.LevelId = levelId;
+            instance.StructuralType = structuralType;
+            instance.Name = symbol.Name;
+            instance.SetTypeId(symbol.Id);
+            return OwnerDocument.AddElement(instance);
+        }
     }
 }

@@ -18,6 +18,7 @@ namespace Autodesk.Revit.DB
         OST_StairsRailingBaluster = -2000127,
         OST_GenericModel = -2000151,
         OST_Rooms = -2000160,
+        OST_IOSModelGroups = -2000095,
         OST_Cornices = -2000181,
         OST_Grids = -2000220,
         OST_Levels = -2000240,

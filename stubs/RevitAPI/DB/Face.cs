@@ -72,5 +72,8 @@ namespace Autodesk.Revit.DB
             }
             return results.IsEmpty ? SetComparisonResult.Disjoint : SetComparisonResult.Overlap;
         }
+
+        // The material of the face (the model file or a test gives it).
+        public ElementId MaterialElementId { get; set; } = ElementId.InvalidElementId;
     }
 }

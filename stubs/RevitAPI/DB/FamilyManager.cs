@@ -18,6 +18,11 @@ namespace Autodesk.Revit.DB
 
         public FamilyType CurrentType { get; }
 
+        public FamilyParameterSet Parameters
+        {
+            get { return new FamilyParameterSet(parameters); }
+        }
+
         public FamilyParameter get_Parameter(string name)
         {
             return parameters.FirstOrDefault(p => p.Definition.Name == name);

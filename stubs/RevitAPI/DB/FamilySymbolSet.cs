@@ -21,6 +21,11 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
+        public FamilySymbolSetIterator ForwardIterator()
+        {
+            return new FamilySymbolSetIterator(GetEnumerator());
+        }
+
         public IEnumerator GetEnumerator()
         {
             return new List<FamilySymbol>(items).GetEnumerator();

@@ -56,6 +56,8 @@ namespace Autodesk.Revit.DB
         public ICollection<ElementId> ToElementIds() { return Passing().Select(e => e.Id).ToList(); }
         public Element FirstElement() { return Passing().FirstOrDefault(); }
 
+        public FilteredElementIterator GetElementIterator() { return new FilteredElementIterator(Passing()); }
+
         public IEnumerator<Element> GetEnumerator() { return Passing().GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
         public void Dispose() { }

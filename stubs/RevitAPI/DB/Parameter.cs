@@ -68,6 +68,22 @@ namespace Autodesk.Revit.DB
         public bool Set(string value) { return SetValue(StorageType.String, value); }
         public bool Set(ElementId value) { return SetValue(StorageType.ElementId, value); }
 
+        // The text as a user types it: a double in the document's display units, an integer as digits.
+        public bool SetValueString(string valueString)
+        {
+            if (StorageType == StorageType.Double)
+            {
+                double value;
+                if (Element == null || Element.Document == null || !UnitFormatUtils.TryParse(Element.Document.GetUnits(), Definition.UnitType, valueString, out value))
+                    return false;
+                return Set(value);
+            }
+            int integer;
+            if (StorageType == StorageType.Integer && int.TryParse(valueString, NumberStyles.Integer, CultureInfo.InvariantCulture, out integer))
+                return Set(integer);
+            return false;
+        }
+
         private bool SetValue(StorageType storageType, object value)
         {
             if (StorageType != storageType)

@@ -3,5 +3,9 @@ namespace Autodesk.Revit.DB
 {
     public class RoofBase : HostObject
     {
+        public RoofType RoofType
+        {
+            get { return Document == null ? null : Document.GetElement(GetTypeId()) as RoofType; }
+        }
     }
 }

@@ -104,5 +104,19 @@ namespace Autodesk.Revit.DB
                 area += (corners[j].X + corners[i].X) * (corners[j].Y - corners[i].Y);
             return area / 2;
         }
+
+        // The space the element bounds: its boundary loops extruded from its bottom to its top.
+        public GeometryElement ClosedShell
+        {
+            get
+            {
+                if (Boundary.Count == 0)
+                    return new GeometryElement(new List<GeometryObject>());
+                var loops = Boundary.Select(loop => CurveLoop.Create(loop.Select(s => s.Curve.CreateTransformed(
+                    Transform.CreateTranslation(new XYZ(0, 0, BottomElevation - s.Curve.GetEndPoint(0).Z)))).ToList())).ToList();
+                Solid solid = GeometryCreationUtilities.CreateExtrusionGeometry(loops, XYZ.BasisZ, TopElevation - BottomElevation);
+                return new GeometryElement(new List<GeometryObject> { solid });
+            }
+        }
     }
 }

@@ -1,0 +1,27 @@
+// Stand-in for Autodesk.Revit.DB.LabelUtils: the labels users see for built-in parameters and
+// parameter groups, made readable from their names (PG_IDENTITY_DATA is "Identity Data").
+using System.Globalization;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public static class LabelUtils
+    {
+        public static string GetLabelFor(BuiltInParameter parameterId)
+        {
+            return Label(parameterId.ToString());
+        }
+
+        public static string GetLabelFor(BuiltInParameterGroup parameterGroup)
+        {
+            string name = parameterGroup.ToString();
+            return Label(name.StartsWith("PG_") ? name.Substring(3) : name);
+        }
+
+        private static string Label(string name)
+        {
+            TextInfo text = CultureInfo.InvariantCulture.TextInfo;
+            return string.Join(" ", name.Split('_').Where(w => w.Length > 0).Select(w => text.ToTitleCase(w.ToLowerInvariant())));
+        }
+    }
+}

@@ -33,5 +33,31 @@ namespace Tests.Part002
             Assert.Equal(200, wall.WallType.Id.IntegerValue);
             Assert.Null(doc.Get(11));
         }
+
+        [Fact]
+        public void ABeamTakesItsWidthFromItsTypeAndATrussGetsItsChords()
+        {
+            var doc = Model.Open();
+            var beamType = new FamilySymbol { Name = "W200" };
+            beamType.AddParameter("Width", StorageType.Double, 0.5);
+            var trussType = new Autodesk.Revit.DB.Structure.TrussType { Name = "Howe" };
+            trussType.AddParameter("Truss Height", StorageType.Double, 3.0);
+            var beam = (FamilyInstance)doc.Get(11);
+            Autodesk.Revit.DB.Structure.Truss truss = null;
+            doc.Change(() =>
+            {
+                doc.AddElement(beamType);
+                doc.AddElement(trussType);
+                beam.Symbol = beamType;
+                SketchPlane plane = SketchPlane.Create(doc, Plane.CreateByNormalAndOrigin(XYZ.BasisY, XYZ.Zero));
+                truss = TrussUtils.NewTruss(doc, trussType, plane, Line.CreateBound(XYZ.Zero, new XYZ(20, 0, 10)));
+            });
+
+            Assert.Equal(0.5, BeamUtils.GetWidthByName(beam));
+            var chords = truss.Members.Select(id => (FamilyInstance)doc.GetElement(id)).ToList();
+            Assert.Equal(new[] { true, false }, chords.Select(c => TrussUtils.IsTopChord(truss, c)));
+            Assert.True(TrussUtils.IsBottomChord(truss, chords[1]));
+            Assert.Equal(7.0, ((LocationCurve)chords[1].Location).Curve.GetEndPoint(1).Z, 9);
+        }
     }
 }

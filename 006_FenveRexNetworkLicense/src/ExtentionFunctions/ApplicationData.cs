@@ -158,6 +158,19 @@ namespace FenveRex.NetworkLicense.ExtentionFunctions
             else
                 return null;
         }
+        /// <summary>
+        /// Десериализация клаасса из xml-файла по указанному пути.
+        /// </summary>
+        /// <param name="oSerializationClass">Тип сериализуемого объекта.</param>
+        /// <param name="fullPath">Полный путь к файлу, который следует прочитать.</param>
+        /// <returns>Объект, полученный из файла или null, если файл не найден.</returns>
+        public static object DeserializeXmlFromPath(Type oSerializationClass, string fullPath)
+        {
+            if (File.Exists(fullPath))
+                return Serializer.DeserializeXml(oSerializationClass, fullPath);
+            else
+                return null;
+        }
         #endregion Desiarilize
         #region Serialize
         /// <summary>
@@ -228,8 +241,8 @@ namespace FenveRex.NetworkLicense.ExtentionFunctions
             FileName = Serializer.PrepareFileName(FileName);
             string sFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 
-            string ApplicationData_Product = FenveRex.NetworkLicense.Properties.Resources.ApplicationData_Product;
-            string ApplicationData_SubProduct = FenveRex.NetworkLicense.Properties.Resources.ApplicationData_SubProduct;
+            string ApplicationData_Product = GetProductFolderName();
+            string ApplicationData_SubProduct = GetSubProductFolderName();
 
             string sRelativeFolder = Path.Combine(ApplicationData_Product, ApplicationData_SubProduct);
             string sRelativeFile = Path.Combine(sRelativeFolder, FileName);
@@ -295,7 +308,80 @@ namespace FenveRex.NetworkLicense.ExtentionFunctions
             return sNewFile;
         }
 
-        
+        /// <summary>
+        /// Полный путь файла в папке настроек пользователя, как его читает DeserializeXml; имеющийся файл не удаляется.
+        /// </summary>
+        /// <param name="FileName">Имя файла - без пути, например: 'options.cfg'.</param>
+        public static string GetFilePath(string FileName)
+        {
+            return GetFileName(FileName, FileExistsAction.None);
+        }
+
+        /// <summary>
+        /// Папка настроек пользователя: 'c:\Documents and Settings\[User]\Application Data\[ApplicationData_Product]\[ApplicationData_SubProduct]'.
+        /// Создается, если ее нет.
+        /// </summary>
+        public static string GetApplicationDataAndToolFolder()
+        {
+            string sFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
+                Path.Combine(GetProductFolderName(), GetSubProductFolderName()));
+            Directory.CreateDirectory(sFolder);
+            return sFolder;
+        }
+
+        /// <summary>
+        /// Полный путь файла в общей папке всех инструментов продукта: '...\Application Data\[ApplicationData_Product]\FileName'.
+        /// Также при необходимости создает папку.
+        /// </summary>
+        /// <param name="FileName">Имя файла - без пути.</param>
+        /// <param name="DeleteIfExist">Если true, то предыдущая версия файла будет удалена.</param>
+        public static string GetFileNameInToolsFolder(string FileName, bool DeleteIfExist)
+        {
+            string sFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), GetProductFolderName());
+            Directory.CreateDirectory(sFolder);
+            string sNewFile = Path.Combine(sFolder, Serializer.PrepareFileName(FileName));
+            if (DeleteIfExist && File.Exists(sNewFile))
+                File.Delete(sNewFile);
+            return sNewFile;
+        }
+
+        /// <summary>
+        /// Переименование файла в папке настроек пользователя.
+        /// Если файла нет или файл с новым именем уже есть, выбрасывается исключение.
+        /// </summary>
+        /// <param name="oldFileName">Имя файла - без пути (может содержать подпапки).</param>
+        /// <param name="newFileName">Новое имя файла - без пути.</param>
+        public static void RenameFile(string oldFileName, string newFileName)
+        {
+            File.Move(GetFileName(oldFileName, FileExistsAction.None), GetFileName(newFileName, FileExistsAction.None));
+        }
+
+        /// <summary>
+        /// Копирование файла в папку настроек пользователя под именем sFileName (старая копия заменяется).
+        /// </summary>
+        /// <param name="fullPath">Полный путь копируемого файла.</param>
+        /// <param name="sFileName">Имя копии - без пути, например: 'tmp.html'.</param>
+        /// <returns>Полный путь копии.</returns>
+        public static string CopyFile2IsolatedStorage(string fullPath, string sFileName)
+        {
+            string sNewFile = GetFileName(sFileName, FileExistsAction.Delete);
+            File.Copy(fullPath, sNewFile);
+            return sNewFile;
+        }
+
+        /// <summary>
+        /// Имена папок продукта: значения, заданные ConfigAppDomain.InitAppDomain, иначе ресурсы этой сборки.
+        /// </summary>
+        private static string GetProductFolderName()
+        {
+            return ConfigAppDomain.GetValue("ApplicationData_ProductUF", FenveRex.NetworkLicense.Properties.Resources.ApplicationData_Product);
+        }
+
+        private static string GetSubProductFolderName()
+        {
+            return ConfigAppDomain.GetValue("ApplicationData_SubProductUF", FenveRex.NetworkLicense.Properties.Resources.ApplicationData_SubProduct);
+        }
+
         /// <summary>
         /// Удаление файла из папки "Application Data".
         /// </summary>

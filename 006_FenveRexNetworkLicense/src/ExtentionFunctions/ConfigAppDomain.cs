@@ -40,6 +40,36 @@ namespace FenveRex.NetworkLicense.ExtentionFunctions
         {
             SetValue("PelreLiaRevitBidExtentionsUF.ComponentName", componentName);
         }
+        /// <summary>
+        /// The component name that SetComponentName stored; empty before any was set.
+        /// </summary>
+        public static string GetComponentName()
+        {
+            return GetValue("PelreLiaRevitBidExtentionsUF.ComponentName", string.Empty);
+        }
+        /// <summary>
+        /// The component display name that InitAppDomain stored; empty before any was set.
+        /// </summary>
+        public static string GetComponentDisplayName()
+        {
+            return GetValue("PelreLiaRevitBidExtentionsUF.ComponentDisplayName", string.Empty);
+        }
+        /// <summary>
+        /// Opens the help address that InitAppDomain stored; does nothing when there is none.
+        /// </summary>
+        public static void ShowHelp()
+        {
+            string helpURL = GetValue("PelreLiaRevitBidExtentionsUF.HelpURL", string.Empty);
+            if (string.IsNullOrEmpty(helpURL))
+                return;
+            try
+            {
+                System.Diagnostics.Process.Start(helpURL);
+            }
+            catch (Exception)
+            {
+            }
+        }
         public static void SetValue(string code, string value)
         {
             try

@@ -1501,6 +1501,18 @@ namespace FenveRex.UnitUtilities
         }
 
         /// <summary>
+        /// Reads a length written as feet-and-inch text, as CovertFromAPI_Fractional writes it and
+        /// as imperial type and family names give a width (e.g. 2' - 0", 24"), into internal
+        /// units (feet). Text that holds no such length gives 0.
+        /// </summary>
+        public static double CovertToRevit(string value)
+        {
+            if (IsFractionalValue(value))
+                return ConvertFractionalStringToApi(value);
+            return 0;
+        }
+
+        /// <summary>
         /// Convert one length fractional string to internal API values (feet).
         /// </summary>
         /// <param name="fractionalString">Text in format 20'-15 3/16'', 16'', 5'-13'' , 2'-0'' , 1'', 3/16''</param>

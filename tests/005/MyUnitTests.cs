@@ -111,6 +111,9 @@ namespace Tests.Part005
             Assert.False(MyUnit.IsFractionalValue(null));
             Assert.Equal(3.0 / 16 / 12, MyUnit.ConvertFractionalStringToApi("3/16\""), 9);
             Assert.Equal(20.0, MyUnit.ConvertFractionalStringToApi("20'"), 9);
+            // A width read from a type name: feet-and-inch text, else 0.
+            Assert.Equal(2.0, MyUnit.CovertToRevit("24\""), 9);
+            Assert.Equal(0.0, MyUnit.CovertToRevit("Radiator"));
         }
 
         [Fact]

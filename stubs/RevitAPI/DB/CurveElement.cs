@@ -6,7 +6,7 @@ namespace Autodesk.Revit.DB
         public Curve GeometryCurve { get; set; }
         public SketchPlane SketchPlane { get; set; }
 
-        // Stand-in only: the line styles the curve may take (the model file or a test gives them).
+        // Stand-in only: the line styles the curve may take (a test gives them).
         public System.Collections.Generic.List<ElementId> LineStyleIds { get; } = new System.Collections.Generic.List<ElementId>();
 
         public System.Collections.Generic.ICollection<ElementId> GetLineStyleIds()

@@ -73,7 +73,7 @@ namespace Autodesk.Revit.DB
             return results.IsEmpty ? SetComparisonResult.Disjoint : SetComparisonResult.Overlap;
         }
 
-        // The material of the face (the model file or a test gives it).
+        // The material of the face (a test gives it).
         public ElementId MaterialElementId { get; set; } = ElementId.InvalidElementId;
     }
 }

@@ -11,7 +11,7 @@ namespace Autodesk.Revit.DB
             return structure;
         }
 
-        // Stand-in only: the type's layers (the model file gives them).
+        // Stand-in only: the type's layers (a test gives them).
         public void SetCompoundStructure(CompoundStructure structure)
         {
             this.structure = structure;

@@ -31,7 +31,7 @@ namespace Autodesk.Revit.DB
             return Boundary.Select(loop => (IList<BoundarySegment>)loop.ToList()).ToList();
         }
 
-        // Stand-in only: a boundary loop (the model file gives them; the outer loop comes first).
+        // Stand-in only: a boundary loop (a test gives them; the outer loop comes first).
         public void AddBoundaryLoop(IEnumerable<Curve> curves)
         {
             Boundary.Add(curves.Select(c => new BoundarySegment(c, ElementId.InvalidElementId)).ToList());

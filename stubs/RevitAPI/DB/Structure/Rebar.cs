@@ -14,7 +14,7 @@ namespace Autodesk.Revit.DB.Structure
             return hostId;
         }
 
-        // Stand-in only: the host the rebar sits in (the model file gives it).
+        // Stand-in only: the host the rebar sits in (a test gives it).
         public void SetHostId(ElementId id)
         {
             hostId = id ?? ElementId.InvalidElementId;

@@ -18,10 +18,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             Schema = schema ?? throw new ArgumentNullException(nameof(schema));
         }
 
-        public Entity(Guid guid) : this(Schema.Lookup(guid))
-        {
-        }
-
         public Schema Schema { get; }
 
         public bool IsValid()

@@ -14,14 +14,14 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             UnitType = unitType;
         }
 
-        public Schema Schema { get; }
+        internal Schema Schema { get; }
 
-        public string FieldName { get; }
+        internal string FieldName { get; }
 
-        public Type ValueType { get; }
+        internal Type ValueType { get; }
 
-        public string Documentation { get; }
+        internal string Documentation { get; }
 
-        public UnitType UnitType { get; }
+        internal UnitType UnitType { get; }
     }
 }

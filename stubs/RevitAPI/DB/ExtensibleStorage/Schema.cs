@@ -28,13 +28,13 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public string SchemaName { get; }
 
-        public string VendorId { get; }
+        internal string VendorId { get; }
 
-        public string Documentation { get; }
+        internal string Documentation { get; }
 
-        public AccessLevel ReadAccessLevel { get; }
+        internal AccessLevel ReadAccessLevel { get; }
 
-        public AccessLevel WriteAccessLevel { get; }
+        internal AccessLevel WriteAccessLevel { get; }
 
         public static Schema Lookup(Guid guid)
         {

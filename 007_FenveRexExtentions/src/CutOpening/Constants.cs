@@ -1,6 +1,4 @@
 using Autodesk.Revit.DB;
-using BIDOpeningClasses;
-using BIDOpeningClasses.ResultConverter.LookUpTable;
 using System.Collections.Generic;
 
 namespace FenveRex.Extentions.CutOpening

@@ -7,6 +7,7 @@ using NordeMex.ElementUtils;
 using FenveRex.Extentions.Common.Openings.Serialization;
 
 using Document = Autodesk.Revit.DB.Document;
+using FenveRex.Extentions.CutOpening.PersistenceData;
 
 namespace FenveRex.Extentions.Common.Openings
 {
@@ -56,7 +57,7 @@ namespace FenveRex.Extentions.Common.Openings
 
             return host;
         }
-        public static Element GetHost(PelreLiaElementPair elPair, List<Document> allDocuments)
+        public static Element GetHost(ElementPair elPair, List<Document> allDocuments)
         {
             try
             {
@@ -149,7 +150,7 @@ namespace FenveRex.Extentions.Common.Openings
             return null;
         }
 
-        public static Element GetPipe(PelreLiaElementPair elPair, List<Document> allDocuments)
+        public static Element GetPipe(ElementPair elPair, List<Document> allDocuments)
         {
             try
             {

@@ -1,3 +1,4 @@
+using FenveRex.Extentions.CutOpening.PersistenceData;
 namespace FenveRex.Extentions.Common.Openings
 {
     using System;
@@ -206,7 +207,7 @@ namespace FenveRex.Extentions.Common.Openings
 
             Dictionary<int, List<int>> dElementPairs = new Dictionary<int, List<int>>();
 
-            List<PelreLiaElementPair> elementsToDelete = new List<PelreLiaElementPair>();
+            List<ElementPair> elementsToDelete = new List<ElementPair>();
 
             foreach (var oElementPair in cut.Elements)
             {
@@ -250,7 +251,7 @@ namespace FenveRex.Extentions.Common.Openings
 
             #region NotSupported Host Elements
 
-            elementsToDelete = new List<PelreLiaElementPair>();
+            elementsToDelete = new List<ElementPair>();
 
             if (allDocuments != null)
             {
@@ -497,7 +498,7 @@ namespace FenveRex.Extentions.Common.Openings
             return oFace;
         }
 
-        public static void SetOpeningDimmensionsAndParametersPro(PelreLiaCutElement Main, FamilyInstance oFamilyInstance,
+        public static void SetOpeningDimmensionsAndParametersPro(ElementPair Main, FamilyInstance oFamilyInstance,
             double _object_width, double _object_height, double _horizontal_delta, double _vertical_d, double _wallThickness)
         {
             try
@@ -537,7 +538,7 @@ namespace FenveRex.Extentions.Common.Openings
 
                                 if (Main.InsertedDimentions == null)
                                 {
-                                    Main.InsertedDimentions = new PelreLiaOpeningDimentions();
+                                    Main.InsertedDimentions = new DimensionsInfo();
                                 }
 
                                 Main.InsertedDimentions.Dim2 = ddim2;
@@ -555,7 +556,7 @@ namespace FenveRex.Extentions.Common.Openings
 
                                     if (Main.InsertedDimentions == null)
                                     {
-                                        Main.InsertedDimentions = new PelreLiaOpeningDimentions();
+                                        Main.InsertedDimentions = new DimensionsInfo();
                                     }
 
                                     Main.InsertedDimentions.Dim1 = ddim1;
@@ -595,7 +596,7 @@ namespace FenveRex.Extentions.Common.Openings
 
                                     if (Main.InsertedDimentions == null)
                                     {
-                                        Main.InsertedDimentions = new PelreLiaOpeningDimentions();
+                                        Main.InsertedDimentions = new DimensionsInfo();
                                     }
                                     Main.InsertedDimentions.Dim1 = recalculate;
                                 }
@@ -609,7 +610,7 @@ namespace FenveRex.Extentions.Common.Openings
 
                                     if (Main.InsertedDimentions == null)
                                     {
-                                        Main.InsertedDimentions = new PelreLiaOpeningDimentions();
+                                        Main.InsertedDimentions = new DimensionsInfo();
                                     }
                                     Main.InsertedDimentions.Dim1 = newDim;
                                 }
@@ -654,7 +655,7 @@ namespace FenveRex.Extentions.Common.Openings
         }
         #endregion dimentions
         #region validate
-        internal static bool IsDimensionsValid(PelreLiaElementPair oElementPair, double MinWidth,
+        internal static bool IsDimensionsValid(ElementPair oElementPair, double MinWidth,
             double MinHeight, double MinDiameter)
         {
             try

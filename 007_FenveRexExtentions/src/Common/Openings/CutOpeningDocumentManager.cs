@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using FenveRex.Extentions.Common.Openings.Serialization;
 using System.Collections.Generic;
+using FenveRex.Extentions.CutOpening.PersistenceData;
 
 namespace FenveRex.Extentions.Common.Openings
 {
@@ -37,7 +38,7 @@ namespace FenveRex.Extentions.Common.Openings
         /// The GUID of the main element is tried first; the integer id is the fallback when the
         /// GUID is blank or finds nothing.
         /// </summary>
-        public Element GetPipe(PelreLiaElementPair elPair)
+        public Element GetPipe(ElementPair elPair)
         {
             try
             {
@@ -57,7 +58,7 @@ namespace FenveRex.Extentions.Common.Openings
         /// Same GUID-then-id order as the instance overload, but searching the caller's document
         /// list instead of AllDocuments.
         /// </summary>
-        public static Element GetPipe(PelreLiaElementPair elPair, List<Document> allDocuments)
+        public static Element GetPipe(ElementPair elPair, List<Document> allDocuments)
         {
             try
             {
@@ -87,7 +88,7 @@ namespace FenveRex.Extentions.Common.Openings
         /// <summary>
         /// Hosts are resolved from the Linked half of the pair, pipes from the Main half.
         /// </summary>
-        public Element GetHost(PelreLiaElementPair elPair)
+        public Element GetHost(ElementPair elPair)
         {
             try
             {
@@ -103,7 +104,7 @@ namespace FenveRex.Extentions.Common.Openings
             { }
             return null;
         }
-        public static Element GetHost(PelreLiaElementPair elPair, List<Document> allDocuments)
+        public static Element GetHost(ElementPair elPair, List<Document> allDocuments)
         {
             try
             {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using FenveRex.Extentions.Common.Openings.Serialization;
+using FenveRex.Extentions.CutOpening.PersistenceData;
 
 namespace FenveRex.Extentions.Common.Openings
 {
@@ -9,7 +10,7 @@ namespace FenveRex.Extentions.Common.Openings
         /// True only when the pair has at least one sub-opening; a null pair or null list gives
         /// false.
         /// </summary>
-        public static bool IsOpeningJoined(PelreLiaElementPair elPair)
+        public static bool IsOpeningJoined(ElementPair elPair)
         {
             try
             {
@@ -28,9 +29,9 @@ namespace FenveRex.Extentions.Common.Openings
         /// Flattens a tree of joined openings into its leaves; any exception returns whatever
         /// leaves were collected so far.
         /// </summary>
-        public static List<PelreLiaElementPair> GetLowestLevelOpenings(PelreLiaElementPair oElementPair2)
+        public static List<ElementPair> GetLowestLevelOpenings(ElementPair oElementPair2)
         {
-            List<PelreLiaElementPair> lowestLevelOpenings = new List<PelreLiaElementPair>();
+            List<ElementPair> lowestLevelOpenings = new List<ElementPair>();
             try
             {
                 GetLowestLevel(oElementPair2, ref lowestLevelOpenings);
@@ -43,7 +44,7 @@ namespace FenveRex.Extentions.Common.Openings
         /// Recursive walk: joined openings descend into their sub-openings, unjoined ones are added
         /// as leaves, so a leaf list of depth 3 still yields only leaves.
         /// </summary>
-        public static void GetLowestLevel(PelreLiaElementPair oElementPair2, ref List<PelreLiaElementPair> lowestLevelOpenings)
+        public static void GetLowestLevel(ElementPair oElementPair2, ref List<ElementPair> lowestLevelOpenings)
         {
             if (IsOpeningJoined(oElementPair2))
             {
@@ -62,7 +63,7 @@ namespace FenveRex.Extentions.Common.Openings
         /// Matches on category name, cut category name and both ids first; GUIDs then only veto the
         /// match, and only when the stored side has one.
         /// </summary>
-        public static bool IsEqual(PelreLiaElementPair xmlOpening, PelreLiaElementPair rvtOpening)
+        public static bool IsEqual(ElementPair xmlOpening, ElementPair rvtOpening)
         {
             try
             {
@@ -120,7 +121,7 @@ namespace FenveRex.Extentions.Common.Openings
         /// <summary>
         /// Depth-first search: true if the model opening or any of its nested sub-openings matches.
         /// </summary>
-        public static bool IsEqualOrSubOpening(PelreLiaElementPair xmlOpening, PelreLiaElementPair rvtOpening)
+        public static bool IsEqualOrSubOpening(ElementPair xmlOpening, ElementPair rvtOpening)
         {
             try
             {
@@ -144,7 +145,7 @@ namespace FenveRex.Extentions.Common.Openings
         /// Like IsEqualOrSubOpening but skips the top-level pair, so only nested sub-openings can
         /// match.
         /// </summary>
-        public static bool IsEqualSubOpening(PelreLiaElementPair xmlOpening, PelreLiaElementPair rvtOpening)
+        public static bool IsEqualSubOpening(ElementPair xmlOpening, ElementPair rvtOpening)
         {
             try
             {

@@ -3,6 +3,7 @@ using FenveRex.Extentions.MappingUtilities.Persistance;
 using AcG = Autodesk.Revit.DB;
 using System.Xml.Serialization;
 using FenveRex.Extentions.Common.Openings.Serialization;
+using NordeMex.ElementUtils.StorageClasses;
 
 namespace FenveRex.Extentions.Common.Openings
 {
@@ -25,8 +26,8 @@ namespace FenveRex.Extentions.Common.Openings
         public int mepCurveEndID = -1;
         public string mepCurveEndUID;
 
-        public PelreLiaCutPoint insertedPosition;
-        public PelreLiaCutPoint hostOrigin;
+        public XYZPoint insertedPosition;
+        public XYZPoint hostOrigin;
 
         /// <summary>
         /// Static members are not serialised anyway; this list defines which change types
@@ -48,7 +49,7 @@ namespace FenveRex.Extentions.Common.Openings
 
         }
 
-        public DamperInfo(AcG.Element damper, AcG.Element oHostElement, AcG.Element mepCurveInitial, PelreLiaCutPoint position)
+        public DamperInfo(AcG.Element damper, AcG.Element oHostElement, AcG.Element mepCurveInitial, XYZPoint position)
         {
             damperUID = damper.UniqueId; damperID = damper.Id.IntegerValue;
             hostUID = oHostElement.UniqueId; hostID = oHostElement.Id.IntegerValue;

@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using FenveRex.Extentions.IFC;
 using FenveRex.Extentions.Common.Openings.Serialization;
 using NordeMex.ElementUtils;
+using FenveRex.Extentions.CutOpening.PersistenceData;
 
 namespace FenveRex.Extentions.Common.Openings
 {
@@ -82,7 +83,7 @@ namespace FenveRex.Extentions.Common.Openings
         /// Fills the pair's IFC fields as a side effect; every path except the detected-and-enabled
         /// one clears them.
         /// </summary>
-        public static bool IsElementIFCElement(Element el, PelreLiaElementPair oElementPair)
+        public static bool IsElementIFCElement(Element el, ElementPair oElementPair)
         {
             bool status = false;
             try

@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using NordeMex.Geometry;
 using FenveRex.Extentions.Common.Openings.Serialization;
+using NordeMex.ElementUtils.StorageClasses;
 
 namespace FenveRex.Extentions.Common.Openings
 {
@@ -12,8 +13,8 @@ namespace FenveRex.Extentions.Common.Openings
     public class SplitedMepCurveInfo
     {
         public MEPCurve mainMepCurve;
-        public PelreLiaCutPoint mainMepCurveStartP;
-        public PelreLiaCutPoint mainMepCurveEndP;
+        public XYZPoint mainMepCurveStartP;
+        public XYZPoint mainMepCurveEndP;
         public List<MEPCurve> splitedParts = new List<MEPCurve>();
 
         public SplitedMepCurveInfo()
@@ -29,8 +30,8 @@ namespace FenveRex.Extentions.Common.Openings
         {
             this.mainMepCurve = mainCurve;
             var curve = (this.mainMepCurve.Location as LocationCurve).Curve;
-            this.mainMepCurveStartP = new PelreLiaCutPoint(CurveUtils.GetEndPoint(curve, 0));
-            this.mainMepCurveEndP = new PelreLiaCutPoint(CurveUtils.GetEndPoint(curve, 1));
+            this.mainMepCurveStartP = new XYZPoint(CurveUtils.GetEndPoint(curve, 0));
+            this.mainMepCurveEndP = new XYZPoint(CurveUtils.GetEndPoint(curve, 1));
         }
 
         public void AddSplit(MEPCurve split)

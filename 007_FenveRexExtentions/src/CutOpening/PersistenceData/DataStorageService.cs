@@ -1,4 +1,3 @@
-using FenveRex.Extentions.Common.LinkedFiles;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;

@@ -7,17 +7,13 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
 
     using NordeMex.ElementUtils.ExtensibleStorageUtils;
     using NordeMex.ElementUtils.PersistanceUtils;
-    using NordeMex.GlobalConstants.GuidConstants;
-    using NordeMex.Geometry.BoundingBoxUtils;
-    using NordeMex.Geometry.RevitInterfaces;
+    using static NordeMex.Geometry.BoundingBoxUtils;
 
     using FenveRex.Extentions.Common.Openings;
     using FenveRex.Extentions.Utilities;
     using System.Xml.Serialization;
-    using NordeMex.ElementExtentions.Mep;
     using Autodesk.Revit.DB.Structure;
     using FenveRex.UnitUtilities;
-    using NordeMex.DebugUtilities.LogUtils;
     using NordeMex.Utilities;
     using NordeMex.Utilities.SerializationUtils;
 

@@ -8,7 +8,7 @@ using System.Linq;
 using NordeMex.DebugUtilities;
 using NordeMex.ElementExtentions;
 using NordeMex.ElementUtils;
-using NordeMex.ElementUtils.SelectionFilter;
+using static NordeMex.ElementUtils.SelectionFilter;
 using NordeMex.ElementUtils.StorageClasses;
 using NordeMex.Geometry;
 using NordeMex.MepUtils;

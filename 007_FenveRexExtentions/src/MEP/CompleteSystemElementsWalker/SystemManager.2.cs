@@ -6,6 +6,7 @@ using Autodesk.Revit.DB;
 using NordeMex.Geometry;
 using NordeMex.MepUtils;
 using NordeMex.ElementUtils;
+using FenveRex.Extentions.MEP.SystemElementsWalker;
 
 namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
 {

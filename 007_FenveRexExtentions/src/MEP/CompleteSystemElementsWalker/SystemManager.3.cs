@@ -7,6 +7,7 @@ using NordeMex.ElementUtils;
 using NordeMex.Geometry;
 using NordeMex.MepUtils;
 using NordeMex.Utilities;
+using FenveRex.Extentions.MEP.SystemElementsWalker;
 
 namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
 {

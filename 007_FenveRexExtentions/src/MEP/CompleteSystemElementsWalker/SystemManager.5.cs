@@ -1,11 +1,11 @@
 using FenveRex.Extentions.MEP.CompleteSystemElementsWalker;
-using FenveRex.Extentions.MEP.DisconnectedSystemWalker;
 using NordeMex.ElementUtils;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using FenveRex.Extentions.MEP.SystemElementsWalker;
 
 namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
 {

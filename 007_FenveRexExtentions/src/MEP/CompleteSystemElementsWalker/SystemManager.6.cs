@@ -1,9 +1,8 @@
-using NORDEMEX.Utilities;
-using NordeMex.Connection;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using FenveRex.Extentions.MEP.SystemElementsWalker;
 
 namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
 {

@@ -11,6 +11,8 @@ using NordeMex.DebugUtilities;
 using NordeMex.Geometry;
 using FenveRex.UnitUtilities;
 using NordeMex.ElementExtentions;
+using FenveRex.Extentions.MEP.SystemElementsWalker;
+
 namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
 {
     public partial class SystemManager

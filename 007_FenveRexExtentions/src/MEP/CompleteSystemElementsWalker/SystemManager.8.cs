@@ -6,6 +6,7 @@ using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
+using FenveRex.Extentions.MEP.SystemElementsWalker;
 
 namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
 {

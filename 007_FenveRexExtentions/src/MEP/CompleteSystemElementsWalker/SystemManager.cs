@@ -10,7 +10,7 @@ using System.ComponentModel;
 using FenveRex.Extentions.MEP;
 using FenveRex.Extentions.Utilities;
 using FenveRex.NetworkLicense;
-using FenveRex.Extentions.Color.SelectionFilters;
+using FenveRex.Extentions.MEP.SystemElementsWalker;
 using FenveRex.Extentions.MEP.CompleteSystemElementsWalker;
 
 using NordeMex.Geometry;

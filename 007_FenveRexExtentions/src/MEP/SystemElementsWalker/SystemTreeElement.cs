@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using NordeMex.ElementExtentions;
 using NordeMex.ElementUtils;
+using FenveRex.Extentions.MEP.CompleteSystemElementsWalker;
 
 namespace FenveRex.Extentions.MEP.SystemElementsWalker
 {

@@ -22,6 +22,8 @@ using NordeMex.ElementExtentions;
 using NordeMex.ElementUtils;
 using NordeMex.Geometry;
 #endregion
+using FenveRex.Extentions.CutOpening.PersistenceData;
+using NordeMex.ElementUtils.StorageClasses;
 
 namespace FenveRex.Extentions.Common.Openings.Serialization
 {
@@ -36,7 +38,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         public bool isLinkedInverseDoc = false;
 
         [XmlIgnore]
-        public List<PelreLiaElementPair> _itemsNotInModel;
+        public List<ElementPair> _itemsNotInModel;
 
         [XmlIgnore]
         public CutOpeningDocumentManager CutDocumentsManager;
@@ -57,7 +59,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         /// These are the serialized pairs. The filter and model-data methods remove entries from
         /// this list in place.
         /// </summary>
-        public List<PelreLiaElementPair> Elements;
+        public List<ElementPair> Elements;
 
         private const BuiltInParameter OuterSizeParameter = (BuiltInParameter)(-1114102);
         private const BuiltInParameter InnerSizeParameter = (BuiltInParameter)(-1114101);
@@ -67,12 +69,12 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         #endregion
 
         #region Methods
-        public List<PelreLiaElementPair> GetByMainCategoryId(int categoryId)
+        public List<ElementPair> GetByMainCategoryId(int categoryId)
         {
-            List<PelreLiaElementPair> elements = new List<PelreLiaElementPair>();
+            List<ElementPair> elements = new List<ElementPair>();
             if (Elements != null)
             {
-                foreach (PelreLiaElementPair pelreLiaElementPair in Elements)
+                foreach (ElementPair pelreLiaElementPair in Elements)
                 {
                     if (pelreLiaElementPair.Main.Category.Id == categoryId)
                     {
@@ -86,12 +88,12 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
             return elements;
         }
 
-        public List<PelreLiaElementPair> GetByMainCategoryId(int categoryId, string cutCategoryName)
+        public List<ElementPair> GetByMainCategoryId(int categoryId, string cutCategoryName)
         {
-            List<PelreLiaElementPair> elements = new List<PelreLiaElementPair>();
+            List<ElementPair> elements = new List<ElementPair>();
             if (Elements != null)
             {
-                foreach (PelreLiaElementPair pelreLiaElementPair in Elements)
+                foreach (ElementPair pelreLiaElementPair in Elements)
                 {
                     if (pelreLiaElementPair.Main.Category.Id == categoryId && pelreLiaElementPair.Main.CutCategoryName == cutCategoryName)
                     {
@@ -102,12 +104,12 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
             return elements;
         }
 
-        public List<PelreLiaElementPair> GetByMainCategoryIdNew(int categoryId, string cutCategoryName, int cutObejectId, int elementID)
+        public List<ElementPair> GetByMainCategoryIdNew(int categoryId, string cutCategoryName, int cutObejectId, int elementID)
         {
-            List<PelreLiaElementPair> elements = new List<PelreLiaElementPair>();
+            List<ElementPair> elements = new List<ElementPair>();
             if (Elements != null)
             {
-                foreach (PelreLiaElementPair pelreLiaElementPair in Elements)
+                foreach (ElementPair pelreLiaElementPair in Elements)
                 {
                     // A pair matches only when category, cut category name, host Id and element Id
                     // all agree.
@@ -126,11 +128,11 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         /// </summary>
         public void AddReadElementsByMainCategoryId(ref CORvtCut cut, int categoryId, string cutCategoryName, double mainElementOffset, double insulationThickness, string insulationType, int objectID, int elementId, List<CORvtSelectedGroupParameters> parameters,CORvtCutElementForm currentElementForm)
         {
-            List<PelreLiaElementPair> elementPairsList = GetByMainCategoryIdNew(categoryId, cutCategoryName, objectID, elementId);
+            List<ElementPair> elementPairsList = GetByMainCategoryIdNew(categoryId, cutCategoryName, objectID, elementId);
 
             if(elementPairsList != null)
             {
-                foreach (PelreLiaElementPair pelreLiaElementPair in elementPairsList)
+                foreach (ElementPair pelreLiaElementPair in elementPairsList)
                 {
                     if(pelreLiaElementPair != null)
                     {
@@ -153,12 +155,12 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         /// </summary>
         public void AddElementsByMainCategoryIdNew(ref CORvtCut cut, int categoryId, string cutCategoryName, double mainElementOffset, double insulationThickness, string insulationType, int objectID, int elementId, CORvtCutElementForm currentElementForm)
         {
-            List<PelreLiaElementPair> elementPairsList = GetByMainCategoryIdNew(categoryId, cutCategoryName, objectID, elementId);
+            List<ElementPair> elementPairsList = GetByMainCategoryIdNew(categoryId, cutCategoryName, objectID, elementId);
 
             // An empty or null match list adds nothing to the target cut.
             if (elementPairsList != null && elementPairsList.Count > 0)
             {
-                foreach (PelreLiaElementPair pelreLiaElementPair in elementPairsList)
+                foreach (ElementPair pelreLiaElementPair in elementPairsList)
                 {
                     if(pelreLiaElementPair != null)
                     {
@@ -178,11 +180,11 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         /// </summary>
         public void AddElementsByMainCategoryIdNew(ref CORvtCut cut, int categoryId, string cutCategoryName, double mainElementOffset, int objectID, int elementId, CORvtCutElementForm currentElementForm, double insullationThickness)
         {
-            List<PelreLiaElementPair> elementPairsList = GetByMainCategoryIdNew(categoryId, cutCategoryName, objectID, elementId);
+            List<ElementPair> elementPairsList = GetByMainCategoryIdNew(categoryId, cutCategoryName, objectID, elementId);
 
             if (elementPairsList != null && elementPairsList.Count > 0)
             {
-                foreach (PelreLiaElementPair pelreLiaElementPair in elementPairsList)
+                foreach (ElementPair pelreLiaElementPair in elementPairsList)
                 {
                     if(pelreLiaElementPair != null)
                     {
@@ -196,12 +198,12 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
             }
         }
 
-        public void RemoveElementsByMainId(PelreLiaElementPair elPair)
+        public void RemoveElementsByMainId(ElementPair elPair)
         {
-            List<PelreLiaElementPair> deleteList = new List<PelreLiaElementPair>();
+            List<ElementPair> deleteList = new List<ElementPair>();
             if (Elements != null)
             {
-                foreach (PelreLiaElementPair pelreLiaElementPair in Elements)
+                foreach (ElementPair pelreLiaElementPair in Elements)
                 {
                     // With a GUID, pairs match on a case-insensitive GUID or on an equal insertion
                     // point. Either test alone adds the pair.
@@ -233,7 +235,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                 // Matches are gathered first and removed afterwards to avoid changing Elements
                 // during enumeration. A pair added twice is harmless, since the second Remove
                 // finds nothing.
-                foreach (PelreLiaElementPair pelreLiaElementPairDelete in deleteList)
+                foreach (ElementPair pelreLiaElementPairDelete in deleteList)
                 {
                     Elements.Remove(pelreLiaElementPairDelete);
                 }
@@ -246,11 +248,11 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         /// </summary>
         public void AddReadElementsByPseudoId(ref CORvtCut cut, string pseudoUID, List<ParameterInfo> parametersNew, double mainElementOffset, CORvtCutElementForm currentElementForm)
         {
-            List<PelreLiaElementPair> elementPairsList = GetByPseudoID(pseudoUID);
+            List<ElementPair> elementPairsList = GetByPseudoID(pseudoUID);
 
             if (elementPairsList != null)
             {
-                foreach (PelreLiaElementPair pelreLiaElementPair in elementPairsList)
+                foreach (ElementPair pelreLiaElementPair in elementPairsList)
                 {
                     if(pelreLiaElementPair != null)
                     {
@@ -268,12 +270,12 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         /// Returns specific openings by PseudoUID
         /// </summary>
         /// <param name="pseudoUID">PseudoUID for Search PseudoUID - linked element identifier</param>
-        private List<PelreLiaElementPair> GetByPseudoID(string pseudoUID)
+        private List<ElementPair> GetByPseudoID(string pseudoUID)
         {
-            List<PelreLiaElementPair> elements = new List<PelreLiaElementPair>();
+            List<ElementPair> elements = new List<ElementPair>();
             if (Elements != null)
             {
-                foreach (PelreLiaElementPair pelreLiaElementPair in Elements)
+                foreach (ElementPair pelreLiaElementPair in Elements)
                 {
                     // This is plain string equality, so a null pseudoUID matches only pairs whose
                     // PseudoUID is also null.
@@ -289,9 +291,9 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         public void GetModelData(bool fromReadHTML = true, bool check4Joined = false, bool overideElementForm = false)
         {
             // The list is rebuilt on every call, so it only reflects the most recent run.
-            _itemsNotInModel = new List<PelreLiaElementPair>();
-            List<PelreLiaElementPair> outListIFCExcluded = new List<PelreLiaElementPair>();
-            List<PelreLiaElementPair> outListHasOpDone = new List<PelreLiaElementPair>();
+            _itemsNotInModel = new List<ElementPair>();
+            List<ElementPair> outListIFCExcluded = new List<ElementPair>();
+            List<ElementPair> outListHasOpDone = new List<ElementPair>();
 
             List<Autodesk.Revit.DB.Element> totalIfcElements = null;
 
@@ -308,7 +310,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
             }
 
             #region Get ModelData
-            foreach (PelreLiaElementPair elementPair in Elements)
+            foreach (ElementPair elementPair in Elements)
             {
                 // The default of true keeps pairs whose location is neither a Line nor a
                 // HermiteSpline, since no check ever runs for them.
@@ -316,14 +318,14 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
 
                 if (elementPair != null)
                 {
-                    List<PelreLiaElementPair> elPairList = new List<PelreLiaElementPair>();
+                    List<ElementPair> elPairList = new List<ElementPair>();
                     elPairList.Add(elementPair);
 
                     if (check4Joined)
                     {
                         if (CutOutComparer.IsOpeningJoined(elementPair))
                         {
-                            List<PelreLiaElementPair> tmpElPairList = CutOutComparer.GetLowestLevelOpenings(elementPair);
+                            List<ElementPair> tmpElPairList = CutOutComparer.GetLowestLevelOpenings(elementPair);
 
                             // An empty result means this opening is a sub-opening joined into a
                             // main one. The pair itself is then kept as the single item.
@@ -333,10 +335,10 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                             }
                         }
                     }
-                    foreach (PelreLiaElementPair joinedElementPair in elPairList)
+                    foreach (ElementPair joinedElementPair in elPairList)
                     {
                         #region  added_user_opening
-                        PelreLiaElementPair elPair = joinedElementPair;
+                        ElementPair elPair = joinedElementPair;
                         Autodesk.Revit.DB.Element element = CutDocumentsManager.GetPipe(elPair);
 
                         if (element == null)
@@ -467,19 +469,19 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
 
         public void GetModelDataForElements()
         {
-            _itemsNotInModel = new List<PelreLiaElementPair>();
+            _itemsNotInModel = new List<ElementPair>();
             List<Tuple<Element,GlobalParametersOpenings.ExcludeReason>> excludedreasons = new List<Tuple<Element, GlobalParametersOpenings.ExcludeReason>>();
-            List<PelreLiaElementPair> outListIFCExcluded = new List<PelreLiaElementPair>();
-            List<PelreLiaElementPair> outListHasOpDone = new List<PelreLiaElementPair>();
+            List<ElementPair> outListIFCExcluded = new List<ElementPair>();
+            List<ElementPair> outListHasOpDone = new List<ElementPair>();
 
             List<Autodesk.Revit.DB.Element> totalIfcElements = null;
 
 
             #region Get ModelData
-            foreach (PelreLiaElementPair currentElementPair in Elements)
+            foreach (ElementPair currentElementPair in Elements)
             {
                 bool hasOpDone = true;
-                PelreLiaElementPair elementPair = currentElementPair;
+                ElementPair elementPair = currentElementPair;
 
                 if (elementPair != null)
                 {
@@ -597,7 +599,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
 
             // Removal happens after the loop because Elements cannot change while it is being
             // enumerated.
-            foreach (PelreLiaElementPair elPair in outListHasOpDone)
+            foreach (ElementPair elPair in outListHasOpDone)
             {
                 if (elPair != null)
                 {
@@ -605,7 +607,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                 }
             }
             // Delete cut opening which refer from container - ModelExcluded elements
-            foreach (PelreLiaElementPair elPair in outListIFCExcluded)
+            foreach (ElementPair elPair in outListIFCExcluded)
             {
                 if (elPair != null)
                 {
@@ -622,7 +624,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         {
             if (Elements != null && Elements.Count > 0)
             {               
-                foreach (PelreLiaElementPair zaltezaElementPair in Elements)
+                foreach (ElementPair zaltezaElementPair in Elements)
                 {
                     if(zaltezaElementPair != null && zaltezaElementPair.Main != null)
                     {
@@ -698,7 +700,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         /// </summary>
         /// <param name="oElementPair">Element pair for which data will be added</param>
         /// <returns>True - if line is not on surface in case of hosting by wall; if TRUE - the elementpair will be added to the list of openings</returns>
-        private bool AddData4LocationCurveLine(Autodesk.Revit.DB.Line oLine, ref PelreLiaElementPair oElementPair, ref GlobalParametersOpenings.ExcludeReason excludeReason, bool overideElementForm = false, bool fromReadHTML = false, PelreLia_CutOuts rvtOpenings = null)
+        private bool AddData4LocationCurveLine(Autodesk.Revit.DB.Line oLine, ref ElementPair oElementPair, ref GlobalParametersOpenings.ExcludeReason excludeReason, bool overideElementForm = false, bool fromReadHTML = false, PelreLia_CutOuts rvtOpenings = null)
         {
             bool hasOpDone = true;
             Transform transfLinked = null;
@@ -796,8 +798,8 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                         mepCurveWHVectors.WidthVector = transfGlobal.OfVector(mepCurveWHVectors.WidthVector);
                         mepCurveWHVectors.HeigthVector = transfGlobal.OfVector(mepCurveWHVectors.HeigthVector);
                     }
-                    oElementPair.Main.WidthVector = new PelreLiaCutPoint(mepCurveWHVectors.WidthVector);
-                    oElementPair.Main.HeightVector = new PelreLiaCutPoint(mepCurveWHVectors.HeigthVector);
+                    oElementPair.Main.WidthVector = new XYZPoint(mepCurveWHVectors.WidthVector);
+                    oElementPair.Main.HeightVector = new XYZPoint(mepCurveWHVectors.HeigthVector);
                 }
             }
 
@@ -824,7 +826,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
             return hasOpDone;
         }
 
-        private void FillDimmensionsAndElementForm(PelreLiaElementPair oElementPair, bool overideElementForm)
+        private void FillDimmensionsAndElementForm(ElementPair oElementPair, bool overideElementForm)
         {
             //If Element has defined IFC data - Form and Dimmensions can't be calculated from element parameters
             if (!oElementPair.IsIFCElement)
@@ -944,13 +946,13 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         /// Add date to element pair for Location HermiteSpline elements
         /// </summary>
         /// <param name="oElementPair">Element pair for which data will be added</param>
-        private void AddData4LocationCurveHermiteSpline(Autodesk.Revit.DB.HermiteSpline oHermiteSpline, ref PelreLiaElementPair oElementPair, bool overideElementForm = false)
+        private void AddData4LocationCurveHermiteSpline(Autodesk.Revit.DB.HermiteSpline oHermiteSpline, ref ElementPair oElementPair, bool overideElementForm = false)
         {
             #region  added_user_opening 
             // Only flexible ducts are handled. Other spline elements get no data here.
             if (oElementPair.Main.oElement.Category.Id.IntegerValue == (int)BuiltInCategory.OST_FlexDuctCurves)
             {
-                oElementPair.Main.HermiteSpline = new PelreLiaHermiteSpline(oHermiteSpline);
+                oElementPair.Main.HermiteSpline = new HermiteSplineLine(oHermiteSpline);
 
                 if (oElementPair.Main.oElement.Category != null)
                 {
@@ -1008,7 +1010,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         /// <returns>Return TRUE for cases:
         /// 1. Cutting element - if intersection with floor/roof/ceiling found
         /// 2. Host - if intersection2 with walls and script detected intersection2</returns>
-        private bool CheckIntersections(ref PelreLiaElementPair oElementPair, ref GlobalParametersOpenings.ExcludeReason excludeReason ,bool fromReadHTML = false, PelreLia_CutOuts rvtOpenings = null)
+        private bool CheckIntersections(ref ElementPair oElementPair, ref GlobalParametersOpenings.ExcludeReason excludeReason ,bool fromReadHTML = false, PelreLia_CutOuts rvtOpenings = null)
         {
             bool hasOpDone = true;
             excludeReason = GlobalParametersOpenings.ExcludeReason.NotExcluded;
@@ -1105,7 +1107,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                     }
                 }
 
-                PelreLiaElementPair currentElementPair = oElementPair;
+                ElementPair currentElementPair = oElementPair;
                 // The element counts as already placed if any stored opening equals it or contains
                 // it as a sub-opening. Some failed-hit rejections below are then waived.
                 if (rvtOpenings != null && rvtOpenings.CutOuts != null
@@ -1240,7 +1242,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         {
             if (Elements != null && Elements.Count > 0)
             {
-                foreach (PelreLiaElementPair pelreLiaElementPair in Elements)
+                foreach (ElementPair pelreLiaElementPair in Elements)
                 {
                     Element hostElement = CollectorUtils.GetElement(CutDocumentsManager.uiApp, pelreLiaElementPair.Linked.Id);
                     if (hostElement != null)
@@ -1274,7 +1276,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
             }
         }
 
-        private void CalculateInsertionPointForWall(PelreLiaElementPair oElementPair, Element oHostElement)
+        private void CalculateInsertionPointForWall(ElementPair oElementPair, Element oHostElement)
         {
             XYZ loc0 = new XYZ(oElementPair.Main.LocationLine.X0, oElementPair.Main.LocationLine.Y0, oElementPair.Main.LocationLine.Z0);
             XYZ loc1 = new XYZ(oElementPair.Main.LocationLine.X1, oElementPair.Main.LocationLine.Y1, oElementPair.Main.LocationLine.Z1);
@@ -1297,12 +1299,12 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
             if (intersections != null && intersections.Count == 2)
             {
                 XYZ middlePoint = (intersections[0] + intersections[1]) / 2;
-                oElementPair.Main.CalculatedInsertPoint = new PelreLiaCutPoint(middlePoint);
+                oElementPair.Main.CalculatedInsertPoint = new XYZPoint(middlePoint);
             }
         }
 
         /// <param name="calculateMiddlePointForFloorsCeilingRoofs">Check for structural fraiming projects - default Floor/Ceiling/Roof - middle point; Structural Framing NT Support - middle point</param>
-        private void CalculateInsertionPointInFloorCeilingRoof(PelreLiaElementPair oElementPair, Element oHostElement, bool calculateMiddlePointForFloorsCeilingRoofs)
+        private void CalculateInsertionPointInFloorCeilingRoof(ElementPair oElementPair, Element oHostElement, bool calculateMiddlePointForFloorsCeilingRoofs)
         {
             List<Face> intersectionfaces = null;
 
@@ -1336,11 +1338,11 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
 
                     CommonForPROandSimple.GetPointAndFaceForRoofFloor(intersectionfaces, intersections, ref middlePoint);
                 }
-                oElementPair.Main.CalculatedInsertPoint = new PelreLiaCutPoint(middlePoint);
+                oElementPair.Main.CalculatedInsertPoint = new XYZPoint(middlePoint);
             }
         }
 
-        private void CalculateInsertionPointForStructuralFraming(PelreLiaElementPair oElementPair, Element oHostElement)
+        private void CalculateInsertionPointForStructuralFraming(ElementPair oElementPair, Element oHostElement)
         {
             XYZ loc0 = new XYZ(oElementPair.Main.LocationLine.X0, oElementPair.Main.LocationLine.Y0, oElementPair.Main.LocationLine.Z0);
             XYZ loc1 = new XYZ(oElementPair.Main.LocationLine.X1, oElementPair.Main.LocationLine.Y1, oElementPair.Main.LocationLine.Z1);
@@ -1364,9 +1366,9 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         /// <param name="cuttingCategories">Cutted categories have number not ElementID.IntegerValue but INT value of built-in categories. Like a result of BuiltInCategory Enumeration</param>
         public void FilterCuttingElements(List<int> cuttingCategories, List<int> categoriesToCut)
         {
-            List<PelreLiaElementPair> cT = new List<PelreLiaElementPair>();
+            List<ElementPair> cT = new List<ElementPair>();
 
-            foreach (PelreLiaElementPair pelreLiaElementPair in Elements)
+            foreach (ElementPair pelreLiaElementPair in Elements)
             {
                 if (pelreLiaElementPair != null)
                 {
@@ -1398,7 +1400,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                 }
             }
 
-            foreach (PelreLiaElementPair elPair in cT)
+            foreach (ElementPair elPair in cT)
             {
                 if (elPair != null)
                 {
@@ -1412,9 +1414,9 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         /// </summary>
         public void FilterOutLinkedElements()
         {
-            List<PelreLiaElementPair> cT = new List<PelreLiaElementPair>();
+            List<ElementPair> cT = new List<ElementPair>();
 
-            foreach (PelreLiaElementPair pelreLiaElementPair in Elements)
+            foreach (ElementPair pelreLiaElementPair in Elements)
             {
                 if (pelreLiaElementPair != null)
                 {
@@ -1429,7 +1431,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                 }
             }
 
-            foreach (PelreLiaElementPair elPair in cT)
+            foreach (ElementPair elPair in cT)
             {
                 if (elPair != null)
                 {
@@ -1443,9 +1445,9 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         /// </summary>
         public void FilterOutElementTypesByFamilyAndTypeName(List<string> supportedTypeNames)
         {
-            List<PelreLiaElementPair> cT = new List<PelreLiaElementPair>();
+            List<ElementPair> cT = new List<ElementPair>();
 
-            foreach (PelreLiaElementPair pelreLiaElementPair in Elements)
+            foreach (ElementPair pelreLiaElementPair in Elements)
             {
                 if (pelreLiaElementPair != null)
                 {
@@ -1464,7 +1466,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                 }
             }
 
-            foreach (PelreLiaElementPair elPair in cT)
+            foreach (ElementPair elPair in cT)
             {
                 if (elPair != null)
                 {
@@ -1544,9 +1546,9 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         /// <summary>
         /// Null entries are skipped. Pairs not present in Elements are ignored by Remove.
         /// </summary>
-        public void RemoveElements(List<PelreLiaElementPair> lDelete)
+        public void RemoveElements(List<ElementPair> lDelete)
         {
-            foreach (PelreLiaElementPair elPair in lDelete)
+            foreach (ElementPair elPair in lDelete)
             {
                 if (elPair != null)
                 {

@@ -5,6 +5,8 @@ using Autodesk.Revit.DB;
 using NordeMex.ElementExtentions;
 using NordeMex.ElementUtils;
 using System.Linq;
+using FenveRex.Extentions.CutOpening;
+using FenveRex.Extentions.CutOpening.PersistenceData;
 
 namespace FenveRex.Extentions.Common.Openings
 {
@@ -20,6 +22,11 @@ namespace FenveRex.Extentions.Common.Openings
         private Document currentProjectDocument;
 
         public UIApplication uiApp { get { return _uiApp; } set { _uiApp = value; } }
+        public UIApplication UiApp { get { return _uiApp; } set { _uiApp = value; } }
+        /// <summary>
+        /// Title of the project document, the name that the pairs keep in RvtFileName.
+        /// </summary>
+        public string CurrentProjectFileName => currentProjectDocument != null ? currentProjectDocument.Title : null;
         public Application AppCreate { get { return appCreate; } set { appCreate = value; } }
         public UIDocument UIDocument { get { return uiDocument; } set { uiDocument = value; } }
         public Document CurrentProjectDocument { get { return currentProjectDocument; } set { currentProjectDocument = value; } }
@@ -44,6 +51,239 @@ namespace FenveRex.Extentions.Common.Openings
             // Reads ActiveUIDocument twice, so this throws if no document is open in the UI.
             currentProjectDocument = uiApp.ActiveUIDocument.Document;
             allDocumentsInfo = DocumentInfo.GetAllDocumentsInformation(currentProjectDocument, false, false, true);
+        }
+
+        /// <summary>
+        /// includeDocumentInstances also takes the link instances that were copied and pasted.
+        /// </summary>
+        public CutDocumentManager(UIApplication uiApp, bool includeDocumentInstances) : this(uiApp)
+        {
+            allDocumentsInfo = DocumentInfo.GetAllDocumentsInformation(currentProjectDocument, includeDocumentInstances, false, true);
+        }
+
+        private Transaction transaction;
+
+        public void StartTransaction(string name)
+        {
+            transaction = new Transaction(currentProjectDocument, name);
+            transaction.Start();
+        }
+
+        public void CommitTransaction()
+        {
+            if (transaction != null && transaction.GetStatus() == TransactionStatus.Started)
+            {
+                transaction.Commit();
+            }
+            transaction = null;
+        }
+
+        public void RegenerateDocument()
+        {
+            currentProjectDocument.Regenerate();
+        }
+
+        /// <summary>
+        /// The opening of the pair, looked up by its unique id first and its id second.
+        /// </summary>
+        public Element GetOpening(ElementPair pair)
+        {
+            if (pair == null)
+                return null;
+            Element opening = null;
+            if (!string.IsNullOrEmpty(pair.GUID))
+                opening = CollectorUtils.GetElement(AllDocuments, pair.GUID);
+            if (opening == null && pair.Id > 0)
+                opening = CollectorUtils.GetElement(AllDocuments, pair.Id);
+            return opening;
+        }
+
+        /// <summary>
+        /// The window or door that cuts the pair's host (structural pairs).
+        /// </summary>
+        public Element GetWindowDoor(ElementPair pair)
+        {
+            Element element = GetPipe(pair);
+            return ElementPair.IsWindowDoor(element) ? element : null;
+        }
+
+        /// <summary>
+        /// The cutting element of the pair (pipe, duct, tray, window...), looked up in its own file
+        /// when the pair names one.
+        /// </summary>
+        public Element GetPipe(ElementPair pair)
+        {
+            if (pair == null || pair.CuttingElement == null)
+                return null;
+            return GetPairElement(pair.CuttingElement);
+        }
+
+        public Element GetHost(ElementPair pair)
+        {
+            if (pair == null || pair.HostElement == null)
+                return null;
+            return GetPairElement(pair.HostElement);
+        }
+
+        private Element GetPairElement(HostElement info)
+        {
+            List<Document> documents = AllDocuments;
+            if (!string.IsNullOrEmpty(info.RvtFileName))
+            {
+                List<Document> named = documents.Where(d => d != null && d.Title == info.RvtFileName).ToList();
+                if (named.Count > 0)
+                    documents = named;
+            }
+            Element element = null;
+            if (!string.IsNullOrEmpty(info.GUID))
+                element = CollectorUtils.GetElement(documents, info.GUID);
+            if (element == null && info.Id > 0)
+                element = CollectorUtils.GetElement(documents, info.Id);
+            return element;
+        }
+
+        /// <summary>
+        /// The link instance through which the pair's cutting element is seen.
+        /// </summary>
+        public Element GetRVTInstanceForCuttingElement(ElementPair pair)
+        {
+            if (pair == null || pair.CuttingElement == null || string.IsNullOrWhiteSpace(pair.CuttingElement.LinkedDocInstancesGUID))
+                return null;
+            DocumentInfo info = allDocumentsInfo.FirstOrDefault(x => x.instance != null && x.instance.UniqueId == pair.CuttingElement.LinkedDocInstancesGUID);
+            return info != null ? info.instance : null;
+        }
+
+        /// <summary>
+        /// Attaches the opening, the cutting element and the host found in the documents to each
+        /// pair (and to their sub-pairs).
+        /// </summary>
+        public void CollectElementsForOpeningElementPairs(List<ElementPair> pairs)
+        {
+            if (pairs == null)
+                return;
+            foreach (ElementPair pair in pairs)
+            {
+                if (pair == null)
+                    continue;
+                pair.oElement = GetOpening(pair);
+                if (pair.CuttingElement != null)
+                    pair.CuttingElement.oElement = GetPipe(pair);
+                if (pair.HostElement != null)
+                    pair.HostElement.oElement = GetHost(pair);
+                if (pair.SubElementPairs != null && pair.SubElementPairs.Count > 0)
+                    CollectElementsForOpeningElementPairs(pair.SubElementPairs);
+            }
+        }
+
+        /// <summary>
+        /// As CollectElementsForOpeningElementPairs; the cutting element must be a window or door.
+        /// </summary>
+        public void CollectElementsForStructuralOpeningElementPairs(List<ElementPair> pairs)
+        {
+            if (pairs == null)
+                return;
+            foreach (ElementPair pair in pairs)
+            {
+                if (pair == null)
+                    continue;
+                pair.oElement = GetOpening(pair);
+                if (pair.CuttingElement != null)
+                    pair.CuttingElement.oElement = GetWindowDoor(pair);
+                if (pair.HostElement != null)
+                    pair.HostElement.oElement = GetHost(pair);
+            }
+        }
+
+        /// <summary>
+        /// Elements of every document that carry an IFC GUID (imported IFC elements).
+        /// </summary>
+        public List<Element> GetIfcElements()
+        {
+            List<Element> result = new List<Element>();
+            foreach (Document doc in AllDocuments)
+            {
+                if (doc == null)
+                    continue;
+                foreach (Element el in new FilteredElementCollector(doc).WhereElementIsNotElementType())
+                {
+                    if (!string.IsNullOrEmpty(ParameterUtils.GetParameterValueString(el, BuiltInParameter.IFC_GUID)))
+                        result.Add(el);
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The windows and doors of every document that are not nested in another family, each with
+        /// the document (and link instance) it comes from.
+        /// </summary>
+        public static List<ElementAndDocumentInformation> GetAllProjectNotNestedWindowsAndDoors(List<DocumentInfo> documentsInfo)
+        {
+            List<ElementAndDocumentInformation> result = new List<ElementAndDocumentInformation>();
+            if (documentsInfo == null)
+                return result;
+            foreach (DocumentInfo info in documentsInfo)
+            {
+                if (info == null || info.document == null)
+                    continue;
+                foreach (Element el in new FilteredElementCollector(info.document).OfClass(typeof(FamilyInstance)))
+                {
+                    FamilyInstance fi = el as FamilyInstance;
+                    if (fi != null && fi.SuperComponent == null && ElementPair.IsWindowDoor(fi))
+                        result.Add(new ElementAndDocumentInformation(fi, info));
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Outer diameter of a round cutting element (pipe, round duct, conduit); null for others.
+        /// </summary>
+        public static double? GetPipeOuterDiameter(Element element)
+        {
+            if (element == null)
+                return null;
+            double? d = ParameterUtils.GetParameterValue(element, BuiltInParameter.RBS_PIPE_OUTER_DIAMETER) as double?;
+            if (!d.HasValue)
+                d = ParameterUtils.GetParameterValue(element, BuiltInParameter.RBS_CURVE_DIAMETER_PARAM) as double?;
+            if (!d.HasValue)
+                d = ParameterUtils.GetParameterValue(element, BuiltInParameter.RBS_CONDUIT_OUTER_DIAM_PARAM) as double?;
+            return d;
+        }
+
+        /// <summary>
+        /// Inner diameter of a round cutting element; a round duct has no wall, so its inner
+        /// diameter is its diameter.
+        /// </summary>
+        public static double? GetPipeInnerDiameter(Element element)
+        {
+            if (element == null)
+                return null;
+            double? d = ParameterUtils.GetParameterValue(element, BuiltInParameter.RBS_PIPE_INNER_DIAM_PARAM) as double?;
+            if (!d.HasValue)
+                d = ParameterUtils.GetParameterValue(element, BuiltInParameter.RBS_CURVE_DIAMETER_PARAM) as double?;
+            if (!d.HasValue)
+                d = ParameterUtils.GetParameterValue(element, BuiltInParameter.RBS_CONDUIT_INNER_DIAM_PARAM) as double?;
+            return d;
+        }
+
+        /// <summary>
+        /// The opening family type for a shape: a round opening has the diameter parameter (D), a
+        /// rectangular one the width (b) and height (h) parameters.
+        /// </summary>
+        public static FamilySymbol GetOpeningSymbolByOpeningShape(Document doc, OpeningShape shape)
+        {
+            foreach (Element el in new FilteredElementCollector(doc).OfClass(typeof(FamilySymbol)))
+            {
+                FamilySymbol fs = el as FamilySymbol;
+                if (fs == null || fs.Category == null || !GlobalParametersOpenings.openingCategories.Contains(fs.Category.Id.IntegerValue))
+                    continue;
+                bool round = fs.LookupParameter(GlobalParametersOpenings.D_ParameterName) != null;
+                bool rectangular = fs.LookupParameter(GlobalParametersOpenings.b_ParameterName) != null && fs.LookupParameter(GlobalParametersOpenings.h_ParameterName) != null;
+                if ((shape == OpeningShape.Round && round) || (shape == OpeningShape.Rectangle && rectangular))
+                    return fs;
+            }
+            return null;
         }
 
         public Element GetElement(int id)

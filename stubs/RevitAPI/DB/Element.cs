@@ -9,7 +9,7 @@ namespace Autodesk.Revit.DB
 {
     public class Element
     {
-        private readonly List<Parameter> _parameters = new List<Parameter>();
+        private List<Parameter> _parameters = new List<Parameter>();
         private ElementId _categoryId = ElementId.InvalidElementId;
         private ElementId _typeId = ElementId.InvalidElementId;
 
@@ -39,6 +39,8 @@ namespace Autodesk.Revit.DB
             if (GeometryObjects.Count == 0) return null;
             if (options != null && options.ComputeReferences)
                 foreach (var face in Faces()) face.Reference = face.Reference ?? new Reference(this);
+            foreach (var instance in GeometryObjects.OfType<GeometryInstance>())
+                instance.Symbol = instance.Symbol ?? Document?.GetElement(GetTypeId()) as ElementType;
             return new GeometryElement(GeometryObjects);
         }
 
@@ -148,6 +150,39 @@ namespace Autodesk.Revit.DB
             var parameter = new Parameter(this, new InternalDefinition(name, builtInParameter), storageType, value) { IsReadOnly = isReadOnly };
             _parameters.Add(parameter);
             return parameter;
+        }
+
+        public ExtensibleStorage.Entity GetEntity(ExtensibleStorage.Schema schema) { return schema.GetEntityOf(this); }
+        public void SetEntity(ExtensibleStorage.Entity entity) { entity.Schema.SetEntityOf(this, entity); }
+        public bool DeleteEntity(ExtensibleStorage.Schema schema) { return schema.DeleteEntityOf(this); }
+
+        public bool IsHidden(View view) { return view != null && view.HiddenElementIds.Contains(Id); }
+        public bool CanBeHidden(View view) { return !(this is View) && !(this is ElementType) && Category != null; }
+
+        // Stand-in only: a copy of the element with copies of its parameters and location, not yet in a
+        // document (ElementTransformUtils and LinearArray put it in one).
+        internal Element CopyElement()
+        {
+            var copy = (Element)MemberwiseClone();
+            copy.Id = null;
+            copy.UniqueId = null;
+            copy.Document = null;
+            copy._parameters = _parameters.Select(p => new Parameter(copy, (InternalDefinition)p.Definition, p.StorageType, p.RawValue) { IsReadOnly = p.IsReadOnly, GUID = p.GUID }).ToList();
+            if (Location is LocationPoint)
+                copy.Location = new LocationPoint(((LocationPoint)Location).Point, ((LocationPoint)Location).Rotation);
+            else if (Location is LocationCurve)
+                copy.Location = new LocationCurve(((LocationCurve)Location).Curve);
+            return copy;
+        }
+
+        public Parameter get_Parameter(string name) { return LookupParameter(name); }
+
+        // The materials its parameters name (paint is not modelled).
+        public ICollection<ElementId> GetMaterialIds(bool returnPaintMaterials)
+        {
+            if (returnPaintMaterials || Document == null) return new List<ElementId>();
+            return _parameters.Where(p => p.StorageType == StorageType.ElementId && Document.GetElement(p.AsElementId()) is Material)
+                .Select(p => p.AsElementId()).Distinct().ToList();
         }
 
         internal List<Parameter> ParameterList { get { return _parameters; } }

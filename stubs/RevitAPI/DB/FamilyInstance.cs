@@ -18,5 +18,69 @@ namespace Autodesk.Revit.DB
                     return instance.GetSymbolGeometry();
             return get_Geometry(options);
         }
+        // How far on each side of a door or window its from and to rooms are looked for.
+        private const double RoomSideDistance = 1.0;
+
+        internal readonly System.Collections.Generic.List<ElementId> CopingIds = new System.Collections.Generic.List<ElementId>();
+
+        public FamilySymbol Symbol
+        {
+            get { return Document == null ? null : Document.GetElement(GetTypeId()) as FamilySymbol; }
+            set { SetTypeId(value.Id); }
+        }
+
+        public Element SuperComponent { get; set; }
+
+        public Structure.StructuralType StructuralType { get; set; }
+
+        public Structure.StructuralInstanceUsage StructuralUsage { get; set; }
+
+        public bool FacingFlipped { get; private set; }
+
+        public bool CanFlipFacing { get; set; } = true;
+
+        public Architecture.Room Room { get { return get_Room(null); } }
+
+        public Architecture.Room FromRoom { get { return get_FromRoom(null); } }
+
+        public Architecture.Room ToRoom { get { return get_ToRoom(null); } }
+
+        public Mechanical.Space Space { get { return Document.GetSpaceAtPoint(GetTransform().Origin); } }
+
+        public bool flipFacing()
+        {
+            if (!CanFlipFacing)
+                return false;
+            Document.EnsureModifiable();
+            FacingFlipped = !FacingFlipped;
+            return true;
+        }
+
+        public Architecture.Room get_Room(Phase phase) { return Document.GetRoomAtPoint(GetTransform().Origin, phase); }
+
+        // The room on the side the instance faces away from.
+        public Architecture.Room get_FromRoom(Phase phase) { return Document.GetRoomAtPoint(GetTransform().Origin + FacingOrientation * RoomSideDistance, phase); }
+
+        // The room on the side the instance faces.
+        public Architecture.Room get_ToRoom(Phase phase) { return Document.GetRoomAtPoint(GetTransform().Origin - FacingOrientation * RoomSideDistance, phase); }
+
+        public System.Collections.Generic.ICollection<ElementId> GetSubComponentIds()
+        {
+            return System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(System.Linq.Enumerable.OfType<FamilyInstance>(Document.Elements), f => f.SuperComponent == this), f => f.Id));
+        }
+
+        public System.Collections.Generic.ICollection<ElementId> GetCopingIds()
+        {
+            return CopingIds.FindAll(id => Document.GetElement(id) != null);
+        }
+
+        // A flipped facing turns the Y axis round.
+        public override Transform GetTransform()
+        {
+            Transform transform = base.GetTransform();
+            if (FacingFlipped)
+                transform.BasisY = transform.BasisY.Negate();
+            return transform;
+        }
     }
 }

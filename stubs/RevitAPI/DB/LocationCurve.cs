@@ -10,5 +10,17 @@ namespace Autodesk.Revit.DB
         }
 
         public Curve Curve { get; set; }
+
+        public override bool Move(XYZ translation)
+        {
+            Curve = Curve.CreateTransformed(Transform.CreateTranslation(translation));
+            return true;
+        }
+
+        public override bool Rotate(Line axis, double angle)
+        {
+            Curve = Curve.CreateTransformed(Transform.CreateRotationAtPoint(axis.Direction, angle, axis.Origin));
+            return true;
+        }
     }
 }

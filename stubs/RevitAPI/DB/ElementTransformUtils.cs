@@ -1,0 +1,49 @@
+// Stand-in for Autodesk.Revit.DB.ElementTransformUtils: moving, rotating and copying elements by
+// their locations; a copy goes into the document as a new element.
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB
+{
+    public static class ElementTransformUtils
+    {
+        public static void MoveElement(Document document, ElementId elementToMove, XYZ translation)
+        {
+            document.EnsureModifiable();
+            Element element = Get(document, elementToMove);
+            if (element.Location == null || !element.Location.Move(translation))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The element cannot be moved.");
+        }
+
+        public static void MoveElements(Document document, ICollection<ElementId> elementsToMove, XYZ translation)
+        {
+            foreach (ElementId id in elementsToMove)
+                MoveElement(document, id, translation);
+        }
+
+        public static void RotateElement(Document document, ElementId elementToRotate, Line axis, double angle)
+        {
+            document.EnsureModifiable();
+            Element element = Get(document, elementToRotate);
+            if (element.Location == null || !element.Location.Rotate(axis, angle))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The element cannot be rotated.");
+        }
+
+        public static ICollection<ElementId> CopyElement(Document document, ElementId elementToCopy, XYZ translation)
+        {
+            document.EnsureModifiable();
+            Element copy = Get(document, elementToCopy).CopyElement();
+            document.AddElement(copy);
+            if (copy.Location != null)
+                copy.Location.Move(translation);
+            return new List<ElementId> { copy.Id };
+        }
+
+        private static Element Get(Document document, ElementId id)
+        {
+            Element element = document.GetElement(id);
+            if (element == null)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The element is not in the document.");
+            return element;
+        }
+    }
+}

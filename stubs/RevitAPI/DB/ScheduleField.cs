@@ -1,0 +1,51 @@
+// Stand-in for Autodesk.Revit.DB.ScheduleField: a field (column) of a schedule and how it shows.
+namespace Autodesk.Revit.DB
+{
+    public class ScheduleField
+    {
+        private readonly SchedulableField schedulableField;
+
+        internal ScheduleField(ScheduleFieldId fieldId, SchedulableField schedulableField)
+        {
+            FieldId = fieldId;
+            this.schedulableField = schedulableField;
+        }
+
+        public ScheduleFieldId FieldId { get; }
+
+        public ElementId ParameterId
+        {
+            get { return schedulableField == null ? ElementId.InvalidElementId : schedulableField.ParameterId; }
+        }
+
+        public bool IsCalculatedField
+        {
+            get { return schedulableField == null; }
+        }
+
+        public string ColumnHeading { get; set; }
+
+        public double GridColumnWidth { get; set; }
+
+        public double SheetColumnWidth { get; set; }
+
+        public bool HasTotals { get; set; }
+
+        public bool IsHidden { get; set; }
+
+        public bool TotalByAssemblyType { get; set; }
+
+        public ScheduleFieldId PercentageBy { get; set; }
+
+        public ScheduleFieldId PercentageOf { get; set; }
+
+        public ScheduleHeadingOrientation HeadingOrientation { get; set; }
+
+        public ScheduleHorizontalAlignment HorizontalAlignment { get; set; }
+
+        public SchedulableField GetSchedulableField()
+        {
+            return schedulableField;
+        }
+    }
+}

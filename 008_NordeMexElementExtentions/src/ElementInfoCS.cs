@@ -8,7 +8,6 @@ namespace NordeMex.ElementExtentions
 
 	using Autodesk.Revit.UI;
     using Autodesk.Revit.DB;
-	using Autodesk.Revit.DB.Events;
 	using Autodesk.Revit.DB.Architecture;
     using Autodesk.Revit.DB.Mechanical;
     using Autodesk.Revit.DB.Structure;

@@ -8,7 +8,8 @@ namespace NordeMex.ElementUtils.StorageClasses
     /// </summary>
     public enum CNCElementType
     {
-        none, chord, web, plate, hole, stud, log
+        none, chord, web, plate, hole, stud, log,
+        None = none, Undefined = none, Beam = chord, Plate = plate, Stud = stud, SimpleLog = log, Wall, CharacteristicsPoint
     }
 
 }

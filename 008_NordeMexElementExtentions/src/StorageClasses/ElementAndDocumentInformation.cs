@@ -2,18 +2,12 @@ using System.Collections.Generic;
 using NordeMex.DebugUtilities;
 using NordeMex.ElementUtils;
 using NordeMex.ElementUtils.StorageClasses;
-using NordeMex.ElementUtils.ViewNavigation;
 using NordeMex.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using Ac.Gui.MessageWindows;
-using Ac.Mui.ProgresBars;
 using FenveRex;
 using FenveRex.UnitUtilities;
-using NordeMex.DebugUtilities.Navigation;
-using NordeMex.ElementUtils.StorageClasses.Exceptions;
-using NordeMex.ElementUtils.StorageClasses.Filtering;
 using NordeMex.Geometry;
 using NordeMex.MepUtils;
 

@@ -1,5 +1,4 @@
 using NordeMex.DebugUtilities;
-using NordeMex.GlobalConstants;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;

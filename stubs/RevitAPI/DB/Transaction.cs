@@ -10,6 +10,7 @@ namespace Autodesk.Revit.DB
         private string _name;
         private object _snapshot;
         private TransactionStatus _status = TransactionStatus.Uninitialized;
+        private FailureHandlingOptions _failureHandlingOptions = new FailureHandlingOptions();
 
         public Transaction(Document document) : this(document, null) { }
 
@@ -23,6 +24,8 @@ namespace Autodesk.Revit.DB
         public string GetName() { return _name; }
         public void SetName(string name) { _name = name; }
         public TransactionStatus GetStatus() { return _status; }
+        public FailureHandlingOptions GetFailureHandlingOptions() { return _failureHandlingOptions; }
+        public void SetFailureHandlingOptions(FailureHandlingOptions options) { _failureHandlingOptions = options; }
 
         public TransactionStatus Start(string name)
         {

@@ -7,7 +7,6 @@ using NordeMex.ElementUtils;
 using System.IO;
 using NordeMex.Global;
 using NordeMex.Geometry;
-using NordeMex.ElementUtils.Objects;
 using NordeMex.Utilities;
 using NordeMex.ElementExtentions.StorageClasses.CNC.DataClasses;
 using NordeMex.ElementExtentions.StorageClasses.CNC.DataClasses.Connections;
@@ -364,7 +363,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
       List<Tuple<double, string>> result = new List<Tuple<double, string>>();
       try
       {
-        if(connectedMember.TypeOfConnection != DataClasses.CncConnectionType.NONE)
+        if(connectedMember.TypeOfConnection != DataClasses.Connections.CncConnectionType.NONE)
         {
           bool isIntersectingMidleWithMiddle = false;
           bool isMemberVerticalStud = CNCElementTypeUtils.IsStud(this.MemberType);

@@ -389,7 +389,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
 
                             if (cnvOfLog != null)
                             {
-                                CNCElement cncLog = new CNCElement(fiTmp, cnvOfLog);
+                                CNCElement cncLog = new CNCElement(fiTmp, cnvOfLog, CNCElementType.SimpleLog);
 
                                 cncLog.CollectLengheningData(false);
 

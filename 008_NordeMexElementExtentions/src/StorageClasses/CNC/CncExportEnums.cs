@@ -11,7 +11,9 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
 
         TwoCSVFiles,
 
-        OneCSVFile
+        OneCSVFile,
+
+        None = Default
     }
 
     /// <summary>
@@ -23,6 +25,8 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
 
         CommentsParameter,
 
-        CalculateScrews
+        CalculateScrews,
+
+        ExportFileClasic = File
     }
 }

@@ -5,7 +5,6 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
     using NordeMex.DebugUtilities;
     using NordeMex.ElementUtils;
     using NordeMex.ElementUtils.StorageClasses;
-    using NordeMex.ElementUtils.ViewNavigation;
     using Autodesk.Revit.DB;
     using Autodesk.Revit.DB.Mechanical;
     using Autodesk.Revit.DB.Structure;

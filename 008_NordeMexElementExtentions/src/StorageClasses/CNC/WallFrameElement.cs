@@ -3,7 +3,6 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
     using NordeMex.DebugUtilities;
     using NordeMex.ElementUtils;
     using NordeMex.ElementUtils.StorageClasses;
-    using NordeMex.ElementUtils.ViewNavigation;
     using Autodesk.Revit.DB;
     using Autodesk.Revit.DB.Structure;
     using NordeMex.ElementExtentions.StorageClasses.CNC.DataClasses;

@@ -132,6 +132,8 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
         /// No description is given here; the meaning comes from the code that uses these values.
         /// </summary>
         LOG_CTS,
-        LOG_CTE
+        LOG_CTE,
+
+        NONE = INVALID
     }
 }

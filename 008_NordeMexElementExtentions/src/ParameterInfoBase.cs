@@ -1,0 +1,59 @@
+namespace NordeMex.ElementExtentions
+{
+    using Autodesk.Revit.DB;
+    using System;
+
+    /// <summary>
+    /// What identifies a parameter independent of its value: name, id, built-in enum, instance or
+    /// type side, shared GUID, parameter type and group, and the localisation key of its caption.
+    /// A built-in parameter's id is the numeric value of its enum, so setting BuiltinParam also
+    /// sets ParameterId; -1 is the id of no parameter.
+    /// </summary>
+    public class ParameterInfoBase
+    {
+        protected int _parameterId = -1;
+        private BuiltInParameter _builtinParam = BuiltInParameter.INVALID;
+
+        public string Name { get; set; }
+
+        public int ParameterId
+        {
+            get { return this._parameterId; }
+            set { this._parameterId = value; }
+        }
+
+        public BuiltInParameter BuiltinParam
+        {
+            get { return this._builtinParam; }
+            set
+            {
+                this._builtinParam = value;
+                if (value != BuiltInParameter.INVALID)
+                {
+                    this._parameterId = (int)value;
+                }
+            }
+        }
+
+        public bool Instance { get; set; }
+
+        public string SharedGUID { get; set; }
+
+        public ParameterType ParameterType { get; set; } = ParameterType.Invalid;
+
+        public BuiltInParameterGroup ParameterGroup { get; set; } = BuiltInParameterGroup.INVALID;
+
+        /// <summary>
+        /// Localisation key of the caption shown for this parameter.
+        /// </summary>
+        public string mlCode { get; set; }
+
+        /// <summary>
+        /// True when the id is that of a built-in parameter, so it can be cast to BuiltInParameter.
+        /// </summary>
+        public bool IsBuiltinParameter
+        {
+            get { return this._parameterId != -1 && Enum.IsDefined(typeof(BuiltInParameter), this._parameterId); }
+        }
+    }
+}

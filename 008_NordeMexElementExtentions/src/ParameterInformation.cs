@@ -356,7 +356,7 @@ namespace NordeMex.ElementExtentions
             List<ParameterInformation> results = new List<ParameterInformation>();
             ParameterInformation pSave;
 
-            foreach (Parameter p in fi.ParametersSet())
+            foreach (Parameter p in ParameterUtils.ParametersSet(fi))
             {
                 if (!p.IsReadOnly)
                 {

@@ -14,7 +14,7 @@ namespace NordeMex.ElementExtentions
         {
             // The bounding box is only a coarse filter; instances in a neighbouring room that
             // overlap the box are removed by the UniqueId check below.
-            ElementFilter catFilter = categoryIds.GetCategoriesFilter();
+            ElementFilter catFilter = ElementFilterUtils.GetCategoriesFilter(categoryIds);
             List<FamilyInstance> results = new List<FamilyInstance>();
 
             string currentID;
@@ -26,7 +26,7 @@ namespace NordeMex.ElementExtentions
             {
                 currentID = spatialElement.UniqueId;
 
-                elementcollector = spatialElement.GetFilteredElementCollectorByBoundingBoxXYZ();
+                elementcollector = FilteredElementCollectorUtils.GetFilteredElementCollectorByBoundingBoxXYZ(spatialElement);
                 // A null collector means this spatial element is skipped and contributes nothing.
                 if (elementcollector != null)
                 {
@@ -41,7 +41,7 @@ namespace NordeMex.ElementExtentions
 
                         if (fi != null)
                         {
-                            sp = fi.GetSpatialElement(false);
+                            sp = ElementInfoCS.GetSpatialElement(fi, false);
                             if (sp != null && sp.UniqueId == currentID)
                             {
                                 results.Add(fi);
@@ -72,7 +72,7 @@ namespace NordeMex.ElementExtentions
             {
                 // The category filter comes from each item's inserted element, so every item is
                 // searched only for its own category.
-                catFilter = new List<int>() { itm.InsertedElement.Category.Id.IntegerValue }.GetCategoriesFilter();
+                catFilter = ElementFilterUtils.GetCategoriesFilter(new List<int>() { itm.InsertedElement.Category.Id.IntegerValue });
                 spatialElement = itm.RelatedElement as SpatialElement;
                 mainInsertedElement = itm.InsertedElement as FamilyInstance;
 
@@ -80,7 +80,7 @@ namespace NordeMex.ElementExtentions
                 {
                     currentID = spatialElement.UniqueId;
 
-                    elementcollector = spatialElement.GetFilteredElementCollectorByBoundingBoxXYZ();
+                    elementcollector = FilteredElementCollectorUtils.GetFilteredElementCollectorByBoundingBoxXYZ(spatialElement);
                     if (elementcollector != null)
                     {
                         elementcollector
@@ -94,7 +94,7 @@ namespace NordeMex.ElementExtentions
 
                             if (fi != null)
                             {
-                                sp = fi.GetSpatialElement(false);
+                                sp = ElementInfoCS.GetSpatialElement(fi, false);
                                 if (sp != null && sp.UniqueId == currentID)
                                 {
                                     if (!familyFilter && !typeFilter)
@@ -129,14 +129,14 @@ namespace NordeMex.ElementExtentions
         /// </summary>
         public static List<Element> GetAllElementsInSpatialElements(SpatialElement spatialElement, ICollection<int> categoryIds, bool searchOnlyForInstance = false)
         {
-            ElementFilter catFilter = categoryIds.GetCategoriesFilter();
+            ElementFilter catFilter = ElementFilterUtils.GetCategoriesFilter(categoryIds);
 
             List<Element> results = new List<Element>();
             string currentID = spatialElement.UniqueId;
 
             // No null check here, unlike the other methods; a null collector throws from this
             // method.
-            FilteredElementCollector elementcollector = spatialElement.GetFilteredElementCollectorByBoundingBoxXYZ();
+            FilteredElementCollector elementcollector = FilteredElementCollectorUtils.GetFilteredElementCollectorByBoundingBoxXYZ(spatialElement);
 
             if (searchOnlyForInstance)
             {
@@ -164,7 +164,7 @@ namespace NordeMex.ElementExtentions
                         {
                             try
                             {
-                                sp = element.GetSpatialElement(false);
+                                sp = ElementInfoCS.GetSpatialElement(element, false);
                                 if (sp != null && sp.Id != null && !string.IsNullOrEmpty(sp.UniqueId) && sp.UniqueId.Equals(currentID))
                                 {
                                     results.Add(element);
@@ -205,7 +205,7 @@ namespace NordeMex.ElementExtentions
             {
                 string currentID = spatialElement.UniqueId;
 
-                FilteredElementCollector elementcollector = spatialElement.GetFilteredElementCollectorByBoundingBoxXYZ();
+                FilteredElementCollector elementcollector = FilteredElementCollectorUtils.GetFilteredElementCollectorByBoundingBoxXYZ(spatialElement);
                 elementcollector
                     .OfClass(typeof (FamilyInstance))
                     .WhereElementIsNotElementType();
@@ -222,7 +222,7 @@ namespace NordeMex.ElementExtentions
                             results = new List<FamilyInstance>();
                         }
 
-                        sp = element.GetSpatialElement(false);
+                        sp = ElementInfoCS.GetSpatialElement(element, false);
                         if (sp != null && sp.Id != null && !string.IsNullOrEmpty(sp.UniqueId) && sp.UniqueId.Equals(currentID))
                         {
                             results.Add(element as FamilyInstance);

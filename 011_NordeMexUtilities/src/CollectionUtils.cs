@@ -9,7 +9,7 @@ namespace NordeMex.Utilities
     /// </summary>
     public static class CollectionUtils
     {
-        public static bool IsNullOrEmpty(ICollection collection)
+        public static bool IsNullOrEmpty(this ICollection collection)
         {
             if ((collection == null) || (collection.Count == 0))
             {
@@ -17,7 +17,7 @@ namespace NordeMex.Utilities
             }
             return false;
         }
-        public static bool IsNullOrEmptyIList(IList collection)
+        public static bool IsNullOrEmptyIList(this IList collection)
         {
             if ((collection == null) || (collection.Count == 0))
             {

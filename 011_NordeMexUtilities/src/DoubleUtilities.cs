@@ -14,7 +14,7 @@ namespace NordeMex.Utilities
         /// Truncates to one decimal, then formats with none, so the "{0:0}" format rounds the
         /// truncated value, e.g. 2.56 -&gt; 2.5 -&gt; "3".
         /// </summary>
-        public static string ToStringWithZeroDecimals(double value)
+        public static string ToStringWithZeroDecimals(this double value)
         {
             return string.Format("{0:0}", Math.Truncate(value * 10) / 10);
         }
@@ -69,7 +69,7 @@ namespace NordeMex.Utilities
             return Convert.ToDouble(next);
         }
 
-        public static bool IsDoublesEqual(double d1, double d2)
+        public static bool IsDoublesEqual(this double d1, double d2)
         {
             if (Math.Abs(d1 - d2) < 0.0001)
             {

@@ -12,7 +12,7 @@ namespace NordeMex.ElementUtils.StorageClasses
     /// </summary>
     public static class CNCElementTypeUtils
     {
-        public static bool IsStud(CNCElementType elementType)
+        public static bool IsStud(this CNCElementType elementType)
         {
             if (elementType == CNCElementType.stud || elementType == CNCElementType.web)
             {
@@ -21,7 +21,7 @@ namespace NordeMex.ElementUtils.StorageClasses
             return false;
         }
 
-        public static bool IsPlate(CNCElementType elementType)
+        public static bool IsPlate(this CNCElementType elementType)
         {
             if (elementType == CNCElementType.plate || elementType == CNCElementType.chord)
             {

@@ -39,7 +39,7 @@ namespace NordeMex.ElementExtentions.StorageClasses
             }
             catch (Exception e)
             {
-                " AddItem(string key, object value)  ".WriteLine(e);
+                DebugUtils.WriteLine(" AddItem(string key, object value)  ", e);
             }
         }
 
@@ -58,7 +58,7 @@ namespace NordeMex.ElementExtentions.StorageClasses
             }
             catch (Exception e)
             {
-                " GetPropertyValue(string key)  ".WriteLine(e, this);
+                DebugUtils.WriteLine(" GetPropertyValue(string key)  ", e, this);
             }
 
             return null;

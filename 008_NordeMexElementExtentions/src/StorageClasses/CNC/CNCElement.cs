@@ -56,7 +56,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
     {
       get
       {
-        return InstanceElement.GetParameterValueString(GlobalConstants.ParameterName_FM_SortMark);
+        return ParameterUtils.GetParameterValueString(InstanceElement, GlobalConstants.ParameterName_FM_SortMark);
       }
     }
 
@@ -69,7 +69,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
           // A missing type yields an empty string, and so does any parameter read error.
           if(this.InstanceElement.Symbol != null)
           {
-            return this.InstanceElement.Symbol.GetParameterValueString(GlobalConstants.ParameterName_Specification);
+            return ParameterUtils.GetParameterValueString(this.InstanceElement.Symbol, GlobalConstants.ParameterName_Specification);
           }
           return "";
         }
@@ -88,7 +88,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
         {
           if(this.InstanceElement.Symbol != null)
           {
-            return this.InstanceElement.Symbol.GetParameterValueAsBooleanNotNullable(GlobalConstants.ParameterName_Add_Cut_Ends);
+            return ParameterUtils.GetParameterValueAsBooleanNotNullable(this.InstanceElement.Symbol, GlobalConstants.ParameterName_Add_Cut_Ends);
           }
         }
         catch
@@ -109,7 +109,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
           {
 
             // Read from the instance, though it still requires the instance to have a type.
-            return this.InstanceElement.GetParameterValueAsBooleanNotNullable(GlobalConstants.ParameterName_Cut_Start_End);
+            return ParameterUtils.GetParameterValueAsBooleanNotNullable(this.InstanceElement, GlobalConstants.ParameterName_Cut_Start_End);
           }
         }
         catch
@@ -129,7 +129,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
           if(this.InstanceElement.Symbol != null)
           {
 
-            return this.InstanceElement.GetParameterValueAsBooleanNotNullable(GlobalConstants.ParameterName_Cut_End_End);
+            return ParameterUtils.GetParameterValueAsBooleanNotNullable(this.InstanceElement, GlobalConstants.ParameterName_Cut_End_End);
           }
         }
         catch
@@ -143,7 +143,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
     {
       get
       {
-        return this.InstanceElement.GetParameterValueString(GlobalConstants.ParameterName_Framing_Member_Type);
+        return ParameterUtils.GetParameterValueString(this.InstanceElement, GlobalConstants.ParameterName_Framing_Member_Type);
       }
     }
 
@@ -151,12 +151,12 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
     {
       get
       {
-        string res = this.InstanceElement.GetParameterValueString(GlobalConstants.ParameterName_FM_HostMemberSortMark);
+        string res = ParameterUtils.GetParameterValueString(this.InstanceElement, GlobalConstants.ParameterName_FM_HostMemberSortMark);
 
         // Falls back to a second parameter when the host sort mark is blank or whitespace.
         if(string.IsNullOrWhiteSpace(res))
         {
-          res = this.InstanceElement.GetParameterValueString(GlobalConstants.ParameterName_FM_HostMemberSortMarkFallback);
+          res = ParameterUtils.GetParameterValueString(this.InstanceElement, GlobalConstants.ParameterName_FM_HostMemberSortMarkFallback);
         }
 
         return res;
@@ -168,7 +168,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
     {
       get
       {
-        return this.InstanceElement.GetParameterValueString(GlobalConstants.ParameterName_Priority);
+        return ParameterUtils.GetParameterValueString(this.InstanceElement, GlobalConstants.ParameterName_Priority);
       }
     }
 
@@ -176,7 +176,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
     {
       get
       {
-        return this.InstanceElement.GetParameterValueString(GlobalConstants.ParameterName_Pack);
+        return ParameterUtils.GetParameterValueString(this.InstanceElement, GlobalConstants.ParameterName_Pack);
       }
     }
 
@@ -184,7 +184,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
     {
       get
       {
-        return this.InstanceElement.GetParameterValueString(GlobalConstants.ParameterName_Crown_Name);
+        return ParameterUtils.GetParameterValueString(this.InstanceElement, GlobalConstants.ParameterName_Crown_Name);
       }
     }
 
@@ -192,7 +192,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
     {
       get
       {
-        return this.InstanceElement.GetParameterValueString(GlobalConstants.ParameterName_Crown);
+        return ParameterUtils.GetParameterValueString(this.InstanceElement, GlobalConstants.ParameterName_Crown);
       }
     }
 
@@ -200,7 +200,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
     {
       get
       {
-        return this.InstanceElement.GetParameterValueString(GlobalConstants.ParameterName_Number_In_Crown);
+        return ParameterUtils.GetParameterValueString(this.InstanceElement, GlobalConstants.ParameterName_Number_In_Crown);
       }
     }
 
@@ -208,7 +208,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
     {
       get
       {
-        return this.InstanceElement.GetParameterValueAsDoubleNotNullable((BuiltInParameter)(-1001384));
+        return ParameterUtils.GetParameterValueAsDoubleNotNullable(this.InstanceElement, (BuiltInParameter)(-1001384));
       }
     }
 
@@ -251,51 +251,51 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
       {
         // Reads every lengthening part, then combines them into the start and end extensions. Any
         // failure leaves the remaining fields at their previous values.
-        this.bStart = InstanceElement.GetParameterValueAsDoubleNotNullable("B_Start");
-        this.bEnd = InstanceElement.GetParameterValueAsDoubleNotNullable("B_End");
+        this.bStart = ParameterUtils.GetParameterValueAsDoubleNotNullable(InstanceElement, "B_Start");
+        this.bEnd = ParameterUtils.GetParameterValueAsDoubleNotNullable(InstanceElement, "B_End");
 
         bool isLengtheningSetAsTrue = false;
         // The _True variant, when present, holds the final extension and overrides the plain
         // parameter.
-        Parameter p = InstanceElement.GetParameter("Lengthen_Start_True");
+        Parameter p = ParameterUtils.GetParameter(InstanceElement, "Lengthen_Start_True");
         if(p != null)
         {
           isLengtheningSetAsTrue = true;
-          this.lengthenStart = InstanceElement.GetParameterValueAsDoubleNotNullable("Lengthen_Start_True");
+          this.lengthenStart = ParameterUtils.GetParameterValueAsDoubleNotNullable(InstanceElement, "Lengthen_Start_True");
         }
         else
         {
-          this.lengthenStart = InstanceElement.GetParameterValueAsDoubleNotNullable("Lengthen_Start");
+          this.lengthenStart = ParameterUtils.GetParameterValueAsDoubleNotNullable(InstanceElement, "Lengthen_Start");
         }
 
-        p = InstanceElement.GetParameter("Lengthen_End_True");
+        p = ParameterUtils.GetParameter(InstanceElement, "Lengthen_End_True");
         bool isLengtheningSetEndAsTrue = false;
 
         if(p != null)
         {
           isLengtheningSetEndAsTrue = true;
-          this.lengthenEnd = InstanceElement.GetParameterValueAsDoubleNotNullable("Lengthen_End_True");
+          this.lengthenEnd = ParameterUtils.GetParameterValueAsDoubleNotNullable(InstanceElement, "Lengthen_End_True");
         }
         else
         {
-          this.lengthenEnd = InstanceElement.GetParameterValueAsDoubleNotNullable("Lengthen_End");
+          this.lengthenEnd = ParameterUtils.GetParameterValueAsDoubleNotNullable(InstanceElement, "Lengthen_End");
         }
 
-        this.flangeStart = InstanceElement.GetParameterValueAsDoubleNotNullable(GlobalConstants.START_FLANGE);
+        this.flangeStart = ParameterUtils.GetParameterValueAsDoubleNotNullable(InstanceElement, GlobalConstants.START_FLANGE);
         // Half the flange width is what is subtracted from the extension.
         if(!this.flangeStart.IsDoublesEqual(0))
         {
           this.flangeStart = this.flangeStart / 2;
         }
 
-        this.flangeEnd = InstanceElement.GetParameterValueAsDoubleNotNullable(GlobalConstants.END_FLANGE);
+        this.flangeEnd = ParameterUtils.GetParameterValueAsDoubleNotNullable(InstanceElement, GlobalConstants.END_FLANGE);
         if(!this.flangeEnd.IsDoublesEqual(0))
         {
           this.flangeEnd = this.flangeEnd / 2;
         }
 
-        this.shStart = InstanceElement.GetParameterValueAsDoubleNotNullable("Sh_Start");
-        this.shEnd = InstanceElement.GetParameterValueAsDoubleNotNullable("Sh_End");
+        this.shStart = ParameterUtils.GetParameterValueAsDoubleNotNullable(InstanceElement, "Sh_Start");
+        this.shEnd = ParameterUtils.GetParameterValueAsDoubleNotNullable(InstanceElement, "Sh_End");
 
         // For wall export of wall members, a _True value is used as is, and flanges are not
         // subtracted.
@@ -331,7 +331,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
           // The curve is cast to Line, so a non-line curve throws here. The catch then leaves the
           // lengthened fields unset.
           this.memberLenght = this.CurveOfInstance.Length + this.startLenght + this.endLenght;
-          this.LenghtenedLine = (this.CurveOfInstance as Line).LengthenLine(this.startLenght, this.endLenght);
+          this.LenghtenedLine = LineUtils.LengthenLine((this.CurveOfInstance as Line), this.startLenght, this.endLenght);
           this.LenghtenedStartPoint = CurveUtils.GetEndPoint(LenghtenedLine, 0);
           this.LenghtenedEndPoint = CurveUtils.GetEndPoint(LenghtenedLine, 1);
           this.LenghtenedLenght = LenghtenedStartPoint.DistanceTo(LenghtenedEndPoint);
@@ -374,7 +374,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
           {
             if(isMemberVerticalStud != false)
             {
-              var vct = this.CurveOfInstance.GetVectorOfCurve();
+              var vct = VectorUtils.GetVectorOfCurve(this.CurveOfInstance);
               var status = VectorUtils.IsVectorsEqualAnySide(vct, XYZ.BasisZ);
 
               if(status == false)
@@ -760,8 +760,8 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
         double connectedMemberSlopeForCalculations = Math.Abs(connectedMember.Slope);
         // The angle between the location lines replaces the stored Slope, which is kept only as
         // the perpendicular test above.
-        connectedMemberSlopeForCalculations = Math.Abs(AngleUtils.GetMinAngle(member.InstanceElement.GetVectorOfElementLocationLine(),
-          connectedMember.InstanceElement.GetVectorOfElementLocationLine()));
+        connectedMemberSlopeForCalculations = Math.Abs(AngleUtils.GetMinAngle(LocationUtils.GetVectorOfElementLocationLine(member.InstanceElement),
+          LocationUtils.GetVectorOfElementLocationLine(connectedMember.InstanceElement)));
 
 
         double slopeFromTFAddition = GetSlopeFromTFAddition(connectedMember, member, LeftDirection);      // returns angle from 0 - 360 to tf
@@ -802,11 +802,11 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
 
         if(commandConfig.Command == DataClasses.CncCommand.Notch)
         {
-          firstCommandOffsetLeft = member.InstanceElement.GetParameterValueInstaceOrTypeDoubleNotNulable("Face Offset");
+          firstCommandOffsetLeft = ParameterUtils.GetParameterValueInstaceOrTypeDoubleNotNulable(member.InstanceElement, "Face Offset");
         }
         else
         {
-          firstCommandOffsetLeft = member.InstanceElement.GetParameterValueInstaceOrTypeDoubleNotNulable("Cut Offset");
+          firstCommandOffsetLeft = ParameterUtils.GetParameterValueInstaceOrTypeDoubleNotNulable(member.InstanceElement, "Cut Offset");
         }
 
         // The offset measured square to this member is projected along the joint. With an offset
@@ -821,31 +821,31 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
           {
             if(connectedMember.VectorFromConnection.DotProduct(connectedMember.InstanceElement.FacingOrientation) < 0)
             {
-              firstCommandOffsetRight = connectedMember.InstanceElement.GetParameterValueInstaceOrTypeDoubleNotNulable("Cut Offset") / Math.Sin(connectedMemberSlopeForCalculations);
+              firstCommandOffsetRight = ParameterUtils.GetParameterValueInstaceOrTypeDoubleNotNulable(connectedMember.InstanceElement, "Cut Offset") / Math.Sin(connectedMemberSlopeForCalculations);
             }
             else
             {
-              firstCommandOffsetRight = connectedMember.InstanceElement.GetParameterValueInstaceOrTypeDoubleNotNulable("Face Offset") / Math.Sin(connectedMemberSlopeForCalculations);
+              firstCommandOffsetRight = ParameterUtils.GetParameterValueInstaceOrTypeDoubleNotNulable(connectedMember.InstanceElement, "Face Offset") / Math.Sin(connectedMemberSlopeForCalculations);
             }
           }
           else if(connectedMember.VectorFromConnection.DotProduct(connectedMember.InstanceElement.FacingOrientation) < 0)
           {
-            firstCommandOffsetRight = connectedMember.InstanceElement.GetParameterValueInstaceOrTypeDoubleNotNulable("Cut Offset") / Math.Sin(connectedMemberSlopeForCalculations);
+            firstCommandOffsetRight = ParameterUtils.GetParameterValueInstaceOrTypeDoubleNotNulable(connectedMember.InstanceElement, "Cut Offset") / Math.Sin(connectedMemberSlopeForCalculations);
           }
           else
           {
-            firstCommandOffsetRight = connectedMember.InstanceElement.GetParameterValueInstaceOrTypeDoubleNotNulable("Face Offset") / Math.Sin(connectedMemberSlopeForCalculations);
+            firstCommandOffsetRight = ParameterUtils.GetParameterValueInstaceOrTypeDoubleNotNulable(connectedMember.InstanceElement, "Face Offset") / Math.Sin(connectedMemberSlopeForCalculations);
           }
         }
-        else if(member.InstanceElement.GetVectorOfElementLocationLine().DotProduct(connectedMember.InstanceElement.FacingOrientation) < 0)
+        else if(LocationUtils.GetVectorOfElementLocationLine(member.InstanceElement).DotProduct(connectedMember.InstanceElement.FacingOrientation) < 0)
         {
-          firstCommandOffsetRight = connectedMember.InstanceElement.GetParameterValueInstaceOrTypeDoubleNotNulable("Cut Offset") / Math.Sin(connectedMemberSlopeForCalculations);
+          firstCommandOffsetRight = ParameterUtils.GetParameterValueInstaceOrTypeDoubleNotNulable(connectedMember.InstanceElement, "Cut Offset") / Math.Sin(connectedMemberSlopeForCalculations);
 
 
         }
         else
         {
-          firstCommandOffsetRight = connectedMember.InstanceElement.GetParameterValueInstaceOrTypeDoubleNotNulable("Face Offset") / Math.Sin(connectedMemberSlopeForCalculations);
+          firstCommandOffsetRight = ParameterUtils.GetParameterValueInstaceOrTypeDoubleNotNulable(connectedMember.InstanceElement, "Face Offset") / Math.Sin(connectedMemberSlopeForCalculations);
         }
 
 
@@ -853,7 +853,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
 
         // Whether the connected member points against this member's facing decides which formula
         // gets the extra flange term. The test is reversed when the joint is at the end.
-        bool pointingInCorrectDirection = connectedMember.InstanceElement.GetVectorOfElementLocationLine()                   //pointing directions check
+        bool pointingInCorrectDirection = LocationUtils.GetVectorOfElementLocationLine(connectedMember.InstanceElement)                   //pointing directions check
                                     .DotProduct(member.InstanceElement.FacingOrientation) < 0;
 
         if(connectionOnStartPoint == false)
@@ -867,7 +867,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
           {
             // Notch and lip cut use opposite formulas for the same orientation. The tf / tan term
             // adds the flange run-out at this slope.
-            secondCommandOffset = firstCommandOffsetRight - firstCommandOffsetLeft + member.InstanceElement.Symbol.GetParameterValueInstaceOrTypeDoubleNotNulable("tf") / Math.Tan(connectedMemberSlopeForCalculations);
+            secondCommandOffset = firstCommandOffsetRight - firstCommandOffsetLeft + ParameterUtils.GetParameterValueInstaceOrTypeDoubleNotNulable(member.InstanceElement.Symbol, "tf") / Math.Tan(connectedMemberSlopeForCalculations);
           }
           else
           {
@@ -882,7 +882,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
           }
           else
           {
-            secondCommandOffset = firstCommandOffsetRight - firstCommandOffsetLeft + member.InstanceElement.Symbol.GetParameterValueInstaceOrTypeDoubleNotNulable("tf") / Math.Tan(connectedMemberSlopeForCalculations);
+            secondCommandOffset = firstCommandOffsetRight - firstCommandOffsetLeft + ParameterUtils.GetParameterValueInstaceOrTypeDoubleNotNulable(member.InstanceElement.Symbol, "tf") / Math.Tan(connectedMemberSlopeForCalculations);
           }
         }
         double distanceFromStartOrEndCalculated = 0;
@@ -988,7 +988,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
       {
         bool couldNotFitSingleItem = false;
 
-        if(connectedMember.Slope.IsAnglePerpendicular() == false)
+        if(AngleUtils.IsAnglePerpendicular(connectedMember.Slope) == false)
         {
           Line memberCurveOfInstance = member.CurveOfInstance as Line;
           Line connectedMemberCurveOfInstance = connectedMember.CurveOfInstance as Line;
@@ -1087,13 +1087,13 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
       var memberLocationCenterPoint = 0d;
       var memberLegl2 = 0d;
 
-      XYZ memberMiddlePoint = memberCurveOfInstance.GetMiddlePointOfCurve();
+      XYZ memberMiddlePoint = CurveUtils.GetMiddlePointOfCurve(memberCurveOfInstance);
 
-      XYZ connectedMemberMiddlePoint = (connectedMemberCurveOfInstance as Curve).GetMiddlePointOfCurve();
+      XYZ connectedMemberMiddlePoint = CurveUtils.GetMiddlePointOfCurve((connectedMemberCurveOfInstance as Curve));
 
-      XYZ memberVector = memberCurveOfInstance.GetVectorOfCurve();
+      XYZ memberVector = VectorUtils.GetVectorOfCurve(memberCurveOfInstance);
 
-      XYZ connectedMemberVector = connectedMemberCurveOfInstance.GetVectorOfCurve();
+      XYZ connectedMemberVector = VectorUtils.GetVectorOfCurve(connectedMemberCurveOfInstance);
 
       angle = AngleUtils.GetMinAngle(memberVector, connectedMemberVector);
 
@@ -1251,15 +1251,15 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
 
         var staticPositioninngLineMemberLocationProjection = LineUtils.MakeLineUnbound(connectedMemberLine);
 
-        XYZ intersectionPoint = staticPositioninngLineMemberLocationProjection.GetCurvesIntersectionPoint(directionLineMemberLocation);
+        XYZ intersectionPoint = IntersectionUtils.GetCurvesIntersectionPoint(staticPositioninngLineMemberLocationProjection, directionLineMemberLocation);
 
         if(intersectionPoint != null)
         {
-          val = member.InstanceElement.GetParameterValueInstaceOrTypeDoubleNotNulable("Face Offset");
+          val = ParameterUtils.GetParameterValueInstaceOrTypeDoubleNotNulable(member.InstanceElement, "Face Offset");
         }
         else
         {
-          val = member.InstanceElement.GetParameterValueInstaceOrTypeDoubleNotNulable("Cut Offset");
+          val = ParameterUtils.GetParameterValueInstaceOrTypeDoubleNotNulable(member.InstanceElement, "Cut Offset");
         }
       }
       catch
@@ -1285,7 +1285,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
 
         double connectedMemberSlopeForCalculations = Math.Abs(connectedMember.Slope);
 
-        double internalFaceSizeHalf = member.InstanceElement.Symbol.GetParameterValueInstaceOrTypeDoubleNotNulable("tf") / Math.Tan(connectedMemberSlopeForCalculations);
+        double internalFaceSizeHalf = ParameterUtils.GetParameterValueInstaceOrTypeDoubleNotNulable(member.InstanceElement.Symbol, "tf") / Math.Tan(connectedMemberSlopeForCalculations);
 
         internalFaceSizeHalf = Math.Abs(internalFaceSizeHalf);
 
@@ -1316,18 +1316,18 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
         double firstCommandOffset2 = 0;
 
 
-        if(member.InstanceElement.GetVectorOfElementLocationLine().DotProduct(connectedMember.InstanceElement.FacingOrientation) < 0)
+        if(LocationUtils.GetVectorOfElementLocationLine(member.InstanceElement).DotProduct(connectedMember.InstanceElement.FacingOrientation) < 0)
         {
-          firstCommandOffset = connectedMember.InstanceElement.GetParameterValueInstaceOrTypeDoubleNotNulable("Face Offset") / Math.Sin(connectedMemberSlopeForCalculations)
+          firstCommandOffset = ParameterUtils.GetParameterValueInstaceOrTypeDoubleNotNulable(connectedMember.InstanceElement, "Face Offset") / Math.Sin(connectedMemberSlopeForCalculations)
                               - commandConfig.CommandLength / 2;
-          firstCommandOffset2 = connectedMember.InstanceElement.GetParameterValueInstaceOrTypeDoubleNotNulable("Cut Offset") / Math.Sin(connectedMemberSlopeForCalculations)
+          firstCommandOffset2 = ParameterUtils.GetParameterValueInstaceOrTypeDoubleNotNulable(connectedMember.InstanceElement, "Cut Offset") / Math.Sin(connectedMemberSlopeForCalculations)
                               - commandConfig.CommandLength / 2;
         }
         else
         {
-          firstCommandOffset = connectedMember.InstanceElement.GetParameterValueInstaceOrTypeDoubleNotNulable("Cut Offset") / Math.Sin(connectedMemberSlopeForCalculations)
+          firstCommandOffset = ParameterUtils.GetParameterValueInstaceOrTypeDoubleNotNulable(connectedMember.InstanceElement, "Cut Offset") / Math.Sin(connectedMemberSlopeForCalculations)
                               - commandConfig.CommandLength / 2;
-          firstCommandOffset2 = connectedMember.InstanceElement.GetParameterValueInstaceOrTypeDoubleNotNulable("Face Offset") / Math.Sin(connectedMemberSlopeForCalculations)
+          firstCommandOffset2 = ParameterUtils.GetParameterValueInstaceOrTypeDoubleNotNulable(connectedMember.InstanceElement, "Face Offset") / Math.Sin(connectedMemberSlopeForCalculations)
                               - commandConfig.CommandLength / 2;
         }
 
@@ -1406,7 +1406,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
 
         double connectedMemberSlopeForCalculations = Math.Abs(connectedMember.Slope);
 
-        double internalFaceSizeHalf = member.InstanceElement.Symbol.GetParameterValueInstaceOrTypeDoubleNotNulable("tf") / Math.Tan(connectedMemberSlopeForCalculations);
+        double internalFaceSizeHalf = ParameterUtils.GetParameterValueInstaceOrTypeDoubleNotNulable(member.InstanceElement.Symbol, "tf") / Math.Tan(connectedMemberSlopeForCalculations);
 
         internalFaceSizeHalf = Math.Abs(internalFaceSizeHalf);
 
@@ -1431,16 +1431,16 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
         double firstCommandOffset2 = 0;
 
 
-        if(member.InstanceElement.GetVectorOfElementLocationLine().DotProduct(connectedMember.InstanceElement.FacingOrientation) < 0)
+        if(LocationUtils.GetVectorOfElementLocationLine(member.InstanceElement).DotProduct(connectedMember.InstanceElement.FacingOrientation) < 0)
         {
           firstCommandOffset = h / Math.Sin(connectedMemberSlopeForCalculations)
                               - commandConfig.CommandLength / 2;
-          firstCommandOffset2 = connectedMember.InstanceElement.GetParameterValueInstaceOrTypeDoubleNotNulable("Cut Offset") / Math.Sin(connectedMemberSlopeForCalculations)
+          firstCommandOffset2 = ParameterUtils.GetParameterValueInstaceOrTypeDoubleNotNulable(connectedMember.InstanceElement, "Cut Offset") / Math.Sin(connectedMemberSlopeForCalculations)
                               - commandConfig.CommandLength / 2;
         }
         else
         {
-          firstCommandOffset = connectedMember.InstanceElement.GetParameterValueInstaceOrTypeDoubleNotNulable("Cut Offset") / Math.Sin(connectedMemberSlopeForCalculations)
+          firstCommandOffset = ParameterUtils.GetParameterValueInstaceOrTypeDoubleNotNulable(connectedMember.InstanceElement, "Cut Offset") / Math.Sin(connectedMemberSlopeForCalculations)
                               - commandConfig.CommandLength / 2;
           firstCommandOffset2 = h / Math.Sin(connectedMemberSlopeForCalculations)
                               - commandConfig.CommandLength / 2;

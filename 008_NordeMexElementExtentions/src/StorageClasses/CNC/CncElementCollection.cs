@@ -1029,7 +1029,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
                         // Only straight other elements are looked at; curved ones are skipped.
                         if (existedElementCurve != null && existedElementCurve is Line)
                         {
-                            if (existedElementCurve.AreParallel(member.LenghtenedLine))
+                            if (CurveUtils.AreParallel(existedElementCurve, member.LenghtenedLine))
                             {
                                 parallelOtherElem.Add(new Tuple<Curve, Element>(existedElementCurve, otherElementOfDifferentType));
                             }
@@ -1041,8 +1041,8 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
                                 // End checks run in this order: touching the lengthened ends, then
                                 // the original curve ends, then an intersection within half the
                                 // width of an end. The first test that matches decides the flag.
-                                if (existedElementCurve.IsOnCurve(member.LenghtenedStartPoint)
-                                    || existedElementCurve.IsOnCurve(member.LenghtenedEndPoint))
+                                if (CurveUtils.IsOnCurve(existedElementCurve, member.LenghtenedStartPoint)
+                                    || CurveUtils.IsOnCurve(existedElementCurve, member.LenghtenedEndPoint))
                                 {
                                     if (existedElementCurve.Distance(member.LenghtenedStartPoint) <
                                         existedElementCurve.Distance(member.LenghtenedEndPoint))
@@ -1054,8 +1054,8 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
                                         elementOnEnd = true;
                                     }
                                 }
-                                else if (existedElementCurve.IsOnCurve(CurveUtils.GetEndPoint(member.CurveOfInstance, 0))
-                                    || existedElementCurve.IsOnCurve(CurveUtils.GetEndPoint(member.CurveOfInstance, 1)))
+                                else if (CurveUtils.IsOnCurve(existedElementCurve, CurveUtils.GetEndPoint(member.CurveOfInstance, 0))
+                                    || CurveUtils.IsOnCurve(existedElementCurve, CurveUtils.GetEndPoint(member.CurveOfInstance, 1)))
                                 {
                                     if (existedElementCurve.Distance(CurveUtils.GetEndPoint(member.CurveOfInstance, 0)) <
                                         existedElementCurve.Distance(CurveUtils.GetEndPoint(member.CurveOfInstance, 1)))
@@ -1067,7 +1067,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
                                         elementOnEnd = true;
                                     }
                                 }
-                                else if (ptIntersection != null && !existedElementCurve.AreParallel(member.LenghtenedLine))
+                                else if (ptIntersection != null && !CurveUtils.AreParallel(existedElementCurve, member.LenghtenedLine))
                                 {
                                     double dist1 = ptIntersection.DistanceTo(member.LenghtenedStartPoint);
                                     double dist2 = ptIntersection.DistanceTo(member.LenghtenedEndPoint);
@@ -1471,7 +1471,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
                 var vecOfMembetElementLocationLine = LocationUtils.GetVectorOfElementLocationLine(member.InstanceElement);
                 var crossFacingOrientation = vecOfMembetElementLocationLine.CrossProduct(member.InstanceElement.FacingOrientation).Negate();
 
-                if (!crossFacingOrientation.IsVectorsEqual(crossZ))
+                if (!VectorUtils.IsVectorsEqual(crossFacingOrientation, crossZ))
                 {
                     labelName = "LABEL_NRM";
                 }

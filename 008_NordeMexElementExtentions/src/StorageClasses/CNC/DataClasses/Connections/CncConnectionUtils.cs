@@ -69,11 +69,11 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
                         var endPointCurve01S = second.CurveOfInstance.GetEndPoint(0);
                         var endPointCurve02S = second.CurveOfInstance.GetEndPoint(1);
 
-                        var isEndPointCurve01F = first.CurveOfInstance.IsOnCurve(endPointCurve01S);
-                        var isEndPointCurve02F = first.CurveOfInstance.IsOnCurve(endPointCurve02S);
+                        var isEndPointCurve01F = CurveUtils.IsOnCurve(first.CurveOfInstance, endPointCurve01S);
+                        var isEndPointCurve02F = CurveUtils.IsOnCurve(first.CurveOfInstance, endPointCurve02S);
 
-                        var isEndPointCurve01s = second.CurveOfInstance.IsOnCurve(endPointCurve01F);
-                        var isEndPointCurve02s = second.CurveOfInstance.IsOnCurve(endPointCurve02F);
+                        var isEndPointCurve01s = CurveUtils.IsOnCurve(second.CurveOfInstance, endPointCurve01F);
+                        var isEndPointCurve02s = CurveUtils.IsOnCurve(second.CurveOfInstance, endPointCurve02F);
 
                         var isProlonoguesSecond = (isEndPointCurve01s || isEndPointCurve02s);
                         var isProlongoguesFirst = (isEndPointCurve01F || isEndPointCurve02F);
@@ -85,7 +85,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
                         {
                             // Collinear members: the type depends only on whether the first member
                             // is a stud, so a stud followed by a plate still gives EESS.
-                            if (first.CurveOfInstance.GetVectorOfCurve().IsVectorsEqualAnySide(second.CurveOfInstance.GetVectorOfCurve()))
+                            if (VectorUtils.GetVectorOfCurve(first.CurveOfInstance).IsVectorsEqualAnySide(VectorUtils.GetVectorOfCurve(second.CurveOfInstance)))
                             {
                                 if (first.MemberType.IsStud())
                                 {
@@ -106,7 +106,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
                 // second stud as near member and no plate set, so nothing is classified.
                 if (first != null && second != null && first.MemberType.IsStud() && second.MemberType.IsStud())
                 {
-                    var isVectorBasisZForFirst = first.InstanceElement.GetVectorOfElementLocationLine().IsVectorsEqualAnySide(XYZ.BasisZ);
+                    var isVectorBasisZForFirst = LocationUtils.GetVectorOfElementLocationLine(first.InstanceElement).IsVectorsEqualAnySide(XYZ.BasisZ);
                     if (isVectorBasisZForFirst)
                     {
                         oNearLine = first;
@@ -114,7 +114,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
                     }
                     else
                     {
-                        var isVectorBasisZForSecond = second.InstanceElement.GetVectorOfElementLocationLine().IsVectorsEqualAnySide(XYZ.BasisZ);
+                        var isVectorBasisZForSecond = LocationUtils.GetVectorOfElementLocationLine(second.InstanceElement).IsVectorsEqualAnySide(XYZ.BasisZ);
                         if (isVectorBasisZForSecond)
                         {
                             oNearLine = second;
@@ -128,7 +128,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
                 {
                     // The plate's direction is read before the lengthening data is collected and
                     // is used to push the plate ends outward.
-                    var lenghthenedLineTargetVector = oPlateLine.CurveOfInstance.GetVectorOfCurve(); // vector of plate !
+                    var lenghthenedLineTargetVector = VectorUtils.GetVectorOfCurve(oPlateLine.CurveOfInstance); // vector of plate !
                     oPlateLine.CollectLengheningData(collectLenghtenedLine);
 
                     var nearLineStart = oNearLine.CurveOfInstance.GetEndPoint(0);
@@ -148,11 +148,11 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
 
                     // Checks whether either stud end lies on the plate curve, using the default
                     // tolerance.
-                    var plateStartIn = oPlateLine.CurveOfInstance.IsOnCurve(nearLineStart);
-                    var plateEndIn = oPlateLine.CurveOfInstance.IsOnCurve(nearLineEnd);
+                    var plateStartIn = CurveUtils.IsOnCurve(oPlateLine.CurveOfInstance, nearLineStart);
+                    var plateEndIn = CurveUtils.IsOnCurve(oPlateLine.CurveOfInstance, nearLineEnd);
                     // The stud width is floored at 0.001 so the 0.6 × width tolerance below never
                     // becomes zero or negative.
-                    var profileWidth = oNearLine.InstanceElement.GetBeamB();
+                    var profileWidth = BeamUtils.GetBeamB(oNearLine.InstanceElement);
                     if (profileWidth < 0.001)
                     {
                         profileWidth = 0.001;
@@ -160,8 +160,8 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
 
                     // A plate end counts as sitting on the stud when it lies within 0.6 of the
                     // stud width, e.g. width 0.15 gives a tolerance of 0.09.
-                    var middleMemberCenterStart = oNearLine.CurveOfInstance.IsOnCurve(plateLineStart, 0.6 * profileWidth);
-                    var middleMemberCenterEnd = oNearLine.CurveOfInstance.IsOnCurve(plateLineEnd, 0.6 * profileWidth);
+                    var middleMemberCenterStart = CurveUtils.IsOnCurve(oNearLine.CurveOfInstance, plateLineStart, 0.6 * profileWidth);
+                    var middleMemberCenterEnd = CurveUtils.IsOnCurve(oNearLine.CurveOfInstance, plateLineEnd, 0.6 * profileWidth);
 
                     var isOnMainElementEnd = plateStartIn || plateEndIn;
                     var isMiddleElement = middleMemberCenterStart || middleMemberCenterEnd;
@@ -179,23 +179,23 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
                         {
                             // The vector points from the touching stud end toward the other end,
                             // away from the connection.
-                            vecFromConnection = nearLineStart.GetVector(nearLineEnd);
+                            vecFromConnection = VectorUtils.GetVector(nearLineStart, nearLineEnd);
                             if (isFirstStud)
                             {
                                 isIntersectingEndWithOther = true;
                             }
-                            if (IsNotching(oPlateLine, nearLineStart.GetVector(nearLineEnd)))
+                            if (IsNotching(oPlateLine, VectorUtils.GetVector(nearLineStart, nearLineEnd)))
                             {
                                 return CncConnectionType.SBE_PEN;
                             }
                             return CncConnectionType.SBE_PEL;
                         }
-                        vecFromConnection = nearLineEnd.GetVector(nearLineStart);
+                        vecFromConnection = VectorUtils.GetVector(nearLineEnd, nearLineStart);
                         if (isFirstStud)
                         {
                             isIntersectingEndWithOther = true;
                         }
-                        if (IsNotching(oPlateLine, nearLineEnd.GetVector(nearLineStart)))
+                        if (IsNotching(oPlateLine, VectorUtils.GetVector(nearLineEnd, nearLineStart)))
                         {
                             return CncConnectionType.STE_PEN;
                         }
@@ -209,23 +209,23 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
                         {
                             if (plateStartIn)
                             {
-                                vecFromConnection = nearLineStart.GetVector(nearLineEnd);
+                                vecFromConnection = VectorUtils.GetVector(nearLineStart, nearLineEnd);
                                 if (isFirstStud)
                                 {
                                     isIntersectingEndWithOther = true;
                                 }
-                                if (IsNotching(oPlateLine, nearLineStart.GetVector(nearLineEnd)))
+                                if (IsNotching(oPlateLine, VectorUtils.GetVector(nearLineStart, nearLineEnd)))
                                 {
                                     return CncConnectionType.SBE_PMN;
                                 }
                                 return CncConnectionType.SBE_PML;
                             }
-                            vecFromConnection = nearLineEnd.GetVector(nearLineStart);
+                            vecFromConnection = VectorUtils.GetVector(nearLineEnd, nearLineStart);
                             if (isFirstStud)
                             {
                                 isIntersectingEndWithOther = true;
                             }
-                            if (IsNotching(oPlateLine, nearLineEnd.GetVector(nearLineStart)))
+                            if (IsNotching(oPlateLine, VectorUtils.GetVector(nearLineEnd, nearLineStart)))
                             {
                                 return CncConnectionType.STE_PMN;
                             }
@@ -233,7 +233,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
                         }
                         // The vector points from the plate end that touches the stud toward the
                         // plate's other end; it is flipped when the touching end is the end point.
-                        var nearLineBetweenOtherLineVector = plateLineStart.GetVector(plateLineEnd);
+                        var nearLineBetweenOtherLineVector = VectorUtils.GetVector(plateLineStart, plateLineEnd);
                         if (!middleMemberCenterStart)
                         {
                             nearLineBetweenOtherLineVector = nearLineBetweenOtherLineVector.Negate();
@@ -336,17 +336,17 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
                         var startPointMainLenghtened = main.LenghtenedLine.GetEndPoint(0);
                         var endPointMainLenghtened = main.LenghtenedLine.GetEndPoint(1);
 
-                        var mainLenghened = main.LenghtenedLine.GetHorizontalLineZ0();
+                        var mainLenghened = LineUtils.GetHorizontalLineZ0(main.LenghtenedLine);
 
                         var mainLenghenedStart = mainLenghened.GetEndPoint(0);
                         var mainLenghenedEnd = mainLenghened.GetEndPoint(1);
 
-                        var cloneLenghened = connected.LenghtenedLine.GetHorizontalLineZ0();
+                        var cloneLenghened = LineUtils.GetHorizontalLineZ0(connected.LenghtenedLine);
 
                         // This start point is taken from the unflattened line so its Z can be
                         // compared with the main log's start Z.
                         var cloneLenghenedStart = connected.LenghtenedLine.GetEndPoint(0);
-                        if ((main.CurveOfInstance as Line).IsLinesParallel(connected.CurveOfInstance as Line))
+                        if (LineUtils.IsLinesParallel((main.CurveOfInstance as Line), connected.CurveOfInstance as Line))
                         {
                             // Parallel logs are handled only when neither flattened line lies on
                             // the other, so overlapping logs stay INVALID.

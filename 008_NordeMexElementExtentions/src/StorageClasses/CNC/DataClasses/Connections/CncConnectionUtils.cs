@@ -85,7 +85,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
                         {
                             // Collinear members: the type depends only on whether the first member
                             // is a stud, so a stud followed by a plate still gives EESS.
-                            if (VectorUtils.GetVectorOfCurve(first.CurveOfInstance).IsVectorsEqualAnySide(VectorUtils.GetVectorOfCurve(second.CurveOfInstance)))
+                            if (VectorUtils.IsVectorsEqualAnySide(VectorUtils.GetVectorOfCurve(first.CurveOfInstance), VectorUtils.GetVectorOfCurve(second.CurveOfInstance)))
                             {
                                 if (first.MemberType.IsStud())
                                 {
@@ -106,7 +106,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
                 // second stud as near member and no plate set, so nothing is classified.
                 if (first != null && second != null && first.MemberType.IsStud() && second.MemberType.IsStud())
                 {
-                    var isVectorBasisZForFirst = LocationUtils.GetVectorOfElementLocationLine(first.InstanceElement).IsVectorsEqualAnySide(XYZ.BasisZ);
+                    var isVectorBasisZForFirst = VectorUtils.IsVectorsEqualAnySide(LocationUtils.GetVectorOfElementLocationLine(first.InstanceElement), XYZ.BasisZ);
                     if (isVectorBasisZForFirst)
                     {
                         oNearLine = first;
@@ -114,7 +114,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
                     }
                     else
                     {
-                        var isVectorBasisZForSecond = LocationUtils.GetVectorOfElementLocationLine(second.InstanceElement).IsVectorsEqualAnySide(XYZ.BasisZ);
+                        var isVectorBasisZForSecond = VectorUtils.IsVectorsEqualAnySide(LocationUtils.GetVectorOfElementLocationLine(second.InstanceElement), XYZ.BasisZ);
                         if (isVectorBasisZForSecond)
                         {
                             oNearLine = second;
@@ -350,9 +350,9 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
                         {
                             // Parallel logs are handled only when neither flattened line lies on
                             // the other, so overlapping logs stay INVALID.
-                            if (!mainLenghened.IsOnCurve(cloneLenghened) && !cloneLenghened.IsOnCurve(mainLenghened))
+                            if (!CurveUtils.IsOnCurve(mainLenghened, cloneLenghened) && !CurveUtils.IsOnCurve(cloneLenghened, mainLenghened))
                             {
-                                var lineConection = mainLenghened.IsConectedOnEnd(cloneLenghened);
+                                var lineConection = LineUtils.IsConectedOnEnd(mainLenghened, cloneLenghened);
                                 switch (lineConection)
                                 {
                                     case LineConection.TopToDown:
@@ -382,8 +382,8 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
                             {
                                 // A main end on the connected line is a half cut (HC); a crossing
                                 // through the main span is a full cut (FC).
-                                if (cloneLenghened.IsOnCurve(mainLenghenedStart) ||
-                                    cloneLenghened.IsOnCurve(mainLenghenedEnd))
+                                if (CurveUtils.IsOnCurve(cloneLenghened, mainLenghenedStart) ||
+                                    CurveUtils.IsOnCurve(cloneLenghened, mainLenghenedEnd))
                                 {
                                     if (startPointMainLenghtened.Z > cloneLenghenedStart.Z)
                                     {
@@ -411,8 +411,8 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
                                 // When the bounded lines miss each other they are extended
                                 // indefinitely, and a meeting point found that way counts as a
                                 // half cut.
-                                mainLenghened = mainLenghened.MakeLineUnbound();
-                                cloneLenghened = cloneLenghened.MakeLineUnbound();
+                                mainLenghened = LineUtils.MakeLineUnbound(mainLenghened);
+                                cloneLenghened = LineUtils.MakeLineUnbound(cloneLenghened);
                                 lineIntersectionPoint = IntersectionUtils.GetIntersectPointFirst(mainLenghened, cloneLenghened);
 
                                 if (lineIntersectionPoint != null)

@@ -20,6 +20,9 @@ namespace Autodesk.Revit.ApplicationServices
         // Stand-in only: the documents opened so far.
         public IList<Document> OpenDocuments { get { return _documents; } }
 
+        // The open documents, linked ones included (a link's document is opened like any other).
+        public DocumentSet Documents { get { return new DocumentSet(_documents); } }
+
         public Document OpenDocumentFile(string modelPathName)
         {
             var document = ModelFile.Read(modelPathName);

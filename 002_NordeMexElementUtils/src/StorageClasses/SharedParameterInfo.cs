@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Ac.Mui.Alert;
 using DebugUtils = NordeMex.DebugUtilities.DebugUtils;
 using NordeMex.ElementUtils;
 namespace NordeMex.ElementUtils.StorageClasses
@@ -142,7 +141,7 @@ namespace NordeMex.ElementUtils.StorageClasses
                                             {
                                                 if (typeBinding.Categories.Size > 0)
                                                 {
-                                                    itemToAdd.Categories = (typeBinding.Categories.ConvertToList());
+                                                    itemToAdd.Categories = (GeneralUtils.ConvertToList(typeBinding.Categories));
                                                 }
                                             }
                                         }
@@ -154,7 +153,7 @@ namespace NordeMex.ElementUtils.StorageClasses
                                         {
                                             if (instanceBinding.Categories.Size > 0)
                                             {
-                                                itemToAdd.Categories = (instanceBinding.Categories.ConvertToList());
+                                                itemToAdd.Categories = (GeneralUtils.ConvertToList(instanceBinding.Categories));
                                             }
                                         }
 

@@ -20,8 +20,19 @@ namespace Autodesk.Revit.ApplicationServices
         // Stand-in only: the documents opened so far.
         public IList<Document> OpenDocuments { get { return _documents; } }
 
-        // The open documents, linked ones included (a link's document is opened like any other).
-        public DocumentSet Documents { get { return new DocumentSet(_documents); } }
+        public DocumentSet Documents
+        {
+            get
+            {
+                var set = new DocumentSet();
+                foreach (var document in _documents) set.Insert(document);
+                return set;
+            }
+        }
+
+        public string SharedParametersFilename { get; set; }
+
+        public DefinitionFile OpenSharedParameterFile() { return DefinitionFile.Open(SharedParametersFilename); }
 
         public Document OpenDocumentFile(string modelPathName)
         {

@@ -1,5 +1,4 @@
-// Stand-in for Autodesk.Revit.DB.DocumentSet (Revit API): a set of documents, such as those open in
-// the application (the host document and the linked ones).
+// Stand-in for Autodesk.Revit.DB.DocumentSet: a set of documents.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -7,13 +6,19 @@ namespace Autodesk.Revit.DB
 {
     public class DocumentSet : IEnumerable
     {
-        private readonly List<Document> _documents;
+        private readonly List<Document> documents = new List<Document>();
 
-        internal DocumentSet(IEnumerable<Document> documents)
+        public bool Insert(Document document)
         {
-            _documents = new List<Document>(documents);
+            if (document == null || documents.Contains(document))
+                return false;
+            documents.Add(document);
+            return true;
         }
 
-        public IEnumerator GetEnumerator() { return _documents.GetEnumerator(); }
+        public IEnumerator GetEnumerator()
+        {
+            return new List<Document>(documents).GetEnumerator();
+        }
     }
 }

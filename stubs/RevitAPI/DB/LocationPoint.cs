@@ -11,6 +11,22 @@ namespace Autodesk.Revit.DB
         }
 
         public XYZ Point { get; set; }
-        public double Rotation { get; }
+        public double Rotation { get; private set; }
+
+        public override bool Move(XYZ translation)
+        {
+            Point = Point + translation;
+            return true;
+        }
+
+        // The point turns about the axis; about a vertical axis the element's rotation turns with it.
+        public override bool Rotate(Line axis, double angle)
+        {
+            XYZ direction = axis.Direction;
+            Point = Transform.CreateRotationAtPoint(direction, angle, axis.Origin).OfPoint(Point);
+            if (direction.CrossProduct(XYZ.BasisZ).GetLength() < 1e-9)
+                Rotation += direction.Z > 0 ? angle : -angle;
+            return true;
+        }
     }
 }

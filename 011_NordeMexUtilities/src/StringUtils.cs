@@ -8,6 +8,14 @@ namespace NordeMex.Utilities
     public class StringUtils
     {
         /// <summary>
+        /// The format text with its {0}, {1}, ... places filled by the arguments in order.
+        /// </summary>
+        public static string FormatText(string format, params object[] args)
+        {
+            return string.Format(format, args);
+        }
+
+        /// <summary>
         /// Removes the characters '&lt;' and '&gt;' from a file name; the path stays as given.
         /// </summary>
         public static string PrepareFileName(string fileName)

@@ -67,7 +67,7 @@ namespace FenveRex.Extentions.Common
         {
             try
             {
-                DataView DataView = DataTable.GetDataView(DisplayName, SelectedDisplayName);
+                DataView DataView = DataSetUtilities.GetDataView(DataTable, DisplayName, SelectedDisplayName);
                 // Zero matches or several matches both count as no answer and give null.
                 if (DataView != null && DataView.Count == 1)
                 {
@@ -85,7 +85,7 @@ namespace FenveRex.Extentions.Common
         {
             try
             {
-                DataView DataView = DataTable.GetDataView(DisplayName, fieldValue);
+                DataView DataView = DataSetUtilities.GetDataView(DataTable, DisplayName, fieldValue);
                 // Unlike GetValueByDisplayName, the first of several matches is used.
                 if (DataView != null && DataView.Count > 0)
                 {
@@ -103,7 +103,7 @@ namespace FenveRex.Extentions.Common
         {
             try
             {
-                DataView DataView = DataTable.GetDataView(DisplayName, SelectedDisplayName);
+                DataView DataView = DataSetUtilities.GetDataView(DataTable, DisplayName, SelectedDisplayName);
                 if (DataView != null && DataView.Count > 0)
                 {
                     return DataView[0][ObjectValueName];
@@ -163,7 +163,7 @@ namespace FenveRex.Extentions.Common
                 foreach (var s in ValueStrings)
                 {
                     //move rows of selected items
-                    var dr2 = dt.GetDataRow(DisplayName, s);
+                    var dr2 = DataSetUtilities.GetDataRow(dt, DisplayName, s);
 
                     if (dr2 != null)
                     {
@@ -197,7 +197,7 @@ namespace FenveRex.Extentions.Common
         {
             try
             {
-                var dataView = DataTable.GetDataView(ValueName, value);
+                var dataView = DataSetUtilities.GetDataView(DataTable, ValueName, value);
                 // The selection is left as it was when the value matches no row or several rows.
                 if (dataView != null && dataView.Count == 1)
                 {

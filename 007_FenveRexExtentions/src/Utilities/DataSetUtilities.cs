@@ -47,6 +47,15 @@ namespace FenveRex.Extentions.Utilities
         }
 
         /// <summary>
+        /// The first current row of the table whose column equals the value, or null when none does.
+        /// </summary>
+        public static DataRow GetDataRow(DataTable dataTable, string columnName, object value)
+        {
+            DataView dataView = GetDataView(dataTable, columnName, value);
+            return dataView.Count > 0 ? dataView[0].Row : null;
+        }
+
+        /// <summary>
         /// The column's value as a bool; an empty (DBNull) cell is false.
         /// </summary>
         public static bool GetValueBool(DataRow dataRow, string columnName)

@@ -196,7 +196,7 @@ namespace FenveRex.Extentions.Common.Forms
         }
 
         public FormShowData(DataView dataView, string capture, DataGridViewSelectionMode selectionMode,
-          bool[] columnsVisibilityMatrix, int[] columnsWidthsMatrix, string[] columnsHeaderTextsMatrix, int maxCount, Size formSize, string mlCodeRowsLeft)
+          bool[] columnsVisibilityMatrix, int[] columnsWidthsMatrix, string[] columnsHeaderTextsMatrix, int maxCount, Size formSize, string mlCodeRowsLeft = null)
         : this(dataView, capture, selectionMode, columnsVisibilityMatrix, columnsWidthsMatrix, columnsHeaderTextsMatrix, maxCount)
         {
             Size = formSize;
@@ -408,7 +408,7 @@ namespace FenveRex.Extentions.Common.Forms
             {
                 if (SetFormLocationByMouse)
                 {
-                    MyGUI.SetFormLocationByMouse(this);
+                    Tallenex.Gui.MyGUI.SetFormLocationByMouse(this);
                 }
             }
         }

@@ -28,13 +28,13 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public string SchemaName { get; }
 
-        internal string VendorId { get; }
+        public string VendorId { get; }
 
-        internal string Documentation { get; }
+        public string Documentation { get; }
 
         internal AccessLevel ReadAccessLevel { get; }
 
-        internal AccessLevel WriteAccessLevel { get; }
+        public AccessLevel WriteAccessLevel { get; }
 
         public static Schema Lookup(Guid guid)
         {

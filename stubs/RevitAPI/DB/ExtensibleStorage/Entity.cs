@@ -42,6 +42,16 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             return default(FieldType);
         }
 
+        public void Set<FieldType>(Field field, FieldType value)
+        {
+            Set(field.FieldName, value);
+        }
+
+        public FieldType Get<FieldType>(Field field)
+        {
+            return Get<FieldType>(field.FieldName);
+        }
+
         internal Entity Copy()
         {
             var copy = Schema == null ? new Entity() : new Entity(Schema);

@@ -1466,7 +1466,7 @@ namespace NordeMex.MepUtils
                 }
 
                 IEnumerable<KeyValuePair<double, XYZ>> xx = from item in lp
-                                                            let dist = VectorUtils.GetDistanceByVector(startPoint, item, vector)
+                                                            let dist = VectorUtils.GetDistanceByVector(startPoint, item, vector, 0.0)
                                                             orderby dist descending
                                                             select new KeyValuePair<double, XYZ>(dist, item);
 

@@ -9,7 +9,6 @@ using Autodesk.Revit.DB.Plumbing;
 using FenveRex.UnitUtilities;
 using NordeMex.DebugUtilities;
 using NordeMex.ElementUtils;
-using NordeMex.ElementUtils.SelectionFilter;
 using NordeMex.Geometry;
 using NordeMex.Global;
 using NordeMex.MepUtils;

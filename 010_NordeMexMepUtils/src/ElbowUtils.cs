@@ -1,7 +1,6 @@
 using System;
 using NordeMex.ElementUtils;
 using NordeMex.DebugUtilities;
-using NordeMex.GlobalConstants;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.DB.Mechanical;

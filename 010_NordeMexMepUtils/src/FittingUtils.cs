@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using NordeMex.ElementUtils;
 using NordeMex.DebugUtilities;
-using NordeMex.GlobalConstants;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.DB.Mechanical;

@@ -1,6 +1,5 @@
 using NordeMex.ElementUtils;
 using NordeMex.DebugUtilities;
-using NordeMex.GlobalConstants;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.DB.Mechanical;

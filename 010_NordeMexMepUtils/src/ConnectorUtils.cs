@@ -1391,7 +1391,7 @@ namespace NordeMex.MepUtils
                                                                        from connector in GetConnectors(element, true)
                                                                        select new KeyValuePair<Element, Connector>(element, connector);
 
-                    IOrderedEnumerable<KeyValuePair<Element, Connector>> vv = from c in xx
+                    IEnumerable<KeyValuePair<Element, Connector>> vv = from c in xx
                                                                               let dist = point.DistanceTo(c.Value.Origin)
                                                                               orderby dist descending
                                                                               select c;
@@ -1403,7 +1403,7 @@ namespace NordeMex.MepUtils
                                                                   from connector in GetConnectors(element, true)
                                                                   select new KeyValuePair<Element, Connector>(element, connector);
 
-                IOrderedEnumerable<KeyValuePair<Element, Connector>> y = from c in x
+                IEnumerable<KeyValuePair<Element, Connector>> y = from c in x
                                                                          let dist = point.DistanceTo(c.Value.Origin)
                                                                          orderby dist
                                                                          select c;

@@ -1,0 +1,63 @@
+// Stand-in for Autodesk.Revit.DB.MEPCurve (Revit): a pipe or duct, laid along its location line. It
+// has a connector at each end of the line and gets one more for each tap placed on it.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class MEPCurve : Element
+    {
+        private readonly List<Connector> _connectors = new List<Connector>();
+
+        internal MEPCurve()
+        {
+            _connectors.Add(new Connector(this, 0, null));
+            _connectors.Add(new Connector(this, 1, null));
+            ConnectorManager = new ConnectorManager(this, _connectors);
+        }
+
+        public ConnectorManager ConnectorManager { get; private set; }
+
+        public MEPSystem MEPSystem
+        {
+            get { return _connectors.Select(c => c.MEPSystem).FirstOrDefault(s => s != null); }
+        }
+
+        public double Diameter
+        {
+            get
+            {
+                Parameter parameter = get_Parameter(DiameterParameter);
+                return parameter == null ? 0 : parameter.AsDouble();
+            }
+            set
+            {
+                Parameter parameter = get_Parameter(DiameterParameter)
+                    ?? AddParameter("Diameter", StorageType.Double, null, DiameterParameter);
+                parameter.Set(value);
+            }
+        }
+
+        internal virtual BuiltInParameter DiameterParameter
+        {
+            get { return BuiltInParameter.RBS_CURVE_DIAMETER_PARAM; }
+        }
+
+        internal Curve LocationLine
+        {
+            get { return ((LocationCurve)Location).Curve; }
+        }
+
+        // A tap connector at the point of the line nearest to point, facing direction.
+        internal Connector AddTap(XYZ point, XYZ direction)
+        {
+            XYZ start = LocationLine.GetEndPoint(0);
+            XYZ end = LocationLine.GetEndPoint(1);
+            double length = start.DistanceTo(end);
+            double parameter = (point - start).DotProduct((end - start).Normalize()) / length;
+            var connector = new Connector(this, System.Math.Max(0, System.Math.Min(1, parameter)), direction.Normalize());
+            _connectors.Add(connector);
+            return connector;
+        }
+    }
+}

@@ -20,12 +20,23 @@ namespace Autodesk.Revit.DB
         }
 
         public Autodesk.Revit.ApplicationServices.Application Application { get; internal set; }
+        // The factories that create elements in this document (project and family).
+        public Autodesk.Revit.Creation.Document Create { get { return new Autodesk.Revit.Creation.Document(this); } }
+        public Autodesk.Revit.Creation.FamilyItemFactory FamilyCreate { get { return new Autodesk.Revit.Creation.FamilyItemFactory(this); } }
+        // Stand-in only: set by the host (and tests); the view the user works in.
+        public View ActiveView { get; set; }
         public string Title { get; set; }
         public string PathName { get; internal set; }
         public Settings Settings { get; private set; }
         public bool IsFamilyDocument { get; set; }
         public bool IsWorkshared { get { return false; } }
         public bool IsModifiable { get { return OpenTransaction != null; } }
+
+        // The document's unit settings (see Units for how the model file gives them).
+        internal Units UnitSettings { get; set; } = new Units();
+
+        public Units GetUnits() { return UnitSettings.Copy(); }
+        public DisplayUnit DisplayUnitSystem { get { return UnitSettings.System; } }
 
         internal Transaction OpenTransaction { get; set; }
         internal TransactionGroup OpenGroup { get; set; }

@@ -9,13 +9,22 @@
 //                                                         BuiltInCategory name or number; type: the
 //                                                         element's type id; other attributes optional
 //       <param name="Width" storage="Double" value="0.656" bip="WALL_ATTR_WIDTH_PARAM"
-//              readonly="true" guid="..." />               storage: StorageType (Double, Integer,
-//     </element>                                          String, ElementId); value: invariant culture,
-//   </model>                                              an element id for ElementId; bip: the
-//                                                         BuiltInParameter member name, if built in
+//              readonly="true" guid="..." type="Length" /> storage: StorageType (Double, Integer,
+//                                                         String, ElementId); value: invariant culture,
+//                                                         an element id for ElementId; bip: the
+//                                                         BuiltInParameter member name, if built in;
+//                                                         type: the ParameterType member name
+//       <location point="1 2 0" rotation="0" />           optional: a LocationPoint (rotation in
+//       <location start="0 0 0" end="5 0 0" />            radians about Z), or a LocationCurve (a line)
+//       <box min="0 0 0" max="2 1 3" />                   optional, repeatable: a box solid; for a
+//     </element>                                          FamilyInstance the family's own geometry
+//                                                         (about its origin), placed by its transform
+//     <Units system="metric">...</Units>                  optional, see Units for its format
+//   </model>
 //
 // Lengths, areas and the like are in the host's internal units (feet, square feet, radians).
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -33,6 +42,7 @@ namespace Autodesk.Revit.DB
                 Title = (string)root.Attribute("title") ?? Path.GetFileNameWithoutExtension(path),
                 PathName = Path.GetFullPath(path)
             };
+            document.UnitSettings = Units.FromXml(root.Element("Units"));
             foreach (var c in root.Elements("category"))
                 document.Settings.Categories.Define(ParseCategory((string)c.Attribute("id")), (string)c.Attribute("name"));
             foreach (var e in root.Elements("element"))
@@ -58,7 +68,10 @@ namespace Autodesk.Revit.DB
                     var parameter = element.AddParameter((string)p.Attribute("name") ?? bip.ToString(), storage,
                         ParseValue(storage, (string)p.Attribute("value")), bip, (bool?)p.Attribute("readonly") ?? false);
                     if (p.Attribute("guid") != null) parameter.GUID = new Guid((string)p.Attribute("guid"));
+                    if (p.Attribute("type") != null)
+                        parameter.Definition.ParameterType = (ParameterType)Enum.Parse(typeof(ParameterType), (string)p.Attribute("type"));
                 }
+                ReadGeometry(e, element);
                 document.AddElement(element);
             }
             return document;
@@ -67,6 +80,7 @@ namespace Autodesk.Revit.DB
         public static void Write(Document document, string path)
         {
             var root = new XElement("model", new XAttribute("title", document.Title ?? string.Empty));
+            root.Add(document.UnitSettings.ToXml());
             foreach (var category in document.Settings.Categories.Where(c => !Enum.IsDefined(typeof(BuiltInCategory), c.Id.IntegerValue)))
                 root.Add(new XElement("category", new XAttribute("id", category.Id.IntegerValue), new XAttribute("name", category.Name)));
             foreach (var element in document.Elements)
@@ -90,11 +104,52 @@ namespace Autodesk.Revit.DB
                     if (bip != BuiltInParameter.INVALID) p.Add(new XAttribute("bip", bip));
                     if (parameter.IsReadOnly) p.Add(new XAttribute("readonly", true));
                     if (parameter.IsShared) p.Add(new XAttribute("guid", parameter.GUID));
+                    if (parameter.Definition.ParameterType != ParameterType.Invalid) p.Add(new XAttribute("type", parameter.Definition.ParameterType));
                     e.Add(p);
                 }
+                WriteGeometry(element, e);
                 root.Add(e);
             }
             new XDocument(root).Save(path);
+        }
+
+        private static void ReadGeometry(XElement e, Element element)
+        {
+            var location = e.Element("location");
+            if (location != null && location.Attribute("point") != null)
+                element.Location = new LocationPoint(ParseXYZ((string)location.Attribute("point")), (double?)location.Attribute("rotation") ?? 0);
+            else if (location != null)
+                element.Location = new LocationCurve(Line.CreateBound(ParseXYZ((string)location.Attribute("start")), ParseXYZ((string)location.Attribute("end"))));
+            var boxes = e.Elements("box").Select(b => (GeometryObject)GeometryCreationUtilities.CreateBox(
+                ParseXYZ((string)b.Attribute("min")), ParseXYZ((string)b.Attribute("max")))).ToList();
+            if (boxes.Count > 0 && element is Instance)
+                element.GeometryObjects.Add(new GeometryInstance(new GeometryElement(boxes), ((Instance)element).GetTransform()));
+            else
+                foreach (var box in boxes) element.GeometryObjects.Add(box);
+        }
+
+        private static void WriteGeometry(Element element, XElement e)
+        {
+            var point = element.Location as LocationPoint;
+            var curve = element.Location as LocationCurve;
+            if (point != null)
+                e.Add(new XElement("location", new XAttribute("point", FormatXYZ(point.Point)), new XAttribute("rotation", FormatValue(point.Rotation))));
+            else if (curve != null && curve.Curve is Line && curve.Curve.IsBound)
+                e.Add(new XElement("location", new XAttribute("start", FormatXYZ(curve.Curve.GetEndPoint(0))), new XAttribute("end", FormatXYZ(curve.Curve.GetEndPoint(1)))));
+            var objects = element.GeometryObjects.SelectMany(o => o is GeometryInstance ? ((GeometryInstance)o).GetSymbolGeometry() : (IEnumerable<GeometryObject>)new[] { o });
+            foreach (var solid in objects.OfType<Solid>().Where(s => s.BoxMin != null))
+                e.Add(new XElement("box", new XAttribute("min", FormatXYZ(solid.BoxMin)), new XAttribute("max", FormatXYZ(solid.BoxMax))));
+        }
+
+        private static XYZ ParseXYZ(string text)
+        {
+            var v = text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(t => double.Parse(t, CultureInfo.InvariantCulture)).ToArray();
+            return new XYZ(v[0], v[1], v[2]);
+        }
+
+        private static string FormatXYZ(XYZ p)
+        {
+            return string.Join(" ", new[] { p.X, p.Y, p.Z }.Select(v => FormatValue(v)));
         }
 
         private static Element CreateElement(string className)

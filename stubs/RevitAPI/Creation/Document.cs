@@ -1,5 +1,7 @@
 // Stand-in for Autodesk.Revit.Creation.Document (Revit API): creates elements in a project document.
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Mechanical;
+using Autodesk.Revit.DB.Plumbing;
 
 namespace Autodesk.Revit.Creation
 {
@@ -13,6 +15,42 @@ namespace Autodesk.Revit.Creation
             OwnerDocument.EnsureModifiable();
             var line = new ModelCurve { GeometryCurve = geometryCurve, SketchPlane = sketchPlane, OwnerViewId = areaView.Id };
             return OwnerDocument.AddElement(line);
+        }
+
+        public Pipe NewPipe(XYZ startPoint, XYZ endPoint, PipeType pipeType)
+        {
+            return Pipe.Create(OwnerDocument, null, pipeType.Id, null, startPoint, endPoint);
+        }
+
+        // Fittings: see MechanicalFitting for how the stand-in places them.
+        public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2)
+        {
+            return MechanicalFitting.Place(PartType.Elbow, RoutingPreferenceRuleGroupType.Elbows, connector1, connector2);
+        }
+
+        public FamilyInstance NewTeeFitting(Connector connector1, Connector connector2, Connector connector3)
+        {
+            return MechanicalFitting.Place(PartType.Tee, RoutingPreferenceRuleGroupType.Junctions, connector1, connector2, connector3);
+        }
+
+        public FamilyInstance NewCrossFitting(Connector connector1, Connector connector2, Connector connector3, Connector connector4)
+        {
+            return MechanicalFitting.Place(PartType.Cross, RoutingPreferenceRuleGroupType.Crosses, connector1, connector2, connector3, connector4);
+        }
+
+        public FamilyInstance NewTransitionFitting(Connector connector1, Connector connector2)
+        {
+            return MechanicalFitting.Place(PartType.Transition, RoutingPreferenceRuleGroupType.Transitions, connector1, connector2);
+        }
+
+        public FamilyInstance NewUnionFitting(Connector connector1, Connector connector2)
+        {
+            return MechanicalFitting.Place(PartType.Union, RoutingPreferenceRuleGroupType.Unions, connector1, connector2);
+        }
+
+        public FamilyInstance NewTakeoffFitting(Connector connector, MEPCurve curve)
+        {
+            return MechanicalFitting.PlaceTakeoff(connector, curve);
         }
     }
 }

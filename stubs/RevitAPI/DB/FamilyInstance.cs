@@ -6,6 +6,7 @@ namespace Autodesk.Revit.DB
     {
         public Element Host { get; set; }
         public Reference HostFace { get; set; }
+        public MEPModel MEPModel { get; internal set; }
 
         public XYZ HandOrientation => GetTransform().BasisX;
         public XYZ FacingOrientation => GetTransform().BasisY;

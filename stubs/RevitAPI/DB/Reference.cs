@@ -11,5 +11,8 @@ namespace Autodesk.Revit.DB
         }
 
         public ElementId ElementId { get; private set; }
+
+        // Where the pick hit the element (the picks that give a point set it).
+        public XYZ GlobalPoint { get; set; }
     }
 }

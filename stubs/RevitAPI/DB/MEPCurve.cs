@@ -7,20 +7,19 @@ namespace Autodesk.Revit.DB
 {
     public class MEPCurve : Element
     {
-        private readonly List<Connector> _connectors = new List<Connector>();
+        private List<Connector> _connectors;
+        private ConnectorManager _connectorManager;
 
-        internal MEPCurve()
+        internal MEPCurve() { }
+
+        public ConnectorManager ConnectorManager
         {
-            _connectors.Add(new Connector(this, 0, null));
-            _connectors.Add(new Connector(this, 1, null));
-            ConnectorManager = new ConnectorManager(this, _connectors);
+            get { return OwnConnectors()._connectorManager; }
         }
-
-        public ConnectorManager ConnectorManager { get; private set; }
 
         public MEPSystem MEPSystem
         {
-            get { return _connectors.Select(c => c.MEPSystem).FirstOrDefault(s => s != null); }
+            get { return OwnConnectors()._connectors.Select(c => c.MEPSystem).FirstOrDefault(s => s != null); }
         }
 
         public double Diameter
@@ -56,8 +55,20 @@ namespace Autodesk.Revit.DB
             double length = start.DistanceTo(end);
             double parameter = (point - start).DotProduct((end - start).Normalize()) / length;
             var connector = new Connector(this, System.Math.Max(0, System.Math.Min(1, parameter)), direction.Normalize());
-            _connectors.Add(connector);
+            OwnConnectors()._connectors.Add(connector);
             return connector;
+        }
+
+        // A curve's connectors are made on first use, so a copy made member by member (as element
+        // copies are) gets its own, unconnected, at its own ends.
+        private MEPCurve OwnConnectors()
+        {
+            if (_connectorManager == null || _connectorManager.Owner != this)
+            {
+                _connectors = new List<Connector> { new Connector(this, 0, null), new Connector(this, 1, null) };
+                _connectorManager = new ConnectorManager(this, _connectors);
+            }
+            return this;
         }
     }
 }

@@ -3,5 +3,14 @@ namespace Autodesk.Revit.DB
 {
     public class Location
     {
+        public virtual bool Move(XYZ translation)
+        {
+            return false;
+        }
+
+        public virtual bool Rotate(Line axis, double angle)
+        {
+            return false;
+        }
     }
 }

@@ -12,7 +12,13 @@ namespace Autodesk.Revit.DB
 
         public ElementId ElementId { get; private set; }
 
-        // Where the pick hit the element (the picks that give a point set it).
-        public XYZ GlobalPoint { get; set; }
+        // Where the pick hit, for references from a point pick.
+        public XYZ GlobalPoint { get; internal set; }
+
+        public string ConvertToStableRepresentation(Document document)
+        {
+            Element element = document.GetElement(ElementId);
+            return element == null ? ElementId.ToString() : element.UniqueId;
+        }
     }
 }

@@ -1,14 +1,12 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Events;
 using System.Windows.Forms;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.ApplicationServices;
 using NordeMex.GlobalConstants;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI.Selection;
-using FenveRex.Extentions.DrawDataTable;
 using Autodesk.Revit.DB.Architecture;
 
 namespace FenveRex.Extentions.Common

@@ -32,6 +32,10 @@ namespace NordeMex.DebugUtilities
         {
         }
 
+        public static void WriteLine(string source, params object[] args)
+        {
+        }
+
         /// <summary>
         /// Writes the message to the trace output, by default with the time and the process's
         /// private memory in bytes. Like the other reporting calls it never throws.

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace NordeMex.Utilities
 {
@@ -18,6 +19,18 @@ namespace NordeMex.Utilities
         /// <summary>
         /// Removes the characters '&lt;' and '&gt;' from a file name; the path stays as given.
         /// </summary>
+        /// <summary>
+        /// The items of a list written as text, one a line or separated by ';' (trimmed, empty
+        /// items left out).
+        /// </summary>
+        public static string[] GetParsedStringData(string data)
+        {
+            if (string.IsNullOrEmpty(data))
+                return new string[0];
+            return data.Split(new[] { ';', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(x => x.Trim()).Where(x => x.Length > 0).ToArray();
+        }
+
         public static string PrepareFileName(string fileName)
         {
             string newName = fileName;

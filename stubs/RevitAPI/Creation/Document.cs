@@ -22,6 +22,11 @@ namespace Autodesk.Revit.Creation
             return Pipe.Create(OwnerDocument, null, pipeType.Id, null, startPoint, endPoint);
         }
 
+        public Duct NewDuct(XYZ startPoint, XYZ endPoint, DuctType ductType)
+        {
+            return Duct.Create(OwnerDocument, ductType.Id, null, startPoint, endPoint);
+        }
+
         // Fittings: see MechanicalFitting for how the stand-in places them.
         public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2)
         {

@@ -11,5 +11,13 @@ namespace Autodesk.Revit.DB
             FailuresPreprocessor = preprocessor;
             return this;
         }
+
+        internal bool ClearAfterRollback { get; private set; }
+
+        public FailureHandlingOptions SetClearAfterRollback(bool clearAfterRollback)
+        {
+            ClearAfterRollback = clearAfterRollback;
+            return this;
+        }
     }
 }

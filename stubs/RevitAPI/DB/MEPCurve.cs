@@ -37,6 +37,13 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        // The level the curve is placed on (its LevelId).
+        public Level ReferenceLevel
+        {
+            get { return Document.GetElement(LevelId) as Level; }
+            set { LevelId = value.Id; }
+        }
+
         internal virtual BuiltInParameter DiameterParameter
         {
             get { return BuiltInParameter.RBS_CURVE_DIAMETER_PARAM; }

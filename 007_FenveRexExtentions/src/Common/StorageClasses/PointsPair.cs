@@ -19,5 +19,28 @@ namespace FenveRex.Extentions.Common.StorageClasses
             Point0 = point0;
             Point1 = point1;
         }
+
+        /// <summary>
+        /// The distance between the points, rounded to the given decimals (not rounded when
+        /// decimals is negative).
+        /// </summary>
+        public double GetDistance(int decimals)
+        {
+            double distance = Point0.DistanceTo(Point1);
+            return decimals < 0 ? distance : System.Math.Round(distance, decimals);
+        }
+
+        /// <summary>
+        /// The unit direction from Point0 to Point1.
+        /// </summary>
+        public XYZ GetVector()
+        {
+            return (Point1 - Point0).Normalize();
+        }
+
+        public Line ToLine(Document document)
+        {
+            return Line.CreateBound(Point0, Point1);
+        }
     }
 }

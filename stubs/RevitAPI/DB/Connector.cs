@@ -45,6 +45,41 @@ namespace Autodesk.Revit.DB
 
         public FlowDirectionType Direction { get; internal set; }
 
+        // The stand-in's connectors are all physical end connectors.
+        public ConnectorType ConnectorType
+        {
+            get { return ConnectorType.End; }
+        }
+
+        // Piping for pipes and piping families, HVAC for ducts and duct families, cable tray for
+        // trays; told by the owner's category.
+        public Domain Domain
+        {
+            get
+            {
+                int category = Owner.Category == null ? 0 : Owner.Category.Id.IntegerValue;
+                switch ((BuiltInCategory)category)
+                {
+                    case BuiltInCategory.OST_PipeCurves:
+                    case BuiltInCategory.OST_PipeFitting:
+                    case BuiltInCategory.OST_PipeAccessory:
+                    case BuiltInCategory.OST_PlumbingFixtures:
+                    case BuiltInCategory.OST_Sprinklers:
+                        return Domain.DomainPiping;
+                    case BuiltInCategory.OST_DuctCurves:
+                    case BuiltInCategory.OST_DuctFitting:
+                    case BuiltInCategory.OST_DuctAccessory:
+                    case BuiltInCategory.OST_DuctTerminal:
+                        return Domain.DomainHvac;
+                    case BuiltInCategory.OST_CableTray:
+                        return Domain.DomainCableTrayConduit;
+                }
+                if (Owner is Autodesk.Revit.DB.Mechanical.Duct) return Domain.DomainHvac;
+                if (Owner is Pipe) return Domain.DomainPiping;
+                return Domain.DomainUndefined;
+            }
+        }
+
         public XYZ Origin
         {
             get

@@ -9,6 +9,7 @@ namespace Autodesk.Revit.DB
         Tee = 6,
         Transition = 7,
         Cross = 8,
+        Cap = 9,
         TapAdjustable = 11,
         Union = 13,
         Damper = 23

@@ -140,7 +140,7 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
             }
             // Pressure drop is read before the element is added, and every element starts as a
             // leaf until a child is attached.
-            this.GetElementsPreasureDrop(d, e, connectorManager);
+            GetElementsPreasureDrop(d, e, connectorManager);
             elements.Add(e);
             // Dictionary.Add throws if the id is already present. The visited check above keeps
             // this from happening within one walk.

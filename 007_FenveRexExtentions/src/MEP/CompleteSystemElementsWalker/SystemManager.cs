@@ -352,7 +352,7 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
 
                     Element tmpElementCon = null;
 
-                    CheckConnector(c, ref status, ref tmpElementCon);
+                    CheckConnector(c, ref status, ref tmpElementCon, new List<ElementId>());
 
                     // A fitting that has a distribution branch at either end wins at once, and no
                     // further classification is done.

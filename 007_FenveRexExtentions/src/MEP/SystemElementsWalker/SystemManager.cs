@@ -1638,7 +1638,7 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker {
         /// Round connectors use twice the radius, and rectangular and oval connectors use an
         /// equivalent diameter. Any other shape, or a null connector, gives 0.
         /// </summary>
-        public Double GetDiameter(Connector c) {
+        public static Double GetDiameter(Connector c) {
             if (c != null) {
                 if (c.Shape == ConnectorProfileType.Round) {
                     return c.Radius * 2;

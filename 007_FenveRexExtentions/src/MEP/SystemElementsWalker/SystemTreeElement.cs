@@ -34,6 +34,9 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker
             set { optimized = value; }
         }
 
+        // What the complete walker's range analysis finds for this node.
+        public SystemTreeElementAdditionalInfo SystemTreeElementAdditionalInfo { get; set; }
+
         public PipeFixtureInformation PipeFixtureInformation
         {
             get { return pipeFixtureInformation; }

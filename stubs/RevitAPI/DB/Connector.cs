@@ -45,6 +45,30 @@ namespace Autodesk.Revit.DB
 
         public FlowDirectionType Direction { get; internal set; }
 
+        // Set by the host's flow calculation; the stand-in computes none, so it keeps what is set.
+        public double PressureDrop { get; set; }
+
+        // The bend between this connector and the next one of a family instance (0 for a straight
+        // run, PI/2 for a right-angle elbow); a curve's connectors have none.
+        public double Angle
+        {
+            get
+            {
+                var instance = Owner as FamilyInstance;
+                if (instance == null || instance.MEPModel == null || instance.MEPModel.ConnectorManager == null)
+                    return 0;
+                foreach (Connector other in instance.MEPModel.ConnectorManager.Connectors)
+                {
+                    if (other == this) continue;
+                    XYZ a = CoordinateSystem.BasisZ;
+                    XYZ b = other.CoordinateSystem.BasisZ.Negate();
+                    double cos = System.Math.Max(-1.0, System.Math.Min(1.0, a.DotProduct(b)));
+                    return System.Math.Acos(cos);
+                }
+                return 0;
+            }
+        }
+
         // The stand-in's connectors are all physical end connectors.
         public ConnectorType ConnectorType
         {

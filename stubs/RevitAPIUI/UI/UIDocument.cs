@@ -16,6 +16,12 @@ namespace Autodesk.Revit.UI
         public Document Document { get; private set; }
         public Selection.Selection Selection { get; private set; }
 
+        // The session that shows the document, with it as the active one.
+        public UIApplication Application
+        {
+            get { return new UIApplication(Document.Application) { ActiveUIDocument = this }; }
+        }
+
         public View ActiveView { get { return Document.ActiveView; } set { Document.ActiveView = value; } }
 
         public void ShowElements(ElementSet elements)

@@ -106,7 +106,15 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker
         public List<SystemTreeElement> Childs
         {
             get { return childs; }
+            set { childs = value; }
         }
+
+        // A node with no element: a point on a pipe where the complete walker splits a range
+        // (its own id, its location and the points it stands for).
+        public bool InvisiblePoint { get; set; }
+        public System.Guid invisiblePointId;
+        public XYZ InvisiblePointLocation { get; set; }
+        public List<XYZ> InvisiblePointPoints { get; set; }
 
         double pressureDrop;
 

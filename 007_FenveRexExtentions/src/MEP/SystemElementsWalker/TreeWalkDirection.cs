@@ -11,6 +11,10 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker
             get { return direction; }
         }
 
+        // The walk direction that keeps the connector it follows as the element's inlet (supply; a
+        // return walk keeps it as the outlet).
+        public static readonly Direction ConnectorIn = Direction.Supply;
+
         public TreeWalkDirection(Direction direction)
         {
             this.direction = direction;

@@ -286,6 +286,70 @@ namespace FenveRex.Extentions.Common.Openings
             return null;
         }
 
+        /// <summary>
+        /// Categories of the elements that cut (ducts, pipes, trays, conduits) and of the elements
+        /// they cut (walls, floors, roofs, ceilings, foundations, framing, columns).
+        /// </summary>
+        public HashSet<int> CuttingCategories => GlobalParametersOpenings.predefinedCategoriesCutting;
+        public HashSet<int> HostCategories => GlobalParametersOpenings.PredefinedHostCategoriesToCut();
+
+        public bool IsValidCuttingElement(Element element)
+        {
+            return element != null && element.Category != null && CuttingCategories.Contains(element.Category.Id.IntegerValue);
+        }
+
+        public bool IsValidHost(Element element)
+        {
+            return element != null && element.Category != null && HostCategories.Contains(element.Category.Id.IntegerValue);
+        }
+
+        /// <summary>
+        /// The tracked document with this title (as a clash report names it, with or without the
+        /// file extension); the project document when none has it.
+        /// </summary>
+        public Document GetDocumentByTitleOrDefault(string title)
+        {
+            if (!string.IsNullOrWhiteSpace(title))
+            {
+                string name = System.IO.Path.GetFileNameWithoutExtension(title.Trim());
+                foreach (Document doc in AllDocuments)
+                {
+                    if (doc != null && (doc.Title == title.Trim() || System.IO.Path.GetFileNameWithoutExtension(doc.Title) == name))
+                        return doc;
+                }
+            }
+            return currentProjectDocument;
+        }
+
+        /// <summary>
+        /// The cutting element with this id in its own document, else in any tracked document.
+        /// </summary>
+        public Element GetPipeFromPipeDocumentOrFallback(ElementId id, Document pipeDocument)
+        {
+            return GetFromDocumentOrFallback(id, pipeDocument, IsValidCuttingElement);
+        }
+
+        public Element GetHostFromHostDocumentOrFallback(ElementId id, Document hostDocument)
+        {
+            return GetFromDocumentOrFallback(id, hostDocument, IsValidHost);
+        }
+
+        private Element GetFromDocumentOrFallback(ElementId id, Document document, System.Func<Element, bool> isValid)
+        {
+            if (id == null)
+                return null;
+            Element element = document != null ? CollectorUtils.GetElement(document, id) : null;
+            if (element != null && isValid(element))
+                return element;
+            foreach (Document doc in AllDocuments)
+            {
+                element = doc != null ? CollectorUtils.GetElement(doc, id) : null;
+                if (element != null && isValid(element))
+                    return element;
+            }
+            return null;
+        }
+
         public Element GetElement(int id)
         {
             // Looks the id up across all tracked documents, so the same integer id may match an

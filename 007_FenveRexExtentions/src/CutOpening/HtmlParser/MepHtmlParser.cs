@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using FenveRex.Extentions.Common;
+using FenveRex.Extentions.Common.Openings;
 using FenveRex.Extentions.CutOpening.PersistenceData;
 using FenveRex.Extentions.Utilities;
 using NordeMex.ElementUtils;

@@ -19,6 +19,10 @@ namespace FenveRex.Extentions.Start
 
             AddButton(panel, assemblyPath, "Rate", "Rate", typeof(RateCommand), "Rate the add-in and send a review.");
 
+            // Step 7 (base): the log window and the extensible-storage admin.
+            AddButton(panel, assemblyPath, "LogWindow", "Log", typeof(LogWindowCommand), "Write the picked elements to the log and show it; selecting rows selects their elements.");
+            AddButton(panel, assemblyPath, "SchemaManager", "Schemas", typeof(SchemaManagerCommand), "List the extensible-storage schemas and erase the selected ones.");
+
             // Part 006's network licence commands live in its own assembly.
             string licensePath = typeof(CommandGetLicense).Assembly.Location;
             AddButton(panel, licensePath, "SetNetworkLicenceServer", "Licence server", typeof(CommandSetNetworkLicenceServer), "Set the address of the licence server.");

@@ -1,16 +1,19 @@
 // Stand-in for the host's Autodesk.Revit.UI.UIDocument (Revit): a document as the user sees it,
-// with the user's selection.
+// with the user's selection: one selection per document, as every UIDocument of a document shows it.
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using Autodesk.Revit.DB;
 
 namespace Autodesk.Revit.UI
 {
     public class UIDocument
     {
+        private static readonly ConditionalWeakTable<Document, Selection.Selection> Selections = new ConditionalWeakTable<Document, Selection.Selection>();
+
         public UIDocument(Document document)
         {
             Document = document;
-            Selection = new Selection.Selection(document);
+            Selection = Selections.GetValue(document, d => new Selection.Selection(d));
         }
 
         public Document Document { get; private set; }

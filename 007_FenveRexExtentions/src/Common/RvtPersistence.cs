@@ -88,6 +88,10 @@ namespace FenveRex.Extentions.Common
                 DebugUtils.WriteLine(" SetData()  2", e);
                 InitNewDataSet();
             }
+            // The deserializer gives null, not an exception, for empty or unreadable text (a project
+            // that holds no data yet).
+            if (_dataSet == null)
+                InitNewDataSet();
         }
 
         private void InitNewDataSet()

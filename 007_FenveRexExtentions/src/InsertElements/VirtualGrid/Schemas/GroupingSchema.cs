@@ -166,7 +166,7 @@ namespace FenveRex.Extentions.InsertElements.VirtualGrid.Schemas
                 exInfo = vgManager.ExtendedInfo;
             }
 
-            RevitUF.Extentions.InsertElements.Grouping.MepSchemaSubclass mepSchema = new Extentions.InsertElements.Grouping.MepSchemaSubclass(x, y, false, gridInfo, exInfo);
+            FenveRex.Extentions.InsertElements.Grouping.MepSchemaSubclass mepSchema = new Extentions.InsertElements.Grouping.MepSchemaSubclass(x, y, false, gridInfo, exInfo);
             mepSchema.binding = binding;
 
             string xml = FenveRex.Extentions.Utilities.Serializer.SerializeXml(mepSchema);

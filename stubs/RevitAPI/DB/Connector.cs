@@ -30,6 +30,16 @@ namespace Autodesk.Revit.DB
             Shape = ConnectorProfileType.Round;
         }
 
+        // A connector of an element that stands at a point, such as an analytical hub or model: at that
+        // point, facing up.
+        internal Connector(Element owner, XYZ origin)
+        {
+            Owner = owner;
+            _localOrigin = origin;
+            _localDirection = XYZ.BasisZ;
+            Shape = ConnectorProfileType.Invalid;
+        }
+
         internal Connector(Instance owner, XYZ origin, XYZ direction, ConnectorProfileType shape)
         {
             Owner = owner;
@@ -52,7 +62,8 @@ namespace Autodesk.Revit.DB
                 var curve = Owner as MEPCurve;
                 if (curve != null)
                     return curve.LocationLine.Evaluate(_curveParameter, true);
-                return ((Instance)Owner).GetTransform().OfPoint(_localOrigin);
+                var instance = Owner as Instance;
+                return instance == null ? _localOrigin : instance.GetTransform().OfPoint(_localOrigin);
             }
         }
 
@@ -64,7 +75,7 @@ namespace Autodesk.Revit.DB
                 XYZ z;
                 var curve = Owner as MEPCurve;
                 if (curve == null)
-                    z = ((Instance)Owner).GetTransform().OfVector(_localDirection).Normalize();
+                    z = Owner is Instance ? ((Instance)Owner).GetTransform().OfVector(_localDirection).Normalize() : _localDirection;
                 else if (_tapDirection != null)
                     z = _tapDirection;
                 else

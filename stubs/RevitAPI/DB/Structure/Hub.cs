@@ -1,10 +1,28 @@
 // Stand-in for Autodesk.Revit.DB.Structure.Hub: an analytical hub joining analytical models, at a point.
+using System.Collections.Generic;
 using Autodesk.Revit.DB;
 
 namespace Autodesk.Revit.DB.Structure
 {
     public class Hub : Element
     {
+        private readonly List<Connector> _connectors = new List<Connector>();
+
+        // The hub's connectors, one for each analytical model joined to it.
+        public ConnectorManager GetHubConnectorManager()
+        {
+            return new ConnectorManager(this, _connectors);
+        }
+
+        // Stand-in only: joins an analytical model to the hub (a test gives it), through a connector of
+        // each at the hub's origin.
+        public void ConnectModel(AnalyticalModel model)
+        {
+            var own = new Connector(this, GetOrigin());
+            own.ConnectTo(new Connector(model, GetOrigin()));
+            _connectors.Add(own);
+        }
+
         public XYZ GetOrigin()
         {
             var point = Location as LocationPoint;

@@ -1,5 +1,5 @@
-// Stand-in for Autodesk.Revit.DB.Connector (Revit): a connection point of a pipe or of an MEP family
-// instance. A curve's connectors sit on its location curve (its two ends, or a point along it for a
+// Stand-in for Autodesk.Revit.DB.Connector (Revit): a connection point of a pipe, of an MEP family
+// instance or of an analytical hub or model. A curve's connectors sit on its location curve (its two ends, or a point along it for a
 // tap) and follow it when the curve changes; a family instance's connectors move with its transform.
 // Connecting is mutual: ConnectTo and DisconnectFrom change the AllRefs of both connectors.
 using System.Collections.Generic;
@@ -15,7 +15,8 @@ namespace Autodesk.Revit.DB
         // ends (a tap), its outward direction in model coordinates.
         private readonly double _curveParameter;
         private readonly XYZ _tapDirection;
-        // A family instance connector: its point and outward direction in the instance's coordinates.
+        // A family instance connector: its point and outward direction in the instance's coordinates
+        // (for an element standing at a point: in model coordinates).
         private readonly XYZ _localOrigin;
         private readonly XYZ _localDirection;
         private double _radius;

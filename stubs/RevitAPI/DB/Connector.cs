@@ -1,7 +1,8 @@
 // Stand-in for Autodesk.Revit.DB.Connector (Revit): a connection point of a pipe, of an MEP family
-// instance or of an analytical hub or model. A curve's connectors sit on its location curve (its two ends, or a point along it for a
-// tap) and follow it when the curve changes; a family instance's connectors move with its transform.
-// Connecting is mutual: ConnectTo and DisconnectFrom change the AllRefs of both connectors.
+// instance or of an analytical hub or model. A curve's connectors sit on its location curve (its two
+// ends, or a point along it for a tap) and follow it when the curve changes; a family instance's
+// connectors move with its transform. Connecting is mutual: ConnectTo and DisconnectFrom change the
+// AllRefs of both connectors.
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB.Plumbing;

@@ -12,6 +12,9 @@ namespace Autodesk.Revit.DB
 
         public string AssemblyTypeName { get; set; }
 
+        // The category whose name the assembly's type is named after.
+        public ElementId NamingCategoryId { get; set; } = ElementId.InvalidElementId;
+
         public ICollection<ElementId> GetMemberIds()
         {
             return memberIds.Where(id => Document.GetElement(id) != null).ToList();

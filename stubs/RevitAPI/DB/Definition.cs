@@ -8,5 +8,7 @@ namespace Autodesk.Revit.DB
         public string Name { get; private set; }
         public ParameterType ParameterType { get; internal set; }
         public UnitType UnitType { get { return UnitUtils.GetUnitType(ParameterType); } }
+        // The group the parameter is shown under; INVALID is the host's "Other" group.
+        public BuiltInParameterGroup ParameterGroup { get; internal set; } = BuiltInParameterGroup.INVALID;
     }
 }

@@ -15,6 +15,16 @@ namespace Autodesk.Revit.DB
             get { return Document == null ? null : Document.GetElement(LevelId) as Level; }
         }
 
+        // The number the room or space is known by (its ROOM_NUMBER parameter).
+        public string Number
+        {
+            get
+            {
+                Parameter number = get_Parameter(BuiltInParameter.ROOM_NUMBER);
+                return number == null ? null : number.AsString();
+            }
+        }
+
         public double Area
         {
             get

@@ -23,6 +23,18 @@ namespace Autodesk.Revit.DB.Mechanical
             set { LimitOffsetValue = value; }
         }
 
+        // The room that holds the space's location point, in the space's phase.
+        public Autodesk.Revit.DB.Architecture.Room Room
+        {
+            get
+            {
+                var location = Location as LocationPoint;
+                if (Document == null || location == null)
+                    return null;
+                return Document.GetRoomAtPoint(location.Point, Document.GetElement(CreatedPhaseId) as Phase);
+            }
+        }
+
         public bool IsPointInSpace(XYZ point)
         {
             return Contains(point);

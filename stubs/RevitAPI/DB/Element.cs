@@ -45,7 +45,7 @@ namespace Autodesk.Revit.DB
         }
 
         // The box around the element's geometry, or else its location; null when it has neither.
-        public BoundingBoxXYZ get_BoundingBox(View view)
+        public virtual BoundingBoxXYZ get_BoundingBox(View view)
         {
             var points = new List<XYZ>();
             foreach (var o in GeometryObjects)

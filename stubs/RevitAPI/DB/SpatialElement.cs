@@ -36,6 +36,19 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        // The box around its boundary, from its bottom to its top; null when it has no boundary.
+        public override BoundingBoxXYZ get_BoundingBox(View view)
+        {
+            if (Boundary.Count == 0)
+                return null;
+            List<XYZ> corners = Boundary.SelectMany(Corners).ToList();
+            return new BoundingBoxXYZ
+            {
+                Min = new XYZ(corners.Min(p => p.X), corners.Min(p => p.Y), BottomElevation),
+                Max = new XYZ(corners.Max(p => p.X), corners.Max(p => p.Y), TopElevation)
+            };
+        }
+
         public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options)
         {
             return Boundary.Select(loop => (IList<BoundarySegment>)loop.ToList()).ToList();

@@ -15,6 +15,16 @@ namespace Autodesk.Revit.DB
             get { return Document == null ? null : Document.GetElement(LevelId) as Level; }
         }
 
+        // The number the room or space is known by (its ROOM_NUMBER parameter).
+        public string Number
+        {
+            get
+            {
+                Parameter number = get_Parameter(BuiltInParameter.ROOM_NUMBER);
+                return number == null ? null : number.AsString();
+            }
+        }
+
         public double Area
         {
             get
@@ -24,6 +34,19 @@ namespace Autodesk.Revit.DB
                 double outer = System.Math.Abs(SignedArea(Boundary[0]));
                 return outer - Boundary.Skip(1).Sum(loop => System.Math.Abs(SignedArea(loop)));
             }
+        }
+
+        // The box around its boundary, from its bottom to its top; null when it has no boundary.
+        public override BoundingBoxXYZ get_BoundingBox(View view)
+        {
+            if (Boundary.Count == 0)
+                return null;
+            List<XYZ> corners = Boundary.SelectMany(Corners).ToList();
+            return new BoundingBoxXYZ
+            {
+                Min = new XYZ(corners.Min(p => p.X), corners.Min(p => p.Y), BottomElevation),
+                Max = new XYZ(corners.Max(p => p.X), corners.Max(p => p.Y), TopElevation)
+            };
         }
 
         public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options)

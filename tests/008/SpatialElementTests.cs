@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using NordeMex.ElementExtentions;
+using Xunit;
+
+namespace Tests.Part008
+{
+    public class SpatialElementTests
+    {
+        private static Line L(double x0, double y0, double x1, double y1) => Line.CreateBound(new XYZ(x0, y0, 0), new XYZ(x1, y1, 0));
+
+        [Fact]
+        public void TheInstancesStandingInARoomAreFound()
+        {
+            var doc = Model.Open();
+            var room = new Room { LevelId = new ElementId(100), LimitOffset = 10 };
+            room.AddBoundaryLoop(new Curve[] { L(-5, -5, 5, -5), L(5, -5, 5, 5), L(5, 5, -5, 5), L(-5, 5, -5, -5) });
+            doc.Change(() => doc.AddElement(room));
+
+            List<FamilyInstance> found = SpatialElementExt.GetAllFamilyInstancesInSpatialElements(
+                new List<SpatialElement> { room }, new List<int> { (int)BuiltInCategory.OST_GenericModel });
+
+            Assert.Equal(10, Assert.Single(found).Id.IntegerValue);
+        }
+    }
+}

@@ -59,5 +59,22 @@ namespace Tests.Part008
             Assert.Equal("B7", far.get_Parameter(BuiltInParameter.ALL_MODEL_MARK).AsString());
             Assert.False(ParameterInformation.IsValidParameterForCopying(far.get_Parameter(BuiltInParameter.ALL_MODEL_MARK)));
         }
+
+        [Fact]
+        public void DescriptorsMatchByBuiltInIdentityFirstAndElseByNameAndKind()
+        {
+            var byId = new ParameterInfo("Mark", StorageType.String) { BuiltinParam = BuiltInParameter.ALL_MODEL_MARK };
+            var renamed = new ParameterInfo("Marke", StorageType.String) { BuiltinParam = BuiltInParameter.ALL_MODEL_MARK };
+            var plain = new ParameterInfo("Count", StorageType.Integer);
+            var otherKind = new ParameterInfo("Count", StorageType.String);
+
+            Assert.Equal((int)BuiltInParameter.ALL_MODEL_MARK, byId.ParameterId);
+            Assert.Same(renamed, ParameterInfo.GetFromList(new List<ParameterInfo> { plain, renamed }, byId));
+            Assert.Same(plain, ParameterInfo.GetFromList(new List<ParameterInfo> { otherKind, plain }, new ParameterInfo("Count", StorageType.Integer)));
+            Assert.True(byId.IsEqual(renamed));
+            Assert.False(plain.IsEqual(otherKind));
+            Assert.False(plain.IsEqual(new ParameterInfo("Count", false, plain.Group)));
+            Assert.False(plain.IsEqual(null));
+        }
     }
 }

@@ -16,6 +16,8 @@ namespace Example
     public class Host
     {
         private readonly List<IExternalApplication> _addIns = new List<IExternalApplication>();
+        // The AddInId of each add-in's assembly (full path), as its manifest gives it.
+        private readonly Dictionary<string, AddInId> _addInIds = new Dictionary<string, AddInId>(StringComparer.OrdinalIgnoreCase);
 
         public Host(string modelPath)
         {
@@ -34,7 +36,10 @@ namespace Example
             string folder = Path.GetDirectoryName(Path.GetFullPath(manifestPath));
             foreach (var addIn in XDocument.Load(manifestPath).Root.Elements("AddIn").Where(a => (string)a.Attribute("Type") == "Application"))
             {
-                var assembly = Assembly.LoadFrom(Path.Combine(folder, (string)addIn.Element("Assembly")));
+                string assemblyPath = Path.GetFullPath(Path.Combine(folder, (string)addIn.Element("Assembly")));
+                var assembly = Assembly.LoadFrom(assemblyPath);
+                if (addIn.Element("AddInId") != null)
+                    _addInIds[assemblyPath] = UIApplication.Application.ActiveAddInId = new AddInId(new Guid((string)addIn.Element("AddInId")));
                 var application = (IExternalApplication)Activator.CreateInstance(assembly.GetType((string)addIn.Element("FullClassName"), true));
                 Result result = application.OnStartup(Ribbon);
                 if (result != Result.Succeeded)
@@ -62,9 +67,22 @@ namespace Example
             PushButton button = Buttons.FirstOrDefault(b => b.Name == name);
             if (button == null)
                 throw new ArgumentException("No push button is named " + name + ".");
+            AddInId addInId;
+            if (_addInIds.TryGetValue(Path.GetFullPath(button.AssemblyName), out addInId))
+                UIApplication.Application.ActiveAddInId = addInId;
             var command = (IExternalCommand)Activator.CreateInstance(Assembly.LoadFrom(button.AssemblyName).GetType(button.ClassName, true));
             message = string.Empty;
             return command.Execute(new ExternalCommandData(UIApplication), ref message, new ElementSet());
+        }
+
+        /// <summary>
+        /// The host waits for the user: raises Idling, as Revit does while modeless forms are open.
+        /// True when an add-in still waits on Idling.
+        /// </summary>
+        public bool Idle()
+        {
+            UIApplication.RaiseIdling();
+            return UIApplication.HasIdlingHandlers;
         }
 
         public void Shutdown()

@@ -45,9 +45,14 @@ namespace Example
 
             string message;
             Result result = host.Run(rest[1], out message);
-            while (Application.OpenForms.Count > 0)
+            // The host's message loop: forms get their messages, add-ins waiting on Idling get it
+            // (a modeless form is shown on the first Idling and torn down on the one after it closes).
+            int idleTicksWithoutForms = 0;
+            while (Application.OpenForms.Count > 0 || (host.Idle() && idleTicksWithoutForms++ < 50))
             {
                 Application.DoEvents();
+                if (Application.OpenForms.Count > 0)
+                    host.Idle();
                 System.Threading.Thread.Sleep(20);
             }
             Console.WriteLine("Result: " + result + (string.IsNullOrEmpty(message) ? string.Empty : "\nMessage: " + message));

@@ -30,6 +30,10 @@ namespace Autodesk.Revit.ApplicationServices
             }
         }
 
+        // The id of the add-in whose code runs now; the host sets it (from the manifest's AddInId)
+        // before it calls the add-in.
+        public AddInId ActiveAddInId { get; set; }
+
         public string SharedParametersFilename { get; set; }
 
         public DefinitionFile OpenSharedParameterFile() { return DefinitionFile.Open(SharedParametersFilename); }

@@ -13,6 +13,13 @@ namespace Autodesk.Revit.DB
         private ElementId _categoryId = ElementId.InvalidElementId;
         private ElementId _typeId = ElementId.InvalidElementId;
 
+        // The kinds of change that an updater's trigger waits for (see UpdaterRegistry).
+        public static ChangeType GetChangeTypeAny() { return new ChangeType("Any"); }
+        public static ChangeType GetChangeTypeElementAddition() { return new ChangeType("ElementAddition"); }
+        public static ChangeType GetChangeTypeElementDeletion() { return new ChangeType("ElementDeletion"); }
+        public static ChangeType GetChangeTypeGeometry() { return new ChangeType("Geometry"); }
+        public static ChangeType GetChangeTypeCalculation() { return new ChangeType("Calculation"); }
+
         public Element() { }
 
         public Document Document { get; internal set; }

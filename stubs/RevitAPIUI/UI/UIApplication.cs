@@ -1,6 +1,8 @@
 // Stand-in for the host's Autodesk.Revit.UI.UIApplication (Revit): the running host, with its
-// active document.
+// active document, and the Idling event that it raises while it waits for the user.
+using System;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.UI.Events;
 
 namespace Autodesk.Revit.UI
 {
@@ -14,6 +16,24 @@ namespace Autodesk.Revit.UI
         public Autodesk.Revit.ApplicationServices.Application Application { get; private set; }
         // The host (and the stand-in's users) set it; the host's own is read-only.
         public UIDocument ActiveUIDocument { get; set; }
+
+        public AddInId ActiveAddInId { get { return Application.ActiveAddInId; } }
+
+        public event EventHandler<IdlingEventArgs> Idling;
+
+        // Stand-in only: the host raises Idling (the example does so from its message loop while a
+        // modeless form is open); true when a handler asked to be raised again at once.
+        public bool RaiseIdling()
+        {
+            var args = new IdlingEventArgs();
+            var handler = Idling;
+            if (handler != null)
+                handler(this, args);
+            return args.RaiseWithoutDelay;
+        }
+
+        // Stand-in only: whether an add-in waits on Idling.
+        public bool HasIdlingHandlers { get { return Idling != null; } }
 
         public UIDocument OpenAndActivateDocument(string fileName)
         {

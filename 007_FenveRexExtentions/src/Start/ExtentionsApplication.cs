@@ -16,6 +16,8 @@ namespace FenveRex.Extentions.Start
         {
             RibbonPanel panel = application.CreateRibbonPanel(PanelName);
             string assemblyPath = Assembly.GetExecutingAssembly().Location;
+            // The add-in's files are found next to its assembly (the element browser reads this setting).
+            Properties.Settings.Default.applicationFileLocation = assemblyPath;
 
             AddButton(panel, assemblyPath, "Rate", "Rate", typeof(RateCommand), "Rate the add-in and send a review.");
 

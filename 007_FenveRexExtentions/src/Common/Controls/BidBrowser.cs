@@ -20,7 +20,6 @@ using FenveRex.Extentions;
 using FenveRex.Extentions.Utilities;
 using FenveRex.Extentions.Common.Controls;
 using FenveRex.Extentions.Common.Controls.DataSerializations;
-using FenveRex.Extentions.Common.EventHandlers;
 using FenveRex.Extentions.Forms;
 using ElementFilter = FenveRex.Extentions.Common.Controls.DataSerializations.ElementFilter;
 
@@ -30,6 +29,7 @@ using Tallenex.Gui.Forms;
 using NordeMex.Global;
 using NordeMex.ElementUtils;
 using NordeMex.Utilities;
+using NordeMex.GlobalConstants;
 
 namespace FenveRex.Extentions.Common.Controls
 {

@@ -8,10 +8,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using FenveRex.Extentions.Common.Controls.DataSerializations;
-using FenveRex.Extentions.Common.Controls.DataTypes;
-using FenveRex.Extentions.Common.Controls.ParameterGroupingAndFiltering;
 using System.Windows.Forms;
-using FenveRex.Extentions.Deserialize;
 using NordeMex.ElementExtentions.StorageClasses;
 using Tallenex.Mui;
 
@@ -337,7 +334,7 @@ namespace FenveRex.Extentions.Common.Controls
         }
 
 
-        Dictionary<Element, List<Element>> ElementsDictionary;
+        public Dictionary<Element, List<Element>> ElementsDictionary;
          Dictionary<int, int> elementSpaceDictionary;
 
         /// <summary>

@@ -7,7 +7,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using NordeMex.ElementExtentions;
 using DataSetUtilities = FenveRex.Extentions.Utilities.DataSetUtilities;
-using GlobalConstants = NordeMex.GlobalConstants.GlobalConstants;
 using ElementFilter = FenveRex.Extentions.Common.Controls.DataSerializations.ElementFilter;
 using FenveRex.Extentions.Common.Controls.DataSerializations;
 using FenveRex.Extentions.Utilities;
@@ -15,7 +14,6 @@ using NordeMex.ElementExtentions.StorageClasses;
 using NordeMex.Utilities;
 using System.Data;
 using System.Xml.Serialization;
-using FenveRex.Extentions.Common.Utilities;
 using FenveRex.Extentions.Common.Interfaces;
 using FenveRex.Extentions.Forms;
 using NordeMex.Global;
@@ -23,7 +21,7 @@ using Tallenex.Mui;
 using NordeMex.DebugUtilities;
 using FenveRex.Extentions.Common.Controls.Modify3.Interfaces;
 using Autodesk.Revit.UI.Events;
-using FenveRex.ExcelReader.Modify2;
+using NordeMex.GlobalConstants;
 
 namespace FenveRex.Extentions.Common.Controls
 {
@@ -453,9 +451,9 @@ namespace FenveRex.Extentions.Common.Controls
                 }
                 ViewGridRows(tmpTable, e.Node);
                 ShowTmpTable(tmpTable);
-                if (avp != null) avp(sender, e);
+                if (TreeAfterSelect != null) TreeAfterSelect(sender, e);
                 // The visible row count is reported to subscribers after the grid is filled.
-                if (avu != null) avu(dataGridView.Rows.Count, null);
+                if (RowCountChanged != null) RowCountChanged(dataGridView.Rows.Count, null);
                 if (SelectAllRowsAfterTreeViewSelectionChanged)
                 {
                     if (dataGridView != null && dataGridView.Rows.Count > 0)
@@ -659,7 +657,7 @@ namespace FenveRex.Extentions.Common.Controls
             // re-apply the same filter after the tree and grid are rebuilt.
             RowFilterGrid = GetDictionary(selected);
             FilterByCells(RowFilterGrid);
-            if (avu != null) avu(dataGridView.Rows.Count, null);
+            if (RowCountChanged != null) RowCountChanged(dataGridView.Rows.Count, null);
         }
         /// <summary>
         /// Extract columnName/cellValue pairs from selected cells 

@@ -16,6 +16,7 @@ using FenveRex.Extentions.CalculateValue;
 using FenveRex.Extentions;
 using Tallenex.Mui;
 using FenveRex.UnitUtilities;
+using NordeMex.GlobalConstants;
 
 namespace FenveRex.Extentions.Common.Controls
 {

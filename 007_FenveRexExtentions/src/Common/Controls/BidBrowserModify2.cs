@@ -24,8 +24,8 @@ using Ac.Gui;
 using NordeMex.MepUtils;
 using System.Linq;
 using NordeMex.DebugUtilities;
-using NordeMex.Geometry.Vector;
 using TreeNode = System.Windows.Forms.TreeNode;
+using NordeMex.GlobalConstants;
 namespace FenveRex.Extentions.Common.Controls
 {
     public partial class BidBrowserModify2 : UserControl

@@ -18,6 +18,7 @@ using System.Drawing;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
+using NordeMex.GlobalConstants;
 namespace FenveRex.Extentions.Common.Controls
 {
     /// <summary>

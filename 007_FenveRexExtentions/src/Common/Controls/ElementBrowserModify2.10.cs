@@ -14,8 +14,8 @@ using Tallenex.Mui;
 using Autodesk.Revit.DB.Plumbing;
 using Tallenex.Gui.Forms;
 using NordeMex.ElementExtentions.StorageClasses;
-using NordeMex.GlobalConstants.Bid;
 using Autodesk.Revit.UI;
+using NordeMex.GlobalConstants;
 
 namespace FenveRex.Extentions.Common.Controls
 {

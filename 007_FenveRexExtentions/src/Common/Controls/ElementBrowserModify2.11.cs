@@ -15,8 +15,8 @@ using NordeMex.ElementExtentions;
 using NordeMex.ElementUtils;
 using NordeMex.Global;
 using Autodesk.Revit.Exceptions;
-using FenveRex.Extentions.XML;
 using FenveRex.UnitUtilities;
+using NordeMex.GlobalConstants;
 
 namespace FenveRex.Extentions.Common.Controls
 {

@@ -11,12 +11,10 @@ using NordeMex.ElementUtils;
 using NordeMex.ElementUtils.StorageClasses;
 using NordeMex.Utilities;
 using Tallenex.Gui;
-using Tallenex.Gui.DataGridViewModify;
 using System.Drawing;
 using NordeMex.Geometry;
 using Autodesk.Revit.DB.Electrical;
 using FenveRex.Extentions.Common.Controls.DataReader;
-using FenveRex.Extentions.Common.Controls.DataReader.CommandsExport;
 using FenveRex.Extentions.Forms;
 using FenveRex.Extentions.Migrate2013.Schedules;
 using FenveRex.Extentions.Utilities;
@@ -24,6 +22,7 @@ using FenveRex.UnitUtilities;
 using System.Xml.Serialization;
 using System.IO;
 using FenveRex.Extentions.Common.Controls.Modify2.Controllers;
+using NordeMex.GlobalConstants;
 
 namespace FenveRex.Extentions.Common.Controls
 {

@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using NordeMex.GlobalConstants;
 
 namespace FenveRex.Extentions.Common.Controls
 {

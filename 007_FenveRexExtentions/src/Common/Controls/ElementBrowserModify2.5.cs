@@ -10,24 +10,13 @@ using Autodesk.Revit.UI;
 using NordeMex.DebugUtilities;
 using FenveRex.Extentions.Common.Forms;
 using FenveRex.Extentions.Common.InterferenceCheck.WithTable;
-using FenveRex.Extentions.Common.MEPBrowsers;
-using FenveRex.Extentions.Common.Props;
-using FenveRex.Extentions.Common.SharedParameters;
-using FenveRex.Extentions.Common.Spaces;
-using FenveRex.Extentions.Common.Systems;
 using FenveRex.Extentions.Utilities;
-using FenveRex.Extentions.Common.Mep;
-using FenveRex.Extentions.Common.Mep.Updaters;
-using FenveRex.Extentions.Common.Spaces.Updaters;
-using FenveRex.Extentions.Common.Systems.Updaters;
-using FenveRex.Extentions.Common.Zones;
 using FenveRex.Extentions.Common.Controls.DataReader;
 using FenveRex.Extentions.Common.Controls.Modify2.Controllers;
 using FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
-using FenveRex.Extentions.Common.Finishes;
 using NordeMex.ElementUtils;
 using FenveRex.Extentions.Common.Normatives;
-using FenveRex.Extentions.Common.Controls.Providers;
+using NordeMex.GlobalConstants;
 
 namespace FenveRex.Extentions.Common.Controls
 {

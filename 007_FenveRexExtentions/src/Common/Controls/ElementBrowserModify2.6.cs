@@ -9,18 +9,15 @@ using NordeMex.DebugUtilities;
 using NordeMex.Global;
 
 using FenveRex.Extentions.Common.Forms;
-using FenveRex.Extentions.MePreferences2015;
-using FenveRex.Extentions.Fitting.BidUtilities;
-using FenveRex.Extentions.Common.Constants;
 using NordeMex.ElementExtentions;
 using NordeMex.Utilities;
 using NordeMex.ElementUtils;
 using Autodesk.Revit.DB;
-using FenveRex.Extentions.Common.Model;
 using FenveRex.Extentions.Utilities;
 using FenveRex.Extentions.Common.Controls.Modify2.Controllers;
 
 using Tallenex.Mui;
+using NordeMex.GlobalConstants;
 
 namespace FenveRex.Extentions.Common.Controls
 {

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using WinNonClient;
 using FenveRex.ExcelReader;
 using System.Xml.Serialization;
 using NordeMex.ElementUtils;

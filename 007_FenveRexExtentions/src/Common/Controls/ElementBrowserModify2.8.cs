@@ -7,6 +7,7 @@ using Autodesk.Revit.DB;
 using NordeMex.ElementExtentions;
 using NordeMex.ElementUtils;
 using Tallenex.Mui;
+using NordeMex.GlobalConstants;
 
 namespace FenveRex.Extentions.Common.Controls
 {

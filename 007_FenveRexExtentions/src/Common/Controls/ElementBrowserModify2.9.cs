@@ -24,6 +24,7 @@ using WinForms = System.Windows.Forms;
 
 using DataGridViewRow = System.Windows.Forms.DataGridViewRow;
 using DataGridViewCell = System.Windows.Forms.DataGridViewCell;
+using NordeMex.GlobalConstants;
 
 #endregion
 

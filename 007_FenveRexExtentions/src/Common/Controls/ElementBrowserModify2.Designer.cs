@@ -12,6 +12,7 @@ using FenveRex.Extentions;
 using NordeMex.ElementExtentions;
 using NordeMex.ElementUtils;
 using Tallenex.Mui;
+using NordeMex.GlobalConstants;
 
 
 namespace FenveRex.Extentions.Common.Controls

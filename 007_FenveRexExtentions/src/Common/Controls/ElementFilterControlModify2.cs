@@ -9,7 +9,6 @@ using System.Windows;
 using System.Text;
 using NordeMex;
 using NordeMex.Global;
-using NordeMex.Log;
 using Autodesk.Revit.UI;
 using FenveRex.Extentions.Common.Controls.DataSerializations;
 using Tallenex.Mui;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using NordeMex.GlobalConstants;
 
 
 namespace FenveRex.Extentions.Common.Controls

@@ -9,6 +9,7 @@ using FenveRex.Extentions.Common.Controls.Modify2.Controllers;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using ElementFilter = FenveRex.Extentions.Common.Controls.DataSerializations.ElementFilter;
+using NordeMex.GlobalConstants;
 
 namespace FenveRex.Extentions.Common.Controls
 {

@@ -19,9 +19,8 @@ using FenveRex.Extentions.BIDGUI.BidDataTableBuilder;
 using FenveRex.UnitUtilities;
 using NordeMex.DebugUtilities;
 using FenveRex.Extentions.Common.Openings;
-using FenveRex.Extentions.WarnHint;
+using NordeMex.GlobalConstants;
 
-using ExcelIntegration;
 
 namespace FenveRex.Extentions.Common.Controls
 {

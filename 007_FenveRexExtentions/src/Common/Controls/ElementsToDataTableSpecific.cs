@@ -15,6 +15,7 @@ using Math = System.Math;
 using NordeMex.ElementExtentions;
 using NordeMex.ElementUtils;
 using NordeMex.DebugUtilities;
+using NordeMex.GlobalConstants;
 
 namespace FenveRex.Extentions.Common.Controls
 {

@@ -12,7 +12,6 @@ using System.Windows.Forms;
 using NordeMex.DebugUtilities;
 using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.UI;
-using FenveRex.Extentions.Common.Models;
 using FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
 using FenveRex.Extentions.Common.Interfaces;
 using Form = System.Windows.Forms.Form;

@@ -1,13 +1,6 @@
 using Autodesk.Revit.DB;
 
-using FenveRex.Extentions.Common.Openings.Parameters;
-using FenveRex.Extentions.Common.Openings.SLUtils;
-using FenveRex.Extentions.Common.Openings.SLData;
-using FenveRex.Extentions.Common.Base.Views;
-using FenveRex.Extentions.Common.Base.Modify;
-using FenveRex.Extentions.Common.Openings.Models;
 using FenveRex.Extentions.Common.Openings;
-using FenveRex.Extentions.Common.Classes.Enums;
 
 namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
 {

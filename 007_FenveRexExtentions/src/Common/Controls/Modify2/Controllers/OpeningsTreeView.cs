@@ -12,6 +12,7 @@ using System.Drawing;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
+using NordeMex.GlobalConstants;
 
 namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
 {

@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using FenveRex.Extentions.Common.Controls.Modify3.Interfaces;
-using NordeMex.GlobalConstants.Common;
-using FenveRex.Extentions.Common.Classes.Enums;
 using FenveRex.Extentions.Common.Openings;
+using NordeMex.GlobalConstants;
 
 namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
 {

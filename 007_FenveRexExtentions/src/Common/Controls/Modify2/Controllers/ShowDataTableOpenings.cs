@@ -2,7 +2,6 @@ using FenveRex.Extentions.Common.Controls.Modify3.Classes;
 using FenveRex.Extentions.Common.Controls.Modify3.Controllers;
 using FenveRex.Extentions.Common.Controls.Modify3.Interfaces;
 using FenveRex.Extentions.Common.Openings;
-using FenveRex.Extentions.Common.TreeViewAdv.Tree;
 using FenveRex.Extentions.Utilities;
 using Autodesk.Revit.Exceptions;
 using System;
@@ -11,6 +10,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
+using NordeMex.GlobalConstants;
 
 namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
 {

@@ -1,7 +1,5 @@
 using Tallenex.Gui;
 using Tallenex.Mui;
-using Tallenex.Products.Products.Documents;
-using FenveRex.ExcelReader.Controllers;
 using FenveRex.Extentions.BID.Controllers;
 using FenveRex.Extentions.Common.Enums;
 using FenveRex.Extentions.Migrate2013.Schedules;
@@ -302,6 +300,8 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessF
             }
             revitApp = uiApp;
             revitApp.Idling += new EventHandler<Autodesk.Revit.UI.Events.IdlingEventArgs>(revitApp_Idling);
+            // The browser's tasks (TaskExecutor) run from this queue on the idle ticks while the form is open.
+            TaskExecutor.SetModellesTaskExecutor(EnqueueTask);
             if (isShown)
             {
                 CanShowForm = true;
@@ -609,6 +609,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessF
                         // A new delegate for the same instance and method compares equal, so this
                         // removes the handler added in ModifyElementsModless.
                         revitApp.Idling -= new EventHandler<Autodesk.Revit.UI.Events.IdlingEventArgs>(revitApp_Idling);
+                        TaskExecutor.SetModellesTaskExecutor(null);
                         if (uiApp != null)
                         {
                             try

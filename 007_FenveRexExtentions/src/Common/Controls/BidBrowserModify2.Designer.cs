@@ -1,0 +1,370 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using NordeMex.ElementExtentions;
+using NordeMex.ElementExtentions.StorageClasses;
+using NordeMex.GlobalConstants;
+using ElementFilter = FenveRex.Extentions.Common.Controls.DataSerializations.ElementFilter;
+
+namespace FenveRex.Extentions.Common.Controls
+{
+    /// <summary>
+    /// The fields, events and designer piece of BidBrowserModify2: the tree of groups on the left,
+    /// the grid of the elements' rows on the right with its context menu, and the buttons below
+    /// them (laid out as in BidBrowser).
+    /// </summary>
+    public partial class BidBrowserModify2
+    {
+        public DataTable _dataTable;
+        public Dictionary<TreeNode, List<DataRow>> _treeRows;
+        private Dictionary<DataRow, DataRow> _newOldRows;
+        private List<Document> _allDocuments;
+        public List<ElementInfoCS> _elements;
+        private Document _document;
+        public UIDocument _uidoc;
+        public UIApplication _uiApp;
+        public BidBrowserControler _controler;
+        private ElementFilter _filter;
+        private ElementFilterSelected _filterSelected;
+        private List<string> _groupFields;
+        private List<string> _visibleColumns;
+        private Dictionary<string, int> _columnsWidths;
+        private List<DataGridViewCell> selected;
+        private bool sorted = false;
+        public bool _resetRowFilterGrid;
+        public bool DataSettingsStarted;
+        public bool SortTreeView;
+        protected bool ConfigureGroupingOK;
+        public bool SelectingAllRows;
+        public bool SelectAllRowsAfterTreeViewSelectionChanged;
+        // Set when the browser runs in a modeless form: its changes then start their own transactions.
+        public bool initTransaction4Modless;
+
+        private CheckBox _checkBoxInverseTreeDependence;
+        private static Dictionary<string, bool> _selectedClashDepenedence;
+
+        // The column that the distinct-values filter never offers.
+        private string field045 = GlobalConstantsBid.ColumnName_ElementID;
+
+        // Shows the grid's table instead of ShowTmpTable's own code when set (openings).
+        public FenveRex.Extentions.Common.Controls.Modify2.Controllers.IDislapayDataTable _displayDTController;
+        // Builds the tree instead of UpdateTree's own code when set (openings, interference).
+        public FenveRex.Extentions.Common.Controls.Modify3.Interfaces.ITreeViewController treeViewController;
+        public ParameterDataManager ParameterData;
+        // Replaces the change-value dialog when set.
+        public Action<DataGridView> changeValueCustom;
+
+        // Rows of the openings' additional information and of the element relations (openings).
+        public DataTable AdditionalInfo;
+        public DataTable ElementRelations;
+
+        public event EventHandler BeforeConfigure;
+        public event EventHandler AfterConfigure;
+        public event EventHandler AfterConfigureQuantity;
+        public event SortDataEventHandler PreventivSortFilterDataEvent;
+        public event ListOfObjectsEventHandler BidBrowserSortFilterFromElementEvent;
+        public EventHandler ExtendAfterShowTable;
+        public EventHandler ExtendAfterDistinctValuesFiltered;
+        public EventHandler SelectAllRowsAfterTreeViewSelectionChangedAdditional;
+        public EventHandler ExtendAfterAllRowsSelected;
+
+        #region Windows Form Designer generated code
+        private System.ComponentModel.IContainer components;
+
+        private void InitializeComponent()
+        {
+            this.components = new System.ComponentModel.Container();
+            this.splitContainer1 = new System.Windows.Forms.SplitContainer();
+            this.tableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
+            this.tableLayoutPanelGrouping = new System.Windows.Forms.TableLayoutPanel();
+            this.buttonConfigureGrouping = new System.Windows.Forms.Button();
+            this.treeView = new System.Windows.Forms.TreeView();
+            this.tableLayoutPanelGrid = new System.Windows.Forms.TableLayoutPanel();
+            this.dataGridView = new System.Windows.Forms.DataGridView();
+            this.cmGrid = new System.Windows.Forms.ContextMenuStrip(this.components);
+            this.menuItemChangeValue = new System.Windows.Forms.ToolStripMenuItem();
+            this.menuItemDeleteRows = new System.Windows.Forms.ToolStripMenuItem();
+            this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
+            this.menuItemSelectColumn = new System.Windows.Forms.ToolStripMenuItem();
+            this.menuItemSort = new System.Windows.Forms.ToolStripMenuItem();
+            this.menuItemFilterBySelectedData = new System.Windows.Forms.ToolStripMenuItem();
+            this.menuItemDistinctValues = new System.Windows.Forms.ToolStripMenuItem();
+            this.menuItemRemoveFilter = new System.Windows.Forms.ToolStripMenuItem();
+            this.toolStripSeparator2 = new System.Windows.Forms.ToolStripSeparator();
+            this.menuItemCopyToClipboard = new System.Windows.Forms.ToolStripMenuItem();
+            this.tableLayoutPanelButtons = new System.Windows.Forms.TableLayoutPanel();
+            this.buttonExport2Excel = new System.Windows.Forms.Button();
+            this.buttonDrawTable = new System.Windows.Forms.Button();
+            this.btGeneric = new System.Windows.Forms.Button();
+            this.btGeneric1 = new System.Windows.Forms.Button();
+            ((System.ComponentModel.ISupportInitialize)(this.splitContainer1)).BeginInit();
+            this.splitContainer1.Panel1.SuspendLayout();
+            this.splitContainer1.Panel2.SuspendLayout();
+            this.splitContainer1.SuspendLayout();
+            this.tableLayoutPanel1.SuspendLayout();
+            this.tableLayoutPanelGrouping.SuspendLayout();
+            this.tableLayoutPanelGrid.SuspendLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.dataGridView)).BeginInit();
+            this.cmGrid.SuspendLayout();
+            this.tableLayoutPanelButtons.SuspendLayout();
+            this.SuspendLayout();
+            // 
+            // splitContainer1
+            // 
+            this.splitContainer1.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.splitContainer1.Location = new System.Drawing.Point(0, 0);
+            this.splitContainer1.Name = "splitContainer1";
+            this.splitContainer1.Panel1.Controls.Add(this.tableLayoutPanel1);
+            this.splitContainer1.Panel2.Controls.Add(this.tableLayoutPanelGrid);
+            this.splitContainer1.Size = new System.Drawing.Size(774, 371);
+            this.splitContainer1.SplitterDistance = 220;
+            this.splitContainer1.TabIndex = 0;
+            // 
+            // tableLayoutPanel1
+            // 
+            this.tableLayoutPanel1.ColumnCount = 1;
+            this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
+            this.tableLayoutPanel1.Controls.Add(this.treeView, 0, 0);
+            this.tableLayoutPanel1.Controls.Add(this.tableLayoutPanelGrouping, 0, 1);
+            this.tableLayoutPanel1.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.tableLayoutPanel1.Name = "tableLayoutPanel1";
+            this.tableLayoutPanel1.RowCount = 2;
+            this.tableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
+            this.tableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle());
+            this.tableLayoutPanel1.TabIndex = 0;
+            // 
+            // tableLayoutPanelGrouping
+            // 
+            this.tableLayoutPanelGrouping.AutoSize = true;
+            this.tableLayoutPanelGrouping.ColumnCount = 2;
+            this.tableLayoutPanelGrouping.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
+            this.tableLayoutPanelGrouping.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
+            this.tableLayoutPanelGrouping.Controls.Add(this.buttonConfigureGrouping, 0, 0);
+            this.tableLayoutPanelGrouping.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.tableLayoutPanelGrouping.Name = "tableLayoutPanelGrouping";
+            this.tableLayoutPanelGrouping.RowCount = 1;
+            this.tableLayoutPanelGrouping.RowStyles.Add(new System.Windows.Forms.RowStyle());
+            this.tableLayoutPanelGrouping.TabIndex = 1;
+            // 
+            // buttonConfigureGrouping
+            // 
+            this.buttonConfigureGrouping.AutoSize = true;
+            this.buttonConfigureGrouping.Name = "buttonConfigureGrouping";
+            this.buttonConfigureGrouping.TabIndex = 0;
+            this.buttonConfigureGrouping.Text = "Grouping";
+            this.buttonConfigureGrouping.UseVisualStyleBackColor = true;
+            this.buttonConfigureGrouping.Click += new System.EventHandler(this.buttonConfigureGrouping_Click);
+            // 
+            // treeView
+            // 
+            this.treeView.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.treeView.HideSelection = false;
+            this.treeView.Name = "treeView";
+            this.treeView.TabIndex = 0;
+            this.treeView.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.treeView_AfterSelect);
+            this.treeView.MouseClick += new System.Windows.Forms.MouseEventHandler(this.treeView_MouseClick);
+            // 
+            // tableLayoutPanelGrid
+            // 
+            this.tableLayoutPanelGrid.ColumnCount = 1;
+            this.tableLayoutPanelGrid.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
+            this.tableLayoutPanelGrid.Controls.Add(this.dataGridView, 0, 0);
+            this.tableLayoutPanelGrid.Controls.Add(this.tableLayoutPanelButtons, 0, 1);
+            this.tableLayoutPanelGrid.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.tableLayoutPanelGrid.Name = "tableLayoutPanelGrid";
+            this.tableLayoutPanelGrid.RowCount = 2;
+            this.tableLayoutPanelGrid.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
+            this.tableLayoutPanelGrid.RowStyles.Add(new System.Windows.Forms.RowStyle());
+            this.tableLayoutPanelGrid.TabIndex = 0;
+            // 
+            // dataGridView
+            // 
+            this.dataGridView.AllowUserToAddRows = false;
+            this.dataGridView.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
+            this.dataGridView.ContextMenuStrip = this.cmGrid;
+            this.dataGridView.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.dataGridView.Name = "dataGridView";
+            this.dataGridView.TabIndex = 0;
+            this.dataGridView.CellValueChanged += new System.Windows.Forms.DataGridViewCellEventHandler(this.dataGridView_CellValueChanged);
+            this.dataGridView.ColumnHeaderMouseClick += new System.Windows.Forms.DataGridViewCellMouseEventHandler(this.dataGridView_ColumnHeaderMouseClick);
+            this.dataGridView.DataError += new System.Windows.Forms.DataGridViewDataErrorEventHandler(this.dataGridView_DataError);
+            this.dataGridView.Sorted += new System.EventHandler(this.dataGridView_Sorted);
+            this.dataGridView.UserDeletingRow += new System.Windows.Forms.DataGridViewRowCancelEventHandler(this.dataGridView_UserDeletingRow);
+            // 
+            // cmGrid
+            // 
+            this.cmGrid.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.menuItemChangeValue,
+            this.menuItemDeleteRows,
+            this.toolStripSeparator1,
+            this.menuItemSelectColumn,
+            this.menuItemSort,
+            this.menuItemFilterBySelectedData,
+            this.menuItemDistinctValues,
+            this.menuItemRemoveFilter,
+            this.toolStripSeparator2,
+            this.menuItemCopyToClipboard});
+            this.cmGrid.Name = "cmGrid";
+            this.cmGrid.Opening += new System.ComponentModel.CancelEventHandler(this.cmGrid_Opening);
+            // 
+            // menuItemChangeValue
+            // 
+            this.menuItemChangeValue.Name = "menuItemChangeValue";
+            this.menuItemChangeValue.Text = "Change value";
+            this.menuItemChangeValue.Click += new System.EventHandler(this.miChangeValue_Click);
+            // 
+            // menuItemDeleteRows
+            // 
+            this.menuItemDeleteRows.Name = "menuItemDeleteRows";
+            this.menuItemDeleteRows.Text = "Delete";
+            // 
+            // toolStripSeparator1
+            // 
+            this.toolStripSeparator1.Name = "toolStripSeparator1";
+            // 
+            // menuItemSelectColumn
+            // 
+            this.menuItemSelectColumn.Name = "menuItemSelectColumn";
+            this.menuItemSelectColumn.Text = "Select columns";
+            this.menuItemSelectColumn.Click += new System.EventHandler(this.miSelectColumn_Click);
+            // 
+            // menuItemSort
+            // 
+            this.menuItemSort.Name = "menuItemSort";
+            this.menuItemSort.Text = "Sort";
+            this.menuItemSort.Click += new System.EventHandler(this.miSort_Click);
+            // 
+            // menuItemFilterBySelectedData
+            // 
+            this.menuItemFilterBySelectedData.Name = "menuItemFilterBySelectedData";
+            this.menuItemFilterBySelectedData.Text = "Filter by selection";
+            this.menuItemFilterBySelectedData.Click += new System.EventHandler(this.miFilterBySelectedData_Click);
+            // 
+            // menuItemDistinctValues
+            // 
+            this.menuItemDistinctValues.Name = "menuItemDistinctValues";
+            this.menuItemDistinctValues.Text = "Distinct values";
+            this.menuItemDistinctValues.Click += new System.EventHandler(this.miDistinctValues_Click);
+            // 
+            // menuItemRemoveFilter
+            // 
+            this.menuItemRemoveFilter.Name = "menuItemRemoveFilter";
+            this.menuItemRemoveFilter.Text = "Remove filter";
+            this.menuItemRemoveFilter.Click += new System.EventHandler(this.miRemoveFilter_Click);
+            // 
+            // toolStripSeparator2
+            // 
+            this.toolStripSeparator2.Name = "toolStripSeparator2";
+            // 
+            // menuItemCopyToClipboard
+            // 
+            this.menuItemCopyToClipboard.Name = "menuItemCopyToClipboard";
+            this.menuItemCopyToClipboard.Text = "Copy";
+            this.menuItemCopyToClipboard.Click += new System.EventHandler(this.miCopyToClipboard_Click);
+            // 
+            // tableLayoutPanelButtons
+            // 
+            this.tableLayoutPanelButtons.AutoSize = true;
+            this.tableLayoutPanelButtons.ColumnCount = 5;
+            this.tableLayoutPanelButtons.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
+            this.tableLayoutPanelButtons.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
+            this.tableLayoutPanelButtons.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
+            this.tableLayoutPanelButtons.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
+            this.tableLayoutPanelButtons.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
+            this.tableLayoutPanelButtons.Controls.Add(this.buttonExport2Excel, 0, 0);
+            this.tableLayoutPanelButtons.Controls.Add(this.buttonDrawTable, 1, 0);
+            this.tableLayoutPanelButtons.Controls.Add(this.btGeneric, 2, 0);
+            this.tableLayoutPanelButtons.Controls.Add(this.btGeneric1, 3, 0);
+            this.tableLayoutPanelButtons.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.tableLayoutPanelButtons.Name = "tableLayoutPanelButtons";
+            this.tableLayoutPanelButtons.RowCount = 1;
+            this.tableLayoutPanelButtons.RowStyles.Add(new System.Windows.Forms.RowStyle());
+            this.tableLayoutPanelButtons.TabIndex = 1;
+            // 
+            // buttonExport2Excel
+            // 
+            this.buttonExport2Excel.AutoSize = true;
+            this.buttonExport2Excel.Name = "buttonExport2Excel";
+            this.buttonExport2Excel.TabIndex = 0;
+            this.buttonExport2Excel.Text = "Excel";
+            this.buttonExport2Excel.UseVisualStyleBackColor = true;
+            this.buttonExport2Excel.Click += new System.EventHandler(this.buttonExport2Excel_Click);
+            // 
+            // buttonDrawTable
+            // 
+            this.buttonDrawTable.AutoSize = true;
+            this.buttonDrawTable.Name = "buttonDrawTable";
+            this.buttonDrawTable.TabIndex = 1;
+            this.buttonDrawTable.Text = "Draw table";
+            this.buttonDrawTable.UseVisualStyleBackColor = true;
+            // 
+            // btGeneric
+            // 
+            this.btGeneric.AutoSize = true;
+            this.btGeneric.Name = "btGeneric";
+            this.btGeneric.TabIndex = 2;
+            this.btGeneric.UseVisualStyleBackColor = true;
+            this.btGeneric.Visible = false;
+            // 
+            // btGeneric1
+            // 
+            this.btGeneric1.AutoSize = true;
+            this.btGeneric1.Name = "btGeneric1";
+            this.btGeneric1.TabIndex = 3;
+            this.btGeneric1.UseVisualStyleBackColor = true;
+            this.btGeneric1.Visible = false;
+            // 
+            // BidBrowserModify2
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.Controls.Add(this.splitContainer1);
+            this.Name = "BidBrowserModify2";
+            this.Size = new System.Drawing.Size(774, 371);
+            this.Load += new System.EventHandler(this.BidBrowser_Load);
+            this.splitContainer1.Panel1.ResumeLayout(false);
+            this.splitContainer1.Panel2.ResumeLayout(false);
+            ((System.ComponentModel.ISupportInitialize)(this.splitContainer1)).EndInit();
+            this.splitContainer1.ResumeLayout(false);
+            this.tableLayoutPanel1.ResumeLayout(false);
+            this.tableLayoutPanel1.PerformLayout();
+            this.tableLayoutPanelGrouping.ResumeLayout(false);
+            this.tableLayoutPanelGrouping.PerformLayout();
+            this.tableLayoutPanelGrid.ResumeLayout(false);
+            this.tableLayoutPanelGrid.PerformLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.dataGridView)).EndInit();
+            this.cmGrid.ResumeLayout(false);
+            this.tableLayoutPanelButtons.ResumeLayout(false);
+            this.tableLayoutPanelButtons.PerformLayout();
+            this.ResumeLayout(false);
+        }
+
+        public SplitContainer splitContainer1;
+        public TableLayoutPanel tableLayoutPanel1;
+        public TableLayoutPanel tableLayoutPanelGrouping;
+        public TableLayoutPanel tableLayoutPanelGrid;
+        public TableLayoutPanel tableLayoutPanelButtons;
+        public TreeView treeView;
+        public DataGridView dataGridView;
+        public ContextMenuStrip cmGrid;
+        public ToolStripMenuItem menuItemChangeValue;
+        public ToolStripMenuItem menuItemDeleteRows;
+        private ToolStripSeparator toolStripSeparator1;
+        private ToolStripMenuItem menuItemSelectColumn;
+        private ToolStripMenuItem menuItemSort;
+        private ToolStripMenuItem menuItemFilterBySelectedData;
+        private ToolStripMenuItem menuItemDistinctValues;
+        private ToolStripMenuItem menuItemRemoveFilter;
+        private ToolStripSeparator toolStripSeparator2;
+        private ToolStripMenuItem menuItemCopyToClipboard;
+        public Button buttonConfigureGrouping;
+        public Button buttonExport2Excel;
+        public Button buttonDrawTable;
+        public Button btGeneric;
+        public Button btGeneric1;
+        #endregion
+    }
+}

@@ -511,7 +511,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                 Autodesk.Revit.DB.Category selectedCategory = null;
 
                 if (
-                    RevitUF.Extentions
+                    FenveRex.Extentions
                         .Common
                         .Controls
                         .Modify2MenuCommands
@@ -564,7 +564,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                             // form.
                             bool isFormVisible = false;
                             if (
-                                RevitUF.Extentions.Common
+                                FenveRex.Extentions.Common
                                     .Controls
                                     .SwingDirection
                                     .SwingDirection
@@ -621,7 +621,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
             Autodesk.Revit.DB.Category selectedCategory = null;
 
             if (
-                RevitUF.Extentions
+                FenveRex.Extentions
                     .Common
                     .Controls
                     .Modify2MenuCommands
@@ -669,7 +669,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
 
                         foreach (var ee in selectedElements)
                         {
-                            RevitUF.Extentions.Common.Controls.Modify2MenuCommands.OrientationServices.SaveElementOrientation (ee, currentParameter);
+                            FenveRex.Extentions.Common.Controls.Modify2MenuCommands.OrientationServices.SaveElementOrientation (ee, currentParameter);
                         }
 
                         _elementBrowser.AddToAllParametersIfNeeded (currentParameter, selectedElements);
@@ -700,7 +700,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
             Autodesk.Revit.DB.Category selectedCategory = null;
 
             if (
-                RevitUF.Extentions
+                FenveRex.Extentions
                     .Common
                     .Controls
                     .Modify2MenuCommands
@@ -747,7 +747,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                             allCurrentCatInstances = null;
                         }
                         if (
-                            RevitUF.Extentions.Common
+                            FenveRex.Extentions.Common
                                 .Controls
                                 .SwingDirection
                                 .SwingDirection

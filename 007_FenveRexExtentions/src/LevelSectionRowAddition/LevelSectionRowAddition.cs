@@ -4,20 +4,15 @@ using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Documents;
 using System.Xml;
 using System.Windows.Forms;
-using System.Windows.Media.Media3D;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Visual;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.UI.Selection;
 
 
-using XmlReader = FenveRex.Extentions.Common.XmlReader;
 
 
 namespace FenveRex.Extentions.LevelSectionRowAddition

@@ -28,6 +28,9 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, licensePath, "GetLicense", "Get licence", typeof(CommandGetLicense), "Check the network licence out of the licence file.");
             AddButton(panel, licensePath, "ReleaseLicense", "Release licence", typeof(CommandReleaseLicense), "Release the network licence this machine holds.");
             AddButton(panel, licensePath, "CheckForFreeLicense", "Free licence?", typeof(CommandCheckForFreeLicense), "Tell whether the network licence is free.");
+
+            // Step 8 (issue 9): the BID data form, quantities, schedules and formulas.
+            AddButton(panel, assemblyPath, "LevelSectionRows", "Rows by level", typeof(LevelSectionRowsCommand), "Split the quantity rows of the picked elements by the levels they reach.");
             return Result.Succeeded;
         }
 

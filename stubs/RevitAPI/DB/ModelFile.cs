@@ -19,6 +19,7 @@
 //       <box min="0 0 0" max="2 1 3" />                   optional, repeatable: a box solid; for a
 //     </element>                                          FamilyInstance the family's own geometry
 //                                                         (about its origin), placed by its transform
+//     (an element may also carry level="ID", its LevelId; a Level elevation="Z", its Elevation)
 //     <Units system="metric">...</Units>                  optional, see Units for its format
 //   </model>
 //
@@ -60,6 +61,8 @@ namespace Autodesk.Revit.DB
                 }
                 if (e.Attribute("type") != null) element.SetTypeId(new ElementId((int)e.Attribute("type")));
                 if (e.Attribute("ownerView") != null) element.OwnerViewId = new ElementId((int)e.Attribute("ownerView"));
+                if (e.Attribute("level") != null) element.LevelId = new ElementId((int)e.Attribute("level"));
+                if (e.Attribute("elevation") != null && element is Level) ((Level)element).Elevation = (double)e.Attribute("elevation");
                 foreach (var p in e.Elements("param"))
                 {
                     var storage = (StorageType)Enum.Parse(typeof(StorageType), (string)p.Attribute("storage") ?? "String");
@@ -94,6 +97,8 @@ namespace Autodesk.Revit.DB
                 if (element.Name != null) e.Add(new XAttribute("name", element.Name));
                 if (element.GetTypeId().IntegerValue != -1) e.Add(new XAttribute("type", element.GetTypeId().IntegerValue));
                 if (element.OwnerViewId.IntegerValue != -1) e.Add(new XAttribute("ownerView", element.OwnerViewId.IntegerValue));
+                if (element.LevelId.IntegerValue != -1) e.Add(new XAttribute("level", element.LevelId.IntegerValue));
+                if (element is Level) e.Add(new XAttribute("elevation", ((Level)element).Elevation));
                 e.Add(new XAttribute("uniqueId", element.UniqueId));
                 foreach (var parameter in element.ParameterList)
                 {

@@ -1,0 +1,26 @@
+using Autodesk.Revit.UI;
+using Xunit;
+
+namespace Tests.Part007.Bid
+{
+    [Collection("WinForms")]
+    public class LevelSectionRowsTests
+    {
+        [Fact]
+        public void AColumnOverThreeStoreysGetsARowPerLevelAndAWallInOneStoreyKeepsOne()
+        {
+            var host = BidHost.Start("levels.xml");
+            host.QueuePicks(new[] { 500, 501 });
+
+            Result result;
+            string output = BidHost.Run(host, "LevelSectionRows", out result);
+
+            Assert.Equal(Result.Succeeded, result);
+            Assert.Contains("500\tLevel 1", output);
+            Assert.Contains("500\tLevel 2", output);
+            Assert.Contains("500\tLevel 3", output);
+            Assert.Contains("501\tLevel 1", output);
+            Assert.DoesNotContain("501\tLevel 2", output);
+        }
+    }
+}

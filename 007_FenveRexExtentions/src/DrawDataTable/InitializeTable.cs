@@ -62,15 +62,15 @@ namespace FenveRex.Extentions.DrawDataTable
                     // the view name at the end.
                     var collector = new FilteredElementCollector(_uiApp.ActiveUIDocument.Document);
                     var collection = collector.OfClass(typeof(Group)).OwnedByView(view.Id).ToElements();
-                    foreach (Group gr in collection)
+                    foreach (Group oldGroup in collection)
                     {
-                        if (gr.Name == view.Name)
+                        if (oldGroup.Name == view.Name)
                         {
                             // The old group's point is kept so the new group can be moved onto it;
                             // if several groups match, the last one's point wins.
-                            LocationPoint _locationPoint = gr.Location as LocationPoint;
+                            LocationPoint _locationPoint = oldGroup.Location as LocationPoint;
                             _groupCoord = _locationPoint.Point;
-                            DocumentUtils.DeleteElement(view.Document, gr);
+                            DocumentUtils.DeleteElement(view.Document, oldGroup);
                         }
                     }
                 }

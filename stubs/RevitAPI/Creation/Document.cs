@@ -19,7 +19,9 @@ namespace Autodesk.Revit.Creation
         public Group NewGroup(System.Collections.Generic.ICollection<ElementId> elementIds)
         {
             OwnerDocument.EnsureModifiable();
+            var groupType = OwnerDocument.AddElement(new GroupType { Name = "Group 1", CategoryId = new ElementId(BuiltInCategory.OST_IOSModelGroups) });
             var group = OwnerDocument.AddElement(new Group { Name = "Group 1", CategoryId = new ElementId(BuiltInCategory.OST_IOSModelGroups) });
+            group.SetTypeId(groupType.Id);
             foreach (ElementId id in elementIds)
             {
                 Element member = OwnerDocument.GetElement(id);

@@ -24,6 +24,25 @@ namespace Autodesk.Revit.Creation
             return OwnerDocument.AddElement(modelCurve);
         }
 
+        /// <summary>A detail curve: the curve drawn in the view (its owner view).</summary>
+        public DetailCurve NewDetailCurve(View view, Curve geometryCurve)
+        {
+            OwnerDocument.EnsureModifiable();
+            var detailCurve = new DetailCurve { GeometryCurve = geometryCurve, OwnerViewId = view.Id, Location = new LocationCurve(geometryCurve) };
+            detailCurve.CategoryId = new ElementId(BuiltInCategory.OST_Lines);
+            return OwnerDocument.AddElement(detailCurve);
+        }
+
+        /// <summary>A text note in the view at origin, with its horizontal alignment as a parameter.</summary>
+        public TextNote NewTextNote(View view, XYZ origin, XYZ baseVec, XYZ upVec, double lineWidth, TextAlignFlags textAlign, string text)
+        {
+            OwnerDocument.EnsureModifiable();
+            var note = new TextNote { Text = text, Coord = origin, Width = lineWidth, OwnerViewId = view.Id, Location = new LocationPoint(origin, 0) };
+            note.CategoryId = new ElementId(BuiltInCategory.OST_TextNotes);
+            note.AddParameter("Horizontal Align", StorageType.Integer, (int)textAlign, BuiltInParameter.TEXT_ALIGN_HORZ, false);
+            return OwnerDocument.AddElement(note);
+        }
+
         /// <summary>A reference plane through both ends; cutVec lies in it too.</summary>
         public ReferencePlane NewReferencePlane(XYZ bubbleEnd, XYZ freeEnd, XYZ cutVec, View pView)
         {

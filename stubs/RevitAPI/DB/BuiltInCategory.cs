@@ -12,6 +12,7 @@ namespace Autodesk.Revit.DB
         OST_Roofs = -2000035,
         OST_Ceilings = -2000038,
         OST_Lines = -2000051,
+        OST_TextNotes = -2000300,
         OST_RoomSeparationLines = -2000066,
         OST_Furniture = -2000080,
         OST_Columns = -2000100,

@@ -8,6 +8,18 @@ namespace Autodesk.Revit.DB
     {
         internal readonly List<ElementId> MemberIds = new List<ElementId>();
 
+        public GroupType GroupType
+        {
+            get { return Document == null ? null : Document.GetElement(GetTypeId()) as GroupType; }
+        }
+
+        // A group is named after its type, once it has one.
+        public override string Name
+        {
+            get { return GroupType != null ? GroupType.Name : base.Name; }
+            set { if (GroupType != null) GroupType.Name = value; else base.Name = value; }
+        }
+
         public IList<ElementId> GetMemberIds()
         {
             return MemberIds.Where(id => Document.GetElement(id) != null).ToList();

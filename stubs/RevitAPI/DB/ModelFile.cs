@@ -1,7 +1,8 @@
 // Stand-in only (no such type in the host, Revit): reads and writes the stand-in Document's model
 // file, the small XML format below, in place of the host's .rvt files.
 //
-//   <model title="Sample">                                 title: Document.Title (else the file name)
+//   <model title="Sample">                                 title: Document.Title (else the file name);
+//                                                         activeView="ID" optional: Document.ActiveView
 //     <category id="-2000011" name="Walls" />              optional: names a category, or adds one
 //     <element id="10" class="ElementType" category="OST_Walls" name="Generic 200" type="-1"
 //              uniqueId="..." ownerView="-1">              class: the element's class in the stand-in
@@ -77,12 +78,15 @@ namespace Autodesk.Revit.DB
                 ReadGeometry(e, element);
                 document.AddElement(element);
             }
+            if (root.Attribute("activeView") != null)
+                document.ActiveView = document.GetElement(new ElementId((int)root.Attribute("activeView"))) as View;
             return document;
         }
 
         public static void Write(Document document, string path)
         {
             var root = new XElement("model", new XAttribute("title", document.Title ?? string.Empty));
+            if (document.ActiveView != null) root.Add(new XAttribute("activeView", document.ActiveView.Id.IntegerValue));
             root.Add(document.UnitSettings.ToXml());
             foreach (var category in document.Settings.Categories.Where(c => !Enum.IsDefined(typeof(BuiltInCategory), c.Id.IntegerValue)))
                 root.Add(new XElement("category", new XAttribute("id", category.Id.IntegerValue), new XAttribute("name", category.Name)));

@@ -6,5 +6,15 @@ namespace Autodesk.Revit.DB
         public double Width { get; set; }
 
         public double Height { get; set; }
+
+        public string Text { get; set; }
+
+        public XYZ Coord { get; set; }
+
+        public TextNoteType TextNoteType
+        {
+            get { return Document == null ? null : Document.GetElement(GetTypeId()) as TextNoteType; }
+            set { SetTypeId(value == null ? null : value.Id); }
+        }
     }
 }

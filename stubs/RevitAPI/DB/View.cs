@@ -17,6 +17,8 @@ namespace Autodesk.Revit.DB
 
         public bool IsTemplate { get; set; }
 
+        public string ViewName { get { return Name; } set { Name = value; } }
+
         public ElementId AssociatedAssemblyInstanceId { get; set; } = ElementId.InvalidElementId;
 
         public void HideElements(System.Collections.Generic.ICollection<ElementId> elementIds)

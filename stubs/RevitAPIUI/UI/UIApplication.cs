@@ -9,7 +9,11 @@ namespace Autodesk.Revit.UI
         public UIApplication(Autodesk.Revit.ApplicationServices.Application application)
         {
             Application = application;
+            Running = this;
         }
+
+        // Stand-in only: the host has one running application, which its documents' UIDocuments give.
+        internal static UIApplication Running { get; private set; }
 
         public Autodesk.Revit.ApplicationServices.Application Application { get; private set; }
         // The host (and the stand-in's users) set it; the host's own is read-only.

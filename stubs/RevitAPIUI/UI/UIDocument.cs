@@ -14,6 +14,7 @@ namespace Autodesk.Revit.UI
         }
 
         public Document Document { get; private set; }
+        public UIApplication Application { get { return UIApplication.Running; } }
         public Selection.Selection Selection { get; private set; }
 
         public View ActiveView { get { return Document.ActiveView; } set { Document.ActiveView = value; } }

@@ -11,6 +11,7 @@ namespace Autodesk.Revit.DB
     {
         private readonly Dictionary<int, Element> _elements = new Dictionary<int, Element>();
         private int _nextId = 1;
+        private readonly Dictionary<int, Document> _familyDocuments = new Dictionary<int, Document>();
 
         public Document()
         {
@@ -77,6 +78,21 @@ namespace Autodesk.Revit.DB
         }
 
         public void Regenerate() { }
+
+        // Opens a loaded family's document for editing; the stand-in keeps one per family, empty at
+        // first (what the family holds, such as its connector elements, is added to it).
+        public Document EditFamily(Family loadedFamily)
+        {
+            if (IsFamilyDocument || loadedFamily == null || loadedFamily.Document != this)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The family is not loaded in this project.");
+            Document familyDocument;
+            if (!_familyDocuments.TryGetValue(loadedFamily.Id.IntegerValue, out familyDocument))
+            {
+                familyDocument = new Document { IsFamilyDocument = true, Title = loadedFamily.Name, Application = Application };
+                _familyDocuments[loadedFamily.Id.IntegerValue] = familyDocument;
+            }
+            return familyDocument;
+        }
 
         public void Save()
         {

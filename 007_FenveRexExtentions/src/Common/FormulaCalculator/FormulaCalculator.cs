@@ -20,6 +20,7 @@ using FenveRex.Extentions.Utilities;
 using FenveRex.UnitUtilities;
 using NordeMex.DebugUtilities;
 using NordeMex.Utilities.SerializationUtils;
+using Serializer = NordeMex.Utilities.SerializationUtils.Serializer;
 
 
 namespace FenveRex.Extentions.Common.FormulaCalculator

@@ -1,7 +1,8 @@
-// Stand-in for Autodesk.Revit.DB.Connector (Revit): a connection point of a pipe or of an MEP family
-// instance. A curve's connectors sit on its location curve (its two ends, or a point along it for a
-// tap) and follow it when the curve changes; a family instance's connectors move with its transform.
-// Connecting is mutual: ConnectTo and DisconnectFrom change the AllRefs of both connectors.
+// Stand-in for Autodesk.Revit.DB.Connector (Revit): a connection point of a pipe, of an MEP family
+// instance or of an analytical hub or model. A curve's connectors sit on its location curve (its two
+// ends, or a point along it for a tap) and follow it when the curve changes; a family instance's
+// connectors move with its transform. Connecting is mutual: ConnectTo and DisconnectFrom change the
+// AllRefs of both connectors.
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB.Plumbing;
@@ -15,7 +16,8 @@ namespace Autodesk.Revit.DB
         // ends (a tap), its outward direction in model coordinates.
         private readonly double _curveParameter;
         private readonly XYZ _tapDirection;
-        // A family instance connector: its point and outward direction in the instance's coordinates.
+        // A family instance connector: its point and outward direction in the instance's coordinates
+        // (for an element standing at a point: in model coordinates).
         private readonly XYZ _localOrigin;
         private readonly XYZ _localDirection;
         private double _radius;
@@ -28,6 +30,16 @@ namespace Autodesk.Revit.DB
             _curveParameter = curveParameter;
             _tapDirection = tapDirection;
             Shape = ConnectorProfileType.Round;
+        }
+
+        // A connector of an element that stands at a point, such as an analytical hub or model: at that
+        // point, facing up.
+        internal Connector(Element owner, XYZ origin)
+        {
+            Owner = owner;
+            _localOrigin = origin;
+            _localDirection = XYZ.BasisZ;
+            Shape = ConnectorProfileType.Invalid;
         }
 
         internal Connector(Instance owner, XYZ origin, XYZ direction, ConnectorProfileType shape)
@@ -111,7 +123,8 @@ namespace Autodesk.Revit.DB
                 var curve = Owner as MEPCurve;
                 if (curve != null)
                     return curve.LocationLine.Evaluate(_curveParameter, true);
-                return ((Instance)Owner).GetTransform().OfPoint(_localOrigin);
+                var instance = Owner as Instance;
+                return instance == null ? _localOrigin : instance.GetTransform().OfPoint(_localOrigin);
             }
         }
 
@@ -123,7 +136,7 @@ namespace Autodesk.Revit.DB
                 XYZ z;
                 var curve = Owner as MEPCurve;
                 if (curve == null)
-                    z = ((Instance)Owner).GetTransform().OfVector(_localDirection).Normalize();
+                    z = Owner is Instance ? ((Instance)Owner).GetTransform().OfVector(_localDirection).Normalize() : _localDirection;
                 else if (_tapDirection != null)
                     z = _tapDirection;
                 else

@@ -13,6 +13,13 @@ namespace Autodesk.Revit.DB
         private ElementId _categoryId = ElementId.InvalidElementId;
         private ElementId _typeId = ElementId.InvalidElementId;
 
+        // The kinds of change that an updater's trigger waits for (see UpdaterRegistry).
+        public static ChangeType GetChangeTypeAny() { return new ChangeType("Any"); }
+        public static ChangeType GetChangeTypeElementAddition() { return new ChangeType("ElementAddition"); }
+        public static ChangeType GetChangeTypeElementDeletion() { return new ChangeType("ElementDeletion"); }
+        public static ChangeType GetChangeTypeGeometry() { return new ChangeType("Geometry"); }
+        public static ChangeType GetChangeTypeCalculation() { return new ChangeType("Calculation"); }
+
         public Element() { }
 
         public Document Document { get; internal set; }
@@ -45,7 +52,7 @@ namespace Autodesk.Revit.DB
         }
 
         // The box around the element's geometry, or else its location; null when it has neither.
-        public BoundingBoxXYZ get_BoundingBox(View view)
+        public virtual BoundingBoxXYZ get_BoundingBox(View view)
         {
             var points = new List<XYZ>();
             foreach (var o in GeometryObjects)

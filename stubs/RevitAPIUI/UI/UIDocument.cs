@@ -20,12 +20,6 @@ namespace Autodesk.Revit.UI
         public UIApplication Application { get { return UIApplication.Running; } }
         public Selection.Selection Selection { get; private set; }
 
-        // The session that shows the document, with it as the active one.
-        public UIApplication Application
-        {
-            get { return new UIApplication(Document.Application) { ActiveUIDocument = this }; }
-        }
-
         public View ActiveView { get { return Document.ActiveView; } set { Document.ActiveView = value; } }
 
         public void ShowElements(ElementSet elements)

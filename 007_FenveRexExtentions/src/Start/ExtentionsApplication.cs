@@ -40,6 +40,9 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "DrawTable", "Draw table", typeof(DrawTableCommand), "Draw the picked elements' data as a table of lines and texts in the active view.");
             AddButton(panel, assemblyPath, "CalculateValue", "Calculate value", typeof(CalculateValueCommand), "Set a number parameter of the picked elements from a formula of their parameters.");
             AddButton(panel, assemblyPath, "FormulaCalculator", "Formulas", typeof(FormulaCalculatorCommand), "Set the normatives of the picked elements and calculate their formulas.");
+
+            // Step 9 (issue 10): openings, cut openings, hangers, MEP system walks and IFC elements.
+            AddButton(panel, assemblyPath, "IfcToNative", "IFC to native", typeof(IfcToNativeCommand), "Turn imported IFC ducts and pipes into native ducts and pipes of the same size and axis.");
             return Result.Succeeded;
         }
 

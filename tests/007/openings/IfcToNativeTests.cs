@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Mechanical;
+using Xunit;
+using Result = Autodesk.Revit.UI.Result;
+
+namespace Tests.Part007.Openings
+{
+    [Collection("WinForms")]
+    public class IfcToNativeTests
+    {
+        [Fact]
+        public void AnImportedDuctBecomesADuctOfItsRoundedSizeAlongItsAxisAndIsDeleted()
+        {
+            var host = OpeningsHost.Start("ifc.xml");
+            host.QueuePicks(new[] { 3001 });
+            var messages = new List<string>();
+
+            Result result;
+            OpeningsHost.Run(host, "IfcToNative", out result, DialogResult.Yes, messages);
+
+            Assert.True(result == Result.Succeeded, string.Join(" | ", messages));
+            Duct duct = new FilteredElementCollector(host.Document).OfClass(typeof(Duct)).Cast<Duct>().Single();
+            Line axis = (Line)((LocationCurve)duct.Location).Curve;
+            Assert.True(axis.GetEndPoint(0).DistanceTo(new XYZ(0, 0, 6)) < 1e-6 || axis.GetEndPoint(1).DistanceTo(new XYZ(0, 0, 6)) < 1e-6);
+            Assert.Equal(10.0, axis.Length, 6);
+            // Sizes are rounded to 10 mm; the longer side (1.3 ft = 396 mm) is the height, the shorter (0.8 ft) the width.
+            Assert.Equal(240 / 304.8, duct.get_Parameter(BuiltInParameter.RBS_CURVE_WIDTH_PARAM).AsDouble(), 6);
+            Assert.Equal(400 / 304.8, duct.get_Parameter(BuiltInParameter.RBS_CURVE_HEIGHT_PARAM).AsDouble(), 6);
+            Assert.Null(host.Document.GetElement(new ElementId(3001)));
+        }
+    }
+}

@@ -8,16 +8,9 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 
 using FenveRex.Extentions.Common.Openings;
-using FenveRex.Extentions.Common.Openings.ModelData;
-using FenveRex.Extentions.Common.Openings.DialogStateInfo;
-using FenveRex.Extentions.Common.Openings.Debug;
-using FenveRex.Extentions.Common.Openings.Compare;
-using FenveRex.Extentions.Common.Openings.Compare.CompareIFC;
-using FenveRex.Extentions.MEP.Common.MepGeometry;
 using FenveRex.Extentions.MEP.Common;
 using FenveRex.Extentions.CutOpening;
 
-using NordeMex.Utilities.Utils;
 using NordeMex.ElementExtentions;
 using NordeMex.ElementUtils;
 using NordeMex.Geometry;

@@ -7,6 +7,7 @@ using FenveRex.Extentions.Utilities;
 using Autodesk.Revit.DB;
 using NordeMex.DebugUtilities;
 using NordeMex.ElementUtils;
+using NordeMex.GlobalConstants;
 
 namespace FenveRex.Extentions.Common.Normatives
 {

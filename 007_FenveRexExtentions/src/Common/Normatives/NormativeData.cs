@@ -4,6 +4,7 @@ using FenveRex.Extentions.Common.Controls.DataReader;
 using FenveRex.Extentions.Common.Forms;
 using NordeMex.DebugUtilities;
 using NordeMex.ElementUtils;
+using NordeMex.GlobalConstants;
 using NordeMex.Global;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;

@@ -20,7 +20,8 @@
 //       <box min="0 0 0" max="2 1 3" />                   optional, repeatable: a box solid; for a
 //     </element>                                          FamilyInstance the family's own geometry
 //                                                         (about its origin), placed by its transform
-//     (an element may also carry level="ID", its LevelId; a Level elevation="Z", its Elevation)
+//     (an element may also carry level="ID", its LevelId; a Level elevation="Z", its Elevation;
+//      a View viewType="AreaPlan", its ViewType; a ViewPlan areaScheme="ID", its area scheme)
 //     <Units system="metric">...</Units>                  optional, see Units for its format
 //   </model>
 //
@@ -64,6 +65,8 @@ namespace Autodesk.Revit.DB
                 if (e.Attribute("ownerView") != null) element.OwnerViewId = new ElementId((int)e.Attribute("ownerView"));
                 if (e.Attribute("level") != null) element.LevelId = new ElementId((int)e.Attribute("level"));
                 if (e.Attribute("elevation") != null && element is Level) ((Level)element).Elevation = (double)e.Attribute("elevation");
+                if (e.Attribute("viewType") != null && element is View) ((View)element).ViewType = (ViewType)Enum.Parse(typeof(ViewType), (string)e.Attribute("viewType"));
+                if (e.Attribute("areaScheme") != null && element is ViewPlan) ((ViewPlan)element).AreaSchemeId = new ElementId((int)e.Attribute("areaScheme"));
                 foreach (var p in e.Elements("param"))
                 {
                     var storage = (StorageType)Enum.Parse(typeof(StorageType), (string)p.Attribute("storage") ?? "String");
@@ -103,6 +106,8 @@ namespace Autodesk.Revit.DB
                 if (element.OwnerViewId.IntegerValue != -1) e.Add(new XAttribute("ownerView", element.OwnerViewId.IntegerValue));
                 if (element.LevelId.IntegerValue != -1) e.Add(new XAttribute("level", element.LevelId.IntegerValue));
                 if (element is Level) e.Add(new XAttribute("elevation", ((Level)element).Elevation));
+                if (element is View && ((View)element).ViewType != ViewType.Undefined) e.Add(new XAttribute("viewType", ((View)element).ViewType));
+                if (element is ViewPlan && ((ViewPlan)element).AreaSchemeId.IntegerValue != -1) e.Add(new XAttribute("areaScheme", ((ViewPlan)element).AreaSchemeId.IntegerValue));
                 e.Add(new XAttribute("uniqueId", element.UniqueId));
                 foreach (var parameter in element.ParameterList)
                 {

@@ -5,6 +5,12 @@ namespace Autodesk.Revit.DB
     {
         public Level GenLevel { get { return Document.GetElement(LevelId) as Level; } }
 
+        // The area scheme of an area plan; null for other plans.
+        public AreaScheme AreaScheme { get { return Document.GetElement(AreaSchemeId) as AreaScheme; } }
+
+        // Stand-in only: the id of the area scheme (a model file gives it as areaScheme="ID").
+        public ElementId AreaSchemeId { get; set; } = ElementId.InvalidElementId;
+
         public static ViewPlan Create(Document document, ElementId viewFamilyTypeId, ElementId levelId)
         {
             document.EnsureModifiable();

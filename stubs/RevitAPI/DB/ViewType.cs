@@ -10,6 +10,7 @@ namespace Autodesk.Revit.DB
         Schedule = 5,
         DrawingSheet = 6,
         EngineeringPlan = 115,
+        AreaPlan = 116,
         Section = 117
     }
 }

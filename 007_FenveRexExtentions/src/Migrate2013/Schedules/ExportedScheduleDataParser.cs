@@ -1,13 +1,8 @@
 using System.Runtime.Remoting.Contexts;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.Utility;
 using FenveRex.UnitUtilities;
-using NordeMex.DebugUtils.Logging;
 using NordeMex.Geometry;
 using NordeMex.GlobalConstants;
-using NordeMex.GlobalConstants.BuildingTypeInfo;
-using IFC;
-using Universities.Importer;
 
 
 namespace FenveRex.Extentions.Migrate2013.Schedules

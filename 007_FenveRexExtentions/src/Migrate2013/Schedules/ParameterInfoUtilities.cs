@@ -1,7 +1,7 @@
 using FenveRex.UnitUtilities;
 using NordeMex.ElementExtentions;
 using NordeMex.ElementUtils;
-using NordeMex.Utilities.GlobalConstants;
+using NordeMex.GlobalConstants;
 using System;
 using System.Collections.Generic;
 using System.Data;

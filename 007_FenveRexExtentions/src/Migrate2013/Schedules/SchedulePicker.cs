@@ -2,7 +2,6 @@ using Tallenex.Gui;
 using FenveRex.ExcelReader;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Autodesk.Revit.UI.Events;
 
 namespace FenveRex.Extentions.Migrate2013.Schedules
 {

@@ -128,7 +128,7 @@ namespace FenveRex.Extentions.BID.WallJoins
                 if (lc.Curve is Line)
 				{
                     XYZ orgPoint = GetOrgPoint();
-                    if (endType == WallEndType.Strt)
+                    if (endType == WallEndType.Start)
 					{
                         lc.Curve = LineUtils.NewLineBound(orgPoint,lc.Curve.GetEndPoint(1)) ;
                     }

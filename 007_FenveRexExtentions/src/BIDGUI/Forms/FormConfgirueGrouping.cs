@@ -2,7 +2,7 @@ using FenveRex.Extentions.Common.Controls;
 
 namespace FenveRex.Extentions.BIDGUI.Forms
 {
-    using RevitUF.Extentions.BIDGUI.BidDataFormInfoPersistance;
+    using FenveRex.Extentions.BIDGUI.BidDataFormInfoPersistance;
     using System;
     using System.Windows.Forms;
 

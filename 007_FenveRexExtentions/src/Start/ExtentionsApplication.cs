@@ -41,6 +41,7 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "CalculateValue", "Calculate value", typeof(CalculateValueCommand), "Set a number parameter of the picked elements from a formula of their parameters.");
             AddButton(panel, assemblyPath, "FormulaCalculator", "Formulas", typeof(FormulaCalculatorCommand), "Set the normatives of the picked elements and calculate their formulas.");
             AddButton(panel, assemblyPath, "AreaBoundaries", "Area boundaries", typeof(AreaBoundariesCommand), "Turn the picked lines into area boundary lines of the active area plan.");
+            AddButton(panel, assemblyPath, "CreateSchedule", "Schedule", typeof(CreateScheduleCommand), "Create or update the schedule of the picked elements' category with their parameters.");
             return Result.Succeeded;
         }
 

@@ -128,6 +128,14 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        // How the built-in parameter stores its value, as the elements here carry it (None when none does).
+        public StorageType get_TypeOfStorage(BuiltInParameter parameterId)
+        {
+            Parameter parameter = Elements.SelectMany(e => e.ParameterList)
+                .FirstOrDefault(p => ((InternalDefinition)p.Definition).BuiltInParameter == parameterId);
+            return parameter == null ? StorageType.None : parameter.StorageType;
+        }
+
         public ProjectInfo ProjectInformation { get { return Elements.OfType<ProjectInfo>().FirstOrDefault(); } }
 
         // Family documents: the family the document defines, and its parameters and types.

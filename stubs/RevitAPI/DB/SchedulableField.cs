@@ -9,6 +9,11 @@ namespace Autodesk.Revit.DB
             ParameterId = parameterId;
         }
 
+        // A field of no parameter, such as the count of the elements.
+        public SchedulableField(ScheduleFieldType fieldType) : this(fieldType, ElementId.InvalidElementId)
+        {
+        }
+
         public ScheduleFieldType FieldType { get; }
 
         public ElementId ParameterId { get; }

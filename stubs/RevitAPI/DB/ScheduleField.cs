@@ -18,6 +18,12 @@ namespace Autodesk.Revit.DB
             get { return schedulableField == null ? ElementId.InvalidElementId : schedulableField.ParameterId; }
         }
 
+        // A calculated field (no schedulable field) is a formula.
+        public ScheduleFieldType FieldType
+        {
+            get { return schedulableField == null ? ScheduleFieldType.Formula : schedulableField.FieldType; }
+        }
+
         public bool IsCalculatedField
         {
             get { return schedulableField == null; }
@@ -42,6 +48,20 @@ namespace Autodesk.Revit.DB
         public ScheduleHeadingOrientation HeadingOrientation { get; set; }
 
         public ScheduleHorizontalAlignment HorizontalAlignment { get; set; }
+
+        // Stand-in only: the definition that holds the field.
+        internal ScheduleDefinition Definition { get; set; }
+
+        // A count, or a parameter whose values are numbers (integers or doubles) on the schedule's elements.
+        public bool CanTotal()
+        {
+            if (schedulableField == null)
+                return false;
+            if (schedulableField.FieldType == ScheduleFieldType.Count)
+                return true;
+            StorageType storageType = Definition == null ? StorageType.None : Definition.StorageTypeOf(ParameterId);
+            return storageType == StorageType.Double || storageType == StorageType.Integer;
+        }
 
         public SchedulableField GetSchedulableField()
         {

@@ -4,6 +4,9 @@ namespace Autodesk.Revit.DB
 {
     public enum ScheduleFieldType
     {
-        Instance = 0
+        Instance = 0,
+        ElementType = 1,
+        Count = 2,
+        Formula = 4
     }
 }

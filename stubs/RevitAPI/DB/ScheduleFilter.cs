@@ -10,6 +10,16 @@ namespace Autodesk.Revit.DB
             Value = value;
         }
 
+        // The value as the filter keeps it, in the invariant culture (an element id by its number).
+        public ScheduleFilter(ScheduleFieldId fieldId, ScheduleFilterType filterType, int value)
+            : this(fieldId, filterType, value.ToString(System.Globalization.CultureInfo.InvariantCulture)) { }
+
+        public ScheduleFilter(ScheduleFieldId fieldId, ScheduleFilterType filterType, double value)
+            : this(fieldId, filterType, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)) { }
+
+        public ScheduleFilter(ScheduleFieldId fieldId, ScheduleFilterType filterType, ElementId value)
+            : this(fieldId, filterType, value.IntegerValue.ToString(System.Globalization.CultureInfo.InvariantCulture)) { }
+
         public ScheduleFieldId FieldId { get; set; }
 
         public ScheduleFilterType FilterType { get; set; }

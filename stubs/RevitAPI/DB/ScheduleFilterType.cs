@@ -4,5 +4,6 @@ namespace Autodesk.Revit.DB
 {
     public enum ScheduleFilterType
     {
+        NotEqual = 3
     }
 }

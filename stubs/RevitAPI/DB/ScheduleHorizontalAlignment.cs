@@ -4,5 +4,8 @@ namespace Autodesk.Revit.DB
 {
     public enum ScheduleHorizontalAlignment
     {
+        Left = 0,
+        Center = 1,
+        Right = 2
     }
 }

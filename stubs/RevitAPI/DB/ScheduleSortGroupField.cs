@@ -9,5 +9,7 @@ namespace Autodesk.Revit.DB
         }
 
         public ScheduleFieldId FieldId { get; set; }
+
+        public bool ShowHeader { get; set; }
     }
 }

@@ -70,6 +70,20 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             return field;
         }
 
+        // A map field: an IDictionary of the key and value types (entities get and set it as that dictionary).
+        public FieldBuilder AddMapField(string fieldName, Type keyType, Type valueType)
+        {
+            if (string.IsNullOrEmpty(fieldName))
+                throw new ArgumentException("A field needs a name.", nameof(fieldName));
+            if (!SimpleTypes.Contains(keyType) || !SimpleTypes.Contains(valueType))
+                throw new ArgumentException("Unsupported map types " + keyType + ", " + valueType + ".", nameof(valueType));
+            if (fields.Any(f => f.FieldName == fieldName))
+                throw new ArgumentException("The schema already has a field named " + fieldName + ".", nameof(fieldName));
+            var field = new FieldBuilder(fieldName, typeof(System.Collections.Generic.IDictionary<,>).MakeGenericType(keyType, valueType));
+            fields.Add(field);
+            return field;
+        }
+
         public Schema Finish()
         {
             if (string.IsNullOrEmpty(schemaName))

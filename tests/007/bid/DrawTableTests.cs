@@ -38,5 +38,25 @@ namespace Tests.Part007.Bid
             Assert.Equal("Doors", document.ActiveView.Name);
             Assert.Single(messages);
         }
+    
+        [Fact]
+        public void RowsBeyondThePartSizeGoToAnotherPartBesideItWithTheHeaderRepeated()
+        {
+            var host = BidHost.Start("table.xml");
+            host.QueuePicks(new[] { 300, 301 });
+
+            Result result;
+            BidHost.Run(host, "DrawTable", out result, form =>
+            {
+                BidHost.Find<NumericUpDown>(form, "numericUpDownRowsPerTable").Value = 1;
+                BidHost.Find<Button>(form, "buttonOK").PerformClick();
+            });
+
+            List<TextNote> notes = new FilteredElementCollector(host.Document).OfClass(typeof(TextNote)).Cast<TextNote>().ToList();
+            Assert.Equal(2, notes.Count(n => n.Text == "Id"));
+            TextNote first = notes.Single(n => n.Text == "300"), second = notes.Single(n => n.Text == "301");
+            Assert.True(second.Coord.X > first.Coord.X);
+            Assert.Equal(first.Coord.Y, second.Coord.Y, 9);
+        }
     }
 }

@@ -12,6 +12,7 @@ namespace FenveRex.Extentions.Common.Controls.DataSerializations
 
 	using NordeMex.Global;
 	using NordeMex.DebugUtilities;
+	using FieldOrderParameter = FenveRex.Extentions.BIDGUI.BidDataFormInfoPersistance.FieldOrderParameter;
 
 	
 

@@ -38,6 +38,9 @@ namespace Autodesk.Revit.DB
 
         public bool FacingFlipped { get; private set; }
 
+        // The setter is the stand-in's only (tests give a mirrored hand).
+        public bool HandFlipped { get; set; }
+
         public bool CanFlipFacing { get; set; } = true;
 
         public Architecture.Room Room { get { return get_Room(null); } }

@@ -7,6 +7,9 @@ namespace NordeMex.Geometry
     {
         Undefined = 0,
         Right = 1,
-        Left = 2
+        Left = 2,
+        // The same sides as the turn from the main vector: counter-clockwise (positive) is left.
+        Positive = Left,
+        Negative = Right
     }
 }

@@ -1,6 +1,6 @@
 using Autodesk.Revit.DB;
 using NordeMex.Geometry;
-using XYZ = FenveRex.Extentions.Serialization.XYZ;
+using XYZ = NordeMex.ElementUtils.StorageClasses.XYZPoint;
 
 namespace FenveRex.Extentions.Common.StorageClasses
 {

@@ -22,6 +22,11 @@ namespace Autodesk.Revit.Creation
             return Pipe.Create(OwnerDocument, null, pipeType.Id, null, startPoint, endPoint);
         }
 
+        public Duct NewDuct(XYZ startPoint, XYZ endPoint, DuctType ductType)
+        {
+            return Duct.Create(OwnerDocument, ductType.Id, null, startPoint, endPoint);
+        }
+
         // Fittings: see MechanicalFitting for how the stand-in places them.
         public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2)
         {
@@ -57,7 +62,9 @@ namespace Autodesk.Revit.Creation
         public Group NewGroup(System.Collections.Generic.ICollection<ElementId> elementIds)
         {
             OwnerDocument.EnsureModifiable();
+            var groupType = OwnerDocument.AddElement(new GroupType { Name = "Group 1", CategoryId = new ElementId(BuiltInCategory.OST_IOSModelGroups) });
             var group = OwnerDocument.AddElement(new Group { Name = "Group 1", CategoryId = new ElementId(BuiltInCategory.OST_IOSModelGroups) });
+            group.SetTypeId(groupType.Id);
             foreach (ElementId id in elementIds)
             {
                 Element member = OwnerDocument.GetElement(id);

@@ -19,6 +19,10 @@ namespace FenveRex.Extentions.Start
 
             AddButton(panel, assemblyPath, "Rate", "Rate", typeof(RateCommand), "Rate the add-in and send a review.");
 
+            // Step 10 (issue 11): inserting elements, calculations, interference checks and the smaller tools.
+            AddButton(panel, assemblyPath, "UpdateCheck", "Update check", typeof(UpdateCheckCommand), "Ask the software information service whether a newer build exists.");
+            AddButton(panel, assemblyPath, "CostNorms", "Cost norms", typeof(CostNormsCommand), "Amount, work hours and price of each cost-norm job for the selected element.");
+
             // Part 006's network licence commands live in its own assembly.
             string licensePath = typeof(CommandGetLicense).Assembly.Location;
             AddButton(panel, licensePath, "SetNetworkLicenceServer", "Licence server", typeof(CommandSetNetworkLicenceServer), "Set the address of the licence server.");

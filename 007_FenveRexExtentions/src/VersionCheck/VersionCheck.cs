@@ -51,7 +51,7 @@ namespace FenveRex.Extentions.VersionCheck
                 binding.OpenTimeout = TimeSpan.Parse("00:01:00");
                 binding.ReceiveTimeout = TimeSpan.Parse("00:10:00");
                 binding.SendTimeout = TimeSpan.Parse("00:01:00");
-                EndpointAddress endpointAddress = new EndpointAddress("http://server.example/WebServices/SoftwareInformation.asmx");
+                EndpointAddress endpointAddress = new EndpointAddress(Properties.Settings.Default.SoftwareInformationService);
 
                 basicHttpBinding_ISoftwareInformation = new ProductVersionServiceReference.SoftwareInformationSoapClient(binding, endpointAddress);
 

@@ -26,6 +26,7 @@ namespace Autodesk.Revit.DB
         CONNECTOR_MATERIAL_PARAM = -9000007,
         CTR_HEIGHT = -9000008,
         CTR_WIDTH = -9000009,
+        CURVE_ELEM_LENGTH = -9101001,
         DATUM_TEXT = -9000010,
         DOOR_HEIGHT = -9000011,
         DOOR_WIDTH = -9000012,

@@ -156,7 +156,8 @@ namespace Autodesk.Revit.DB
             return value * info.Size / Math.Pow(Foot, info.LengthExponent);
         }
 
-        internal static double ConvertFromInternalUnits(double value, DisplayUnitType displayUnitType)
+        /// <summary>Converts a value from Revit's internal units to the given display units.</summary>
+        public static double ConvertFromInternalUnits(double value, DisplayUnitType displayUnitType)
         {
             DisplayUnitInfo info = GetInfo(displayUnitType);
             switch (displayUnitType)

@@ -3,6 +3,7 @@ namespace Autodesk.Revit.DB
 {
     public enum FamilyPlacementType
     {
+        WorkPlaneBased = 4,
         CurveBased = 5,
         CurveBasedDetail = 6,
         CurveDrivenStructural = 7

@@ -16,5 +16,14 @@ namespace Autodesk.Revit.DB.Analysis
         public int NumberOfPoints => _points.Count;
 
         public IList<XYZ> GetPoints() => new List<XYZ>(_points);
+
+        /// <summary>The area of the (planar) polygon: half the length of the sum of its corners' cross products.</summary>
+        public double ComputeArea()
+        {
+            XYZ sum = XYZ.Zero;
+            for (int i = 0; i < _points.Count; i++)
+                sum = sum + _points[i].CrossProduct(_points[(i + 1) % _points.Count]);
+            return sum.GetLength() / 2;
+        }
     }
 }

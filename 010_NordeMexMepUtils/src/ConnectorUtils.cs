@@ -1391,7 +1391,7 @@ namespace NordeMex.MepUtils
                                                                        from connector in GetConnectors(element, true)
                                                                        select new KeyValuePair<Element, Connector>(element, connector);
 
-                    IOrderedEnumerable<KeyValuePair<Element, Connector>> vv = from c in xx
+                    IEnumerable<KeyValuePair<Element, Connector>> vv = from c in xx
                                                                               let dist = point.DistanceTo(c.Value.Origin)
                                                                               orderby dist descending
                                                                               select c;
@@ -1403,7 +1403,7 @@ namespace NordeMex.MepUtils
                                                                   from connector in GetConnectors(element, true)
                                                                   select new KeyValuePair<Element, Connector>(element, connector);
 
-                IOrderedEnumerable<KeyValuePair<Element, Connector>> y = from c in x
+                IEnumerable<KeyValuePair<Element, Connector>> y = from c in x
                                                                          let dist = point.DistanceTo(c.Value.Origin)
                                                                          orderby dist
                                                                          select c;
@@ -1466,7 +1466,7 @@ namespace NordeMex.MepUtils
                 }
 
                 IEnumerable<KeyValuePair<double, XYZ>> xx = from item in lp
-                                                            let dist = VectorUtils.GetDistanceByVector(startPoint, item, vector)
+                                                            let dist = VectorUtils.GetDistanceByVector(startPoint, item, vector, 0.0)
                                                             orderby dist descending
                                                             select new KeyValuePair<double, XYZ>(dist, item);
 

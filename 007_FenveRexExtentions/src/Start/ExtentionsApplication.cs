@@ -24,6 +24,7 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "CostNorms", "Cost norms", typeof(CostNormsCommand), "Amount, work hours and price of each cost-norm job for the selected element.");
             AddButton(panel, assemblyPath, "WallBasedToFaceBased", "Face based", typeof(WallBasedToFaceBasedCommand), "Convert the selected wall-based families to face-based ones.");
             AddButton(panel, assemblyPath, "OpeningAreas", "Opening areas", typeof(OpeningAreasCommand), "Area of the analytical openings of each selected element.");
+            AddButton(panel, assemblyPath, "ExplodeWall", "Explode wall", typeof(ExplodeWallCommand), "Replace each selected layered wall by one wall per layer.");
 
             // Part 006's network licence commands live in its own assembly.
             string licensePath = typeof(CommandGetLicense).Assembly.Location;

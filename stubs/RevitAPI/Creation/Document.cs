@@ -17,6 +17,15 @@ namespace Autodesk.Revit.Creation
             return OwnerDocument.AddElement(line);
         }
 
+        // An instance hosted by host (a wall, floor, ...), at the point, on the level.
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, Level level, Autodesk.Revit.DB.Structure.StructuralType structuralType)
+        {
+            FamilyInstance instance = NewFamilyInstance(location, symbol, level, structuralType);
+            instance.Host = host;
+            instance.AddParameter("Host", StorageType.ElementId, host.Id, BuiltInParameter.INSTANCE_HOST_PARAM, true);
+            return instance;
+        }
+
         public Pipe NewPipe(XYZ startPoint, XYZ endPoint, PipeType pipeType)
         {
             return Pipe.Create(OwnerDocument, null, pipeType.Id, null, startPoint, endPoint);

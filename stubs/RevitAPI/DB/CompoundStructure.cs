@@ -15,6 +15,11 @@ namespace Autodesk.Revit.DB
             return structure;
         }
 
+        public static CompoundStructure CreateSingleLayerCompoundStructure(MaterialFunctionAssignment layerFunction, double width, ElementId materialId)
+        {
+            return CreateSimpleCompoundStructure(new List<CompoundStructureLayer> { new CompoundStructureLayer(width, layerFunction, materialId) });
+        }
+
         public IList<CompoundStructureLayer> GetLayers()
         {
             return new List<CompoundStructureLayer>(layers);

@@ -5,5 +5,21 @@ namespace Autodesk.Revit.DB
     public class ElementType : Element
     {
         public virtual string FamilyName { get; set; }
+
+        // A copy of the type (its class, category, parameters and, for a host type, its layers)
+        // under a new name, in the same document.
+        public virtual ElementType Duplicate(string name)
+        {
+            Document.EnsureModifiable();
+            foreach (Element other in Document.Elements)
+                if (other.GetType() == GetType() && other.Name == name)
+                    throw new Autodesk.Revit.Exceptions.ArgumentException("The name " + name + " is already in use.");
+            var copy = (ElementType)CopyElement();
+            copy.Name = name;
+            Parameter symbolName = copy.get_Parameter(BuiltInParameter.SYMBOL_NAME_PARAM);
+            if (symbolName != null)
+                symbolName.RawValue = name;
+            return Document.AddElement(copy);
+        }
     }
 }

@@ -4,6 +4,7 @@ namespace Autodesk.Revit.DB
     public enum MaterialFunctionAssignment
     {
         None = 0,
-        Structure = 1
+        Structure = 1,
+        Membrane = 6
     }
 }

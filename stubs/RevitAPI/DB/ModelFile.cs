@@ -17,8 +17,13 @@
 //       <location point="1 2 0" rotation="0" />           optional: a LocationPoint (rotation in
 //       <location start="0 0 0" end="5 0 0" />            radians about Z), or a LocationCurve (a line)
 //       <box min="0 0 0" max="2 1 3" />                   optional, repeatable: a box solid; for a
-//     </element>                                          FamilyInstance the family's own geometry
+//                                                         FamilyInstance the family's own geometry
 //                                                         (about its origin), placed by its transform
+//       <layer width="0.35" function="Structure" material="700" />  optional, repeatable, for a wall,
+//     </element>                                          floor or roof type: its compound structure
+//                                                         from the exterior inwards (function: a
+//                                                         MaterialFunctionAssignment member name)
+//   An element may also carry level="100": its level's id (Element.LevelId).
 //     <Units system="metric">...</Units>                  optional, see Units for its format
 //   </model>
 //
@@ -60,6 +65,7 @@ namespace Autodesk.Revit.DB
                 }
                 if (e.Attribute("type") != null) element.SetTypeId(new ElementId((int)e.Attribute("type")));
                 if (e.Attribute("ownerView") != null) element.OwnerViewId = new ElementId((int)e.Attribute("ownerView"));
+                if (e.Attribute("level") != null) element.LevelId = new ElementId((int)e.Attribute("level"));
                 foreach (var p in e.Elements("param"))
                 {
                     var storage = (StorageType)Enum.Parse(typeof(StorageType), (string)p.Attribute("storage") ?? "String");
@@ -94,6 +100,7 @@ namespace Autodesk.Revit.DB
                 if (element.Name != null) e.Add(new XAttribute("name", element.Name));
                 if (element.GetTypeId().IntegerValue != -1) e.Add(new XAttribute("type", element.GetTypeId().IntegerValue));
                 if (element.OwnerViewId.IntegerValue != -1) e.Add(new XAttribute("ownerView", element.OwnerViewId.IntegerValue));
+                if (element.LevelId.IntegerValue != -1) e.Add(new XAttribute("level", element.LevelId.IntegerValue));
                 e.Add(new XAttribute("uniqueId", element.UniqueId));
                 foreach (var parameter in element.ParameterList)
                 {
@@ -126,6 +133,11 @@ namespace Autodesk.Revit.DB
                 element.GeometryObjects.Add(new GeometryInstance(new GeometryElement(boxes), ((Instance)element).GetTransform()));
             else
                 foreach (var box in boxes) element.GeometryObjects.Add(box);
+            var layers = e.Elements("layer").Select(l => new CompoundStructureLayer((double)l.Attribute("width"),
+                (MaterialFunctionAssignment)Enum.Parse(typeof(MaterialFunctionAssignment), (string)l.Attribute("function") ?? "None"),
+                new ElementId((int?)l.Attribute("material") ?? -1))).ToList();
+            if (layers.Count > 0 && element is HostObjAttributes)
+                ((HostObjAttributes)element).SetCompoundStructure(CompoundStructure.CreateSimpleCompoundStructure(layers));
         }
 
         private static void WriteGeometry(Element element, XElement e)
@@ -136,6 +148,11 @@ namespace Autodesk.Revit.DB
                 e.Add(new XElement("location", new XAttribute("point", FormatXYZ(point.Point)), new XAttribute("rotation", FormatValue(point.Rotation))));
             else if (curve != null && curve.Curve is Line && curve.Curve.IsBound)
                 e.Add(new XElement("location", new XAttribute("start", FormatXYZ(curve.Curve.GetEndPoint(0))), new XAttribute("end", FormatXYZ(curve.Curve.GetEndPoint(1)))));
+            var structure = element is HostObjAttributes ? ((HostObjAttributes)element).GetCompoundStructure() : null;
+            if (structure != null)
+                foreach (var layer in structure.GetLayers())
+                    e.Add(new XElement("layer", new XAttribute("width", FormatValue(layer.Width)),
+                        new XAttribute("function", layer.Function), new XAttribute("material", layer.MaterialId.IntegerValue)));
             var objects = element.GeometryObjects.SelectMany(o => o is GeometryInstance ? ((GeometryInstance)o).GetSymbolGeometry() : (IEnumerable<GeometryObject>)new[] { o });
             foreach (var solid in objects.OfType<Solid>().Where(s => s.BoxMin != null))
                 e.Add(new XElement("box", new XAttribute("min", FormatXYZ(solid.BoxMin)), new XAttribute("max", FormatXYZ(solid.BoxMax))));

@@ -20,6 +20,15 @@ namespace Autodesk.Revit.DB
             return CreateSimpleCompoundStructure(new List<CompoundStructureLayer> { new CompoundStructureLayer(width, layerFunction, materialId) });
         }
 
+        /// <summary>The sum of the layers' widths.</summary>
+        public double GetWidth()
+        {
+            double width = 0;
+            foreach (var layer in layers)
+                width += layer.Width;
+            return width;
+        }
+
         public IList<CompoundStructureLayer> GetLayers()
         {
             return new List<CompoundStructureLayer>(layers);

@@ -5,6 +5,7 @@ namespace Autodesk.Revit.DB
     {
         None = 0,
         Structure = 1,
+        Insulation = 3,
         Membrane = 6
     }
 }

@@ -10,7 +10,6 @@ namespace FenveRex.Extentions.Calculate.Profile
     using NordeMex.ElementUtils;
     using NordeMex.Geometry;
 
-    using FenveRex.Extentions.Element_Extentions;
 
     /// <summary>
     /// Static helpers that read a host object's outline from its geometry. Model changes are made

@@ -4,7 +4,6 @@ namespace FenveRex.Extentions.Calculate.Profile
 
     using NordeMex.ElementUtils;
     using NordeMex.Geometry;
-    using FenveRex.Extentions.Geometry;
 
     /// <summary>
     /// Describes one layer of a compound structure in relation to a center curve and the total

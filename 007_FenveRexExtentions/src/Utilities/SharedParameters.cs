@@ -1000,7 +1000,7 @@ namespace FenveRex.Extentions.Utilities
             try
             {
                 var sharedParameters = NordeMex.ElementUtils.SharedParameterUtils.CollectExistingSharedParameterBindigs(document);
-                if (!NordeMex.Utilities.CollectionUtils.IsNullOrEmpty(sharedParameters))
+                if (!NordeMex.Utilities.CollectionUtils.IsNullOrEmpty((System.Collections.ICollection)sharedParameters))
                 {
                     if (sharedParameters.Any(x => x.DefinitionInfo.Name == parameterDefinition.Name))
                     {

@@ -4,6 +4,7 @@ namespace FenveRex.Extentions.Utilities
 
 
     using NordeMex.Utilities;
+    using NordeMex.GlobalConstants;
 
     using FenveRex.Extentions.Common;
 

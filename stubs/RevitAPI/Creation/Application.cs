@@ -13,5 +13,11 @@ namespace Autodesk.Revit.Creation
         public Options NewGeometryOptions() => new Options();
 
         public CurveArray NewCurveArray() => new CurveArray();
+
+        public CategorySet NewCategorySet() => new CategorySet();
+
+        public InstanceBinding NewInstanceBinding(CategorySet categorySet) => new InstanceBinding(categorySet);
+
+        public TypeBinding NewTypeBinding(CategorySet categorySet) => new TypeBinding(categorySet);
     }
 }

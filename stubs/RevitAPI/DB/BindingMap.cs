@@ -17,6 +17,12 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
+        // The group under which the parameter is shown is not modelled.
+        public bool Insert(Definition key, Binding item, BuiltInParameterGroup parameterGroup)
+        {
+            return Insert(key, item);
+        }
+
         public bool ReInsert(Definition key, Binding item)
         {
             if (key == null || item == null)

@@ -16,9 +16,16 @@ namespace Autodesk.Revit.DB
             this.file = file;
         }
 
+        [System.Runtime.CompilerServices.IndexerName("Group")]
         public DefinitionGroup this[string name]
         {
             get { return groups.FirstOrDefault(g => g.Name == name); }
+        }
+
+        // The indexer as C# callers of the host's Item property write it.
+        public DefinitionGroup get_Item(string name)
+        {
+            return this[name];
         }
 
         public DefinitionGroup Create(string name)
@@ -27,6 +34,7 @@ namespace Autodesk.Revit.DB
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The group name is empty or already used.");
             var group = new DefinitionGroup(groups.Count == 0 ? 1 : groups.Max(g => g.Id) + 1, name);
             groups.Add(group);
+            group.Definitions.File = file;
             file.Save();
             return group;
         }
@@ -39,6 +47,7 @@ namespace Autodesk.Revit.DB
         internal void Add(DefinitionGroup group)
         {
             groups.Add(group);
+            group.Definitions.File = file;
         }
 
         public IEnumerator<DefinitionGroup> GetEnumerator()

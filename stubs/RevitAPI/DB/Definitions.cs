@@ -15,6 +15,36 @@ namespace Autodesk.Revit.DB
             get { return definitions.Count; }
         }
 
+        // The file the group belongs to; a new definition is written to it at once.
+        internal DefinitionFile File { get; set; }
+
+        public Definition get_Item(string name)
+        {
+            return definitions.FirstOrDefault(d => d.Name == name);
+        }
+
+        public Definition Create(string name, ParameterType type)
+        {
+            return Create(new ExternalDefinitonCreationOptions(name, type));
+        }
+
+        public Definition Create(string name, ParameterType type, bool visible)
+        {
+            return Create(new ExternalDefinitonCreationOptions(name, type) { Visible = visible });
+        }
+
+        public Definition Create(ExternalDefinitonCreationOptions option)
+        {
+            if (string.IsNullOrEmpty(option.Name) || get_Item(option.Name) != null)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The parameter name is empty or already used in the group.");
+            var definition = new ExternalDefinition(option.GUID == System.Guid.Empty ? System.Guid.NewGuid() : option.GUID, option.Name,
+                option.Type.ToString().ToUpperInvariant(), string.Empty, option.Visible);
+            definitions.Add(definition);
+            if (File != null)
+                File.Save();
+            return definition;
+        }
+
         internal void Add(ExternalDefinition definition)
         {
             definitions.Add(definition);

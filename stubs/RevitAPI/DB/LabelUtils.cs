@@ -18,6 +18,12 @@ namespace Autodesk.Revit.DB
             return Label(name.StartsWith("PG_") ? name.Substring(3) : name);
         }
 
+        // HVACDensity is "HVAC Density", YesNo "Yes No".
+        public static string GetLabelFor(ParameterType parameterType)
+        {
+            return System.Text.RegularExpressions.Regex.Replace(parameterType.ToString(), "(?<=[a-z])(?=[A-Z])|(?<=[A-Z])(?=[A-Z][a-z])", " ");
+        }
+
         private static string Label(string name)
         {
             TextInfo text = CultureInfo.InvariantCulture.TextInfo;

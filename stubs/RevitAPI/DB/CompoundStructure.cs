@@ -12,12 +12,30 @@ namespace Autodesk.Revit.DB
         {
             var structure = new CompoundStructure();
             structure.layers.AddRange(layers);
+            for (int i = 0; i < structure.layers.Count; i++)
+                structure.layers[i].LayerId = i;
             return structure;
         }
 
         public static CompoundStructure CreateSingleLayerCompoundStructure(MaterialFunctionAssignment layerFunction, double width, ElementId materialId)
         {
             return CreateSimpleCompoundStructure(new List<CompoundStructureLayer> { new CompoundStructureLayer(width, layerFunction, materialId) });
+        }
+
+        // The stand-in's structures have no sweeps or reveals: nothing to clear.
+        public void ClearWallSweeps(WallSweepType wallSweepType)
+        {
+        }
+
+        /// <summary>
+        /// Whether the layer lies in the core: the stand-in's core is the run of layers from the
+        /// first structure layer to the last.
+        /// </summary>
+        public bool IsCoreLayer(int layerIdx)
+        {
+            int first = layers.FindIndex(l => l.Function == MaterialFunctionAssignment.Structure);
+            int last = layers.FindLastIndex(l => l.Function == MaterialFunctionAssignment.Structure);
+            return first >= 0 && layerIdx >= first && layerIdx <= last;
         }
 
         /// <summary>The sum of the layers' widths.</summary>

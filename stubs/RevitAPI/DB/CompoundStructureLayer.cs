@@ -15,5 +15,8 @@ namespace Autodesk.Revit.DB
         public MaterialFunctionAssignment Function { get; set; }
 
         public ElementId MaterialId { get; set; }
+
+        /// <summary>The layer's index in its compound structure, from the exterior.</summary>
+        public int LayerId { get; internal set; }
     }
 }

@@ -17,6 +17,19 @@ namespace Autodesk.Revit.DB
             return Faces(hostObject, -1);
         }
 
+        // The planar faces of a wall's solids that look to the side: the exterior side is the
+        // wall's orientation.
+        public static IList<Reference> GetSideFaces(HostObject hostObject, ShellLayerType sideType)
+        {
+            var wall = hostObject as Wall;
+            GeometryElement geometry = hostObject.get_Geometry(new Options { ComputeReferences = true });
+            if (wall == null || wall.Orientation == null || geometry == null)
+                return new List<Reference>();
+            XYZ side = sideType == ShellLayerType.Exterior ? wall.Orientation : wall.Orientation.Negate();
+            return geometry.OfType<Solid>().SelectMany(s => s.Faces.Cast<Face>()).OfType<PlanarFace>()
+                .Where(f => f.FaceNormal.DotProduct(side) > 1 - 1e-9).Select(f => f.Reference).ToList();
+        }
+
         private static IList<Reference> Faces(HostObject hostObject, int side)
         {
             GeometryElement geometry = hostObject.get_Geometry(new Options { ComputeReferences = true });

@@ -22,6 +22,19 @@ namespace Autodesk.Revit.DB
         public double Volume { get; }
         public double SurfaceArea => Faces.Cast<Face>().Sum(f => f.Area);
 
+        // A box's centre; for another solid, the mean of its edges' distinct end points.
+        public XYZ ComputeCentroid()
+        {
+            if (BoxMin != null)
+                return (BoxMin + BoxMax) * 0.5;
+            var points = new List<XYZ>();
+            foreach (Edge edge in Edges)
+                foreach (XYZ p in new[] { edge.AsCurve().GetEndPoint(0), edge.AsCurve().GetEndPoint(1) })
+                    if (!points.Any(q => q.IsAlmostEqualTo(p)))
+                        points.Add(p);
+            return points.Aggregate(XYZ.Zero, (sum, p) => sum + p) * (1.0 / points.Count);
+        }
+
         internal override GeometryObject TransformedBy(Transform transform)
         {
             var map = new Dictionary<Edge, Edge>();

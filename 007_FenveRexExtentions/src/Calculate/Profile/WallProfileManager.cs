@@ -807,10 +807,10 @@ namespace FenveRex.Extentions.Calculate.Profile
 
                         // With a single curve in each list, this compares the two curves'
                         // mid-heights and keeps the higher one as the top.
-                        double bottomAvZ = profileSideCurvesTmp.Sum(x => AverageZOfCurve(x));
-                        double mayBeBottomAvZ = profileBottomCurves.Sum(x => AverageZOfCurve(x));
+                        double sideAvZ = profileSideCurvesTmp.Sum(x => AverageZOfCurve(x));
+                        double mayBeSideAvZ = profileBottomCurves.Sum(x => AverageZOfCurve(x));
 
-                        if (bottomAvZ < mayBeBottomAvZ)
+                        if (sideAvZ < mayBeSideAvZ)
                         {
                             List<Curve> tmp = profileSideCurvesTmp;
                             profileSideCurvesTmp = profileBottomCurves;

@@ -1,0 +1,33 @@
+using Autodesk.Revit.DB;
+using FenveRex.Extentions.Calculate.Profile;
+using Xunit;
+
+namespace Tests.Part007.Tools
+{
+    [Collection("007 tools")]
+    public class WallProfileTests
+    {
+        [Fact]
+        public void WallProfileCommandGivesTheOutlineOfTheExteriorFaceAndLeavesTheModel()
+        {
+            var host = ToolsHost.Start();
+            host.QueuePicks(new[] { 201 });
+            // 10 m by 3 m; two structure layers make no single core layer.
+            Assert.Contains("201: 4 curves, 26 m; core layer none", ToolsHost.Run(host, "WallProfile"));
+            Assert.NotNull(host.Document.GetElement(new ElementId(600)));
+        }
+
+        [Fact]
+        public void TheCoreLayerIsTheOnlyStructureLayerInTheCore()
+        {
+            var host = ToolsHost.Start();
+            var wall = (Wall)host.Document.GetElement(new ElementId(201));
+            wall.WallType.SetCompoundStructure(CompoundStructure.CreateSimpleCompoundStructure(new[]
+            {
+                new CompoundStructureLayer(0.1, MaterialFunctionAssignment.None, new ElementId(700)),
+                new CompoundStructureLayer(0.5, MaterialFunctionAssignment.Structure, new ElementId(701)),
+            }));
+            Assert.Equal(1, HostObjectProfileUtilities.GetCoreLayer(wall).Layer.LayerId);
+        }
+    }
+}

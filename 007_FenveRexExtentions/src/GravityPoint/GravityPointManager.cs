@@ -12,11 +12,10 @@ using Autodesk.Revit.UI.Selection;
 
 using NordeMex.ElementExtentions;
 using NordeMex.ElementUtils;
-using NordeMex.ElementUtils.SelectionFilter;
+using static NordeMex.ElementUtils.SelectionFilter;
 using NordeMex.ElementUtils.StorageClasses;
 using NordeMex.Geometry;
 using NordeMex.MepUtils;
-using NordeMex.MepUtils.StorageClasses;
 using Tallenex.Mui;
 using NordeMex.Utilities;
 using NordeMex.DebugUtilities;

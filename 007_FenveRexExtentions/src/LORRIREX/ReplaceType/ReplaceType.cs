@@ -9,7 +9,7 @@ using Tallenex.Gui.Forms;
 using Tallenex.Mui;
 
 using NordeMex.ElementUtils;
-using NordeMex.ElementUtils.SelectionFilter;
+using static NordeMex.ElementUtils.SelectionFilter;
 
 namespace FenveRex.Extentions.LORRIREX.ReplaceType
 {

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace NordeMex.Utilities
 {
@@ -8,8 +9,28 @@ namespace NordeMex.Utilities
     public class StringUtils
     {
         /// <summary>
+        /// The format text with its {0}, {1}, ... places filled by the arguments in order.
+        /// </summary>
+        public static string FormatText(string format, params object[] args)
+        {
+            return string.Format(format, args);
+        }
+
+        /// <summary>
         /// Removes the characters '&lt;' and '&gt;' from a file name; the path stays as given.
         /// </summary>
+        /// <summary>
+        /// The items of a list written as text, one a line or separated by ';' (trimmed, empty
+        /// items left out).
+        /// </summary>
+        public static string[] GetParsedStringData(string data)
+        {
+            if (string.IsNullOrEmpty(data))
+                return new string[0];
+            return data.Split(new[] { ';', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(x => x.Trim()).Where(x => x.Length > 0).ToArray();
+        }
+
         public static string PrepareFileName(string fileName)
         {
             string newName = fileName;

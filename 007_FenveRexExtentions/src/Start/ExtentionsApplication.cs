@@ -16,8 +16,14 @@ namespace FenveRex.Extentions.Start
         {
             RibbonPanel panel = application.CreateRibbonPanel(PanelName);
             string assemblyPath = Assembly.GetExecutingAssembly().Location;
+            // The add-in's files are found next to its assembly (the element browser reads this setting).
+            Properties.Settings.Default.applicationFileLocation = assemblyPath;
 
             AddButton(panel, assemblyPath, "Rate", "Rate", typeof(RateCommand), "Rate the add-in and send a review.");
+
+            // Step 7 (base): the log window and the extensible-storage admin.
+            AddButton(panel, assemblyPath, "LogWindow", "Log", typeof(LogWindowCommand), "Write the picked elements to the log and show it; selecting rows selects their elements.");
+            AddButton(panel, assemblyPath, "SchemaManager", "Schemas", typeof(SchemaManagerCommand), "List the extensible-storage schemas and erase the selected ones.");
 
             // Step 10 (issue 11): inserting elements, calculations, interference checks and the smaller tools.
             AddButton(panel, assemblyPath, "UpdateCheck", "Update check", typeof(UpdateCheckCommand), "Ask the software information service whether a newer build exists.");
@@ -38,6 +44,14 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, licensePath, "GetLicense", "Get licence", typeof(CommandGetLicense), "Check the network licence out of the licence file.");
             AddButton(panel, licensePath, "ReleaseLicense", "Release licence", typeof(CommandReleaseLicense), "Release the network licence this machine holds.");
             AddButton(panel, licensePath, "CheckForFreeLicense", "Free licence?", typeof(CommandCheckForFreeLicense), "Tell whether the network licence is free.");
+
+            // Step 8 (issue 9): the BID data form, quantities, schedules and formulas.
+            AddButton(panel, assemblyPath, "LevelSectionRows", "Rows by level", typeof(LevelSectionRowsCommand), "Split the quantity rows of the picked elements by the levels they reach.");
+            AddButton(panel, assemblyPath, "DrawTable", "Draw table", typeof(DrawTableCommand), "Draw the picked elements' data as a table of lines and texts in the active view.");
+            AddButton(panel, assemblyPath, "CalculateValue", "Calculate value", typeof(CalculateValueCommand), "Set a number parameter of the picked elements from a formula of their parameters.");
+            AddButton(panel, assemblyPath, "FormulaCalculator", "Formulas", typeof(FormulaCalculatorCommand), "Set the normatives of the picked elements and calculate their formulas.");
+            AddButton(panel, assemblyPath, "AreaBoundaries", "Area boundaries", typeof(AreaBoundariesCommand), "Turn the picked lines into area boundary lines of the active area plan.");
+            AddButton(panel, assemblyPath, "CreateSchedule", "Schedule", typeof(CreateScheduleCommand), "Create or update the schedule of the picked elements' category with their parameters.");
             return Result.Succeeded;
         }
 

@@ -25,6 +25,16 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "LogWindow", "Log", typeof(LogWindowCommand), "Write the picked elements to the log and show it; selecting rows selects their elements.");
             AddButton(panel, assemblyPath, "SchemaManager", "Schemas", typeof(SchemaManagerCommand), "List the extensible-storage schemas and erase the selected ones.");
 
+            // Step 10 (issue 11): inserting elements, calculations, interference checks and the smaller tools.
+            AddButton(panel, assemblyPath, "UpdateCheck", "Update check", typeof(UpdateCheckCommand), "Ask the software information service whether a newer build exists.");
+            AddButton(panel, assemblyPath, "CostNorms", "Cost norms", typeof(CostNormsCommand), "Amount, work hours and price of each cost-norm job for the selected element.");
+            AddButton(panel, assemblyPath, "WallBasedToFaceBased", "Face based", typeof(WallBasedToFaceBasedCommand), "Convert the selected wall-based families to face-based ones.");
+            AddButton(panel, assemblyPath, "OpeningAreas", "Opening areas", typeof(OpeningAreasCommand), "Area of the analytical openings of each selected element.");
+            AddButton(panel, assemblyPath, "ExplodeWall", "Explode wall", typeof(ExplodeWallCommand), "Replace each selected layered wall by one wall per layer.");
+            AddButton(panel, assemblyPath, "ThermalMass", "Thermal mass", typeof(ThermalMassCommand), "Thermal mass of the exterior and interior faces of the selected elements' types.");
+            AddButton(panel, assemblyPath, "SharedParameters", "Shared parameters", typeof(SharedParametersCommand), "Create and bind the thermal-mass shared parameters in the file and group of the settings.");
+            AddButton(panel, assemblyPath, "WallProfile", "Wall profile", typeof(WallProfileCommand), "Profile of the exterior face of each selected wall.");
+
             // Part 006's network licence commands live in its own assembly.
             string licensePath = typeof(CommandGetLicense).Assembly.Location;
             AddButton(panel, licensePath, "SetNetworkLicenceServer", "Licence server", typeof(CommandSetNetworkLicenceServer), "Set the address of the licence server.");

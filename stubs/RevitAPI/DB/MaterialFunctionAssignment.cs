@@ -4,6 +4,8 @@ namespace Autodesk.Revit.DB
     public enum MaterialFunctionAssignment
     {
         None = 0,
-        Structure = 1
+        Structure = 1,
+        Insulation = 3,
+        Membrane = 6
     }
 }

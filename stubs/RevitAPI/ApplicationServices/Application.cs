@@ -38,6 +38,14 @@ namespace Autodesk.Revit.ApplicationServices
 
         public DefinitionFile OpenSharedParameterFile() { return DefinitionFile.Open(SharedParametersFilename); }
 
+        // A new, unsaved project holding what the template (a stand-in model file) holds.
+        public Document NewProjectDocument(string templateFileName)
+        {
+            Document document = OpenDocumentFile(templateFileName);
+            document.PathName = string.Empty;
+            return document;
+        }
+
         public Document OpenDocumentFile(string modelPathName)
         {
             var document = ModelFile.Read(modelPathName);

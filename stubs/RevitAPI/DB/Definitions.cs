@@ -18,6 +18,12 @@ namespace Autodesk.Revit.DB
         // The file the group belongs to; a new definition is written to it at once.
         internal DefinitionFile File { get; set; }
 
+        [System.Runtime.CompilerServices.IndexerName("Definition")]
+        public Definition this[string name]
+        {
+            get { return get_Item(name); }
+        }
+
         public Definition get_Item(string name)
         {
             return definitions.FirstOrDefault(d => d.Name == name);

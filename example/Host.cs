@@ -61,6 +61,12 @@ namespace Example
                 UIApplication.ActiveUIDocument.Selection.QueuePick(new ElementId(id));
         }
 
+        /// <summary>Queues a pick of the element at a point on it (feet), as a click on the element there.</summary>
+        public void QueuePick(int elementId, XYZ point)
+        {
+            UIApplication.ActiveUIDocument.Selection.QueuePick(new ElementId(elementId), point);
+        }
+
         /// <summary>Runs the command of the push button named name, as a click on it does.</summary>
         public Result Run(string name, out string message)
         {

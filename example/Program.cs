@@ -11,7 +11,7 @@ namespace Example
     /// Example.exe MODEL.xml COMMAND [picks...] [--out OUT.xml] [--addin MANIFEST] [--close-after SECONDS]
     /// Opens the model, loads the add-in from its manifest (by default FenveRex.Extentions.addin next to
     /// this program), runs the command of the push button named COMMAND with the picks (element ids)
-    /// queued, prints the result and message, and saves the model to OUT.xml. COMMAND "--list" prints
+    /// (or ID@X,Y,Z, the element clicked at that point) queued, prints the result and message, and saves the model to OUT.xml. COMMAND "--list" prints
     /// the push buttons. The exit code is 1 when the command failed. With --close-after, forms still
     /// open after that many seconds are closed, as a user would close them (for runs under Xvfb with
     /// no one at the screen).
@@ -39,7 +39,18 @@ namespace Example
                     Console.WriteLine(button.Name + "\t" + button.ToolTip);
                 return 0;
             }
-            host.QueuePicks(rest.Skip(2).Select(int.Parse));
+            // A pick is an element id, or ID@X,Y,Z: the element clicked at that point (feet).
+            foreach (string pick in rest.Skip(2))
+            {
+                string[] parts = pick.Split('@');
+                if (parts.Length == 1)
+                    host.QueuePicks(new[] { int.Parse(pick) });
+                else
+                {
+                    double[] xyz = parts[1].Split(',').Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                    host.QueuePick(int.Parse(parts[0]), new Autodesk.Revit.DB.XYZ(xyz[0], xyz[1], xyz[2]));
+                }
+            }
             if (closeAfter != null)
                 CloseFormsAfter(int.Parse(closeAfter));
 

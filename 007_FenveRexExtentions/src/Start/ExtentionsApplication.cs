@@ -52,6 +52,11 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "FormulaCalculator", "Formulas", typeof(FormulaCalculatorCommand), "Set the normatives of the picked elements and calculate their formulas.");
             AddButton(panel, assemblyPath, "AreaBoundaries", "Area boundaries", typeof(AreaBoundariesCommand), "Turn the picked lines into area boundary lines of the active area plan.");
             AddButton(panel, assemblyPath, "CreateSchedule", "Schedule", typeof(CreateScheduleCommand), "Create or update the schedule of the picked elements' category with their parameters.");
+            AddButton(panel, assemblyPath, "WallJoinSettings", "Wall joins settings", typeof(WallJoinSettingsCommand), "Set the gap and the shortening type of the wall join tools.");
+            AddButton(panel, assemblyPath, "WallJoinShorten", "Shorten wall", typeof(WallJoinShortenCommand), "Shorten the picked walls at the picked end, the gap short of the walls joined there.");
+            AddButton(panel, assemblyPath, "WallJoinLengthen", "Lengthen wall", typeof(WallJoinLengthenCommand), "Lengthen the picked walls at the picked end through the walls joined there.");
+            AddButton(panel, assemblyPath, "WallJoinReverse", "Reverse wall join", typeof(WallJoinReverseCommand), "Turn the picked walls' shortened end into a lengthened one and back.");
+            AddButton(panel, assemblyPath, "WallJoinGap", "Change wall gap", typeof(WallJoinGapCommand), "Set the gap of the picked walls' shortened ends to the configured gap.");
 
             // Step 9 (issue 10): openings, cut openings, hangers, MEP system walks and IFC elements.
             AddButton(panel, assemblyPath, "IfcToNative", "IFC to native", typeof(IfcToNativeCommand), "Turn imported IFC ducts and pipes into native ducts and pipes of the same size and axis.");

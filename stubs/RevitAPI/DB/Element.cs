@@ -33,8 +33,13 @@ namespace Autodesk.Revit.DB
         public ElementId AssemblyInstanceId { get; set; } = ElementId.InvalidElementId;
         public ElementId CreatedPhaseId { get; set; } = ElementId.InvalidElementId;
 
-        // Stand-in only: the host sets it; the model file and tests give it.
-        public Location Location { get; set; }
+        // Stand-in only: the host sets it; the model file and tests give it. A location curve knows its element.
+        private Location _location;
+        public Location Location
+        {
+            get { return _location; }
+            set { _location = value; if (value is LocationCurve) ((LocationCurve)value).Element = this; }
+        }
 
         // Stand-in only: the element's geometry (solids, curves, instances), as the model file or a
         // test gives it; get_Geometry hands it out.

@@ -5,6 +5,12 @@ namespace Autodesk.Revit.DB
     {
         public Reference(Element element) : this(element.Id) { }
 
+        // Stand-in only: a pick of the element at a point on it (the host's Selection gives it).
+        public Reference(Element element, XYZ globalPoint) : this(element.Id)
+        {
+            GlobalPoint = globalPoint;
+        }
+
         internal Reference(ElementId elementId)
         {
             ElementId = elementId;

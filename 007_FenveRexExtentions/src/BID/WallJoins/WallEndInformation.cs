@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using FenveRex.Extentions.BID.WallJoins.Enums;
-using FenveRex.Extentions.Common.Controls.Modify2MenuCommands;
 using NordeMex.Geometry;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;

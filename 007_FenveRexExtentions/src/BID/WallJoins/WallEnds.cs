@@ -11,8 +11,6 @@ using Autodesk.Revit.UI.Selection;
 
 using FenveRex.Extentions.BID.WallJoins.Enums;
 using FenveRex.Extentions.Common.FormSettings;
-using FenveRex.Extentions.Common.Controls.Modify2MenuCommands;
-using FenveRex.Extentions.Common.Controls.Modify2;
 
 using NordeMex.Geometry;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using FenveRex.Extentions.Utilities;
+using Tallenex.Gui;
 
 namespace FenveRex.Extentions.Common.Controls
 {

@@ -18,7 +18,19 @@ namespace Autodesk.Revit.UI.Selection
         public Selection(Document document) { _document = document; }
 
         // Stand-in only: the host queues the element ids that the next picks return.
-        public void QueuePick(ElementId elementId) { _picks.Enqueue(elementId); }
+        public void QueuePick(ElementId elementId) { QueuePick(elementId, null); }
+
+        // Stand-in only: the host queues a pick of the element at a point on it (the reference's GlobalPoint).
+        public void QueuePick(ElementId elementId, XYZ point) { _picks.Enqueue(elementId); _pickPoints.Enqueue(point); }
+
+        private readonly Queue<XYZ> _pickPoints = new Queue<XYZ>();
+        private XYZ _pickPoint;
+
+        private ElementId NextPick()
+        {
+            _pickPoint = _pickPoints.Dequeue();
+            return _picks.Dequeue();
+        }
 
         public ICollection<ElementId> GetElementIds() { return _selected.Cast<Element>().Select(e => e.Id).ToList(); }
 
@@ -59,10 +71,10 @@ namespace Autodesk.Revit.UI.Selection
             Prompt(statusPrompt);
             if (_picks.Count == 0)
                 throw new Autodesk.Revit.Exceptions.OperationCanceledException("The user aborted the pick operation.");
-            var element = _document.GetElement(_picks.Dequeue());
+            var element = _document.GetElement(NextPick());
             if (element == null)
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The picked element is not in the document.");
-            return new Reference(element);
+            return new Reference(element, _pickPoint);
         }
 
         // Picks the filter does not allow are passed over, as the host does not let the user take them.
@@ -71,9 +83,9 @@ namespace Autodesk.Revit.UI.Selection
             Prompt(statusPrompt);
             while (_picks.Count > 0)
             {
-                var element = _document.GetElement(_picks.Dequeue());
+                var element = _document.GetElement(NextPick());
                 if (element != null && (selectionFilter == null || selectionFilter.AllowElement(element)))
-                    return new Reference(element);
+                    return new Reference(element, _pickPoint);
             }
             throw new Autodesk.Revit.Exceptions.OperationCanceledException("The user aborted the pick operation.");
         }
@@ -84,9 +96,9 @@ namespace Autodesk.Revit.UI.Selection
             var picked = new List<Reference>();
             while (_picks.Count > 0)
             {
-                var element = _document.GetElement(_picks.Dequeue());
+                var element = _document.GetElement(NextPick());
                 if (element != null && (selectionFilter == null || selectionFilter.AllowElement(element)))
-                    picked.Add(new Reference(element));
+                    picked.Add(new Reference(element, _pickPoint));
             }
             return picked;
         }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using FenveRex.Extentions.BID.WallJoins.Configuration;
-using NordeMex.ElementUtils.SelectionFilter;
+using static NordeMex.ElementUtils.SelectionFilter;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;

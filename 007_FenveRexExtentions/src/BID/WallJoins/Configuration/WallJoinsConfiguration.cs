@@ -64,7 +64,7 @@ namespace FenveRex.Extentions.BID.WallJoins.Configuration
                 formCaption = AcStrings.GetString("menuItemWallJoinsConfiguration");
 
 
-            FormGetValueComboBoxEPP fgv = new FormGetValueComboBoxEPP(formCaption, typeof(double));
+            FormGetValueComboBox fgv = new FormGetValueComboBox(formCaption, typeof(double));
 
             fgv.comboBoxValues.DataSource = GetShorteningTypesDt().DefaultView;
             fgv.comboBoxValues.DisplayMember = "Name";

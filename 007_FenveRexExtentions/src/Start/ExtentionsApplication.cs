@@ -52,6 +52,7 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "FormulaCalculator", "Formulas", typeof(FormulaCalculatorCommand), "Set the normatives of the picked elements and calculate their formulas.");
             AddButton(panel, assemblyPath, "AreaBoundaries", "Area boundaries", typeof(AreaBoundariesCommand), "Turn the picked lines into area boundary lines of the active area plan.");
             AddButton(panel, assemblyPath, "CreateSchedule", "Schedule", typeof(CreateScheduleCommand), "Create or update the schedule of the picked elements' category with their parameters.");
+            AddButton(panel, assemblyPath, "CalculationStandard", "Calculation standard", typeof(CalculationStandardCommand), "Choose the project's calculation standard among the folders of the normatives library.");
             AddButton(panel, assemblyPath, "WallJoinSettings", "Wall joins settings", typeof(WallJoinSettingsCommand), "Set the gap and the shortening type of the wall join tools.");
             AddButton(panel, assemblyPath, "WallJoinShorten", "Shorten wall", typeof(WallJoinShortenCommand), "Shorten the picked walls at the picked end, the gap short of the walls joined there.");
             AddButton(panel, assemblyPath, "WallJoinLengthen", "Lengthen wall", typeof(WallJoinLengthenCommand), "Lengthen the picked walls at the picked end through the walls joined there.");

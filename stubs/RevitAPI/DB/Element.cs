@@ -150,7 +150,31 @@ namespace Autodesk.Revit.DB
 
         public Parameter LookupParameter(string name)
         {
-            return _parameters.FirstOrDefault(p => p.Definition.Name == name);
+            return _parameters.FirstOrDefault(p => p.Definition.Name == name) ?? BoundParameter(name);
+        }
+
+        // A parameter that the document binds to the element's category (an instance binding, or a type
+        // binding for a type) is on the element, with no value until one is set; it is added when first asked for.
+        private Parameter BoundParameter(string name)
+        {
+            if (Document == null || Category == null)
+                return null;
+            DefinitionBindingMapIterator iterator = Document.ParameterBindings.ForwardIterator();
+            while (iterator.MoveNext())
+            {
+                var binding = iterator.Current as ElementBinding;
+                if (iterator.Key.Name != name || binding == null || (binding is TypeBinding) != (this is ElementType) || !binding.Categories.Contains(Category))
+                    continue;
+                ParameterType type = iterator.Key.ParameterType;
+                StorageType storage = type == ParameterType.Text || type == ParameterType.URL ? StorageType.String
+                    : type == ParameterType.Integer || type == ParameterType.YesNo ? StorageType.Integer : StorageType.Double;
+                Parameter parameter = AddParameter(name, storage, null);
+                parameter.Definition.ParameterType = type;
+                if (iterator.Key is ExternalDefinition)
+                    parameter.GUID = ((ExternalDefinition)iterator.Key).GUID;
+                return parameter;
+            }
+            return null;
         }
 
         public IList<Parameter> GetOrderedParameters() { return _parameters.ToList(); }

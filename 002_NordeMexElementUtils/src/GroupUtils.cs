@@ -6,14 +6,14 @@ namespace NordeMex.ElementUtils
     /// <summary>
     /// File common methods for perform various operations for Group elements
     /// </summary>
-    public class GroupUtils
+    public static class GroupUtils
     {
         /// <summary>
         /// This method returns Group from member element
         /// </summary>
         /// <param name="element">element that is member of group</param>
         /// <returns>Returns Group if given element is part of group otherwise it returns null</returns>
-        public static Group GetGroup(Element element)
+        public static Group GetGroup(this Element element)
         {
             // Null is the result for a null element, a missing document, a non-group lookup or any
             // exception, so callers must check it.
@@ -84,7 +84,7 @@ namespace NordeMex.ElementUtils
         /// </summary>
         /// <param name="group">Group Element</param>
         /// <returns>Returns list of member elements</returns>
-        public static List<Element> GetGroupElements(Group group)
+        public static List<Element> GetGroupElements(this Group group)
         {
             // The list is created lazily, so a group with no resolvable members gives null, never
             // an empty list.
@@ -125,7 +125,7 @@ namespace NordeMex.ElementUtils
         /// </summary>
         /// <param name="groupElement">Group that contains elements</param>
         /// <returns>Group Elements</returns>
-        public static List<Element> GetAllGroupElements(Group groupElement)
+        public static List<Element> GetAllGroupElements(this Group groupElement)
         {
             List<Element> allGroupElements = null;
             try

@@ -55,6 +55,16 @@ namespace FenveRex.NetworkLicense.ExtentionFunctions
             return GetValue("PelreLiaRevitBidExtentionsUF.ComponentDisplayName", string.Empty);
         }
         /// <summary>
+        /// The component library: the folder that holds the families the add-in loads (metric and
+        /// imperial ones, or a Metric and an Imperial subfolder). The value stored under
+        /// "PelreLiaRevitBidExtentionsUF.ComponentLibaryPath", else the Library folder beside the add-in.
+        /// </summary>
+        public static string GetComponentLibaryPathToMetricOrImperial()
+        {
+            string addInFolder = System.IO.Path.GetDirectoryName(new Uri(typeof(ConfigAppDomain).Assembly.CodeBase).LocalPath);
+            return GetValue("PelreLiaRevitBidExtentionsUF.ComponentLibaryPath", System.IO.Path.Combine(addInFolder, "Library"));
+        }
+        /// <summary>
         /// Opens the help address that InitAppDomain stored; does nothing when there is none.
         /// </summary>
         public static void ShowHelp()

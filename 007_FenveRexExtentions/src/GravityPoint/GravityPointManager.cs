@@ -99,7 +99,7 @@ namespace FenveRex.Extentions.GravityPoint
                     familyName = "I_Gravity_Center.rfa";
                 }
                 string filePath = System.IO.Path.Combine(_libraryLocation, familyName);
-                LoadFamilyResult loadFamilyResult = LoadFamilyResult.AlreadyLoaded;
+                LoadFamilyResult loadFamilyResult = LoadFamilyResult.AlreadyExists;
                 this._gravityPointSymbol = FamilyLoaderUtilities.LoadFamilySymbol(this.revitApp, filePath, "std", true, ref loadFamilyResult, ConfigAppDomain.GetComponentDisplayName());
                 if (this._gravityPointSymbol != null)
                 {
@@ -108,7 +108,7 @@ namespace FenveRex.Extentions.GravityPoint
             }
             catch (Exception e)
             {
-                System.Windows.MessageBox.Show(e.Message, ConfigAppDomain.GetComponentName(), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+                System.Windows.Forms.MessageBox.Show(e.Message, ConfigAppDomain.GetComponentName(), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             return false;
         }
@@ -415,7 +415,7 @@ namespace FenveRex.Extentions.GravityPoint
                 try
                 {
                     DataRow r = dt.NewRow();
-                    String familyAndTypeName = data.Item2.GetFamilyAndTypeName();
+                    String familyAndTypeName = ElementInfoUtils.GetFamilyAndTypeName(data.Item2);
                     if (string.IsNullOrWhiteSpace(familyAndTypeName))
                     {
                         string expl1 = string.Empty;
@@ -528,7 +528,7 @@ namespace FenveRex.Extentions.GravityPoint
 
         public static void FillRowData(Tuple<ElementId, Element, GravityPointMissinCommponent> data, DataRow r)
         {
-            string familyAndTypeName = data.Item2.GetFamilyAndTypeName();
+            string familyAndTypeName = ElementInfoUtils.GetFamilyAndTypeName(data.Item2);
             if (string.IsNullOrWhiteSpace(familyAndTypeName))
             {
                 string expl1 = string.Empty;
@@ -669,7 +669,7 @@ namespace FenveRex.Extentions.GravityPoint
             }
         }
 
-        private void dataGrid_SelectionChanged(object sender, System.EventArgs e)
+        private void dataGrid_SelectionChanged(object sender, System.EventArgs args)
         {
             DataGridView dg = sender as DataGridView;
             if (dg != null && dg.SelectedRows != null && dg.SelectedRows.Count > 0)
@@ -928,7 +928,7 @@ namespace FenveRex.Extentions.GravityPoint
             this._allDocumentInformationData = new List<DocumentInfo>();
             try
             {
-                List<Element> linkedDocumentsInList = revitApp.ActiveUIDocument.Document.GetLinkedDocumentsInstances();
+                List<Element> linkedDocumentsInList = DocumentUtils.GetLinkedDocumentsInstances(revitApp.ActiveUIDocument.Document);
                 this._allDocumentInformationData = DocumentInfo.GetLinkedDocumentsInformation(this.revitApp.ActiveUIDocument.Document, DocumentUtils.GetLinkedDocumentsFromLinkElements(linkedDocumentsInList, this.revitApp.ActiveUIDocument.Document));
             }
             catch
@@ -1101,7 +1101,7 @@ namespace FenveRex.Extentions.GravityPoint
                     {
                         this._parentsId.Add(parentId);
                         List<Element> trussMembers = new List<Element>();
-                        mostSuperiorComponentCategryInstance.GetAllTrussMembers(ref trussMembers);
+                        TrussUtils.GetAllTrussMembers(mostSuperiorComponentCategryInstance, ref trussMembers);
                         CleanCollectionFromElementsWithNoSolids(ref trussMembers);
                         return trussMembers;
                     }
@@ -1125,7 +1125,7 @@ namespace FenveRex.Extentions.GravityPoint
                 List<Element> elementsWithNoSolids = new List<Element>();
                 for (int i = 0; i < elements.Count; i++)
                 {
-                    List<Solid> solids = elements[i].GetSolids();
+                    List<Solid> solids = SolidUtilities.GetSolids(elements[i]);
                     if (solids == null || (solids != null && solids.Count == 0))
                     {
                         elementsWithNoSolids.Add(elements[i]);
@@ -1233,7 +1233,7 @@ namespace FenveRex.Extentions.GravityPoint
                     if (this._parentsId != null && !this._parentsId.Contains(parentId))
                     {
                         this._parentsId.Add(parentId);
-                        List<Element> gravityFamilyInstances = asi.GetAllAssemblyElements();
+                        List<Element> gravityFamilyInstances = AssemblyUtils.GetAllAssemblyElements(asi);
                         CleanCollectionFromElementsWithNoSolids(ref gravityFamilyInstances);
                         return gravityFamilyInstances;
                     }
@@ -1512,7 +1512,7 @@ namespace FenveRex.Extentions.GravityPoint
         private void ComputeElementGravityPoint(XYZ originLocation, ref XYZ gravityPoint, Element e, ref List<Tuple<ElementId, Element, GravityPointMissinCommponent>> elementsWhichDoNotHaveUnitWeightOrMaterial, ref double computedMassKG)
         {
             gravityPoint = null;
-            List<Solid> solids = e.GetSolids();
+            List<Solid> solids = SolidUtilities.GetSolids(e);
             if (solids != null && solids.Count > 0)
             {
                 double entireElementMassKG = 0;
@@ -1638,7 +1638,7 @@ namespace FenveRex.Extentions.GravityPoint
         /// </summary>
         private void CalculateMassForSolidFromFirstFaceAndItsMass(ref double entireElementMassKG, Solid s, ref bool massCalculated, ref double massKG, ref GravityPointMissinCommponent solidMissingComponent, Element e )
         {
-            List<Face> faces = s.GetFacesAll();
+            List<Face> faces = FaceUtils.GetFacesAll(s);
             if (faces != null && faces.Count > 0)
             {
                 foreach (Face f in faces)
@@ -1684,9 +1684,9 @@ namespace FenveRex.Extentions.GravityPoint
                                     }
                                     else if (isAssetPhysical)
                                     {
-                                        //N/m3
-                                        materialDensityKGPerCubicM = MyUnit.CovertFromAPI(DisplayUnitType.DUT_NEWTONS_PER_CUBIC_METER, materialDensityKGPerCubicM);
-                                        // The unit-weight parameter is a weight per volume (N/m³),
+                                        //kN/m3
+                                        materialDensityKGPerCubicM = MyUnit.CovertFromAPI(DisplayUnitType.DUT_KILONEWTONS_PER_CUBIC_METER, materialDensityKGPerCubicM);
+                                        // The unit-weight parameter is a weight per volume (kN/m³),
                                         // not a mass density. Dividing by 0.01 is how the code
                                         // turns it into the kg/m³ figure used below. Changing this
                                         // factor scales every mass and weight derived from

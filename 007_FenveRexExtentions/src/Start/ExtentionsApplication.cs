@@ -34,6 +34,7 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "ThermalMass", "Thermal mass", typeof(ThermalMassCommand), "Thermal mass of the exterior and interior faces of the selected elements' types.");
             AddButton(panel, assemblyPath, "SharedParameters", "Shared parameters", typeof(SharedParametersCommand), "Create and bind the thermal-mass shared parameters in the file and group of the settings.");
             AddButton(panel, assemblyPath, "WallProfile", "Wall profile", typeof(WallProfileCommand), "Profile of the exterior face of each selected wall.");
+            AddButton(panel, assemblyPath, "GravityPoint", "Centre of gravity", typeof(GravityPointCommand), "Place a centre-of-gravity marker at each selected element's mass-weighted centroid and write its weight and mass.");
 
             // Part 006's network licence commands live in its own assembly.
             string licensePath = typeof(CommandGetLicense).Assembly.Location;

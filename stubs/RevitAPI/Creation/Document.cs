@@ -17,6 +17,13 @@ namespace Autodesk.Revit.Creation
             return OwnerDocument.AddElement(line);
         }
 
+        // A free-standing instance at the point, on no level.
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Autodesk.Revit.DB.Structure.StructuralType structuralType)
+        {
+            OwnerDocument.EnsureModifiable();
+            return Place(new FamilyInstance(), location, symbol, ElementId.InvalidElementId, structuralType);
+        }
+
         // An instance hosted by host (a wall, floor, ...), at the point, on the level.
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, Level level, Autodesk.Revit.DB.Structure.StructuralType structuralType)
         {

@@ -77,7 +77,7 @@ namespace Autodesk.Revit.Creation
         }
 
         // Placed at the point in the symbol's category, on the level.
-        private FamilyInstance Place(FamilyInstance instance, XYZ location, FamilySymbol symbol, ElementId levelId, Autodesk.Revit.DB.Structure.StructuralType structuralType)
+        internal FamilyInstance Place(FamilyInstance instance, XYZ location, FamilySymbol symbol, ElementId levelId, Autodesk.Revit.DB.Structure.StructuralType structuralType)
         {
             if (symbol == null || OwnerDocument.GetElement(symbol.Id) == null)
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The symbol is not in the document.");

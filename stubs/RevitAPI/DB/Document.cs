@@ -163,6 +163,32 @@ namespace Autodesk.Revit.DB
             return element;
         }
 
+        /// <summary>
+        /// Loads the family of a family file: in the stand-in a model file (see ModelFile) that holds the
+        /// family's types as FamilySymbol elements (their category, name and parameters). The family is
+        /// named after the file. False, with no family, when a family of that name is already loaded.
+        /// </summary>
+        public bool LoadFamily(string filename, out Family family)
+        {
+            EnsureModifiable();
+            family = null;
+            string name = System.IO.Path.GetFileNameWithoutExtension(filename);
+            if (Elements.OfType<Family>().Any(f => f.Name == name))
+                return false;
+            if (!System.IO.File.Exists(filename))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The family file does not exist: " + filename);
+            List<FamilySymbol> symbols = ModelFile.Read(filename).Elements.OfType<FamilySymbol>().ToList();
+            family = AddElement(new Family { Name = name, CategoryId = symbols.Select(s => s.CategoryId).FirstOrDefault() ?? ElementId.InvalidElementId });
+            foreach (FamilySymbol symbol in symbols)
+            {
+                symbol.Id = null;
+                symbol.UniqueId = null;
+                symbol.Family = family;
+                AddElement(symbol);
+            }
+            return true;
+        }
+
         // Stand-in only: every element of the store, in id order.
         public IEnumerable<Element> Elements { get { return _elements.Values.OrderBy(e => e.Id.IntegerValue); } }
 

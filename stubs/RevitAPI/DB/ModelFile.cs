@@ -20,6 +20,7 @@
 //       <box min="0 0 0" max="2 1 3" />                   optional, repeatable: a box solid; for a
 //                                                         FamilyInstance the family's own geometry
 //                                                         (about its origin), placed by its transform
+//                                                         (material="ID": the material of its faces)
 //       <layer width="0.35" function="Structure" material="700" />  optional, repeatable, for a wall,
 //     </element>                                          floor or roof type: its compound structure
 //                                                         from the exterior inwards (function: a
@@ -138,8 +139,8 @@ namespace Autodesk.Revit.DB
                 element.Location = new LocationPoint(ParseXYZ((string)location.Attribute("point")), (double?)location.Attribute("rotation") ?? 0);
             else if (location != null)
                 element.Location = new LocationCurve(Line.CreateBound(ParseXYZ((string)location.Attribute("start")), ParseXYZ((string)location.Attribute("end"))));
-            var boxes = e.Elements("box").Select(b => (GeometryObject)GeometryCreationUtilities.CreateBox(
-                ParseXYZ((string)b.Attribute("min")), ParseXYZ((string)b.Attribute("max")))).ToList();
+            var boxes = e.Elements("box").Select(b => (GeometryObject)WithMaterial(GeometryCreationUtilities.CreateBox(
+                ParseXYZ((string)b.Attribute("min")), ParseXYZ((string)b.Attribute("max"))), (int?)b.Attribute("material"))).ToList();
             if (boxes.Count > 0 && element is Instance)
                 element.GeometryObjects.Add(new GeometryInstance(new GeometryElement(boxes), ((Instance)element).GetTransform()));
             else
@@ -149,6 +150,15 @@ namespace Autodesk.Revit.DB
                 new ElementId((int?)l.Attribute("material") ?? -1))).ToList();
             if (layers.Count > 0 && element is HostObjAttributes)
                 ((HostObjAttributes)element).SetCompoundStructure(CompoundStructure.CreateSimpleCompoundStructure(layers));
+        }
+
+        // The material of every face of a box solid (<box ... material="ID" />).
+        private static Solid WithMaterial(Solid solid, int? materialId)
+        {
+            if (materialId != null)
+                foreach (Face face in solid.Faces)
+                    face.MaterialElementId = new ElementId(materialId.Value);
+            return solid;
         }
 
         private static void WriteGeometry(Element element, XElement e)
@@ -166,7 +176,12 @@ namespace Autodesk.Revit.DB
                         new XAttribute("function", layer.Function), new XAttribute("material", layer.MaterialId.IntegerValue)));
             var objects = element.GeometryObjects.SelectMany(o => o is GeometryInstance ? ((GeometryInstance)o).GetSymbolGeometry() : (IEnumerable<GeometryObject>)new[] { o });
             foreach (var solid in objects.OfType<Solid>().Where(s => s.BoxMin != null))
-                e.Add(new XElement("box", new XAttribute("min", FormatXYZ(solid.BoxMin)), new XAttribute("max", FormatXYZ(solid.BoxMax))));
+            {
+                var box = new XElement("box", new XAttribute("min", FormatXYZ(solid.BoxMin)), new XAttribute("max", FormatXYZ(solid.BoxMax)));
+                Face face = solid.Faces.Cast<Face>().FirstOrDefault();
+                if (face != null && face.MaterialElementId.IntegerValue != -1) box.Add(new XAttribute("material", face.MaterialElementId.IntegerValue));
+                e.Add(box);
+            }
         }
 
         private static XYZ ParseXYZ(string text)

@@ -119,6 +119,8 @@ namespace Autodesk.Revit.DB
             Add(DisplayUnitType.DUT_LUMENS, "flux", 0, 1, "lm");
             Add(DisplayUnitType.DUT_CANDELAS, "intensity", 0, 1, "cd");
             Add(DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER, "density", -3, 1, "kg/m³");
+            Add(DisplayUnitType.DUT_KILOGRAMS_MASS, "mass", 0, 1, "kg");
+            Add(DisplayUnitType.DUT_KILONEWTONS_PER_CUBIC_METER, "unit weight", -2, 1e3, "kN/m³");
             Add(DisplayUnitType.DUT_POUNDS_MASS_PER_CUBIC_FOOT, "density", -3, 0.45359237 / (Foot * Foot * Foot), "lb/ft³");
         }
 

@@ -31,6 +31,12 @@ namespace Autodesk.Revit.DB
 
         public Structure.StructuralWallUsage StructuralUsage { get; set; }
 
+        /// <summary>The grid of a curtain wall (a wall of a curtain wall type); null for other walls.</summary>
+        public CurtainGrid CurtainGrid
+        {
+            get { return WallType != null && WallType.Kind == WallKind.Curtain ? new CurtainGrid(this) : null; }
+        }
+
         // A wall along each curve of the profile, all of one type on one level.
         public static Wall Create(Document document, System.Collections.Generic.IList<Curve> profile, ElementId wallTypeId, ElementId levelId, bool structural, XYZ normal)
         {

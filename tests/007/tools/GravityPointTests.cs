@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Example;
+using Xunit;
+
+namespace Tests.Part007.Tools
+{
+    [Collection("007 tools")]
+    public class GravityPointTests
+    {
+        // Runs the command on the gravity model with the picks; its message boxes are answered by answer
+        // (their text in, the button's result out) and their texts kept in messages.
+        private static Result Run(Host host, List<string> messages, Func<string, DialogResult> answer)
+        {
+            using (var timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToArray())
+                    {
+                        FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                        if (text == null)
+                            continue;
+                        messages.Add((string)text.GetValue(form));
+                        form.DialogResult = answer((string)text.GetValue(form));
+                    }
+                };
+                timer.Start();
+                string message;
+                return host.Run("GravityPoint", out message);
+            }
+        }
+
+        private static Host Start()
+        {
+            var host = new Host(Path.Combine(ToolsHost.Folder, "data", "gravity.xml"));
+            host.LoadAddIns(Path.Combine(ToolsHost.Folder, "FenveRex.Extentions.addin"));
+            return host;
+        }
+
+        [Fact]
+        public void GravityPointCommandPlacesAMarkerAtTheMassWeightedCentroidAndWritesTheMass()
+        {
+            Host host = Start();
+            host.QueuePicks(new[] { 301 });
+            var messages = new List<string>();
+            Assert.Equal(Result.Succeeded, Run(host, messages, m => DialogResult.OK));
+
+            Document document = host.Document;
+            FamilyInstance marker = new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single();
+            Assert.Equal("M_Gravity_Center", marker.Symbol.Family.Name);
+            Assert.Equal("std", marker.Symbol.Name);
+            // 1 ft³ at x 0.5 and 2 ft³ at x 2: the centroid at x 1.5.
+            XYZ point = ((LocationPoint)marker.Location).Point;
+            Assert.Equal(1.5, point.X, 6);
+            Assert.Equal(0.5, point.Z, 6);
+            // 3 ft³ of concrete of 24 kN/m³, read as 2400 kg/m³.
+            Element column = document.GetElement(new ElementId(301));
+            Assert.Equal(2400 * 3 * Math.Pow(0.3048, 3), UnitUtils.ConvertFromInternalUnits(column.LookupParameter("Mass").AsDouble(), DisplayUnitType.DUT_KILOGRAMS_MASS), 3);
+        }
+    }
+}

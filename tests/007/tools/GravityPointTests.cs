@@ -64,5 +64,22 @@ namespace Tests.Part007.Tools
             Element column = document.GetElement(new ElementId(301));
             Assert.Equal(2400 * 3 * Math.Pow(0.3048, 3), UnitUtils.ConvertFromInternalUnits(column.LookupParameter("Mass").AsDouble(), DisplayUnitType.DUT_KILOGRAMS_MASS), 3);
         }
+    
+        [Fact]
+        public void AnElementWithoutMaterialIsListedAndACancelledRunKeepsNothing()
+        {
+            Host host = Start();
+            host.QueuePicks(new[] { 301, 302 });
+            var messages = new List<string>();
+            Assert.Equal(Result.Cancelled, Run(host, messages, m => m == "messageInsertedGravityPoints" ? DialogResult.Cancel : DialogResult.No));
+            Assert.Empty(new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)));
+            Assert.Empty(new FilteredElementCollector(host.Document).OfClass(typeof(Family)));
+
+            host = Start();
+            host.QueuePicks(new[] { 302 });
+            messages.Clear();
+            Assert.Equal(Result.Cancelled, Run(host, messages, m => DialogResult.No));
+            Assert.Equal(new[] { "messageProblematicElementsFound" }, messages);
+        }
     }
 }

@@ -92,7 +92,7 @@ namespace FenveRex.Extentions.InsertElements.HiddenGroup
                 // its own trailing separator.
                 libraryLocation = libraryPath;
                 bool overrideExisting = false;
-                LoadFamilyResult loadFamilyResult = LoadFamilyResult.Success;
+                LoadFamilyResult loadFamilyResult = LoadFamilyResult.Loaded;
                 if (!originFound)
                 {
                     // overrideExisting is false, and the load result is taken but never checked.

@@ -9,7 +9,6 @@ using Autodesk.Revit.UI;
 using FenveRex.Extentions.MEP.Common;
 using NordeMex.DebugUtilities;
 using NordeMex.ElementUtils;
-using NordeMex.ElementUtils.Filters;
 using NordeMex.ElementUtils.StorageClasses;
 using NordeMex.Geometry;
 using NordeMex.MepUtils;

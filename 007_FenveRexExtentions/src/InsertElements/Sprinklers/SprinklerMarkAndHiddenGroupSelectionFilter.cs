@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
-using NordeMex.ElementUtils.SelectionFilter;
+using static NordeMex.ElementUtils.SelectionFilter;
 using FenveRex.Extentions.InsertElements.VirtualGrid;
 
 namespace FenveRex.Extentions.InsertElements.Sprinklers

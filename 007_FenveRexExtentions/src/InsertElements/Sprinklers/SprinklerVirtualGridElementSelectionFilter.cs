@@ -5,12 +5,9 @@ using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI.Selection;
 using NordeMex.ElementUtils;
-using NordeMex.ProductSystemUtilities;
 using NordeMex.Geometry;
 using NordeMex.MepUtils;
 using NordeMex.Utilities;
-using NordeMex.Utilities.SystemUtilities;
-using NordeMex.ElementUtils.Dimensioning;
 using FenveRex.Extentions.InsertElements.Grouping;
 using FenveRex.Extentions.InsertElements.VirtualGrid;
 

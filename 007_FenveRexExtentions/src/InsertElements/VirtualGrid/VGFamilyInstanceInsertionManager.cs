@@ -8,7 +8,7 @@ using Autodesk.Revit.UI.Selection;
 using FenveRex.Extentions.InsertElements.Diffusers;
 using NordeMex.Geometry;
 using NordeMex.ElementUtils;
-using NordeMex.ElementUtils.SelectionFilter;
+using static NordeMex.ElementUtils.SelectionFilter;
 using NordeMex.ElementExtentions;
 using FenveRex.Extentions.InsertElements.VirtualGrid.Binding;
 using FenveRex.Extentions.InsertElements.Sprinklers;

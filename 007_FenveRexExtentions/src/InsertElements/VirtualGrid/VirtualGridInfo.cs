@@ -14,7 +14,7 @@ using Autodesk.Revit.DB.Electrical;
 using NordeMex.ElementUtils;
 using FenveRex.Extentions.Common.Forms;
 using System.Windows.Forms;
-using NordeMex.ElementUtils.SelectionFilter;
+using static NordeMex.ElementUtils.SelectionFilter;
 using NordeMex.Geometry;
 using FenveRex.Extentions.BID.WallJoins.Enums;
 using System.Xml.Serialization;

@@ -6,7 +6,6 @@ using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using Autodesk.Revit.Utility;
 
 
 namespace FenveRex.Extentions.InsertElements.VirtualGrid.Schemas

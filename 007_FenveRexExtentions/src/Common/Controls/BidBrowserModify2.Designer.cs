@@ -62,7 +62,8 @@ namespace FenveRex.Extentions.Common.Controls
         public DataTable ElementRelations;
 
         public event EventHandler BeforeConfigure;
-        public event EventHandler AfterConfigure;
+        // A delegate field: the element browser combines its own handler into it.
+        public EventHandler AfterConfigure;
         public event EventHandler AfterConfigureQuantity;
         public event SortDataEventHandler PreventivSortFilterDataEvent;
         public event ListOfObjectsEventHandler BidBrowserSortFilterFromElementEvent;

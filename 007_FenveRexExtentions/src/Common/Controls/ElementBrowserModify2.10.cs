@@ -284,12 +284,12 @@ namespace FenveRex.Extentions.Common.Controls
         }
 
         /// <summary>
-        /// This is true only when an agc callback has been assigned, and both refresh methods
+        /// This is true only when an AfterSelectParameters callback has been assigned, and both refresh methods
         /// invoke that callback at their end.
         /// </summary>
         public bool IsAfterSelectParametersDefined()
         {
-            if (agc == null)
+            if (AfterSelectParameters == null)
             {
                 return false;
             }
@@ -518,7 +518,7 @@ namespace FenveRex.Extentions.Common.Controls
                     }
                 }
                 // With resetFilter false the table is refilled in place, and only the grid state
-                // and the agc callback below are reapplied.
+                // and the AfterSelectParameters callback below are reapplied.
                 if (resetFilter)
                 {
                     List<KeyValue> existingRowFilter = new List<KeyValue>();
@@ -615,9 +615,9 @@ namespace FenveRex.Extentions.Common.Controls
 
             try
             {
-                if (agc != null)
+                if (AfterSelectParameters != null)
                 {
-                    agc(null, null);
+                    AfterSelectParameters(null, null);
                 }
             }
             catch
@@ -744,9 +744,9 @@ namespace FenveRex.Extentions.Common.Controls
 
             try
             {
-                if (agc != null)
+                if (AfterSelectParameters != null)
                 {
-                    agc(null, null);
+                    AfterSelectParameters(null, null);
                 }
             }
             catch

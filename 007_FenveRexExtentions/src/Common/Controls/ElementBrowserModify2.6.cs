@@ -191,7 +191,7 @@ namespace FenveRex.Extentions.Common.Controls
 						bidBrowser._controler = this.controler;
 						_specifiedParametersFileName = filepart;
 						RefreshSelectedParameters(filepart);
-						this.agf.Invoke(_selectedCategories[0].Name, null);
+						this.SelectedCategoriesChanged?.Invoke(_selectedCategories[0].Name, null);
 					}
 					else
 					{
@@ -201,7 +201,7 @@ namespace FenveRex.Extentions.Common.Controls
 						bidBrowser._controler = this.controler;
 						_specifiedParametersFileName = filepart;
 						RefreshSelectedParameters(filepart);
-						this.agf.Invoke("", null);
+						this.SelectedCategoriesChanged?.Invoke("", null);
 					}
 					// Groups are read after the controller is replaced above, so they come from
 					// the files for the current categories.
@@ -460,9 +460,9 @@ namespace FenveRex.Extentions.Common.Controls
 				_selectedParametersInfoList = form.SelectedParameters;
 				this.selectedParameters = new List<string>(form.SelectedParameters.Select(p => p.GetSelectString()));
 				AddSpecialColumns();
-				// When agc is set, it takes over the whole refresh and the grid is not rebuilt
+				// When AfterSelectParameters is set, it takes over the whole refresh and the grid is not rebuilt
 				// here.
-				if (agc == null)
+				if (AfterSelectParameters == null)
 				{
 					bidBrowser.CollectUiData();
 					if (useCreateTableBySelectedParameters)
@@ -486,7 +486,7 @@ namespace FenveRex.Extentions.Common.Controls
 				}
 				else
 				{
-					agc(null, null);
+					AfterSelectParameters(null, null);
 				}
 			}
 		}
@@ -510,7 +510,7 @@ namespace FenveRex.Extentions.Common.Controls
 				this.selectedParameters = new List<string>(form.SelectedParameters.Select(p => p.GetSelectString()));
 				AddSpecialColumns();
 				bool refreshFilters = true;
-				if (agc == null)
+				if (AfterSelectParameters == null)
 				{
 					if (bidBrowser.treeViewController != null && bidBrowser.ElementsDictionary != null && bidBrowser.ElementsDictionary.Count > 0)
 					{
@@ -535,7 +535,7 @@ namespace FenveRex.Extentions.Common.Controls
 				}
 				else
 				{
-					agc(null, null);
+					AfterSelectParameters(null, null);
 				}
 			}
 		}

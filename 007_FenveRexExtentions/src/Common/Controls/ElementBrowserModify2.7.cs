@@ -240,10 +240,10 @@ namespace FenveRex.Extentions.Common.Controls
 
     public void DataGridView_CellBeginEdit(object sender, DataGridViewCellCancelEventArgs e)
     {
-      // If a replacement handler has been set in age, it alone decides whether editing may start.
+      // If a replacement handler has been set in CellBeginEdit, it alone decides whether editing may start.
       // Otherwise only columns named in the row's type-parameter set may be edited, and a
       // read-only element blocks every cell in its row.
-      if (age == null)
+      if (CellBeginEdit == null)
       {
         DataGridView dataGridView = (DataGridView)sender;
         HashSet<string> hashTypeParameterNames = (HashSet<string>)dataGridView.Rows[e.RowIndex].Cells[GlobalConstantsBid.ZALTEZAElementHIDParameters_ParameterName].Value;
@@ -255,13 +255,13 @@ namespace FenveRex.Extentions.Common.Controls
       }
       else
       {
-        age.Invoke(sender, e);
+        CellBeginEdit.Invoke(sender, e);
       }
     }
 
     public virtual void DataGridView_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
     {
-      if (agd == null)
+      if (CellFormatting == null)
       {
 
         try
@@ -292,7 +292,7 @@ namespace FenveRex.Extentions.Common.Controls
       {
         try
         {
-          agd.Invoke(sender, e);
+          CellFormatting.Invoke(sender, e);
         }
         catch
         {

@@ -121,7 +121,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                 menuItemReplaceElement.Visible = any && CheckIfChangeTypeIsAvailable(selectedElements);
                 menuItemReplaceWindow.Visible = any && SetReplaceWindowVisible(selectedElements, _uiApp);
                 menuItemReplaceDoor.Visible = any && SetReplaceDoorVisible(selectedElements, _uiApp);
-                menuItemReplaceCurtainWall.Visible = any && selectedElements.All(el => el is Wall && ((Wall)el).CurtainGrid != null);
+                menuItemReplaceCurtainWall.Visible = any && selectedElements.All(el => el is Wall);
                 List<DataGridViewColumn> columns = _elementBrowser.GetSelectedColumns();
                 menuItemChangeMaterial.Visible = any && columns.Count > 0 && Check4Material(selectedElements[0]);
                 menuItemReplaceNestedType.Visible = any && columns.Count > 0 && ReplaceNestedTypeCommand.IsAvailable(selectedElements, columns[0].Name);

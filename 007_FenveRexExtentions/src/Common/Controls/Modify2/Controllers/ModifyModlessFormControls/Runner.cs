@@ -562,13 +562,13 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessF
                 if (isChecked)
                 {
                     modifyFormBimTreeModless.elementBrowser.CellFormatting += modifyFormBimTreeModless.elementBrowser.DataGridView_CellFormattingSchedule;
-                    modifyFormBimTreeModless.elementBrowser.DataGridView.Refresh();
+                    modifyFormBimTreeModless.elementBrowser.bidBrowser.DataGridView.Refresh();
                 }
                 else
                 {
                     modifyFormBimTreeModless.elementBrowser.CellFormatting -= modifyFormBimTreeModless.elementBrowser.DataGridView_CellFormattingSchedule;
 
-                    modifyFormBimTreeModless.elementBrowser.DataGridView.Refresh();
+                    modifyFormBimTreeModless.elementBrowser.bidBrowser.DataGridView.Refresh();
                 }
             }
             catch

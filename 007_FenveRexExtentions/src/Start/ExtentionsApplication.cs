@@ -21,6 +21,10 @@ namespace FenveRex.Extentions.Start
 
             AddButton(panel, assemblyPath, "Rate", "Rate", typeof(RateCommand), "Rate the add-in and send a review.");
 
+            // Step 7 (base): the log window and the extensible-storage admin.
+            AddButton(panel, assemblyPath, "LogWindow", "Log", typeof(LogWindowCommand), "Write the picked elements to the log and show it; selecting rows selects their elements.");
+            AddButton(panel, assemblyPath, "SchemaManager", "Schemas", typeof(SchemaManagerCommand), "List the extensible-storage schemas and erase the selected ones.");
+
             // Part 006's network licence commands live in its own assembly.
             string licensePath = typeof(CommandGetLicense).Assembly.Location;
             AddButton(panel, licensePath, "SetNetworkLicenceServer", "Licence server", typeof(CommandSetNetworkLicenceServer), "Set the address of the licence server.");
@@ -30,6 +34,12 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, licensePath, "GetLicense", "Get licence", typeof(CommandGetLicense), "Check the network licence out of the licence file.");
             AddButton(panel, licensePath, "ReleaseLicense", "Release licence", typeof(CommandReleaseLicense), "Release the network licence this machine holds.");
             AddButton(panel, licensePath, "CheckForFreeLicense", "Free licence?", typeof(CommandCheckForFreeLicense), "Tell whether the network licence is free.");
+
+            // Step 8 (issue 9): the BID data form, quantities, schedules and formulas.
+            AddButton(panel, assemblyPath, "LevelSectionRows", "Rows by level", typeof(LevelSectionRowsCommand), "Split the quantity rows of the picked elements by the levels they reach.");
+            AddButton(panel, assemblyPath, "DrawTable", "Draw table", typeof(DrawTableCommand), "Draw the picked elements' data as a table of lines and texts in the active view.");
+            AddButton(panel, assemblyPath, "CalculateValue", "Calculate value", typeof(CalculateValueCommand), "Set a number parameter of the picked elements from a formula of their parameters.");
+            AddButton(panel, assemblyPath, "FormulaCalculator", "Formulas", typeof(FormulaCalculatorCommand), "Set the normatives of the picked elements and calculate their formulas.");
             return Result.Succeeded;
         }
 

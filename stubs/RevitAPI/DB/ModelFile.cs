@@ -1,7 +1,8 @@
 // Stand-in only (no such type in the host, Revit): reads and writes the stand-in Document's model
 // file, the small XML format below, in place of the host's .rvt files.
 //
-//   <model title="Sample">                                 title: Document.Title (else the file name)
+//   <model title="Sample">                                 title: Document.Title (else the file name);
+//                                                         activeView="ID" optional: Document.ActiveView
 //     <category id="-2000011" name="Walls" />              optional: names a category, or adds one
 //     <element id="10" class="ElementType" category="OST_Walls" name="Generic 200" type="-1"
 //              uniqueId="..." ownerView="-1">              class: the element's class in the stand-in
@@ -19,6 +20,7 @@
 //       <box min="0 0 0" max="2 1 3" />                   optional, repeatable: a box solid; for a
 //     </element>                                          FamilyInstance the family's own geometry
 //                                                         (about its origin), placed by its transform
+//     (an element may also carry level="ID", its LevelId; a Level elevation="Z", its Elevation)
 //     <Units system="metric">...</Units>                  optional, see Units for its format
 //   </model>
 //
@@ -60,6 +62,8 @@ namespace Autodesk.Revit.DB
                 }
                 if (e.Attribute("type") != null) element.SetTypeId(new ElementId((int)e.Attribute("type")));
                 if (e.Attribute("ownerView") != null) element.OwnerViewId = new ElementId((int)e.Attribute("ownerView"));
+                if (e.Attribute("level") != null) element.LevelId = new ElementId((int)e.Attribute("level"));
+                if (e.Attribute("elevation") != null && element is Level) ((Level)element).Elevation = (double)e.Attribute("elevation");
                 foreach (var p in e.Elements("param"))
                 {
                     var storage = (StorageType)Enum.Parse(typeof(StorageType), (string)p.Attribute("storage") ?? "String");
@@ -74,12 +78,15 @@ namespace Autodesk.Revit.DB
                 ReadGeometry(e, element);
                 document.AddElement(element);
             }
+            if (root.Attribute("activeView") != null)
+                document.ActiveView = document.GetElement(new ElementId((int)root.Attribute("activeView"))) as View;
             return document;
         }
 
         public static void Write(Document document, string path)
         {
             var root = new XElement("model", new XAttribute("title", document.Title ?? string.Empty));
+            if (document.ActiveView != null) root.Add(new XAttribute("activeView", document.ActiveView.Id.IntegerValue));
             root.Add(document.UnitSettings.ToXml());
             foreach (var category in document.Settings.Categories.Where(c => !Enum.IsDefined(typeof(BuiltInCategory), c.Id.IntegerValue)))
                 root.Add(new XElement("category", new XAttribute("id", category.Id.IntegerValue), new XAttribute("name", category.Name)));
@@ -94,6 +101,8 @@ namespace Autodesk.Revit.DB
                 if (element.Name != null) e.Add(new XAttribute("name", element.Name));
                 if (element.GetTypeId().IntegerValue != -1) e.Add(new XAttribute("type", element.GetTypeId().IntegerValue));
                 if (element.OwnerViewId.IntegerValue != -1) e.Add(new XAttribute("ownerView", element.OwnerViewId.IntegerValue));
+                if (element.LevelId.IntegerValue != -1) e.Add(new XAttribute("level", element.LevelId.IntegerValue));
+                if (element is Level) e.Add(new XAttribute("elevation", ((Level)element).Elevation));
                 e.Add(new XAttribute("uniqueId", element.UniqueId));
                 foreach (var parameter in element.ParameterList)
                 {

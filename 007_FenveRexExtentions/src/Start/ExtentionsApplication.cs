@@ -25,6 +25,9 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "LogWindow", "Log", typeof(LogWindowCommand), "Write the picked elements to the log and show it; selecting rows selects their elements.");
             AddButton(panel, assemblyPath, "SchemaManager", "Schemas", typeof(SchemaManagerCommand), "List the extensible-storage schemas and erase the selected ones.");
 
+            // Step 7 (element browser): the orientation settings window (WPF).
+            AddButton(panel, assemblyPath, "OrientationSettings", "Orientation", typeof(OrientationSettingsCommand), "Set how the orientation commands write compass directions and angles.");
+
             // Part 006's network licence commands live in its own assembly.
             string licensePath = typeof(CommandGetLicense).Assembly.Location;
             AddButton(panel, licensePath, "SetNetworkLicenceServer", "Licence server", typeof(CommandSetNetworkLicenceServer), "Set the address of the licence server.");

@@ -12,6 +12,7 @@ using NordeMex.ElementExtentions;
 using FenveRex.Extentions.Common.Enums;
 
 using Tallenex.Mui;
+using Panel = System.Windows.Forms.Panel;
 
 namespace FenveRex.Extentions.Common.Controls
 {

@@ -7,6 +7,8 @@ using Autodesk.Revit.UI;
 using NordeMex.ElementUtils;
 using System.Linq;
 using Tallenex.Mui;
+using Panel = System.Windows.Forms.Panel;
+using View = Autodesk.Revit.DB.View;
 
 namespace FenveRex.Extentions.Common.Controls
 {

@@ -12,6 +12,7 @@ using NordeMex.Global;
 using Autodesk.Revit.UI;
 using FenveRex.Extentions.Common.Controls.DataSerializations;
 using Tallenex.Mui;
+using Localization = Tallenex.Mui.Localization;
 
 namespace FenveRex.Extentions.Common.Controls
 {

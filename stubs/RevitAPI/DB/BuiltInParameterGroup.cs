@@ -4,6 +4,7 @@ namespace Autodesk.Revit.DB
     public enum BuiltInParameterGroup
     {
         INVALID = -1,
-        PG_IDENTITY_DATA = -5000100
+        PG_IDENTITY_DATA = -5000100,
+        PG_DATA = -5000175
     }
 }

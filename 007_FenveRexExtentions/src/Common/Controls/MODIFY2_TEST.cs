@@ -66,6 +66,25 @@ namespace FenveRex.Extentions.Common.Controls
             }
         }
 
+        // The library that the form's commands read (the normatives), as Runner hands it in.
+        public string LibraryLocation
+        {
+            get { return BidLibraryLocation; }
+        }
+
+        /// <summary>
+        /// The field groups that the grouping and filter saved for the parameters file need, read
+        /// through the form's controller.
+        /// </summary>
+        public ElementFieldGroups GetAgregattedGroups(string categorySelectedParametersXmlFile, bool getAllGroups = false)
+        {
+            if (this.FormController != null && this.FormDefaultParameters != null && this.FormDefaultParameters.Count > 0)
+            {
+                this.FormController.FormDefaultParameters = this.FormDefaultParameters;
+            }
+            return (this.FormController ?? new ElementInfoControlerModify2()).GetAgregattedGroups(categorySelectedParametersXmlFile, getAllGroups, this.FormController);
+        }
+
         public void SetLoadOptions(Modify2LoadOptions loadOptions)
         {
             elementBrowser.LoadOptions = loadOptions;

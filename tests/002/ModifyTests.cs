@@ -2,6 +2,8 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using NordeMex.ElementUtils;
 using Xunit;
+// The host names a WallUtils of its own (wall joins); this is part 002's.
+using WallUtils = NordeMex.ElementUtils.WallUtils;
 
 namespace Tests.Part002
 {

@@ -5,6 +5,9 @@ namespace Autodesk.Revit.DB
     {
         public bool Flipped { get; set; }
 
+        // Whether the wall may join others at the start (0) and the end (1) of its location line (see WallUtils).
+        internal readonly bool[] JoinAllowedAtEnd = { true, true };
+
         /// <summary>The exterior side: left of the location line's direction, turned round when flipped.</summary>
         public XYZ Orientation
         {

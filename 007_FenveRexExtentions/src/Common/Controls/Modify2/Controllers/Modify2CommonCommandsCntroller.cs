@@ -474,8 +474,8 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                 {
                     // End indices 0 and 1 are the two ends of the wall's location curve, so both
                     // ends are changed.
-                    WallUtils.AllowWallJoinAtEnd (elem as Wall, 0);
-                    WallUtils.AllowWallJoinAtEnd (elem as Wall, 1);
+                    Autodesk.Revit.DB.WallUtils.AllowWallJoinAtEnd (elem as Wall, 0);
+                    Autodesk.Revit.DB.WallUtils.AllowWallJoinAtEnd (elem as Wall, 1);
                 }
             }
         }
@@ -490,8 +490,8 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
             {
                 if (elem is Wall)
                 {
-                    WallUtils.DisallowWallJoinAtEnd (elem as Wall, 0);
-                    WallUtils.DisallowWallJoinAtEnd (elem as Wall, 1);
+                    Autodesk.Revit.DB.WallUtils.DisallowWallJoinAtEnd (elem as Wall, 0);
+                    Autodesk.Revit.DB.WallUtils.DisallowWallJoinAtEnd (elem as Wall, 1);
                 }
             }
         }

@@ -23,6 +23,7 @@ using System.Xml.Serialization;
 using System.IO;
 using FenveRex.Extentions.Common.Controls.Modify2.Controllers;
 using NordeMex.GlobalConstants;
+using ModifyModlessFormControls = FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
 
 namespace FenveRex.Extentions.Common.Controls
 {

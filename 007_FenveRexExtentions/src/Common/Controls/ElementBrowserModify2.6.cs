@@ -18,6 +18,7 @@ using FenveRex.Extentions.Common.Controls.Modify2.Controllers;
 
 using Tallenex.Mui;
 using NordeMex.GlobalConstants;
+using ModifyModlessFormControls = FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
 
 namespace FenveRex.Extentions.Common.Controls
 {

@@ -105,9 +105,9 @@ namespace FenveRex.Extentions.Common.Controls
 
                         Parameter selectedParameter = ParameterUtils.GetParameter(selectedRowHostElement, parameterName);
 
-                        IEnumerable<bi<String, Parameter>> Parameters = bidBrowser.dataGridView.Columns.Cast<DataGridViewColumn>().Where(col => col.HeaderCell.Value.ToString()
+                        IEnumerable<Tuple<String, Parameter>> Parameters = bidBrowser.dataGridView.Columns.Cast<DataGridViewColumn>().Where(col => col.HeaderCell.Value.ToString()
                         != Localization.GetString("globalCaptionEditUnit"))
-                        .Select(coli => new bi<String, Parameter>(coli.HeaderCell.Value.ToString(), ParameterUtils.GetParameter(selectedRowHostElement, coli.HeaderCell.Value.ToString())))
+                        .Select(coli => new Tuple<String, Parameter>(coli.HeaderCell.Value.ToString(), ParameterUtils.GetParameter(selectedRowHostElement, coli.HeaderCell.Value.ToString())))
                         .Where(bid => bid.Item2 != null);
 
                         List<KeyValuePair<String, Object>> ParametersList = Parameters.Select(i => new KeyValuePair<string, object>(i.Item1, i.Item2)).ToList();

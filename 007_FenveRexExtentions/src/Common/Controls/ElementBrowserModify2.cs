@@ -18,6 +18,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
 using MuiMessageBox = Tallenex.Mui.Utilities.MuiMessageBox;
+using ModifyModlessFormControls = FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
 
 namespace FenveRex.Extentions.Common.Controls
 {

@@ -20,6 +20,7 @@ using FenveRex.Extentions;
 using FenveRex.Extentions.Utilities;
 using FenveRex.Extentions.Common.Controls;
 using FenveRex.Extentions.Common.Controls.DataSerializations;
+using FenveRex.Extentions.Common.EventHandlers;
 using FenveRex.Extentions.Forms;
 using ElementFilter = FenveRex.Extentions.Common.Controls.DataSerializations.ElementFilter;
 

@@ -14,6 +14,7 @@ using Tallenex.Gui;
 using Tallenex.Mui;
 using Tallenex.Products;
 using FenveRex.Extentions.Common.Controls.DataSerializations;
+using FenveRex.Extentions.Common.EventHandlers;
 using FenveRex.Extentions.Common.Interfaces;
 using FenveRex.Extentions.Forms;
 using FenveRex.Extentions.Utilities;

@@ -1,4 +1,5 @@
 using FenveRex.Extentions.Common.Controls.Modify3.Controllers;
+using FenveRex.Extentions.Common.EventHandlers;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;

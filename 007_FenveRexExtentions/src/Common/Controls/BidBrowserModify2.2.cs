@@ -335,7 +335,7 @@ namespace FenveRex.Extentions.Common.Controls
 
 
         public Dictionary<Element, List<Element>> ElementsDictionary;
-         Dictionary<int, int> elementSpaceDictionary;
+         public Dictionary<int, int> elementSpaceDictionary;
 
         /// <summary>
         /// Core initializer that the other overloads end in. The active UI document must exist, or

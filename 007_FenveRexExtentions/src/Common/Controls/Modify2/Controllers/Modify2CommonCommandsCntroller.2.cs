@@ -168,7 +168,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
             {
                 // Elements from a linked or other open document disable replacement; null entries
                 // are skipped here.
-                if (element != null && !uiApp.IsActiveUIDocument(element.Document))
+                if (element != null && !DocumentUtils.IsActiveUIDocument(uiApp, element.Document))
                     return false;
             }
             // Only the first element's category is tested here, and any window first makes the
@@ -223,7 +223,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
             {
                 // Every element must belong to the active document and have a category; the button
                 // shows only when all of them are doors and there is at least one.
-                if (!uiApp.IsActiveUIDocument(element.Document))
+                if (!DocumentUtils.IsActiveUIDocument(uiApp, element.Document))
                     return false;
                 if (element.Category == null) return false;
                 if (element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)

@@ -17,6 +17,15 @@ namespace NordeMex.Utilities
         }
 
         /// <summary>
+        /// A new list with the same texts, so changing it leaves the original as it was; a null
+        /// list gives an empty one.
+        /// </summary>
+        public static System.Collections.Generic.List<string> Clone(System.Collections.Generic.List<string> list)
+        {
+            return list == null ? new System.Collections.Generic.List<string>() : new System.Collections.Generic.List<string>(list);
+        }
+
+        /// <summary>
         /// Removes the characters '&lt;' and '&gt;' from a file name; the path stays as given.
         /// </summary>
         /// <summary>

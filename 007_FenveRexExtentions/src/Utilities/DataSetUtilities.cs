@@ -86,4 +86,20 @@ namespace FenveRex.Extentions.Utilities
             return string.Join(", ", fields.Select(f => "[" + f + "]"));
         }
     }
+
+    /// <summary>
+    /// What the browsers ask of a table's columns beyond DataColumnCollection's own members.
+    /// </summary>
+    public static class DataColumnCollectionExtentions
+    {
+        /// <summary>
+        /// Whether the table has a column of the name, its case counted or not.
+        /// </summary>
+        public static bool Contains(this DataColumnCollection columns, string name, bool ignoreCase)
+        {
+            if (!ignoreCase)
+                return columns.Cast<DataColumn>().Any(c => c.ColumnName == name);
+            return columns.Contains(name);
+        }
+    }
 }

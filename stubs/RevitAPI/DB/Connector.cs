@@ -88,11 +88,13 @@ namespace Autodesk.Revit.DB
         }
 
         // Piping for pipes and piping families, HVAC for ducts and duct families, cable tray for
-        // trays; told by the owner's category.
+        // trays; told by the owner's category, unless the connector was given its own (a model
+        // file's connector of equipment, which may serve either).
         public Domain Domain
         {
             get
             {
+                if (OwnDomain != Domain.DomainUndefined) return OwnDomain;
                 int category = Owner.Category == null ? 0 : Owner.Category.Id.IntegerValue;
                 switch ((BuiltInCategory)category)
                 {
@@ -115,6 +117,8 @@ namespace Autodesk.Revit.DB
                 return Domain.DomainUndefined;
             }
         }
+
+        internal Domain OwnDomain { get; set; }
 
         public XYZ Origin
         {
@@ -243,6 +247,13 @@ namespace Autodesk.Revit.DB
             Owner.Document.EnsureModifiable();
             _refs.Remove(connector);
             connector._refs.Remove(this);
+        }
+
+        // Stand-in only: a connection read from a model file (no transaction is open then).
+        internal void ConnectWith(Connector connector)
+        {
+            _refs.Add(connector);
+            connector._refs.Add(this);
         }
 
         // Stand-in only: the size and flow of a new fitting's connector follow the connector it joins.

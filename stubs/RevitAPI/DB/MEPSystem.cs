@@ -42,6 +42,13 @@ namespace Autodesk.Revit.DB
             _connectors.RemoveAll(c => elementIds.Any(id => id == c.Owner.Id));
         }
 
+        // Stand-in only: a connector of the system as a model file gives it (no transaction is open then).
+        internal void AddConnector(Connector connector)
+        {
+            if (!_connectors.Contains(connector))
+                _connectors.Add(connector);
+        }
+
         internal bool Holds(Connector connector)
         {
             return _connectors.Contains(connector);

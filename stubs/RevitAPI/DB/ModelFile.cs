@@ -24,7 +24,22 @@
 //     </element>                                          floor or roof type: its compound structure
 //                                                         from the exterior inwards (function: a
 //                                                         MaterialFunctionAssignment member name)
-//     (an element may also carry level="ID", its LevelId; a Level elevation="Z", its Elevation;
+//       <connector flow="In" to="21:0" />                optional, repeatable: a connector (MEP). On a pipe or
+//                                                         duct, its end connectors in order (start, end), then
+//                                                         its taps (at point="X Y Z" facing direction="X Y Z"); on
+//                                                         a family instance a new one at point="X Y Z" facing
+//                                                         direction="X Y Z" (out of the element, model
+//                                                         coordinates), round with radius="R" or rectangular
+//                                                         with width="W" height="H". flow: its Direction (a
+//                                                         FlowDirectionType member name, Bidirectional when
+//                                                         left out); to="ID:INDEX": the connector it is
+//                                                         connected to (INDEX counts that element's connectors
+//                                                         from 0, in the same order); system="ID": the
+//                                                         MEPSystem element that holds it; domain: its Domain
+//                                                         (a member name) where the owner's category doesn't
+//                                                         tell it (equipment)
+//     (an element may also carry level="ID", its LevelId; a family instance with connectors
+//      partType="Elbow", the PartType of its MEP model (a fitting's); a Level elevation="Z", its Elevation;
 //      a View viewType="AreaPlan", its ViewType; a ViewPlan areaScheme="ID", its area scheme)
 //     <Units system="metric">...</Units>                  optional, see Units for its format
 //   </model>
@@ -52,6 +67,7 @@ namespace Autodesk.Revit.DB
             document.UnitSettings = Units.FromXml(root.Element("Units"));
             foreach (var c in root.Elements("category"))
                 document.Settings.Categories.Define(ParseCategory((string)c.Attribute("id")), (string)c.Attribute("name"));
+            var connections = new List<Tuple<Connector, XElement>>();
             foreach (var e in root.Elements("element"))
             {
                 var element = CreateElement((string)e.Attribute("class") ?? "Element");
@@ -84,7 +100,10 @@ namespace Autodesk.Revit.DB
                 }
                 ReadGeometry(e, element);
                 document.AddElement(element);
+                ReadConnectors(e, element, connections);
             }
+            foreach (var connection in connections)
+                Connect(document, connection.Item1, connection.Item2);
             if (root.Attribute("activeView") != null)
                 document.ActiveView = document.GetElement(new ElementId((int)root.Attribute("activeView"))) as View;
             return document;
@@ -126,6 +145,7 @@ namespace Autodesk.Revit.DB
                     e.Add(p);
                 }
                 WriteGeometry(element, e);
+                WriteConnectors(document, element, e);
                 root.Add(e);
             }
             new XDocument(root).Save(path);
@@ -167,6 +187,106 @@ namespace Autodesk.Revit.DB
             var objects = element.GeometryObjects.SelectMany(o => o is GeometryInstance ? ((GeometryInstance)o).GetSymbolGeometry() : (IEnumerable<GeometryObject>)new[] { o });
             foreach (var solid in objects.OfType<Solid>().Where(s => s.BoxMin != null))
                 e.Add(new XElement("box", new XAttribute("min", FormatXYZ(solid.BoxMin)), new XAttribute("max", FormatXYZ(solid.BoxMax))));
+        }
+
+        // The connectors of an element: a curve's own ends, or a family instance's from the file.
+        private static List<Connector> ConnectorsOf(Element element)
+        {
+            ConnectorManager manager = element is MEPCurve ? ((MEPCurve)element).ConnectorManager
+                : element is FamilyInstance && ((FamilyInstance)element).MEPModel != null ? ((FamilyInstance)element).MEPModel.ConnectorManager
+                : null;
+            return manager == null ? new List<Connector>() : manager.Connectors.Cast<Connector>().ToList();
+        }
+
+        private static void ReadConnectors(XElement e, Element element, List<Tuple<Connector, XElement>> connections)
+        {
+            var instance = element as FamilyInstance;
+            int index = 0;
+            foreach (var c in e.Elements("connector"))
+            {
+                Connector connector;
+                if (instance != null)
+                {
+                    if (instance.MEPModel == null)
+                        instance.MEPModel = e.Attribute("partType") == null ? new MEPModel(instance)
+                            : new Mechanical.MechanicalFitting(instance, (PartType)Enum.Parse(typeof(PartType), (string)e.Attribute("partType")));
+                    bool round = c.Attribute("width") == null;
+                    connector = new Connector(instance, ParseXYZ((string)c.Attribute("point")), ParseXYZ((string)c.Attribute("direction")),
+                        round ? ConnectorProfileType.Round : ConnectorProfileType.Rectangular);
+                    instance.MEPModel.ConnectorManager.Add(connector);
+                    if (round) connector.Radius = (double?)c.Attribute("radius") ?? 0;
+                    else
+                    {
+                        connector.Width = (double)c.Attribute("width");
+                        connector.Height = (double?)c.Attribute("height") ?? 0;
+                    }
+                }
+                else
+                {
+                    List<Connector> own = ConnectorsOf(element);
+                    if (index >= own.Count && element is MEPCurve && c.Attribute("point") != null)
+                        own.Add(((MEPCurve)element).AddTap(ParseXYZ((string)c.Attribute("point")), ParseXYZ((string)c.Attribute("direction"))));
+                    if (index >= own.Count)
+                        throw new InvalidDataException("The model file gives element " + element.Id.IntegerValue + " more connectors than it has.");
+                    connector = own[index];
+                }
+                index++;
+                if (c.Attribute("domain") != null)
+                    connector.OwnDomain = (Domain)Enum.Parse(typeof(Domain), (string)c.Attribute("domain"));
+                if (c.Attribute("flow") != null)
+                    connector.Direction = (FlowDirectionType)Enum.Parse(typeof(FlowDirectionType), (string)c.Attribute("flow"));
+                connections.Add(Tuple.Create(connector, c));
+            }
+        }
+
+        private static void Connect(Document document, Connector connector, XElement c)
+        {
+            if (c.Attribute("system") != null)
+            {
+                var system = document.GetElement(new ElementId((int)c.Attribute("system"))) as MEPSystem;
+                if (system == null)
+                    throw new InvalidDataException("The model file names a system that it lacks: " + (string)c.Attribute("system"));
+                system.AddConnector(connector);
+            }
+            if (c.Attribute("to") == null) return;
+            string[] target = ((string)c.Attribute("to")).Split(':');
+            Element other = document.GetElement(new ElementId(int.Parse(target[0], CultureInfo.InvariantCulture)));
+            List<Connector> others = other == null ? new List<Connector>() : ConnectorsOf(other);
+            int index = target.Length > 1 ? int.Parse(target[1], CultureInfo.InvariantCulture) : 0;
+            if (index >= others.Count)
+                throw new InvalidDataException("The model file connects to a connector that it lacks: " + (string)c.Attribute("to"));
+            // Each connection is written on both sides; it is made once.
+            if (!connector.AllRefs.Cast<Connector>().Contains(others[index]))
+                connector.ConnectWith(others[index]);
+        }
+
+        private static void WriteConnectors(Document document, Element element, XElement e)
+        {
+            List<Connector> connectors = ConnectorsOf(element);
+            var instance = element as FamilyInstance;
+            if (instance != null && instance.MEPModel is Mechanical.MechanicalFitting && connectors.Count > 0)
+                e.Add(new XAttribute("partType", ((Mechanical.MechanicalFitting)instance.MEPModel).PartType));
+            foreach (Connector connector in connectors)
+            {
+                var c = new XElement("connector");
+                if (instance == null && connectors.IndexOf(connector) >= 2)
+                    c.Add(new XAttribute("point", FormatXYZ(connector.Origin)), new XAttribute("direction", FormatXYZ(connector.CoordinateSystem.BasisZ)));
+                if (instance != null)
+                {
+                    c.Add(new XAttribute("point", FormatXYZ(connector.Origin)), new XAttribute("direction", FormatXYZ(connector.CoordinateSystem.BasisZ)));
+                    if (connector.Shape == ConnectorProfileType.Round) c.Add(new XAttribute("radius", FormatValue(connector.Radius)));
+                    else if (connector.Shape == ConnectorProfileType.Rectangular)
+                        c.Add(new XAttribute("width", FormatValue(connector.Width)), new XAttribute("height", FormatValue(connector.Height)));
+                }
+                if (connector.OwnDomain != Domain.DomainUndefined) c.Add(new XAttribute("domain", connector.OwnDomain));
+                if (connector.Direction != FlowDirectionType.Bidirectional) c.Add(new XAttribute("flow", connector.Direction));
+                Connector other = connector.AllRefs.Cast<Connector>().FirstOrDefault();
+                if (other != null)
+                    c.Add(new XAttribute("to", other.Owner.Id.IntegerValue + ":" + ConnectorsOf(other.Owner).IndexOf(other)));
+                MEPSystem system = connector.MEPSystem;
+                if (system != null) c.Add(new XAttribute("system", system.Id.IntegerValue));
+                e.Add(c);
+            }
         }
 
         private static XYZ ParseXYZ(string text)

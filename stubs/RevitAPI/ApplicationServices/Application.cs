@@ -11,6 +11,8 @@ namespace Autodesk.Revit.ApplicationServices
 
         public string VersionName { get { return "Autodesk Revit 2019"; } }
 
+        public ProductType Product { get { return ProductType.Revit; } }
+
         // The factory of geometry objects.
         public Autodesk.Revit.Creation.Application Create { get; } = new Autodesk.Revit.Creation.Application();
 

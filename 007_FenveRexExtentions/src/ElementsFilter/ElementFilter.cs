@@ -1,6 +1,5 @@
 using NordeMex.ElementExtentions;
 using NordeMex.GlobalConstants;
-using FenveRex.Extentions.Reflection;
 using System;
 using System.Collections.Generic;
 using System.Linq;

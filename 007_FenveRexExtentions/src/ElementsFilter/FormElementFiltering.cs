@@ -407,7 +407,7 @@ namespace FenveRex.Extentions.ElementsFilter
                                 // when that room's area is above zero.
                                 if (elementRoom == null || elementRoom.Area > 0)
                                 {
-                                    ElementInfoCS info = new ElementInfoCS(element, linkedDocuments);
+                                    ElementInfoCS info = new ElementInfoCS(element, linkedDocuments, true);
                                     // The tree and the catalog receive exactly the same elements,
                                     // so the count shown always refers to elements present in the
                                     // tree.

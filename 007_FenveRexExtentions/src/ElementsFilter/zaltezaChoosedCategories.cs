@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Autodesk.Revit.UI;
 
 using FenveRex.Extentions.Utilities;
-using FenveRex.Extentions.SelectFile;
 
 namespace FenveRex.Extentions.ElementsFilter
 {

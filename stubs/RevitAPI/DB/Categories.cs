@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class Categories : IEnumerable<Category>
+    public class Categories : IEnumerable<Category>, IDisposable
     {
         private readonly Dictionary<int, Category> _byId = new Dictionary<int, Category>();
 
@@ -19,6 +19,9 @@ namespace Autodesk.Revit.DB
                 _byId[(int)bic] = new Category(new ElementId(bic), Category.DefaultName(bic));
             }
         }
+
+        // The host frees its native object; the stand-in holds nothing to free.
+        public void Dispose() { }
 
         public int Size { get { return _byId.Count; } }
         public bool IsEmpty { get { return _byId.Count == 0; } }

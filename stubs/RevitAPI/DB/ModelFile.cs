@@ -20,6 +20,7 @@
 //     </element>                                          FamilyInstance the family's own geometry
 //                                                         (about its origin), placed by its transform
 //     <Units system="metric">...</Units>                  optional, see Units for its format
+//   (family="31" on a FamilySymbol element names its Family, by id)
 //   </model>
 //
 // Lengths, areas and the like are in the host's internal units (feet, square feet, radians).
@@ -74,6 +75,10 @@ namespace Autodesk.Revit.DB
                 ReadGeometry(e, element);
                 document.AddElement(element);
             }
+            // A family type names its family: <element class="FamilySymbol" family="31" ...>.
+            foreach (var e in root.Elements("element").Where(x => x.Attribute("family") != null))
+                ((FamilySymbol)document.GetElement(new ElementId((int)e.Attribute("id")))).Family =
+                    (Family)document.GetElement(new ElementId((int)e.Attribute("family")));
             return document;
         }
 
@@ -94,6 +99,8 @@ namespace Autodesk.Revit.DB
                 if (element.Name != null) e.Add(new XAttribute("name", element.Name));
                 if (element.GetTypeId().IntegerValue != -1) e.Add(new XAttribute("type", element.GetTypeId().IntegerValue));
                 if (element.OwnerViewId.IntegerValue != -1) e.Add(new XAttribute("ownerView", element.OwnerViewId.IntegerValue));
+                var symbol = element as FamilySymbol;
+                if (symbol != null && symbol.Family != null) e.Add(new XAttribute("family", symbol.Family.Id.IntegerValue));
                 e.Add(new XAttribute("uniqueId", element.UniqueId));
                 foreach (var parameter in element.ParameterList)
                 {

@@ -15,8 +15,6 @@ using NordeMex.ElementUtils.StorageClasses;
 using FenveRex.Extentions.Common;
 using FenveRex.Extentions.Common.Controls.DataReader;
 using FenveRex.Extentions.Common.Controls;
-using FenveRex.Extentions.Common.Parameters;
-using FenveRex.Extentions.Common.SharedParameters;
 using FenveRex.Extentions.Utilities;
 using MyGUI = FenveRex.Extentions.Common.Controls.MyGUI;
 #endregion

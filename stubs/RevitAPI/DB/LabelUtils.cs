@@ -1,5 +1,6 @@
 // Stand-in for Autodesk.Revit.DB.LabelUtils: the labels users see for built-in parameters and
-// parameter groups, made readable from their names (PG_IDENTITY_DATA is "Identity Data").
+// parameter groups, unit types and parameter types, made readable from their names (PG_IDENTITY_DATA is
+// "Identity Data").
 using System.Globalization;
 using System.Linq;
 
@@ -16,6 +17,17 @@ namespace Autodesk.Revit.DB
         {
             string name = parameterGroup.ToString();
             return Label(name.StartsWith("PG_") ? name.Substring(3) : name);
+        }
+
+        public static string GetLabelFor(UnitType unitType)
+        {
+            string name = unitType.ToString();
+            return Label(name.StartsWith("UT_") ? name.Substring(3) : name);
+        }
+
+        public static string GetLabelFor(ParameterType parameterType)
+        {
+            return Label(parameterType.ToString());
         }
 
         private static string Label(string name)

@@ -17,7 +17,7 @@ namespace FenveRex.Extentions.Common.Controls.DataReader
         /// <summary>
         /// Stored as object, so callers must cast each value back to its real type.
         /// </summary>
-        public DataReaderParameterInfo(object parameterType, object unitType,object displayUnitType)
+        public DataReaderParameterInfo(object parameterType, object unitType = null,object displayUnitType = null)
         {
             this.parameterType = parameterType;
             this.unitType = unitType;

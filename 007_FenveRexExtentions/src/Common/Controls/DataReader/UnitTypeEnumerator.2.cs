@@ -10,7 +10,7 @@ namespace FenveRex.Extentions.Common.Controls.DataReader
     /// display labels, keyed by label so a picker can show names and hand back the stable
     /// identifier string.
     /// </summary>
-    public class UnitTypeEnumerator
+    public partial class UnitTypeEnumerator
     {
         /// <summary>
         /// Builds a label-to-identifier map for a fixed list of parameter groups. Keys are the

@@ -6,7 +6,7 @@ namespace FenveRex.Extentions.Common.Controls.DataReader
     /// GetUnitType. They overlap only partly, so a name valid for one method may be unknown to the
     /// other.
     /// </summary>
-    public class UnitTypeEnumerator
+    public partial class UnitTypeEnumerator
     {
         /// <summary>
         /// Returns a boxed UnitType, or null when the name is not listed. Callers must test for

@@ -17,9 +17,23 @@ namespace Autodesk.Revit.Creation
             return OwnerDocument.AddElement(line);
         }
 
+        // An instance hosted by host (a wall, floor, ...), at the point, on the level.
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, Level level, Autodesk.Revit.DB.Structure.StructuralType structuralType)
+        {
+            FamilyInstance instance = NewFamilyInstance(location, symbol, level, structuralType);
+            instance.Host = host;
+            instance.AddParameter("Host", StorageType.ElementId, host.Id, BuiltInParameter.INSTANCE_HOST_PARAM, true);
+            return instance;
+        }
+
         public Pipe NewPipe(XYZ startPoint, XYZ endPoint, PipeType pipeType)
         {
             return Pipe.Create(OwnerDocument, null, pipeType.Id, null, startPoint, endPoint);
+        }
+
+        public Duct NewDuct(XYZ startPoint, XYZ endPoint, DuctType ductType)
+        {
+            return Duct.Create(OwnerDocument, ductType.Id, null, startPoint, endPoint);
         }
 
         // Fittings: see MechanicalFitting for how the stand-in places them.
@@ -57,7 +71,9 @@ namespace Autodesk.Revit.Creation
         public Group NewGroup(System.Collections.Generic.ICollection<ElementId> elementIds)
         {
             OwnerDocument.EnsureModifiable();
+            var groupType = OwnerDocument.AddElement(new GroupType { Name = "Group 1", CategoryId = new ElementId(BuiltInCategory.OST_IOSModelGroups) });
             var group = OwnerDocument.AddElement(new Group { Name = "Group 1", CategoryId = new ElementId(BuiltInCategory.OST_IOSModelGroups) });
+            group.SetTypeId(groupType.Id);
             foreach (ElementId id in elementIds)
             {
                 Element member = OwnerDocument.GetElement(id);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using Autodesk.Revit.DB;
 using FenveRex.UnitUtilities;
@@ -53,7 +54,10 @@ namespace FenveRex.Extentions.Common.Serializations.RuleParameters
             rp.Name = name;
             rp.Caption = caption;
             rp.SetValueDouble(doc, unitType, value, useRevitRounding);
-            rp.Format = format;
+            if (format != null)
+            {
+                rp.Format = format;
+            }
             rp.ReadOnly = readOnly;
             RuleParameters.Add(rp);
             return rp;
@@ -109,7 +113,8 @@ namespace FenveRex.Extentions.Common.Serializations.RuleParameters
         {
             RuleParameter rp = GetRuleParameter(name);
             double value;
-            if (rp == null || !double.TryParse(rp.ValueString, out value))
+            if (rp == null || !(double.TryParse(rp.ValueString, NumberStyles.Float, CultureInfo.CurrentCulture, out value)
+                || double.TryParse(rp.ValueString, NumberStyles.Float, CultureInfo.InvariantCulture, out value)))
             {
                 return defaultValue;
             }
@@ -121,9 +126,8 @@ namespace FenveRex.Extentions.Common.Serializations.RuleParameters
         /// </summary>
         public double GetValueDouble(Document doc, UnitType unitType, string name, double defaultValue)
         {
-            RuleParameter rp = GetRuleParameter(name);
-            double value;
-            if (rp == null || !double.TryParse(rp.ValueString, out value))
+            double value = GetValueDouble(name, double.NaN);
+            if (double.IsNaN(value))
             {
                 return defaultValue;
             }

@@ -46,10 +46,10 @@ namespace Tests.Part007.Browse
             return (T)form.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).GetValue(form);
         }
 
-        // A click on a node's check box: the box flips, then AfterCheck tells of a mouse action.
-        internal static void Click(TreeView tree, TreeNode node)
+        // The user checks a node's box: AfterCheck tells of a mouse action.
+        internal static void Check(TreeView tree, TreeNode node)
         {
-            node.Checked = !node.Checked;
+            node.Checked = true;
             typeof(TreeView).GetMethod("OnAfterCheck", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .Invoke(tree, new object[] { new TreeViewEventArgs(node, TreeViewAction.ByMouse) });
         }
@@ -64,7 +64,8 @@ namespace Tests.Part007.Browse
                 var tree = Field<TreeView>(form, "treeViewFilter");
                 var byCategory = tree.Nodes[0].Nodes.Cast<TreeNode>();
                 categories = byCategory.Select(n => n.Text).ToArray();
-                Click(tree, byCategory.Single(n => n.Text == "Doors"));
+                Field<Button>(form, "buttonCheckNone").PerformClick();
+                Check(tree, byCategory.Single(n => n.Text == "Doors"));
                 Field<Button>(form, "buttonOK").PerformClick();
             });
 

@@ -16,7 +16,7 @@ using FenveRex.Extentions.Common;
 using FenveRex.Extentions.Common.Controls.DataReader;
 using FenveRex.Extentions.Common.Controls;
 using FenveRex.Extentions.Utilities;
-using MyGUI = FenveRex.Extentions.Common.Controls.MyGUI;
+using MyGUI = Tallenex.Gui.MyGUI;
 #endregion
 
 namespace FenveRex.Extentions.Forms

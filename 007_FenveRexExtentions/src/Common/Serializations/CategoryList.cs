@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using FenveRex.Extentions.Serialization;
 using System.Collections.Generic;
 
 namespace FenveRex.Extentions.Common.Serializations

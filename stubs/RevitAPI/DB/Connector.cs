@@ -57,6 +57,65 @@ namespace Autodesk.Revit.DB
 
         public FlowDirectionType Direction { get; internal set; }
 
+        // Set by the host's flow calculation; the stand-in computes none, so it keeps what is set.
+        public double PressureDrop { get; set; }
+
+        // The bend between this connector and the next one of a family instance (0 for a straight
+        // run, PI/2 for a right-angle elbow); a curve's connectors have none.
+        public double Angle
+        {
+            get
+            {
+                var instance = Owner as FamilyInstance;
+                if (instance == null || instance.MEPModel == null || instance.MEPModel.ConnectorManager == null)
+                    return 0;
+                foreach (Connector other in instance.MEPModel.ConnectorManager.Connectors)
+                {
+                    if (other == this) continue;
+                    XYZ a = CoordinateSystem.BasisZ;
+                    XYZ b = other.CoordinateSystem.BasisZ.Negate();
+                    double cos = System.Math.Max(-1.0, System.Math.Min(1.0, a.DotProduct(b)));
+                    return System.Math.Acos(cos);
+                }
+                return 0;
+            }
+        }
+
+        // The stand-in's connectors are all physical end connectors.
+        public ConnectorType ConnectorType
+        {
+            get { return ConnectorType.End; }
+        }
+
+        // Piping for pipes and piping families, HVAC for ducts and duct families, cable tray for
+        // trays; told by the owner's category.
+        public Domain Domain
+        {
+            get
+            {
+                int category = Owner.Category == null ? 0 : Owner.Category.Id.IntegerValue;
+                switch ((BuiltInCategory)category)
+                {
+                    case BuiltInCategory.OST_PipeCurves:
+                    case BuiltInCategory.OST_PipeFitting:
+                    case BuiltInCategory.OST_PipeAccessory:
+                    case BuiltInCategory.OST_PlumbingFixtures:
+                    case BuiltInCategory.OST_Sprinklers:
+                        return Domain.DomainPiping;
+                    case BuiltInCategory.OST_DuctCurves:
+                    case BuiltInCategory.OST_DuctFitting:
+                    case BuiltInCategory.OST_DuctAccessory:
+                    case BuiltInCategory.OST_DuctTerminal:
+                        return Domain.DomainHvac;
+                    case BuiltInCategory.OST_CableTray:
+                        return Domain.DomainCableTrayConduit;
+                }
+                if (Owner is Autodesk.Revit.DB.Mechanical.Duct) return Domain.DomainHvac;
+                if (Owner is Pipe) return Domain.DomainPiping;
+                return Domain.DomainUndefined;
+            }
+        }
+
         public XYZ Origin
         {
             get

@@ -34,6 +34,9 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker
             set { optimized = value; }
         }
 
+        // What the complete walker's range analysis finds for this node.
+        public SystemTreeElementAdditionalInfo SystemTreeElementAdditionalInfo { get; set; }
+
         public PipeFixtureInformation PipeFixtureInformation
         {
             get { return pipeFixtureInformation; }
@@ -103,7 +106,15 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker
         public List<SystemTreeElement> Childs
         {
             get { return childs; }
+            set { childs = value; }
         }
+
+        // A node with no element: a point on a pipe where the complete walker splits a range
+        // (its own id, its location and the points it stands for).
+        public bool InvisiblePoint { get; set; }
+        public System.Guid invisiblePointId;
+        public XYZ InvisiblePointLocation { get; set; }
+        public List<XYZ> InvisiblePointPoints { get; set; }
 
         double pressureDrop;
 

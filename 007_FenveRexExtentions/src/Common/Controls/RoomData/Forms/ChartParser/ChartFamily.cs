@@ -11,6 +11,7 @@ using System;
 using System.Drawing.Imaging;
 using System.Drawing.Printing;
 using System.Windows.Forms;
+using MyPoint = NordeMex.Utilities.Regression.RegressionPoint;
 
 namespace FenveRex.Extentions.Common.Controls.RoomData.Forms.ChartParser
 {

@@ -42,6 +42,7 @@
 //      partType="Elbow", the PartType of its MEP model (a fitting's); a Level elevation="Z", its Elevation;
 //      a View viewType="AreaPlan", its ViewType; a ViewPlan areaScheme="ID", its area scheme)
 //     <Units system="metric">...</Units>                  optional, see Units for its format
+//   (family="31" on a FamilySymbol element names its Family, by id)
 //   </model>
 //
 // Lengths, areas and the like are in the host's internal units (feet, square feet, radians).
@@ -104,6 +105,10 @@ namespace Autodesk.Revit.DB
             }
             foreach (var connection in connections)
                 Connect(document, connection.Item1, connection.Item2);
+            // A family type names its family: <element class="FamilySymbol" family="31" ...>.
+            foreach (var e in root.Elements("element").Where(x => x.Attribute("family") != null))
+                ((FamilySymbol)document.GetElement(new ElementId((int)e.Attribute("id")))).Family =
+                    (Family)document.GetElement(new ElementId((int)e.Attribute("family")));
             if (root.Attribute("activeView") != null)
                 document.ActiveView = document.GetElement(new ElementId((int)root.Attribute("activeView"))) as View;
             return document;
@@ -127,6 +132,8 @@ namespace Autodesk.Revit.DB
                 if (element.Name != null) e.Add(new XAttribute("name", element.Name));
                 if (element.GetTypeId().IntegerValue != -1) e.Add(new XAttribute("type", element.GetTypeId().IntegerValue));
                 if (element.OwnerViewId.IntegerValue != -1) e.Add(new XAttribute("ownerView", element.OwnerViewId.IntegerValue));
+                var symbol = element as FamilySymbol;
+                if (symbol != null && symbol.Family != null) e.Add(new XAttribute("family", symbol.Family.Id.IntegerValue));
                 if (element.LevelId.IntegerValue != -1) e.Add(new XAttribute("level", element.LevelId.IntegerValue));
                 if (element is Level) e.Add(new XAttribute("elevation", ((Level)element).Elevation));
                 if (element is View && ((View)element).ViewType != ViewType.Undefined) e.Add(new XAttribute("viewType", ((View)element).ViewType));

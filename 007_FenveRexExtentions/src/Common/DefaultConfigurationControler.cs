@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 
+using FenveRex.Extentions.Common.Controls.DataSerializations;
 using FenveRex.Extentions.Common.Interfaces;
 using FenveRex.Extentions.Utilities;
 
@@ -49,6 +50,35 @@ namespace FenveRex.Extentions.Common
                 _externalEventHandler(this, null);
             }
 
+        }
+
+        /// <summary>
+        /// The browser's columns when none are stored: the fields chosen in the library's Default.xml,
+        /// each added to the filter in the group of the selected parameters.
+        /// </summary>
+        public void SetDefaultSelectedParameters(Group groupingSelectedParameters, ref ElementFilter elementFilter)
+        {
+            string defaultFileInLib = Path.Combine(Path.Combine(_multiconfigurationController.GetLibraryLocation(), _folder), "Default.xml");
+            ElementFilterSelected defaultSelected = ElementFilterSelected.DeserializeXml(defaultFileInLib);
+            if (defaultSelected == null || defaultSelected.Fields == null)
+                return;
+            foreach (string name in defaultSelected.Fields)
+            {
+                Field field = new Field();
+                field.Name = name;
+                field.GroupCollection = new System.Collections.Generic.List<string> { groupingSelectedParameters.Name };
+                elementFilter.Fields.Add(field);
+            }
+        }
+
+        /// <summary>
+        /// The grouping when none is stored: the library's Default.xml restored (SetDefault) and read
+        /// back through the filter.
+        /// </summary>
+        public void SetDefaultFilterSelected(ElementFilter filter, ref ElementFilterSelected filterSelected)
+        {
+            SetDefault();
+            filterSelected = filter.DeserializeSelected();
         }
 
         /// <summary>

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
+using Panel = System.Windows.Forms.Panel;
 
 namespace FenveRex.Extentions.Utilities
 {

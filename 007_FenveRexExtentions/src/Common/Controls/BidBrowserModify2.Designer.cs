@@ -8,6 +8,8 @@ using NordeMex.ElementExtentions;
 using NordeMex.ElementExtentions.StorageClasses;
 using NordeMex.GlobalConstants;
 using ElementFilter = FenveRex.Extentions.Common.Controls.DataSerializations.ElementFilter;
+using ElementFilterSelected = FenveRex.Extentions.Common.Controls.DataSerializations.ElementFilterSelected;
+using FenveRex.Extentions.Common.EventHandlers;
 
 namespace FenveRex.Extentions.Common.Controls
 {
@@ -65,12 +67,20 @@ namespace FenveRex.Extentions.Common.Controls
         // A delegate field: the element browser combines its own handler into it.
         public EventHandler AfterConfigure;
         public event EventHandler AfterConfigureQuantity;
+        public delegate void SortDataEventHandler(object sender, BidBrowserSortDataEventArgs e);
+        public delegate void ListOfObjectsEventHandler(object sender, ListOfObjectsEventArgs e);
         public event SortDataEventHandler PreventivSortFilterDataEvent;
         public event ListOfObjectsEventHandler BidBrowserSortFilterFromElementEvent;
         public EventHandler ExtendAfterShowTable;
         public EventHandler ExtendAfterDistinctValuesFiltered;
         public EventHandler SelectAllRowsAfterTreeViewSelectionChangedAdditional;
         public EventHandler ExtendAfterAllRowsSelected;
+
+        // Filters the shown rows by their values in column order (BidFieldsElementPisition).
+        public void FilterRows(ShowRow<List<object>> showRow)
+        {
+            FilterRows(row => showRow != null && showRow(new List<object>(((DataRow)row).ItemArray)));
+        }
 
         #region Windows Form Designer generated code
         private System.ComponentModel.IContainer components;

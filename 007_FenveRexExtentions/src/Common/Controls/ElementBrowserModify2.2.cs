@@ -760,7 +760,7 @@ namespace FenveRex.Extentions.Common.Controls
         }
         public void menuItemCopyValue_Click(object sender, EventArgs e)
         {
-            ModifyModlessFormControls.TaskExecutor.ExecuteTaskModalOrModless(() => this.menuItemCopyValue_Click_Task(sender, e));
+            ModifyModlessFormControls.TaskExecutor.ExecuteTaskModalOrModless(() => this.menuItemCopyValue_ClickTask(sender, e));
         }
     }
 }

@@ -569,6 +569,16 @@ namespace FenveRex.Extentions.Common.Controls
             RefreshDataLIGHT(parameterName, null,true, true);
         }
 
+        // The rows and columns that copying a value takes part in, as menuItemCopyValue_ClickTask
+        // picks them: rows whose element is also in its host, columns other than the unit column.
+        private bool checkRow(DataGridViewRow row)
+        {
+            return row.Cells["IsAlsoInHost"].Value is Boolean && (Boolean)row.Cells["IsAlsoInHost"].Value;
+        }
 
+        private bool checkColumsn(DataGridViewColumn column)
+        {
+            return column.HeaderCell.Value.ToString() != Localization.GetString("globalCaptionEditUnit");
+        }
     }
 }

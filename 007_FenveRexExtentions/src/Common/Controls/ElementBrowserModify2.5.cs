@@ -131,7 +131,7 @@ namespace FenveRex.Extentions.Common.Controls
         public virtual bool Init(Autodesk.Revit.UI.UIApplication uiApp, Dictionary<Element, List<Element>> elementsDictionary, List<Document> allDocuments,
         List<ElementInfoCS> elements, HashSet<ElementInfoCS> selectedElements,
         HashSet<int> categoryIds, bool temp, ref string selectedCategory, Dictionary<int, int> elementSpaceDictionary,
-        FenveRex.Extentions.Common.InterferenceCheck.WithTable.I_InterferenceRun InterferenceRunManager,
+        FenveRex.Extentions.Utilities.InterferenceCheckInterferenceRun.I_InterferenceRun InterferenceRunManager,
         DataTable ElementRelations, DataTable AditionalInfo)
         {
             _selectedCategories = new List<Category>();

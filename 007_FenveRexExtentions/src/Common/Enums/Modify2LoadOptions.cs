@@ -7,6 +7,9 @@ namespace FenveRex.Extentions.Common.Enums
     {
         Undefined = 0,
 
-        Partial = 1
+        Partial = 1,
+
+        // The browser opens on the selected elements (its default).
+        LoadSelectedElements = 2
     }
 }

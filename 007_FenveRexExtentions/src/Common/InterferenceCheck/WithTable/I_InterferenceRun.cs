@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 using Autodesk.Revit.DB;
 
-namespace FenveRex.Extentions.Common.InterferenceCheck.WithTable
+namespace FenveRex.Extentions.Utilities.InterferenceCheckInterferenceRun
 {
     /// <summary>
     /// Finds elements that intersect the given element, using the element-to-space maps to narrow

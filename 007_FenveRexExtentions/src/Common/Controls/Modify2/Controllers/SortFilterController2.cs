@@ -15,12 +15,12 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
     /// Builds row filters from tree selections and stores named sort and filter settings as XML
     /// under a per-application subfolder.
     /// </summary>
-    public class SortFilterControllerOpenings
+    public class SortFilterController2
     {
 
         public bool FromSelection;
         string _appSubFolder =  "SFS";
-        public SortFilterControllerOpenings(string appSubFolder)
+        public SortFilterController2(string appSubFolder)
         {
             _appSubFolder = appSubFolder;
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -75,6 +76,78 @@ namespace FenveRex.Extentions.Common.Controls
         public EventHandler ExtendAfterDistinctValuesFiltered;
         public EventHandler SelectAllRowsAfterTreeViewSelectionChangedAdditional;
         public EventHandler ExtendAfterAllRowsSelected;
+
+        // The interference check that the browser's intersection mode runs (Init, InitIntersection).
+        public FenveRex.Extentions.Utilities.InterferenceCheckInterferenceRun.I_InterferenceRun InterferenceRunManager;
+        public FenveRex.Extentions.Utilities.InterferenceCheckInterferenceRun.I_InterferenceRun InterferenceRunManagerTable;
+
+        /// <summary>
+        /// Intersection mode: the rows of the checked elements, grouped by the given tree controller
+        /// (the browser's own tree when null) from ElementRelations.
+        /// </summary>
+        public void InitIntersection(UIApplication uiApp, DataTable dataTable, List<string> visibleColumns, BidBrowserControler controler,
+            Document document, List<ElementInfoCS> elements, Dictionary<Element, List<Element>> elementsDictionary,
+            Dictionary<int, int> elementSpaceDictionary, FenveRex.Extentions.Utilities.InterferenceCheckInterferenceRun.I_InterferenceRun interferenceRunManager,
+            FenveRex.Extentions.Common.Controls.Modify3.Interfaces.ITreeViewController treeViewController)
+        {
+            InterferenceRunManagerTable = interferenceRunManager;
+            if (treeViewController != null)
+                this.treeViewController = treeViewController;
+            Init(uiApp, dataTable, visibleColumns, controler, elements, elementsDictionary, new List<Document> { document },
+                elementSpaceDictionary, interferenceRunManager);
+        }
+
+        // Openings mode: the openings' rows of the active and the selected linked documents.
+        public void InitOpenings(UIApplication uiApp, DataTable dataTable, List<string> visibleColumns, BidBrowserControler controler,
+            Document document, List<DocumentInfo> linkedDocuments)
+        {
+            List<Document> documents = new List<Document> { document };
+            if (linkedDocuments != null)
+                documents.AddRange(linkedDocuments.Where(info => info.document != null).Select(info => info.document));
+            Init(uiApp, dataTable, visibleColumns, controler, null, documents);
+        }
+
+        public void InitCutOpening(UIApplication uiApp, DataTable dataTable, List<string> visibleColumns, BidBrowserControler controler, Document document)
+        {
+            Init(uiApp, dataTable, visibleColumns, controler, null, new List<Document> { document });
+        }
+
+        // The dampers' rows come later (no table yet).
+        public void InitCutOpeningDampers(UIApplication uiApp, DataTable dataTable, List<string> visibleColumns, BidBrowserControler controler)
+        {
+            Init(uiApp, dataTable, visibleColumns, controler);
+        }
+
+        // The row of a table whose unique id column holds the id (null when none or no such column).
+        public DataRow GetDataRowUniqueID(DataTable table, string uniqueId)
+        {
+            if (table == null || !table.Columns.Contains(GlobalConstantsBid.ColumnName_UNIQUE_ID))
+                return null;
+            return table.Rows.Cast<DataRow>().FirstOrDefault(row => row[GlobalConstantsBid.ColumnName_UNIQUE_ID].ToString() == uniqueId);
+        }
+
+        // The additional information row (openings) of an element.
+        public DataRow GetAditionalInfoDataRowUniqueID(DataTable additionalInfo, string uniqueId)
+        {
+            return GetDataRowUniqueID(additionalInfo, uniqueId);
+        }
+
+        // The rows of the elements that ElementRelations joins to the element.
+        public List<DataRow> GetRelatedRows(string elementId, DataTable table)
+        {
+            if (ElementRelations == null)
+                return null;
+            return ElementRelations.Rows.Cast<DataRow>()
+                .Where(relation => relation[GlobalConstantsBid.ColumnName_ElementID].ToString() == elementId)
+                .Select(relation => GetDataRowUniqueID(table, relation[GlobalConstantsBid.ColumnName_JoinsToElementID].ToString()))
+                .Where(row => row != null).ToList();
+        }
+
+        // Filters the shown rows by a test of each row in its table.
+        public void FilterRows(Func<DataRow, DataTable, bool> showRow)
+        {
+            FilterRows(row => showRow(((DataRow)row), ((DataRow)row).Table));
+        }
 
         // Filters the shown rows by their values in column order (BidFieldsElementPisition).
         public void FilterRows(ShowRow<List<object>> showRow)

@@ -17,7 +17,6 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
-using MuiMessageBox = Tallenex.Mui.Utilities.MuiMessageBox;
 using ModifyModlessFormControls = FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
 
 namespace FenveRex.Extentions.Common.Controls
@@ -225,7 +224,7 @@ namespace FenveRex.Extentions.Common.Controls
             // BuildTableOpenings2 fills both through ref.
             commonParameters = new Dictionary<string, ParameterInfo>(allParameters);
             groupingParameters = new Dictionary<string, ParameterInfo>();
-            ElementsToDataTable elementsToDataTable = new ElementsToDataTable(combineParameters: false);
+            ElementsToDataTable elementsToDataTable = new ElementsToDataTable(false);
 
             // A null result means nothing was saved yet; an empty list still counts as saved and
             // is kept as is.
@@ -357,7 +356,7 @@ namespace FenveRex.Extentions.Common.Controls
             hiddenColumns = new HashSet<string>();
             commonParameters = new Dictionary<string, ParameterInfo>(allParameters);
             groupingParameters = new Dictionary<string, ParameterInfo>();
-            ElementsToDataTable elementsToDataTable = new ElementsToDataTable(combineParameters: false);
+            ElementsToDataTable elementsToDataTable = new ElementsToDataTable(false);
 
             _selectedParametersInfoList = LoadSelectedParameters();
             if (_selectedParametersInfoList != null)

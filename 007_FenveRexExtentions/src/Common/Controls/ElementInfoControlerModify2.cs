@@ -10,6 +10,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using ElementFilter = FenveRex.Extentions.Common.Controls.DataSerializations.ElementFilter;
 using NordeMex.GlobalConstants;
+using FieldOrderParameter = FenveRex.Extentions.BIDGUI.BidDataFormInfoPersistance.FieldOrderParameter;
 
 namespace FenveRex.Extentions.Common.Controls
 {

@@ -10,8 +10,6 @@ using Autodesk.Revit.DB;
 using FenveRex.Extentions.UniformatClasificationReader;
 using NordeMex.ElementUtils;
 
-using Tools = NordeMex.MepUtils.Tools;
-using RevitUtils = NordeMex.ElementUtils.RevitUtils;
 using Tallenex.Gui.Forms;
 using NordeMex.ElementExtentions;
 using NordeMex.Global;

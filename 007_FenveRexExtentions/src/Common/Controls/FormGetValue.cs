@@ -39,6 +39,21 @@ namespace FenveRex.Extentions.Common.Controls
             Tallenex.Mui.Localization.SetControlsText(this);
         }
 
+        public FormGetValue(string formCaption, Type valueType)
+            : this(formCaption, valueType, string.Empty)
+        {
+        }
+
+        /// <summary>
+        /// Asks for a new value of a grid cell: of the cell's type, labelled with its column, starting
+        /// from its value.
+        /// </summary>
+        public FormGetValue(string formCaption, DataGridViewCell cell)
+            : this(formCaption, cell.ValueType, cell.OwningColumn.HeaderText)
+        {
+            SetDefaultValueString(Convert.ToString(cell.Value, CultureInfo.InvariantCulture));
+        }
+
         public void SetDefaultValueString(string value)
         {
             tbValue.Text = value ?? string.Empty;

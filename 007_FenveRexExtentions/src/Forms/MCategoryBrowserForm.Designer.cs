@@ -1,4 +1,6 @@
 using FenveRex.Extentions.Common.Controls;
+using MCategoryBrowserControl1 = FenveRex.Extentions.Common.Controls.CategoryBrowserControl1;
+using MFamilySearchControl1 = FenveRex.Extentions.Common.Controls.FamilySearchControl1;
 
 namespace FenveRex.Extentions.Forms
 {
@@ -42,7 +44,7 @@ namespace FenveRex.Extentions.Forms
             this.tableLayoutPanelMain = new System.Windows.Forms.TableLayoutPanel();
             this.tableLayoutPanel3 = new System.Windows.Forms.TableLayoutPanel();
             this.familySearchControl = new MFamilySearchControl1();
-            this.catBrowser = new FenveRex.Extentions.Common.Controls.MCategoryBrowserControl1();
+            this.catBrowser = new FenveRex.Extentions.Common.Controls.CategoryBrowserControl1();
             this.tableLayoutPanelSuper = new System.Windows.Forms.TableLayoutPanel();
             this.tableLayoutPanel5.SuspendLayout();
             this.tableLayoutPanelMain.SuspendLayout();

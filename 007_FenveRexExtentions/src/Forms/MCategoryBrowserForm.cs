@@ -21,6 +21,7 @@ using Tallenex.Gui.Forms;
 using Tallenex.Mui;
 using TaskExecutor = FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls.TaskExecutor;
 using System.Data;
+using MSearchRequestManager = FenveRex.Extentions.Common.Controls.SearchRequestManager;
 
 namespace FenveRex.Extentions.Forms
 {

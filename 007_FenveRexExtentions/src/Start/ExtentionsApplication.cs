@@ -25,6 +25,9 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "LogWindow", "Log", typeof(LogWindowCommand), "Write the picked elements to the log and show it; selecting rows selects their elements.");
             AddButton(panel, assemblyPath, "SchemaManager", "Schemas", typeof(SchemaManagerCommand), "List the extensible-storage schemas and erase the selected ones.");
 
+            // Step 7 (element browser): the orientation settings window (WPF).
+            AddButton(panel, assemblyPath, "OrientationSettings", "Orientation", typeof(OrientationSettingsCommand), "Set how the orientation commands write compass directions and angles.");
+
             // Step 10 (issue 11): inserting elements, calculations, interference checks and the smaller tools.
             AddButton(panel, assemblyPath, "UpdateCheck", "Update check", typeof(UpdateCheckCommand), "Ask the software information service whether a newer build exists.");
             AddButton(panel, assemblyPath, "CostNorms", "Cost norms", typeof(CostNormsCommand), "Amount, work hours and price of each cost-norm job for the selected element.");
@@ -34,6 +37,10 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "ThermalMass", "Thermal mass", typeof(ThermalMassCommand), "Thermal mass of the exterior and interior faces of the selected elements' types.");
             AddButton(panel, assemblyPath, "SharedParameters", "Shared parameters", typeof(SharedParametersCommand), "Create and bind the thermal-mass shared parameters in the file and group of the settings.");
             AddButton(panel, assemblyPath, "WallProfile", "Wall profile", typeof(WallProfileCommand), "Profile of the exterior face of each selected wall.");
+            AddButton(panel, assemblyPath, "GravityPoint", "Centre of gravity", typeof(GravityPointCommand), "Place a centre-of-gravity marker at each selected element's mass-weighted centroid and write its weight and mass.");
+
+            // Step 11 (issue 12): family and type browsers, element filter, parameters from Excel, sort marks, room data.
+            AddButton(panel, assemblyPath, "ElementsFilter", "Filter elements", typeof(ElementsFilterCommand), "Filter the model's elements in a tree and select the checked ones.");
 
             // Part 006's network licence commands live in its own assembly.
             string licensePath = typeof(CommandGetLicense).Assembly.Location;

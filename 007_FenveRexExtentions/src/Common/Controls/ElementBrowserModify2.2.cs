@@ -23,6 +23,7 @@ using System.Xml.Serialization;
 using System.IO;
 using FenveRex.Extentions.Common.Controls.Modify2.Controllers;
 using NordeMex.GlobalConstants;
+using ModifyModlessFormControls = FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
 
 namespace FenveRex.Extentions.Common.Controls
 {
@@ -759,7 +760,7 @@ namespace FenveRex.Extentions.Common.Controls
         }
         public void menuItemCopyValue_Click(object sender, EventArgs e)
         {
-            ModifyModlessFormControls.TaskExecutor.ExecuteTaskModalOrModless(() => this.menuItemCopyValue_Click_Task(sender, e));
+            ModifyModlessFormControls.TaskExecutor.ExecuteTaskModalOrModless(() => this.menuItemCopyValue_ClickTask(sender, e));
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using FenveRex.Extentions.Utilities;
-using Tallenex.Gui;
 
 namespace FenveRex.Extentions.Common.Controls
 {

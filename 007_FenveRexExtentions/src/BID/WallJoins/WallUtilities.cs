@@ -1,7 +1,7 @@
-// Written from its callers (WallEnds, WallEndInformation, IdWallEndType, AutoJoinUnjoinManager, InsertElements):
-// the wall geometry that the wall join tools work with: the wall's ends, its joins at each end, resizing an
-// end along the wall's line and the planes of its side faces.
-using System;
+// Written from its callers (WallEnds, WallEndInformation, IdWallEndType, AutoJoinUnjoinManager, InsertElements,
+// Common/Openings): the wall geometry that the wall join tools work with: the wall's ends, its joins at each end,
+// resizing an end along the wall's line, the planes of its side faces and the faces themselves.
+using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using FenveRex.Extentions.BID.WallJoins.Enums;
 using NordeMex.Geometry;
@@ -126,6 +126,21 @@ namespace FenveRex.Extentions.BID.WallJoins
             XYZ origin = line.GetEndPoint(0);
             facing = Plane.CreateByNormalAndOrigin(orientation, origin + orientation * (wall.Width / 2));
             side = Plane.CreateByNormalAndOrigin(orientation.Negate(), origin - orientation * (wall.Width / 2));
+        }
+
+        /// <summary>
+        /// The planar faces of the wall's interior or exterior side (HostObjectUtils.GetSideFaces).
+        /// </summary>
+        public static List<PlanarFace> GetWallSidePlanarFaces(HostObject hostObject, ShellLayerType shellLayerType)
+        {
+            var faces = new List<PlanarFace>();
+            foreach (Reference reference in HostObjectUtils.GetSideFaces(hostObject, shellLayerType))
+            {
+                PlanarFace face = hostObject.GetGeometryObjectFromReference(reference) as PlanarFace;
+                if (face != null)
+                    faces.Add(face);
+            }
+            return faces;
         }
 
         private static XYZ MoveWallEnd(Wall wall, int end, double distance)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
+using Autodesk.Revit.DB;
 using Xunit;
 using Result = Autodesk.Revit.UI.Result;
 
@@ -13,21 +14,46 @@ namespace Tests.Part007.Openings
         {
             var host = OpeningsHost.Start("pipesystem.xml");
             host.QueuePicks(new[] { 10 });
-            var messages = new List<string>();
 
             Result result;
-            string output = OpeningsHost.Run(host, "SystemWalk", out result, DialogResult.OK, messages);
+            string output = OpeningsHost.Run(host, "SystemWalk", out result, DialogResult.OK, new List<string>());
 
             Assert.Equal(Result.Succeeded, result);
-            // Element, its own drop, the drop of the line from the pump up to it; the tee splits the run.
+            // Element, its own drop, the drop of the line from the pump up to it; the tee splits the run and the
+            // walk stays out of the return system.
             Assert.Contains(string.Join("\n", new[] {
                 "System walk: 10\t0\t0",
-                "  20\t120\t0",
-                "    30\t0\t120",
-                "      21\t80\t120",
-                "        40\t0\t200",
-                "      22\t50\t120",
-                "        41\t0\t170" }), output.Replace("\r", "").Replace("[host] ", ""));
+                "  50\t10\t0",
+                "    20\t120\t10",
+                "      30\t0\t130",
+                "        21\t80\t130",
+                "          40\t200\t210",
+                "        22\t50\t130",
+                "          41\t150\t180" }), Text(output));
+        }
+
+        [Fact]
+        public void BalancingGivesEachTerminalTheGapToTheWorstCircuitAndWritesIt()
+        {
+            var host = OpeningsHost.Start("pipesystem.xml");
+            host.QueuePicks(new[] { 10, 10 });
+
+            Result result;
+            string output = OpeningsHost.Run(host, "SystemBalance", out result, DialogResult.OK, new List<string>());
+
+            Assert.Equal(Result.Succeeded, result);
+            // Circuits (own + supply line + return line): 40: 200 + 210 + 140 = 550, 41: 150 + 180 + 130 = 460. The
+            // balancing trees keep only the valves and terminals; the return side's valve takes the common part (0).
+            Assert.Contains(string.Join("\n", new[] {
+                "System balance: 10\t0", "  50\t0", "    40\t0", "    41\t90",
+                "10\t0", "  51\t0", "    40\t0", "    41\t90" }), Text(output));
+            Assert.Equal(90, host.Document.GetElement(new ElementId(41)).LookupParameter("Pressure Drop B").AsDouble(), 6);
+            Assert.Equal(0, host.Document.GetElement(new ElementId(40)).LookupParameter("Pressure Drop B").AsDouble(), 6);
+        }
+
+        private static string Text(string output)
+        {
+            return output.Replace("\r", "").Replace("[host] ", "");
         }
     }
 }

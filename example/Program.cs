@@ -10,7 +10,7 @@ namespace Example
     /// <summary>
     /// Example.exe MODEL.xml COMMAND [picks...] [--out OUT.xml] [--addin MANIFEST] [--close-after SECONDS]
     /// Opens the model, loads the add-in from its manifest (by default FenveRex.Extentions.addin next to
-    /// this program), runs the command of the push button named COMMAND with the picks (element ids)
+    /// this program), runs the command of the push button named COMMAND with the picks (element ids, or points X,Y,Z)
     /// queued, prints the result and message, and saves the model to OUT.xml. COMMAND "--list" prints
     /// the push buttons. The exit code is 1 when the command failed. With --close-after, forms still
     /// open after that many seconds are closed, as a user would close them (for runs under Xvfb with
@@ -39,7 +39,17 @@ namespace Example
                     Console.WriteLine(button.Name + "\t" + button.ToolTip);
                 return 0;
             }
-            host.QueuePicks(rest.Skip(2).Select(int.Parse));
+            // A pick X,Y,Z is a point (for point picks and picks of a point on an element), any other an element id.
+            foreach (string pick in rest.Skip(2))
+            {
+                if (pick.Contains(","))
+                {
+                    double[] v = pick.Split(',').Select(t => double.Parse(t, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                    host.UIApplication.ActiveUIDocument.Selection.QueuePoint(new Autodesk.Revit.DB.XYZ(v[0], v[1], v[2]));
+                }
+                else
+                    host.QueuePicks(new[] { int.Parse(pick) });
+            }
             if (closeAfter != null)
                 CloseFormsAfter(int.Parse(closeAfter));
 

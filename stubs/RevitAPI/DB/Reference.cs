@@ -5,6 +5,12 @@ namespace Autodesk.Revit.DB
     {
         public Reference(Element element) : this(element.Id) { }
 
+        // Stand-in only: a point pick on an element (the host's selection makes these).
+        public Reference(Element element, XYZ globalPoint) : this(element.Id)
+        {
+            GlobalPoint = globalPoint;
+        }
+
         internal Reference(ElementId elementId)
         {
             ElementId = elementId;

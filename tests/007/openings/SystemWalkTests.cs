@@ -51,6 +51,29 @@ namespace Tests.Part007.Openings
             Assert.Equal(0, host.Document.GetElement(new ElementId(40)).LookupParameter("Pressure Drop B").AsDouble(), 6);
         }
 
+        [Fact]
+        public void ARangePipeFedFromTheSideIsSplitAtItsSprinklerTaps()
+        {
+            var host = OpeningsHost.Start("sprinklers.xml");
+            host.QueuePicks(new[] { 61 });
+            host.UIApplication.ActiveUIDocument.Selection.QueuePoint(new XYZ(1, 0, 3));
+
+            Result result;
+            string output = OpeningsHost.Run(host, "SprinklerRange", out result, DialogResult.OK, new List<string>());
+
+            Assert.Equal(Result.Succeeded, result);
+            // The tee feeds one range and goes on to a further range: a side junction, the tee the range's fitting.
+            Assert.Contains(string.Join("\n", new[] {
+                "Sprinkler range: Junction: Sided",
+                "70\tUndefined\tRange\t0",
+                "  61\tRange\tUndefined\t0",
+                "    point 2,0,3\tUndefined\tSprinkler\t0",
+                "      80\tSprinkler\tSprinkler\t0",
+                "      61\tRange\tUndefined\t0",
+                "        point 4,0,3\tUndefined\tSprinkler\t0",
+                "          81\tSprinkler\tSprinkler\t0" }), Text(output));
+        }
+
         private static string Text(string output)
         {
             return output.Replace("\r", "").Replace("[host] ", "");

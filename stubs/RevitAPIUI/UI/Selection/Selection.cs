@@ -62,6 +62,9 @@ namespace Autodesk.Revit.UI.Selection
             var element = _document.GetElement(_picks.Dequeue());
             if (element == null)
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The picked element is not in the document.");
+            // A point on the element takes the next queued point as where it was hit.
+            if (objectType == ObjectType.PointOnElement && _points.Count > 0)
+                return new Reference(element, _points.Dequeue());
             return new Reference(element);
         }
 

@@ -36,6 +36,14 @@ namespace Autodesk.Revit.ApplicationServices
 
         public string SharedParametersFilename { get; set; }
 
+        // Raised by Document.Close before and after the document closes.
+        public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentClosingEventArgs> DocumentClosing;
+        public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentClosedEventArgs> DocumentClosed;
+
+        internal void RaiseDocumentClosing() { DocumentClosing?.Invoke(this, new Autodesk.Revit.DB.Events.DocumentClosingEventArgs()); }
+
+        internal void RaiseDocumentClosed() { DocumentClosed?.Invoke(this, new Autodesk.Revit.DB.Events.DocumentClosedEventArgs()); }
+
         public DefinitionFile OpenSharedParameterFile() { return DefinitionFile.Open(SharedParametersFilename); }
 
         // A new, unsaved project holding what the template (a stand-in model file) holds.

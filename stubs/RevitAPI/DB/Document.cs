@@ -109,7 +109,18 @@ namespace Autodesk.Revit.DB
         }
 
         public bool Close() { return Close(false); }
-        public bool Close(bool saveModified) { if (saveModified) Save(); return true; }
+        // The application's DocumentClosing and DocumentClosed handlers hear of it.
+        public bool Close(bool saveModified)
+        {
+            if (Application != null) Application.RaiseDocumentClosing();
+            if (saveModified) Save();
+            if (Application != null)
+            {
+                Application.OpenDocuments.Remove(this);
+                Application.RaiseDocumentClosed();
+            }
+            return true;
+        }
 
         public BindingMap ParameterBindings { get; } = new BindingMap();
 

@@ -10,7 +10,6 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 
 using Autodesk.Revit.DB.Mechanical;
 
-using NordeMex.MepUtils.AcDamperUtilities;
 using NordeMex.ElementUtils;
 using NordeMex.ElementExtentions;
 using Autodesk.Revit.UI;

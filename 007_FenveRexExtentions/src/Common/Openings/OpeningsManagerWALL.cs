@@ -5,7 +5,6 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Tallenex.Gui.Forms;
-using Tallenex.Gui.Forms.MessageBoxes;
 using Tallenex.Mui;
 using Tallenex.Products;
 using FenveRex.Extentions.Common.Controls;

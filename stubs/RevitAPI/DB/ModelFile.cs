@@ -20,6 +20,7 @@
 //       <box min="0 0 0" max="2 1 3" />                   optional, repeatable: a box solid; for a
 //                                                         FamilyInstance the family's own geometry
 //                                                         (about its origin), placed by its transform
+//                                                         (material="ID": the material of its faces)
 //       <layer width="0.35" function="Structure" material="700" />  optional, repeatable, for a wall,
 //     </element>                                          floor or roof type: its compound structure
 //                                                         from the exterior inwards (function: a
@@ -42,6 +43,7 @@
 //      partType="Elbow", the PartType of its MEP model (a fitting's); a Level elevation="Z", its Elevation;
 //      a View viewType="AreaPlan", its ViewType; a ViewPlan areaScheme="ID", its area scheme)
 //     <Units system="metric">...</Units>                  optional, see Units for its format
+//   (family="31" on a FamilySymbol element names its Family, by id)
 //   </model>
 //
 // Lengths, areas and the like are in the host's internal units (feet, square feet, radians).
@@ -104,6 +106,10 @@ namespace Autodesk.Revit.DB
             }
             foreach (var connection in connections)
                 Connect(document, connection.Item1, connection.Item2);
+            // A family type names its family: <element class="FamilySymbol" family="31" ...>.
+            foreach (var e in root.Elements("element").Where(x => x.Attribute("family") != null))
+                ((FamilySymbol)document.GetElement(new ElementId((int)e.Attribute("id")))).Family =
+                    (Family)document.GetElement(new ElementId((int)e.Attribute("family")));
             if (root.Attribute("activeView") != null)
                 document.ActiveView = document.GetElement(new ElementId((int)root.Attribute("activeView"))) as View;
             return document;
@@ -127,6 +133,8 @@ namespace Autodesk.Revit.DB
                 if (element.Name != null) e.Add(new XAttribute("name", element.Name));
                 if (element.GetTypeId().IntegerValue != -1) e.Add(new XAttribute("type", element.GetTypeId().IntegerValue));
                 if (element.OwnerViewId.IntegerValue != -1) e.Add(new XAttribute("ownerView", element.OwnerViewId.IntegerValue));
+                var symbol = element as FamilySymbol;
+                if (symbol != null && symbol.Family != null) e.Add(new XAttribute("family", symbol.Family.Id.IntegerValue));
                 if (element.LevelId.IntegerValue != -1) e.Add(new XAttribute("level", element.LevelId.IntegerValue));
                 if (element is Level) e.Add(new XAttribute("elevation", ((Level)element).Elevation));
                 if (element is View && ((View)element).ViewType != ViewType.Undefined) e.Add(new XAttribute("viewType", ((View)element).ViewType));
@@ -158,8 +166,8 @@ namespace Autodesk.Revit.DB
                 element.Location = new LocationPoint(ParseXYZ((string)location.Attribute("point")), (double?)location.Attribute("rotation") ?? 0);
             else if (location != null)
                 element.Location = new LocationCurve(Line.CreateBound(ParseXYZ((string)location.Attribute("start")), ParseXYZ((string)location.Attribute("end"))));
-            var boxes = e.Elements("box").Select(b => (GeometryObject)GeometryCreationUtilities.CreateBox(
-                ParseXYZ((string)b.Attribute("min")), ParseXYZ((string)b.Attribute("max")))).ToList();
+            var boxes = e.Elements("box").Select(b => (GeometryObject)WithMaterial(GeometryCreationUtilities.CreateBox(
+                ParseXYZ((string)b.Attribute("min")), ParseXYZ((string)b.Attribute("max"))), (int?)b.Attribute("material"))).ToList();
             if (boxes.Count > 0 && element is Instance)
                 element.GeometryObjects.Add(new GeometryInstance(new GeometryElement(boxes), ((Instance)element).GetTransform()));
             else
@@ -169,6 +177,15 @@ namespace Autodesk.Revit.DB
                 new ElementId((int?)l.Attribute("material") ?? -1))).ToList();
             if (layers.Count > 0 && element is HostObjAttributes)
                 ((HostObjAttributes)element).SetCompoundStructure(CompoundStructure.CreateSimpleCompoundStructure(layers));
+        }
+
+        // The material of every face of a box solid (<box ... material="ID" />).
+        private static Solid WithMaterial(Solid solid, int? materialId)
+        {
+            if (materialId != null)
+                foreach (Face face in solid.Faces)
+                    face.MaterialElementId = new ElementId(materialId.Value);
+            return solid;
         }
 
         private static void WriteGeometry(Element element, XElement e)
@@ -186,7 +203,12 @@ namespace Autodesk.Revit.DB
                         new XAttribute("function", layer.Function), new XAttribute("material", layer.MaterialId.IntegerValue)));
             var objects = element.GeometryObjects.SelectMany(o => o is GeometryInstance ? ((GeometryInstance)o).GetSymbolGeometry() : (IEnumerable<GeometryObject>)new[] { o });
             foreach (var solid in objects.OfType<Solid>().Where(s => s.BoxMin != null))
-                e.Add(new XElement("box", new XAttribute("min", FormatXYZ(solid.BoxMin)), new XAttribute("max", FormatXYZ(solid.BoxMax))));
+            {
+                var box = new XElement("box", new XAttribute("min", FormatXYZ(solid.BoxMin)), new XAttribute("max", FormatXYZ(solid.BoxMax)));
+                Face face = solid.Faces.Cast<Face>().FirstOrDefault();
+                if (face != null && face.MaterialElementId.IntegerValue != -1) box.Add(new XAttribute("material", face.MaterialElementId.IntegerValue));
+                e.Add(box);
+            }
         }
 
         // The connectors of an element: a curve's own ends, or a family instance's from the file.

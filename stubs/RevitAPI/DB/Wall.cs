@@ -5,6 +5,9 @@ namespace Autodesk.Revit.DB
     {
         public bool Flipped { get; set; }
 
+        // Whether the wall may join others at the start (0) and the end (1) of its location line (see WallUtils).
+        internal readonly bool[] JoinAllowedAtEnd = { true, true };
+
         /// <summary>The exterior side: left of the location line's direction, turned round when flipped.</summary>
         public XYZ Orientation
         {
@@ -30,6 +33,12 @@ namespace Autodesk.Revit.DB
         }
 
         public Structure.StructuralWallUsage StructuralUsage { get; set; }
+
+        /// <summary>The grid of a curtain wall (a wall of a curtain wall type); null for other walls.</summary>
+        public CurtainGrid CurtainGrid
+        {
+            get { return WallType != null && WallType.Kind == WallKind.Curtain ? new CurtainGrid(this) : null; }
+        }
 
         // A wall along each curve of the profile, all of one type on one level.
         public static Wall Create(Document document, System.Collections.Generic.IList<Curve> profile, ElementId wallTypeId, ElementId levelId, bool structural, XYZ normal)

@@ -1,4 +1,5 @@
 using FenveRex.Extentions.Common.Controls.Modify3.Controllers;
+using FenveRex.Extentions.Common.EventHandlers;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
@@ -14,12 +15,12 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
     /// Builds row filters from tree selections and stores named sort and filter settings as XML
     /// under a per-application subfolder.
     /// </summary>
-    public class SortFilterControllerOpenings
+    public class SortFilterController2
     {
 
         public bool FromSelection;
         string _appSubFolder =  "SFS";
-        public SortFilterControllerOpenings(string appSubFolder)
+        public SortFilterController2(string appSubFolder)
         {
             _appSubFolder = appSubFolder;
         }

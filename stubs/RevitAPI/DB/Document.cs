@@ -37,6 +37,7 @@ namespace Autodesk.Revit.DB
         internal Units UnitSettings { get; set; } = new Units();
 
         public Units GetUnits() { return UnitSettings.Copy(); }
+        public ProjectLocation ActiveProjectLocation { get; } = new ProjectLocation();
         public DisplayUnit DisplayUnitSystem { get { return UnitSettings.System; } }
 
         internal Transaction OpenTransaction { get; set; }

@@ -1,0 +1,26 @@
+using System.Drawing;
+using System.Windows.Forms;
+using NordeMex.Global;
+
+namespace FenveRex.Extentions.Common.Controls
+{
+    /// <summary>
+    /// The host form of the compact element browser (ElementBrowserCompact). ExitCode tells the caller
+    /// why the form closed (e.g. AnotherElementGroping: build the browser again with the new columns).
+    /// </summary>
+    public class FormModifyElementsGroupingByParametersCompact : Form
+    {
+        public FormExitCodes ExitCode;
+        public ElementBrowserCompact elementBrowser;
+
+        public FormModifyElementsGroupingByParametersCompact()
+        {
+            elementBrowser = new ElementBrowserCompact { Name = "elementBrowser", Dock = DockStyle.Fill };
+            Controls.Add(elementBrowser);
+            Name = "FormModifyElementsGroupingByParametersCompact";
+            ClientSize = new Size(900, 500);
+            StartPosition = FormStartPosition.CenterScreen;
+            Tallenex.Mui.Localization.SetControlsText(this);
+        }
+    }
+}

@@ -312,7 +312,7 @@ namespace FenveRex.Extentions.Utilities
         /// extended with the missing categories. Errors for a single parameter are collected in
         /// ErrorMessage instead of stopping the whole run.
         /// </summary>
-        public static void CreateSharedParametersNew(Document document, string FileName, string GroupName, Dictionary<string, Definition> paramDefs, bool DeleteIfExistSharedParametersFile, bool UseCommonFileForTools = false, bool fileNameIsFullPath = false, bool compareParametersWithAllExistingShared = false, bool forceToCreateDefinitionInFile = false, bool beforeDefinitionCreateLookForExisting=false)
+        public static void CreateSharedParametersNew(Document document, string FileName, string GroupName, Dictionary<string, Definition> paramDefs, bool DeleteIfExistSharedParametersFile = false, bool UseCommonFileForTools = false, bool fileNameIsFullPath = false, bool compareParametersWithAllExistingShared = false, bool forceToCreateDefinitionInFile = false, bool beforeDefinitionCreateLookForExisting=false)
         {
             CreatedParameters = string.Empty;
             ExistingParameters = string.Empty;

@@ -6,7 +6,6 @@ using System.IO;
 using FenveRex.Extentions.Common.EventHandlers;
 using FenveRex.Extentions.Common.Controls.Modify3.Interfaces;
 using FenveRex.Extentions.Utilities;
-using FenveRex.Extentions.BidBrowserUtil;
 
 namespace FenveRex.Extentions.Common.Controls.Modify3.Controllers
 {

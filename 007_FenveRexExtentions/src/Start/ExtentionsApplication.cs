@@ -37,6 +37,7 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "ThermalMass", "Thermal mass", typeof(ThermalMassCommand), "Thermal mass of the exterior and interior faces of the selected elements' types.");
             AddButton(panel, assemblyPath, "SharedParameters", "Shared parameters", typeof(SharedParametersCommand), "Create and bind the thermal-mass shared parameters in the file and group of the settings.");
             AddButton(panel, assemblyPath, "WallProfile", "Wall profile", typeof(WallProfileCommand), "Profile of the exterior face of each selected wall.");
+            AddButton(panel, assemblyPath, "GravityPoint", "Centre of gravity", typeof(GravityPointCommand), "Place a centre-of-gravity marker at each selected element's mass-weighted centroid and write its weight and mass.");
 
             // Step 11 (issue 12): family and type browsers, element filter, parameters from Excel, sort marks, room data.
             AddButton(panel, assemblyPath, "ElementsFilter", "Filter elements", typeof(ElementsFilterCommand), "Filter the model's elements in a tree and select the checked ones.");

@@ -12,6 +12,8 @@ namespace FenveRex.Extentions.CalculateValue
     public class FormulasContainer
     {
         public List<ParameterFormulas> Formulas = new List<ParameterFormulas>();
+        // Whether the browser recalculates the parameters by their formulas when it loads (its check box).
+        public bool automaticRecalculateOnLoad;
 
         /// <summary>
         /// An empty container when the file is missing or unreadable.

@@ -9,7 +9,6 @@ using NordeMex.ElementExtentions;
 using Autodesk.Revit.UI;
 using NordeMex.DebugUtilities;
 using FenveRex.Extentions.Common.Forms;
-using FenveRex.Extentions.Common.InterferenceCheck.WithTable;
 using FenveRex.Extentions.Utilities;
 using FenveRex.Extentions.Common.Controls.DataReader;
 using FenveRex.Extentions.Common.Controls.Modify2.Controllers;

@@ -10,8 +10,8 @@ namespace Example
     /// <summary>
     /// Example.exe MODEL.xml COMMAND [picks...] [--out OUT.xml] [--addin MANIFEST] [--close-after SECONDS]
     /// Opens the model, loads the add-in from its manifest (by default FenveRex.Extentions.addin next to
-    /// this program), runs the command of the push button named COMMAND with the picks (element ids)
-    /// (or ID@X,Y,Z, the element clicked at that point) queued, prints the result and message, and saves the model to OUT.xml. COMMAND "--list" prints
+    /// this program), runs the command of the push button named COMMAND with the picks (element ids, points X,Y,Z,
+    /// or ID@X,Y,Z: the element clicked at that point) queued, prints the result and message, and saves the model to OUT.xml. COMMAND "--list" prints
     /// the push buttons. The exit code is 1 when the command failed. With --close-after, forms still
     /// open after that many seconds are closed, as a user would close them (for runs under Xvfb with
     /// no one at the screen).
@@ -39,17 +39,23 @@ namespace Example
                     Console.WriteLine(button.Name + "\t" + button.ToolTip);
                 return 0;
             }
-            // A pick is an element id, or ID@X,Y,Z: the element clicked at that point (feet).
+            // A pick X,Y,Z is a point (for point picks and picks of a point on an element), ID@X,Y,Z the element
+            // clicked at that point, any other an element id.
             foreach (string pick in rest.Skip(2))
             {
-                string[] parts = pick.Split('@');
-                if (parts.Length == 1)
-                    host.QueuePicks(new[] { int.Parse(pick) });
-                else
+                if (pick.Contains("@"))
                 {
-                    double[] xyz = parts[1].Split(',').Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                    string[] parts = pick.Split('@');
+                    double[] xyz = parts[1].Split(',').Select(t => double.Parse(t, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
                     host.QueuePick(int.Parse(parts[0]), new Autodesk.Revit.DB.XYZ(xyz[0], xyz[1], xyz[2]));
                 }
+                else if (pick.Contains(","))
+                {
+                    double[] v = pick.Split(',').Select(t => double.Parse(t, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                    host.UIApplication.ActiveUIDocument.Selection.QueuePoint(new Autodesk.Revit.DB.XYZ(v[0], v[1], v[2]));
+                }
+                else
+                    host.QueuePicks(new[] { int.Parse(pick) });
             }
             if (closeAfter != null)
                 CloseFormsAfter(int.Parse(closeAfter));

@@ -37,6 +37,7 @@ namespace Autodesk.Revit.DB
         internal Units UnitSettings { get; set; } = new Units();
 
         public Units GetUnits() { return UnitSettings.Copy(); }
+        public ProjectLocation ActiveProjectLocation { get; } = new ProjectLocation();
         public DisplayUnit DisplayUnitSystem { get { return UnitSettings.System; } }
 
         internal Transaction OpenTransaction { get; set; }
@@ -109,7 +110,18 @@ namespace Autodesk.Revit.DB
         }
 
         public bool Close() { return Close(false); }
-        public bool Close(bool saveModified) { if (saveModified) Save(); return true; }
+        // The application's DocumentClosing and DocumentClosed handlers hear of it.
+        public bool Close(bool saveModified)
+        {
+            if (Application != null) Application.RaiseDocumentClosing();
+            if (saveModified) Save();
+            if (Application != null)
+            {
+                Application.OpenDocuments.Remove(this);
+                Application.RaiseDocumentClosed();
+            }
+            return true;
+        }
 
         public BindingMap ParameterBindings { get; } = new BindingMap();
 

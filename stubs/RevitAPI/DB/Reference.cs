@@ -5,7 +5,7 @@ namespace Autodesk.Revit.DB
     {
         public Reference(Element element) : this(element.Id) { }
 
-        // Stand-in only: a pick of the element at a point on it (the host's Selection gives it).
+        // Stand-in only: a point pick on an element (the host's selection makes these).
         public Reference(Element element, XYZ globalPoint) : this(element.Id)
         {
             GlobalPoint = globalPoint;

@@ -12,7 +12,7 @@ namespace NordeMex.ElementUtils
     /// Conversions between Revit collections and lists. Most skip null entries and swallow
     /// exceptions.
     /// </summary>
-    public class GeneralUtils
+    public static class GeneralUtils
     {
         /// <summary>
         /// Matches by UniqueId rather than reference, so different wrapper objects for the same
@@ -77,7 +77,7 @@ namespace NordeMex.ElementUtils
         /// <summary>
         /// These overloads throw on a null list or null entries, since they have no guard.
         /// </summary>
-        public static List<int> GetElementIds(List<Element> selectedElements)
+        public static List<int> GetElementIds(this List<Element> selectedElements)
         {
             List<int> collectedIds = new List<int>(); ;
 

@@ -14,14 +14,14 @@ namespace NordeMex.ElementUtils
     /// <summary>
     /// Parameter utils.
     /// </summary>
-    public class ParameterUtils
+    public static class ParameterUtils
     {
         /// <summary>
         /// Gets all parameters from element.
         /// </summary>
         /// <returns>The set.</returns>
         /// <param name="e">Element.</param>
-        public static ParameterSet ParametersSet(Element e)
+        public static ParameterSet ParametersSet(this Element e)
         {
             // Any exception from the element (for example a null element) is swallowed, so callers
             // always get a set, possibly empty, and never null.
@@ -506,7 +506,7 @@ namespace NordeMex.ElementUtils
         /// <returns>The parameter.</returns>
         /// <param name="element">Element.</param>
         /// <param name="oBuiltInParameter">O built in parameter.</param>
-        public static Parameter GetParameter(Element element, BuiltInParameter oBuiltInParameter)
+        public static Parameter GetParameter(this Element element, BuiltInParameter oBuiltInParameter)
         {
             Parameter p = null;
             try
@@ -577,7 +577,7 @@ namespace NordeMex.ElementUtils
         /// <returns>The parameter.</returns>
         /// <param name="element">Element.</param>
         /// <param name="parameterName">Parameter name.</param>
-        public static Parameter GetParameter(Element element, string parameterName)
+        public static Parameter GetParameter(this Element element, string parameterName)
         {
             if (element != null)
             {

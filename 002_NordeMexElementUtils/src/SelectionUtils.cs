@@ -11,7 +11,7 @@ using Autodesk.Revit.Exceptions;
 
 namespace NordeMex.ElementUtils
 {
-    public class SelectionUtils
+    public static class SelectionUtils
     {
         /// <summary>
         /// Copies the set into a list in enumeration order. Null entries are copied as they are.
@@ -1371,7 +1371,7 @@ namespace NordeMex.ElementUtils
         /// list returns true, and any id that resolves to a non-instance or to an instance on
         /// another host makes the result false.
         /// </summary>
-        public static bool isAllSelectedSkylights(List<int> _selectedElementsIds, UIApplication _uiApp)
+        public static bool isAllSelectedSkylights(this List<int> _selectedElementsIds, UIApplication _uiApp)
         {
             try
             {
@@ -1405,7 +1405,7 @@ namespace NordeMex.ElementUtils
         /// family instance on any other host. Ids that resolve to anything other than a family
         /// instance are skipped.
         /// </summary>
-        public static bool isAtLeastOneSkylightAndOneWindow(List<int> _selectedElementsIds, UIApplication _uiApp)
+        public static bool isAtLeastOneSkylightAndOneWindow(this List<int> _selectedElementsIds, UIApplication _uiApp)
         {
             try
             {

@@ -6,13 +6,13 @@ using Autodesk.Revit.UI;
 using NordeMex.DebugUtilities;
 namespace NordeMex.ElementUtils
 {
-    public class SubComponentsUtils
+    public static class SubComponentsUtils
     {
         /// <summary>
         /// Returns null, not an empty list, when there is no instance, no sub-components, or no ids
         /// that resolve to elements.
         /// </summary>
-        public static List<Element> GetSubComponents(FamilyInstance fi)
+        public static List<Element> GetSubComponents(this FamilyInstance fi)
         {
             List<Element> returnedSubComponents = null;
 
@@ -135,7 +135,7 @@ namespace NordeMex.ElementUtils
         /// <summary>
         /// Zero for non-FamilyInstance elements, top-level instances, and on any error.
         /// </summary>
-        public static int GetNestLevel(Element element)
+        public static int GetNestLevel(this Element element)
         {
             try
             {
@@ -207,7 +207,7 @@ namespace NordeMex.ElementUtils
         /// Climbs to the topmost instance. Returns null when a parent exists but is not a
         /// FamilyInstance, or on an error.
         /// </summary>
-        public static FamilyInstance GetSuperComponentFromElement(FamilyInstance familyInstance)
+        public static FamilyInstance GetSuperComponentFromElement(this FamilyInstance familyInstance)
         {
             try
             {
@@ -233,7 +233,7 @@ namespace NordeMex.ElementUtils
         /// Intermediate nested instances are not added. A non-FamilyInstance element is added as
         /// is. addMain is not read.
         /// </summary>
-        public static void GetAllLowestLevelSubcomonents(Element superComponentElement, ref List<Element> result, bool addMain = false)
+        public static void GetAllLowestLevelSubcomonents(this Element superComponentElement, ref List<Element> result, bool addMain = false)
         {
             try
             {
@@ -394,7 +394,7 @@ namespace NordeMex.ElementUtils
         /// Panels come first and mullions after them. Any error returns whatever was collected up
         /// to that point, and never null.
         /// </summary>
-        public static List<Element> GetAllCurtainGridPanelsAndMullions(Document document, CurtainGrid curtainGrid)
+        public static List<Element> GetAllCurtainGridPanelsAndMullions(this Document document, CurtainGrid curtainGrid)
         {
             List<Element> cgList = new List<Element>();
             try

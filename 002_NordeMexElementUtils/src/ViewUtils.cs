@@ -13,7 +13,7 @@ namespace NordeMex.ElementUtils
     /// Static helpers that act on views of a Revit document; most catch every exception and log it
     /// or drop it, so a failed call returns quietly.
     /// </summary>
-    public class ViewUtils
+    public static class ViewUtils
     {
            #region  Show elements
 
@@ -31,7 +31,7 @@ namespace NordeMex.ElementUtils
                 NordeMex.DebugUtilities.DebugUtils.WriteLine(" ShowElements(UIDocument document)  ", ex);
             }
         } 
-        public static void ShowElements(  List<Element> elements)
+        public static void ShowElements(this List<Element> elements)
         {
             try
             {
@@ -58,7 +58,7 @@ namespace NordeMex.ElementUtils
                 NordeMex.DebugUtilities.DebugUtils.WriteLine(" ShowElements(UIDocument document)  ", ex);
             }
         }
-        public static void ShowAndSelectElements(List<Element> elements)
+        public static void ShowAndSelectElements(this List<Element> elements)
         {
             try
             { 

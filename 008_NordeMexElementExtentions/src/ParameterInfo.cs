@@ -137,6 +137,33 @@ namespace NordeMex.ElementExtentions
             return false;
         }
 
+        /// <summary>
+        /// The name under which the browsers select this parameter: the name its grid column is
+        /// created with.
+        /// </summary>
+        [XmlIgnore]
+        public string ParameterName
+        {
+            get { return this.Name; }
+        }
+
+        [XmlIgnore]
+        public string FullName
+        {
+            get { return this.Name; }
+        }
+
+        public string GetSelectString()
+        {
+            return this.Name;
+        }
+
+        /// <summary>
+        /// Identity of this description, kept in the saved selection, so that one entry is not
+        /// listed twice.
+        /// </summary>
+        public Guid Guid { get; set; } = Guid.NewGuid();
+
         [XmlIgnore]
         public Autodesk.Revit.DB.Parameter P
         {
@@ -278,6 +305,13 @@ namespace NordeMex.ElementExtentions
             catch
             {
             }
+        }
+
+        /// <summary>
+        /// A type parameter (the browsers read an element type's parameters with it).
+        /// </summary>
+        public ParameterInfo(Autodesk.Revit.DB.Parameter parameter) : this(parameter, false)
+        {
         }
 
         /// <summary>

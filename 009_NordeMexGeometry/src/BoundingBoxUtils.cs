@@ -8,7 +8,7 @@ using NordeMex.Utilities;
 
 namespace NordeMex.Geometry
 {
-    public class BoundingBoxUtils
+    public static class BoundingBoxUtils
     {
         public static UV GetCenterPoint(BoundingBoxXYZ box)
         {
@@ -459,7 +459,7 @@ namespace NordeMex.Geometry
         /// The first vector moves both corners in opposite directions along it, and so does the
         /// second; each test uses the box as updated so far.
         /// </summary>
-        public static void Expand3(BoundingBoxXYZ bbox, XYZ expandVector0, XYZ expandVector1, double lengthenDistance)
+        public static void Expand3(this BoundingBoxXYZ bbox, XYZ expandVector0, XYZ expandVector1, double lengthenDistance)
         {
             var mp = (bbox.Min + bbox.Max) / 2.0;
             var mo = mp + expandVector0 * 10;

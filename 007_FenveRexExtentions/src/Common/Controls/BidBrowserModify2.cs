@@ -310,7 +310,7 @@ namespace FenveRex.Extentions.Common.Controls
                     {
                         // A space listed in elementSpaceDictionary overrides the space the element
                         // reports; if that lookup fails the reported space is kept.
-                        SpatialElement tmspaceElement = pair.Key.GetSpatialElement(false);
+                        SpatialElement tmspaceElement = ElementInfoCS.GetSpatialElement(pair.Key, false);
                         if (elementSpaceDictionary != null && elementSpaceDictionary.Count > 0 && elementSpaceDictionary.ContainsKey(pair.Key.Id.IntegerValue))
                         {
                             try
@@ -483,7 +483,7 @@ namespace FenveRex.Extentions.Common.Controls
                         if (pair.Key.Id != null && pair.Key.Category != null &&
                             pair.Key.Category.Id != null)
                         {
-                            SpatialElement spaceElem = pair.Key.GetSpatialElement(false);
+                            SpatialElement spaceElem = ElementInfoCS.GetSpatialElement(pair.Key, false);
                             // Unlike the clash grouping, elements without a space are kept under
                             // emptySpatialElementId.
                             int spaceId = emptySpatialElementId;

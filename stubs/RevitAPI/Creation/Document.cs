@@ -67,6 +67,13 @@ namespace Autodesk.Revit.Creation
             return MechanicalFitting.PlaceTakeoff(connector, curve);
         }
 
+        // An empty zone on the level, in the phase.
+        public Zone NewZone(Level level, Phase phase)
+        {
+            OwnerDocument.EnsureModifiable();
+            return OwnerDocument.AddElement(new Zone { Name = "Zone", LevelId = level.Id, CreatedPhaseId = phase == null ? ElementId.InvalidElementId : phase.Id });
+        }
+
         // The elements become the group's members.
         public Group NewGroup(System.Collections.Generic.ICollection<ElementId> elementIds)
         {

@@ -103,6 +103,13 @@ namespace Autodesk.Revit.DB
 
         public bool CanHaveTypeAssigned() { return !(this is ElementType) && _typeId.IntegerValue != -1; }
 
+        // Whether the type can be given to the element: a type of the element's own category.
+        public bool IsValidType(ElementId typeId)
+        {
+            var type = Document?.GetElement(typeId) as ElementType;
+            return type != null && CanHaveTypeAssigned() && type.CategoryId == CategoryId;
+        }
+
         // Gives the element another type of the same kind (category); the host does the same.
         public virtual ElementId ChangeTypeId(ElementId typeId)
         {

@@ -48,6 +48,11 @@ namespace Autodesk.Revit.DB
         public TransactionStatus Commit()
         {
             EnsureStarted();
+            // The failures preprocessor sees the transaction's failures (the stand-in posts none) and
+            // may turn the commit into a rollback.
+            IFailuresPreprocessor preprocessor = _failureHandlingOptions.FailuresPreprocessor;
+            if (preprocessor != null && preprocessor.PreprocessFailures(new FailuresAccessor(_name, new FailureMessageAccessor[0])) == FailureProcessingResult.ProceedWithRollBack)
+                return RollBack();
             _document.OpenTransaction = null;
             _status = TransactionStatus.Committed;
             return _status;

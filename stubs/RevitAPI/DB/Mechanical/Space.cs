@@ -1,4 +1,5 @@
 // Stand-in for Autodesk.Revit.DB.Mechanical.Space: an MEP space.
+using System.Linq;
 using Autodesk.Revit.DB;
 
 namespace Autodesk.Revit.DB.Mechanical
@@ -33,6 +34,12 @@ namespace Autodesk.Revit.DB.Mechanical
                     return null;
                 return Document.GetRoomAtPoint(location.Point, Document.GetElement(CreatedPhaseId) as Phase);
             }
+        }
+
+        // The zone that holds the space.
+        public Zone Zone
+        {
+            get { return Document == null ? null : Document.Elements.OfType<Zone>().FirstOrDefault(z => z.HasSpace(Id)); }
         }
 
         public bool IsPointInSpace(XYZ point)

@@ -15,5 +15,10 @@ namespace Autodesk.Revit.UI.Selection
         {
             Insert(element);
         }
+
+        public void Remove(Element element)
+        {
+            Erase(element);
+        }
     }
 }

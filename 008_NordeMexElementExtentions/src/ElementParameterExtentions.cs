@@ -34,5 +34,13 @@ namespace NordeMex.ElementExtentions
         {
             return ParameterUtils.SetParameterValue(element, parameterName, value);
         }
+
+        /// <summary>
+        /// The parameter that the description names, on the element or on its type.
+        /// </summary>
+        public static Parameter GetParameter(this Element element, ParameterInfoBase parameterInfo)
+        {
+            return ParameterInfoBase.GetParameter(element, parameterInfo);
+        }
     }
 }

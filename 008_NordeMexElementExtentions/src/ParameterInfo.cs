@@ -553,52 +553,6 @@ namespace NordeMex.ElementExtentions
         }
 
         /// <summary>
-        /// Tries the built-in id first and falls back to the name when that finds nothing. Returns
-        /// null when neither is available.
-        /// </summary>
-        private static Autodesk.Revit.DB.Parameter FindParameter(Element element, ParameterInfo parameterInfo)
-        {
-            Autodesk.Revit.DB.Parameter parameter = null;
-            if (parameterInfo.BuiltinParam != BuiltInParameter.INVALID)
-            {
-                parameter = ParameterUtils.GetParameter(element, parameterInfo.BuiltinParam);
-            }
-            if (parameter == null && !string.IsNullOrWhiteSpace(parameterInfo.Name))
-            {
-                parameter = ParameterUtils.GetParameter(element, parameterInfo.Name);
-            }
-            return parameter;
-        }
-
-        /// <summary>
-        /// Type parameters are read from the element's type. Null is returned when the element has
-        /// no type or any lookup throws.
-        /// </summary>
-        public static Autodesk.Revit.DB.Parameter GetParameter(Element element, ParameterInfo parameterInfo)
-        {
-            Autodesk.Revit.DB.Parameter parameter = null;
-            try
-            {
-                if (parameterInfo.Instance)
-                {
-                    parameter = FindParameter(element, parameterInfo);
-                }
-                else
-                {
-                    Element typeElement = ElementInfoUtils.GetObjectTypeAsElement(element, null);
-                    if (typeElement != null)
-                    {
-                        parameter = FindParameter(typeElement, parameterInfo);
-                    }
-                }
-            }
-            catch
-            {
-            }
-            return parameter;
-        }
-
-        /// <summary>
         /// Searches the side indicated by Instance first, then the other side. The ref flag changes
         /// only when the fallback side supplies the parameter; otherwise the caller's value is left
         /// as it was.

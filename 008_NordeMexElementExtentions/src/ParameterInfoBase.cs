@@ -1,6 +1,7 @@
 namespace NordeMex.ElementExtentions
 {
     using Autodesk.Revit.DB;
+    using NordeMex.ElementUtils;
     using System;
 
     /// <summary>
@@ -54,6 +55,52 @@ namespace NordeMex.ElementExtentions
         public bool IsBuiltinParameter
         {
             get { return this._parameterId != -1 && Enum.IsDefined(typeof(BuiltInParameter), this._parameterId); }
+        }
+
+        /// <summary>
+        /// Tries the built-in id first and falls back to the name when that finds nothing. Returns
+        /// null when neither is available.
+        /// </summary>
+        protected static Autodesk.Revit.DB.Parameter FindParameter(Element element, ParameterInfoBase parameterInfo)
+        {
+            Autodesk.Revit.DB.Parameter parameter = null;
+            if (parameterInfo.BuiltinParam != BuiltInParameter.INVALID)
+            {
+                parameter = ParameterUtils.GetParameter(element, parameterInfo.BuiltinParam);
+            }
+            if (parameter == null && !string.IsNullOrWhiteSpace(parameterInfo.Name))
+            {
+                parameter = ParameterUtils.GetParameter(element, parameterInfo.Name);
+            }
+            return parameter;
+        }
+
+        /// <summary>
+        /// Type parameters are read from the element's type. Null is returned when the element has
+        /// no type or any lookup throws.
+        /// </summary>
+        public static Autodesk.Revit.DB.Parameter GetParameter(Element element, ParameterInfoBase parameterInfo)
+        {
+            Autodesk.Revit.DB.Parameter parameter = null;
+            try
+            {
+                if (parameterInfo.Instance)
+                {
+                    parameter = FindParameter(element, parameterInfo);
+                }
+                else
+                {
+                    Element typeElement = ElementInfoUtils.GetObjectTypeAsElement(element, null);
+                    if (typeElement != null)
+                    {
+                        parameter = FindParameter(typeElement, parameterInfo);
+                    }
+                }
+            }
+            catch
+            {
+            }
+            return parameter;
         }
     }
 }

@@ -856,7 +856,7 @@ namespace FenveRex.Extentions.Common.Controls
             {
                 // Each category name appears once, in the order first seen. If _allElements is
                 // null, the error is logged and an empty list is returned.
-                IEnumerable<string> catNames = _allElements.Select(t => t.CategoryName).Distinct();
+                IEnumerable<string> catNames = _allElements.Select(t => t.Category).Distinct();
                 foreach (var catName in catNames)
                 {
                     names.Add(catName);

@@ -9,7 +9,6 @@ using NordeMex.ElementExtentions;
 using Autodesk.Revit.UI;
 using NordeMex.DebugUtilities;
 using FenveRex.Extentions.Common.Forms;
-using FenveRex.Extentions.Common.InterferenceCheck.WithTable;
 using FenveRex.Extentions.Utilities;
 using FenveRex.Extentions.Common.Controls.DataReader;
 using FenveRex.Extentions.Common.Controls.Modify2.Controllers;
@@ -131,7 +130,7 @@ namespace FenveRex.Extentions.Common.Controls
         public virtual bool Init(Autodesk.Revit.UI.UIApplication uiApp, Dictionary<Element, List<Element>> elementsDictionary, List<Document> allDocuments,
         List<ElementInfoCS> elements, HashSet<ElementInfoCS> selectedElements,
         HashSet<int> categoryIds, bool temp, ref string selectedCategory, Dictionary<int, int> elementSpaceDictionary,
-        FenveRex.Extentions.Common.InterferenceCheck.WithTable.I_InterferenceRun InterferenceRunManager,
+        FenveRex.Extentions.Utilities.InterferenceCheckInterferenceRun.I_InterferenceRun InterferenceRunManager,
         DataTable ElementRelations, DataTable AditionalInfo)
         {
             _selectedCategories = new List<Category>();

@@ -137,6 +137,33 @@ namespace NordeMex.ElementExtentions
             return false;
         }
 
+        /// <summary>
+        /// The name under which the browsers select this parameter: the name its grid column is
+        /// created with.
+        /// </summary>
+        [XmlIgnore]
+        public string ParameterName
+        {
+            get { return this.Name; }
+        }
+
+        [XmlIgnore]
+        public string FullName
+        {
+            get { return this.Name; }
+        }
+
+        public string GetSelectString()
+        {
+            return this.Name;
+        }
+
+        /// <summary>
+        /// Identity of this description, kept in the saved selection, so that one entry is not
+        /// listed twice.
+        /// </summary>
+        public Guid Guid { get; set; } = Guid.NewGuid();
+
         [XmlIgnore]
         public Autodesk.Revit.DB.Parameter P
         {
@@ -278,6 +305,13 @@ namespace NordeMex.ElementExtentions
             catch
             {
             }
+        }
+
+        /// <summary>
+        /// A type parameter (the browsers read an element type's parameters with it).
+        /// </summary>
+        public ParameterInfo(Autodesk.Revit.DB.Parameter parameter) : this(parameter, false)
+        {
         }
 
         /// <summary>
@@ -516,52 +550,6 @@ namespace NordeMex.ElementExtentions
                 return false;
             }
             return true;
-        }
-
-        /// <summary>
-        /// Tries the built-in id first and falls back to the name when that finds nothing. Returns
-        /// null when neither is available.
-        /// </summary>
-        private static Autodesk.Revit.DB.Parameter FindParameter(Element element, ParameterInfo parameterInfo)
-        {
-            Autodesk.Revit.DB.Parameter parameter = null;
-            if (parameterInfo.BuiltinParam != BuiltInParameter.INVALID)
-            {
-                parameter = ParameterUtils.GetParameter(element, parameterInfo.BuiltinParam);
-            }
-            if (parameter == null && !string.IsNullOrWhiteSpace(parameterInfo.Name))
-            {
-                parameter = ParameterUtils.GetParameter(element, parameterInfo.Name);
-            }
-            return parameter;
-        }
-
-        /// <summary>
-        /// Type parameters are read from the element's type. Null is returned when the element has
-        /// no type or any lookup throws.
-        /// </summary>
-        public static Autodesk.Revit.DB.Parameter GetParameter(Element element, ParameterInfo parameterInfo)
-        {
-            Autodesk.Revit.DB.Parameter parameter = null;
-            try
-            {
-                if (parameterInfo.Instance)
-                {
-                    parameter = FindParameter(element, parameterInfo);
-                }
-                else
-                {
-                    Element typeElement = ElementInfoUtils.GetObjectTypeAsElement(element, null);
-                    if (typeElement != null)
-                    {
-                        parameter = FindParameter(typeElement, parameterInfo);
-                    }
-                }
-            }
-            catch
-            {
-            }
-            return parameter;
         }
 
         /// <summary>

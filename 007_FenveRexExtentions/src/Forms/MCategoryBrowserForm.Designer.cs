@@ -1,6 +1,5 @@
 using FenveRex.Extentions.Common.Controls;
 using MCategoryBrowserControl1 = FenveRex.Extentions.Common.Controls.CategoryBrowserControl1;
-using MFamilySearchControl1 = FenveRex.Extentions.Common.Controls.FamilySearchControl1;
 
 namespace FenveRex.Extentions.Forms
 {

@@ -94,6 +94,23 @@ namespace Autodesk.Revit.DB
             return familyDocument;
         }
 
+        // Loads this family document into a project: the project's family of the same name is kept (reloaded),
+        // else a family of that name is added. The stand-in's family documents carry no geometry or types.
+        public Family LoadFamily(Document targetDocument)
+        {
+            if (!IsFamilyDocument)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not a family document.");
+            Family family = targetDocument.Elements.OfType<Family>().FirstOrDefault(f => f.Name == Title);
+            if (family == null)
+            {
+                Transaction transaction = new Transaction(targetDocument, "Load family");
+                transaction.Start();
+                family = targetDocument.AddElement(new Family { Name = Title });
+                transaction.Commit();
+            }
+            return family;
+        }
+
         public void Save()
         {
             if (string.IsNullOrEmpty(PathName))

@@ -38,6 +38,37 @@ namespace Autodesk.Revit.DB
             return new List<ElementId> { copy.Id };
         }
 
+        // Copies elements from one document into another (in an open transaction of the target). A family
+        // symbol brings its family along, or joins the target's family of the same name.
+        public static ICollection<ElementId> CopyElements(Document sourceDocument, ICollection<ElementId> elementsToCopy, Document destinationDocument, Transform transform, CopyPasteOptions options)
+        {
+            destinationDocument.EnsureModifiable();
+            var ids = new List<ElementId>();
+            foreach (ElementId id in elementsToCopy)
+            {
+                Element element = Get(sourceDocument, id);
+                Element copy = element.CopyElement();
+                FamilySymbol symbol = copy as FamilySymbol;
+                if (symbol != null && symbol.Family != null)
+                {
+                    Family family = null;
+                    foreach (Element e in destinationDocument.Elements)
+                        if (e is Family && e.Name == symbol.Family.Name) { family = (Family)e; break; }
+                    if (family == null)
+                    {
+                        family = (Family)symbol.Family.CopyElement();
+                        destinationDocument.AddElement(family);
+                    }
+                    symbol.Family = family;
+                }
+                destinationDocument.AddElement(copy);
+                if (transform != null && copy.Location != null)
+                    copy.Location.Move(transform.Origin);
+                ids.Add(copy.Id);
+            }
+            return ids;
+        }
+
         private static Element Get(Document document, ElementId id)
         {
             Element element = document.GetElement(id);

@@ -6,6 +6,12 @@ namespace Autodesk.Revit.DB
     {
         public virtual string FamilyName { get; set; }
 
+        // The stand-in keeps no previews: a blank image of the asked size.
+        public System.Drawing.Bitmap GetPreviewImage(System.Drawing.Size size)
+        {
+            return new System.Drawing.Bitmap(size.Width, size.Height);
+        }
+
         // A copy of the type (its class, category, parameters and, for a host type, its layers)
         // under a new name, in the same document.
         public virtual ElementType Duplicate(string name)

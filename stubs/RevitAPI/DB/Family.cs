@@ -6,9 +6,20 @@ namespace Autodesk.Revit.DB
 {
     public class Family : Element
     {
-        public Category FamilyCategory { get; set; }
+        // The family's category: the one set, else its own, else that of its types.
+        private Category _familyCategory;
+        public Category FamilyCategory
+        {
+            get { return _familyCategory ?? Category ?? Document.Elements.OfType<FamilySymbol>().Where(s => s.Family == this).Select(s => s.Category).FirstOrDefault(c => c != null); }
+            set { _familyCategory = value; }
+        }
 
         public FamilyPlacementType FamilyPlacementType { get; set; }
+
+        // A loaded family can be opened for editing unless it is an in-place family.
+        public bool IsInPlace { get; set; }
+
+        public bool IsEditable { get { return !IsInPlace; } }
 
         public Structure.StructuralMaterialType StructuralMaterialType { get; set; }
 

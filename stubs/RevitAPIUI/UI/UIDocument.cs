@@ -29,6 +29,25 @@ namespace Autodesk.Revit.UI
             ShowElements(ids);
         }
 
+        // Places instances of the symbol at the points the host queued (one each, on the lowest level), in
+        // a transaction of its own, until the points run out; with no point at all the user cancelled.
+        public void PromptForFamilyInstancePlacement(FamilySymbol familySymbol)
+        {
+            XYZ point = Selection.PickPoint(Autodesk.Revit.UI.Selection.ObjectSnapTypes.None, "Place " + familySymbol.Name);
+            Level level = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.OrderBy(System.Linq.Enumerable.OfType<Level>(Document.Elements), l => l.Elevation));
+            if (level == null)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document has no level to place on.");
+            Transaction transaction = new Transaction(Document, "Place " + familySymbol.Name);
+            transaction.Start();
+            while (point != null)
+            {
+                Document.Create.NewFamilyInstance(point, familySymbol, level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+                try { point = Selection.PickPoint(Autodesk.Revit.UI.Selection.ObjectSnapTypes.None, "Place " + familySymbol.Name); }
+                catch (Autodesk.Revit.Exceptions.OperationCanceledException) { point = null; }
+            }
+            transaction.Commit();
+        }
+
         public void RefreshActiveView() { }
 
         public void ShowElements(ElementId elementId) { ShowElements(new List<ElementId> { elementId }); }

@@ -305,6 +305,15 @@ namespace FenveRex.Extentions.Common.Controls
         }
 
         /// <summary>
+        /// The family type browser's call after it switched documents: this control lists the families of the
+        /// active document, which is the one the browser shows unless another open document was chosen.
+        /// </summary>
+        public void Init(UIApplication uiApp, HashSet<ElementId> familiesHash, Document document)
+        {
+            Init(uiApp, familiesHash);
+        }
+
+        /// <summary>
         /// Here the set holds family or type ids, not category ids, and it is also stored as
         /// familyHash; fillTreeViewFiltered then walks it as the outer loop of categories.
         /// </summary>

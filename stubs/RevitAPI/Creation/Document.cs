@@ -17,6 +17,13 @@ namespace Autodesk.Revit.Creation
             return OwnerDocument.AddElement(line);
         }
 
+        // A free-standing instance at the point, on no level.
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Autodesk.Revit.DB.Structure.StructuralType structuralType)
+        {
+            OwnerDocument.EnsureModifiable();
+            return Place(new FamilyInstance(), location, symbol, ElementId.InvalidElementId, structuralType);
+        }
+
         // An instance hosted by host (a wall, floor, ...), at the point, on the level.
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, Level level, Autodesk.Revit.DB.Structure.StructuralType structuralType)
         {
@@ -65,6 +72,13 @@ namespace Autodesk.Revit.Creation
         public FamilyInstance NewTakeoffFitting(Connector connector, MEPCurve curve)
         {
             return MechanicalFitting.PlaceTakeoff(connector, curve);
+        }
+
+        // An empty zone on the level, in the phase.
+        public Zone NewZone(Level level, Phase phase)
+        {
+            OwnerDocument.EnsureModifiable();
+            return OwnerDocument.AddElement(new Zone { Name = "Zone", LevelId = level.Id, CreatedPhaseId = phase == null ? ElementId.InvalidElementId : phase.Id });
         }
 
         // The elements become the group's members.

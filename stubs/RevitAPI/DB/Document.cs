@@ -37,6 +37,7 @@ namespace Autodesk.Revit.DB
         internal Units UnitSettings { get; set; } = new Units();
 
         public Units GetUnits() { return UnitSettings.Copy(); }
+        public ProjectLocation ActiveProjectLocation { get; } = new ProjectLocation();
         public DisplayUnit DisplayUnitSystem { get { return UnitSettings.System; } }
 
         internal Transaction OpenTransaction { get; set; }
@@ -126,7 +127,18 @@ namespace Autodesk.Revit.DB
         }
 
         public bool Close() { return Close(false); }
-        public bool Close(bool saveModified) { if (saveModified) Save(); return true; }
+        // The application's DocumentClosing and DocumentClosed handlers hear of it.
+        public bool Close(bool saveModified)
+        {
+            if (Application != null) Application.RaiseDocumentClosing();
+            if (saveModified) Save();
+            if (Application != null)
+            {
+                Application.OpenDocuments.Remove(this);
+                Application.RaiseDocumentClosed();
+            }
+            return true;
+        }
 
         public BindingMap ParameterBindings { get; } = new BindingMap();
 
@@ -178,6 +190,32 @@ namespace Autodesk.Revit.DB
             element.Document = this;
             _elements[element.Id.IntegerValue] = element;
             return element;
+        }
+
+        /// <summary>
+        /// Loads the family of a family file: in the stand-in a model file (see ModelFile) that holds the
+        /// family's types as FamilySymbol elements (their category, name and parameters). The family is
+        /// named after the file. False, with no family, when a family of that name is already loaded.
+        /// </summary>
+        public bool LoadFamily(string filename, out Family family)
+        {
+            EnsureModifiable();
+            family = null;
+            string name = System.IO.Path.GetFileNameWithoutExtension(filename);
+            if (Elements.OfType<Family>().Any(f => f.Name == name))
+                return false;
+            if (!System.IO.File.Exists(filename))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The family file does not exist: " + filename);
+            List<FamilySymbol> symbols = ModelFile.Read(filename).Elements.OfType<FamilySymbol>().ToList();
+            family = AddElement(new Family { Name = name, CategoryId = symbols.Select(s => s.CategoryId).FirstOrDefault() ?? ElementId.InvalidElementId });
+            foreach (FamilySymbol symbol in symbols)
+            {
+                symbol.Id = null;
+                symbol.UniqueId = null;
+                symbol.Family = family;
+                AddElement(symbol);
+            }
+            return true;
         }
 
         // Stand-in only: every element of the store, in id order.

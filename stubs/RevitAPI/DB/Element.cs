@@ -33,8 +33,13 @@ namespace Autodesk.Revit.DB
         public ElementId AssemblyInstanceId { get; set; } = ElementId.InvalidElementId;
         public ElementId CreatedPhaseId { get; set; } = ElementId.InvalidElementId;
 
-        // Stand-in only: the host sets it; the model file and tests give it.
-        public Location Location { get; set; }
+        // Stand-in only: the host sets it; the model file and tests give it. A location curve knows its element.
+        private Location _location;
+        public Location Location
+        {
+            get { return _location; }
+            set { _location = value; if (value is LocationCurve) ((LocationCurve)value).Element = this; }
+        }
 
         // Stand-in only: the element's geometry (solids, curves, instances), as the model file or a
         // test gives it; get_Geometry hands it out.
@@ -103,6 +108,13 @@ namespace Autodesk.Revit.DB
 
         public bool CanHaveTypeAssigned() { return !(this is ElementType) && _typeId.IntegerValue != -1; }
 
+        // Whether the type can be given to the element: a type of the element's own category.
+        public bool IsValidType(ElementId typeId)
+        {
+            var type = Document?.GetElement(typeId) as ElementType;
+            return type != null && CanHaveTypeAssigned() && type.CategoryId == CategoryId;
+        }
+
         // Gives the element another type of the same kind (category); the host does the same.
         public virtual ElementId ChangeTypeId(ElementId typeId)
         {
@@ -145,7 +157,31 @@ namespace Autodesk.Revit.DB
 
         public Parameter LookupParameter(string name)
         {
-            return _parameters.FirstOrDefault(p => p.Definition.Name == name);
+            return _parameters.FirstOrDefault(p => p.Definition.Name == name) ?? BoundParameter(name);
+        }
+
+        // A parameter that the document binds to the element's category (an instance binding, or a type
+        // binding for a type) is on the element, with no value until one is set; it is added when first asked for.
+        private Parameter BoundParameter(string name)
+        {
+            if (Document == null || Category == null)
+                return null;
+            DefinitionBindingMapIterator iterator = Document.ParameterBindings.ForwardIterator();
+            while (iterator.MoveNext())
+            {
+                var binding = iterator.Current as ElementBinding;
+                if (iterator.Key.Name != name || binding == null || (binding is TypeBinding) != (this is ElementType) || !binding.Categories.Contains(Category))
+                    continue;
+                ParameterType type = iterator.Key.ParameterType;
+                StorageType storage = type == ParameterType.Text || type == ParameterType.URL ? StorageType.String
+                    : type == ParameterType.Integer || type == ParameterType.YesNo ? StorageType.Integer : StorageType.Double;
+                Parameter parameter = AddParameter(name, storage, null);
+                parameter.Definition.ParameterType = type;
+                if (iterator.Key is ExternalDefinition)
+                    parameter.GUID = ((ExternalDefinition)iterator.Key).GUID;
+                return parameter;
+            }
+            return null;
         }
 
         public IList<Parameter> GetOrderedParameters() { return _parameters.ToList(); }

@@ -28,6 +28,7 @@ using System.Data;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using ParameterInfo = NordeMex.ElementExtentions.ParameterInfo;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml.Serialization;

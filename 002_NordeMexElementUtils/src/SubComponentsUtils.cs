@@ -135,7 +135,7 @@ namespace NordeMex.ElementUtils
         /// <summary>
         /// Zero for non-FamilyInstance elements, top-level instances, and on any error.
         /// </summary>
-        public static int GetNestLevel(Element element)
+        public static int GetNestLevel(this Element element)
         {
             try
             {

@@ -59,10 +59,18 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "FormulaCalculator", "Formulas", typeof(FormulaCalculatorCommand), "Set the normatives of the picked elements and calculate their formulas.");
             AddButton(panel, assemblyPath, "AreaBoundaries", "Area boundaries", typeof(AreaBoundariesCommand), "Turn the picked lines into area boundary lines of the active area plan.");
             AddButton(panel, assemblyPath, "CreateSchedule", "Schedule", typeof(CreateScheduleCommand), "Create or update the schedule of the picked elements' category with their parameters.");
+            AddButton(panel, assemblyPath, "CalculationStandard", "Calculation standard", typeof(CalculationStandardCommand), "Choose the project's calculation standard among the folders of the normatives library.");
+            AddButton(panel, assemblyPath, "WallJoinSettings", "Wall joins settings", typeof(WallJoinSettingsCommand), "Set the gap and the shortening type of the wall join tools.");
+            AddButton(panel, assemblyPath, "WallJoinShorten", "Shorten wall", typeof(WallJoinShortenCommand), "Shorten the picked walls at the picked end, the gap short of the walls joined there.");
+            AddButton(panel, assemblyPath, "WallJoinLengthen", "Lengthen wall", typeof(WallJoinLengthenCommand), "Lengthen the picked walls at the picked end through the walls joined there.");
+            AddButton(panel, assemblyPath, "WallJoinReverse", "Reverse wall join", typeof(WallJoinReverseCommand), "Turn the picked walls' shortened end into a lengthened one and back.");
+            AddButton(panel, assemblyPath, "WallJoinGap", "Change wall gap", typeof(WallJoinGapCommand), "Set the gap of the picked walls' shortened ends to the configured gap.");
 
             // Step 9 (issue 10): openings, cut openings, hangers, MEP system walks and IFC elements.
             AddButton(panel, assemblyPath, "IfcToNative", "IFC to native", typeof(IfcToNativeCommand), "Turn imported IFC ducts and pipes into native ducts and pipes of the same size and axis.");
             AddButton(panel, assemblyPath, "SystemWalk", "System walk", typeof(SystemWalkCommand), "Show the supply line tree of the picked element's system with the pressure drops.");
+            AddButton(panel, assemblyPath, "SystemBalance", "System balance", typeof(SystemBalanceCommand), "Balance the supply and return systems from the two picked elements and write the balancing drops.");
+            AddButton(panel, assemblyPath, "SprinklerRange", "Sprinkler range", typeof(SprinklerRangeCommand), "Analyse the sprinkler range of the picked range pipe from the picked point.");
             return Result.Succeeded;
         }
 

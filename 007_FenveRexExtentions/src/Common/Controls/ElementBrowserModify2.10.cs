@@ -220,7 +220,7 @@ namespace FenveRex.Extentions.Common.Controls
                     try
                     {
                         // Any failure creating the zone is rethrown to the caller unchanged.
-                        zone = uiApp.ActiveUIDocument.Document.Create.NewZone(space.Level(), phase);
+                        zone = uiApp.ActiveUIDocument.Document.Create.NewZone(space.Level, phase);
                     }
                     catch 
                     {

@@ -15,7 +15,7 @@ using Ac.Mui;
 
 namespace NordeMex.ElementUtils
 {
-    public class CollectorUtils
+    public static class CollectorUtils
     {
         /// <summary>
         /// Returns the element if reading UniqueId succeeds. Returns null if the access throws, as
@@ -697,7 +697,7 @@ namespace NordeMex.ElementUtils
         /// Returns the element's type. The cast throws for a non-ElementType result, and that is
         /// turned into null. An element without a type also yields null.
         /// </summary>
-        public static ElementType GetObjectType(Element element)
+        public static ElementType GetObjectType(this Element element)
         {
             try
             {

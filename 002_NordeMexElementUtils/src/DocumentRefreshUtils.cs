@@ -5,10 +5,10 @@ using Autodesk.Revit.UI;
 
 namespace NordeMex.ElementUtils
 {
-    public class DocumentRefreshUtils
+    public static class DocumentRefreshUtils
     {
 
-        public static void RegenerateDocument(Document document)
+        public static void RegenerateDocument(this Document document)
         {
             try
             {

@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace NordeMex.ElementUtils
 {
-    public class DocumentUtils
+    public static class DocumentUtils
     {
         /// <summary>
         /// Workshared documents report the central model's file name; when that is empty or fails,
@@ -62,7 +62,7 @@ namespace NordeMex.ElementUtils
             return 0;
         }
 
-        public static bool IsElementLinked(Element element, UIDocument uiDocument)
+        public static bool IsElementLinked(this Element element, UIDocument uiDocument)
         {
             try
             {
@@ -92,7 +92,7 @@ namespace NordeMex.ElementUtils
         /// Linked means the element's document path differs from the project path; null input or a
         /// failure gives false.
         /// </summary>
-        public static bool IsElementLinked(Element element, Document projectDocument)
+        public static bool IsElementLinked(this Element element, Document projectDocument)
         {
             try
             {
@@ -269,7 +269,7 @@ namespace NordeMex.ElementUtils
         /// All delete overloads return the ids Revit deleted, including dependents, or null on bad
         /// input or failure.
         /// </summary>
-        public static ICollection<ElementId> DeleteElement(Element element)
+        public static ICollection<ElementId> DeleteElement(this Element element)
         {
             try
             {

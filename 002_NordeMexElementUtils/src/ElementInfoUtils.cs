@@ -13,7 +13,7 @@ namespace NordeMex.ElementUtils
     /// Read-only lookups and type changes for model elements; most methods log or swallow API
     /// exceptions and return an empty, null or -1 fallback instead of throwing.
     /// </summary>
-    public class ElementInfoUtils
+    public static class ElementInfoUtils
     {
         /// <summary>
         /// Returns an empty string when the element has no type, when either name part is missing,
@@ -350,7 +350,7 @@ namespace NordeMex.ElementUtils
         /// The doc argument does not change the result; the type is always looked up in the
         /// element's own document.
         /// </summary>
-        public static Element GetObjectTypeAsElement(Element element, Document doc = null)
+        public static Element GetObjectTypeAsElement(this Element element, Document doc = null)
         {
             try
             {
@@ -374,7 +374,7 @@ namespace NordeMex.ElementUtils
         /// <summary>
         /// Null when the element has no type or the found element is not an ElementType.
         /// </summary>
-        public static ElementType GetObjectTypeAsElementType(Element element)
+        public static ElementType GetObjectTypeAsElementType(this Element element)
         {
             ElementType type = GetObjectTypeAsElement(element) as ElementType;
             return type;

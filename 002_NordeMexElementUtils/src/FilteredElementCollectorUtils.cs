@@ -12,7 +12,7 @@ namespace NordeMex.ElementUtils
     /// catch any exception, log it and return null, so callers must check for null before
     /// enumerating.
     /// </summary>
-    public class FilteredElementCollectorUtils
+    public static class FilteredElementCollectorUtils
     {
         /// <summary>
         /// Returns instances whose bounding box contains the point exactly, with no tolerance.
@@ -43,7 +43,7 @@ namespace NordeMex.ElementUtils
         /// returns the instances whose bounding boxes intersect it. Returns null if no valid
         /// outline can be built.
         /// </summary>
-        public static FilteredElementCollector GetFilteredElementCollectorByOutlinePoints(Document document, XYZ point0, XYZ point1, double distanceUp)
+        public static FilteredElementCollector GetFilteredElementCollectorByOutlinePoints(this Document document, XYZ point0, XYZ point1, double distanceUp)
         {
             try
             {
@@ -109,7 +109,7 @@ namespace NordeMex.ElementUtils
         /// Same as the outline method above but without the upward extension. The box spans exactly
         /// the arranged corners, so both points need different Z values to form a volume.
         /// </summary>
-        public static FilteredElementCollector GetFilteredElementCollectorByOutlinePointsVertical(Document document, XYZ point0, XYZ point1)
+        public static FilteredElementCollector GetFilteredElementCollectorByOutlinePointsVertical(this Document document, XYZ point0, XYZ point1)
         {
             try
             {
@@ -165,7 +165,7 @@ namespace NordeMex.ElementUtils
         /// element itself passes the filter too. Element types are kept unless justNotElementTypes
         /// is true.
         /// </summary>
-        public static FilteredElementCollector GetFilteredElementCollectorByBoundingBoxXYZ(Element element, bool justNotElementTypes = false)
+        public static FilteredElementCollector GetFilteredElementCollectorByBoundingBoxXYZ(this Element element, bool justNotElementTypes = false)
         {
             try
             {

@@ -18,7 +18,7 @@ namespace NordeMex.ElementUtils
         /// Matches by UniqueId rather than reference, so different wrapper objects for the same
         /// element still match. Any exception, such as null input, gives false.
         /// </summary>
-        public static bool ContainsElementByUniqueId(List<Element> elements,
+        public static bool ContainsElementByUniqueId(this List<Element> elements,
             Element element)
         {
             try

@@ -11,13 +11,13 @@ namespace NordeMex.ElementUtils
     /// are swallowed or logged, so callers get null, an empty list or a default instead of an
     /// exception.
     /// </summary>
-    public class HostUtils
+    public static class HostUtils
     {
         /// <summary>
         /// Returns null for a null instance or when reading Host throws; the exception is only
         /// written to the debug log.
         /// </summary>
-        public static Element GetHost(FamilyInstance familyInstance)
+        public static Element GetHost(this FamilyInstance familyInstance)
         {
             try
             {
@@ -36,7 +36,7 @@ namespace NordeMex.ElementUtils
         /// Only Opening and FamilyInstance are resolved; any other element type, or null, yields
         /// null.
         /// </summary>
-        public static Element GetHost(Element openingOrInstance)
+        public static Element GetHost(this Element openingOrInstance)
         {
             try
             {
@@ -63,7 +63,7 @@ namespace NordeMex.ElementUtils
         /// A missing or unreadable parameter comes back as -1, which keeps the NotHosting default.
         /// A null symbol throws inside the try and also ends as NotHosting.
         /// </summary>
-        public static FamilyHostingBehavior GetFamilyHostingBehavior(FamilySymbol familySymbol)
+        public static FamilyHostingBehavior GetFamilyHostingBehavior(this FamilySymbol familySymbol)
         {
             FamilyHostingBehavior familyHostingBehavior = FamilyHostingBehavior.NotHosting;
             try

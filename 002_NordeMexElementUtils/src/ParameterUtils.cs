@@ -600,7 +600,7 @@ namespace NordeMex.ElementUtils
         /// <returns>The parameter.</returns>
         /// <param name="element">Element.</param>
         /// <param name="builtInParameter">Built in parameter.</param>
-        public static Parameter GetParameter_InstanceOrType(Element element, BuiltInParameter builtInParameter)
+        public static Parameter GetParameter_InstanceOrType(this Element element, BuiltInParameter builtInParameter)
         {
             try
             {
@@ -631,7 +631,7 @@ namespace NordeMex.ElementUtils
         /// <returns>The parameter.</returns>
         /// <param name="element">Element.</param>
         /// <param name="parameterName">Parameter name.</param>
-        public static Parameter GetParameter_InstanceOrType(Element element, string parameterName)
+        public static Parameter GetParameter_InstanceOrType(this Element element, string parameterName)
         {
             bool isType = false;
             return GetParameter_InstanceOrType(element, parameterName, ref isType);
@@ -644,7 +644,7 @@ namespace NordeMex.ElementUtils
         /// <param name="element">Element.</param>
         /// <param name="parameterName">Parameter name name.</param>
         /// <param name="isType">If set to <c>true</c> is type.</param>
-        public static Parameter GetParameter_InstanceOrType(Element element, string parameterName, ref bool isType)
+        public static Parameter GetParameter_InstanceOrType(this Element element, string parameterName, ref bool isType)
         {
             try
             {
@@ -817,7 +817,7 @@ namespace NordeMex.ElementUtils
         /// <param name="element">       Element.</param>
         /// <param name="parameterName"> Name of the Parameter.</param>
         /// <param name="defaultValue"> The default value.</param>
-        public static int GetParameterValueAsInteger(Element element, String parameterName, int defaultValue)
+        public static int GetParameterValueAsInteger(this Element element, String parameterName, int defaultValue)
         {
             try
             {
@@ -865,7 +865,7 @@ namespace NordeMex.ElementUtils
         /// <param name="element">Element.</param>
         /// <param name="builtInParameter">Built in parameter.</param>
         /// <param name="defaultValue">Default value.</param>
-        public static int GetParameterValueAsInteger(Element element, BuiltInParameter builtInParameter, int defaultValue)
+        public static int GetParameterValueAsInteger(this Element element, BuiltInParameter builtInParameter, int defaultValue)
         {
             try
             {
@@ -883,7 +883,7 @@ namespace NordeMex.ElementUtils
         /// <returns>The bool parameter value as not null able<see cref="bool"/>.</returns>
         /// <param name="oElement">O element.</param>
         /// <param name="name">Paramater name.</param>
-        public static Boolean GetParameterValueAsBooleanNotNullable(Element oElement, string name)
+        public static Boolean GetParameterValueAsBooleanNotNullable(this Element oElement, string name)
         {
             try
             {
@@ -907,7 +907,7 @@ namespace NordeMex.ElementUtils
         /// <returns>The bool parameter value as not null able<see cref="bool"/>.</returns>
         /// <param name="oElement">O element.</param>
         /// <param name="builtInParameter">Paramater bic.</param>
-        public static Boolean GetParameterValueAsBooleanNotNullable(Element oElement, BuiltInParameter builtInParameter)
+        public static Boolean GetParameterValueAsBooleanNotNullable(this Element oElement, BuiltInParameter builtInParameter)
         {
             try
             {
@@ -1117,7 +1117,7 @@ namespace NordeMex.ElementUtils
         /// <returns>The multi language parameter.</returns>
         /// <param name="element">Element.</param>
         /// <param name="parameterTranslations">Parameter translations.</param>
-        public static Parameter GetMultiLanguageParameter(Element element, string parameterTranslations)
+        public static Parameter GetMultiLanguageParameter(this Element element, string parameterTranslations)
         {
             try
             {
@@ -1683,7 +1683,7 @@ namespace NordeMex.ElementUtils
         /// </summary>
         /// <param name="source">Source.</param>
         /// <param name="destination">Destination.</param>
-        public static void CopyAllInstanceParameters(Element source, Element destination)
+        public static void CopyAllInstanceParameters(this Element source, Element destination)
         {
             foreach (Parameter item in ParameterUtils.ParametersSet(source))
             {
@@ -1961,7 +1961,7 @@ namespace NordeMex.ElementUtils
         /// <param name="source">Source.</param>
         /// <param name="destination">Destination.</param>
         /// <param name="exeptions">Exeptions.</param>
-        public static void CopyAllInstanceParameters(Element source, Element destination, int[] exeptions)
+        public static void CopyAllInstanceParameters(this Element source, Element destination, int[] exeptions)
         {
             foreach (Parameter item in ParameterUtils.ParametersSet(source))
             {

@@ -12,7 +12,7 @@ using Autodesk.Revit.DB.Architecture;
 
 namespace NordeMex.ElementUtils
 {
-    public class SpatialElementUtils
+    public static class SpatialElementUtils
     {
         #region Member Variables
 
@@ -523,7 +523,7 @@ namespace NordeMex.ElementUtils
         /// </summary>
         /// <param name="element"></param>
         /// <returns></returns>
-        public static Room GetRoom(Element element)
+        public static Room GetRoom(this Element element)
         {
             return GetRoom(element, true);
 
@@ -534,7 +534,7 @@ namespace NordeMex.ElementUtils
         /// </summary>
         /// <param name="element"></param>
         /// <returns></returns>
-        public static Room GetRoom(Element element, bool checkGroup)
+        public static Room GetRoom(this Element element, bool checkGroup)
         {
             Room room = null;
 
@@ -1104,7 +1104,7 @@ namespace NordeMex.ElementUtils
             return false;
         }
 
-        public static bool SpatialElementHasBounds(SpatialElement spatialElement)
+        public static bool SpatialElementHasBounds(this SpatialElement spatialElement)
         {
             if (spatialElement != null)
             {
@@ -1451,7 +1451,7 @@ namespace NordeMex.ElementUtils
 
         }
 
-        public static double GetUnboundedHeight(SpatialElement spatialElement)
+        public static double GetUnboundedHeight(this SpatialElement spatialElement)
         {
             try
             {
@@ -1590,7 +1590,7 @@ namespace NordeMex.ElementUtils
             return isNotZero;
         }
 
-        public static List<Curve> GetBoundaryCurveList(SpatialElement spatialElement, SpatialElementBoundaryOptions options)
+        public static List<Curve> GetBoundaryCurveList(this SpatialElement spatialElement, SpatialElementBoundaryOptions options)
         {
             try
             {

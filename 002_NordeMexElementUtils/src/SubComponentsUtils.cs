@@ -155,7 +155,7 @@ namespace NordeMex.ElementUtils
         /// Adds the element first and then each parent up to the top, so the order runs from the
         /// element to the root.
         /// </summary>
-        public static void GetAllSuperComponents(Element element, ref List<Element> foundElements)
+        public static void GetAllSuperComponents(this Element element, ref List<Element> foundElements)
         {
             //IN ORDER
             try

@@ -12,7 +12,7 @@ namespace NordeMex.ElementUtils
     /// Move, rotate, copy and array helpers. Most methods log exceptions through DebugUtils and
     /// return without rethrowing, so callers see failure only as false, null or no change.
     /// </summary>
-    public class TransformationUtils
+    public static class TransformationUtils
     {
         /// <summary>
         ///     This method is used to rotate an element an angle about an axis
@@ -152,7 +152,7 @@ namespace NordeMex.ElementUtils
         /// <summary>
         /// Returns false when the move or the regeneration throws.
         /// </summary>
-        public static Boolean MoveElement(Element element, XYZ translation, bool regenerate)
+        public static Boolean MoveElement(this Element element, XYZ translation, bool regenerate)
         {
             try
             {

@@ -8,7 +8,7 @@ namespace NordeMex.ElementExtentions
     /// Finds the elements placed in rooms or spaces: a bounding-box collector narrows candidates,
     /// then each candidate's own spatial element is compared by UniqueId.
     /// </summary>
-    public class SpatialElementExt
+    public static class SpatialElementExt
     {
         public static List<FamilyInstance> GetAllFamilyInstancesInSpatialElements(List<SpatialElement> foundSpatialElements, ICollection<int> categoryIds)
         {
@@ -127,7 +127,7 @@ namespace NordeMex.ElementExtentions
         /// The spatial-element match is checked only when searchOnlyForInstance is true; otherwise
         /// every element in the bounding box with a category is returned, even one in another room.
         /// </summary>
-        public static List<Element> GetAllElementsInSpatialElements(SpatialElement spatialElement, ICollection<int> categoryIds, bool searchOnlyForInstance = false)
+        public static List<Element> GetAllElementsInSpatialElements(this SpatialElement spatialElement, ICollection<int> categoryIds, bool searchOnlyForInstance = false)
         {
             ElementFilter catFilter = ElementFilterUtils.GetCategoriesFilter(categoryIds);
 

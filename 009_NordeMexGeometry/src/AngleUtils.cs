@@ -7,7 +7,7 @@ using NordeMex.Utilities;
 
 namespace NordeMex.Geometry
 {
-    public class AngleUtils
+    public static class AngleUtils
     {
         public static bool IsValid(double angleTan)
         {
@@ -29,7 +29,7 @@ namespace NordeMex.Geometry
         /// <summary>
         /// rad
         /// </summary>
-        public static bool IsAngle0(double angle)
+        public static bool IsAngle0(this double angle)
         {
             try
             {

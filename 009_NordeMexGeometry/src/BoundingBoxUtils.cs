@@ -36,7 +36,7 @@ namespace NordeMex.Geometry
             return null;
         }
 
-        public static XYZ GetBoundingBoxMidPoint(BoundingBoxXYZ oBoundingBoxXYZ)
+        public static XYZ GetBoundingBoxMidPoint(this BoundingBoxXYZ oBoundingBoxXYZ)
         {
             try
             {

@@ -5,7 +5,7 @@ namespace NordeMex.Geometry
     using System.Collections.Generic;
     using System.Linq;
 
-    public class CurveUtils
+    public static class CurveUtils
     {
         #region Methods
 
@@ -202,7 +202,7 @@ namespace NordeMex.Geometry
         /// <param name="curve1"></param>
         /// <param name="curve2"></param>
         /// <returns></returns>
-        public static bool IsCollinearCurves(Curve curve1, Curve curve2)
+        public static bool IsCollinearCurves(this Curve curve1, Curve curve2)
         {
             if (curve1 != null && curve2 != null)
             {
@@ -222,7 +222,7 @@ namespace NordeMex.Geometry
         /// <param name="curve2"></param>
         /// <param name="commonPoint"></param>
         /// <returns></returns>
-        public static bool IsCollinearCurves(Curve curve1, Curve curve2, ref XYZ commonPoint)
+        public static bool IsCollinearCurves(this Curve curve1, Curve curve2, ref XYZ commonPoint)
         {
             try
             {
@@ -268,7 +268,7 @@ namespace NordeMex.Geometry
         /// <param name="curve1"></param>
         /// <param name="curve2"></param>
         /// <returns></returns>
-        public static bool IsOnCurve(Curve curve1, Curve curve2)
+        public static bool IsOnCurve(this Curve curve1, Curve curve2)
         {
             try
             {
@@ -305,7 +305,7 @@ namespace NordeMex.Geometry
         /// <param name="curve"></param>
         /// <param name="point"></param>
         /// <returns></returns>
-        public static bool IsOnCurve(Curve curve, XYZ point)
+        public static bool IsOnCurve(this Curve curve, XYZ point)
         {
             try
             {
@@ -331,7 +331,7 @@ namespace NordeMex.Geometry
         /// <param name="point"></param>
         /// <param name="tolerance"></param>
         /// <returns></returns>
-        public static bool IsOnCurve(Curve curve, XYZ point, double tolerance)
+        public static bool IsOnCurve(this Curve curve, XYZ point, double tolerance)
         {
             try
             {

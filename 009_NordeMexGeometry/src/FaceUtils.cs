@@ -13,7 +13,7 @@ namespace NordeMex.Geometry
 {
     /** Utility control - operation Faces of Walls and else
     */
-    public class FaceUtils
+    public static class FaceUtils
     {
         /// <summary>
         /// Compare two Faces
@@ -57,7 +57,7 @@ namespace NordeMex.Geometry
 		/// </summary>
         /// <param name="oElement"></param>
         /// <returns></returns>
-        public static List<Face> GetFacesAll(Autodesk.Revit.DB.Element oElement)
+        public static List<Face> GetFacesAll(this Autodesk.Revit.DB.Element oElement)
 		{
 			var faces = new List<Face>();
             // Geometry is read at Fine detail, so curved surfaces come back with their full faces
@@ -143,7 +143,7 @@ namespace NordeMex.Geometry
         /// <param name="oElement"></param>
         /// <param name="t"></param>
         /// <returns></returns>
-        public static List<Face> GetFacesAll(Autodesk.Revit.DB.Element oElement, out Transform t)
+        public static List<Face> GetFacesAll(this Autodesk.Revit.DB.Element oElement, out Transform t)
         {
             // The transform stays null unless at least one face comes from a GeometryInstance.
             t = null;
@@ -256,7 +256,7 @@ namespace NordeMex.Geometry
         /// </summary>
         /// <param name="solid"></param>
         /// <returns></returns>
-        public static List<Autodesk.Revit.DB.Face> GetFacesAll(Solid solid)
+        public static List<Autodesk.Revit.DB.Face> GetFacesAll(this Solid solid)
         {
             var faces = new List<Autodesk.Revit.DB.Face>();
 

@@ -37,7 +37,7 @@ namespace NordeMex.Geometry
         /// <summary>
         /// Points where the curve crosses the face: each point of an Overlap result, none otherwise.
         /// </summary>
-        public static List<XYZ> GetIntersections(Curve curve, Face face)
+        public static List<XYZ> GetIntersections(this Curve curve, Face face)
         {
             List<XYZ> points = new List<XYZ>();
             IntersectionResultArray results = null;
@@ -75,33 +75,33 @@ namespace NordeMex.Geometry
             return points;
         }
 
-        public static List<XYZ> GetIntersections(Line line, Element element, out List<Face> faces)
+        public static List<XYZ> GetIntersections(this Line line, Element element, out List<Face> faces)
         {
             return GetIntersections(line, FaceUtils.GetFacesAll(element), out faces);
         }
 
-        public static List<XYZ> GetIntersections(Curve curve, Element element, ref List<Face> faces)
+        public static List<XYZ> GetIntersections(this Curve curve, Element element, ref List<Face> faces)
         {
             return GetIntersections(curve, FaceUtils.GetFacesAll(element), out faces);
         }
 
-        public static List<XYZ> FindIntersectionsMethod(Curve curve, Element element, ref List<Face> faces, Application app)
+        public static List<XYZ> FindIntersectionsMethod(this Curve curve, Element element, ref List<Face> faces, Application app)
         {
             return GetIntersections(curve, FaceUtils.GetFacesAll(element), out faces);
         }
 
-        public static List<XYZ> FindIntersectionsMethod(Curve curve, Element element, ref List<Face> faces, UIApplication uiApp)
+        public static List<XYZ> FindIntersectionsMethod(this Curve curve, Element element, ref List<Face> faces, UIApplication uiApp)
         {
             return FindIntersectionsMethod(curve, element, ref faces, uiApp.Application);
         }
 
-        public static List<XYZ> FindIntersectionsMethod(Curve curve, Element element)
+        public static List<XYZ> FindIntersectionsMethod(this Curve curve, Element element)
         {
             List<Face> faces = null;
             return GetIntersections(curve, FaceUtils.GetFacesAll(element), out faces);
         }
 
-        public static List<XYZ> FindIntersectionsMethod(Curve curve, Solid solid, ref List<Face> faces, Application app)
+        public static List<XYZ> FindIntersectionsMethod(this Curve curve, Solid solid, ref List<Face> faces, Application app)
         {
             return GetIntersections(curve, FaceUtils.GetFacesAll(solid), out faces);
         }

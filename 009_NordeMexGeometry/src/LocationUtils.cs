@@ -6,14 +6,14 @@ using Autodesk.Revit.DB;
 
 namespace NordeMex.Geometry
 {
-    public class LocationUtils
+    public static class LocationUtils
     {
         public static Autodesk.Revit.DB.Location GetLocation(Autodesk.Revit.DB.Element element)
         {
             return element.Location;
         }
 
-        public static Autodesk.Revit.DB.LocationCurve GetLocationCurve(Autodesk.Revit.DB.Element element)
+        public static Autodesk.Revit.DB.LocationCurve GetLocationCurve(this Autodesk.Revit.DB.Element element)
         {
             // Returns null for point-based elements and for elements with no location.
             if (element.Location != null && element.Location is Autodesk.Revit.DB.LocationCurve)
@@ -21,7 +21,7 @@ namespace NordeMex.Geometry
             return null;
         }
 
-        public static Autodesk.Revit.DB.Curve GetLocationCurveCurve(Autodesk.Revit.DB.Element element)
+        public static Autodesk.Revit.DB.Curve GetLocationCurveCurve(this Autodesk.Revit.DB.Element element)
         {
             if (element != null && element.Location != null && element.Location is Autodesk.Revit.DB.LocationCurve)
             {
@@ -53,7 +53,7 @@ namespace NordeMex.Geometry
             return null;
         }
 
-        public static Autodesk.Revit.DB.XYZ GetLocationPointPoint(Autodesk.Revit.DB.Element element)
+        public static Autodesk.Revit.DB.XYZ GetLocationPointPoint(this Autodesk.Revit.DB.Element element)
         {
             try
             {
@@ -75,7 +75,7 @@ namespace NordeMex.Geometry
         /// <summary>
         /// With a null instance the point is returned as read, without any transform.
         /// </summary>
-        public static Autodesk.Revit.DB.XYZ GetLocationPointPoint(Autodesk.Revit.DB.Element element, Autodesk.Revit.DB.Instance linkedDocInstance)
+        public static Autodesk.Revit.DB.XYZ GetLocationPointPoint(this Autodesk.Revit.DB.Element element, Autodesk.Revit.DB.Instance linkedDocInstance)
         {
             Autodesk.Revit.DB.XYZ pLink = GetLocationPointPoint(element);
             try

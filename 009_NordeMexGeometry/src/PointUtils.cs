@@ -19,7 +19,7 @@ namespace NordeMex.Geometry
         /// Compares each coordinate with DoubleUtilities tolerance; a null argument throws inside
         /// the try and yields false.
         /// </summary>
-        public static bool IsTwoPointsEqual(XYZ p1, XYZ p2)
+        public static bool IsTwoPointsEqual(this XYZ p1, XYZ p2)
         {
             try
             {
@@ -57,7 +57,7 @@ namespace NordeMex.Geometry
         /// Component-wise maximum; (1,5,2) and (3,0,4) give (3,5,4). Returns null when either input
         /// is null.
         /// </summary>
-        public static XYZ GetXYZMax(XYZ p1, XYZ p2)
+        public static XYZ GetXYZMax(this XYZ p1, XYZ p2)
         {
             try
             {
@@ -91,7 +91,7 @@ namespace NordeMex.Geometry
         /// Walks half the distance along the unit direction; (0,0,0) and (4,0,0) give (2,0,0).
         /// Coincident points make the normalized vector zero, so the result is point1.
         /// </summary>
-        public static XYZ GetMiddlePoint(XYZ point1, XYZ point2)
+        public static XYZ GetMiddlePoint(this XYZ point1, XYZ point2)
         {
             try
             {

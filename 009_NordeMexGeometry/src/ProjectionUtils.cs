@@ -11,7 +11,7 @@ namespace NordeMex.Geometry
     /// Projections of points and lines onto curves, faces and planes; failures return null, or the
     /// input line.
     /// </summary>
-    public class ProjectionUtils
+    public static class ProjectionUtils
     {
         /// <summary>
         /// n is the plane normal, p a point on the plane and tp the point to project; the line
@@ -26,7 +26,7 @@ namespace NordeMex.Geometry
         /// Returns the projection only when it equals the projection onto the infinite line, i.e.
         /// the foot is perpendicular and inside the segment; otherwise null.
         /// </summary>
-        public static XYZ GetPointProjectedPerpendicular(Line line, XYZ point)
+        public static XYZ GetPointProjectedPerpendicular(this Line line, XYZ point)
         {
             try
             {
@@ -58,7 +58,7 @@ namespace NordeMex.Geometry
 
             return null;
         }
-        public static XYZ GetPointProjected(Curve curve, XYZ point)
+        public static XYZ GetPointProjected(this Curve curve, XYZ point)
         {
             try
             {

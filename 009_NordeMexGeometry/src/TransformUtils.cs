@@ -12,9 +12,9 @@ namespace NordeMex.Geometry
     /// Helpers that move points and lines between coordinate systems such as a placed instance and
     /// the model.
     /// </summary>
-    public class TransformUtils
+    public static class TransformUtils
     {
-        public static XYZ GetPointRotated(XYZ point, XYZ origin, XYZ axis, double angle) {
+        public static XYZ GetPointRotated(this XYZ point, XYZ origin, XYZ axis, double angle) {
             try {
                 Transform transform = Transform.CreateRotationAtPoint(axis, angle, origin);
                 return transform.OfPoint(point);
@@ -92,7 +92,7 @@ namespace NordeMex.Geometry
             return null;
         }
 
-        public static XYZ GetPointTransformed(Transform transform, XYZ point) {
+        public static XYZ GetPointTransformed(this Transform transform, XYZ point) {
             try {
                 return transform.OfPoint(point);
             }

@@ -12,13 +12,13 @@ namespace NordeMex.Geometry
     /// Static vector helpers; most catch any exception, log it and return null, false, a default or
     /// XYZ.Zero instead of throwing.
     /// </summary>
-    public class VectorUtils
+    public static class VectorUtils
     {
         /// <summary>
         /// Unit direction from p0 to p1. Equal points make Normalize yield a zero vector, not an
         /// error.
         /// </summary>
-        public static XYZ GetVector(XYZ p0, XYZ p1)
+        public static XYZ GetVector(this XYZ p0, XYZ p1)
         {
             try
             {
@@ -34,7 +34,7 @@ namespace NordeMex.Geometry
 
         }
 
-        public static XYZ GetVectorOfCurve(Curve curve)
+        public static XYZ GetVectorOfCurve(this Curve curve)
         {
             try
             {
@@ -172,7 +172,7 @@ namespace NordeMex.Geometry
             return TriState.True;
 
         }
-        public static bool IsVertical(XYZ vector)
+        public static bool IsVertical(this XYZ vector)
         {
             // AngleTo ranges 0 to pi, so checking near 0 and near pi accepts both up and down.
             double AngleZ = XYZ.BasisZ.AngleTo(vector);
@@ -323,7 +323,7 @@ namespace NordeMex.Geometry
         /// <summary>
         /// Collinear in either sense; tolerance is in radians.
         /// </summary>
-        public static bool IsCollinearVectors(XYZ vector1, XYZ vector2, double tolerance = 0.001)
+        public static bool IsCollinearVectors(this XYZ vector1, XYZ vector2, double tolerance = 0.001)
         {
             try
             {
@@ -602,7 +602,7 @@ namespace NordeMex.Geometry
         /// <param name="point"></param>
         /// <param name="faceNormal"></param>
         /// <returns></returns>
-        public static XYZ GetSlopeVector(XYZ point, XYZ faceNormal)
+        public static XYZ GetSlopeVector(this XYZ point, XYZ faceNormal)
         {
             // Projecting a point offset along the horizontal part of the normal, then taking the
             // vector back to the projected point, gives the in-plane direction that falls along

@@ -10,13 +10,13 @@ namespace NordeMex.MepUtils
     /// Static helpers for deciding whether elements are piping or ductwork items and for moving
     /// them between building systems.
     /// </summary>
-    public class MepSystemUtils
+    public static class MepSystemUtils
     {
         /// <summary>
         /// An element counts as an MEP item if it is an MEP curve or a family instance with at
         /// least one connector; any exception while probing, such as a null argument, yields false.
         /// </summary>
-        public static bool IsMepInstance(Element element)
+        public static bool IsMepInstance(this Element element)
         {
             try
             {

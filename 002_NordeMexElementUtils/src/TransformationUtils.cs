@@ -152,7 +152,7 @@ namespace NordeMex.ElementUtils
         /// <summary>
         /// Returns false when the move or the regeneration throws.
         /// </summary>
-        public static Boolean MoveElement(this Element element, XYZ translation, bool regenerate)
+        public static Boolean MoveElement(this Element element, XYZ translation, bool regenerate = true)
         {
             try
             {

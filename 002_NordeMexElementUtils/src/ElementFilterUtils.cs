@@ -6,7 +6,7 @@ using NordeMex.Utilities;
 
 namespace NordeMex.ElementUtils
 {
-    public class ElementFilterUtils
+    public static class ElementFilterUtils
     {
         #region others
         #region HashSet
@@ -15,7 +15,7 @@ namespace NordeMex.ElementUtils
         /// Element types that are not FamilySymbol are ignored. An empty category set gives an
         /// empty result.
         /// </summary>
-        public static HashSet<ElementId> FilterOutByFamilyHostingBehaviour(HashSet<ElementId> categoryHash, Document doc)
+        public static HashSet<ElementId> FilterOutByFamilyHostingBehaviour(this HashSet<ElementId> categoryHash, Document doc)
         {
             HashSet<ElementId> hostingBehaviourFilteredFamilySymbolIds = new HashSet<ElementId>();
 
@@ -49,7 +49,7 @@ namespace NordeMex.ElementUtils
         /// example, with a list holding only Wall, this returns wall-hosted types, the opposite of
         /// the two-argument overload.
         /// </summary>
-        public static HashSet<ElementId> FilterOutByFamilyHostingBehaviour(HashSet<ElementId> categoryHash, Document doc, List<FamilyHostingBehavior> includeHostingBehaviour)
+        public static HashSet<ElementId> FilterOutByFamilyHostingBehaviour(this HashSet<ElementId> categoryHash, Document doc, List<FamilyHostingBehavior> includeHostingBehaviour)
         {
             HashSet<ElementId> hostingBehaviourFilteredFamilySymbolIds = new HashSet<ElementId>();
 

@@ -657,7 +657,7 @@ namespace NordeMex.ElementUtils
         /// <param name="objectType"></param>
         /// <param name="statusPrompt"></param>
         /// <returns></returns>
-        public static Element PromptUserToSelectInModel(UIDocument uiDoc, ObjectType objectType, string statusPrompt)
+        public static Element PromptUserToSelectInModel(this UIDocument uiDoc, ObjectType objectType, string statusPrompt)
         {
             try
             {
@@ -680,7 +680,7 @@ namespace NordeMex.ElementUtils
         /// Clearing happens before the pick, so the selection is already empty even when the user
         /// cancels.
         /// </summary>
-        public static Element PromptUserToSelectInModel(UIDocument uiDoc, ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt, bool clearBeforeSelection = true)
+        public static Element PromptUserToSelectInModel(this UIDocument uiDoc, ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt, bool clearBeforeSelection = true)
         {
             try
             {
@@ -866,7 +866,7 @@ namespace NordeMex.ElementUtils
             return null;
         }
 
-        public static Element PromptUserToSelectInModel(UIDocument uiDoc, ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt, out XYZ pickedPoint, bool clearBeforeSelection = true)
+        public static Element PromptUserToSelectInModel(this UIDocument uiDoc, ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt, out XYZ pickedPoint, bool clearBeforeSelection = true)
         {
             pickedPoint = null;
             try

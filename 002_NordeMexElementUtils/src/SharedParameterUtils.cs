@@ -7,7 +7,7 @@ using System.Text;
 
 namespace NordeMex.ElementUtils
 {
-    public class SharedParameterUtils
+    public static class SharedParameterUtils
     {
         public static void CreateNewSharedParametersFile(string sharedParametersFile)
         {
@@ -403,7 +403,7 @@ namespace NordeMex.ElementUtils
             }
         }
 
-        public static Autodesk.Revit.DB.Definition GetParametersDefinition(Autodesk.Revit.DB.BindingMap bm, string name, out Autodesk.Revit.DB.CategorySet categories)
+        public static Autodesk.Revit.DB.Definition GetParametersDefinition(this Autodesk.Revit.DB.BindingMap bm, string name, out Autodesk.Revit.DB.CategorySet categories)
         {
             categories = null;
             try

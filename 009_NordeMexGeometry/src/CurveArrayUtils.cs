@@ -11,7 +11,7 @@ namespace NordeMex.Geometry
     /// <summary>
     /// Class with Utility methods for CurveArray class
     /// </summary>
-    public class CurveArrayUtils
+    public static class CurveArrayUtils
     {
 
         public static List<Line> GetContinuosContourLines(Autodesk.Revit.ApplicationServices.Application app, List<Line> lineList)
@@ -456,7 +456,7 @@ namespace NordeMex.Geometry
         /// <param name="curves"></param>
         /// <param name="point"></param>
         /// <returns></returns>
-        public static Autodesk.Revit.DB.Curve GetNearestCurve(List<Curve> curves, XYZ point, ref XYZ foundPoint)
+        public static Autodesk.Revit.DB.Curve GetNearestCurve(this List<Curve> curves, XYZ point, ref XYZ foundPoint)
         {
             try
             {

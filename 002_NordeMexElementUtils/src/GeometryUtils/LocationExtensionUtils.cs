@@ -4,7 +4,7 @@ using Autodesk.Revit.DB;
 
 namespace NordeMex.ElementUtils.GeometryUtils
 {
-    public class LocationExtensionUtils
+    public static class LocationExtensionUtils
     {
         /// <summary>
         /// Returns the element's location line, adjusted by category. For a generic model, both
@@ -12,7 +12,7 @@ namespace NordeMex.ElementUtils.GeometryUtils
         /// recalculated through BeamUtils. Any other category gets the unchanged curve. Returns
         /// null on error or if the element has no category.
         /// </summary>
-        public static Curve GetLocationCurveCurveRecalculated(Element element)
+        public static Curve GetLocationCurveCurveRecalculated(this Element element)
         {
             try
             {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using NordeMex.ElementExtentions;
 using NordeMex.Global;
+using NordeMex.GlobalConstants;
 
 namespace FenveRex.Extentions.BIDGUI.BidDataTableBuilder
 {

@@ -154,6 +154,17 @@ namespace FenveRex.Extentions.Forms
             el.ChangeTypeId(copy.Id);
         }
 
+        /// <summary>
+        /// Splits a type name around its width x height (e.g. "W200x400 B" gives "W" and " B"), so a new type's name
+        /// keeps the old one's prefix and suffix; a name without dimensions is kept whole as the prefix.
+        /// </summary>
+        public static void GetPreAndPost(string name, out string pre, out string post)
+        {
+            System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(name ?? "", @"^(.*?)\d+(?:[.,]\d+)?\s*[xX]\s*\d+(?:[.,]\d+)?(.*)$");
+            pre = m.Success ? m.Groups[1].Value : (name ?? "") + " ";
+            post = m.Success ? m.Groups[2].Value : "";
+        }
+
         void CloseParent()
         {
             if (_parentForm != null && !_parentForm.IsDisposed)

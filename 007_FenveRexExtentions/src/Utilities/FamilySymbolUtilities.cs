@@ -18,7 +18,7 @@ namespace FenveRex.Extentions.Utilities
     public static class FamilySymbolUtilities
     {
         public static bool CheckForValidName(string name, bool showMessage,
-                                     string messageEmpty, string messageInvalidSymbols)
+                                     string messageEmpty = null, string messageInvalidSymbols = null)
         {
             if (string.IsNullOrEmpty(name))
             {

@@ -27,6 +27,8 @@ namespace FenveRex.Extentions.Start
 
             // Step 7 (element browser): the orientation settings window (WPF).
             AddButton(panel, assemblyPath, "OrientationSettings", "Orientation", typeof(OrientationSettingsCommand), "Set how the orientation commands write compass directions and angles.");
+            AddButton(panel, assemblyPath, "ModifyElements", "Modify elements", typeof(ModifyElementsCommand), "Browse and edit the parameters of the selected elements (or of picked categories) in a grouped grid.");
+            AddButton(panel, assemblyPath, "ModifyElementsModeless", "Modify (modeless)", typeof(ModifyElementsModelessCommand), "The element browser kept open beside the model; its changes run on the host's Idling.");
 
             // Step 10 (issue 11): inserting elements, calculations, interference checks and the smaller tools.
             AddButton(panel, assemblyPath, "UpdateCheck", "Update check", typeof(UpdateCheckCommand), "Ask the software information service whether a newer build exists.");

@@ -16,7 +16,6 @@ using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.Attributes;
 using NordeMex.ElementExtentions;
 using NordeMex.ElementUtils;
-using FenveRex.Extentions.Common.Controls.DataReader.DataReaderForRooms;
 
 namespace FenveRex.Extentions.Common.Controls.DataReader
 {

@@ -25,9 +25,10 @@ namespace Example
             string output = TakeOption(rest, "--out");
             string manifest = TakeOption(rest, "--addin") ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FenveRex.Extentions.addin");
             string closeAfter = TakeOption(rest, "--close-after");
+            string preselection = TakeOption(rest, "--select");
             if (rest.Count < 2)
             {
-                Console.Error.WriteLine("usage: Example.exe MODEL.xml COMMAND|--list [picks...] [--out OUT.xml] [--addin MANIFEST] [--close-after SECONDS]");
+                Console.Error.WriteLine("usage: Example.exe MODEL.xml COMMAND|--list [picks...] [--select ID,ID...] [--out OUT.xml] [--addin MANIFEST] [--close-after SECONDS]");
                 return 2;
             }
 
@@ -57,6 +58,10 @@ namespace Example
                 else
                     host.QueuePicks(new[] { int.Parse(pick) });
             }
+            // The preselection: the elements selected in the model when the command starts.
+            if (preselection != null)
+                host.UIApplication.ActiveUIDocument.Selection.SetElementIds(
+                    preselection.Split(',').Select(id => new Autodesk.Revit.DB.ElementId(int.Parse(id))).ToList());
             if (closeAfter != null)
                 CloseFormsAfter(int.Parse(closeAfter));
 

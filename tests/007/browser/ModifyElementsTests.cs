@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using FenveRex.Extentions.Common.Controls;
+using Xunit;
+using static Tests.Part007.Browse.ElementsFilterTests;
+
+namespace Tests.Part007.Browser
+{
+    [Collection("WinForms")]
+    public class ModifyElementsTests
+    {
+        static IEnumerable<Control> All(Control c)
+        {
+            foreach (Control child in c.Controls)
+            {
+                yield return child;
+                foreach (Control d in All(child)) yield return d;
+            }
+        }
+
+        [Fact]
+        public void TheBrowserShowsTheSelectedElementsInItsGrid()
+        {
+            var host = StartHost();
+            host.UIApplication.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { new ElementId(300), new ElementId(301) });
+            int rows = -1;
+            Result result = RunWithForm<MODIFY2_TEST>(host, "ModifyElements", form =>
+            {
+                Application.DoEvents();
+                rows = All(form).OfType<DataGridView>().Max(g => g.Rows.Cast<DataGridViewRow>().Count(r => !r.IsNewRow));
+            });
+
+            // Closed without OK, the browser reports Failed, as its runner says.
+            Assert.Equal(Result.Failed, result);
+            Assert.Equal(2, rows);
+        }
+    }
+}

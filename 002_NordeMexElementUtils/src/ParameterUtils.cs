@@ -837,7 +837,7 @@ namespace NordeMex.ElementUtils
         /// <returns>The parameter value as double.</returns>
         /// <param name="oElement">      The Element.</param>
         /// <param name="paramName">builtInParameter</param>
-        public static double GetParameterValueAsDoubleNotNullable(Element oElement, BuiltInParameter paramName)
+        public static double GetParameterValueAsDoubleNotNullable(this Element oElement, BuiltInParameter paramName)
         {
             try
             {
@@ -1940,7 +1940,7 @@ namespace NordeMex.ElementUtils
         /// <returns>The parameter value string.</returns>
         /// <param name="element">Element.</param>
         /// <param name="builtInParameter">Built in parameter.</param>
-        public static string GetParameterValueString(Element element, BuiltInParameter builtInParameter)
+        public static string GetParameterValueString(this Element element, BuiltInParameter builtInParameter)
         {
             try
             {
@@ -2037,7 +2037,7 @@ namespace NordeMex.ElementUtils
         /// </summary>
         /// <returns>The parameter value as not nullable double.</returns>
         /// <param name="param">O parameter.</param>
-        public static double GetParameterValueAsDoubleNotNullable(Parameter param)
+        public static double GetParameterValueAsDoubleNotNullable(this Parameter param)
         {
             try
             {

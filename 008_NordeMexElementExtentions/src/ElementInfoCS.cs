@@ -221,7 +221,7 @@ namespace NordeMex.ElementExtentions
 		/// room or to the space's associated room parameters. The host is resolved before the
 		/// level, because a missing level falls back to the host's level.
 		/// </summary>
-		public void Init(Element element, List<Document> linkedDocuments, bool initFull, List<DocumentInfo> linkedDocumentsInformation = null)
+		public void Init(Element element, List<Document> linkedDocuments = null, bool initFull = true, List<DocumentInfo> linkedDocumentsInformation = null)
 		{
 			if (element != null)
 			{

@@ -52,6 +52,55 @@ namespace NordeMex.ElementExtentions
         /// <summary>
         /// True when the id is that of a built-in parameter, so it can be cast to BuiltInParameter.
         /// </summary>
+        /// <summary>
+        /// The shared-parameter file that holds this parameter's definition (a shared parameter).
+        /// </summary>
+        public string SharedParametersFilePath { get; set; }
+
+        /// <summary>
+        /// The definition of this shared parameter in SharedParametersFilePath (the application's file
+        /// when none is given): the one of this name, else a new one (with SharedGUID when set) in the
+        /// file's first group, or in a new group "Parameters". restoreSharedParametersFile sets the
+        /// application's own file back afterwards. Null when no file can be opened.
+        /// </summary>
+        public Definition CreateSharedParameterDefinition(Autodesk.Revit.UI.UIApplication uiApp, bool restoreSharedParametersFile)
+        {
+            var application = uiApp.Application;
+            string previous = application.SharedParametersFilename;
+            try
+            {
+                if (!string.IsNullOrWhiteSpace(SharedParametersFilePath))
+                    application.SharedParametersFilename = SharedParametersFilePath;
+                DefinitionFile file = application.OpenSharedParameterFile();
+                if (file == null)
+                    return null;
+                foreach (DefinitionGroup group in file.Groups)
+                {
+                    Definition existing = group.Definitions.get_Item(Name);
+                    if (existing != null)
+                        return existing;
+                }
+                DefinitionGroup target = null;
+                foreach (DefinitionGroup group in file.Groups)
+                {
+                    target = group;
+                    break;
+                }
+                if (target == null)
+                    target = file.Groups.Create("Parameters");
+                var options = new ExternalDefinitonCreationOptions(Name, ParameterType);
+                Guid guid;
+                if (Guid.TryParse(SharedGUID, out guid))
+                    options.GUID = guid;
+                return target.Definitions.Create(options);
+            }
+            finally
+            {
+                if (restoreSharedParametersFile)
+                    application.SharedParametersFilename = previous;
+            }
+        }
+
         public bool IsBuiltinParameter
         {
             get { return this._parameterId != -1 && Enum.IsDefined(typeof(BuiltInParameter), this._parameterId); }

@@ -43,7 +43,7 @@ namespace NordeMex.Geometry
         /// Returns null instead of throwing when the points are closer than ShortCurveTolerance,
         /// coincide, or creation fails; callers must check for null.
         /// </summary>
-        public static Line NewLine(XYZ point, XYZ endOrDirection, bool bound)
+        public static Line NewLine(XYZ point, XYZ endOrDirection, bool bound = true)
         {
             Line line = null;
             try

@@ -33,6 +33,11 @@ namespace NordeMex.Utilities
             }
             return false;
         }
+        // A list is both an ICollection and an ICollection<T>: this form takes it, for which the two above are ambiguous.
+        public static bool IsNullOrEmpty<T>(List<T> collection)
+        {
+            return IsNullOrEmpty((ICollection<T>)collection);
+        }
         /// <summary>
         /// Despite the name, a null dictionary also counts as empty.
         /// </summary>

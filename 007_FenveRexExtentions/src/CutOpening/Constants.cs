@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using NordeMex.GlobalConstants;
 using System.Collections.Generic;
 
 namespace FenveRex.Extentions.CutOpening

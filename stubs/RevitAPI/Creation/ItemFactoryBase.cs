@@ -76,6 +76,29 @@ namespace Autodesk.Revit.Creation
             return ids;
         }
 
+        // A face-based instance on the face at the point, its hand along referenceDirection; hosted by the face's element.
+        public FamilyInstance NewFamilyInstance(Face face, XYZ location, XYZ referenceDirection, FamilySymbol symbol)
+        {
+            return NewFamilyInstance(face.Reference, location, referenceDirection, symbol);
+        }
+
+        public FamilyInstance NewFamilyInstance(Reference reference, XYZ location, XYZ referenceDirection, FamilySymbol symbol)
+        {
+            OwnerDocument.EnsureModifiable();
+            FamilyInstance instance = Place(new FamilyInstance(), location, symbol, ElementId.InvalidElementId, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+            if (reference != null)
+            {
+                instance.Host = OwnerDocument.GetElement(reference.ElementId);
+                instance.HostFace = reference;
+                if (instance.Host != null)
+                {
+                    instance.LevelId = instance.Host.LevelId;
+                    instance.AddParameter("Host", StorageType.ElementId, instance.Host.Id, BuiltInParameter.INSTANCE_HOST_PARAM, true);
+                }
+            }
+            return instance;
+        }
+
         // Placed at the point in the symbol's category, on the level.
         internal FamilyInstance Place(FamilyInstance instance, XYZ location, FamilySymbol symbol, ElementId levelId, Autodesk.Revit.DB.Structure.StructuralType structuralType)
         {

@@ -22,6 +22,12 @@ namespace Autodesk.Revit.DB
         public XYZ Axis => _arc.Normal;
         public double Radius => _arc.Radius;
 
+        /// <summary>The outward normal at (u, v): u the angle from the arc's X direction, v the height along the axis.</summary>
+        public XYZ ComputeNormal(UV uv)
+        {
+            return (_arc.XDirection * Math.Cos(uv.U) + _arc.YDirection * Math.Sin(uv.U)).Normalize();
+        }
+
         public override double Area => _arc.Length * _height;
 
         private IntersectionResult OnSurface(XYZ point)

@@ -8,6 +8,7 @@ namespace Autodesk.Revit.DB
         // Stand-in only: the third direction that, with the line between the ends, spans the plane.
         public XYZ CutVector { get; set; }
 
+        public Plane Plane => GetPlane();
         public Plane GetPlane() => new Plane(FreeEnd - BubbleEnd, CutVector, BubbleEnd);
     }
 }

@@ -42,5 +42,16 @@ namespace FenveRex.Extentions.Common.StorageClasses
         {
             return Line.CreateBound(Point0, Point1);
         }
+
+        /// <summary>
+        /// The axis as a line running upwards (from the lower point to the higher; from Point0 to
+        /// Point1 when they are level); null when the points are missing or coincide.
+        /// </summary>
+        public Line ToLinePositiveZ(Document document)
+        {
+            if (Point0 == null || Point1 == null || Point0.IsAlmostEqualTo(Point1))
+                return null;
+            return Point1.Z < Point0.Z ? Line.CreateBound(Point1, Point0) : Line.CreateBound(Point0, Point1);
+        }
     }
 }

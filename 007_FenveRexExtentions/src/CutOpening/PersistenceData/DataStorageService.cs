@@ -1,3 +1,4 @@
+using NordeMex.GlobalConstants;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;

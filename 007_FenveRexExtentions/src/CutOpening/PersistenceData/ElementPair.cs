@@ -381,7 +381,7 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                             FixPosition(cutDocumentManager);
                             break;
                         }
-                    case ElementChangeType.ChangeFormAndDimensions:
+                    case ElementChangeType.ChangeForm:
                         {
                             // A change of form cannot be patched, so the opening is deleted and
                             // reinserted with the old symbol. The host is updated only when a host

@@ -1,3 +1,4 @@
+using NordeMex.GlobalConstants;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;

@@ -10,6 +10,7 @@ using NordeMex.ElementExtentions;
 using NordeMex.ElementUtils;
 using static NordeMex.ElementUtils.SelectionFilter;
 using NordeMex.ElementUtils.StorageClasses;
+using NordeMex.ElementUtils.GeometryUtils;
 using NordeMex.Geometry;
 using NordeMex.MepUtils;
 using Tallenex.Gui.Forms;
@@ -1381,7 +1382,7 @@ namespace FenveRex.Extentions.MEP.Common
 
                 bool isFromType = false;
                 Parameter para = familyInstance.GetParameter_InstanceOrType(ConnectionRotated_ParameterName,
-                    out isFromType);
+                    ref isFromType);
                 if (para != null && para.StorageType == StorageType.Double &&
                     para.Definition.ParameterType == ParameterType.Angle)
                 {
@@ -1452,7 +1453,7 @@ namespace FenveRex.Extentions.MEP.Common
                 vll.AngleTo(familyInstance.FacingOrientation);
                 bool isRotated = false;
                 Parameter para = familyInstance.GetParameter_InstanceOrType(ConnectionRotated_ParameterName,
-                    out isRotated);
+                    ref isRotated);
                 if (para != null && para.StorageType == StorageType.Double &&
                     para.Definition.ParameterType == ParameterType.Angle)
                 {

@@ -4,5 +4,10 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 {
     public class DataStorage : Element
     {
+        public static DataStorage Create(Document document)
+        {
+            document.EnsureModifiable();
+            return document.AddElement(new DataStorage());
+        }
     }
 }

@@ -20,6 +20,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public Schema Schema { get; }
 
+        public Guid SchemaGUID => Schema != null ? Schema.GUID : Guid.Empty;
+
         public bool IsValid()
         {
             return Schema != null;

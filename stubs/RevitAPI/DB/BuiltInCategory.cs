@@ -7,6 +7,7 @@ namespace Autodesk.Revit.DB
         INVALID = -1,
         OST_Walls = -2000011,
         OST_Windows = -2000014,
+        OST_CurtainWallPanels = -2000170,
         OST_Doors = -2000023,
         OST_Floors = -2000032,
         OST_Roofs = -2000035,

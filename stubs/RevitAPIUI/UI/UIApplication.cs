@@ -25,6 +25,9 @@ namespace Autodesk.Revit.UI
 
         public event EventHandler<IdlingEventArgs> Idling;
 
+        // Raised before the host shows a dialog; a handler may answer it (step 9: the openings' modeless form).
+        public event EventHandler<DialogBoxShowingEventArgs> DialogBoxShowing;
+
         // Stand-in only: the host raises Idling (the example does so from its message loop while a
         // modeless form is open); true when a handler asked to be raised again at once.
         public bool RaiseIdling()

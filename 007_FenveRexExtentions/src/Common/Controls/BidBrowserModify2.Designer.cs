@@ -101,6 +101,7 @@ namespace FenveRex.Extentions.Common.Controls
         public void InitOpenings(UIApplication uiApp, DataTable dataTable, List<string> visibleColumns, BidBrowserControler controler,
             Document document, List<DocumentInfo> linkedDocuments)
         {
+            SelectedLinkedDocumentInformationData = linkedDocuments;
             List<Document> documents = new List<Document> { document };
             if (linkedDocuments != null)
                 documents.AddRange(linkedDocuments.Where(info => info.document != null).Select(info => info.document));
@@ -130,6 +131,84 @@ namespace FenveRex.Extentions.Common.Controls
         public DataRow GetAditionalInfoDataRowUniqueID(DataTable additionalInfo, string uniqueId)
         {
             return GetDataRowUniqueID(additionalInfo, uniqueId);
+        }
+
+        // Openings mode (step 9): the linked documents whose windows the openings are made for (null: the active
+        // document's own windows), as InitOpenings gets them; the openings' commands hand them on.
+        public List<DocumentInfo> SelectedLinkedDocumentInformationData;
+
+        // The row of the browser's table that stands for the element (the openings' commands).
+        public DataRow GetAditionalInfoDataRowUniqueIDREFACTORED(DataTable table, string uniqueId)
+        {
+            return GetDataRowUniqueID(table, uniqueId);
+        }
+
+        private static void DeleteRows(DataTable table, string column, string id)
+        {
+            if (table == null || !table.Columns.Contains(column))
+                return;
+            foreach (DataRow row in table.Rows.Cast<DataRow>().Where(row => row[column].ToString() == id).ToList())
+                table.Rows.Remove(row);
+        }
+
+        // Openings mode: drops the rows of an element that was replaced (its grid row, its relations, its
+        // additional information).
+        public void MAIN_DATATABLE_DeleteByID(string uniqueId)
+        {
+            DeleteRows(_dataTable, GlobalConstantsBid.ColumnName_UNIQUE_ID, uniqueId);
+        }
+
+        public void RELATED_ELEMENT_DeleteByID(string uniqueId)
+        {
+            DeleteRows(ElementRelations, GlobalConstantsBid.ColumnName_ElementID, uniqueId);
+        }
+
+        public void ADDITIONAL_INFO_DeleteByID(string uniqueId)
+        {
+            DeleteRows(AdditionalInfo, GlobalConstantsBid.ColumnName_UNIQUE_ID, uniqueId);
+        }
+
+        // Openings mode: joins the element to the one it relates to (an opening to its wall).
+        public void RELATED_ELEMENT_Add(string uniqueId, string joinsToUniqueId)
+        {
+            if (ElementRelations != null)
+                ElementRelations.Rows.Add(uniqueId, joinsToUniqueId);
+        }
+
+        // Openings mode: the additional information row of a (new) opening, with no change left.
+        public void ADDITIONAL_INFO_Add(string uniqueId, FenveRex.Extentions.Common.Openings.OpeningInfo openingInfo)
+        {
+            if (AdditionalInfo == null)
+                return;
+            DataRow row = AdditionalInfo.NewRow();
+            row[GlobalConstantsBid.ColumnName_ElementID] = uniqueId;
+            row[GlobalConstantsBid.ColumnName_OpeningInfo] = openingInfo;
+            row[FenveRex.Extentions.Common.Openings.GlobalParametersOpenings.ChangeTypeOpeningFiledName] = FenveRex.Extentions.Common.Openings.ElementChangeType.None;
+            row[GlobalConstantsBid.ColumnName_UNIQUE_ID] = uniqueId;
+            row[GlobalConstantsBid.ColumnName_IS_VIRTUAL_ROW] = false;
+            AdditionalInfo.Rows.Add(row);
+        }
+
+        // Openings tree: the node of the change type that the additional information row holds, under the parent
+        // (found among its children, else added with the change's name and colour).
+        public TreeNode FindCreteChangeRow(TreeNode parent, DataRow additionalInfoRow, List<string> invisibleGroupingFields)
+        {
+            string field = FenveRex.Extentions.Common.Openings.GlobalParametersOpenings.ChangeTypeOpeningFiledName;
+            if (!(additionalInfoRow[field] is FenveRex.Extentions.Common.Openings.ElementChangeType))
+                return parent;
+            var change = (FenveRex.Extentions.Common.Openings.ElementChangeType)additionalInfoRow[field];
+            string caption = FenveRex.Extentions.Common.Openings.ElementChangeTypeUtils.GetName(change);
+            foreach (TreeNode node in parent.Nodes)
+            {
+                var tag = node.Tag as FenveRex.Extentions.Common.Controls.Modify3.Classes.TreeViewTag;
+                if (tag != null && tag.FieldName == field && change.Equals(tag.FieldValue))
+                    return node;
+            }
+            TreeNode changeNode = parent.Nodes.Add(caption);
+            changeNode.Tag = new FenveRex.Extentions.Common.Controls.Modify3.Classes.TreeViewTag(field, change, caption,
+                FenveRex.Extentions.Common.Openings.ElementChangeTypeUtils.GetColor(change));
+            changeNode.ForeColor = FenveRex.Extentions.Common.Openings.ElementChangeTypeUtils.GetColor(change);
+            return changeNode;
         }
 
         // The rows of the elements that ElementRelations joins to the element.

@@ -91,6 +91,40 @@ namespace FenveRex.Extentions.Common.Controls
         }
 
         /// <summary>
+        /// Openings (step 9): prepares the form without showing it, as ShowDialogModless does, with the browser in
+        /// its openings mode (InitOpenings2) over the compared rows of the openings and their walls. False when
+        /// there is nothing to show. refreshChanges is the openings' refresher (the form's controller has it).
+        /// </summary>
+        public bool ShowDialogOPENINGS2MODLESS(UIApplication uiApp, List<Tuple<ElementInfoCS, System.Data.DataRow>> dTuples,
+            List<Document> allDocuments, List<ElementInfoCS> elements, HashSet<ElementInfoCS> selectedElements,
+            string categorySelectedParametersXmlFile, List<DocumentInfo> selectedLinkedDocumentInformationData,
+            List<FenveRex.Extentions.Common.Openings.OpeningInfo> allOpenings, System.Data.DataTable elementRelations,
+            System.Data.DataTable aditionalInfo, Action<bool> refreshChanges)
+        {
+            this.uiApp = uiApp;
+            if (dTuples == null || dTuples.Count == 0)
+                return false;
+            elementBrowser.Init(categorySelectedParametersXmlFile);
+            elementBrowser.BidLibraryLocation = this.BidLibraryLocation;
+            if (this.FormController == null)
+            {
+                this.FormController = new ElementInfoControlerModify2("grouping_" + categorySelectedParametersXmlFile, categorySelectedParametersXmlFile);
+            }
+            elementBrowser.controler = this.FormController;
+            elementBrowser.InitOpenings2(uiApp, allDocuments, elements, selectedElements, this.CategoryIds, dTuples, ref selectedCategoriesName,
+                selectedLinkedDocumentInformationData, allOpenings, elementRelations, aditionalInfo, true);
+            if (this.elementBrowser.controler is IModifyElementsController2 controleris)
+            {
+                controleris.InitController(ref this.elementBrowser);
+            }
+            if (FormMultiConfigurationController != null)
+            {
+                FormMultiConfigurationController.InitController(ref elementBrowser, true);
+            }
+            return true;
+        }
+
+        /// <summary>
         /// Prepares the form without showing it: the browser is filled with the selected elements
         /// (or, with nothing selected, with those of the categories that CategoryIds names or the
         /// user picks) and the controllers are joined to it. False when there is nothing to show;

@@ -4,6 +4,7 @@ using System.Text;
 using System.Windows.Forms;
 using FenveRex.Extentions;
 using NordeMex.Utilities;
+using NordeMex.GlobalConstants;
 using Autodesk.Revit.UI;
 
 namespace FenveRex.Extentions.Common.Openings

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using NordeMex.ElementExtentions;
 using NordeMex.ElementUtils;
+using NordeMex.ElementExtentions.StorageClasses;
 using System.Linq;
 using FenveRex.Extentions.CutOpening;
 using FenveRex.Extentions.CutOpening.PersistenceData;

@@ -27,6 +27,10 @@ namespace FenveRex.Extentions.Common.Openings
         NotFoundStructuralHost = 18,
         NotFoundInReadFile = 19,
         DeletedLinkedWindow = 20,
-        DeletedLinkedFileInstance = 21
+        DeletedLinkedFileInstance = 21,
+        // The openings tree (OpeningsTreeView) groups rows by these.
+        Change = 22,
+        Same = 23,
+        Remove = 24
     }
 }

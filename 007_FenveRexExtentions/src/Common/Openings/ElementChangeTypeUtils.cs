@@ -45,7 +45,7 @@ namespace FenveRex.Extentions.Common.Openings
 		/// Falls back to the enum member name for kinds without a case, so a new kind still shows
 		/// text, just not localized text.
 		/// </summary>
-		public static String GetName(ElementChangeType changeType)
+		public static String GetName(this ElementChangeType changeType)
 		{
 			switch (changeType)
 			{
@@ -181,7 +181,7 @@ namespace FenveRex.Extentions.Common.Openings
         /// <summary>
         /// Kinds not listed, such as ChangeHost or NotConnected, are black, the same as None.
         /// </summary>
-        public static System.Drawing.Color GetColor(ElementChangeType changeType)
+        public static System.Drawing.Color GetColor(this ElementChangeType changeType)
 		{
 			switch (changeType)
 			{

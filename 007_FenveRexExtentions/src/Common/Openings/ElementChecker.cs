@@ -98,10 +98,10 @@ namespace FenveRex.Extentions.Common.Openings
                         {
                             if (ENABLE_IFC_ELEMENTS)
                             {
-                                oElementPair.IsIFCElement = true;
-                                oElementPair.IFCElementData = inserElemData;
-                                oElementPair.IFC_GUID = ParameterUtils.GetParameterValueString(el, BuiltInParameter.IFC_GUID);
-                                oElementPair.Main.Id = el.Id.IntegerValue;
+                                oElementPair.CuttingElement.IsIFCElement = true;
+                                oElementPair.CuttingElement.IFCElementData = inserElemData;
+                                oElementPair.CuttingElement.IFC_GUID = ParameterUtils.GetParameterValueString(el, BuiltInParameter.IFC_GUID);
+                                oElementPair.CuttingElement.Id = el.Id.IntegerValue;
 
                                 // status is still false here, so a detected element returns false
                                 // while the pair is marked as IFC.
@@ -120,8 +120,8 @@ namespace FenveRex.Extentions.Common.Openings
                 }
             }
             catch { }
-            oElementPair.IsIFCElement = false;
-            oElementPair.IFCElementData = null;
+            oElementPair.CuttingElement.IsIFCElement = false;
+            oElementPair.CuttingElement.IFCElementData = null;
             return status;
         }
 

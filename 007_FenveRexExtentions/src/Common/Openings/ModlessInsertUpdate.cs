@@ -22,6 +22,7 @@ using FenveRex.Extentions.Common.Openings.Controllers;
 using FenveRex.Extentions.Utilities;
 using NordeMex.DebugUtilities;
 using Color = System.Drawing.Color;
+using FormWrapper = FenveRex.Extentions.Utilities.FormWrapper;
 #endregion
 
 namespace FenveRex.Extentions.Common.Openings

@@ -10,7 +10,6 @@ using NordeMex.Utilities;
 using NordeMex.ElementExtentions;
 using NordeMex.DebugUtilities;
 using NordeMex.Geometry;
-using FenveRex.ExtentionMethods;
 using Autodesk.Revit.UI.Selection;
 
 
@@ -122,7 +121,7 @@ namespace FenveRex.Extentions.Common.Openings
                                     // lastSymbol, and may still leave fs null, in which case the
                                     // wall is skipped.
                                     CommonOpening.CreateNewType(currentDocument, openingFs, ntn, ref lastSymbol, linkedWindow, openingWdim,
-                                    openingHdim, out fs);
+                                    openingHdim, ref fs);
                                 }
                                 if (fs == null)
                                     continue;
@@ -185,10 +184,10 @@ namespace FenveRex.Extentions.Common.Openings
                                         }
                                         // Window dimensions are converted to internal units before
                                         // being written as instance width and height.
-                                        double w1 = openingWdim.CovertToAPI(currentDocument, UnitType.UT_Length);
-                                        double w2 = openingHdim.CovertToAPI(currentDocument, UnitType.UT_Length);
-                                        createdOpening.SetParameterValue(BuiltInParameter.FAMILY_HEIGHT_PARAM, w2);
-                                        createdOpening.SetParameterValue(BuiltInParameter.FAMILY_WIDTH_PARAM, w1);
+                                        double w1 = MyUnit.CovertToAPI(openingWdim, currentDocument, UnitType.UT_Length);
+                                        double w2 = MyUnit.CovertToAPI(openingHdim, currentDocument, UnitType.UT_Length);
+                                        ParameterUtils.SetParameterValue(createdOpening, BuiltInParameter.FAMILY_HEIGHT_PARAM, w2);
+                                        ParameterUtils.SetParameterValue(createdOpening, BuiltInParameter.FAMILY_WIDTH_PARAM, w1);
                                         try
                                         {
                                             createdOpening.MoveElement(XYZ.Zero);
@@ -294,7 +293,7 @@ namespace FenveRex.Extentions.Common.Openings
                             if (fs == null)
                             {
                                 CommonOpening.CreateNewType(currentDocument, openingFs, ntn, ref lastSymbol, linkedWindow,
-                                    openingWdim, openingHdim, out fs);
+                                    openingWdim, openingHdim, ref fs);
                             }
 
                             if (fs == null)
@@ -337,10 +336,10 @@ namespace FenveRex.Extentions.Common.Openings
                                     {
 
                                     }
-                                    double w1 = openingWdim.CovertToAPI(currentDocument, UnitType.UT_Length);
-                                    double w2 = openingHdim.CovertToAPI(currentDocument, UnitType.UT_Length);
-                                    createdOpening.SetParameterValue(BuiltInParameter.FAMILY_HEIGHT_PARAM, w2);
-                                    createdOpening.SetParameterValue(BuiltInParameter.FAMILY_WIDTH_PARAM, w1);
+                                    double w1 = MyUnit.CovertToAPI(openingWdim, currentDocument, UnitType.UT_Length);
+                                    double w2 = MyUnit.CovertToAPI(openingHdim, currentDocument, UnitType.UT_Length);
+                                    ParameterUtils.SetParameterValue(createdOpening, BuiltInParameter.FAMILY_HEIGHT_PARAM, w2);
+                                    ParameterUtils.SetParameterValue(createdOpening, BuiltInParameter.FAMILY_WIDTH_PARAM, w1);
                                     try
                                     {
                                         createdOpening.MoveElement(XYZ.Zero);
@@ -412,7 +411,7 @@ namespace FenveRex.Extentions.Common.Openings
                                 // Curtain wall elements keep their transformed box unexpanded.
                                 // Other windows are grown against their facing like in
                                 // InsertOpening.
-                                if(linkedWindow.Category.Id.IntegerValue!= (int)BuiltInCategory.OST_CurtainWalls)
+                                if(linkedWindow.Category.Id.IntegerValue!= (int)BuiltInCategory.OST_CurtainWallPanels)
                                 BoundingBoxUtils.ExpandBBoxTwoTimes(ref newOutline, dir1.Negate(), docnfo.instance);
 
                                 BoundingBoxIntersectsFilter boundingBoxFilter = new BoundingBoxIntersectsFilter(newOutline);

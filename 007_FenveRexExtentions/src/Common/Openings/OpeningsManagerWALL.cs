@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using NordeMex.GlobalConstants;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Tallenex.Gui.Forms;

@@ -15,27 +15,16 @@ using FenveRex.Extentions.Common.Controls;
 using System.Text;
 using FenveRex.Extentions.Utilities;
 using NordeMex.ElementUtils;
-using FenveRex.Extentions.Common.Controls.DataModels;
-using FenveRex.Extentions.Common.Controls.Views.UserControls;
-using FenveRex.Extentions.Log;
-using FenveRex.Extentions.Common.Controls.Views.Instane;
 using FenveRex.Extentions.Common.Controls.DataSerializations;
-using FenveRex.Extentions.Common.Controls.Views.Forms.FormDataSerialization;
-using FenveRex.Extentions.Common.Controls.Helpers;
-using FenveRex.Extentions.Common.Controls.Views.Forms;
 using System.Data;
-using FenveRex.Extentions.Common.Controls.Views.Forms.FormControlsSettings;
-using FenveRex.Extentions.Common.Controls.ControlsSettingsG.Fields;
-using FenveRex.Openings;
-using FenveRex.Extentions.Common.Controls.Modify2.Helpers;
 using FenveRex.Extentions.Common.Controls.Modify2.Controllers;
 using FenveRex.Extentions.Common.Controls.Modify3.Classes;
-using FenveRex.Extentions.Common.Controls.Modify2.Classes;
 using FenveRex.Extentions.Forms;
 using TreeViewTag = FenveRex.Extentions.Common.Controls.Modify3.Classes.TreeViewTag;
 using ElementFilter = FenveRex.Extentions.Common.Controls.DataSerializations.ElementFilter;
 using Field = FenveRex.Extentions.Common.Controls.DataSerializations.Field;
 using Group = FenveRex.Extentions.Common.Controls.DataSerializations.Group;
+using ModifyModlessFormControls = FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
 
 namespace FenveRex.Extentions.Common.Openings.Controllers
 {

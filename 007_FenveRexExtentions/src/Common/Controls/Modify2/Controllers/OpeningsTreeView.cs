@@ -161,7 +161,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                             {
                                 string category = "";
                                 Autodesk.Revit.DB.Mechanical.Space spaseofnew = null;
-                                ElementInfoUtils.GetFamilyAndTypeInfo(elementofnew.Element, out family, out type, out category, out spaseofnew);
+                                ElementInfoUtils.GetFamilyAndTypeInfo(elementofnew.Element, ref family, ref type, ref category, ref spaseofnew);
 
 
                             }
@@ -210,7 +210,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
 
                             string category3 = "";
                             Autodesk.Revit.DB.Mechanical.Space spaseofnew3 = null;
-                            ElementInfoUtils.GetFamilyAndTypeInfo(elm.Element, out family3, out type3, out category3, out spaseofnew3);
+                            ElementInfoUtils.GetFamilyAndTypeInfo(elm.Element, ref family3, ref type3, ref category3, ref spaseofnew3);
                             nodeUniqueId1 = parentNodeRelations.Nodes.Add(category3);
                             nodeUniqueId2 = new TreeViewTag("ahaaa", dataRowsub[GlobalConstantsBid.ColumnName_UNIQUE_ID].ToString());
 
@@ -386,7 +386,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                                     ElementInfoCS elm = dr[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid] as ElementInfoCS;
                                     if (elm != null)
                                     {
-                                        ElementInfoUtils.GetFamilyAndTypeInfo(elm.Element, out family, out type, out category, out space);
+                                        ElementInfoUtils.GetFamilyAndTypeInfo(elm.Element, ref family, ref type, ref category, ref space);
                                         groupingNode = parent.Nodes.Add(category);
                                         tag = new TreeViewTag(groupingField, groupingFieldValue, change, cc);
                                     }
@@ -443,7 +443,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                     string type = "";
                     string category = "";
                     Autodesk.Revit.DB.Mechanical.Space space = null;
-                    ElementInfoUtils.GetFamilyAndTypeInfo(elm.Element, out family, out type, out category, out space);
+                    ElementInfoUtils.GetFamilyAndTypeInfo(elm.Element, ref family, ref type, ref category, ref space);
 
                     parent = parent.Nodes.Add(category);
                     parent.Tag = new TreeViewTag("ahaaa", dr[GlobalConstantsBid.ColumnName_UNIQUE_ID]);
@@ -488,7 +488,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                             string type = "";
                             string category = "";
                             Autodesk.Revit.DB.Mechanical.Space space = null;
-                            ElementInfoUtils.GetFamilyAndTypeInfo(elementofnew.Element, out family, out type, out category, out space);
+                            ElementInfoUtils.GetFamilyAndTypeInfo(elementofnew.Element, ref family, ref type, ref category, ref space);
                             TreeNode ddd = parent.Nodes.Add(category);
                             ddd.Tag = new TreeViewTag("ahaaa", dr[GlobalConstantsBid.ColumnName_UNIQUE_ID]);
                             

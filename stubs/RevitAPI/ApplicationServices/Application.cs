@@ -61,6 +61,10 @@ namespace Autodesk.Revit.ApplicationServices
             var document = ModelFile.Read(modelPathName);
             document.Application = this;
             _documents.Add(document);
+            // The models that the file links open with it, as the host loads a model's links.
+            foreach (string link in document.LinkFiles)
+                if (!_documents.Exists(d => d.PathName == link))
+                    OpenDocumentFile(link);
             return document;
         }
     }

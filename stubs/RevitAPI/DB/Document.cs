@@ -28,6 +28,9 @@ namespace Autodesk.Revit.DB
         public View ActiveView { get; set; }
         public string Title { get; set; }
         public string PathName { get; internal set; }
+
+        // Stand-in only: the model files that this one links (ModelFile's <link file=...>), written back on save.
+        public System.Collections.Generic.List<string> LinkFiles { get; } = new System.Collections.Generic.List<string>();
         public Settings Settings { get; private set; }
         public bool IsFamilyDocument { get; set; }
         public bool IsWorkshared { get { return false; } }

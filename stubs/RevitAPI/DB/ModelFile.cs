@@ -43,7 +43,14 @@
 //      partType="Elbow", the PartType of its MEP model (a fitting's); a Level elevation="Z", its Elevation;
 //      a View viewType="AreaPlan", its ViewType; a ViewPlan areaScheme="ID", its area scheme)
 //     <Units system="metric">...</Units>                  optional, see Units for its format
-//   (family="31" on a FamilySymbol element names its Family, by id)
+//   (family="31" on a FamilySymbol element names its Family, by id; host="ID" on a FamilyInstance its Host)
+//     <link file="linked.xml" />                          optional, repeatable: a model that this one links
+//                                                         (path relative to this file); the application opens it
+//                                                         with this one. A link is placed by an element
+//                                                         class="Instance" category="OST_RvtLinks" whose type (an
+//                                                         ElementType, category OST_RvtLinks) is named as the
+//                                                         linked model's title; its location point and rotation
+//                                                         give the link's transform.
 //   </model>
 //
 // Lengths, areas and the like are in the host's internal units (feet, square feet, radians).
@@ -110,6 +117,12 @@ namespace Autodesk.Revit.DB
             foreach (var e in root.Elements("element").Where(x => x.Attribute("family") != null))
                 ((FamilySymbol)document.GetElement(new ElementId((int)e.Attribute("id")))).Family =
                     (Family)document.GetElement(new ElementId((int)e.Attribute("family")));
+            // A family instance names its host: <element class="FamilyInstance" host="12" ...>.
+            foreach (var e in root.Elements("element").Where(x => x.Attribute("host") != null))
+                ((FamilyInstance)document.GetElement(new ElementId((int)e.Attribute("id")))).Host =
+                    document.GetElement(new ElementId((int)e.Attribute("host")));
+            foreach (var link in root.Elements("link"))
+                document.LinkFiles.Add(Path.GetFullPath(Path.Combine(Path.GetDirectoryName(document.PathName), (string)link.Attribute("file"))));
             if (root.Attribute("activeView") != null)
                 document.ActiveView = document.GetElement(new ElementId((int)root.Attribute("activeView"))) as View;
             return document;
@@ -122,6 +135,8 @@ namespace Autodesk.Revit.DB
             root.Add(document.UnitSettings.ToXml());
             foreach (var category in document.Settings.Categories.Where(c => !Enum.IsDefined(typeof(BuiltInCategory), c.Id.IntegerValue)))
                 root.Add(new XElement("category", new XAttribute("id", category.Id.IntegerValue), new XAttribute("name", category.Name)));
+            foreach (var link in document.LinkFiles)
+                root.Add(new XElement("link", new XAttribute("file", link)));
             foreach (var element in document.Elements)
             {
                 var e = new XElement("element", new XAttribute("id", element.Id.IntegerValue));
@@ -135,6 +150,8 @@ namespace Autodesk.Revit.DB
                 if (element.OwnerViewId.IntegerValue != -1) e.Add(new XAttribute("ownerView", element.OwnerViewId.IntegerValue));
                 var symbol = element as FamilySymbol;
                 if (symbol != null && symbol.Family != null) e.Add(new XAttribute("family", symbol.Family.Id.IntegerValue));
+                var instance = element as FamilyInstance;
+                if (instance != null && instance.Host != null) e.Add(new XAttribute("host", instance.Host.Id.IntegerValue));
                 if (element.LevelId.IntegerValue != -1) e.Add(new XAttribute("level", element.LevelId.IntegerValue));
                 if (element is Level) e.Add(new XAttribute("elevation", ((Level)element).Elevation));
                 if (element is View && ((View)element).ViewType != ViewType.Undefined) e.Add(new XAttribute("viewType", ((View)element).ViewType));

@@ -9,6 +9,7 @@ namespace FenveRex.Extentions.Common.Openings
 
     using FenveRex.Extentions.Common;
     using FenveRex.Extentions.Common.Openings.Serialization;
+    using FenveRex.Extentions.CutOpening;
     using FenveRex.Extentions.BID.Openings;
     using FenveRex.Extentions.ExplodeWall;
 
@@ -19,7 +20,7 @@ namespace FenveRex.Extentions.Common.Openings
 
     using Autodesk.Revit.ApplicationServices;
 
-    public static class CommonForPROandSimple
+    public static partial class CommonForPROandSimple
     {
         #region BID
 
@@ -200,109 +201,6 @@ namespace FenveRex.Extentions.Common.Openings
             return line;
         }
 
-        public static void CleanCutElementsFromDublicatesAndNotSupportedElements(CORvtCut cut, List<Document> allDocuments,
-            ref bool notSupportedHostElements)
-        {
-            #region Dublicates
-
-            Dictionary<int, List<int>> dElementPairs = new Dictionary<int, List<int>>();
-
-            List<ElementPair> elementsToDelete = new List<ElementPair>();
-
-            foreach (var oElementPair in cut.Elements)
-            {
-                if (!dElementPairs.ContainsKey(oElementPair.Main.Id))
-                {
-                    dElementPairs.Add(oElementPair.Main.Id, new List<int>() { oElementPair.Linked.Id });
-                }
-                else
-                {
-                    bool found = true;
-
-                    foreach (var item in dElementPairs[oElementPair.Main.Id])
-                    {
-                        if (item == oElementPair.Linked.Id)
-                        {
-                            elementsToDelete.Add(oElementPair);
-                            found = false;
-                            break;
-                        }
-                    }
-
-                    if (found)
-                    {
-                        dElementPairs[oElementPair.Main.Id].Add(oElementPair.Linked.Id);
-                    }
-                }
-            }
-
-            foreach (var item in elementsToDelete)
-            {
-                try
-                {
-                    cut.Elements.Remove(item);
-                }
-                catch
-                {
-                }
-            }
-
-            #endregion Dublicates
-
-            #region NotSupported Host Elements
-
-            elementsToDelete = new List<ElementPair>();
-
-            if (allDocuments != null)
-            {
-                foreach (var oElementPair in cut.Elements)
-                {
-                    Element oElement = CommonCutOpening.GetHost(oElementPair, allDocuments);
-                    try
-                    {
-                        if (oElement != null)
-                        {
-                            if (oElement.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Floors ||
-                                oElement.Category.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralFoundation ||
-                                oElement.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Roofs ||
-                                oElement.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Ceilings ||
-                                oElement.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Walls)
-                            {
-                                if (oElement.Category.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralFoundation &&
-                                    !(oElement is Floor))
-                                {
-                                    elementsToDelete.Add(oElementPair);
-                                }
-                                break;
-                            }
-                        }
-                    }
-                    catch
-                    {
-                    }
-                }
-
-                if (elementsToDelete.Count != 0 &&
-                    cut.Elements.Count != 0 &&
-                    elementsToDelete.Count == cut.Elements.Count)
-                {
-                    notSupportedHostElements = true;
-                }
-            }
-
-            #endregion NotSupported Host Elements
-
-            foreach (var item in elementsToDelete)//delete from allocated
-            {
-                try
-                {
-                    cut.Elements.Remove(item);
-                }
-                catch
-                {
-                }
-            }
-        }
         #endregion General methods
 
         #region reinsert
@@ -330,8 +228,8 @@ namespace FenveRex.Extentions.Common.Openings
             Line oLine,
             ref List<XYZ> l, HostObject ho)
         {
-            List<PlanarFace> sideFacesUp = FloorUtils.GetPlanarFaces(ho, FloorUtils.LayerType.Up);
-            List<PlanarFace> sideFacesDown = FloorUtils.GetPlanarFaces(ho, FloorUtils.LayerType.Down);
+            List<PlanarFace> sideFacesUp = FloorUtils.GetPlanarFaces(ho, FloorUtils.LayerType.Top);
+            List<PlanarFace> sideFacesDown = FloorUtils.GetPlanarFaces(ho, FloorUtils.LayerType.Bottom);
 
             PlanarFace oFaceUp = null;
             PlanarFace oFaceDown = null;
@@ -505,9 +403,9 @@ namespace FenveRex.Extentions.Common.Openings
             {
                 switch (Main.CurrentElementForm)
                 {
-                    case CORvtCutElementForm.Round:
+                    case OpeningShape.Round:
                         {
-                            if (Main.ElementForm == CORvtCutElementForm.Cylinder)
+                            if (Main.ElementForm == OpeningShape.Round)
                             {
                                 _object_width = _object_height;
                             }
@@ -525,7 +423,7 @@ namespace FenveRex.Extentions.Common.Openings
                             Parameter opOffset = ParameterUtils.GetMultiLanguageParameter(oFamilyInstance, GlobalParametersOpenings.ParameterName_CutOffset);
                             if (opOffset != null && opOffset.StorageType == StorageType.Double)
                             {
-                                opOffset.Set(Main.Offset);
+                                opOffset.Set(Main.CutOffset);
                             }
 
                             //set width
@@ -571,13 +469,13 @@ namespace FenveRex.Extentions.Common.Openings
                             }
                         }
                         break;
-                    case CORvtCutElementForm.Rectangle:
+                    case OpeningShape.Rectangle:
                         {
                             //set offset
                             Parameter opOffset = ParameterUtils.GetMultiLanguageParameter(oFamilyInstance, GlobalParametersOpenings.ParameterName_CutOffset);
                             if (opOffset != null && opOffset.StorageType == StorageType.Double)
                             {
-                                opOffset.Set(Main.Offset);
+                                opOffset.Set(Main.CutOffset);
                             }
 
                             //set diamert
@@ -588,10 +486,10 @@ namespace FenveRex.Extentions.Common.Openings
                                 double _object_height_recalculated;
                                 GetWHRecalculated(_object_width, _object_height, _horizontal_delta, _vertical_d, _wallThickness, out _object_width_recalculated, out _object_height_recalculated);
 
-                                if (Main.ElementForm == CORvtCutElementForm.Rectangle)
+                                if (Main.ElementForm == OpeningShape.Rectangle)
                                 {
-                                    double recalculate = Math.Sqrt(Math.Pow(_object_width_recalculated + Main.Offset*2, 2) + Math.Pow(_object_height_recalculated + Main.Offset * 2, 2)); //diagonal of rectangle with additional offset
-                                    recalculate = recalculate - Main.Offset * 2; // attempted correction
+                                    double recalculate = Math.Sqrt(Math.Pow(_object_width_recalculated + Main.CutOffset*2, 2) + Math.Pow(_object_height_recalculated + Main.CutOffset * 2, 2)); //diagonal of rectangle with additional offset
+                                    recalculate = recalculate - Main.CutOffset * 2; // attempted correction
                                     opDiameter.Set(recalculate);
 
                                     if (Main.InsertedDimentions == null)
@@ -660,15 +558,15 @@ namespace FenveRex.Extentions.Common.Openings
         {
             try
             {
-                if (oElementPair.Main.ElementForm == CORvtCutElementForm.Rectangle)
+                if (oElementPair.ElementForm == OpeningShape.Rectangle)
                 {
                     if (!DoubleUtilities.IsDoublesEqual(MinWidth, 0) &&
-                        oElementPair.Main.Dimentions.Dim2 < MinWidth)
+                        oElementPair.Dimentions.Dim2 < MinWidth)
                     {
                         return false;
                     }
                     if (!DoubleUtilities.IsDoublesEqual(MinHeight, 0) &&
-                        oElementPair.Main.Dimentions.Dim1 < MinHeight)
+                        oElementPair.Dimentions.Dim1 < MinHeight)
                     {
                         return false;
                     }
@@ -676,7 +574,7 @@ namespace FenveRex.Extentions.Common.Openings
                 else
                 {
                     if (!DoubleUtilities.IsDoublesEqual(MinDiameter, 0) &&
-                        oElementPair.Main.Dimentions.Dim1 < MinDiameter)
+                        oElementPair.Dimentions.Dim1 < MinDiameter)
                     {
                         return false;
                     }

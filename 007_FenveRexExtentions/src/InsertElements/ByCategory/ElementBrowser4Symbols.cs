@@ -12,7 +12,6 @@ using System.Linq;
 using System.Data;
 using Autodesk.Revit.UI;
 using Tallenex.Gui.Forms;
-using FenveRex.Extentions.Common.Constants;
 using FenveRex.Extentions.Common.Controls.DataSerializations;
 using FenveRex.Extentions.ElementTypeModify.Utils;
 using FenveRex.Extentions.Utilities;

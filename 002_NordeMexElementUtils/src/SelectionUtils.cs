@@ -701,6 +701,29 @@ namespace NordeMex.ElementUtils
         }
 
         /// <summary>
+        /// As above (the selection cleared first), also giving the point the element was picked at;
+        /// null for both where the pick is cancelled.
+        /// </summary>
+        public static Element PromptUserToSelectInModel(this UIDocument uiDoc, ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt, ref XYZ pickedPoint)
+        {
+            try
+            {
+                ((ElementSet)uiDoc.Selection.Elements).Clear();
+                var pickedObject = uiDoc.Selection.PickObject(objectType, selectionFilter, statusPrompt);
+                if (pickedObject != null)
+                {
+                    pickedPoint = pickedObject.GlobalPoint;
+                    return uiDoc.Document.GetElement(pickedObject);
+                }
+            }
+            catch (Exception ex)
+            {
+                NordeMex.DebugUtilities.DebugUtils.WriteLine(" PromptUserToSelectInModel()  ", ex);
+            }
+            return null;
+        }
+
+        /// <summary>
         /// The selection is cleared before picking. Cancelling throws, and then an empty list is
         /// returned.
         /// </summary>

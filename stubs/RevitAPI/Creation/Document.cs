@@ -17,6 +17,25 @@ namespace Autodesk.Revit.Creation
             return OwnerDocument.AddElement(line);
         }
 
+        // A floor of the type on the level, over the profile (its plan box), its top at the
+        // profile's height, half a foot thick.
+        public Floor NewFloor(CurveArray profile, FloorType floorType, Level level, bool structural)
+        {
+            OwnerDocument.EnsureModifiable();
+            var points = new System.Collections.Generic.List<XYZ>();
+            foreach (Curve curve in profile)
+                points.AddRange(curve.Tessellate());
+            double top = points.Count == 0 ? 0 : points[0].Z;
+            var floor = new Floor { LevelId = level == null ? ElementId.InvalidElementId : level.Id };
+            if (floorType != null)
+                floor.SetTypeId(floorType.Id);
+            if (points.Count > 0)
+                floor.GeometryObjects.Add(GeometryCreationUtilities.CreateBox(
+                    new XYZ(System.Linq.Enumerable.Min(points, p => p.X), System.Linq.Enumerable.Min(points, p => p.Y), top - 0.5),
+                    new XYZ(System.Linq.Enumerable.Max(points, p => p.X), System.Linq.Enumerable.Max(points, p => p.Y), top)));
+            return OwnerDocument.AddElement(floor);
+        }
+
         // A free-standing instance at the point, on no level.
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Autodesk.Revit.DB.Structure.StructuralType structuralType)
         {

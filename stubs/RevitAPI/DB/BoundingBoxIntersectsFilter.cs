@@ -11,15 +11,19 @@ namespace Autodesk.Revit.DB
             this.outline = outline;
         }
 
+        // How far apart the box and the outline may be and still count as meeting.
+        public double Tolerance { get; set; }
+
         internal override bool Matches(Element element)
         {
             BoundingBoxXYZ box = element.get_BoundingBox(null);
             if (box == null)
                 return false;
             XYZ min = outline.MinimumPoint, max = outline.MaximumPoint;
-            return box.Min.X <= max.X && box.Max.X >= min.X
-                && box.Min.Y <= max.Y && box.Max.Y >= min.Y
-                && box.Min.Z <= max.Z && box.Max.Z >= min.Z;
+            double t = Tolerance;
+            return box.Min.X <= max.X + t && box.Max.X >= min.X - t
+                && box.Min.Y <= max.Y + t && box.Max.Y >= min.Y - t
+                && box.Min.Z <= max.Z + t && box.Max.Z >= min.Z - t;
         }
     }
 }

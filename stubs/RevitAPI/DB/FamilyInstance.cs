@@ -43,6 +43,12 @@ namespace Autodesk.Revit.DB
 
         public bool CanFlipFacing { get; set; } = true;
 
+        // Work-plane-based instances may be flipped to the other side of their work plane (the
+        // setter of CanFlipWorkPlane is the stand-in's only).
+        public bool CanFlipWorkPlane { get; set; }
+
+        public bool IsWorkPlaneFlipped { get; set; }
+
         public Architecture.Room Room { get { return get_Room(null); } }
 
         public Architecture.Room FromRoom { get { return get_FromRoom(null); } }

@@ -13,6 +13,12 @@ namespace Autodesk.Revit.DB
             CutRelations.Add(document, element, cuttingInstance, true);
         }
 
+        // Host elements (walls, floors, roofs, ...) may be cut by the voids of instances.
+        public static bool CanBeCutWithVoid(Element element)
+        {
+            return element is HostObject;
+        }
+
         public static ICollection<ElementId> GetCuttingVoidInstances(Element element)
         {
             return CutRelations.Of(element, true).Where(c => c.Cut == element.Id.IntegerValue).Select(c => new ElementId(c.Cutting)).ToList();

@@ -42,6 +42,8 @@
 //     (an element may also carry level="ID", its LevelId; a family instance with connectors
 //      partType="Elbow", the PartType of its MEP model (a fitting's); a Level elevation="Z", its Elevation;
 //      a View viewType="AreaPlan", its ViewType; a ViewPlan areaScheme="ID", its area scheme)
+//     (a Room or Space may carry <boundary points="X Y Z; X Y Z; ..." />, repeatable: a boundary loop by its
+//      corners in order, the outer loop first)
 //     <Units system="metric">...</Units>                  optional, see Units for its format
 //   (family="31" on a FamilySymbol element names its Family, by id)
 //   </model>
@@ -177,6 +179,12 @@ namespace Autodesk.Revit.DB
                 new ElementId((int?)l.Attribute("material") ?? -1))).ToList();
             if (layers.Count > 0 && element is HostObjAttributes)
                 ((HostObjAttributes)element).SetCompoundStructure(CompoundStructure.CreateSimpleCompoundStructure(layers));
+            // A room's or space's boundary loop: <boundary points="X Y Z; X Y Z; ..." />, its corners in order (closed).
+            foreach (var b in e.Elements("boundary").Where(x => element is SpatialElement))
+            {
+                var corners = ((string)b.Attribute("points")).Split(';').Select(ParseXYZ).ToList();
+                ((SpatialElement)element).AddBoundaryLoop(corners.Select((c, i) => (Curve)Line.CreateBound(c, corners[(i + 1) % corners.Count])));
+            }
         }
 
         // The material of every face of a box solid (<box ... material="ID" />).
@@ -190,6 +198,9 @@ namespace Autodesk.Revit.DB
 
         private static void WriteGeometry(Element element, XElement e)
         {
+            if (element is SpatialElement)
+                foreach (var loop in ((SpatialElement)element).GetBoundarySegments(null))
+                    e.Add(new XElement("boundary", new XAttribute("points", string.Join("; ", loop.Select(g => FormatXYZ(g.Curve.GetEndPoint(0)))))));
             var point = element.Location as LocationPoint;
             var curve = element.Location as LocationCurve;
             if (point != null)

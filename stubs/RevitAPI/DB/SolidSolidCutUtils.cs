@@ -13,6 +13,26 @@ namespace Autodesk.Revit.DB
             CutRelations.Add(document, solidToBeCut, cuttingSolid, false);
         }
 
+        // The last argument (whether faces of the cutting solid are split) changes nothing here.
+        public static void AddCutBetweenSolids(Document document, Element solidToBeCut, Element cuttingSolid, bool splitFacesOfCuttingSolid)
+        {
+            AddCutBetweenSolids(document, solidToBeCut, cuttingSolid);
+        }
+
+        // Whether cuttingElement may cut cutElement: not where that cut or the opposite one stands,
+        // nor for an element with itself or without a document.
+        public static bool CanElementCutElement(Element cuttingElement, Element cutElement, out CutFailureReason reason)
+        {
+            reason = CutFailureReason.CutAllowed;
+            if (cuttingElement == null || cutElement == null || cuttingElement.Document == null || cuttingElement.Id == cutElement.Id)
+                reason = CutFailureReason.CutNotAppropriateForElements;
+            else if (CutRelations.Of(cutElement, false).Any(c => c.Cut == cutElement.Id.IntegerValue && c.Cutting == cuttingElement.Id.IntegerValue))
+                reason = CutFailureReason.CutAlreadyExists;
+            else if (CutRelations.Of(cutElement, false).Any(c => c.Cut == cuttingElement.Id.IntegerValue && c.Cutting == cutElement.Id.IntegerValue))
+                reason = CutFailureReason.OppositeCutExists;
+            return reason == CutFailureReason.CutAllowed;
+        }
+
         public static ICollection<ElementId> GetCuttingSolids(Element element)
         {
             return CutRelations.Of(element, false).Where(c => c.Cut == element.Id.IntegerValue).Select(c => new ElementId(c.Cutting)).ToList();

@@ -28,7 +28,7 @@ namespace FenveRex.Extentions.InsertElements.Grouping
 		/// Adds the group columns only if absent, so reopening existing data keeps its columns. On
 		/// failure returns an empty instance if initNewOnFailure, else null.
 		/// </summary>
-		public static GroupProjectInfoPersistence Init (Document document, bool initNewOnFailure)
+		public static GroupProjectInfoPersistence Init (Document document, bool initNewOnFailure = true)
 		{
 			try
 			{

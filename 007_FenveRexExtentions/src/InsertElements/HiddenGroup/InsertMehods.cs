@@ -23,6 +23,7 @@ using FenveRex.Extentions.InsertElements.Grouping;
 using FenveRex.Extentions.InsertElements.VirtualGrid;
 using FenveRex.Extentions.InsertElements.VirtualGrid.Schemas;
 using FenveRex.Extentions.Utilities;
+using View = Autodesk.Revit.DB.View;
 
 namespace FenveRex.Extentions.InsertElements.HiddenGroup
 {
@@ -76,7 +77,7 @@ namespace FenveRex.Extentions.InsertElements.HiddenGroup
                     // null OriginFamilyName no family matches and a load is always attempted.
                     if (family != null && family.Name == OriginFamilyName)
                     {
-                        int placement = family.GetParameterValueAsInteger(BuiltInParameter.FAMILY_HOSTING_BEHAVIOR);
+                        int placement = family.GetParameterValueAsInteger(BuiltInParameter.FAMILY_HOSTING_BEHAVIOR, -1);
                         // A family with the right name counts only when its hosting parameter
                         // reads 0 and its family document holds a parameter named "Wall"; a
                         // same-named family failing either test does not stop the load.

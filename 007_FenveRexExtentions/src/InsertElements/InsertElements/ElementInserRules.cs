@@ -548,7 +548,7 @@ namespace FenveRex.Extentions.InsertElements.InsertElements
                     var mep = element as MEPCurve;
                     if (mep != null && IfToGetWHFromConnectors(mep))
                     {
-                        MepCurveWHVectors mepCurveWHVectors = MepCurveWidthHeightVectors
+                        MepCurveWHVectors mepCurveWHVectors = MepCurveWHVectors
                             .GetMepCurveWHVectorsByPositiveDirection(mep);
                         heightVector = mepCurveWHVectors.HeigthVector;
                         offsetVector = mepCurveWHVectors.WidthVector;
@@ -570,7 +570,7 @@ namespace FenveRex.Extentions.InsertElements.InsertElements
                     var mep = element as MEPCurve;
                     if (mep != null && IfToGetWHFromConnectors(mep))
                     {
-                        MepCurveWHVectors mepCurveWHVectors = MepCurveWidthHeightVectors
+                        MepCurveWHVectors mepCurveWHVectors = MepCurveWHVectors
                             .GetMepCurveWHVectorsByPositiveDirection(mep);
                         return mepCurveWHVectors;
                     }

@@ -1,11 +1,10 @@
 using FenveRex.Extentions.Common;
 using FenveRex.Extentions.Common.Serializations;
-using FenveRex.Extentions.Common.Serializations.DefaultStuff;
 using FenveRex.Extentions.Common.Serializations.RuleParameters;
 using FenveRex.Extentions.Common.StorageClasses;
-using FenveRex.Extentions.Common.UserControls;
 using NordeMex.DebugUtilities;
 using NordeMex.Utilities;
+using SerializationUtils = NordeMex.Utilities.SerializationUtils;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using System;

@@ -3,15 +3,11 @@ using System.Xml.Serialization;
 using FenveRex.Extentions.Common;
 using Autodesk.Revit.DB.Structure;
 using FenveRex.Extentions.Common.Serializations;
-using FenveRex.Extentions.Common.Serializations.DefaultStuff;
 using NordeMex.Utilities;
-using FenveRex.Extentions.Common.UserControls;
 using FenveRex.ExcelReader;
 using System.Windows.Forms;
 using FenveRex.Extentions.Common.Serializations.RuleParameters;
-using FenveRex.Extentions.Common.Serializations.DefaultStuff.DefaultStuffRules;
 using NordeMex.DebugUtilities;
-using FenveRex.Extentions.Common.Controls.ModelessForms;
 using FenveRex.Extentions.Common.StorageClasses;
 using Autodesk.Revit.DB;
 

@@ -52,7 +52,7 @@ namespace FenveRex.Extentions.InsertElements.VirtualGrid
                 if (vg_man.GridInfo != null)
                 {
                     Autodesk.Revit.DB.FamilySymbol symbol =
-                             _uiApp.PromptUserToSelectFamilySymbol(BuiltInCategory.OST_DuctTerminal, formCaption);
+                             FamilySymbolSelectionUtils.PromptUserToSelectFamilySymbol(_uiApp, BuiltInCategory.OST_DuctTerminal, formCaption);
                     if (symbol != null)
                     {
                         if (!groupInsertedElements) return;
@@ -167,7 +167,7 @@ namespace FenveRex.Extentions.InsertElements.VirtualGrid
                 if (vg_man.GridInfo != null)
                 {
                     Autodesk.Revit.DB.FamilySymbol symbol =
-                        _uiApp.PromptUserToSelectFamilySymbol(
+                        FamilySymbolSelectionUtils.PromptUserToSelectFamilySymbol(_uiApp, 
                             BuiltInCategory.OST_Sprinklers, caption);
                     if (symbol != null)
                     {

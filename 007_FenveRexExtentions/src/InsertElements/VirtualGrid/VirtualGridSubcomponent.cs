@@ -67,11 +67,11 @@ namespace FenveRex.Extentions.InsertElements.VirtualGrid
                 // The prompt runs only when the selection gave nothing usable, and it picks a
                 // single element, so this path yields at most one subcomponent.
                 Element picked = SelectionUtils.PromptUserToSelectInModel(
-                    doc: new UIDocument(doc),
-                    type: ObjectType.Element,
-                    filter: filter,
-                    selectCaption: Localization.GetString("globalCaptionSelectVirtuallGrid"),
-                    automaticallyStopTransactionProcessing: true);
+                    new UIDocument(doc),
+                    ObjectType.Element,
+                    filter,
+                    Localization.GetString("globalCaptionSelectVirtuallGrid"),
+                    true);
                 if (picked != null)
                 {
                     fi = picked as FamilyInstance;
@@ -263,11 +263,11 @@ namespace FenveRex.Extentions.InsertElements.VirtualGrid
             vGridFi = null;
             // The prompt is reached only when no preselected element passes the filter.
             Element pickedVg = SelectionUtils.PromptUserToSelectInModel(
-                doc: new UIDocument(doc),
-                type: ObjectType.Element,
-                filter: vgFilter,
-                selectCaption: Localization.GetString("globalCaptionSelectVirtuallGrid"),
-                automaticallyStopTransactionProcessing: true);
+                new UIDocument(doc),
+                ObjectType.Element,
+                vgFilter,
+                Localization.GetString("globalCaptionSelectVirtuallGrid"),
+                true);
             if (pickedVg != null)
                 vGridFi = pickedVg as FamilyInstance;
             // This is null when the pick returns nothing or something that is not a family

@@ -31,6 +31,12 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             values[field.FieldName] = value;
         }
 
+        // A value with a unit (lengths and the like): kept as given, in internal units.
+        public void Set<FieldType>(string fieldName, FieldType value, DisplayUnitType unitType)
+        {
+            Set(fieldName, value);
+        }
+
         public FieldType Get<FieldType>(string fieldName)
         {
             Field field = GetCheckedField(fieldName, typeof(FieldType));

@@ -56,6 +56,8 @@ namespace Autodesk.Revit.UI.Selection
         // Stand-in only: the host queues the points that the next point picks return.
         public void QueuePoint(XYZ point) { _points.Enqueue(point); }
 
+        public XYZ PickPoint(string statusPrompt) { return PickPoint(ObjectSnapTypes.None, statusPrompt); }
+
         public XYZ PickPoint(ObjectSnapTypes snapSettings, string statusPrompt)
         {
             Prompt(statusPrompt);

@@ -21,13 +21,26 @@ namespace FenveRex.Extentions.InsertElements.InsertElements
         /// </summary>
         public static MepCurveWHVectors GetMepCurveWHVectorsByPositiveDirection(Element element)
         {
+            return GetMepCurveWHVectors(element, true);
+        }
+
+        /// <summary>
+        /// As GetMepCurveWHVectorsByPositiveDirection, for the curve as it runs (from its start to its end).
+        /// </summary>
+        public static MepCurveWHVectors GetMepCurveWHVectors(MEPCurve mepCurve)
+        {
+            return GetMepCurveWHVectors(mepCurve, false);
+        }
+
+        private static MepCurveWHVectors GetMepCurveWHVectors(Element element, bool positiveDirection)
+        {
             LocationCurve location = element == null ? null : element.Location as LocationCurve;
             if (!(element is MEPCurve) || location == null)
                 return null;
             XYZ d = (location.Curve.GetEndPoint(1) - location.Curve.GetEndPoint(0)).Normalize();
             const double eps = 1e-9;
             bool reversed = d.X < -eps || (System.Math.Abs(d.X) < eps && (d.Y < -eps || (System.Math.Abs(d.Y) < eps && d.Z < 0)));
-            if (reversed)
+            if (positiveDirection && reversed)
                 d = d.Negate();
 
             MepCurveWHVectors result = new MepCurveWHVectors();

@@ -361,6 +361,7 @@ namespace FenveRex.Extentions.Forms
         {
             SetPosition();
             _uiApp = uiApp;
+            _document = uiApp.ActiveUIDocument.Document;
             try
             {
                 if (initialElements == null)

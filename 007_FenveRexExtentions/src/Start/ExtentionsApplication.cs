@@ -74,6 +74,16 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "SystemWalk", "System walk", typeof(SystemWalkCommand), "Show the supply line tree of the picked element's system with the pressure drops.");
             AddButton(panel, assemblyPath, "SystemBalance", "System balance", typeof(SystemBalanceCommand), "Balance the supply and return systems from the two picked elements and write the balancing drops.");
             AddButton(panel, assemblyPath, "SprinklerRange", "Sprinkler range", typeof(SprinklerRangeCommand), "Analyse the sprinkler range of the picked range pipe from the picked point.");
+
+            // Step 10 (issue 11, branch s10insert): virtual grid and hidden groups, insertion by rule.
+            AddButton(panel, assemblyPath, "HiddenGroupInsert", "Virtual grid", typeof(HiddenGroupInsertCommand), "Place a family type on a grid over the picked room, along the picked wall, as a hidden group.");
+            AddButton(panel, assemblyPath, "HiddenGroupOnWall", "Virtual grid on wall", typeof(HiddenGroupOnWallCommand), "Place a family type in a row along the picked wall as a hidden group.");
+            AddButton(panel, assemblyPath, "HiddenGroupManage", "Manage virtual grid", typeof(HiddenGroupManageCommand), "Change the grid of the selected hidden group and update the group.");
+            AddButton(panel, assemblyPath, "HiddenGroupUpdateAll", "Update virtual grids", typeof(HiddenGroupUpdateAllCommand), "Bring every hidden group to its grid.");
+            AddButton(panel, assemblyPath, "HiddenGroupSelectSame", "Select same group", typeof(HiddenGroupSelectSameCommand), "Select the members of the selected element's hidden group in its room.");
+            AddButton(panel, assemblyPath, "LoadUnloadedFamilies", "Load grid families", typeof(LoadUnloadedFamiliesCommand), "Load the planning origin family from the component library where it is missing.");
+            AddButton(panel, assemblyPath, "DiffusersOnGrid", "Diffusers on grid", typeof(DiffusersOnGridCommand), "Place a diffuser type on the points of the picked virtual grid, bound to it.");
+            AddButton(panel, assemblyPath, "SprinklersOnGrid", "Sprinklers on grid", typeof(SprinklersOnGridCommand), "Place a sprinkler type on the points of the picked virtual grid, bound to it.");
             return Result.Succeeded;
         }
 

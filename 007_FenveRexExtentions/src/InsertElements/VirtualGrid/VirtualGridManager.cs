@@ -310,7 +310,8 @@ namespace FenveRex.Extentions.InsertElements.VirtualGrid
 
         /// <summary>
         /// Opens the grid's settings dialog; where the values changed, the grid and its bound group
-        /// are updated. The temporary floor of a face-based grid is removed afterwards.
+        /// are updated. The temporary floor of a face-based grid is removed afterwards. Cancelling
+        /// the dialog changes nothing and keeps the group as it stands (Succeeded).
         /// </summary>
         public Result ShowChangeParametersForm(string formCaption)
         {
@@ -336,7 +337,7 @@ namespace FenveRex.Extentions.InsertElements.VirtualGrid
                 InsertManager.TmpFloor = null;
                 GlobalTransaction.CommitTransaction();
             }
-            return cancel ? Result.Cancelled : Result.Succeeded;
+            return Result.Succeeded;
         }
     }
 }

@@ -1,0 +1,101 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Example;
+using FenveRex.Extentions.Common.Forms;
+using FenveRex.Extentions.Forms;
+using Xunit;
+
+namespace Tests.Part007.Insert
+{
+    [Collection("WinForms")]
+    public class VirtualGridTests
+    {
+        private static Host Start()
+        {
+            string folder = AppDomain.CurrentDomain.BaseDirectory;
+            var host = new Host(Path.Combine(folder, "data", "virtualgrid.xml"));
+            host.LoadAddIns(Path.Combine(folder, "FenveRex.Extentions.addin"));
+            return host;
+        }
+
+        // Runs the button's command; the family type browser that opens gets the type chosen (OK), the grid's
+        // settings dialog is cancelled (the grid stays as placed).
+        private static Result Run(Host host, string button, int typeId)
+        {
+            using (var timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    var browser = Application.OpenForms.OfType<MCategoryBrowserForm>().FirstOrDefault(f => f.Visible);
+                    if (browser != null)
+                    {
+                        var list = Field<ListView>(browser.catBrowser, "ListViewImages");
+                        var tree = Field<TreeView>(browser.catBrowser, "familyTree");
+                        // The list shows the types of the node selected in the tree.
+                        foreach (TreeNode node in Nodes(tree.Nodes))
+                        {
+                            tree.SelectedNode = node;
+                            var item = list.Items.Cast<ListViewItem>().FirstOrDefault(i => ((ElementId)i.Tag).IntegerValue == typeId);
+                            if (item == null)
+                                continue;
+                            item.Selected = true;
+                            break;
+                        }
+                        Field<Button>(browser, "buttonOK").PerformClick();
+                    }
+                    var settings = Application.OpenForms.OfType<FormExtendedRuleParameters>().FirstOrDefault(f => f.Visible);
+                    if (settings != null)
+                        settings.buttonCancel.PerformClick();
+                };
+                timer.Start();
+                string message;
+                return host.Run(button, out message);
+            }
+        }
+
+        private static System.Collections.Generic.IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes)
+        {
+            return nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
+        }
+
+        private static T Field<T>(object form, string name)
+        {
+            for (Type type = form.GetType(); ; type = type.BaseType)
+            {
+                var field = type.GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
+                if (field != null)
+                    return (T)field.GetValue(form);
+            }
+        }
+
+        private static FamilyInstance[] Instances(Host host, int typeId)
+        {
+            return new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                .Where(i => i.Symbol.Id.IntegerValue == typeId).ToArray();
+        }
+
+        private static Host InsertGrid()
+        {
+            Host host = Start();
+            host.QueuePicks(new[] { 60, 10 });
+            Assert.Equal(Result.Succeeded, Run(host, "HiddenGroupInsert", 31));
+            return host;
+        }
+
+        [Fact]
+        public void HiddenGroupPlacesTheTypeOnAGridOverTheSpace()
+        {
+            Host host = InsertGrid();
+            // Two by two (the default) over the 20 x 12 ft space along the wall: cell centres, at the imperial default height (9 ft).
+            XYZ[] points = Instances(host, 31).Select(i => ((LocationPoint)i.Location).Point).OrderBy(p => p.X).ThenBy(p => p.Y).ToArray();
+            Assert.Equal(4, points.Length);
+            Assert.Equal(new[] { 5.0, 5.0, 15.0, 15.0 }, points.Select(p => Math.Round(p.X, 3)));
+            Assert.Equal(new[] { 3.25, 9.25, 3.25, 9.25 }, points.Select(p => Math.Round(p.Y, 3)));
+            Assert.All(points, p => Assert.Equal(9.0, Math.Round(p.Z, 3)));
+        }
+    }
+}

@@ -84,6 +84,8 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "LoadUnloadedFamilies", "Load grid families", typeof(LoadUnloadedFamiliesCommand), "Load the planning origin family from the component library where it is missing.");
             AddButton(panel, assemblyPath, "DiffusersOnGrid", "Diffusers on grid", typeof(DiffusersOnGridCommand), "Place a diffuser type on the points of the picked virtual grid, bound to it.");
             AddButton(panel, assemblyPath, "SprinklersOnGrid", "Sprinklers on grid", typeof(SprinklersOnGridCommand), "Place a sprinkler type on the points of the picked virtual grid, bound to it.");
+            // Step 9 (branch s9cut): cut openings from a clash report, structural openings, smart hangers.
+            AddButton(panel, assemblyPath, "CutOpenings", "Cut openings", typeof(CutOpeningsCommand), "Insert or update the openings of the element pairs of the chosen clash report and keep the pairs in the model.");
             return Result.Succeeded;
         }
 

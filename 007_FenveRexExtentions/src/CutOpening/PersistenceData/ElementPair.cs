@@ -1707,7 +1707,7 @@ PointUtils.GetMiddlePoint(l0, l1));
                             else if (oElementPair.CuttingElement.oElement != null && oElementPair.CuttingElement.oElement is MEPCurve)
                             {
                                 MEPCurve mepcurve = oElementPair.CuttingElement.oElement as MEPCurve;
-                                InsertElements.InsertElements.MepCurveWHVectors whVectors = InsertElements.InsertElements.MepCurveWidthHeightVectors.GetMepCurveWHVectors(mepcurve);
+                                InsertElements.InsertElements.MepCurveWHVectors whVectors = InsertElements.InsertElements.MepCurveWHVectors.GetMepCurveWHVectors(mepcurve);
                                 if (whVectors != null)
                                 {
                                     double angleToSet = CommonForPROandSimple.GetFamilyRotateAngle(whVectors, oElementPair.oElement as FamilyInstance);

@@ -491,7 +491,7 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
             // HeightVector unchanged.
             if (oElementPair.CuttingElement.oElement != null && oElementPair.CuttingElement.oElement is MEPCurve)
             {
-                var directions = InsertElements.InsertElements.MepCurveWidthHeightVectors.GetMepCurveWHVectorsByPositiveDirection(oElementPair.CuttingElement.oElement);
+                var directions = InsertElements.InsertElements.MepCurveWHVectors.GetMepCurveWHVectorsByPositiveDirection(oElementPair.CuttingElement.oElement);
 
                 if (directions != null && directions.WidthVector != null && directions.HeigthVector != null)
                 {

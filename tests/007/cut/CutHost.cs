@@ -11,7 +11,8 @@ namespace Tests.Part007.Cut
 {
     /// <summary>
     /// The example's host on a model of the data folder, the add-in started from its manifest. Run answers what the
-    /// command asks: the file dialog gets the given file, message boxes OK (their texts kept), other forms are closed.
+    /// command asks: the file dialog gets the given file, message boxes OK (their texts kept), other forms are given to
+    /// user (if any) and closed.
     /// </summary>
     public static class CutHost
     {
@@ -24,7 +25,7 @@ namespace Tests.Part007.Cut
             return host;
         }
 
-        public static Result Run(Host host, string command, string file, List<string> messages)
+        public static Result Run(Host host, string command, string file, List<string> messages, Action<Form> user = null)
         {
             TextWriter console = Console.Out;
             var output = new StringWriter();
@@ -52,6 +53,10 @@ namespace Tests.Part007.Cut
                             // The file name box (the other plain combo box is the file type filter).
                             ComboBox name = controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && !c.Text.Contains("*"));
                             form.BeginInvoke((Action)(() => { name.Text = file; open.PerformClick(); }));
+                        }
+                        else if (user != null)
+                        {
+                            form.BeginInvoke((Action)(() => { user(f); if (f.Visible) f.Close(); }));
                         }
                         else
                         {

@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using FenveRex.Extentions.Common.Forms;
+using FenveRex.Extentions.MEP.Common.Peristance;
+using Xunit;
+using Result = Autodesk.Revit.UI.Result;
+
+namespace Tests.Part007.Cut
+{
+    [Collection("WinForms")]
+    public class SmartHangersTests
+    {
+        [Fact]
+        public void TheSelectedHangerIsAttachedToTheFloorAboveWithItsDistanceToTheDeck()
+        {
+            var host = CutHost.Start("hangers.xml");
+            host.UIApplication.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { new ElementId(5001) });
+            var messages = new List<string>();
+
+            // The categories to attach to: the user ticks Floors and confirms.
+            Result result = CutHost.Run(host, "SmartHangersDeck", null, messages, form =>
+            {
+                var grid = ((FormShowData)form).dataGrid;
+                foreach (DataGridViewRow row in grid.Rows)
+                    if (((DataRowView)row.DataBoundItem).Row[2].ToString() == "Floors")
+                        ((DataRowView)row.DataBoundItem).Row[1] = true;
+                ((FormShowData)form).buttonOK.PerformClick();
+            });
+
+            Assert.True(result == Result.Succeeded, string.Join(" | ", messages));
+            Element hanger = host.Document.GetElement(new ElementId(5001));
+            // The underside of the slab (11 ft) above the pipe's axis (8 ft).
+            Assert.Equal(3.0, hanger.LookupParameter("Distance to Deck").AsDouble(), 6);
+            Assert.Equal(0.0, hanger.LookupParameter("Deck Slope").AsDouble(), 6);
+            InsertedElementInfo info = InsertedElementInfo.GetPersistedOrNew((FamilyInstance)hanger, "-1");
+            Assert.Equal(host.Document.GetElement(new ElementId(4001)).UniqueId, info.AttachedTo.UID);
+        }
+    }
+}

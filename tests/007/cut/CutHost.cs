@@ -56,7 +56,7 @@ namespace Tests.Part007.Cut
                         }
                         else if (user != null)
                         {
-                            form.BeginInvoke((Action)(() => { user(f); if (f.Visible) f.Close(); }));
+                            form.BeginInvoke((Action)(() => { try { user(f); } catch (Exception ex) { messages.Add(ex.Message); } if (f.Visible) f.Close(); }));
                         }
                         else
                         {

@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using FenveRex.Extentions.CutOpening.PersistenceData;
+using FenveRex.Extentions.Forms;
+using Tests.Part007.Browse;
+using Xunit;
+using Result = Autodesk.Revit.UI.Result;
+
+namespace Tests.Part007.Cut
+{
+    [Collection("WinForms")]
+    public class StructuralCutOpeningsTests
+    {
+        [Fact]
+        public void TheLinkedWindowGetsAnOpeningOfTheChosenTypeInItsWallAndThePairIsKept()
+        {
+            var host = CutHost.Start("structuralopenings.xml");
+            var messages = new List<string>();
+
+            // The opening type: the user picks the one type of the family browser and confirms.
+            Result result = CutHost.Run(host, "StructuralCutOpenings", null, messages, form =>
+            {
+                var browser = form as MCategoryBrowserForm;
+                if (browser == null) return;
+                ListView list = ElementsFilterTests.Field<ListView>(browser.catBrowser, "ListViewImages");
+                list.Items.Cast<ListViewItem>().Single(i => ((ElementId)i.Tag).IntegerValue == 31).Selected = true;
+                ((Button)typeof(MCategoryBrowserForm).GetField("buttonOK", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(browser)).PerformClick();
+            });
+
+            Assert.True(result == Result.Succeeded, string.Join(" | ", messages));
+            FamilyInstance opening = new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single();
+            Assert.Equal(20, opening.Host.Id.IntegerValue);
+            // The window at (3, 0, 3) of the link moved by (2, 0, 0).
+            Assert.True(((LocationPoint)opening.Location).Point.IsAlmostEqualTo(new XYZ(5, 0, 3), 1e-6), ((LocationPoint)opening.Location).Point.ToString());
+            ElementPair pair = StructuralElementPairCollection.ReadElementPairCollectionForDocument(host.Document).Single();
+            Assert.Equal(opening.UniqueId, pair.GUID);
+            Assert.Equal(501, pair.CuttingElement.Id);
+        }
+    }
+}

@@ -3,7 +3,13 @@ namespace Autodesk.Revit.DB
 {
     public class CurveElement : Element
     {
-        public Curve GeometryCurve { get; set; }
+        // Stand-in only: a curve element read from a model file takes its location's curve.
+        private Curve _geometryCurve;
+        public Curve GeometryCurve
+        {
+            get { return _geometryCurve ?? (Location as LocationCurve)?.Curve; }
+            set { _geometryCurve = value; }
+        }
         public SketchPlane SketchPlane { get; set; }
 
         // Stand-in only: the line styles the curve may take (a test gives them).

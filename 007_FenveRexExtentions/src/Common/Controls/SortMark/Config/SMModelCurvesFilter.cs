@@ -1,4 +1,4 @@
-using NordeMex.ElementUtils.SelectionFilter;
+using ElementCategoryFilter = NordeMex.ElementUtils.SelectionFilter.ElementCategoryFilter;
 using Autodesk.Revit.DB;
 
 namespace FenveRex.Extentions.Common.Controls.SortMark.Config
@@ -10,6 +10,11 @@ namespace FenveRex.Extentions.Common.Controls.SortMark.Config
     public class SMModelCurvesFilter : ElementCategoryFilter
     {
         private SMConfig _smConfig;
+
+        public SMModelCurvesFilter(SMConfig smConfig) : base(new[] { BuiltInCategory.OST_Lines })
+        {
+            _smConfig = smConfig;
+        }
 
         public override bool AllowElement(Element element)
         {

@@ -99,7 +99,7 @@ namespace FenveRex.Extentions.Common.Controls.SortMark.MultiConfig
                     }
                     else
                     {
-                        MessageBoxUtilities.ShowMessage(Localization.GetString("messageNameContainsInvalidCharacters"), MessageBoxIcon.Exclamation, true, false);
+                        MessageBoxUtilities.ShowMessage1(Localization.GetString("messageNameContainsInvalidCharacters"), MessageBoxIcon.Exclamation, true, false);
                     }
                 }
             }
@@ -173,7 +173,7 @@ namespace FenveRex.Extentions.Common.Controls.SortMark.MultiConfig
                     }
                     else
                     {
-                        MessageBoxUtilities.ShowMessage(Localization.GetString("messageNameContainsInvalidCharacters"), MessageBoxIcon.Exclamation, true, false);
+                        MessageBoxUtilities.ShowMessage1(Localization.GetString("messageNameContainsInvalidCharacters"), MessageBoxIcon.Exclamation, true, false);
                     }
                 }
             }

@@ -2270,7 +2270,7 @@ namespace NordeMex.ElementUtils
         /// <returns>The family parameter.</returns>
         /// <param name="familyManager">Family manager.</param>
         /// <param name="name">Name of Parameter.</param>
-        public static FamilyParameter GetParameter(FamilyManager familyManager, string name)
+        public static FamilyParameter GetParameter(this FamilyManager familyManager, string name)
         {
             FamilyParameter p = null;
             try

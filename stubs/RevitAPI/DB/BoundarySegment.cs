@@ -13,5 +13,14 @@ namespace Autodesk.Revit.DB
         public Curve Curve { get; }
 
         public ElementId ElementId { get; }
+
+        // Older Revit API: the element that bounds the room here (null for none).
+        public Element Element
+        {
+            get { return Document == null ? null : Document.GetElement(ElementId); }
+        }
+
+        // Stand-in only: the document of the room, which GetBoundarySegments gives it.
+        internal Document Document { get; set; }
     }
 }

@@ -45,6 +45,9 @@ namespace Autodesk.Revit.DB
         // test gives it; get_Geometry hands it out.
         public IList<GeometryObject> GeometryObjects { get; } = new List<GeometryObject>();
 
+        // Stand-in only: the elements whose geometry is joined to this one (a model file's joined="ID ID").
+        internal List<ElementId> JoinedElementIds { get; } = new List<ElementId>();
+
         // Null when the element holds no geometry. References are handed to the faces when asked for.
         public GeometryElement get_Geometry(Options options)
         {

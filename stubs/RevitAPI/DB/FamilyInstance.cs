@@ -4,7 +4,18 @@ namespace Autodesk.Revit.DB
 {
     public class FamilyInstance : Instance
     {
-        public Element Host { get; set; }
+        // The host set on placing it; else the element its INSTANCE_HOST_PARAM names (a model file's host).
+        private Element _host;
+        public Element Host
+        {
+            get
+            {
+                if (_host != null || Document == null) return _host;
+                Parameter host = get_Parameter(BuiltInParameter.INSTANCE_HOST_PARAM);
+                return host == null || host.StorageType != StorageType.ElementId ? null : Document.GetElement(host.AsElementId());
+            }
+            set { _host = value; }
+        }
         public Reference HostFace { get; set; }
         public MEPModel MEPModel { get; internal set; }
 

@@ -9,14 +9,55 @@ namespace Autodesk.Revit.DB
     {
         private readonly Document document;
         private readonly List<FamilyParameter> parameters = new List<FamilyParameter>();
+        private readonly List<FamilyType> types = new List<FamilyType>();
+        private FamilyType currentType;
 
         internal FamilyManager(Document document)
         {
             this.document = document;
-            CurrentType = new FamilyType(document, document.Title);
+            currentType = new FamilyType(document, document.Title);
+            types.Add(currentType);
         }
 
-        public FamilyType CurrentType { get; }
+        // Values are read and set on the current type.
+        public FamilyType CurrentType
+        {
+            get { return currentType; }
+            set
+            {
+                if (value == null || !types.Contains(value))
+                    throw new Autodesk.Revit.Exceptions.ArgumentException("The type is not a type of this family.");
+                currentType = value;
+            }
+        }
+
+        public FamilyTypeSet Types
+        {
+            get { return new FamilyTypeSet(types); }
+        }
+
+        // A new type, a copy of the current type's values, made current; the family's first type is renamed
+        // when it still has the document's name (the stand-in's placeholder for a family without types).
+        public FamilyType NewType(string typeName)
+        {
+            document.EnsureModifiable();
+            if (types.Any(t => t.Name == typeName))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The family already has a type named " + typeName + ".");
+            var type = new FamilyType(document, typeName);
+            type.CopyValues(currentType);
+            if (types.Count == 1 && types[0].Name == document.Title && types[0].IsEmpty)
+                types.Clear();
+            types.Add(type);
+            currentType = type;
+            return type;
+        }
+
+        // The parameter's formula (the stand-in keeps it, it does not evaluate it).
+        public void SetFormula(FamilyParameter familyParameter, string formula)
+        {
+            document.EnsureModifiable();
+            familyParameter.Formula = formula;
+        }
 
         public FamilyParameterSet Parameters
         {
@@ -48,7 +89,8 @@ namespace Autodesk.Revit.DB
         {
             document.EnsureModifiable();
             parameters.Remove(familyParameter);
-            CurrentType.Remove(familyParameter);
+            foreach (var type in types)
+                type.Remove(familyParameter);
         }
 
         public void Set(FamilyParameter familyParameter, double value)

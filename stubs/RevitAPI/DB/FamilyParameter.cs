@@ -22,6 +22,9 @@ namespace Autodesk.Revit.DB
 
         public bool IsShared { get; internal set; }
 
+        // The formula that gives its value; null for none.
+        public string Formula { get; internal set; }
+
         public DisplayUnitType DisplayUnitType
         {
             get { return document.GetUnits().GetFormatOptions(Definition.UnitType).DisplayUnits; }

@@ -52,6 +52,17 @@ namespace Autodesk.Revit.DB
             values[familyParameter] = value;
         }
 
+        internal bool IsEmpty
+        {
+            get { return values.Count == 0; }
+        }
+
+        internal void CopyValues(FamilyType from)
+        {
+            foreach (var pair in from.values)
+                values[pair.Key] = pair.Value;
+        }
+
         internal void Remove(FamilyParameter familyParameter)
         {
             values.Remove(familyParameter);

@@ -44,6 +44,10 @@
 //      a View viewType="AreaPlan", its ViewType; a ViewPlan areaScheme="ID", its area scheme)
 //     <Units system="metric">...</Units>                  optional, see Units for its format
 //   (family="31" on a FamilySymbol element names its Family, by id)
+//   (<model family="true">: a family document with <familyParameter> and <familyType> elements, see ReadFamily)
+//   (a Room or Space element: <boundary>, repeatable, a boundary loop (the outer one first) of
+//    <segment start="X Y Z" end="X Y Z" element="ID" /> lines, element: the wall bounding it there;
+//    joined="ID ID" on an element: the elements whose geometry is joined to it)
 //   </model>
 //
 // Lengths, areas and the like are in the host's internal units (feet, square feet, radians).
@@ -112,12 +116,54 @@ namespace Autodesk.Revit.DB
                     (Family)document.GetElement(new ElementId((int)e.Attribute("family")));
             if (root.Attribute("activeView") != null)
                 document.ActiveView = document.GetElement(new ElementId((int)root.Attribute("activeView"))) as View;
+            if ((bool?)root.Attribute("family") == true)
+                ReadFamily(root, document);
             return document;
+        }
+
+        // A family document (<model family="true">): its parameters, <familyParameter name="Duct Width" type="Length"
+        // instance="false" />, and its types, <familyType name="DN200"><value parameter="Duct Width" value="0.656" /></familyType>
+        // (values of double parameters; formula="..." on a familyParameter: its formula).
+        private static void ReadFamily(XElement root, Document document)
+        {
+            document.IsFamilyDocument = true;
+            var transaction = new Transaction(document, "Read family");
+            transaction.Start();
+            FamilyManager manager = document.FamilyManager;
+            foreach (var p in root.Elements("familyParameter"))
+            {
+                FamilyParameter parameter = manager.AddParameter((string)p.Attribute("name"), BuiltInParameterGroup.INVALID,
+                    (ParameterType)Enum.Parse(typeof(ParameterType), (string)p.Attribute("type") ?? "Number"), (bool?)p.Attribute("instance") ?? false);
+                parameter.Formula = (string)p.Attribute("formula");
+            }
+            foreach (var t in root.Elements("familyType"))
+            {
+                manager.NewType((string)t.Attribute("name"));
+                foreach (var v in t.Elements("value"))
+                    manager.Set(manager.get_Parameter((string)v.Attribute("parameter")), double.Parse((string)v.Attribute("value"), CultureInfo.InvariantCulture));
+            }
+            transaction.Commit();
+        }
+
+        private static void WriteFamily(Document document, XElement root)
+        {
+            root.Add(new XAttribute("family", true));
+            FamilyManager manager = document.FamilyManager;
+            foreach (FamilyParameter p in manager.Parameters)
+            {
+                var e = new XElement("familyParameter", new XAttribute("name", p.Definition.Name), new XAttribute("type", p.Definition.ParameterType), new XAttribute("instance", p.IsInstance));
+                if (p.Formula != null) e.Add(new XAttribute("formula", p.Formula));
+                root.Add(e);
+            }
+            foreach (FamilyType type in manager.Types)
+                root.Add(new XElement("familyType", new XAttribute("name", type.Name), manager.Parameters.Cast<FamilyParameter>()
+                    .Where(p => type.AsDouble(p) != null).Select(p => new XElement("value", new XAttribute("parameter", p.Definition.Name), new XAttribute("value", FormatValue(type.AsDouble(p).Value))))));
         }
 
         public static void Write(Document document, string path)
         {
             var root = new XElement("model", new XAttribute("title", document.Title ?? string.Empty));
+            if (document.IsFamilyDocument) WriteFamily(document, root);
             if (document.ActiveView != null) root.Add(new XAttribute("activeView", document.ActiveView.Id.IntegerValue));
             root.Add(document.UnitSettings.ToXml());
             foreach (var category in document.Settings.Categories.Where(c => !Enum.IsDefined(typeof(BuiltInCategory), c.Id.IntegerValue)))
@@ -166,6 +212,13 @@ namespace Autodesk.Revit.DB
                 element.Location = new LocationPoint(ParseXYZ((string)location.Attribute("point")), (double?)location.Attribute("rotation") ?? 0);
             else if (location != null)
                 element.Location = new LocationCurve(Line.CreateBound(ParseXYZ((string)location.Attribute("start")), ParseXYZ((string)location.Attribute("end"))));
+            // A room's or space's boundary loops: <boundary><segment start="X Y Z" end="X Y Z" element="ID" />...</boundary>.
+            foreach (var loop in e.Elements("boundary").Where(b => element is SpatialElement))
+                ((SpatialElement)element).AddBoundaryLoop(loop.Elements("segment").Select(s => new BoundarySegment(
+                    Line.CreateBound(ParseXYZ((string)s.Attribute("start")), ParseXYZ((string)s.Attribute("end"))), new ElementId((int?)s.Attribute("element") ?? -1))));
+            // The elements whose geometry is joined to this one: joined="ID ID".
+            foreach (var id in ((string)e.Attribute("joined") ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                element.JoinedElementIds.Add(new ElementId(int.Parse(id, CultureInfo.InvariantCulture)));
             var boxes = e.Elements("box").Select(b => (GeometryObject)WithMaterial(GeometryCreationUtilities.CreateBox(
                 ParseXYZ((string)b.Attribute("min")), ParseXYZ((string)b.Attribute("max"))), (int?)b.Attribute("material"))).ToList();
             if (boxes.Count > 0 && element is Instance)
@@ -196,6 +249,13 @@ namespace Autodesk.Revit.DB
                 e.Add(new XElement("location", new XAttribute("point", FormatXYZ(point.Point)), new XAttribute("rotation", FormatValue(point.Rotation))));
             else if (curve != null && curve.Curve is Line && curve.Curve.IsBound)
                 e.Add(new XElement("location", new XAttribute("start", FormatXYZ(curve.Curve.GetEndPoint(0))), new XAttribute("end", FormatXYZ(curve.Curve.GetEndPoint(1)))));
+            var spatial = element as SpatialElement;
+            if (spatial != null)
+                foreach (var loop in spatial.Boundary)
+                    e.Add(new XElement("boundary", loop.Select(s => new XElement("segment", new XAttribute("start", FormatXYZ(s.Curve.GetEndPoint(0))),
+                        new XAttribute("end", FormatXYZ(s.Curve.GetEndPoint(1))), new XAttribute("element", s.ElementId.IntegerValue)))));
+            if (element.JoinedElementIds.Count > 0)
+                e.Add(new XAttribute("joined", string.Join(" ", element.JoinedElementIds.Select(i => i.IntegerValue))));
             var structure = element is HostObjAttributes ? ((HostObjAttributes)element).GetCompoundStructure() : null;
             if (structure != null)
                 foreach (var layer in structure.GetLayers())

@@ -51,7 +51,15 @@ namespace Autodesk.Revit.DB
 
         public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options)
         {
+            foreach (var segment in Boundary.SelectMany(loop => loop))
+                segment.Document = Document;
             return Boundary.Select(loop => (IList<BoundarySegment>)loop.ToList()).ToList();
+        }
+
+        // Stand-in only: a boundary loop of segments bounded by elements (a model file's <boundary>).
+        internal void AddBoundaryLoop(IEnumerable<BoundarySegment> segments)
+        {
+            Boundary.Add(segments.ToList());
         }
 
         // Stand-in only: a boundary loop (a test gives them; the outer loop comes first).

@@ -3,5 +3,6 @@ namespace Autodesk.Revit.DB
 {
     public enum SpatialElementType
     {
+        Room = 1
     }
 }

@@ -23,6 +23,12 @@ namespace Autodesk.Revit.DB.Architecture
             set { LimitOffsetValue = value; }
         }
 
+        // From its bottom (level and base offset) to its top (upper limit and limit offset).
+        public double UnboundedHeight
+        {
+            get { return TopElevation - BottomElevation; }
+        }
+
         public bool IsPointInRoom(XYZ point)
         {
             return Contains(point);

@@ -296,13 +296,13 @@ namespace FenveRex.Extentions.Common.Controls.RoomData.HellperClasses
                 {
                     foreach (object o_1 in bdsaa)
                     {
-                        if (o_1 is Autodesk.Revit.DB.Architecture.BoundarySegmentArray)
+                        if (o_1 is Autodesk.Revit.DB.BoundarySegmentArray)
                         {
-                            Autodesk.Revit.DB.Architecture.BoundarySegmentArray bdsa = o_1 as Autodesk.Revit.DB.Architecture.BoundarySegmentArray;
+                            Autodesk.Revit.DB.BoundarySegmentArray bdsa = o_1 as Autodesk.Revit.DB.BoundarySegmentArray;
                             System.Collections.IEnumerator o_2 = bdsa.GetEnumerator();
                             while (o_2.MoveNext())
                             {
-                                Autodesk.Revit.DB.Architecture.BoundarySegment bds = o_2.Current as Autodesk.Revit.DB.Architecture.BoundarySegment;
+                                Autodesk.Revit.DB.BoundarySegment bds = o_2.Current as Autodesk.Revit.DB.BoundarySegment;
                                 
                                 // Segments with no element, such as room separation boundaries,
                                 // are routed to AddRoomsWallsRowEmptyElement instead of getting a
@@ -320,7 +320,7 @@ namespace FenveRex.Extentions.Common.Controls.RoomData.HellperClasses
                                     // increase after a row is actually added.
                                     drIn["zaltezaId"] = zaltezaId;
 
-                                    if (o_2.Current is Autodesk.Revit.DB.Architecture.BoundarySegment)
+                                    if (o_2.Current is Autodesk.Revit.DB.BoundarySegment)
                                     {
                                             drIn["RoomId"] = room.Id.IntegerValue;
                                             drIn["RoomElement"] = room;

@@ -7,7 +7,6 @@ using Autodesk.Revit.UI;
 using NordeMex.ElementUtils;
 using NordeMex.Geometry;
 using FenveRex.UnitUtilities;
-using NordeMex.ElementUtils.Hosted;
 using System.Data;
 using System;
 using System.Collections.Generic;

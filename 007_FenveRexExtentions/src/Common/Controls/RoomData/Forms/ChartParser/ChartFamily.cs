@@ -276,7 +276,7 @@ namespace FenveRex.Extentions.Common.Controls.RoomData.Forms.ChartParser
 
                 // The result gives intercept X and slope Y; the formula string places the slope
                 // right after the intercept, separated by a space.
-                MyPoint resultPoint = Regression.LinearRegression(myPoints);
+                MyPoint resultPoint = NordeMex.Utilities.Regression.Regression.LinearRegression(myPoints, out _);
                 string formula = resultPoint.X + " " + resultPoint.Y + " * log("
                     + GlobalParameters.ductWidthParameterName
                     + "/ Length Help)";

@@ -89,6 +89,27 @@ namespace Tests.Part007.Marks
             Assert.Equal(new[] { "T-04", "T-01", "T-03", "T-02" }, new[] { 401, 402, 403, 404 }.Select(i => Mark(document, i)));
         }
 
+        [Fact]
+        public void LibraryPresetsAreCopiedOnceSoThatADeletedOneStaysDeleted()
+        {
+            var host = StartHost("marks.xml");
+            string root = Path.Combine(Path.GetTempPath(), "sortmark-" + Guid.NewGuid());
+            var library = new SMConfigRepository(Path.Combine(root, "library", "SortMark"), Furniture(host.Document), "Mark");
+            library.ReLoad();
+            library.New(library.Configurations.First(), "Shipped");
+            var preloader = new SMConfigFilesPreloader(Path.Combine(root, "library"), Path.Combine(root, "user"));
+            string copied = Path.Combine(preloader.DestinationDirectory, "OST_Furniture", "Shipped.xml");
+
+            preloader.LoadNeededFilesToDestination(BuiltInCategory.OST_Furniture);
+            bool copiedFirst = File.Exists(copied);
+            File.Delete(copied);
+            preloader.LoadNeededFilesToDestination(BuiltInCategory.OST_Furniture);
+
+            Assert.True(copiedFirst);
+            Assert.False(File.Exists(copied));
+            Directory.Delete(root, true);
+        }
+
         static List<Element> Tables(Document document)
         {
             return new[] { 401, 402, 403, 404 }.Select(i => document.GetElement(new ElementId(i))).ToList();

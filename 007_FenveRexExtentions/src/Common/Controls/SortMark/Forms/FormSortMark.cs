@@ -109,8 +109,8 @@ namespace FenveRex.Extentions.Common.Controls.SortMark.Forms
             buttonSetDefault.Click += (s, e) => Raise(SetDefaultConfiguration, false);
             buttonAdd.Click += ButtonAdd_Click;
             buttonRemove.Click += (s, e) => RemoveAt(listBoxSortParameters.SelectedIndex);
-            buttonUp.Click += (s, e) => Move(-1);
-            buttonDown.Click += (s, e) => Move(1);
+            buttonUp.Click += (s, e) => MoveSelected(-1);
+            buttonDown.Click += (s, e) => MoveSelected(1);
             buttonDirection.Click += ButtonDirection_Click;
             buttonOK.Click += ButtonOK_Click;
         }
@@ -249,7 +249,7 @@ namespace FenveRex.Extentions.Common.Controls.SortMark.Forms
             }
         }
 
-        private void Move(int offset)
+        private void MoveSelected(int offset)
         {
             int index = listBoxSortParameters.SelectedIndex;
             int target = index + offset;

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using FenveRex.Extentions.Common.Controls;
+using NordeMex.ElementUtils;
 
 namespace FenveRex.Extentions.Forms
 {
@@ -30,6 +32,17 @@ namespace FenveRex.Extentions.Forms
                 if (li.Tag is ElementId)
                     SelectedTypeIds.Add((ElementId)li.Tag);
             }
+        }
+
+        /// <summary>The assembly type chosen in the assembly browser's list (CategoryBrowserFormAssemblyForm); the replaced
+        /// windows are tied to it.</summary>
+        public ElementId SelectedAssemblyId;
+
+        public void SelectedAssemblyChanged(object sender, EventArgs e)
+        {
+            ListView lv = sender as ListView;
+            if (lv != null && lv.SelectedItems.Count == 1 && lv.SelectedItems[0].Tag is ElementId)
+                SelectedAssemblyId = (ElementId)lv.SelectedItems[0].Tag;
         }
 
         UIApplication _uiApp;
@@ -127,6 +140,8 @@ namespace FenveRex.Extentions.Forms
                         continue;
                     ElementType oldType = doc.GetElement(el.GetTypeId()) as ElementType;
                     el.ChangeTypeId(newType.Id);
+                    if (SelectedAssemblyId != null)
+                        ParameterUtils.SetParameterValue(el, AssemblyParameterName(el), SelectedAssemblyId);
                     if (_keepOldDimensions && oldType != null)
                     {
                         Parameter w = oldType.get_Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM);
@@ -163,6 +178,86 @@ namespace FenveRex.Extentions.Forms
             System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(name ?? "", @"^(.*?)\d+(?:[.,]\d+)?\s*[xX]\s*\d+(?:[.,]\d+)?(.*)$");
             pre = m.Success ? m.Groups[1].Value : (name ?? "") + " ";
             post = m.Success ? m.Groups[2].Value : "";
+        }
+
+        /// <summary>The name of the parameter that ties a window or door (instance or type) to its assembly type.</summary>
+        static string AssemblyParameterName(Element element)
+        {
+            return element.Category != null && element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors
+                ? DoorAssemblyName.AssemblyParameterName : WindowsAssemblyName.AssemblyParameterName;
+        }
+
+        static ElementId AssemblyParameterValue(Element element)
+        {
+            ElementId id = element == null ? null : ParameterUtils.GetParameterValue(element, AssemblyParameterName(element)) as ElementId;
+            return id == null || id == ElementId.InvalidElementId ? null : id;
+        }
+
+        /// <summary>
+        /// The assembly type of a window or door: read on the instance and on its type; where both are set they must
+        /// agree, else (and where neither is set) null.
+        /// </summary>
+        public static ElementId GetAssemblyId(Element window)
+        {
+            FamilyInstance fi = window as FamilyInstance;
+            ElementId fromInstance = fi != null ? AssemblyParameterValue(fi) : null;
+            ElementId fromType = fi != null ? AssemblyParameterValue(fi.Symbol) : AssemblyParameterValue(window as FamilySymbol);
+            if (fromInstance == null || fromType == null)
+                return fromInstance ?? fromType;
+            return fromInstance == fromType ? fromInstance : null;
+        }
+
+        /// <summary>Whether the assembly type's width or height cannot be changed (missing or read-only).</summary>
+        public static bool IsWidthAndHeightReadOnlyNoMessageBox(ElementId assemblyId, Document doc)
+        {
+            Element assembly = doc.GetElement(assemblyId);
+            Parameter width = assembly == null ? null : assembly.get_Parameter(BuiltInParameter.WINDOW_WIDTH);
+            Parameter height = assembly == null ? null : assembly.get_Parameter(BuiltInParameter.WINDOW_HEIGHT);
+            return width == null || height == null || width.IsReadOnly || height.IsReadOnly;
+        }
+
+        /// <summary>
+        /// The window (instance or type) takes the assembly type's width and height, inside the caller's transaction.
+        /// An instance whose own size is zero keeps its size on its type, which then takes them.
+        /// </summary>
+        public static void replaceWindowByAssemblyDimensionOneNoTransaction(ElementId assemblyId, int windowId, Document doc)
+        {
+            Element assembly = doc.GetElement(assemblyId);
+            Element window = doc.GetElement(new ElementId(windowId));
+            if (assembly == null || window == null)
+                return;
+            object width = ParameterUtils.GetParameterValue(assembly, BuiltInParameter.WINDOW_WIDTH);
+            object height = ParameterUtils.GetParameterValue(assembly, BuiltInParameter.WINDOW_HEIGHT);
+            FamilyInstance fi = window as FamilyInstance;
+            object ownWidth = ParameterUtils.GetParameterValue(window, BuiltInParameter.WINDOW_WIDTH);
+            if (fi != null && (ownWidth == null || (double)ownWidth == 0))
+                window = fi.Symbol;
+            ParameterUtils.SetParameterValue(window, BuiltInParameter.WINDOW_WIDTH, width);
+            ParameterUtils.SetParameterValue(window, BuiltInParameter.WINDOW_HEIGHT, height);
+        }
+
+        /// <summary>
+        /// The first type of the family with this width and height (within 0.0001 ft); null if none, which the
+        /// interactive callers (showMessage) tell the user.
+        /// </summary>
+        public static FamilySymbol FindFamilySymbolInFamily(Family family, double length, double height, Document doc, bool showMessage)
+        {
+            foreach (FamilySymbol fs in family.Symbols)
+            {
+                object w = ParameterUtils.GetParameterValue(fs, BuiltInParameter.WINDOW_WIDTH);
+                object h = ParameterUtils.GetParameterValue(fs, BuiltInParameter.WINDOW_HEIGHT);
+                if (w is double && h is double && Math.Abs((double)w - length) <= 0.0001 && Math.Abs((double)h - height) <= 0.0001)
+                    return fs;
+            }
+            if (showMessage)
+                TaskDialog.Show(family.Name, Tallenex.Mui.Localization.GetString("messageNoFamilyTypeWithDimensions"));
+            return null;
+        }
+
+        /// <summary>The text around a type name's width x height (the category browser's own splitting).</summary>
+        public static void findUnitNameAddin(string name, ref string unitNameBefore, ref string unitNameBehind, ref string addinString)
+        {
+            CategoryBrowserControl1.findUnitNameAddin(name, ref unitNameBefore, ref unitNameBehind, ref addinString);
         }
 
         void CloseParent()

@@ -14,6 +14,7 @@ using NordeMex.DebugUtilities;
 
 using FenveRex.Extentions.Common.Controls;
 using FenveRex.Extentions.Utilities;
+using Point = System.Drawing.Point;
 
 namespace FenveRex.Extentions.Forms
 {
@@ -544,7 +545,7 @@ namespace FenveRex.Extentions.Forms
             String strTypeNameFormat = "";
             String ZoneName = "";
             String FamilyName = "";
-            CategoryBrowserController.findUnitNameAddin(fs.Name, out strTypeNameFormat, out ZoneName, out FamilyName);
+            CategoryBrowserController.findUnitNameAddin(fs.Name, ref strTypeNameFormat, ref ZoneName, ref FamilyName);
             ncf.Initialize(ZoneName, fs, fs.Category.Id.IntegerValue);
             ncf.ShowDialog();
             this._cbc.ntn = ncf.ntnReturn;

@@ -124,7 +124,7 @@ namespace FenveRex.Extentions.Forms
                             // size. A read-only assembly size means the window is conformed to the
                             // assembly. Otherwise a matching assembly type is reused or a new one
                             // is created.
-                            if (CategoryBrowserController.IsWindowAndAssemblyEqual(modifiedElementId, assemblyId, doc) == false)
+                            if (IsWindowAndAssemblyEqual(modifiedElementId, assemblyId, doc) == false)
                             {
                                 // When the assembly's width and height cannot be edited, the
                                 // window is changed to fit the assembly rather than the other way
@@ -139,7 +139,7 @@ namespace FenveRex.Extentions.Forms
                                     double height = 0;
 
                                     modifiedEvent = DateTime.Now;
-                                    CategoryBrowserController.GetDimensions(changedElement, ref length, ref height, doc);
+                                    GetDimensions(changedElement, ref length, ref height);
 
                                     FamilySymbol windowType = CategoryBrowserController.FindFamilySymbolInFamily(assemblyInstance.Family, length, height, doc, false);
                                     DateTime modifiedEvent3 = DateTime.Now;
@@ -151,14 +151,14 @@ namespace FenveRex.Extentions.Forms
                                     if (windowType == null)
                                     {
                                         modifiedEvent = DateTime.Now;
-                                        CategoryBrowserController.CreateNewAssembly(changedElement, assemblyElement, doc);
+                                        CreateNewAssembly(changedElement, assemblyElement, doc);
                                         modifiedEvent3 = DateTime.Now;
                                         timeSpanModifiedEvent3 = modifiedEvent3 - modifiedEvent;
                                         resultMesseage += "CreateNewAssembly: " + (timeSpanModifiedEvent3.Seconds).ToString() + "s. " + timeSpanModifiedEvent3.Milliseconds + "ms.\n";
                                     }
                                     else
                                     {
-                                        CategoryBrowserController.CreateFromExistingAssembly(fi, windowType, doc);
+                                        CreateFromExistingAssembly(fi, windowType, doc);
                                     }
                                 }
                             }
@@ -190,7 +190,7 @@ namespace FenveRex.Extentions.Forms
                             Element assemblyElement = NordeMex.ElementUtils.CollectorUtils.GetElement(doc, assemblyId);
                             FamilySymbol assemblyInstance = (FamilySymbol)assemblyElement;
 
-                            if (CategoryBrowserController.IsWindowAndAssemblyEqual(modifiedElementId, assemblyId, doc) == false)
+                            if (IsWindowAndAssemblyEqual(modifiedElementId, assemblyId, doc) == false)
                             {
                                 if (CategoryBrowserController.IsWidthAndHeightReadOnlyNoMessageBox(assemblyId, doc))
                                 {
@@ -200,18 +200,18 @@ namespace FenveRex.Extentions.Forms
                                 {
                                     double length = 0;
                                     double height = 0;
-                                    CategoryBrowserController.GetDimensions(changedElement, ref length, ref height, doc);
+                                    GetDimensions(changedElement, ref length, ref height);
                                     string nameLength = String.Empty;
                                     string nameHeigth = String.Empty;
                                     NordeMex.ElementUtils.ElementNamingUtils.GetNameDimensions(changedElement, ref nameLength, ref nameHeigth);
                                     FamilySymbol windowType = CategoryBrowserController.FindFamilySymbolInFamily(assemblyInstance.Family, length, height, doc, false);
                                     if (windowType == null)
                                     {
-                                        CategoryBrowserController.CreateNewAssembly(fs, assemblyElement, doc);
+                                        CreateNewAssembly(fs, assemblyElement, doc);
                                     }
                                     else
                                     {
-                                        CategoryBrowserController.CreateFromExistingAssembly(fs, windowType, doc);
+                                        CreateFromExistingAssembly(fs, windowType, doc);
                                     }
                                 }
                             }
@@ -226,7 +226,7 @@ namespace FenveRex.Extentions.Forms
             return resultMesseage;
         }
 
-        private void CreateFromExistingAssembly(FamilySymbol windowElement, FamilySymbol newAssemblyType, Document doc)
+        private void CreateFromExistingAssembly(Element windowElement, FamilySymbol newAssemblyType, Document doc)
         {
             // A SubTransaction needs an open transaction. Updater Execute runs inside the
             // document's transaction, so this method must only be called from there.
@@ -832,21 +832,20 @@ namespace FenveRex.Extentions.Forms
             ParameterUtils.SetParameterValue(windowType, BuiltInParameter.WINDOW_WIDTH, length);
             ParameterUtils.SetParameterValue(windowType, BuiltInParameter.WINDOW_HEIGHT, height);
 
-            // This cast requires a family instance. The modified-type path passes a FamilySymbol
-            // here, which would throw.
-            FamilyInstance windowInstance = (FamilyInstance)windowElement;
+            // A window instance is linked with its type; a changed window type (the modified-type path) is its own type.
+            FamilySymbol windowSymbol = windowElement is FamilyInstance ? ((FamilyInstance)windowElement).Symbol : (FamilySymbol)windowElement;
 
-            if (windowInstance.Symbol.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
+            if (windowSymbol.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
             {
                 // The assembly link is written on both the type and the instance, so either can be
                 // read back later.
-                ParameterUtils.SetParameterValue(windowInstance.Symbol, WindowsAssemblyName.AssemblyParameterName, windowType.Id);
-                ParameterUtils.SetParameterValue(windowInstance, WindowsAssemblyName.AssemblyParameterName, windowType.Id);
+                ParameterUtils.SetParameterValue(windowSymbol, WindowsAssemblyName.AssemblyParameterName, windowType.Id);
+                ParameterUtils.SetParameterValue(windowElement, WindowsAssemblyName.AssemblyParameterName, windowType.Id);
             }
-            else if (windowInstance.Symbol.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)
+            else if (windowSymbol.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)
             {
-                ParameterUtils.SetParameterValue(windowInstance.Symbol, DoorAssemblyName.AssemblyParameterName, windowType.Id);
-                ParameterUtils.SetParameterValue(windowInstance, DoorAssemblyName.AssemblyParameterName, windowType.Id);
+                ParameterUtils.SetParameterValue(windowSymbol, DoorAssemblyName.AssemblyParameterName, windowType.Id);
+                ParameterUtils.SetParameterValue(windowElement, DoorAssemblyName.AssemblyParameterName, windowType.Id);
             }
             
             st.Commit();

@@ -243,6 +243,21 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        // Stand-in only: the elements added since a snapshot (TakeSnapshot) and those whose name, category, type or
+        // parameter values changed, for the updaters that the host runs at a transaction's commit (UpdaterRegistry).
+        internal void ChangesSince(object snapshot, List<ElementId> added, List<ElementId> modified)
+        {
+            var before = ((List<ElementState>)snapshot).ToDictionary(s => s.Element.Id.IntegerValue);
+            foreach (var element in _elements.Values)
+            {
+                ElementState state;
+                if (!before.TryGetValue(element.Id.IntegerValue, out state))
+                    added.Add(element.Id);
+                else if (state.Differs())
+                    modified.Add(element.Id);
+            }
+        }
+
         private class ElementState
         {
             private readonly string _name;
@@ -255,6 +270,15 @@ namespace Autodesk.Revit.DB
                 _name = element.Name;
                 _categoryId = element.CategoryId;
                 _values = element.ParameterList.Select(p => new KeyValuePair<Parameter, object>(p, p.RawValue)).ToList();
+                _typeId = element.GetTypeId();
+            }
+
+            private readonly ElementId _typeId;
+
+            public bool Differs()
+            {
+                return Element.Name != _name || Element.CategoryId != _categoryId || Element.GetTypeId() != _typeId
+                    || Element.ParameterList.Count != _values.Count || _values.Any(v => !Equals(v.Key.RawValue, v.Value));
             }
 
             public Element Element { get; private set; }

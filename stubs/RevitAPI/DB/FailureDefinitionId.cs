@@ -12,5 +12,11 @@ namespace Autodesk.Revit.DB
         }
 
         public Guid Guid { get; }
+
+        // Two ids of the same kind of failure are equal.
+        public override bool Equals(object obj) { return obj is FailureDefinitionId && ((FailureDefinitionId)obj).Guid == Guid; }
+        public override int GetHashCode() { return Guid.GetHashCode(); }
+        public static bool operator ==(FailureDefinitionId a, FailureDefinitionId b) { return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b); }
+        public static bool operator !=(FailureDefinitionId a, FailureDefinitionId b) { return !(a == b); }
     }
 }

@@ -1,8 +1,9 @@
 // Stand-in for the host's Autodesk.Revit.DB.UpdaterRegistry (Revit): the updaters that add-ins
 // register and the triggers (document, elements, change type) each waits on. The stand-in keeps
-// the register; it runs no updater on changes.
+// the register and runs the updaters at a transaction's commit (RunUpdaters).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
@@ -47,6 +48,49 @@ namespace Autodesk.Revit.DB
         public static void AddTrigger(UpdaterId id, Document document, ICollection<ElementId> elementIds, ChangeType change)
         {
             TriggersOf(id).Add(new Trigger { Document = document, ElementIds = new List<ElementId>(elementIds), Change = change });
+        }
+
+        // A trigger on every document.
+        public static void AddTrigger(UpdaterId id, ElementFilter filter, ChangeType change)
+        {
+            TriggersOf(id).Add(new Trigger { Filter = filter, Change = change });
+        }
+
+        // Stand-in only: called by Transaction.Commit with what the transaction added and changed. Each updater whose
+        // triggers pass an element runs once with those elements: "ElementAddition" takes added elements, "Geometry"
+        // and "Calculation" changed ones (the stand-in has no geometry of its own: any changed value counts), "Any"
+        // both.
+        internal static void RunUpdaters(Document document, ICollection<ElementId> added, ICollection<ElementId> modified)
+        {
+            foreach (var pair in _updaters.ToList())
+            {
+                var data = new UpdaterData(document, new List<ElementId>(), new List<ElementId>(), new List<ElementId>());
+                foreach (Trigger trigger in _triggers[pair.Key])
+                {
+                    if (trigger.Document != null && trigger.Document != document)
+                        continue;
+                    string kind = trigger.Change.Kind;
+                    if (kind == "ElementAddition" || kind == "Any")
+                        Collect(document, trigger, added, data.GetAddedElementIds(), data);
+                    if (kind == "Geometry" || kind == "Calculation" || kind == "Any")
+                        Collect(document, trigger, modified, data.GetModifiedElementIds(), data);
+                }
+                if (data.GetAddedElementIds().Count + data.GetModifiedElementIds().Count > 0)
+                    pair.Value.Execute(data);
+            }
+        }
+
+        private static void Collect(Document document, Trigger trigger, ICollection<ElementId> ids, ICollection<ElementId> into, UpdaterData data)
+        {
+            foreach (ElementId id in ids)
+            {
+                bool passes = trigger.ElementIds != null ? trigger.ElementIds.Contains(id) : trigger.Filter.PassesFilter(document.GetElement(id));
+                if (!passes)
+                    continue;
+                if (!into.Contains(id))
+                    into.Add(id);
+                data.AddTriggeredChange(id, trigger.Change.Kind);
+            }
         }
 
         public static void RemoveDocumentTriggers(UpdaterId id, Document document)

@@ -10,6 +10,7 @@ using Autodesk.Revit.DB;
 using System.Text.RegularExpressions;
 using NordeMex.DebugUtilities;
 using NordeMex.ElementUtils;
+using MCategoryBrowserControl1 = FenveRex.Extentions.Common.Controls.CategoryBrowserControl1;
 
 namespace FenveRex.Extentions.Common.Controls
 {

@@ -106,6 +106,12 @@ namespace FenveRex.Extentions.Common.Controls.DataReader
             bidBrowser.Init(UiApp, dt, new BidBrowserSortControler(bidBrowser.dataGridView));
         }
 
+        /// <summary>Shows the rows of the named file in place of those shown (the parameter library's data files).</summary>
+        public void OpenFileFromString(string file)
+        {
+            OpenFile(file, false);
+        }
+
         /// <summary>
         /// Writes the rows shown as a tab-separated text file: the open file (save) or a chosen
         /// one with only the visible columns (save view).

@@ -1,7 +1,7 @@
 using Tallenex.Gui.Forms;
 using Tallenex.Mui;
 using FenveRex.Extentions.Common.Controls.DataReader;
-using FenveRex.Extentions.Common.Controls.DataReaderData;
+using static FenveRex.Extentions.Common.Controls.DataReader.DataReaderData;
 using FenveRex.Extentions.Common.Normatives;
 using FenveRex.Extentions.Export;
 using FenveRex.Extentions.Utilities;
@@ -21,6 +21,7 @@ using System.Xml.Serialization;
 using Document = Autodesk.Revit.DB.Document;
 using Parameter = Autodesk.Revit.DB.Parameter;
 using Definition = FenveRex.Extentions.Utilities.SharedParameters.Definition;
+using Serializer = NordeMex.Utilities.SerializationUtils.Serializer;
 
 namespace FenveRex.Extentions.Common.Serializations.ParameterDefinitions
 {
@@ -155,7 +156,7 @@ namespace FenveRex.Extentions.Common.Serializations.ParameterDefinitions
                 // kept.
                 if (!element1Parameter.HasValue)
                 {
-                    element1Parameter.SetParameterValue(value);
+                    ParameterUtils.SetParameterValue(element1Parameter, value);
                 }
             }
             if (regenerate)
@@ -460,7 +461,7 @@ namespace FenveRex.Extentions.Common.Serializations.ParameterDefinitions
                     foreach (var oParameterDefinition in Parameters)
                     {
                         CategorySet categorySet = null;
-                        var parameterDefinition = parameterMaps.GetParametersDefinition(oParameterDefinition.Name, ref categorySet);
+                        var parameterDefinition = parameterMaps.GetParametersDefinition(oParameterDefinition.Name, out categorySet);
                         if (parameterDefinition == null)
                         {
                             string categories = "";

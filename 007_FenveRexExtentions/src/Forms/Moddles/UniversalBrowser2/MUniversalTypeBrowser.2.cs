@@ -12,7 +12,7 @@ using NordeMex.ElementUtils;
 using NordeMex.GlobalConstants;
 using NordeMex.MepUtils;
 using FenveRex.Extentions.Common.Controls;
-using FenveRex.Extentions.Forms.Moddles.ddd;
+using NordeMex.ElementExtentions;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Mechanical;
@@ -528,7 +528,7 @@ namespace FenveRex.Extentions.Forms.Moddles.UniversalBrowser2
             {
                 if(fs != null)
                 {
-                    var val = fs.GetParameterValueString(BuiltInParameter.ALL_MODEL_TYPE_MARK);
+                    var val = ParameterUtils.GetParameterValueString(fs, BuiltInParameter.ALL_MODEL_TYPE_MARK);
 
                     if (!string.IsNullOrWhiteSpace(val))
                     {

@@ -166,7 +166,7 @@ namespace FenveRex.Extentions.Forms.Moddles.UniversalBrowser2
                 HashSet<ElementId> lookupCategories = new HashSet<ElementId>();
                 // FillCategories fills the set through ref, and the HashSet holds each category at
                 // most once.
-                FillCategories(_document, ref lookupCategories);
+                CategoryBrowserFormAssemblyForm.FillCategories(_document, ref lookupCategories);
                 foreach (ElementId elementId in lookupCategories)
                 {                
                     var catFamilyCollector = new FilteredElementCollector(this._document);

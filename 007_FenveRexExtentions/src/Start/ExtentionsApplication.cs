@@ -44,6 +44,15 @@ namespace FenveRex.Extentions.Start
             // Step 11 (issue 12): family and type browsers, element filter, parameters from Excel, sort marks, room data.
             AddButton(panel, assemblyPath, "ElementsFilter", "Filter elements", typeof(ElementsFilterCommand), "Filter the model's elements in a tree and select the checked ones.");
             AddButton(panel, assemblyPath, "FamilyTypeBrowser", "Family types", typeof(FamilyTypeBrowserCommand), "Browse, search, edit and place the family types of the document.");
+            // Step 11, branch s11forms: the assembly and universal type browsers, the window assembly updater, the shared
+            // parameter and filter dialogs, parameters from a spreadsheet and the parameter-definition library.
+            AddButton(panel, assemblyPath, "AssemblyBrowser", "Window assemblies", typeof(AssemblyBrowserCommand), "Give the selected windows a type and an assembly chosen among the document's assemblies.");
+            AddButton(panel, assemblyPath, "UniversalTypeBrowser", "All types", typeof(UniversalTypeBrowserCommand), "Browse the family types grouped by category, type mark and name; place the chosen one.");
+            AddButton(panel, assemblyPath, "WindowUpdater", "Assembly updater", typeof(WindowUpdaterCommand), "Switch on or off the updater that gives a resized window or door an assembly type of its size.");
+            AddButton(panel, assemblyPath, "AddSharedParameter", "Shared parameter", typeof(AddSharedParameterCommand), "Create a shared parameter for the categories of the selected elements.");
+            AddButton(panel, assemblyPath, "ConfigureFilter", "Browser fields", typeof(ConfigureFilterCommand), "Choose the parameter fields and groups that the element browser shows.");
+            AddButton(panel, assemblyPath, "ParametersFromSpreadsheet", "Parameters from Excel", typeof(ParametersFromSpreadsheetCommand), "Create the columns of a spreadsheet as parameters and write the chosen row to the selected elements.");
+            AddButton(panel, assemblyPath, "ParameterLibrary", "Parameter library", typeof(ParameterLibraryCommand), "Check the parameters of the parameter-definition library and create the missing ones.");
 
             // Part 006's network licence commands live in its own assembly.
             string licensePath = typeof(CommandGetLicense).Assembly.Location;

@@ -103,7 +103,7 @@ namespace FenveRex.Extentions.Common.Controls.DataReader
             else
                 _openFiles.Clear();
             _openFiles.Add(file);
-            bidBrowser.Init(UiApp, dt, new BidBrowserSortControler(bidBrowser.dataGridView));
+            bidBrowser.Init(UiApp, dt, new DataReaderBrowserControler(bidBrowser.dataGridView));
         }
 
         /// <summary>Shows the rows of the named file in place of those shown (the parameter library's data files).</summary>
@@ -137,6 +137,25 @@ namespace FenveRex.Extentions.Common.Controls.DataReader
             foreach (DataRow row in dt.Rows)
                 lines.Add(string.Join("\t", columns.Select(c => Convert.ToString(row[c], System.Globalization.CultureInfo.InvariantCulture))));
             File.WriteAllLines(file, lines);
+        }
+    }
+
+    /// <summary>
+    /// The grouping of the data reader's grid (the browser's grouping controller): its fields are the grid's columns;
+    /// the choice is kept under its own name and is none until the user makes one.
+    /// </summary>
+    public class DataReaderBrowserControler : BidBrowserSortControler
+    {
+        public DataReaderBrowserControler(DataGridView dataGridView) : base(dataGridView)
+        {
+        }
+
+        public override void GetFilter(out DataSerializations.ElementFilter filter, out DataSerializations.ElementFilterSelected filterSelected)
+        {
+            base.GetFilter(out filter, out filterSelected);
+            filter.SerializationName = "_DataReader.xml";
+            if (filter.DeserializeSelected() == null)
+                filter.SerializeSelected(new DataSerializations.ElementFilterSelected { Fields = new List<string>(), Groups = new List<string>() });
         }
     }
 }

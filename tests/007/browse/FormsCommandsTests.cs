@@ -1,0 +1,197 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Example;
+using FenveRex.Extentions.Common.Controls;
+using FenveRex.Extentions.Common.Controls.DataReader;
+using FenveRex.Extentions.Forms;
+using FenveRex.Extentions.Forms.Moddles.UniversalBrowser2;
+using Xunit;
+using static Tests.Part007.Browse.ElementsFilterTests;
+
+namespace Tests.Part007.Browse
+{
+    /// <summary>The jobs of Forms (step 11, branch s11forms) through their commands, on example/models/forms.xml.</summary>
+    [Collection("WinForms")]
+    public class FormsCommandsTests
+    {
+        static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
+
+        static Host Start(params int[] selected)
+        {
+            var host = new Host(Path.Combine(Data, "forms.xml"));
+            host.LoadAddIns(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FenveRex.Extentions.addin"));
+            host.UIApplication.ActiveUIDocument.Selection.SetElementIds(selected.Select(id => new ElementId(id)).ToList());
+            return host;
+        }
+
+        static ElementId AssemblyOf(Element element)
+        {
+            return element.LookupParameter(WindowsAssemblyName.AssemblyParameterName).AsElementId();
+        }
+
+        /// <summary>Closes the message boxes that the form under test shows, as a user's OK does.</summary>
+        static Timer CloseMessageBoxes()
+        {
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).ToList())
+                    box.Close();
+            };
+            timer.Start();
+            return timer;
+        }
+
+        [Fact]
+        public void AResizedWindowTypeGetsAnAssemblyTypeOfItsSize()
+        {
+            var host = Start();
+            string message;
+            Assert.Equal(Result.Succeeded, host.Run("WindowUpdater", out message));
+            try
+            {
+                var window = (FamilySymbol)host.Document.GetElement(new ElementId(40));
+                using (var t = new Transaction(host.Document, "Resize"))
+                {
+                    t.Start();
+                    window.get_Parameter(BuiltInParameter.WINDOW_WIDTH).Set(1000 / 304.8);
+                    window.get_Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM).Set(1000 / 304.8);
+                    t.Commit();
+                }
+
+                var assembly = (FamilySymbol)host.Document.GetElement(AssemblyOf(window));
+                Assert.NotEqual(50, assembly.Id.IntegerValue);
+                Assert.Equal(51, assembly.Family.Id.IntegerValue);
+                Assert.Equal(1000 / 304.8, assembly.get_Parameter(BuiltInParameter.WINDOW_WIDTH).AsDouble(), 9);
+                Assert.Equal(3.937007874, assembly.get_Parameter(BuiltInParameter.WINDOW_HEIGHT).AsDouble(), 9);
+            }
+            finally
+            {
+                host.Run("WindowUpdater", out message);
+            }
+        }
+
+        [Fact]
+        public void AssemblyBrowserTiesTheSelectedWindowToTheChosenAssembly()
+        {
+            var host = Start(400);
+            string[] assemblies = null;
+            Result result = RunWithForm<CategoryBrowserFormAssemblyForm>(host, "AssemblyBrowser", form =>
+            {
+                var browser = Field<CategoryBrowserControl1>(form, "catBrowser");
+                ListViewItem type = Field<ListView>(browser, "ListViewImages").Items.Cast<ListViewItem>().Single(i => ((ElementId)i.Tag).IntegerValue == 40);
+                type.Selected = false;
+                type.Selected = true;
+                ListView assemblyList = Field<ListView>(browser, "assemblyListView");
+                assemblies = assemblyList.Items.Cast<ListViewItem>().Select(i => ((ElementId)i.Tag).IntegerValue.ToString()).ToArray();
+                assemblyList.Items.Cast<ListViewItem>().Single(i => ((ElementId)i.Tag).IntegerValue == 52).Selected = true;
+                Field<Button>(form, "buttonOK").PerformClick();
+            });
+
+            Assert.Equal(Result.Succeeded, result);
+            Assert.Equal(new[] { "50", "52" }, assemblies.OrderBy(a => a));
+            Assert.Equal(52, AssemblyOf(host.Document.GetElement(new ElementId(400))).IntegerValue);
+        }
+
+        [Fact]
+        public void UniversalTypeBrowserPlacesTheTypeChosenInItsTree()
+        {
+            var host = Start();
+            host.UIApplication.ActiveUIDocument.Selection.QueuePoint(new XYZ(15, 0, 3));
+            string path = null;
+            Result result = RunWithForm<Form>(host, "UniversalTypeBrowser", form =>
+            {
+                var browser = form.Controls.OfType<MUniversalTypeBrowser>().Single();
+                TreeNode node = Nodes(browser.familyTree.Nodes).Single(n => n.Tag is TreeNodeTagInfo && ((TreeNodeTagInfo)n.Tag).TypeId != null
+                    && ((TreeNodeTagInfo)n.Tag).TypeId.IntegerValue == 42 && n.Level == 4);
+                path = node.FullPath;
+                browser.familyTree.SelectedNode = node;
+                form.AcceptButton.PerformClick();
+            });
+
+            Assert.Equal(Result.Succeeded, result);
+            Assert.Equal(@"Windows\F2\1200\1200 x 1500\1200 x 1500", path);
+            var placed = new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single(i => i.Id.IntegerValue > 400);
+            Assert.Equal(42, placed.Symbol.Id.IntegerValue);
+        }
+
+        static System.Collections.Generic.IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes)
+        {
+            return nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
+        }
+
+        [Fact]
+        public void SharedParameterDialogBindsTheNewParameterToTheSelectedCategories()
+        {
+            var host = Start(300);
+            Result result = RunWithForm<FormAddSharedParameter>(host, "AddSharedParameter", form =>
+            {
+                Field<TextBox>(form, "textBoxName").Text = "Door closer";
+                Field<CheckBox>(form, "checkBoxInstanse").Checked = true;
+                Field<Button>(form, "buttonOk").PerformClick();
+            });
+
+            Assert.Equal(Result.Succeeded, result);
+            Assert.NotNull(host.Document.GetElement(new ElementId(300)).LookupParameter("Door closer"));
+            Assert.Null(host.Document.GetElement(new ElementId(400)).LookupParameter("Door closer"));
+        }
+
+        [Fact]
+        public void FilterDialogSavesTheCheckedFields()
+        {
+            var host = Start();
+            string field = null;
+            Result result = RunWithForm<FormConfgirueFilter>(host, "ConfigureFilter", form =>
+            {
+                var control = Field<ElementFilterControl>(form, "elementFilter");
+                ListViewItem item = Field<ListView>(control, "listViewFields").Items.Cast<ListViewItem>().Last();
+                item.Checked = true;
+                field = (string)item.Tag;
+                Field<Button>(control, "buttonOK").PerformClick();
+            });
+
+            Assert.Equal(Result.Succeeded, result);
+            FenveRex.Extentions.Common.Controls.DataSerializations.ElementFilter filter;
+            FenveRex.Extentions.Common.Controls.DataSerializations.ElementFilterSelected selected;
+            new ElementInfoControlerModify2().GetFilter(out filter, out selected);
+            Assert.Contains(field, filter.DeserializeSelected().Fields);
+        }
+
+        [Fact]
+        public void SpreadsheetColumnsBecomeParametersWithTheChosenRowsValues()
+        {
+            var host = Start(300);
+            Result result;
+            using (CloseMessageBoxes())
+                result = RunWithForm<GeneralParameterCreatorForm>(host, "ParametersFromSpreadsheet", form =>
+                {
+                    form.dataReader.OpenFile(Path.Combine(Data, "Doors.OST_Doors.xlsx"), false);
+                    DataGridView grid = form.dataReader.bidBrowser.dataGridView;
+                    grid.ClearSelection();
+                    grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["Fire rating"].Value == "EI60").Selected = true;
+                    Field<Button>(form, "buttonCreateProjectParameters").PerformClick();
+                });
+
+            Assert.Equal(Result.Succeeded, result);
+            Element door = host.Document.GetElement(new ElementId(300));
+            Assert.Equal("EI60", door.LookupParameter("Fire rating").AsString());
+            Assert.Equal("R45", door.LookupParameter("Acoustic class").AsString());
+        }
+
+        [Fact]
+        public void ParameterLibraryCreatesItsParametersForTheirCategories()
+        {
+            var host = Start();
+            string message;
+            Assert.Equal(Result.Succeeded, host.Run("ParameterLibrary", out message));
+
+            Assert.NotNull(host.Document.GetElement(new ElementId(300)).LookupParameter("Acoustic class"));
+            Assert.NotNull(host.Document.GetElement(new ElementId(400)).LookupParameter("Fire rating"));
+            Assert.Null(host.Document.GetElement(new ElementId(400)).LookupParameter("Acoustic class"));
+        }
+    }
+}

@@ -233,12 +233,16 @@ namespace FenveRex.Extentions.Forms
             SubTransaction st = new SubTransaction(doc);
             st.Start();
 
+            // A window instance is linked with its type, as CreateNewAssembly links them.
+            FamilySymbol windowSymbol = windowElement is FamilyInstance ? ((FamilyInstance)windowElement).Symbol : (FamilySymbol)windowElement;
             if (windowElement.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
             {
+                NordeMex.ElementUtils.ParameterUtils.SetParameterValue(windowSymbol, WindowsAssemblyName.AssemblyParameterName, newAssemblyType.Id);
                 NordeMex.ElementUtils.ParameterUtils.SetParameterValue(windowElement, WindowsAssemblyName.AssemblyParameterName, newAssemblyType.Id);
             }
             else if (windowElement.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)
             {
+                NordeMex.ElementUtils.ParameterUtils.SetParameterValue(windowSymbol, DoorAssemblyName.AssemblyParameterName, newAssemblyType.Id);
                 NordeMex.ElementUtils.ParameterUtils.SetParameterValue(windowElement, DoorAssemblyName.AssemblyParameterName, newAssemblyType.Id);
             }
             

@@ -89,7 +89,7 @@ namespace NordeMex.ElementUtils
             return collectedIds;
         }
 
-        public static List<int> GetElementIds(List<FamilyInstance> selectedElements)
+        public static List<int> GetElementIds(this List<FamilyInstance> selectedElements)
         {
             List<int> collectedIds = new List<int>(); ;
 

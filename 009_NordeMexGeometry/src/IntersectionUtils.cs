@@ -176,5 +176,41 @@ namespace NordeMex.Geometry
             SetComparisonResult result = curve1.Intersect(curve2);
             return result == SetComparisonResult.Subset || result == SetComparisonResult.Equal;
         }
+
+        /// <summary>
+        /// Whether the segment l1-l2 meets the axis-aligned box b1-b2 (corners in any order); hit is the
+        /// first point where it enters the box. A segment that lies wholly inside the box counts only
+        /// when includeInside is set (hit is then l1).
+        /// </summary>
+        public static bool IsLineIntersectingBox(XYZ b1, XYZ b2, XYZ l1, XYZ l2, ref XYZ hit, bool includeInside)
+        {
+            double[] lo = { Math.Min(b1.X, b2.X), Math.Min(b1.Y, b2.Y), Math.Min(b1.Z, b2.Z) };
+            double[] hi = { Math.Max(b1.X, b2.X), Math.Max(b1.Y, b2.Y), Math.Max(b1.Z, b2.Z) };
+            double[] p = { l1.X, l1.Y, l1.Z }, q = { l2.X, l2.Y, l2.Z };
+            XYZ d = l2 - l1;
+            double tEnter = 0.0, tExit = 1.0;
+            bool startInside = true, endInside = true;
+            for (int i = 0; i < 3; i++)
+            {
+                startInside &= p[i] >= lo[i] && p[i] <= hi[i];
+                endInside &= q[i] >= lo[i] && q[i] <= hi[i];
+                double di = q[i] - p[i];
+                if (Math.Abs(di) < 1e-12)
+                {
+                    if (p[i] < lo[i] || p[i] > hi[i])
+                        return false;
+                    continue;
+                }
+                double t1 = (lo[i] - p[i]) / di, t2 = (hi[i] - p[i]) / di;
+                tEnter = Math.Max(tEnter, Math.Min(t1, t2));
+                tExit = Math.Min(tExit, Math.Max(t1, t2));
+                if (tEnter > tExit)
+                    return false;
+            }
+            if (startInside && endInside && !includeInside)
+                return false;
+            hit = l1 + d * tEnter;
+            return true;
+        }
     }
 }

@@ -142,5 +142,14 @@ namespace NordeMex.Utilities
             }
             return string.CompareOrdinal(text, 0, start, 0, start.Length) == 0;
         }
+
+        /// <summary>
+        /// True when the name holds a character that Revit does not allow in element names
+        /// (\ : { } [ ] | ; &lt; &gt; ? ` ~), i.e. when the name is not valid as it stands.
+        /// </summary>
+        public static bool CheckForValidName(string name)
+        {
+            return name != null && name.IndexOfAny(new[] { '\\', ':', '{', '}', '[', ']', '|', ';', '<', '>', '?', '`', '~' }) >= 0;
+        }
     }
 }

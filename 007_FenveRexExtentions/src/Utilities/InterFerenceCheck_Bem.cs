@@ -6,6 +6,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System;
 using System.Windows.Forms;
+using Panel = System.Windows.Forms.Panel;
 
 namespace FenveRex.Extentions.Utilities
 {

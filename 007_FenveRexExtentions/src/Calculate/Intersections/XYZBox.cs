@@ -58,7 +58,7 @@ namespace FenveRex.Extentions.Calculate.Intersections
          try
             {
             XYZ intersectedPoint = null;
-            return IntersectUtil.IsLineIntersectingBox(P1, P2, CurveUtils.GetEndPoint(curve, 0), CurveUtils.GetEndPoint(curve, 1), ref intersectedPoint, false);
+            return IntersectionUtils.IsLineIntersectingBox(P1, P2, CurveUtils.GetEndPoint(curve, 0), CurveUtils.GetEndPoint(curve, 1), ref intersectedPoint, false);
             }
          catch
             {
@@ -141,7 +141,7 @@ namespace FenveRex.Extentions.Calculate.Intersections
 
             // The last argument is true here and false in the base class; any exception counts as
             // no intersection.
-            return IntersectUtil.IsLineIntersectingBox(r1, r2, p1, p2, ref intersectedPoint, true);
+            return IntersectionUtils.IsLineIntersectingBox(r1, r2, p1, p2, ref intersectedPoint, true);
             }
          catch
             {

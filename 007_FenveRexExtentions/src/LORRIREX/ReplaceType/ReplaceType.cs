@@ -10,6 +10,7 @@ using Tallenex.Mui;
 
 using NordeMex.ElementUtils;
 using static NordeMex.ElementUtils.SelectionFilter;
+using FamilyInstanceFilter = NordeMex.ElementUtils.SelectionFilter.FamilyInstanceFilter;
 
 namespace FenveRex.Extentions.LORRIREX.ReplaceType
 {

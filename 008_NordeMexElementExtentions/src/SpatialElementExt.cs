@@ -10,6 +10,24 @@ namespace NordeMex.ElementExtentions
     /// </summary>
     public static class SpatialElementExt
     {
+        /// <summary>The space of the element, called on it (ElementInfoCS.GetSpace).</summary>
+        public static Autodesk.Revit.DB.Mechanical.Space GetSpace(this Element element, List<DocumentInfo> linkedDocuments = null)
+        {
+            return ElementInfoCS.GetSpace(element, linkedDocuments);
+        }
+
+        /// <summary>The room or space of the element, called on it (ElementInfoCS.GetSpatialElement).</summary>
+        public static SpatialElement GetSpatialElement(this Element element, bool roomFirst)
+        {
+            return ElementInfoCS.GetSpatialElement(element, roomFirst);
+        }
+
+        /// <summary>The element's host data, called on it (ElementInfoCS.GetHostData).</summary>
+        public static ElementInfoCS GetHostData(this Element element)
+        {
+            return ElementInfoCS.GetHostData(element);
+        }
+
         public static List<FamilyInstance> GetAllFamilyInstancesInSpatialElements(List<SpatialElement> foundSpatialElements, ICollection<int> categoryIds)
         {
             // The bounding box is only a coarse filter; instances in a neighbouring room that

@@ -14,7 +14,7 @@ namespace NordeMex.Geometry
 	/// Static helpers that collect solids, faces and edges from element geometry and build extruded
 	/// and cylindrical solids; most methods swallow exceptions and return null or a partial list.
 	/// </summary>
-	public class SolidUtilities
+	public static class SolidUtilities
 	{
 		public static List<Solid> GetOriginalGeometryForFamilyInstance(FamilyInstance inst)
 		{
@@ -35,7 +35,7 @@ namespace NordeMex.Geometry
             return null;
         }
 
-        public static List<Solid> GetSolids(Element oElement) {
+        public static List<Solid> GetSolids(this Element oElement) {
             List<Solid> solids = new List<Solid>();
             GeometryElement ge = GeometryObjectUtils.GetGeometryElement(oElement, null, true, false, ViewDetailLevel.Fine);
             return GetSolids(ge);

@@ -22,7 +22,8 @@ namespace FenveRex.Extentions.Utilities
     using Tallenex.Gui.Forms;
     using FenveRex.Extentions.Common.Controls;
     using FenveRex.UnitUtilities;
-    using NordeMex.ElementUtils.SelectionFilter;
+    using static NordeMex.ElementUtils.SelectionFilter;
+    using FamilyInstanceFilter = NordeMex.ElementUtils.SelectionFilter.FamilyInstanceFilter;
     using NordeMex.ElementExtentions;
     using NordeMex.Geometry;
     using FenveRex.Extentions.Common.Controls.Modify2;

@@ -8,5 +8,11 @@ namespace Autodesk.Revit.DB
 
         // Stand-in only: "Any", "ElementAddition", "ElementDeletion", "Geometry" or "Calculation".
         public string Kind { get; private set; }
+
+        // Both kinds of change ("ElementDeletion|ElementAddition").
+        public static ChangeType ConcatenateChangeTypes(ChangeType changeType1, ChangeType changeType2)
+        {
+            return new ChangeType(changeType1.Kind + "|" + changeType2.Kind);
+        }
     }
 }

@@ -70,6 +70,39 @@ namespace Autodesk.Revit.DB
             return new Solid(faces, edges, volume);
         }
 
+        /// <summary>
+        /// Turns the profile about the frame's Z axis from startAngle to endAngle. The stand-in keeps the body's
+        /// edges (the profile at every twelfth of a turn and at both ends) and its volume (Pappus: profile area
+        /// times the path of its centroid); it gives no faces.
+        /// </summary>
+        public static Solid CreateRevolvedGeometry(Frame coordinateFrame, IList<CurveLoop> profileLoops, double startAngle, double endAngle)
+        {
+            if (profileLoops == null || profileLoops.Count == 0 || endAngle <= startAngle)
+                throw new ArgumentException("The profile or the angles are not valid.");
+            XYZ axis = coordinateFrame.BasisZ.Normalize(), origin = coordinateFrame.Origin;
+            List<Curve> profile = profileLoops.SelectMany(l => l.ToList()).ToList();
+            int steps = Math.Max(1, (int)Math.Ceiling((endAngle - startAngle) / (Math.PI / 6)));
+            var edges = new List<Edge>();
+            for (int i = 0; i <= steps; i++)
+            {
+                Transform turn = Transform.CreateRotationAtPoint(axis, startAngle + (endAngle - startAngle) * i / steps, origin);
+                edges.AddRange(profile.Select(c => new Edge(c.CreateTransformed(turn))));
+            }
+            List<XYZ> points = profile.SelectMany(c => c.Tessellate().Take(c.Tessellate().Count - 1)).ToList();
+            XYZ areaVector = XYZ.Zero, moment = XYZ.Zero;
+            for (int i = 1; i + 1 < points.Count; i++)
+            {
+                XYZ cross = (points[i] - points[0]).CrossProduct(points[i + 1] - points[0]) * 0.5;
+                double a = cross.GetLength() * Math.Sign(cross.DotProduct(areaVector.IsZeroLength() ? cross : areaVector));
+                areaVector += cross;
+                moment += (points[0] + points[i] + points[i + 1]) * (a / 3);
+            }
+            double area = areaVector.GetLength();
+            XYZ centroid = area > 0 ? moment * (1 / area) : points[0];
+            XYZ fromAxis = (centroid - origin) - axis * (centroid - origin).DotProduct(axis);
+            return new Solid(new List<Face>(), edges, area * fromAxis.GetLength() * (endAngle - startAngle));
+        }
+
         /// <summary>Stand-in only: the box between two corners (model files give such boxes).</summary>
         internal static Solid CreateBox(XYZ min, XYZ max)
         {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using NordeMex.ElementUtils.SelectionFilter;
+using static NordeMex.ElementUtils.SelectionFilter;
 using Tallenex.Mui;
 using FenveRex.Extentions.Utilities.InterferenceCheck.Controllers;
 using FenveRex.Extentions.Utilities.InterferenceCheckInterferenceRun;

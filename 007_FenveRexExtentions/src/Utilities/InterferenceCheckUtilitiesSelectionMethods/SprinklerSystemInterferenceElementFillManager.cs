@@ -1,4 +1,3 @@
-using FenveRex.Extentions.Utilities.InterferenceCheckUtilities;
 using NordeMex.ElementExtentions;
 using NordeMex.ElementUtils;
 using NordeMex.GlobalConstants;

@@ -1,4 +1,3 @@
-using FenveRex.Extentions.Utilities.InterferenceCheckUtilities;
 using NordeMex.ElementExtentions;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;

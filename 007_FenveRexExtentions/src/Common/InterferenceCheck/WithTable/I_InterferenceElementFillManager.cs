@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 using Autodesk.Revit.DB;
 
-namespace FenveRex.Extentions.Common.InterferenceCheck.WithTable
+namespace FenveRex.Extentions.Utilities.InterferenceCheckUtilitiesSelectionMethods
 {
     /// <summary>
     /// Groups elements by spatial category and fills in the element-to-space map. The doc parameter
@@ -15,6 +15,7 @@ namespace FenveRex.Extentions.Common.InterferenceCheck.WithTable
             Dictionary<int, SpatialElement> spatialElementsDictionary,
             ref List<Element> selectedElements,
             ref Dictionary<int, int> elementSpaceDictionary,
-            Document doc = null);
+            Document doc = null,
+            bool searchOnlyForElementsWithSameType = false);
     }
 }

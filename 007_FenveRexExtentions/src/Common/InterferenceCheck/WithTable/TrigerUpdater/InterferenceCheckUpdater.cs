@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
-namespace FenveRex.Extentions.Common.InterferenceCheck.WithTable.TrigerUpdater
+namespace FenveRex.Extentions.Utilities.TrigerUpdater
 {
     /// <summary>
     /// Revit updater that forwards model changes to callbackRefresh.

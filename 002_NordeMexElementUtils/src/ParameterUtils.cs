@@ -2011,6 +2011,14 @@ namespace NordeMex.ElementUtils
         /// <returns>The parameter value as not nullable double.</returns>
         /// <param name="oElement">O element.</param>
         /// <param name="paramName">Parameter name.</param>
+        /// <summary>
+        /// The value as a number; defaultValue where the element has no such parameter or no value.
+        /// </summary>
+        public static double GetParameterValueAsDoubleNotNullable(Element oElement, string paramName, double defaultValue)
+        {
+            return GetParameterValueAsDoubleNullable(oElement, paramName) ?? defaultValue;
+        }
+
         public static double GetParameterValueAsDoubleNotNullable(Element oElement, string paramName)
         {
             try

@@ -3604,5 +3604,23 @@ namespace NordeMex.ElementExtentions
         {
             return (int)this.Id.GetHashCode();
         }
+
+        /// <summary>
+        /// The named parameter's value of the element as text; null where the element has no such parameter.
+        /// </summary>
+        public static string GetStringValue(Element element, string parameterName)
+        {
+            return element == null ? null : ParameterUtils.GetParameterValueString(element, parameterName);
+        }
+
+        /// <summary>
+        /// Whether the element's name, or its family's name for a family instance, holds the text.
+        /// </summary>
+        public bool IsNameContains(string text)
+        {
+            FamilyInstance instance = _Element as FamilyInstance;
+            return (_Element != null && _Element.Name != null && _Element.Name.Contains(text))
+                || (instance != null && instance.Symbol != null && instance.Symbol.FamilyName != null && instance.Symbol.FamilyName.Contains(text));
+        }
     }
 }

@@ -22,6 +22,12 @@ namespace NordeMex.ElementExtentions
             return ElementInfoCS.GetSpatialElement(element, roomFirst);
         }
 
+        /// <summary>The number of the room or space.</summary>
+        public static string GetRoomNumber(this SpatialElement spatialElement)
+        {
+            return spatialElement.Number;
+        }
+
         /// <summary>The element's host data, called on it (ElementInfoCS.GetHostData).</summary>
         public static ElementInfoCS GetHostData(this Element element)
         {

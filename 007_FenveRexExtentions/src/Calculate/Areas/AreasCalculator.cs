@@ -5,13 +5,11 @@ using Tallenex.Gui.Forms;
 using NordeMex.DebugUtilities;
 using NordeMex.ElementUtils;
 using FenveRex.Extentions.Common;
-using FenveRex.Extentions.Common.Delegates;
 using FenveRex.Extentions.Common.Forms;
 using FenveRex.Extentions.Common.Interfaces;
 using FenveRex.Extentions.Common.Serializations;
 using FenveRex.Extentions.Common.Serializations.RuleParameters;
 using FenveRex.Extentions.Common.StorageClasses;
-using FenveRex.Extentions.Common.Validation;
 using FenveRex.Extentions.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
@@ -886,7 +884,7 @@ namespace FenveRex.Extentions.Calculate.Areas
                                 {
                                     double width = 0;
                                     double height = 0;
-                                    FenveRex.Extentions.Common.Controls.RoomData.HellperClasses.RoomWalls.GetWidthAndHeight(familyInstance, ref width, ref height);
+                                    BeamUtils.GetWidthAndHeight(familyInstance, ref width, ref height);
                                     // Width times height is in the document's internal units, so
                                     // the area is in square internal length units. Example: 3 by 7
                                     // gives 21.

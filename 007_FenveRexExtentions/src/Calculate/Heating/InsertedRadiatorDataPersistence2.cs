@@ -8,6 +8,7 @@ using NordeMex.DebugUtilities;
 using NordeMex.ElementExtentions;
 using NordeMex.ElementUtils;
 using NordeMex.Utilities;
+using SerializationUtils = NordeMex.Utilities.SerializationUtils;
 using FenveRex.UnitUtilities;
 using Autodesk.Revit.DB;
 using System.Linq;

@@ -331,7 +331,7 @@ namespace FenveRex.Extentions.Calculate.Heating
                 bool res = IsRadiator(newFamilyInstance);
                 // Delete and regenerate before returning so the temporary instance does not stay
                 // in the model; an exception before this point skips the delete.
-                bool deleteOk = DocumentUtils.DeleteElement(newFamilyInstance);
+                bool deleteOk = DocumentUtils.DeleteElement(newFamilyInstance) != null;
                 DocumentRefreshUtils.RegenerateDocument(fs.Document);
                 return res;
                 #endregion

@@ -199,7 +199,7 @@ namespace FenveRex.Extentions.Calculate.Heating
                               // SetAction1 rejected it because the window is in another room. When
                               // storing it reports a warning row, radiator positions are corrected
                               // straight away.
-                              _radiatorParameters.InsertedRadiatorDataPersistenceData.AddInsertedRadiatorData(ref updateRadiatorsWarrning, radiator, e, isWindow: true, eventDestsription: null);
+                              _radiatorParameters.InsertedRadiatorDataPersistenceData.AddInsertedRadiatorData(ref updateRadiatorsWarrning, radiator, e);
 
                               if (updateRadiatorsWarrning != null)
                                  {
@@ -252,7 +252,7 @@ namespace FenveRex.Extentions.Calculate.Heating
             {
             if (_initWindowsInRoom)
                {
-               ElementInfoCS windowElementInfo = new ElementInfoCS(window, null, initParameters: true, spatControl: _linkedDocumentInformationData);
+               ElementInfoCS windowElementInfo = new ElementInfoCS(window, null, true, _linkedDocumentInformationData);
 
                SpatialElement spaceOfWindow = ElementInfoCS.GetSpatialElement(windowElementInfo, false);
                SpatialElement spaceOfRadiator = ElementInfoCS.GetSpatialElement(foundRadiator.Radiator, false);
@@ -417,6 +417,7 @@ namespace FenveRex.Extentions.Calculate.Heating
 
       public static string Power_ParameterName_Default = "Power";   //"Power", "Heat Flow" ... 
       public static string WindowCenter_FamilyName = "Window Center";
+      public static string ValveAndTermostat_FamilyName = "Valve and Termostat";
 
       public static string Factor_ParameterName = "Factor";	  // 011005126200_ParName	"Poпр" 
       public static string FactorTC_ParameterName = "Factor TC";
@@ -513,6 +514,49 @@ namespace FenveRex.Extentions.Calculate.Heating
       public override string ToString()
          {
          return "symbolId=" + symbol.Id.ToString() + ";Power=" + Power.ToString() + ";Length=" + Length.ToString();
+         }
+
+      /// <summary>
+      /// The type with its power (the selection by power; no length).
+      /// </summary>
+      public RadiatorSymbolInfo(FamilySymbol symbol, double Power)
+         : this(symbol, Power, 0)
+         {
+         }
+
+      /// <summary>
+      /// The type with the power and length that its parameters give (RadiatorParameters' default power
+      /// parameter, "Length").
+      /// </summary>
+      public RadiatorSymbolInfo(FamilySymbol symbol, Document document)
+         : this(symbol,
+               ParameterUtils.GetParameterValueAsDoubleNotNullable(symbol, RadiatorParameters.Power_ParameterName_Default),
+               ParameterUtils.GetParameterValueAsDoubleNotNullable(symbol, "Length"))
+         {
+         }
+
+      public double symbolPower
+         {
+         get { return Power; }
+         }
+
+      public double power
+         {
+         get { return Power; }
+         }
+
+      /// <summary>
+      /// The width the radiator takes up from its start (its length), as the width rules compare it with the
+      /// window's width.
+      /// </summary>
+      public RadiatorWidth widthStart
+         {
+         get { return new RadiatorWidth { W = Length }; }
+         }
+
+      public class RadiatorWidth
+         {
+         public double W;
          }
       }
    }

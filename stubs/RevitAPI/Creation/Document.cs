@@ -33,12 +33,6 @@ namespace Autodesk.Revit.Creation
             return instance;
         }
 
-        // An instance hosted by host, at the point, on the host's level.
-        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, Autodesk.Revit.DB.Structure.StructuralType structuralType)
-        {
-            return NewFamilyInstance(location, symbol, host, OwnerDocument.GetElement(host.LevelId) as Level, structuralType);
-        }
-
         public Pipe NewPipe(XYZ startPoint, XYZ endPoint, PipeType pipeType)
         {
             return Pipe.Create(OwnerDocument, null, pipeType.Id, null, startPoint, endPoint);

@@ -62,6 +62,12 @@ namespace Autodesk.Revit.Creation
             return Place(instance, location, symbol, ElementId.InvalidElementId, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
         }
 
+        // An instance hosted by host, at the point, on the host's level (the document's hosted placement).
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, Autodesk.Revit.DB.Structure.StructuralType structuralType)
+        {
+            return ((Document)this).NewFamilyInstance(location, symbol, host, host.Document.GetElement(host.LevelId) as Level, structuralType);
+        }
+
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Level level, Autodesk.Revit.DB.Structure.StructuralType structuralType)
         {
             OwnerDocument.EnsureModifiable();

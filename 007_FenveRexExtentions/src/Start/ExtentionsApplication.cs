@@ -44,6 +44,15 @@ namespace FenveRex.Extentions.Start
             // Step 11 (issue 12): family and type browsers, element filter, parameters from Excel, sort marks, room data.
             AddButton(panel, assemblyPath, "ElementsFilter", "Filter elements", typeof(ElementsFilterCommand), "Filter the model's elements in a tree and select the checked ones.");
             AddButton(panel, assemblyPath, "FamilyTypeBrowser", "Family types", typeof(FamilyTypeBrowserCommand), "Browse, search, edit and place the family types of the document.");
+            // Step 11, branch s11forms: the assembly and universal type browsers, the window assembly updater, the shared
+            // parameter and filter dialogs, parameters from a spreadsheet and the parameter-definition library.
+            AddButton(panel, assemblyPath, "AssemblyBrowser", "Window assemblies", typeof(AssemblyBrowserCommand), "Give the selected windows a type and an assembly chosen among the document's assemblies.");
+            AddButton(panel, assemblyPath, "UniversalTypeBrowser", "All types", typeof(UniversalTypeBrowserCommand), "Browse the family types grouped by category, type mark and name; place the chosen one.");
+            AddButton(panel, assemblyPath, "WindowUpdater", "Assembly updater", typeof(WindowUpdaterCommand), "Switch on or off the updater that gives a resized window or door an assembly type of its size.");
+            AddButton(panel, assemblyPath, "AddSharedParameter", "Shared parameter", typeof(AddSharedParameterCommand), "Create a shared parameter for the categories of the selected elements.");
+            AddButton(panel, assemblyPath, "ConfigureFilter", "Browser fields", typeof(ConfigureFilterCommand), "Choose the parameter fields and groups that the element browser shows.");
+            AddButton(panel, assemblyPath, "ParametersFromSpreadsheet", "Parameters from Excel", typeof(ParametersFromSpreadsheetCommand), "Create the columns of a spreadsheet as parameters and write the chosen row to the selected elements.");
+            AddButton(panel, assemblyPath, "ParameterLibrary", "Parameter library", typeof(ParameterLibraryCommand), "Check the parameters of the parameter-definition library and create the missing ones.");
 
             // Part 006's network licence commands live in its own assembly.
             string licensePath = typeof(CommandGetLicense).Assembly.Location;
@@ -74,6 +83,10 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "SystemWalk", "System walk", typeof(SystemWalkCommand), "Show the supply line tree of the picked element's system with the pressure drops.");
             AddButton(panel, assemblyPath, "SystemBalance", "System balance", typeof(SystemBalanceCommand), "Balance the supply and return systems from the two picked elements and write the balancing drops.");
             AddButton(panel, assemblyPath, "SprinklerRange", "Sprinkler range", typeof(SprinklerRangeCommand), "Analyse the sprinkler range of the picked range pipe from the picked point.");
+            // Step 11 (issue 12, branch s11marks): sort marks, room data and chart formulas.
+            AddButton(panel, assemblyPath, "SortMark", "Sort marks", typeof(SortMarkCommand), "Sort the selected elements by the chosen parameters (or a saved preset) and renumber their marks.");
+            AddButton(panel, assemblyPath, "RoomData", "Room data", typeof(RoomDataCommand), "Show the wall finishing data of the selected rooms: each boundary segment's wall, finish, height and gross and net area, then floor and ceiling.");
+            AddButton(panel, assemblyPath, "ChartFormulas", "Chart formulas", typeof(ChartFormulasCommand), "In a family document, read a pressure-drop chart from its image and write the a, b and pressure drop formulas to every type.");
             // Step 10 (branch s10calc): calculations, interference check, replace type.
             AddButton(panel, assemblyPath, "ReplaceType", "Replace type", typeof(ReplaceTypeCommand), "Replace the type of the selected family instances by the type chosen in the category browser.");
             return Result.Succeeded;

@@ -1,27 +1,26 @@
-// Stand-in for Autodesk.Revit.DB.ElementIntersectsSolidFilter: elements that meet a given solid (here: whose
-// bounding box overlaps the box around the solid's edges, as ElementIntersectsElementFilter compares boxes).
-using System.Linq;
-
+// Stand-in for Autodesk.Revit.DB.ElementIntersectsSolidFilter: elements that meet a solid (their bounding
+// boxes overlap the box around the solid).
 namespace Autodesk.Revit.DB
 {
     public class ElementIntersectsSolidFilter : ElementSlowFilter
     {
-        private readonly XYZ min, max;
+        private readonly Solid solid;
 
         public ElementIntersectsSolidFilter(Solid solid)
         {
-            var points = solid.Edges.Cast<Edge>().SelectMany(e => e.Tessellate()).ToList();
-            min = new XYZ(points.Min(p => p.X), points.Min(p => p.Y), points.Min(p => p.Z));
-            max = new XYZ(points.Max(p => p.X), points.Max(p => p.Y), points.Max(p => p.Z));
+            this.solid = solid;
         }
 
-        internal override bool Matches(Element element)
+        internal override bool Matches(Element other)
         {
-            BoundingBoxXYZ b = element.get_BoundingBox(null);
+            if (solid.Edges.Size == 0)
+                return false;
+            XYZ[] a = BooleanOperationsUtils.Box(solid);
+            BoundingBoxXYZ b = other.get_BoundingBox(null);
             return b != null
-                && b.Min.X <= max.X && b.Max.X >= min.X
-                && b.Min.Y <= max.Y && b.Max.Y >= min.Y
-                && b.Min.Z <= max.Z && b.Max.Z >= min.Z;
+                && a[0].X <= b.Max.X && a[1].X >= b.Min.X
+                && a[0].Y <= b.Max.Y && a[1].Y >= b.Min.Y
+                && a[0].Z <= b.Max.Z && a[1].Z >= b.Min.Z;
         }
     }
 }

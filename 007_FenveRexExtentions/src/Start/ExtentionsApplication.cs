@@ -97,6 +97,8 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "LoadUnloadedFamilies", "Load grid families", typeof(LoadUnloadedFamiliesCommand), "Load the planning origin family from the component library where it is missing.");
             AddButton(panel, assemblyPath, "DiffusersOnGrid", "Diffusers on grid", typeof(DiffusersOnGridCommand), "Place a diffuser type on the points of the picked virtual grid, bound to it.");
             AddButton(panel, assemblyPath, "SprinklersOnGrid", "Sprinklers on grid", typeof(SprinklersOnGridCommand), "Place a sprinkler type on the points of the picked virtual grid, bound to it.");
+            // Step 10 (branch s10calc): calculations, interference check, replace type.
+            AddButton(panel, assemblyPath, "ReplaceType", "Replace type", typeof(ReplaceTypeCommand), "Replace the type of the selected family instances by the type chosen in the category browser.");
             return Result.Succeeded;
         }
 

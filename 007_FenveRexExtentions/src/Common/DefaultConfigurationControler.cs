@@ -22,6 +22,8 @@ namespace FenveRex.Extentions.Common
     {
         private string _folder;
         private IMulticonfigurationController _multiconfigurationController;
+        // The category the defaults are read for (SetCategoryData); -1 for none.
+        private int _categoryId = -1;
 
         public DefaultConfigurationControler(IMulticonfigurationController elementInfoControler, string folder)
         {
@@ -37,7 +39,7 @@ namespace FenveRex.Extentions.Common
             string libLocation = _multiconfigurationController.GetLibraryLocation();
             string serializationName = _multiconfigurationController.GetSerializationName();
 
-            string defaultFileInLib = Path.Combine(System.IO.Path.Combine(libLocation, _folder), "Default.xml");
+            string defaultFileInLib = GetDefaultFile(libLocation);
 
             string loadFilePath = ApplicationData.GetFilePath(serializationName + ".xml");
             InputOutputUtilities.CopyFile(defaultFileInLib, loadFilePath);
@@ -58,7 +60,7 @@ namespace FenveRex.Extentions.Common
         /// </summary>
         public void SetDefaultSelectedParameters(Group groupingSelectedParameters, ref ElementFilter elementFilter)
         {
-            string defaultFileInLib = Path.Combine(Path.Combine(_multiconfigurationController.GetLibraryLocation(), _folder), "Default.xml");
+            string defaultFileInLib = GetDefaultFile(_multiconfigurationController.GetLibraryLocation());
             ElementFilterSelected defaultSelected = ElementFilterSelected.DeserializeXml(defaultFileInLib);
             if (defaultSelected == null || defaultSelected.Fields == null)
                 return;
@@ -69,6 +71,22 @@ namespace FenveRex.Extentions.Common
                 field.GroupCollection = new System.Collections.Generic.List<string> { groupingSelectedParameters.Name };
                 elementFilter.Fields.Add(field);
             }
+        }
+
+        /// <summary>
+        /// Points the defaults at one category: its own Default_[category id].xml in the library
+        /// folder when there is one, else the folder's Default.xml.
+        /// </summary>
+        public void SetCategoryData(int categoryId)
+        {
+            _categoryId = categoryId;
+        }
+
+        private string GetDefaultFile(string libLocation)
+        {
+            string folder = Path.Combine(libLocation, _folder);
+            string categoryFile = Path.Combine(folder, "Default_" + _categoryId + ".xml");
+            return _categoryId != -1 && File.Exists(categoryFile) ? categoryFile : Path.Combine(folder, "Default.xml");
         }
 
         /// <summary>

@@ -7,7 +7,7 @@ namespace FenveRex.Extentions.UValue
         private System.Windows.Forms.Button buttonCancel;
         private System.Windows.Forms.TableLayoutPanel tableLayoutPanel1;
         private System.Windows.Forms.TableLayoutPanel tableLayoutPanelSuper;
-        private FenveRex.Extentions.Common.Controls.ElementBrowser elementBrowser2;
+        private FenveRex.Extentions.Common.Controls.ElementBrowserCompact elementBrowser2;
 
         protected override void Dispose(bool disposing)
         {

@@ -19,6 +19,7 @@ namespace FenveRex.Extentions.UValue
     using Autodesk.Revit.UI;
     using Autodesk.Revit.DB;
     using Mui;
+    using NordeMex.GlobalConstants;
 
     #endregion
 

@@ -9,13 +9,10 @@ using Tallenex.Mui;
 
 using FenveRex.Extentions.Common;
 using FenveRex.Extentions.Common.Enums;
-using FenveRex.Extentions.Common.Externals;
 using FenveRex.Extentions.Common.Controls;
 using FenveRex.Extentions.Common.Interfaces;
 
 using FenveRex.UnitUtilities;
-using FenveRex.Extentions.Common.Model.Settings.Units;
-using FenveRex.Extentions.Common.Model.Settings;
 
 namespace FenveRex.Extentions.BID.AnalyzeQuantities
 {

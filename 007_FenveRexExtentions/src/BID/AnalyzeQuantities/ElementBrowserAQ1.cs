@@ -23,6 +23,7 @@ using FenveRex.Extentions.Utilities;
 using FenveRex.Extentions.Common.Forms;
 using FenveRex.Extentions.Common.Controls;
 using FenveRex.Extentions.Common.Controls.DataSerializations;
+using NordeMex.GlobalConstants;
 
 namespace FenveRex.Extentions.BID.AnalyzeQuantities
 {

@@ -4,6 +4,7 @@ using NordeMex.ElementExtentions;
 using FenveRex.Extentions.Common.Controls;
 using FenveRex.Extentions.Common.Controls.DataSerializations;
 using FenveRex.Extentions.Utilities;
+using ElementFilter = FenveRex.Extentions.Common.Controls.DataSerializations.ElementFilter;
 
 namespace FenveRex.Extentions.BID.AnalyzeQuantities
 {

@@ -15,7 +15,6 @@ using FenveRex.Extentions.Common.Interfaces;
 using NordeMex.Utilities;
 using FenveRex.Extentions.Migrate2013.Schedules;
 using Tallenex.Mui;
-using Tallenex.Mui.Settings;
 using FenveRex.Extentions.Utilities;
 using Font = System.Drawing.Font;
 using Point = System.Drawing.Point;

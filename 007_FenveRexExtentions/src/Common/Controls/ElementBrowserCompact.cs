@@ -226,7 +226,7 @@ namespace FenveRex.Extentions.Common.Controls
             {
                 bidBrowser.FilterRows(showRow ?? (showRow = delegate (object a)
                 {
-                    return this.selectedElementsFromCurrentGridView.Contains(((Element)((DataRow)a)[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid]));
+                    return this.selectedElementsFromCurrentGridView.Contains(ElementOf(((DataRow)a)[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid]));
                 }));
             }
         }
@@ -389,7 +389,7 @@ namespace FenveRex.Extentions.Common.Controls
         {
             // Filters by selectedElements first and only then clears the set. The handler
             // unsubscribes itself, so this filter runs on the first tree selection only.
-            bidBrowser.FilterRows(a => selectedElements.Contains((Element)((DataRow)a)[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid]));
+            bidBrowser.FilterRows(a => selectedElements.Contains(ElementOf(((DataRow)a)[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid])));
             bidBrowser.TreeAfterSelect -= bidBrowser_TreeAfterSelect;
             this.selectedElements.Clear();
         }
@@ -413,7 +413,7 @@ namespace FenveRex.Extentions.Common.Controls
         {
             // Removing a row from the table deletes the matching element from the active Revit
             // document.
-            Element element = (Element)e.Row[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid];
+            Element element = ElementOf(e.Row[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid]);
             DocumentUtils.DeleteElement(uiApp.ActiveUIDocument.Document, element);
         }
 
@@ -433,7 +433,7 @@ namespace FenveRex.Extentions.Common.Controls
             {
                 return;
             }
-            Element ele = (Element)row.Cells[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid].Value;
+            Element ele = ElementOf(row.Cells[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid].Value);
         }
 
         //what happens after a datagridview is changed to another datagridview in this user control.
@@ -618,7 +618,7 @@ namespace FenveRex.Extentions.Common.Controls
                     (!(row.Cells[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid].Value is DBNull)))
                 {
                     Element elementInfoCS =
-                        (Element)row.Cells[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid].Value;
+                        ElementOf(row.Cells[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid].Value);
                     elementInfoCSs.Add(elementInfoCS);
                 }
             }
@@ -642,7 +642,7 @@ namespace FenveRex.Extentions.Common.Controls
                     (!(row.Cells[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid].Value is DBNull)))
                 {
                     Element elementInfoCS =
-                        (Element)row.Cells[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid].Value;
+                        ElementOf(row.Cells[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid].Value);
                     elementInfoCSs.Add(elementInfoCS);
                 }
             }
@@ -721,7 +721,7 @@ namespace FenveRex.Extentions.Common.Controls
             {
                 try
                 {
-                    Element ele = selectedRow.Cells[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid].Value as Element;
+                    Element ele = ElementOf(selectedRow.Cells[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid].Value);
                     selectedElements.Add(ele);
                 }
                 catch (Exception exp)

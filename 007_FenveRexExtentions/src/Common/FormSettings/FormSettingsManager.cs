@@ -188,7 +188,7 @@ namespace FenveRex.Extentions.Common.FormSettings
                     {
                         return c as SplitContainer;
                     }
-                    else if (c is ElementBrowser)
+                    else if (c is ElementBrowserCompact)
                     {
                         foreach (Control c1 in c.Controls)
                         {

@@ -18,6 +18,6 @@ namespace FenveRex.Extentions.Common.Interfaces
             List<Document>                 allDocuments,
             List<ElementInfoCS>            elements,
             HashSet<ElementInfoCS>         selectedElements,
-            ref Controls.ElementBrowser    elementBrowser);
+            ref Controls.ElementBrowserCompact elementBrowser);
     }
 }

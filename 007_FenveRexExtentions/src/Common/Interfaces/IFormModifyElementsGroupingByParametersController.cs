@@ -7,6 +7,6 @@ namespace FenveRex.Extentions.Common.Interfaces
     /// </summary>
     public interface IFormModifyElementsGroupingByParametersController
     {
-        void InitController(ref ElementBrowser elementBrowser);
+        void InitController(ref ElementBrowserCompact elementBrowser);
     }
 }

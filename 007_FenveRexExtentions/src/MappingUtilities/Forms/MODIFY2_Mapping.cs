@@ -657,7 +657,7 @@ namespace FenveRex.Extentions.MappingUtilities.Forms
         /// Builds a new MappingInfo from the whole table and replaces the stored one. A row with no
         /// picks is left out, so any mapping saved earlier for that element is lost on save.
         /// </summary>
-        private void buttonOK_Click(object sender, EventArgs e)
+        protected virtual void buttonOK_Click(object sender, EventArgs e)
         {
             try
             {

@@ -17,7 +17,7 @@ namespace FenveRex.Extentions.UValue.ElementBrowserInh
 
     #endregion
 
-    public class ElementBrowserCalculateUVALUEInh : ElementBrowser
+    public class ElementBrowserCalculateUVALUEInh : ElementBrowserCompact
     {
         #region Ctor
 

@@ -74,6 +74,12 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "SystemWalk", "System walk", typeof(SystemWalkCommand), "Show the supply line tree of the picked element's system with the pressure drops.");
             AddButton(panel, assemblyPath, "SystemBalance", "System balance", typeof(SystemBalanceCommand), "Balance the supply and return systems from the two picked elements and write the balancing drops.");
             AddButton(panel, assemblyPath, "SprinklerRange", "Sprinkler range", typeof(SprinklerRangeCommand), "Analyse the sprinkler range of the picked range pipe from the picked point.");
+            // s7rest: the older browsers, the quantity analysis, the category picker and the type mapping.
+            AddButton(panel, assemblyPath, "AnalyseQuantities", "Analyse quantities", typeof(AnalyseQuantitiesCommand), "Group the selected elements by chosen parameters and sum their quantities.");
+            AddButton(panel, assemblyPath, "SelectCategories", "Select by category", typeof(SelectCategoriesCommand), "Pick categories; their elements in the model become the selection.");
+            AddButton(panel, assemblyPath, "ElementTypeMapping", "Type mapping", typeof(ElementTypeMappingCommand), "Map each selected element to a family type; the mapping is kept in the model.");
+            AddButton(panel, assemblyPath, "UValueBrowser", "U-values", typeof(UValueBrowserCommand), "Browse the wall, ceiling and floor types of the picked categories; types placed in the model are tinted.");
+            AddButton(panel, assemblyPath, "CompactBrowser", "Compact browser", typeof(CompactBrowserCommand), "The older element browser on the selected elements; its size and place are kept.");
             return Result.Succeeded;
         }
 

@@ -29,9 +29,11 @@ namespace FenveRex.Extentions.BID.AnalyzeQuantities
             {
                 List<Element> picked = uiApp.ActiveUIDocument.Selection.Elements.Cast<Element>().ToList();
                 List<ElementInfoCS> infos = ElementInfoCS.ConvertElementsToElementInfoCSList(document, picked, true, null, null);
+                form = new FormAnalyseQuantities1(uiApp, this, SelectedParametersFile);
                 AnalyseParametersController controller = new AnalyseParametersController();
                 controller.Init("groupingap_" + SelectedParametersFile, SelectedParametersFile);
-                form = new FormAnalyseQuantities1(uiApp, this, SelectedParametersFile);
+                // The analysis' own default columns (the quantity, the mark) when none are saved yet.
+                controller.FormDefaultParameters = form.elementBrowser.DefaultColumnsInitialization(null);
                 if (form.ShowDialog(new List<Document> { document }, infos, new HashSet<ElementInfoCS>(infos), SelectedParametersFile, controller) == DialogResult.Cancel)
                 {
                     return Result.Cancelled;

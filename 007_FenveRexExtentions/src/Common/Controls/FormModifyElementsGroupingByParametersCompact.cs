@@ -7,6 +7,7 @@ namespace FenveRex.Extentions.Common.Controls
     /// <summary>
     /// The host form of the compact element browser (ElementBrowserCompact). ExitCode tells the caller
     /// why the form closed (e.g. AnotherElementGroping: build the browser again with the new columns).
+    /// Its size, place and the browser's splitter are kept between sessions (FormSettingsManager).
     /// </summary>
     public class FormModifyElementsGroupingByParametersCompact : Form
     {
@@ -21,6 +22,8 @@ namespace FenveRex.Extentions.Common.Controls
             ClientSize = new Size(900, 500);
             StartPosition = FormStartPosition.CenterScreen;
             Tallenex.Mui.Localization.SetControlsText(this);
+            Load += (s, e) => FormSettings.FormSettingsManager.LoadFormData(this);
+            FormClosing += (s, e) => FormSettings.FormSettingsManager.SaveFormData(this);
         }
     }
 }

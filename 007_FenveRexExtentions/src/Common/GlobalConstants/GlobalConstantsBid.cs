@@ -65,7 +65,7 @@ namespace NordeMex.GlobalConstants
         public const string ParameterName_Level = "Level";
         public const string ParameterName_Phase = "Phase";
         public const string ParameterName_Type_Mark = "Type Mark";
-        public const string ParameterName_NestLevel = "res_NestLevel";
+        public const string ParameterName_NestLevel = "NestLevel";
         public const string ParameterName_Department = "Department";
         public const string ParameterName_Room_Name = "Room Name";
         public const string ParameterName_Room_Number = "Room Number";

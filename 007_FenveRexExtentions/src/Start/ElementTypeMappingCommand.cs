@@ -27,8 +27,9 @@ namespace FenveRex.Extentions.Start
             UIApplication uiApp = commandData.Application;
             Document document = uiApp.ActiveUIDocument.Document;
             List<ElementInfoCS> selection = ElementInfoCS.ConvertElementsToElementInfoCSList(document, uiApp.ActiveUIDocument.Selection.Elements.Cast<Element>().ToList(), true);
-            List<Element> types = new FilteredElementCollector(document).OfClass(typeof(FamilySymbol)).ToElements().ToList();
-            List<MappingElementInfo> choices = MappingElementInfo.CreateMappingElementsInfo(ElementInfoCS.ConvertElementsToElementInfoCSList(document, types, true)) ?? new List<MappingElementInfo>();
+            List<MappingElementInfo> choices = new FilteredElementCollector(document).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>()
+                .Select(type => new MappingElementInfo { Id = type.Id.IntegerValue, UniqueId = type.UniqueId, Category = type.Category?.Name, Family = type.Family?.Name, Type = type.Name })
+                .ToList();
 
             MappingManager manager = new MappingManager(uiApp);
             manager.AllDocuments = new List<Document> { document };
@@ -36,7 +37,18 @@ namespace FenveRex.Extentions.Start
             manager.InitialElements = new HashSet<ElementInfoCS>(selection);
             manager.EnableMultipleCategories = true;
             manager.mappingColumnData = new List<MappingColumnData> { new MappingColumnData(new DataColumn(MappingColumnName, typeof(object)), choices) };
-            return manager.ShowMappingForm(Localization.GetString("ElementTypeMapping")) == DialogResult.OK ? Result.Succeeded : Result.Cancelled;
+            // The dialog's OK writes the mapping into the model's storage: inside the command's transaction.
+            using (Transaction transaction = new Transaction(document, Localization.GetString("ElementTypeMapping")))
+            {
+                transaction.Start();
+                if (manager.ShowMappingForm(Localization.GetString("ElementTypeMapping")) != DialogResult.OK)
+                {
+                    transaction.RollBack();
+                    return Result.Cancelled;
+                }
+                transaction.Commit();
+                return Result.Succeeded;
+            }
         }
     }
 }

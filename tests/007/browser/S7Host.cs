@@ -70,7 +70,7 @@ namespace Tests.Part007.Browser
         public static List<string> Rows(DataGridView grid)
         {
             return grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow)
-                .Select(r => string.Join("|", r.Cells.Cast<DataGridViewCell>().Where(c => c.OwningColumn.Visible).Select(c => Convert.ToString(c.Value)))).ToList();
+                .Select(r => string.Join("|", grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).Select(c => Convert.ToString(r.Cells[c.Index].Value)))).ToList();
         }
     }
 }

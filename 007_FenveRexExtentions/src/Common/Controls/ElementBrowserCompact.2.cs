@@ -29,11 +29,11 @@ namespace FenveRex.Extentions.Common.Controls
 
         public virtual bool Init(UIApplication uiApp, List<Document> allDocuments, List<ElementInfoCS> elements, HashSet<ElementInfoCS> selectedElements)
         {
-            return Init(uiApp, allDocuments, elements, selectedElements, null, this.controler, AddBidGoupingParameters, _bem != null);
+            return Init(uiApp, allDocuments, elements, selectedElements, null, this.controler, _bem != null, AddBidGoupingParameters);
         }
 
         public virtual bool Init(UIApplication uiApp, List<Document> allDocuments, List<ElementInfoCS> elements, HashSet<ElementInfoCS> selectedElements,
-            SelectCategoryModify2 form, ElementInfoControler controler, bool addBidGoupingParameters, bool includeElementManager)
+            SelectCategoryModify2 form, ElementInfoControler controler, bool includeElementManager, bool addBidGoupingParameters)
         {
             this.uiApp = uiApp;
             this._allDocuments = allDocuments;

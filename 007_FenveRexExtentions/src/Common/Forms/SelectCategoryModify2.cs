@@ -87,7 +87,7 @@ namespace FenveRex.Extentions.Common.Forms
             HashSet<int> categoryIds = new HashSet<int>(SelectedCategories.Values.Select(category => category.Id.IntegerValue));
             CategoryElements = (Elements ?? new List<Element>())
                 .Where(element => element.Category != null && categoryIds.Contains(element.Category.Id.IntegerValue))
-                .Select(element => new ElementInfoCS(element))
+                .Select(element => new ElementInfoCS(element, true))
                 .ToList();
             DialogResult = DialogResult.OK;
             Close();

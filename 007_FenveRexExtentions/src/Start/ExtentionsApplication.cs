@@ -74,6 +74,8 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "SystemWalk", "System walk", typeof(SystemWalkCommand), "Show the supply line tree of the picked element's system with the pressure drops.");
             AddButton(panel, assemblyPath, "SystemBalance", "System balance", typeof(SystemBalanceCommand), "Balance the supply and return systems from the two picked elements and write the balancing drops.");
             AddButton(panel, assemblyPath, "SprinklerRange", "Sprinkler range", typeof(SprinklerRangeCommand), "Analyse the sprinkler range of the picked range pipe from the picked point.");
+            // s9open (issue 10): window openings in structural walls from a linked model.
+            AddButton(panel, assemblyPath, "WindowOpenings", "Window openings", typeof(WindowOpeningsCommand), "Compare the wall openings with the windows and doors of the linked models and open the openings browser to insert, update, agree with or undo them.");
             return Result.Succeeded;
         }
 

@@ -34,8 +34,12 @@ namespace Autodesk.Revit.UI
         {
             var args = new IdlingEventArgs();
             var handler = Idling;
+            // As the host does, an exception that an add-in's handler throws is reported and the host goes on.
             if (handler != null)
-                handler(this, args);
+            {
+                try { handler(this, args); }
+                catch (Exception ex) { Console.WriteLine("Idling: " + ex.GetType().Name + ": " + ex.Message); }
+            }
             return args.RaiseWithoutDelay;
         }
 

@@ -67,13 +67,13 @@ namespace FenveRex.Extentions.Common.Openings
         }
 
         /// <summary>
-        /// Sets width and height (display units) on the opening, on its instance parameters where it has them,
-        /// else on its type.
+        /// Sets width and height (display units) on the opening's instance parameters; an opening sized by its type
+        /// keeps its type (FixDimension changes types).
         /// </summary>
         public static void SetDimensions(Element opening, double width, double heigth)
         {
-            Parameter w = FindSizeParameter(opening, WidthParameters);
-            Parameter h = FindSizeParameter(opening, HeightParameters);
+            Parameter w = FindParameter(opening, WidthParameters);
+            Parameter h = FindParameter(opening, HeightParameters);
             if (w != null && !w.IsReadOnly)
                 w.Set(MyUnit.CovertToAPI(width, opening.Document, UnitType.UT_Length));
             if (h != null && !h.IsReadOnly)

@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Example;
+using FenveRex.Extentions.Common.Controls;
+using FenveRex.Extentions.Common.Openings;
+using NordeMex.GlobalConstants;
+using Xunit;
+using Result = Autodesk.Revit.UI.Result;
+
+namespace Tests.Part007.Openings
+{
+    [Collection("WinForms")]
+    public class WindowOpeningsTests
+    {
+        // The openings' browser that the command prepared: the host shows it on Idling (under Mono it can't be
+        // shown owned by the host window, so the tests take it from the Idling handler, before the host idles).
+        internal static ModlessInsertUpdate RunCommand(Host host)
+        {
+            Result result;
+            OpeningsHost.Run(host, "WindowOpenings", out result, DialogResult.OK, new List<string>());
+            Assert.Equal(Result.Succeeded, result);
+            var idling = (Delegate)typeof(UIApplication).GetField("Idling", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host.UIApplication);
+            return idling.GetInvocationList().Select(d => d.Target).OfType<ModlessInsertUpdate>().Single();
+        }
+
+        // The openings of the browser's rows with the given change.
+        internal static List<OpeningInfo> Openings(ModlessInsertUpdate openings, ElementChangeType change)
+        {
+            return openings.modifyFormModless.elementBrowser.bidBrowser.AdditionalInfo.Rows.Cast<DataRow>()
+                .Where(r => (ElementChangeType)r[GlobalParametersOpenings.ChangeTypeOpeningFiledName] == change)
+                .Select(r => (OpeningInfo)r[GlobalConstantsBid.ColumnName_OpeningInfo]).ToList();
+        }
+
+        private static void Process(ModlessInsertUpdate openings, Document doc, List<OpeningInfo> infos, bool undo)
+        {
+            ElementBrowserModify2 browser = openings.modifyFormModless.elementBrowser;
+            var manager = new OpeningsManagerWALL(doc);
+            FamilySymbol symbol = (FamilySymbol)doc.GetElement(new ElementId(31));
+            if (undo)
+            {
+                // Undo changes the model without a transaction of its own.
+                using (var transaction = new Transaction(doc, "Undo"))
+                {
+                    transaction.Start();
+                    manager.ProccessOpeningsAndAddNewUndo(doc, infos, browser.bidBrowser.SelectedLinkedDocumentInformationData, symbol, browser);
+                    transaction.Commit();
+                }
+            }
+            else
+                Assert.Equal(0, manager.ProccessOpeningsAndAddNew(doc, infos, browser.bidBrowser.SelectedLinkedDocumentInformationData, symbol, browser));
+        }
+
+        private static FamilyInstance OpeningOf(Document doc, string window)
+        {
+            var persistence = OpeningsProjectInfoPersistence.Init(doc, false);
+            OpeningInfo info = persistence.GetAllOpeningInfo().Single(i => i.formOpeningFromUID == window);
+            return (FamilyInstance)doc.GetElement(info.openingUID);
+        }
+
+        [Fact]
+        public void WindowsOfTheLinkedModelGetOpeningsInTheirWallThatFollowThemAndUndoPutsThemBack()
+        {
+            Host host = OpeningsHost.Start("openings.xml");
+            Document doc = host.Document;
+            ModlessInsertUpdate openings = RunCommand(host);
+            // The linked window and door need openings in wall 20.
+            List<OpeningInfo> added = Openings(openings, ElementChangeType.Add);
+            Assert.Equal(new[] { "door-502", "window-501" }, added.Select(i => i.formOpeningFromUID).OrderBy(u => u));
+
+            Process(openings, doc, added, false);
+            FamilyInstance opening = OpeningOf(doc, "window-501");
+            Assert.Equal(20, opening.Host.Id.IntegerValue);
+            Assert.True(((LocationPoint)opening.Location).Point.IsAlmostEqualTo(new XYZ(5, 0, 3)));
+            double width = 0, height = 0;
+            CommonOpening.GetDimensions(opening, ref width, ref height, doc);
+            Assert.Equal(1200, width, 3);
+            Assert.Equal(1500, height, 3);
+            openings.RefreshChanges(true);
+            Assert.Empty(Openings(openings, ElementChangeType.Add));
+
+            // Moved by hand, the opening is off its window: undo puts it back where it was stored.
+            using (var transaction = new Transaction(doc, "Move"))
+            {
+                transaction.Start();
+                ((LocationPoint)OpeningOf(doc, "window-501").Location).Point = new XYZ(8, 0, 3);
+                transaction.Commit();
+            }
+            openings.RefreshChanges(true);
+            Process(openings, doc, Openings(openings, ElementChangeType.ChangePosition), true);
+            Assert.True(((LocationPoint)OpeningOf(doc, "window-501").Location).Point.IsAlmostEqualTo(new XYZ(5, 0, 3)));
+
+            // The window moves 1 ft along the wall in the linked model: processing moves its opening with it.
+            Document architecture = doc.Application.OpenDocuments.Single(d => d.Title == "Architecture");
+            ((LocationPoint)architecture.GetElement(new ElementId(501)).Location).Point = new XYZ(4, 0, 3);
+            openings.RefreshChanges(true);
+            List<OpeningInfo> moved = Openings(openings, ElementChangeType.ChangePosition);
+            Assert.Equal("window-501", moved.Single().formOpeningFromUID);
+            Process(openings, doc, moved, false);
+            Assert.True(((LocationPoint)OpeningOf(doc, "window-501").Location).Point.IsAlmostEqualTo(new XYZ(6, 0, 3)));
+        }
+    }
+}

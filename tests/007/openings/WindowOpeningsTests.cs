@@ -104,5 +104,28 @@ namespace Tests.Part007.Openings
             Process(openings, doc, moved, false);
             Assert.True(((LocationPoint)OpeningOf(doc, "window-501").Location).Point.IsAlmostEqualTo(new XYZ(6, 0, 3)));
         }
+
+        [Fact]
+        public void AWindowDeletedFromTheLinkedModelTakesItsOpeningWithIt()
+        {
+            Host host = OpeningsHost.Start("openings.xml");
+            Document doc = host.Document;
+            ModlessInsertUpdate openings = RunCommand(host);
+            Process(openings, doc, Openings(openings, ElementChangeType.Add), false);
+            string openingUID = OpeningOf(doc, "window-501").UniqueId;
+
+            Document architecture = doc.Application.OpenDocuments.Single(d => d.Title == "Architecture");
+            using (var transaction = new Transaction(architecture, "Delete"))
+            {
+                transaction.Start();
+                architecture.Delete(new ElementId(501));
+                transaction.Commit();
+            }
+            openings.RefreshChanges(true);
+            Assert.Equal(openingUID, Openings(openings, ElementChangeType.Delete).Single().openingUID);
+            Process(openings, doc, Openings(openings, ElementChangeType.Delete), false);
+            Assert.Null(doc.GetElement(openingUID));
+            Assert.NotNull(OpeningOf(doc, "door-502"));
+        }
     }
 }

@@ -102,6 +102,12 @@ namespace FenveRex.Extentions.Common.Controls
             Document document, List<DocumentInfo> linkedDocuments)
         {
             SelectedLinkedDocumentInformationData = linkedDocuments;
+            // The openings' tree (changes, openings under their walls; the menu turns it round) and grid (walls' rows
+            // shown or hidden), which the openings' commands and browser (ModlessInsertUpdate) work with.
+            if (!(treeViewController is Modify2.Controllers.OpeningsTreeView) && !(treeViewController is Modify2.Controllers.OpeningsTreeViewReverse))
+                treeViewController = new Modify2.Controllers.OpeningsTreeView { bidBrowser = this };
+            if (!(_displayDTController is Modify2.Controllers.ShowDataTableOpenings))
+                _displayDTController = new Modify2.Controllers.ShowDataTableOpenings();
             List<Document> documents = new List<Document> { document };
             if (linkedDocuments != null)
                 documents.AddRange(linkedDocuments.Where(info => info.document != null).Select(info => info.document));

@@ -9,6 +9,7 @@ using Autodesk.Revit.UI;
 using Example;
 using FenveRex.Extentions.Common.Controls;
 using FenveRex.Extentions.Common.Openings;
+using NordeMex.ElementExtentions;
 using NordeMex.GlobalConstants;
 using Xunit;
 using Result = Autodesk.Revit.UI.Result;
@@ -37,23 +38,44 @@ namespace Tests.Part007.Openings
                 .Select(r => (OpeningInfo)r[GlobalConstantsBid.ColumnName_OpeningInfo]).ToList();
         }
 
-        private static void Process(ModlessInsertUpdate openings, Document doc, List<OpeningInfo> infos, bool undo)
+        private enum Step { InsertUpdate, Agree, Undo }
+
+        private static void Process(ModlessInsertUpdate openings, Document doc, List<OpeningInfo> infos, Step step)
         {
             ElementBrowserModify2 browser = openings.modifyFormModless.elementBrowser;
             var manager = new OpeningsManagerWALL(doc);
             FamilySymbol symbol = (FamilySymbol)doc.GetElement(new ElementId(31));
-            if (undo)
+            List<DocumentInfo> linked = browser.bidBrowser.SelectedLinkedDocumentInformationData;
+            if (step == Step.InsertUpdate)
             {
-                // Undo changes the model without a transaction of its own.
-                using (var transaction = new Transaction(doc, "Undo"))
-                {
-                    transaction.Start();
-                    manager.ProccessOpeningsAndAddNewUndo(doc, infos, browser.bidBrowser.SelectedLinkedDocumentInformationData, symbol, browser);
-                    transaction.Commit();
-                }
+                Assert.Equal(0, manager.ProccessOpeningsAndAddNew(doc, infos, linked, symbol, browser));
+                return;
             }
-            else
-                Assert.Equal(0, manager.ProccessOpeningsAndAddNew(doc, infos, browser.bidBrowser.SelectedLinkedDocumentInformationData, symbol, browser));
+            // Agree and undo change the model without a transaction of their own.
+            using (var transaction = new Transaction(doc, step.ToString()))
+            {
+                transaction.Start();
+                if (step == Step.Agree)
+                    manager.ProccessOpeningsAndAddNewAgree(doc, infos, linked, symbol, browser);
+                else
+                    manager.ProccessOpeningsAndAddNewUndo(doc, infos, linked, symbol, browser);
+                transaction.Commit();
+            }
+        }
+
+        private static void MoveOpening(Document doc, XYZ point)
+        {
+            using (var transaction = new Transaction(doc, "Move"))
+            {
+                transaction.Start();
+                ((LocationPoint)OpeningOf(doc, "window-501").Location).Point = point;
+                transaction.Commit();
+            }
+        }
+
+        private static XYZ OpeningPoint(Document doc)
+        {
+            return ((LocationPoint)OpeningOf(doc, "window-501").Location).Point;
         }
 
         private static FamilyInstance OpeningOf(Document doc, string window)
@@ -64,7 +86,7 @@ namespace Tests.Part007.Openings
         }
 
         [Fact]
-        public void WindowsOfTheLinkedModelGetOpeningsInTheirWallThatFollowThemAndUndoPutsThemBack()
+        public void WindowsOfTheLinkedModelGetOpeningsInTheirWallThatFollowThemAndUndoReturnsToTheAgreedPlace()
         {
             Host host = OpeningsHost.Start("openings.xml");
             Document doc = host.Document;
@@ -73,7 +95,7 @@ namespace Tests.Part007.Openings
             List<OpeningInfo> added = Openings(openings, ElementChangeType.Add);
             Assert.Equal(new[] { "door-502", "window-501" }, added.Select(i => i.formOpeningFromUID).OrderBy(u => u));
 
-            Process(openings, doc, added, false);
+            Process(openings, doc, added, Step.InsertUpdate);
             FamilyInstance opening = OpeningOf(doc, "window-501");
             Assert.Equal(20, opening.Host.Id.IntegerValue);
             Assert.True(((LocationPoint)opening.Location).Point.IsAlmostEqualTo(new XYZ(5, 0, 3)));
@@ -84,16 +106,19 @@ namespace Tests.Part007.Openings
             openings.RefreshChanges(true);
             Assert.Empty(Openings(openings, ElementChangeType.Add));
 
-            // Moved by hand, the opening is off its window: undo puts it back where it was stored.
-            using (var transaction = new Transaction(doc, "Move"))
-            {
-                transaction.Start();
-                ((LocationPoint)OpeningOf(doc, "window-501").Location).Point = new XYZ(8, 0, 3);
-                transaction.Commit();
-            }
+            // Moved by hand, the opening is off its window: undo puts it back where it was stored; once agreed
+            // with, the new place is the stored one.
+            MoveOpening(doc, new XYZ(8, 0, 3));
             openings.RefreshChanges(true);
-            Process(openings, doc, Openings(openings, ElementChangeType.ChangePosition), true);
-            Assert.True(((LocationPoint)OpeningOf(doc, "window-501").Location).Point.IsAlmostEqualTo(new XYZ(5, 0, 3)));
+            Process(openings, doc, Openings(openings, ElementChangeType.ChangePosition), Step.Undo);
+            Assert.True(OpeningPoint(doc).IsAlmostEqualTo(new XYZ(5, 0, 3)));
+            MoveOpening(doc, new XYZ(8, 0, 3));
+            openings.RefreshChanges(true);
+            Process(openings, doc, Openings(openings, ElementChangeType.ChangePosition), Step.Agree);
+            MoveOpening(doc, new XYZ(9, 0, 3));
+            openings.RefreshChanges(true);
+            Process(openings, doc, Openings(openings, ElementChangeType.ChangePosition), Step.Undo);
+            Assert.True(OpeningPoint(doc).IsAlmostEqualTo(new XYZ(8, 0, 3)));
 
             // The window moves 1 ft along the wall in the linked model: processing moves its opening with it.
             Document architecture = doc.Application.OpenDocuments.Single(d => d.Title == "Architecture");
@@ -101,8 +126,8 @@ namespace Tests.Part007.Openings
             openings.RefreshChanges(true);
             List<OpeningInfo> moved = Openings(openings, ElementChangeType.ChangePosition);
             Assert.Equal("window-501", moved.Single().formOpeningFromUID);
-            Process(openings, doc, moved, false);
-            Assert.True(((LocationPoint)OpeningOf(doc, "window-501").Location).Point.IsAlmostEqualTo(new XYZ(6, 0, 3)));
+            Process(openings, doc, moved, Step.InsertUpdate);
+            Assert.True(OpeningPoint(doc).IsAlmostEqualTo(new XYZ(6, 0, 3)));
         }
 
         [Fact]
@@ -111,7 +136,7 @@ namespace Tests.Part007.Openings
             Host host = OpeningsHost.Start("openings.xml");
             Document doc = host.Document;
             ModlessInsertUpdate openings = RunCommand(host);
-            Process(openings, doc, Openings(openings, ElementChangeType.Add), false);
+            Process(openings, doc, Openings(openings, ElementChangeType.Add), Step.InsertUpdate);
             string openingUID = OpeningOf(doc, "window-501").UniqueId;
 
             Document architecture = doc.Application.OpenDocuments.Single(d => d.Title == "Architecture");
@@ -123,7 +148,7 @@ namespace Tests.Part007.Openings
             }
             openings.RefreshChanges(true);
             Assert.Equal(openingUID, Openings(openings, ElementChangeType.Delete).Single().openingUID);
-            Process(openings, doc, Openings(openings, ElementChangeType.Delete), false);
+            Process(openings, doc, Openings(openings, ElementChangeType.Delete), Step.InsertUpdate);
             Assert.Null(doc.GetElement(openingUID));
             Assert.NotNull(OpeningOf(doc, "door-502"));
         }

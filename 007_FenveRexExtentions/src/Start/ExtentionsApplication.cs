@@ -80,6 +80,16 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "SortMark", "Sort marks", typeof(SortMarkCommand), "Sort the selected elements by the chosen parameters (or a saved preset) and renumber their marks.");
             AddButton(panel, assemblyPath, "RoomData", "Room data", typeof(RoomDataCommand), "Show the wall finishing data of the selected rooms: each boundary segment's wall, finish, height and gross and net area, then floor and ceiling.");
             AddButton(panel, assemblyPath, "ChartFormulas", "Chart formulas", typeof(ChartFormulasCommand), "In a family document, read a pressure-drop chart from its image and write the a, b and pressure drop formulas to every type.");
+
+            // Step 10 (issue 11, branch s10insert): virtual grid and hidden groups, insertion by rule.
+            AddButton(panel, assemblyPath, "HiddenGroupInsert", "Virtual grid", typeof(HiddenGroupInsertCommand), "Place a family type on a grid over the picked room, along the picked wall, as a hidden group.");
+            AddButton(panel, assemblyPath, "HiddenGroupOnWall", "Virtual grid on wall", typeof(HiddenGroupOnWallCommand), "Place a family type in a row along the picked wall as a hidden group.");
+            AddButton(panel, assemblyPath, "HiddenGroupManage", "Manage virtual grid", typeof(HiddenGroupManageCommand), "Change the grid of the selected hidden group and update the group.");
+            AddButton(panel, assemblyPath, "HiddenGroupUpdateAll", "Update virtual grids", typeof(HiddenGroupUpdateAllCommand), "Bring every hidden group to its grid.");
+            AddButton(panel, assemblyPath, "HiddenGroupSelectSame", "Select same group", typeof(HiddenGroupSelectSameCommand), "Select the members of the selected element's hidden group in its room.");
+            AddButton(panel, assemblyPath, "LoadUnloadedFamilies", "Load grid families", typeof(LoadUnloadedFamiliesCommand), "Load the planning origin family from the component library where it is missing.");
+            AddButton(panel, assemblyPath, "DiffusersOnGrid", "Diffusers on grid", typeof(DiffusersOnGridCommand), "Place a diffuser type on the points of the picked virtual grid, bound to it.");
+            AddButton(panel, assemblyPath, "SprinklersOnGrid", "Sprinklers on grid", typeof(SprinklersOnGridCommand), "Place a sprinkler type on the points of the picked virtual grid, bound to it.");
             return Result.Succeeded;
         }
 

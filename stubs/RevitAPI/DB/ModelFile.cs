@@ -42,6 +42,8 @@
 //     (an element may also carry level="ID", its LevelId; a family instance with connectors
 //      partType="Elbow", the PartType of its MEP model (a fitting's); a Level elevation="Z", its Elevation;
 //      a View viewType="AreaPlan", its ViewType; a ViewPlan areaScheme="ID", its area scheme)
+//     (a Room or Space may carry <boundary points="X Y Z; X Y Z; ..." />, repeatable: a boundary loop by its
+//      corners in order, the outer loop first)
 //     <Units system="metric">...</Units>                  optional, see Units for its format
 //   (family="31" on a FamilySymbol element names its Family, by id; host="ID" on a FamilyInstance its Host)
 //   (<model family="true">: a family document with <familyParameter> and <familyType> elements, see ReadFamily)
@@ -230,7 +232,7 @@ namespace Autodesk.Revit.DB
             else if (location != null)
                 element.Location = new LocationCurve(Line.CreateBound(ParseXYZ((string)location.Attribute("start")), ParseXYZ((string)location.Attribute("end"))));
             // A room's or space's boundary loops: <boundary><segment start="X Y Z" end="X Y Z" element="ID" />...</boundary>.
-            foreach (var loop in e.Elements("boundary").Where(b => element is SpatialElement))
+            foreach (var loop in e.Elements("boundary").Where(b => element is SpatialElement && b.Attribute("points") == null))
                 ((SpatialElement)element).AddBoundaryLoop(loop.Elements("segment").Select(s => new BoundarySegment(
                     Line.CreateBound(ParseXYZ((string)s.Attribute("start")), ParseXYZ((string)s.Attribute("end"))), new ElementId((int?)s.Attribute("element") ?? -1))));
             // The elements whose geometry is joined to this one: joined="ID ID".
@@ -247,6 +249,12 @@ namespace Autodesk.Revit.DB
                 new ElementId((int?)l.Attribute("material") ?? -1))).ToList();
             if (layers.Count > 0 && element is HostObjAttributes)
                 ((HostObjAttributes)element).SetCompoundStructure(CompoundStructure.CreateSimpleCompoundStructure(layers));
+            // A room's or space's boundary loop: <boundary points="X Y Z; X Y Z; ..." />, its corners in order (closed).
+            foreach (var b in e.Elements("boundary").Where(x => element is SpatialElement && x.Attribute("points") != null))
+            {
+                var corners = ((string)b.Attribute("points")).Split(';').Select(ParseXYZ).ToList();
+                ((SpatialElement)element).AddBoundaryLoop(corners.Select((c, i) => (Curve)Line.CreateBound(c, corners[(i + 1) % corners.Count])));
+            }
         }
 
         // The material of every face of a box solid (<box ... material="ID" />).
@@ -260,6 +268,7 @@ namespace Autodesk.Revit.DB
 
         private static void WriteGeometry(Element element, XElement e)
         {
+            // (A room's boundary loops are written once, as segments, below.)
             var point = element.Location as LocationPoint;
             var curve = element.Location as LocationCurve;
             if (point != null)

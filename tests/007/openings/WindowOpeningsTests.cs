@@ -152,5 +152,20 @@ namespace Tests.Part007.Openings
             Assert.Null(doc.GetElement(openingUID));
             Assert.NotNull(OpeningOf(doc, "door-502"));
         }
+
+        // Without links the model's own windows are used.
+        [Fact]
+        public void WithoutLinksTheModelsOwnWindowsGetOpenings()
+        {
+            Host host = OpeningsHost.Start("openings-local.xml");
+            ModlessInsertUpdate openings = RunCommand(host);
+            List<OpeningInfo> added = Openings(openings, ElementChangeType.Add);
+            Assert.Equal("-1", added.Single().linkInstanceUID);
+
+            Process(openings, host.Document, added, Step.InsertUpdate);
+            FamilyInstance opening = OpeningOf(host.Document, "window-501");
+            Assert.Equal(20, opening.Host.Id.IntegerValue);
+            Assert.True(OpeningPoint(host.Document).IsAlmostEqualTo(new XYZ(5, 0, 3)));
+        }
     }
 }

@@ -44,6 +44,10 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
         protected ToolStripMenuItem menuItemSetSwingDirection;
         protected ToolStripMenuItem menuItemCalculateElevations;
         protected ToolStripMenuItem menuItemCreateAssembly;
+        // The coordinates of the selected elements' points written to a text parameter (CalculateCoordinates)
+        // and the zone of the selected elements (the browser's SetZone), as their handlers and names imply.
+        protected ToolStripMenuItem menuItemCalculateCoordinates;
+        protected ToolStripMenuItem menuItemSetZone;
 
         public virtual void InitController(ref ElementBrowserModify2 elementBrowser)
         {
@@ -77,6 +81,13 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
             menuItemCalculateElevations.Name = "menuItemCalculateElevations";
             menuItemCalculateElevations.Click += menuItemCalculateElevations_Click;
             menuItemCreateAssembly = NewMenuItem("menuItemCreateAssembly", _elementBrowser.bidBrowser.menuItemCreateAssembly_Click);
+            menuItemCalculateCoordinates = NewMenuItem("menuItemCalculateCoordinates", null);
+            foreach (CalculateCoordinates.CurveCalculationtype pointType in Enum.GetValues(typeof(CalculateCoordinates.CurveCalculationtype)))
+            {
+                menuItemCalculateCoordinates.DropDownItems.Add(NewMenuItem("menuItemCalculateCoordinates" + pointType,
+                    (sender, e) => TaskExecutor.ExecuteTaskModalOrModless(() => CalculateCoordinates(pointType))));
+            }
+            menuItemSetZone = NewMenuItem("menuItemSetZone", _elementBrowser.menuItemSetZone_Click);
 
             GridContextMenu.Items.AddRange(new ToolStripItem[] {
                 menuItemSeparatorCommon,
@@ -93,6 +104,8 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                 menuItemCalculateOrientation,
                 menuItemSetSwingDirection,
                 menuItemCalculateElevations,
+                menuItemCalculateCoordinates,
+                menuItemSetZone,
                 menuItemCreateAssembly });
         }
 
@@ -134,6 +147,8 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                 menuItemSetSwingDirection.Visible = instances;
                 menuItemCalculateElevations.Visible = any;
                 menuItemCreateAssembly.Visible = any;
+                menuItemCalculateCoordinates.Visible = any;
+                menuItemSetZone.Visible = any;
             }
             catch (Exception ex)
             {
@@ -284,8 +299,9 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
         /// </summary>
         protected void StartTransactionForModeless(string transactionName)
         {
-            Form form = _elementBrowser.FindForm();
-            if (form != null && form.Modal)
+            // The browser's dialogs, modal or not, run outside the command's transactions (Runner):
+            // a command opens its own unless the document already has one open.
+            if (_uiApp.ActiveUIDocument.Document.IsModifiable)
                 return;
             if (_modelessTransaction != null && _modelessTransaction.GetStatus() == TransactionStatus.Started)
                 return;

@@ -511,6 +511,8 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessF
                 modifyFormBimTreeModless.tableLayoutPanel1.ColumnStyles[1] =
                                 new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.AutoSize);
                 modifyFormBimTreeModless.elementBrowser.bidBrowser.initTransaction4Modless = true;
+                // The dialog runs outside any transaction: each cell edit opens and commits its own.
+                modifyFormBimTreeModless.elementBrowser.TryToUseTransactionForChangeValue = true;
             }
             catch (Exception ex)
             {

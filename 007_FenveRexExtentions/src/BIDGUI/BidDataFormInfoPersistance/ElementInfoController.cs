@@ -1,4 +1,5 @@
 using System;
+using NordeMex.GlobalConstants;
 using FenveRex.Extentions.Utilities;
 using Autodesk.Revit.DB;
 using NordeMex.DebugUtilities;

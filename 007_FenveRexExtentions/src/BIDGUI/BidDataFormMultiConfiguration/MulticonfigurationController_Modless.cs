@@ -9,9 +9,6 @@ using NordeMex.ElementExtentions;
 
 using FenveRex.Extentions.BIDGUI.BidDataFormInfoPersistance;
 using FenveRex.Extentions.Common.Controls;
-using FenveRex.Extentions.Common.Geometry;
-using FenveRex.Extentions.Common.Managers;
-using FenveRex.Extentions.Common.ModelessForm;
 using FenveRex.Extentions.Utilities;
 
 namespace FenveRex.Extentions.BIDGUI.BidDataFormMultiConfiguration

@@ -1,6 +1,7 @@
 namespace FenveRex.Extentions.BIDGUI.BidDataTableBuilder
 {
     using System;
+    using NordeMex.GlobalConstants;
     using System.Collections.Generic;
     using System.Data;
     using System.Linq;

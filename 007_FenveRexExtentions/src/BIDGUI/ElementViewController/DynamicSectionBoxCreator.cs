@@ -20,6 +20,7 @@ using NordeMex.Utilities;
 using System.Collections;
 using FenveRex.Extentions.Common;
 using FenveRex.Extentions.Common.Controls.Modify2.Controllers;
+using ModifyModlessFormControls = FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
 
 namespace FenveRex.Extentions.BIDGUI.ElementViewController
 {
@@ -277,14 +278,14 @@ namespace FenveRex.Extentions.BIDGUI.ElementViewController
                         List<Autodesk.Revit.DB.Level> selectedelevation = new List<Autodesk.Revit.DB.Level>();
                         // The levels come from the rows the grid reports. Rows whose element has
                         // no level are skipped, and if none remain, the view is left untouched.
-                        List<Element> selectedrows = _bidData.dataGridView.GetGridViewRowsElements();
+                        List<Element> selectedrows = BidDataUtils.GetGridViewRowsElements(_bidData.dataGridView);
                         if (selectedrows != null && selectedrows.Count > 0)
                         {
                             foreach (Element ee in selectedrows)
                             {
                                 if (ee != null)
                                 {
-                                    Autodesk.Revit.DB.Level level1 = ee.GetLevel();
+                                    Autodesk.Revit.DB.Level level1 = LevelUtils.GetLevel(ee);
                                     if (level1 != null)
                                     {
                                         selectedelevation.Add(level1);
@@ -420,7 +421,7 @@ namespace FenveRex.Extentions.BIDGUI.ElementViewController
                         List<Autodesk.Revit.DB.Level> selectedelevation = new List<Autodesk.Revit.DB.Level>();
                         if (elem != null)
                         {
-                            Autodesk.Revit.DB.Level level1 = elem.GetLevel();
+                            Autodesk.Revit.DB.Level level1 = LevelUtils.GetLevel(elem);
                             if (level1 != null)
                             {
                                 selectedelevation.Add(level1);
@@ -652,7 +653,7 @@ namespace FenveRex.Extentions.BIDGUI.ElementViewController
                     double minSelected = levelm.ProjectElevation;
                     double maxSelected = levelm.ProjectElevation;
 
-                    var nextlevels = document.GetAllLevels().Where(level => level.ProjectElevation > maxSelected);
+                    var nextlevels = LevelUtils.GetAllLevels(document).Where(level => level.ProjectElevation > maxSelected);
                     double minHigherthenMaxSelected = 0d;
                     if (nextlevels.Count() > 0)
                     {

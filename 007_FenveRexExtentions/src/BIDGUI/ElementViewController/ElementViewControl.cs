@@ -98,7 +98,6 @@ namespace FenveRex.Extentions.BIDGUI.ElementViewController
 
                 ToolStripMenuItem _menuItemUnhideHiddenElements = BidDataCommandsController.CreateToolStripMenuItem(GlobalConstants.menuItemUnhideHiddenElements, GlobalConstants.menuItemUnhideHiddenElements, "", "");
                 _bidData.CommandsController._contextMenuItems.Add(_menuItemUnhideHiddenElements.Name, _menuItemUnhideHiddenElements);
-                _menuItemUnhideHiddenElements.ShowDropDownArrow = true;
             }
 
             _bidData.BeforeSelectColumns += new EventHandler(DisableSelection);
@@ -385,7 +384,7 @@ namespace FenveRex.Extentions.BIDGUI.ElementViewController
                 if (_isLoaded)
                 {
                     _selectedElements = BidDataUtils.GetSelectedElements(_bidData.dataGridView);
-                    if (!CollectionUtils.IsNullOrEmpty(_selectedElements))
+                    if (!CollectionUtils.IsNullOrEmpty((System.Collections.ICollection)_selectedElements))
                     {
                         SelectionUtils.SelectElements(_docHolder.ActiveUiDocument, _selectedElements, true);
                     }

@@ -168,6 +168,7 @@ namespace FenveRex.Extentions.BIDGUI.Forms
         {
             formBidData.bidData.LibraryLocation = libraryLocation;
             formBidData.bidData.AllowMultiCategory = AllowMultiCategory;
+            formBidData.bidData.IsModeless = FormDialogType == FormDialogType.Modless;
             formBidData.bidData.DocumentHolder = _docHolder;
             formBidData.bidData.BidDataHolder.HiddenColumns = HiddenColumns;
             formBidData.bidData.BidDataHolder.DocumentHolder = formBidData.bidData.DocumentHolder;

@@ -3,6 +3,7 @@ using FenveRex.Extentions.Common;
 namespace FenveRex.Extentions.BIDGUI.Forms
 {
     using FenveRex.Extentions.Common.Controls.Modify2.Controllers;
+    using ModifyModlessFormControls = FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
     using FenveRex.Extentions.Utilities;
     using System;
     using System.Windows.Forms;

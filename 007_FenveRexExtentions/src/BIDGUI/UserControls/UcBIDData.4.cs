@@ -7,10 +7,8 @@ using System.Data; // DataRow
 using Autodesk.Revit.DB;
 using FenveRex.Extentions.BID;
 using FenveRex.Extentions.Common.Controls;
-using FenveRex.Extentions.Common.Controls.ElementMover;
 using FenveRex.Extentions.Common.Controls.Modify2MenuCommands;
 using FenveRex.Extentions.Common.Controls.Modify2.Controllers;
-using FenveRex.Extentions.Common.Controls.WorksheetPicker;
 using FenveRex.Extentions.Utilities;
 using NordeMex.ElementExtentions;
 using NordeMex.ElementUtils;
@@ -20,18 +18,8 @@ using NordeMex.Utilities;
 using System.Resources;
 using System.Windows.Forms;
 using NordeMex.Geometry;
-using FenveRex.Extentions.BIDGUI.Forms.DiaglogParameterFinder;
-using FenveRex.Extentions.ElementMover;
 using Tallenex.Mui;
 using Tallenex.Gui.Forms;
-using Tallenex.Mui.Dialogs;
-using FenveRex.Extentions.Common.Utilities;
-using FenveRex.Extentions.BIDGUI.Forms.SwingDirection;
-using FenveRex.Extentions.BIDGUI.Controllers.Checklist.PM.Parameters;
-using FenveRex.Extentions.BIDGUI.Forms.ConfigurePopulateScheduleWithLevels;
-using FenveRex.Extentions.Common.Controls.BIRCode;
-using FenveRex.Extentions.Common.Controls.Wall;
-using FenveRex.Extentions.Common.Controls.SetReferenceToolBarButtons;
 using FenveRex.Extentions.Forms;
 using static NordeMex.ElementExtentions.ParameterInformation;
 using System.Diagnostics;
@@ -40,21 +28,12 @@ using System.ComponentModel;
 using System.Diagnostics;
 using static FenveRex.Extentions.BIDGUI.Utils.BidDataUtils;
 using Microsoft.VisualBasic;
-using static FenveRex.Extentions.BID.ParameterHandlerCS;
 using FenveRex.Extentions.BID;
-using static FenveRex.Extentions.UserControls.WindowPropertiesUserControl;
 using Microsoft.Win32;
-using Elements_Data_Parameter = FenveRex.Extentions.Common.Controls.CreateElementsFromExcelFile.Constants.Elements_Data_Parameter;
 using System.Windows.Forms.VisualStyles;
-using NordeMex.Geometry.GeometryComparison;
-using NordeMex.Geometry.GeometryComparison.Rooms;
-using NordeMex.Utilities.Extentions.ScheduleUtilities;
 using System.Windows.Documents;
 using static FenveRex.Extentions.BIDGUI.UserControls.UcBidData;
-using FenveRex.Extentions.BIDGUI.Controllers.Checklist.PM.Checks;
 using FenveRex.Extentions.BIDGUI.Forms;
-using FenveRex.Extentions.BIDGUI.UserControls.BimCode;
-using FenveRex.Extentions.BIDGUI.Services.Controller;
 
 namespace FenveRex.Extentions.BIDGUI.UserControls
 {
@@ -342,7 +321,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                         }
                         if (elements != null && elements.Count > 0) {
 
-                            BID.ModifyElementsMenuItems.CalculateAreas area_calculator = new BID.ModifyElementsMenuItems.CalculateAreas(DocumentHolder.UiApp);
+                            LORRIREX.ModifyElementsMenuItems.CalculateAreas area_calculator = new LORRIREX.ModifyElementsMenuItems.CalculateAreas(DocumentHolder.UiApp);
 
                             // A Revit SubTransaction and the class's own
                             // StartSubTransaction/EndSubTransaction pair are both opened around

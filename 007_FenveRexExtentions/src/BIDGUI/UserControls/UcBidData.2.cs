@@ -1,6 +1,6 @@
 using Tallenex.Mui;
+using NordeMex.GlobalConstants;
 using FenveRex.Extentions.BIDGUI.BidDataFormMultiConfiguration;
-using FenveRex.Extentions.BIDGUI.GenericRvtSyncingPairsSelect;
 using FenveRex.Extentions.BIDGUI.Utils;
 using FenveRex.Extentions.CalculateValue;
 using FenveRex.Extentions.Common.Controls;
@@ -532,6 +532,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
         {
             TaskExecutor.ExecuteTaskModalOrModless((Action)(() =>
             {
+                this.menuItemSetZone_ClickTask(sender, e);
             }), this.ModelessDomainName);
         }
     }

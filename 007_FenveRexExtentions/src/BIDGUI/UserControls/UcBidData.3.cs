@@ -1,10 +1,12 @@
 using Tallenex.Mui;
+using NordeMex.GlobalConstants;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using FenveRex.Extentions.BID;
 using FenveRex.Extentions.Common;
 using FenveRex.Extentions.Common.Controls;
 using FenveRex.Extentions.Common.Controls.Modify2MenuCommands;
@@ -280,7 +282,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                     Phase phase = CollectorUtils.GetElement(DocumentHolder.CurrentProjectDocument, levelId) as Phase;
                     // The zone is created before the name check below, so it exists in the
                     // document whatever that check decides.
-                    var zone = DocumentHolder.CurrentProjectDocument.Create.NewZone(selectedSpace.Level(), phase);
+                    var zone = DocumentHolder.CurrentProjectDocument.Create.NewZone(selectedSpace.Level, phase);
                     zone.Name = newZoneName;
 
                     // The new zone joins zones only when no zone with a ZendeZa_BID_Status of 0
@@ -683,7 +685,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 
         public void menuItemReplaceCurtainWall_Click(object sender, EventArgs e)
         {
-            TaskExecutor.ExecuteTaskModalOrModless(() => menuItemReplaceCurtainWall_ClickTask(sender, e), ModelessDomainName);
+            TaskExecutor.ExecuteTaskModalOrModless(() => menuItemReplaceCurtainWall_Click_Task(sender, e), ModelessDomainName);
         }
     }
 }

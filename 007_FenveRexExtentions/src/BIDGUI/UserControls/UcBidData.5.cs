@@ -1,4 +1,5 @@
 using System;
+using NordeMex.GlobalConstants;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -21,14 +22,10 @@ using FenveRex.Extentions.Common.Forms;
 using FenveRex.Extentions.Common.Normatives;
 
 using FenveRex.Extentions.Forms;
-using FenveRex.Extentions.ModificationOperations;
 using FenveRex.Extentions.Migrate2013.Schedules;
 using FenveRex.Extentions.Utilities;
 
-using FenveRex.Extentions.Common.Graph;
-using FenveRex.Extentions.BIDGUI.Settings;
 
-using FenveRex.Extentions.Common.Controls.Modify2MenuCommands.EditShared;
 using FenveRex.Extentions.Common.Controls.Modify2MenuCommands;
 using FenveRex.Extentions.Common.Controls.SortMark;
 
@@ -44,11 +41,8 @@ using FenveRex.Extentions.Common.Controls.Modify2MenuCommands.OrientationForm;
 using FenveRex.Extentions.BIDGUI.BidDataFormInfoPersistance;
 using FenveRex.Extentions.BIDGUI.BidDataFormMultiConfiguration;
 using FenveRex.Extentions.BIDGUI.BidDataTableBuilder;
-using FenveRex.Extentions.BIDGUI.Forms.FormAndTreeView;
-using FenveRex.Extentions.BIDGUI.Menu;
 using FenveRex.Extentions.BIDGUI.Utils;
 
-using FenveRex.Extentions.Common.Controls.ElementInfoUpdaters;
 using NordeMex.ElementUtils.StorageClasses;
 using Microsoft.VisualBasic;
 namespace FenveRex.Extentions.BIDGUI.UserControls
@@ -70,7 +64,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 				if (selectedElements != null && selectedElements.Count > 0)
 				{
 					Family family = null;
-					if (ElementInfoUtils.CheckIfChangeTypeIsAvailable(selectedElements, ref family))
+					if (ElementInfoUtils.CheckIfChangeTypeIsAvailable(selectedElements, out family))
 					{
 						if (family != null)
 						{
@@ -424,7 +418,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 					{
 						if (viewSchedule == null)
 						{
-							var createdViewSchedule = sc.CreateShedule(DocumentHolder.CurrentProjectDocument, selectedElements, selectedParameters, elAndPar,
+							var createdViewSchedule = sc.CreateShedule(DocumentHolder.CurrentProjectDocument, catId, selectedParameters, elAndPar,
 																  configurationName, IsModeless);
 
 							if (!string.IsNullOrWhiteSpace(configurationName))
@@ -458,7 +452,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 						else
 						{
 							StartTransaction(Localization.GetString("menuItemCreateUpdateSchedule"));
-							sc.UpdateSchedule(DocumentHolder.CurrentProjectDocument, selectedElements, selectedParameters, elAndPar, viewSchedule);
+							sc.UpdateSchedule(DocumentHolder.CurrentProjectDocument, catId, selectedParameters, elAndPar, viewSchedule);
 							DocumentRefreshUtils.RegenerateWithRefreshActiveView(DocumentHolder.CurrentProjectDocument);
 							EndTransaction();
 						}

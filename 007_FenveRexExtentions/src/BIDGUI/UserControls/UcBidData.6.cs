@@ -12,6 +12,7 @@ using FenveRex.Extentions.BIDGUI.Utils;
 using FenveRex.Extentions.BIDGUI.BidDataTableBuilder;
 using FenveRex.Extentions.BIDGUI.BidDataFormMultiConfiguration;
 using FenveRex.Extentions.Common;
+using FenveRex.Extentions.Common.Controls;
 using FenveRex.Extentions.BID;
 using FenveRex.Extentions.Common.Controls.Modify2.Controllers;
 using NordeMex.ElementExtentions;
@@ -88,7 +89,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                     {
                         // Filtering applies only when the list has items. A null or empty list
                         // means every row of the node is shown.
-                        if (!CollectionUtils.IsNullOrEmpty(viewOnlyElements))
+                        if (!CollectionUtils.IsNullOrEmpty((System.Collections.ICollection)viewOnlyElements))
                         {
                             if (CheckIfRowShouldBeOmmited(dr, viewOnlyElements))continue; 
                         }
@@ -372,7 +373,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                     abc(sender, e); return;
             }
             
-            var frmSelectElements = new SelectElementsForm(BidDataHolder.AllParameters, BidDataHolder.CommonParameters, BidDataHolder.SelectedParameters);
+            var frmSelectElements = new SelectElementsForm(ParameterSelectionUtils.ToDictionaryByName(BidDataHolder.AllParameters), ParameterSelectionUtils.ToDictionaryByName(BidDataHolder.CommonParameters), BidDataHolder.SelectedParameters);
             var dgvSelectedElementsControl = new DgvUtils();
             dgvSelectedElementsControl.KeyFieldName = GlobalConstantsBid.ColumnName_Description;
             frmSelectElements.dgAvailable.KeyPress += dgvSelectedElementsControl.DataGridView_SetCurrentCell;
@@ -672,7 +673,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                 
                 // The recalculation runs only when RecalculateAvailable allows it, and it goes
                 // through the modal or modeless executor.
-                if (RecalculateAvailable()) FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls.TaskExecutor.ExecuteTaskModalOrModless(this.acc, ModelessDomainName);
+                if (RecalculateAvailable()) FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls.TaskExecutor.ExecuteTaskModalOrModless(this.RecalculateAllFormulas, ModelessDomainName);
 
                 FilterAndSortControl.SetUiData();
             }

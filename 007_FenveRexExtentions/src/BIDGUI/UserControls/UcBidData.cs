@@ -1,4 +1,5 @@
 using System;
+using NordeMex.GlobalConstants;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
@@ -6,6 +7,7 @@ using System.Data;
 using System.Text;
 using Autodesk.Revit.DB;
 using Tallenex;
+using Gui = Tallenex.Gui;
 using FenveRex.Extentions.Common.Controls.Modify2.Controllers;
 using FenveRex.Extentions.BIDGUI.Forms;
 using FenveRex.Extentions.BIDGUI.BidDataFormInfoPersistance;
@@ -15,8 +17,6 @@ using NordeMex.ElementExtentions;
 using NordeMex.Global;
 using FenveRex.Extentions.BIDGUI.ElementViewController;
 using FenveRex.Extentions.Common;
-using FenveRex.Extentions.Common.Controls.DataGridViewLibrary;
-using FenveRex.Config;
 using FenveRex.Extentions.Utilities;
 using FenveRex.Extentions.Common.Controls;
 using FenveRex.Extentions.Common.Controls.SortGrids;
@@ -122,7 +122,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                 this.DocumentHolder.StartTransaction(transactionName);
             }
         }
-        public void EndTransaction(bool rollback, bool dispose = false)
+        public void EndTransaction(bool rollback = false, bool dispose = false)
         {
             if (this.IsModeless)
             {
@@ -137,7 +137,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
         {
             this.DocumentHolder.StartSubTransaction();
         }
-        public void EndSubTransaction(bool rollback, bool dispose = false)
+        public void EndSubTransaction(bool rollback = false, bool dispose = false)
         {
             this.DocumentHolder.CommitSubTransaction(rollback, dispose);
         }

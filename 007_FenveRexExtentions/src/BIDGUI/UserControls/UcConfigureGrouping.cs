@@ -1,4 +1,3 @@
-using NordeMex.Extentions;
 using FenveRex.Extentions.BIDGUI.BidDataFormInfoPersistance;
 using Tallenex.Mui;
 using System;

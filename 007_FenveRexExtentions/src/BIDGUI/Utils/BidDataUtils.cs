@@ -288,7 +288,7 @@ namespace FenveRex.Extentions.BIDGUI.Utils
                     // Rows whose parameter list is null or empty are skipped here.
                     // GetElementAndReadParameters and GetGridViewRowsElementsAndParameterInfoList
                     // accept an empty list and test only for null.
-                    if (e != null && !CollectionUtils.IsNullOrEmpty(l))
+                    if (e != null && !CollectionUtils.IsNullOrEmpty((System.Collections.ICollection)l))
                         result.Add(new ElementAndParameterInfoList(e, l));
                 }
             }
@@ -352,7 +352,7 @@ namespace FenveRex.Extentions.BIDGUI.Utils
         public static List<Element> GetGridViewRowsElements(List<DataGridViewRow> dataGridViewRows)
         {
             var result = new List<Element>();
-            if (!CollectionUtils.IsNullOrEmpty(dataGridViewRows))
+            if (!CollectionUtils.IsNullOrEmpty((System.Collections.ICollection)dataGridViewRows))
             {
                 foreach (var row in dataGridViewRows)
                 {

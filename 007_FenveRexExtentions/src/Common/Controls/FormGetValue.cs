@@ -54,6 +54,34 @@ namespace FenveRex.Extentions.Common.Controls
             SetDefaultValueString(Convert.ToString(cell.Value, CultureInfo.InvariantCulture));
         }
 
+        /// <summary>
+        /// Asks for a new value of a parameter shown in a grid cell; ReturnValueObject gives the
+        /// value in the parameter's storage type (a number in the display units of the cell).
+        /// </summary>
+        public FormGetValue(string formCaption, DataGridViewCell cell, Autodesk.Revit.DB.StorageType storageType, Autodesk.Revit.DB.Units units, Autodesk.Revit.DB.UnitType unitType)
+            : this(formCaption, cell)
+        {
+            _storageType = storageType;
+        }
+
+        private readonly Autodesk.Revit.DB.StorageType _storageType = Autodesk.Revit.DB.StorageType.String;
+
+        /// <summary>
+        /// The entered value as the parameter stores it: an integer, a number, or the text.
+        /// </summary>
+        public object ReturnValueObject
+        {
+            get
+            {
+                double number;
+                if (_storageType == Autodesk.Revit.DB.StorageType.Integer && double.TryParse(ReturnValue, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+                    return (int)number;
+                if (_storageType == Autodesk.Revit.DB.StorageType.Double && double.TryParse(ReturnValue, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+                    return number;
+                return ReturnValue;
+            }
+        }
+
         public void SetDefaultValueString(string value)
         {
             tbValue.Text = value ?? string.Empty;

@@ -16,6 +16,14 @@ namespace FenveRex.Extentions.Common.Controls.Modify2MenuCommands
         /// </summary>
         public static bool SaveElementOrientation(Element element, string parameterName)
         {
+            return CalculateElementOrientation(element, CalculateOrientationConfig.GetConfiguration(), parameterName);
+        }
+
+        /// <summary>
+        /// As SaveElementOrientation, formatted by the given orientation settings.
+        /// </summary>
+        public static bool CalculateElementOrientation(Element element, CalculateOrientationConfig config, string parameterName)
+        {
             XYZ direction = null;
             if (element is FamilyInstance)
                 direction = ((FamilyInstance)element).FacingOrientation;
@@ -29,7 +37,6 @@ namespace FenveRex.Extentions.Common.Controls.Modify2MenuCommands
             direction = element.Document.ActiveProjectLocation.GetTotalTransform().Inverse.OfVector(direction);
             double angle = Math.Atan2(-direction.X, direction.Y);
 
-            CalculateOrientationConfig config = CalculateOrientationConfig.GetConfiguration();
             string text = config.FormatValue(GetOrientation(angle, config.Compass).ToString(), angle);
             return parameter.Set(text);
         }

@@ -69,6 +69,10 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "WallJoinReverse", "Reverse wall join", typeof(WallJoinReverseCommand), "Turn the picked walls' shortened end into a lengthened one and back.");
             AddButton(panel, assemblyPath, "WallJoinGap", "Change wall gap", typeof(WallJoinGapCommand), "Set the gap of the picked walls' shortened ends to the configured gap.");
 
+            // Step 8 (issue 9, branch s8bidgui): the BID data form.
+            AddButton(panel, assemblyPath, "BidData", "BID data", typeof(BidDataCommand), "The selected elements (or those of picked categories) grouped in a tree and listed in a grid; cell edits and menu commands change them.");
+            AddButton(panel, assemblyPath, "BidDataModeless", "BID data (modeless)", typeof(BidDataModelessCommand), "The BID data form kept open beside the model; its changes run on the host's Idling.");
+
             // Step 9 (issue 10): openings, cut openings, hangers, MEP system walks and IFC elements.
             AddButton(panel, assemblyPath, "IfcToNative", "IFC to native", typeof(IfcToNativeCommand), "Turn imported IFC ducts and pipes into native ducts and pipes of the same size and axis.");
             AddButton(panel, assemblyPath, "SystemWalk", "System walk", typeof(SystemWalkCommand), "Show the supply line tree of the picked element's system with the pressure drops.");

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
@@ -6,64 +7,214 @@ using Autodesk.Revit.UI;
 using Example;
 using FenveRex.Extentions.BIDGUI.Forms;
 using FenveRex.Extentions.BIDGUI.UserControls;
+using FenveRex.Extentions.Common.Controls;
+using NordeMex.ElementExtentions;
+using NordeMex.GlobalConstants;
 using Xunit;
 
 namespace Tests.Part007.Bid
 {
+    /// <summary>
+    /// The BID data form on the doors 300 (Mark D2, Level 1), 301 (D3, Level 1) and 302 (D1, Level 2):
+    /// its tree and grid, a cell edit, and the grid's menu commands.
+    /// </summary>
     [Collection("WinForms")]
     public class BidDataTests
     {
         static string Mark(Host host, int id)
         {
-            return host.Document.GetElement(new ElementId(id)).get_Parameter(BuiltInParameter.ALL_MODEL_MARK).AsString();
+            Element element = host.Document.GetElement(new ElementId(id));
+            return element == null ? null : element.get_Parameter(BuiltInParameter.ALL_MODEL_MARK).AsString();
         }
 
         static DataGridViewRow Row(UcBidData bidData, int id)
         {
             return bidData.dataGridView.Rows.Cast<DataGridViewRow>()
-                .Single(r => ((NordeMex.ElementExtentions.ElementInfoCS)r.Cells[NordeMex.GlobalConstants.GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid].Value).Element.Id.IntegerValue == id);
+                .Single(r => ((ElementInfoCS)r.Cells[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid].Value).Element.Id.IntegerValue == id);
         }
 
-        // The user types a value into the Mark cell of an element's row.
-        internal static void Edit(UcBidData bidData, int id, string column, string value)
+        static int[] Ids(UcBidData bidData)
         {
-            DataGridViewCell cell = Row(bidData, id).Cells[column];
-            bidData.dataGridView.CurrentCell = cell;
-            bidData.dataGridView.BeginEdit(true);
-            bidData.dataGridView.EditingControl.Text = value;
-            bidData.dataGridView.EndEdit();
+            return bidData.dataGridView.Rows.Cast<DataGridViewRow>()
+                .Select(r => ((ElementInfoCS)r.Cells[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid].Value).Element.Id.IntegerValue).ToArray();
+        }
+
+        static void Select(UcBidData bidData, string column, params int[] ids)
+        {
+            bidData.dataGridView.ClearSelection();
+            foreach (int id in ids)
+                Row(bidData, id).Cells[column].Selected = true;
+        }
+
+        // A command of the grid's context menu.
+        static void Click(UcBidData bidData, string command)
+        {
+            bidData.CommandsController.ContextMenu.Items.Find(command, true).Single().PerformClick();
             Application.DoEvents();
         }
 
-        internal static Result Run(Host host, string button, System.Action<UcBidData> user, bool ok = true)
+        // Opens the form on the three doors; user acts on it (dialogs it opens go to dialog), then OK.
+        static Result Run(Host host, Action<UcBidData> user, Action<Form> dialog = null, List<string> messages = null)
         {
-            return Tests.Part007.Browse.ElementsFilterTests.RunWithForm<FormBidData>(host, button, form =>
+            host.UIApplication.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { new ElementId(300), new ElementId(301), new ElementId(302) });
+            Result result;
+            BidHost.Run(host, "BidData", out result, form =>
             {
+                var bidForm = form as FormBidData;
+                if (bidForm == null)
+                {
+                    if (dialog != null) dialog(form);
+                    return;
+                }
                 Application.DoEvents();
-                user(form.bidData);
-                if (ok) form.bidData.ButtonOK.PerformClick();
-            });
+                user(bidForm.bidData);
+                bidForm.bidData.ButtonOK.PerformClick();
+            }, messages);
+            return result;
         }
 
         [Fact]
         public void TheSelectedDoorsAreGroupedByLevelAndACellEditWritesTheMark()
         {
             var host = BidHost.Start("biddata.xml");
-            host.UIApplication.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { new ElementId(300), new ElementId(301), new ElementId(302) });
             string[] levels = null;
             int rows = 0;
-            Result result = Run(host, "BidData", bidData =>
+            Result result = Run(host, bidData =>
             {
                 levels = bidData.treeView.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
                 rows = bidData.dataGridView.Rows.Count;
-                Edit(bidData, 301, "Mark", "D22");
+                DataGridViewCell cell = Row(bidData, 301).Cells["Mark"];
+                bidData.dataGridView.CurrentCell = cell;
+                bidData.dataGridView.BeginEdit(true);
+                bidData.dataGridView.EditingControl.Text = "D33";
+                bidData.dataGridView.EndEdit();
+                Application.DoEvents();
             });
 
             Assert.Equal(Result.Succeeded, result);
             Assert.Equal(new[] { "Level 1", "Level 2" }, levels);
             Assert.Equal(3, rows);
-            Assert.Equal("D22", Mark(host, 301));
-            Assert.Equal("D1", Mark(host, 300));
+            Assert.Equal("D33", Mark(host, 301));
+            Assert.Equal("D2", Mark(host, 300));
+        }
+
+        [Fact]
+        public void CopiedValuesArePastedDownTheColumnAndChangeValueWritesEverySelectedRow()
+        {
+            var host = BidHost.Start("biddata.xml");
+            Result result = Run(host, bidData =>
+            {
+                // D2, D3 copied (in row order) and pasted from 301's row: 301 gets D2, 302 gets D3.
+                Select(bidData, "Mark", 301, 300);
+                Click(bidData, "menuItemCopy");
+                Select(bidData, "Mark", 301);
+                Click(bidData, "menuItemPaste");
+                Select(bidData, "Mark", 300, 302);
+                Click(bidData, "menuItemChangeValue");
+            }, dialog =>
+            {
+                var getValue = (FormGetValue)dialog;
+                getValue.tbValue.Text = "X";
+                getValue.buttonOK.PerformClick();
+            });
+
+            Assert.Equal(Result.Succeeded, result);
+            Assert.Equal(new[] { "X", "D2", "X" }, new[] { Mark(host, 300), Mark(host, 301), Mark(host, 302) });
+        }
+
+        [Fact]
+        public void DeleteRemovesTheSelectedRowsElementsAndCancelUndoesTheEdits()
+        {
+            var host = BidHost.Start("biddata.xml");
+            int[] left = null;
+            Run(host, bidData =>
+            {
+                bidData.dataGridView.ClearSelection();
+                Row(bidData, 301).Selected = true;
+                Click(bidData, "menuItemDeleteRows");
+                left = Ids(bidData);
+            });
+
+            Assert.Equal(new[] { 300, 302 }, left);
+            Assert.Null(host.Document.GetElement(new ElementId(301)));
+
+            // Closed without OK, the dialog's changes are rolled back.
+            Result result;
+            BidHost.Run(host, "BidData", out result, form =>
+            {
+                var bidData = ((FormBidData)form).bidData;
+                Application.DoEvents();
+                bidData.dataGridView.ClearSelection();
+                Row(bidData, 300).Selected = true;
+                Click(bidData, "menuItemDeleteRows");
+                form.Close();
+            });
+            Assert.Equal(Result.Cancelled, result);
+            Assert.NotNull(host.Document.GetElement(new ElementId(300)));
+        }
+
+        [Fact]
+        public void DistinctValuesSortAndCellFiltersOrderAndNarrowTheRows()
+        {
+            var host = BidHost.Start("biddata.xml");
+            int[] sorted = null, distinct = null, byCell = null, all = null;
+            Run(host, bidData =>
+            {
+                Select(bidData, "Mark", 300);
+                Click(bidData, "menuItemSort");
+                sorted = Ids(bidData);
+                Select(bidData, "Level", 300);
+                Click(bidData, "menuItemDistinctValues");
+                distinct = Ids(bidData);
+                Click(bidData, "menuItemRemoveFilter");
+                all = Ids(bidData);
+                Select(bidData, "Level", 302);
+                Click(bidData, "menuItemFilterBySelectedData");
+                byCell = Ids(bidData);
+            }, dialog =>
+            {
+                if (dialog is FormSortDgv)
+                {
+                    // The selected column (Mark) comes checked: OK sorts by it.
+                    BidHost.Find<Button>(dialog, "buttonOK").PerformClick();
+                    return;
+                }
+                // Of the distinct levels the second (Level 2) is picked.
+                var grid = BidHost.Find<DataGridView>(dialog, "dataGridView");
+                grid.ClearSelection();
+                grid.Rows[1].Cells[0].Selected = true;
+                BidHost.Find<Button>(dialog, "buttonApplyFilter").PerformClick();
+            });
+
+            Assert.Equal(new[] { 302, 300, 301 }, sorted);
+            Assert.Equal(new[] { 302 }, distinct);
+            Assert.Equal(3, all.Length);
+            Assert.Equal(new[] { 302 }, byCell);
+        }
+
+        [Fact]
+        public void ASavedConfigurationIsListedAndItsNameCannotBeSavedTwice()
+        {
+            var host = BidHost.Start("biddata.xml");
+            string name = "Cfg" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var messages = new List<string>();
+            List<string> listed = null;
+            Run(host, bidData =>
+            {
+                var saveAs = bidData.Controls.Find("_buttonSaveAs", true).Cast<Button>().Single();
+                saveAs.PerformClick();
+                saveAs.PerformClick();
+                var combo = bidData.Controls.Find("comboBoxSavedConfiguration", true).Cast<ComboBox>().Single();
+                listed = combo.Items.Cast<object>().Select(i => combo.GetItemText(i)).ToList();
+            }, dialog =>
+            {
+                var getValue = (FormGetValue)dialog;
+                getValue.tbValue.Text = name;
+                getValue.buttonOK.PerformClick();
+            }, messages);
+
+            Assert.Equal(1, listed.Count(n => n == name));
+            Assert.Single(messages);
         }
     }
 }

@@ -15,7 +15,7 @@ using Xunit;
 namespace Tests.Part007.Bid
 {
     /// <summary>
-    /// The BID data form on the doors 300 (Mark D2, Level 1), 301 (D3, Level 1) and 302 (D1, Level 2):
+    /// The BID data form on the doors 300 (Mark D2, Level 1), 301 (D3, Level 1) and 302 (D1, Level 2) beside a wall:
     /// its tree and grid, a cell edit, and the grid's menu commands.
     /// </summary>
     [Collection("WinForms")]
@@ -56,7 +56,13 @@ namespace Tests.Part007.Bid
         // Opens the form on the three doors; user acts on it (dialogs it opens go to dialog), then OK.
         static Result Run(Host host, Action<UcBidData> user, Action<Form> dialog = null, List<string> messages = null)
         {
-            host.UIApplication.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { new ElementId(300), new ElementId(301), new ElementId(302) });
+            return Run(host, new[] { 300, 301, 302 }, user, dialog, messages);
+        }
+
+        static Result Run(Host host, int[] selected, Action<UcBidData> user, Action<Form> dialog = null, List<string> messages = null)
+        {
+            if (selected != null)
+                host.UIApplication.ActiveUIDocument.Selection.SetElementIds(selected.Select(id => new ElementId(id)).ToList());
             Result result;
             BidHost.Run(host, "BidData", out result, form =>
             {
@@ -74,12 +80,13 @@ namespace Tests.Part007.Bid
         }
 
         [Fact]
-        public void TheSelectedDoorsAreGroupedByLevelAndACellEditWritesTheMark()
+        public void TheDoorsOfTheChosenCategoryAreGroupedByLevelAndACellEditWritesTheMark()
         {
             var host = BidHost.Start("biddata.xml");
             string[] levels = null;
             int rows = 0;
-            Result result = Run(host, bidData =>
+            // Nothing selected: the category picker asks, and Doors is ticked.
+            Result result = Run(host, null, bidData =>
             {
                 levels = bidData.treeView.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
                 rows = bidData.dataGridView.Rows.Count;
@@ -89,6 +96,12 @@ namespace Tests.Part007.Bid
                 bidData.dataGridView.EditingControl.Text = "D33";
                 bidData.dataGridView.EndEdit();
                 Application.DoEvents();
+            }, dialog =>
+            {
+                var picker = (FenveRex.Extentions.Common.Forms.FormShowData)dialog;
+                foreach (System.Data.DataRow row in picker._groupedTabels.Values.SelectMany(t => t.Rows.Cast<System.Data.DataRow>()))
+                    row["Selection"] = ((Category)row["CategoryElement"]).Name == "Doors";
+                picker.buttonOK.PerformClick();
             });
 
             Assert.Equal(Result.Succeeded, result);

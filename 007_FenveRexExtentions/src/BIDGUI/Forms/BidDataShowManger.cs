@@ -173,6 +173,7 @@ namespace FenveRex.Extentions.BIDGUI.Forms
             formBidData.bidData.BidDataHolder.HiddenColumns = HiddenColumns;
             formBidData.bidData.BidDataHolder.DocumentHolder = formBidData.bidData.DocumentHolder;
             formBidData.bidData.BidDataHolder.PredefinedCategories = PredefinedCategories;
+            formBidData.bidData.BidDataHolder.CategoryMultiSelect = CategoryMultiSelect;
             formBidData.bidData.BidDataHolder.CollectAdditionalInfoForElement = CollectAdditionalInfoForElement;
             formBidData.bidData.BidDataHolder.FilterElementFunction = FilterElementFunction;
             formBidData.bidData.BidDataHolder.FilterElementsForDelete = FilterElementsForDelete;

@@ -123,7 +123,6 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
         {
             try
             {
-                BidDataHolder.CategoryMultiSelect = CategoryMultiSelect;
                 ElementsExtractResult result = BidDataHolder.ExtractDataFromModel();
                 // A cancelled category choice ends silently; categories without elements have no
                 // data to show.

@@ -168,10 +168,12 @@ namespace FenveRex.Extentions.BIDGUI.Forms
         {
             formBidData.bidData.LibraryLocation = libraryLocation;
             formBidData.bidData.AllowMultiCategory = AllowMultiCategory;
+            formBidData.bidData.IsModeless = FormDialogType == FormDialogType.Modless;
             formBidData.bidData.DocumentHolder = _docHolder;
             formBidData.bidData.BidDataHolder.HiddenColumns = HiddenColumns;
             formBidData.bidData.BidDataHolder.DocumentHolder = formBidData.bidData.DocumentHolder;
             formBidData.bidData.BidDataHolder.PredefinedCategories = PredefinedCategories;
+            formBidData.bidData.BidDataHolder.CategoryMultiSelect = CategoryMultiSelect;
             formBidData.bidData.BidDataHolder.CollectAdditionalInfoForElement = CollectAdditionalInfoForElement;
             formBidData.bidData.BidDataHolder.FilterElementFunction = FilterElementFunction;
             formBidData.bidData.BidDataHolder.FilterElementsForDelete = FilterElementsForDelete;

@@ -313,6 +313,7 @@ namespace FenveRex.Extentions.Forms
 		{
 			SetPosition();
 			_uiApp = uiApp;
+            _document = uiApp.ActiveUIDocument.Document;
 
             try
             {

@@ -43,7 +43,7 @@
 //      partType="Elbow", the PartType of its MEP model (a fitting's); a Level elevation="Z", its Elevation;
 //      a View viewType="AreaPlan", its ViewType; a ViewPlan areaScheme="ID", its area scheme)
 //     (a Room or Space may carry <boundary points="X Y Z; X Y Z; ..." />, repeatable: a boundary loop by its
-//      corners in order, the outer loop first)
+//      corners in order, the outer loop first; and limitOffset="H", its top above its level, 8 when left out)
 //     <Units system="metric">...</Units>                  optional, see Units for its format
 //   (family="31" on a FamilySymbol element names its Family, by id)
 //   </model>
@@ -89,6 +89,7 @@ namespace Autodesk.Revit.DB
                 if (e.Attribute("ownerView") != null) element.OwnerViewId = new ElementId((int)e.Attribute("ownerView"));
                 if (e.Attribute("level") != null) element.LevelId = new ElementId((int)e.Attribute("level"));
                 if (e.Attribute("elevation") != null && element is Level) ((Level)element).Elevation = (double)e.Attribute("elevation");
+                if (e.Attribute("limitOffset") != null && element is SpatialElement) ((SpatialElement)element).LimitOffsetValue = (double)e.Attribute("limitOffset");
                 if (e.Attribute("viewType") != null && element is View) ((View)element).ViewType = (ViewType)Enum.Parse(typeof(ViewType), (string)e.Attribute("viewType"));
                 if (e.Attribute("areaScheme") != null && element is ViewPlan) ((ViewPlan)element).AreaSchemeId = new ElementId((int)e.Attribute("areaScheme"));
                 foreach (var p in e.Elements("param"))
@@ -139,6 +140,7 @@ namespace Autodesk.Revit.DB
                 if (symbol != null && symbol.Family != null) e.Add(new XAttribute("family", symbol.Family.Id.IntegerValue));
                 if (element.LevelId.IntegerValue != -1) e.Add(new XAttribute("level", element.LevelId.IntegerValue));
                 if (element is Level) e.Add(new XAttribute("elevation", ((Level)element).Elevation));
+                if (element is SpatialElement) e.Add(new XAttribute("limitOffset", ((SpatialElement)element).LimitOffsetValue));
                 if (element is View && ((View)element).ViewType != ViewType.Undefined) e.Add(new XAttribute("viewType", ((View)element).ViewType));
                 if (element is ViewPlan && ((ViewPlan)element).AreaSchemeId.IntegerValue != -1) e.Add(new XAttribute("areaScheme", ((ViewPlan)element).AreaSchemeId.IntegerValue));
                 e.Add(new XAttribute("uniqueId", element.UniqueId));

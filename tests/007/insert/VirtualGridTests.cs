@@ -23,7 +23,7 @@ namespace Tests.Part007.Insert
         }
 
         // Runs the button's command; the family type browser that opens gets the type chosen (OK), the grid's
-        // settings dialog is cancelled (the grid stays as placed).
+        // settings dialog is cancelled (the grid stays as placed), a message box is answered OK.
         private static Result Run(Host host, string button, int typeId)
         {
             using (var timer = new Timer { Interval = 100 })
@@ -50,6 +50,8 @@ namespace Tests.Part007.Insert
                     var settings = Application.OpenForms.OfType<FormExtendedRuleParameters>().FirstOrDefault(f => f.Visible);
                     if (settings != null)
                         settings.buttonCancel.PerformClick();
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance) != null).ToArray())
+                        box.DialogResult = DialogResult.OK;
                 };
                 timer.Start();
                 string message;
@@ -96,6 +98,47 @@ namespace Tests.Part007.Insert
             Assert.Equal(new[] { 5.0, 5.0, 15.0, 15.0 }, points.Select(p => Math.Round(p.X, 3)));
             Assert.Equal(new[] { 3.25, 9.25, 3.25, 9.25 }, points.Select(p => Math.Round(p.Y, 3)));
             Assert.All(points, p => Assert.Equal(9.0, Math.Round(p.Z, 3)));
+        }
+    
+
+        [Fact]
+        public void UpdateAllPutsBackADeletedMemberAndSelectSameGroupSelectsTheGroup()
+        {
+            Host host = InsertGrid();
+            FamilyInstance[] members = Instances(host, 31);
+            XYZ deletedAt = ((LocationPoint)members[0].Location).Point;
+            using (var transaction = new Transaction(host.Document, "delete"))
+            {
+                transaction.Start();
+                host.Document.Delete(members[0].Id);
+                transaction.Commit();
+            }
+
+            Assert.Equal(Result.Succeeded, Run(host, "HiddenGroupUpdateAll", 0));
+            FamilyInstance[] updated = Instances(host, 31);
+            Assert.Equal(4, updated.Length);
+            Assert.Contains(updated, i => ((LocationPoint)i.Location).Point.IsAlmostEqualTo(deletedAt));
+
+            host.QueuePicks(new[] { updated[0].Id.IntegerValue });
+            Assert.Equal(Result.Succeeded, Run(host, "HiddenGroupSelectSame", 0));
+            Assert.Equal(updated.Select(i => i.Id.IntegerValue).OrderBy(i => i),
+                host.UIApplication.ActiveUIDocument.Selection.GetElementIds().Select(i => i.IntegerValue).OrderBy(i => i));
+        }
+
+        [Fact]
+        public void DiffusersOnGridArePlacedAtTheGridsPointsAndBoundToIt()
+        {
+            Host host = InsertGrid();
+            XYZ[] gridPoints = Instances(host, 31).Select(i => ((LocationPoint)i.Location).Point).ToArray();
+            host.QueuePicks(new[] { Instances(host, 31)[0].Id.IntegerValue });
+            Assert.Equal(Result.Succeeded, Run(host, "DiffusersOnGrid", 41));
+
+            FamilyInstance[] diffusers = Instances(host, 41);
+            Assert.Equal(4, diffusers.Length);
+            Assert.All(gridPoints, p => Assert.Contains(diffusers, d => ((LocationPoint)d.Location).Point.IsAlmostEqualTo(p)));
+            // The diffusers form a group of their own, which the grid is bound to.
+            var grid = new FenveRex.Extentions.InsertElements.VirtualGrid.VirtualGridManager(Instances(host, 31)[0], null, null);
+            Assert.Equal(FenveRex.Extentions.InsertElements.Grouping.RvtGroup.GetGroup(diffusers[0]), grid.Binding.BindsToGroup);
         }
     }
 }

@@ -42,6 +42,7 @@
 //     (an element may also carry level="ID", its LevelId; a family instance with connectors
 //      partType="Elbow", the PartType of its MEP model (a fitting's); a Level elevation="Z", its Elevation;
 //      a View viewType="AreaPlan", its ViewType; a ViewPlan areaScheme="ID", its area scheme)
+//      corners in order, the outer loop first; and limitOffset="H", its top above its level, 8 when left out)
 //     <Units system="metric">...</Units>                  optional, see Units for its format
 //   (family="31" on a FamilySymbol element names its Family, by id; host="ID" on a FamilyInstance its Host)
 //   (<model family="true">: a family document with <familyParameter> and <familyType> elements, see ReadFamily)
@@ -98,6 +99,7 @@ namespace Autodesk.Revit.DB
                 if (e.Attribute("ownerView") != null) element.OwnerViewId = new ElementId((int)e.Attribute("ownerView"));
                 if (e.Attribute("level") != null) element.LevelId = new ElementId((int)e.Attribute("level"));
                 if (e.Attribute("elevation") != null && element is Level) ((Level)element).Elevation = (double)e.Attribute("elevation");
+                if (e.Attribute("limitOffset") != null && element is SpatialElement) ((SpatialElement)element).LimitOffsetValue = (double)e.Attribute("limitOffset");
                 if (e.Attribute("viewType") != null && element is View) ((View)element).ViewType = (ViewType)Enum.Parse(typeof(ViewType), (string)e.Attribute("viewType"));
                 if (e.Attribute("areaScheme") != null && element is ViewPlan) ((ViewPlan)element).AreaSchemeId = new ElementId((int)e.Attribute("areaScheme"));
                 foreach (var p in e.Elements("param"))
@@ -200,6 +202,7 @@ namespace Autodesk.Revit.DB
                 if (instance != null && instance.Host != null) e.Add(new XAttribute("host", instance.Host.Id.IntegerValue));
                 if (element.LevelId.IntegerValue != -1) e.Add(new XAttribute("level", element.LevelId.IntegerValue));
                 if (element is Level) e.Add(new XAttribute("elevation", ((Level)element).Elevation));
+                if (element is SpatialElement) e.Add(new XAttribute("limitOffset", ((SpatialElement)element).LimitOffsetValue));
                 if (element is View && ((View)element).ViewType != ViewType.Undefined) e.Add(new XAttribute("viewType", ((View)element).ViewType));
                 if (element is ViewPlan && ((ViewPlan)element).AreaSchemeId.IntegerValue != -1) e.Add(new XAttribute("areaScheme", ((ViewPlan)element).AreaSchemeId.IntegerValue));
                 e.Add(new XAttribute("uniqueId", element.UniqueId));

@@ -89,6 +89,16 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "ChartFormulas", "Chart formulas", typeof(ChartFormulasCommand), "In a family document, read a pressure-drop chart from its image and write the a, b and pressure drop formulas to every type.");
             // Step 10 (branch s10calc): calculations, interference check, replace type.
             AddButton(panel, assemblyPath, "ReplaceType", "Replace type", typeof(ReplaceTypeCommand), "Replace the type of the selected family instances by the type chosen in the category browser.");
+
+            // Step 10 (issue 11, branch s10insert): virtual grid and hidden groups, insertion by rule.
+            AddButton(panel, assemblyPath, "HiddenGroupInsert", "Virtual grid", typeof(HiddenGroupInsertCommand), "Place a family type on a grid over the picked room, along the picked wall, as a hidden group.");
+            AddButton(panel, assemblyPath, "HiddenGroupOnWall", "Virtual grid on wall", typeof(HiddenGroupOnWallCommand), "Place a family type in a row along the picked wall as a hidden group.");
+            AddButton(panel, assemblyPath, "HiddenGroupManage", "Manage virtual grid", typeof(HiddenGroupManageCommand), "Change the grid of the selected hidden group and update the group.");
+            AddButton(panel, assemblyPath, "HiddenGroupUpdateAll", "Update virtual grids", typeof(HiddenGroupUpdateAllCommand), "Bring every hidden group to its grid.");
+            AddButton(panel, assemblyPath, "HiddenGroupSelectSame", "Select same group", typeof(HiddenGroupSelectSameCommand), "Select the members of the selected element's hidden group in its room.");
+            AddButton(panel, assemblyPath, "LoadUnloadedFamilies", "Load grid families", typeof(LoadUnloadedFamiliesCommand), "Load the planning origin family from the component library where it is missing.");
+            AddButton(panel, assemblyPath, "DiffusersOnGrid", "Diffusers on grid", typeof(DiffusersOnGridCommand), "Place a diffuser type on the points of the picked virtual grid, bound to it.");
+            AddButton(panel, assemblyPath, "SprinklersOnGrid", "Sprinklers on grid", typeof(SprinklersOnGridCommand), "Place a sprinkler type on the points of the picked virtual grid, bound to it.");
             return Result.Succeeded;
         }
 

@@ -221,7 +221,7 @@ namespace FenveRex.Extentions.Common.Openings
             modifyFormModless.Name = "ModlessInsertUpdate";
             modifyFormModless.Size = new System.Drawing.Size(1090, 450);
             modifyFormModless.elementBrowser.bidBrowser.SelectAllRowsAfterTreeViewSelectionChanged = true;
-            modifyFormModless.FormController = new FenveRex.Extentions.Utilities.Modify2CommonCommandsForInterference();
+            modifyFormModless.FormController = new FenveRex.Extentions.Common.Controls.Modify2.Modify2CommonCommandsForInterference();
 
             MenuCommandsController mcc = new MenuCommandsController();
 

@@ -230,7 +230,7 @@ namespace Autodesk.Revit.DB
             else if (location != null)
                 element.Location = new LocationCurve(Line.CreateBound(ParseXYZ((string)location.Attribute("start")), ParseXYZ((string)location.Attribute("end"))));
             // A room's or space's boundary loops: <boundary><segment start="X Y Z" end="X Y Z" element="ID" />...</boundary>.
-            foreach (var loop in e.Elements("boundary").Where(b => element is SpatialElement && b.Attribute("points") == null))
+            foreach (var loop in e.Elements("boundary").Where(b => element is SpatialElement))
                 ((SpatialElement)element).AddBoundaryLoop(loop.Elements("segment").Select(s => new BoundarySegment(
                     Line.CreateBound(ParseXYZ((string)s.Attribute("start")), ParseXYZ((string)s.Attribute("end"))), new ElementId((int?)s.Attribute("element") ?? -1))));
             // The elements whose geometry is joined to this one: joined="ID ID".

@@ -92,6 +92,7 @@ namespace FenveRex.Extentions.Start
             // Step 11 (issue 12, branch s11marks): sort marks, room data and chart formulas.
             AddButton(panel, assemblyPath, "SortMark", "Sort marks", typeof(SortMarkCommand), "Sort the selected elements by the chosen parameters (or a saved preset) and renumber their marks.");
             AddButton(panel, assemblyPath, "RoomData", "Room data", typeof(RoomDataCommand), "Show the wall finishing data of the selected rooms: each boundary segment's wall, finish, height and gross and net area, then floor and ceiling.");
+            AddButton(panel, assemblyPath, "RoomDataSettings", "Room data settings", typeof(RoomDataSettingsCommand), "Choose the room and wall segment properties that the room data shows.");
             AddButton(panel, assemblyPath, "ChartFormulas", "Chart formulas", typeof(ChartFormulasCommand), "In a family document, read a pressure-drop chart from its image and write the a, b and pressure drop formulas to every type.");
 
             // Step 10 (issue 11, branch s10insert): virtual grid and hidden groups, insertion by rule.

@@ -1,7 +1,9 @@
 using System.Data;
 using System.Linq;
+using System.Windows.Forms;
 using Autodesk.Revit.UI;
 using FenveRex.Extentions.Common.Forms;
+using FenveRex.Extentions.Utilities;
 using Tests.Part007.Browse;
 using Xunit;
 
@@ -11,13 +13,25 @@ namespace Tests.Part007.Marks
     public class RoomDataTests
     {
         [Fact]
-        public void RoomDataGivesEachWallFaceItsFinishHeightAndAreasLessTheDoor()
+        public void RoomDataGivesEachWallFaceItsFinishHeightAndAreasLessTheDoorInTheChosenColumns()
         {
             var host = SortMarkTests.StartHost("rooms.xml");
+            Result chosen = ElementsFilterTests.RunWithForm<Form>(host, "RoomDataSettings", form =>
+            {
+                foreach (string name in new[] { "RoomId", "RoomNumber", "RoomUnboundedHeight", "AreaBrutto", "AreaNetto", "Perimeter", "Length", "CalculatingHeigth", "AreaBruttoS", "AreaNettoS", "Material", "WallId" })
+                    ElementsFilterTests.Field<CheckBox>(form, name).Checked = name == "RoomNumber" || name == "AreaNettoS" || name == "Material";
+                ElementsFilterTests.Field<Button>(form, "gOK").PerformClick();
+            });
+            string[] columns = null;
+            Result result = ElementsFilterTests.RunWithForm<FormShowData>(host, "RoomData", form =>
+                columns = ((DataView)form.dataGrid.DataSource).Table.Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToArray());
+            ApplicationData.DeleteFile("_RoomDataCompact.xml");
             DataTable shown = null;
-            Result result = ElementsFilterTests.RunWithForm<FormShowData>(host, "RoomData", form => shown = ((DataView)form.dataGrid.DataSource).Table);
+            ElementsFilterTests.RunWithForm<FormShowData>(host, "RoomData", form => shown = ((DataView)form.dataGrid.DataSource).Table);
 
+            Assert.Equal(Result.Succeeded, chosen);
             Assert.Equal(Result.Succeeded, result);
+            Assert.Equal(new[] { "RoomNumber", "AreaNetto", "Material" }, columns);
             var south = shown.Select("WallId=201").Single();
             Assert.Equal(5896.051, (double)south["Length"]);
             Assert.Equal(2438.4, (double)south["CalculatingHeigth"]);

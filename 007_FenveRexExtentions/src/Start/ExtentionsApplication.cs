@@ -78,6 +78,10 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "WallJoinReverse", "Reverse wall join", typeof(WallJoinReverseCommand), "Turn the picked walls' shortened end into a lengthened one and back.");
             AddButton(panel, assemblyPath, "WallJoinGap", "Change wall gap", typeof(WallJoinGapCommand), "Set the gap of the picked walls' shortened ends to the configured gap.");
 
+            // Step 8 (issue 9, branch s8bidgui): the BID data form.
+            AddButton(panel, assemblyPath, "BidData", "BID data", typeof(BidDataCommand), "The selected elements (or those of picked categories) grouped in a tree and listed in a grid; cell edits and menu commands change them.");
+            AddButton(panel, assemblyPath, "BidDataModeless", "BID data (modeless)", typeof(BidDataModelessCommand), "The BID data form kept open beside the model; its changes run on the host's Idling.");
+
             // Step 9 (issue 10): openings, cut openings, hangers, MEP system walks and IFC elements.
             AddButton(panel, assemblyPath, "IfcToNative", "IFC to native", typeof(IfcToNativeCommand), "Turn imported IFC ducts and pipes into native ducts and pipes of the same size and axis.");
             AddButton(panel, assemblyPath, "SystemWalk", "System walk", typeof(SystemWalkCommand), "Show the supply line tree of the picked element's system with the pressure drops.");
@@ -94,6 +98,8 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "RoomData", "Room data", typeof(RoomDataCommand), "Show the wall finishing data of the selected rooms: each boundary segment's wall, finish, height and gross and net area, then floor and ceiling.");
             AddButton(panel, assemblyPath, "RoomDataSettings", "Room data settings", typeof(RoomDataSettingsCommand), "Choose the room and wall segment properties that the room data shows.");
             AddButton(panel, assemblyPath, "ChartFormulas", "Chart formulas", typeof(ChartFormulasCommand), "In a family document, read a pressure-drop chart from its image and write the a, b and pressure drop formulas to every type.");
+            // s9open (issue 10): window openings in structural walls from a linked model.
+            AddButton(panel, assemblyPath, "WindowOpenings", "Window openings", typeof(WindowOpeningsCommand), "Compare the wall openings with the windows and doors of the linked models and open the openings browser to insert, update, agree with or undo them.");
 
             // Step 10 (issue 11, branch s10insert): virtual grid and hidden groups, insertion by rule.
             AddButton(panel, assemblyPath, "HiddenGroupInsert", "Virtual grid", typeof(HiddenGroupInsertCommand), "Place a family type on a grid over the picked room, along the picked wall, as a hidden group.");

@@ -30,7 +30,7 @@ namespace FenveRex.Extentions.MappingUtilities.Forms
     /// </summary>
     public class MODIFY2_Mapping : System.Windows.Forms.Form, F1Help
     {
-        Autodesk.Revit.UI.UIApplication uiApp;
+        protected Autodesk.Revit.UI.UIApplication uiApp;
         public string BidLibraryLocation;
         public FormExitCodes ExitCode;
         public ElementInfoControlerModify2 FormController;

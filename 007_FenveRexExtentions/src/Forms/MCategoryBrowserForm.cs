@@ -314,6 +314,7 @@ namespace FenveRex.Extentions.Forms
 			SetPosition();
 			_uiApp = uiApp;
 			_document = uiApp.ActiveUIDocument.Document;
+            _document = uiApp.ActiveUIDocument.Document;
 
             try
             {

@@ -96,6 +96,7 @@ namespace FenveRex.Extentions.Start
             // Step 11 (issue 12, branch s11marks): sort marks, room data and chart formulas.
             AddButton(panel, assemblyPath, "SortMark", "Sort marks", typeof(SortMarkCommand), "Sort the selected elements by the chosen parameters (or a saved preset) and renumber their marks.");
             AddButton(panel, assemblyPath, "RoomData", "Room data", typeof(RoomDataCommand), "Show the wall finishing data of the selected rooms: each boundary segment's wall, finish, height and gross and net area, then floor and ceiling.");
+            AddButton(panel, assemblyPath, "RoomDataSettings", "Room data settings", typeof(RoomDataSettingsCommand), "Choose the room and wall segment properties that the room data shows.");
             AddButton(panel, assemblyPath, "ChartFormulas", "Chart formulas", typeof(ChartFormulasCommand), "In a family document, read a pressure-drop chart from its image and write the a, b and pressure drop formulas to every type.");
             // s9open (issue 10): window openings in structural walls from a linked model.
             AddButton(panel, assemblyPath, "WindowOpenings", "Window openings", typeof(WindowOpeningsCommand), "Compare the wall openings with the windows and doors of the linked models and open the openings browser to insert, update, agree with or undo them.");

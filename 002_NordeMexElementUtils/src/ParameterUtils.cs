@@ -837,7 +837,7 @@ namespace NordeMex.ElementUtils
         /// <returns>The parameter value as double.</returns>
         /// <param name="oElement">      The Element.</param>
         /// <param name="paramName">builtInParameter</param>
-        public static double GetParameterValueAsDoubleNotNullable(this Element oElement, BuiltInParameter paramName)
+        public static double GetParameterValueAsDoubleNotNullable(Element oElement, BuiltInParameter paramName)
         {
             try
             {
@@ -2011,6 +2011,14 @@ namespace NordeMex.ElementUtils
         /// <returns>The parameter value as not nullable double.</returns>
         /// <param name="oElement">O element.</param>
         /// <param name="paramName">Parameter name.</param>
+        /// <summary>
+        /// The value as a number; defaultValue where the element has no such parameter or no value.
+        /// </summary>
+        public static double GetParameterValueAsDoubleNotNullable(Element oElement, string paramName, double defaultValue)
+        {
+            return GetParameterValueAsDoubleNullable(oElement, paramName) ?? defaultValue;
+        }
+
         public static double GetParameterValueAsDoubleNotNullable(Element oElement, string paramName)
         {
             try
@@ -2270,7 +2278,7 @@ namespace NordeMex.ElementUtils
         /// <returns>The family parameter.</returns>
         /// <param name="familyManager">Family manager.</param>
         /// <param name="name">Name of Parameter.</param>
-        public static FamilyParameter GetParameter(FamilyManager familyManager, string name)
+        public static FamilyParameter GetParameter(this FamilyManager familyManager, string name)
         {
             FamilyParameter p = null;
             try

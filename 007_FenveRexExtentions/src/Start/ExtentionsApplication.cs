@@ -44,6 +44,15 @@ namespace FenveRex.Extentions.Start
             // Step 11 (issue 12): family and type browsers, element filter, parameters from Excel, sort marks, room data.
             AddButton(panel, assemblyPath, "ElementsFilter", "Filter elements", typeof(ElementsFilterCommand), "Filter the model's elements in a tree and select the checked ones.");
             AddButton(panel, assemblyPath, "FamilyTypeBrowser", "Family types", typeof(FamilyTypeBrowserCommand), "Browse, search, edit and place the family types of the document.");
+            // Step 11, branch s11forms: the assembly and universal type browsers, the window assembly updater, the shared
+            // parameter and filter dialogs, parameters from a spreadsheet and the parameter-definition library.
+            AddButton(panel, assemblyPath, "AssemblyBrowser", "Window assemblies", typeof(AssemblyBrowserCommand), "Give the selected windows a type and an assembly chosen among the document's assemblies.");
+            AddButton(panel, assemblyPath, "UniversalTypeBrowser", "All types", typeof(UniversalTypeBrowserCommand), "Browse the family types grouped by category, type mark and name; place the chosen one.");
+            AddButton(panel, assemblyPath, "WindowUpdater", "Assembly updater", typeof(WindowUpdaterCommand), "Switch on or off the updater that gives a resized window or door an assembly type of its size.");
+            AddButton(panel, assemblyPath, "AddSharedParameter", "Shared parameter", typeof(AddSharedParameterCommand), "Create a shared parameter for the categories of the selected elements.");
+            AddButton(panel, assemblyPath, "ConfigureFilter", "Browser fields", typeof(ConfigureFilterCommand), "Choose the parameter fields and groups that the element browser shows.");
+            AddButton(panel, assemblyPath, "ParametersFromSpreadsheet", "Parameters from Excel", typeof(ParametersFromSpreadsheetCommand), "Create the columns of a spreadsheet as parameters and write the chosen row to the selected elements.");
+            AddButton(panel, assemblyPath, "ParameterLibrary", "Parameter library", typeof(ParameterLibraryCommand), "Check the parameters of the parameter-definition library and create the missing ones.");
 
             // Part 006's network licence commands live in its own assembly.
             string licensePath = typeof(CommandGetLicense).Assembly.Location;
@@ -69,11 +78,28 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "WallJoinReverse", "Reverse wall join", typeof(WallJoinReverseCommand), "Turn the picked walls' shortened end into a lengthened one and back.");
             AddButton(panel, assemblyPath, "WallJoinGap", "Change wall gap", typeof(WallJoinGapCommand), "Set the gap of the picked walls' shortened ends to the configured gap.");
 
+            // Step 8 (issue 9, branch s8bidgui): the BID data form.
+            AddButton(panel, assemblyPath, "BidData", "BID data", typeof(BidDataCommand), "The selected elements (or those of picked categories) grouped in a tree and listed in a grid; cell edits and menu commands change them.");
+            AddButton(panel, assemblyPath, "BidDataModeless", "BID data (modeless)", typeof(BidDataModelessCommand), "The BID data form kept open beside the model; its changes run on the host's Idling.");
+
             // Step 9 (issue 10): openings, cut openings, hangers, MEP system walks and IFC elements.
             AddButton(panel, assemblyPath, "IfcToNative", "IFC to native", typeof(IfcToNativeCommand), "Turn imported IFC ducts and pipes into native ducts and pipes of the same size and axis.");
             AddButton(panel, assemblyPath, "SystemWalk", "System walk", typeof(SystemWalkCommand), "Show the supply line tree of the picked element's system with the pressure drops.");
             AddButton(panel, assemblyPath, "SystemBalance", "System balance", typeof(SystemBalanceCommand), "Balance the supply and return systems from the two picked elements and write the balancing drops.");
             AddButton(panel, assemblyPath, "SprinklerRange", "Sprinkler range", typeof(SprinklerRangeCommand), "Analyse the sprinkler range of the picked range pipe from the picked point.");
+            // s7rest: the older browsers, the quantity analysis, the category picker and the type mapping.
+            AddButton(panel, assemblyPath, "AnalyseQuantities", "Analyse quantities", typeof(AnalyseQuantitiesCommand), "Group the selected elements by chosen parameters and sum their quantities.");
+            AddButton(panel, assemblyPath, "SelectCategories", "Select by category", typeof(SelectCategoriesCommand), "Pick categories; their elements in the model become the selection.");
+            AddButton(panel, assemblyPath, "ElementTypeMapping", "Type mapping", typeof(ElementTypeMappingCommand), "Map each selected element to a family type; the mapping is kept in the model.");
+            AddButton(panel, assemblyPath, "UValueBrowser", "U-values", typeof(UValueBrowserCommand), "Browse the wall, ceiling and floor types of the picked categories; types placed in the model are tinted.");
+            AddButton(panel, assemblyPath, "CompactBrowser", "Compact browser", typeof(CompactBrowserCommand), "The older element browser on the selected elements; its size and place are kept.");
+            // Step 11 (issue 12, branch s11marks): sort marks, room data and chart formulas.
+            AddButton(panel, assemblyPath, "SortMark", "Sort marks", typeof(SortMarkCommand), "Sort the selected elements by the chosen parameters (or a saved preset) and renumber their marks.");
+            AddButton(panel, assemblyPath, "RoomData", "Room data", typeof(RoomDataCommand), "Show the wall finishing data of the selected rooms: each boundary segment's wall, finish, height and gross and net area, then floor and ceiling.");
+            AddButton(panel, assemblyPath, "RoomDataSettings", "Room data settings", typeof(RoomDataSettingsCommand), "Choose the room and wall segment properties that the room data shows.");
+            AddButton(panel, assemblyPath, "ChartFormulas", "Chart formulas", typeof(ChartFormulasCommand), "In a family document, read a pressure-drop chart from its image and write the a, b and pressure drop formulas to every type.");
+            // s9open (issue 10): window openings in structural walls from a linked model.
+            AddButton(panel, assemblyPath, "WindowOpenings", "Window openings", typeof(WindowOpeningsCommand), "Compare the wall openings with the windows and doors of the linked models and open the openings browser to insert, update, agree with or undo them.");
 
             // Step 10 (issue 11, branch s10insert): virtual grid and hidden groups, insertion by rule.
             AddButton(panel, assemblyPath, "HiddenGroupInsert", "Virtual grid", typeof(HiddenGroupInsertCommand), "Place a family type on a grid over the picked room, along the picked wall, as a hidden group.");
@@ -90,6 +116,8 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "SmartHangersPick", "Hangers to wall", typeof(SmartHangersPickCommand), "Pick hangers (or their pipe) and a wall: turn their connection to the wall and write the distance to it.");
             AddButton(panel, assemblyPath, "SmartHangersBatch", "Hangers (batch)", typeof(SmartHangersBatchCommand), "Turn the selected hangers' connection to the selected (or picked) wall and write the distance to it.");
             AddButton(panel, assemblyPath, "SmartHangersDeck", "Hangers to deck", typeof(SmartHangersDeckCommand), "Attach the selected hangers vertically to the deck of the chosen categories: distance to deck and deck slope.");
+            // Step 10 (branch s10calc): calculations, interference check, replace type.
+            AddButton(panel, assemblyPath, "ReplaceType", "Replace type", typeof(ReplaceTypeCommand), "Replace the type of the selected family instances by the type chosen in the category browser.");
             return Result.Succeeded;
         }
 

@@ -34,7 +34,7 @@ namespace FenveRex.Extentions.CutOpening.TableBuilderHelper
 
             foreach (DataRow r in dt.Rows)
             {
-                var data = r.GetElementInfoFromDataGridRow(null, false);
+                var data = BidDataUtils.GetElementInfoFromDataGridRow(r, null, false);
                 if (data == null) continue;
                 // Each filled row gets a fresh pseudo id on every call, so running this twice
                 // gives different ids for the same row.
@@ -59,7 +59,7 @@ namespace FenveRex.Extentions.CutOpening.TableBuilderHelper
 
             foreach (DataRow r in dt.Rows)
             {
-                var data = r.GetElementInfoFromDataGridRow(null, false);
+                var data = BidDataUtils.GetElementInfoFromDataGridRow(r, null, false);
                 if (data == null) continue;
                 r[GlobalConstantsBid.ColumnName_COPseudoUID] = System.Guid.NewGuid().ToString();
                 r[Constants.ColumnName_PairGuid] =
@@ -90,7 +90,7 @@ namespace FenveRex.Extentions.CutOpening.TableBuilderHelper
 
             foreach (DataRow r in dt.Rows)
             {
-                var data = r.GetElementInfoFromDataGridRow(null, false);
+                var data = BidDataUtils.GetElementInfoFromDataGridRow(r, null, false);
                 if (data == null) continue;
                 r[GlobalConstantsBid.ColumnName_COPseudoUID] = System.Guid.NewGuid().ToString();
                 r[Constants.ColumnName_PairGuid] =
@@ -365,7 +365,7 @@ namespace FenveRex.Extentions.CutOpening.TableBuilderHelper
                 {
                     foreach (var row in rows)
                     {
-                        var data = row.GetElementInfoFromDataGridRow(null, false);
+                        var data = BidDataUtils.GetElementInfoFromDataGridRow(row, null, false);
                         if (data != null && data.AdditionalElement != null && data.AdditionalElement.GetType() == interferenceElementType)
                         {
                             return row;
@@ -386,7 +386,7 @@ namespace FenveRex.Extentions.CutOpening.TableBuilderHelper
                 {
                     foreach (var row in rows)
                     {
-                        var data = row.GetElementInfoFromDataGridRow(null, false);
+                        var data = BidDataUtils.GetElementInfoFromDataGridRow(row, null, false);
                         if (data != null && data.AdditionalElement != null && data.AdditionalElement.GetType() == interferenceElementType)
                         {
                             return row;
@@ -425,9 +425,9 @@ namespace FenveRex.Extentions.CutOpening.TableBuilderHelper
                     // the catch returns an empty list.
                     res =
                         dgvRows
-                        .Where(x => x.GetElementInfoFromDataGridRow(null, false) != null
-                                    && x.GetElementInfoFromDataGridRow(null, false).AdditionalData != null)
-                        .Select(x => x.GetElementInfoFromDataGridRow(null, false).AdditionalData)
+                        .Where(x => BidDataUtils.GetElementInfoFromDataGridRow(x, null, false) != null
+                                    && BidDataUtils.GetElementInfoFromDataGridRow(x, null, false).AdditionalData != null)
+                        .Select(x => BidDataUtils.GetElementInfoFromDataGridRow(x, null, false).AdditionalData)
                         .Cast<ElementPair>()
                         .ToList();
                 }

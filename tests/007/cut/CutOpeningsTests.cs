@@ -32,5 +32,36 @@ namespace Tests.Part007.Cut
             Assert.Contains(messages, m => m.Contains("0 openings inserted"));
             Assert.Equal(2, new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)).Count());
         }
+
+        [Fact]
+        public void APairWhosePipeIsNotInTheModelIsReportedAndGetsNoOpening()
+        {
+            var host = CutHost.Start("cutopenings.xml");
+            string pairs = Path.Combine(Path.GetTempPath(), "cutopenings-missing-pairs.xml");
+            File.WriteAllText(pairs, File.ReadAllText(Path.Combine(CutHost.Folder, "data", "cutopenings-pairs.xml"))
+                .Replace("<Id>2001</Id>", "<Id>9999</Id>").Replace("<Id>2002</Id>", "<Id>9998</Id>"));
+            var messages = new List<string>();
+
+            Assert.Equal(Result.Succeeded, CutHost.Run(host, "CutOpenings", pairs, messages));
+
+            Assert.Contains("messageAllHtmlElementsMissing", messages);
+            Assert.Empty(new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)));
+        }
+
+        [Fact]
+        public void AClashTheReportNamesTwiceGetsOneOpening()
+        {
+            var host = CutHost.Start("cutopenings.xml");
+            string report = File.ReadAllText(Path.Combine(CutHost.Folder, "data", "cutopenings-pairs.xml"));
+            int start = report.IndexOf("  <ElementPair>"), end = report.IndexOf("</ElementPair>") + "</ElementPair>\n".Length;
+            string twice = Path.Combine(Path.GetTempPath(), "cutopenings-twice-pairs.xml");
+            File.WriteAllText(twice, report.Insert(start, report.Substring(start, end - start).Replace("0001</PairGuid>", "0003</PairGuid>")));
+            var messages = new List<string>();
+
+            Assert.Equal(Result.Succeeded, CutHost.Run(host, "CutOpenings", twice, messages));
+
+            Assert.Contains("messageElementPairsRead: 2", messages);
+            Assert.Equal(2, new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)).Count());
+        }
     }
 }

@@ -38,5 +38,20 @@ namespace Tests.Part007.Cut
             InsertedElementInfo info = InsertedElementInfo.GetPersistedOrNew((FamilyInstance)hanger, "-1");
             Assert.Equal(host.Document.GetElement(new ElementId(4001)).UniqueId, info.AttachedTo.UID);
         }
+
+        [Fact]
+        public void TheHangerPickedWithAWallGetsItsDistanceToTheWall()
+        {
+            var host = CutHost.Start("hangers.xml");
+            host.QueuePicks(new[] { 5001 });
+            host.QueuePick(1001, new XYZ(10, 3.67, 8));
+            var messages = new List<string>();
+
+            Result result = CutHost.Run(host, "SmartHangersPick", null, messages);
+
+            Assert.True(result == Result.Succeeded, string.Join(" | ", messages));
+            // From the pipe's axis (y = 0) to the wall's near face (y = 4 - 0.328).
+            Assert.Equal(4 - 0.328083990, host.Document.GetElement(new ElementId(5001)).LookupParameter("Distance to Wall").AsDouble(), 6);
+        }
     }
 }

@@ -39,7 +39,7 @@ namespace Tests.Part007.Cut
             var host = CutHost.Start("cutopenings.xml");
             string pairs = Path.Combine(Path.GetTempPath(), "cutopenings-missing-pairs.xml");
             File.WriteAllText(pairs, File.ReadAllText(Path.Combine(CutHost.Folder, "data", "cutopenings-pairs.xml"))
-                .Replace("<Id>2001</Id>", "<Id>9999</Id>").Replace("<Id>2002</Id>", "<Id>9998</Id>"));
+                .Replace("2001", "9999").Replace("2002", "9998"));
             var messages = new List<string>();
 
             Assert.Equal(Result.Succeeded, CutHost.Run(host, "CutOpenings", pairs, messages));

@@ -46,10 +46,21 @@ namespace Tests.Part007.Bid
                 Row(bidData, id).Cells[column].Selected = true;
         }
 
-        // A command of the grid's context menu.
+        static IEnumerable<ToolStripItem> Items(ToolStripItemCollection items)
+        {
+            foreach (ToolStripItem item in items)
+            {
+                yield return item;
+                if (item is ToolStripMenuItem)
+                    foreach (ToolStripItem child in Items(((ToolStripMenuItem)item).DropDownItems))
+                        yield return child;
+            }
+        }
+
+        // A command of the grid's context menu (or of one of its submenus).
         static void Click(UcBidData bidData, string command)
         {
-            bidData.CommandsController.ContextMenu.Items.Find(command, true).Single().PerformClick();
+            Items(bidData.CommandsController.ContextMenu.Items).Single(i => i.Name == command).PerformClick();
             Application.DoEvents();
         }
 
@@ -64,18 +75,29 @@ namespace Tests.Part007.Bid
             if (selected != null)
                 host.UIApplication.ActiveUIDocument.Selection.SetElementIds(selected.Select(id => new ElementId(id)).ToList());
             Result result;
+            Exception failure = null;
             BidHost.Run(host, "BidData", out result, form =>
             {
                 var bidForm = form as FormBidData;
                 if (bidForm == null)
                 {
                     if (dialog != null) dialog(form);
+                    else form.Close();
                     return;
                 }
                 Application.DoEvents();
-                user(bidForm.bidData);
+                try
+                {
+                    user(bidForm.bidData);
+                }
+                catch (Exception ex)
+                {
+                    failure = ex;
+                }
                 bidForm.bidData.ButtonOK.PerformClick();
             }, messages);
+            if (failure != null)
+                throw new Exception("The user's actions failed", failure);
             return result;
         }
 
@@ -228,6 +250,20 @@ namespace Tests.Part007.Bid
 
             Assert.Equal(1, listed.Count(n => n == name));
             Assert.Single(messages);
+        }
+
+        [Fact]
+        public void FramingMarksNameTheTwoCrossingGridsAtTheBeamsStart()
+        {
+            var host = BidHost.Start("biddata.xml");
+            // The start of each beam lies on two crossing grids (x 0 is "2", x 10 is "1", y 0 is "B"); one
+            // selected row stands for all the beams.
+            Run(host, new[] { 400, 401 }, bidData =>
+            {
+                Select(bidData, "Mark", 400);
+                Click(bidData, "menuItemSetFramingLocationMarkStart");
+            });
+            Assert.Equal(new[] { "2-B", "1-B" }, new[] { Mark(host, 400), Mark(host, 401) });
         }
     }
 }

@@ -1940,7 +1940,7 @@ namespace NordeMex.ElementUtils
         /// <returns>The parameter value string.</returns>
         /// <param name="element">Element.</param>
         /// <param name="builtInParameter">Built in parameter.</param>
-        public static string GetParameterValueString(Element element, BuiltInParameter builtInParameter)
+        public static string GetParameterValueString(this Element element, BuiltInParameter builtInParameter)
         {
             try
             {
@@ -2045,7 +2045,7 @@ namespace NordeMex.ElementUtils
         /// </summary>
         /// <returns>The parameter value as not nullable double.</returns>
         /// <param name="param">O parameter.</param>
-        public static double GetParameterValueAsDoubleNotNullable(Parameter param)
+        public static double GetParameterValueAsDoubleNotNullable(this Parameter param)
         {
             try
             {

@@ -381,7 +381,7 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                             FixPosition(cutDocumentManager);
                             break;
                         }
-                    case ElementChangeType.ChangeFormAndDimensions:
+                    case ElementChangeType.ChangeForm:
                         {
                             // A change of form cannot be patched, so the opening is deleted and
                             // reinserted with the old symbol. The host is updated only when a host
@@ -1707,7 +1707,7 @@ PointUtils.GetMiddlePoint(l0, l1));
                             else if (oElementPair.CuttingElement.oElement != null && oElementPair.CuttingElement.oElement is MEPCurve)
                             {
                                 MEPCurve mepcurve = oElementPair.CuttingElement.oElement as MEPCurve;
-                                InsertElements.InsertElements.MepCurveWHVectors whVectors = InsertElements.InsertElements.MepCurveWidthHeightVectors.GetMepCurveWHVectors(mepcurve);
+                                InsertElements.InsertElements.MepCurveWHVectors whVectors = InsertElements.InsertElements.MepCurveWHVectors.GetMepCurveWHVectors(mepcurve);
                                 if (whVectors != null)
                                 {
                                     double angleToSet = CommonForPROandSimple.GetFamilyRotateAngle(whVectors, oElementPair.oElement as FamilyInstance);

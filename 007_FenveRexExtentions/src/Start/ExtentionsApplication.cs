@@ -84,6 +84,7 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "LoadUnloadedFamilies", "Load grid families", typeof(LoadUnloadedFamiliesCommand), "Load the planning origin family from the component library where it is missing.");
             AddButton(panel, assemblyPath, "DiffusersOnGrid", "Diffusers on grid", typeof(DiffusersOnGridCommand), "Place a diffuser type on the points of the picked virtual grid, bound to it.");
             AddButton(panel, assemblyPath, "SprinklersOnGrid", "Sprinklers on grid", typeof(SprinklersOnGridCommand), "Place a sprinkler type on the points of the picked virtual grid, bound to it.");
+            AddButton(panel, assemblyPath, "InsertByRule", "Insert by rule", typeof(InsertByRuleCommand), "Insert family types by their rules at the selected elements (radiators under windows).");
             return Result.Succeeded;
         }
 

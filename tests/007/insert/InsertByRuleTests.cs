@@ -53,5 +53,49 @@ namespace Tests.Part007.Insert
             Assert.True(((LocationPoint)radiator.Location).Point.IsAlmostEqualTo(new XYZ(10, 0, 0.5)));
             Assert.True(radiator.FacingOrientation.Y > 0);
         }
+    
+
+        [Fact]
+        public void TheInsertionBrowserListsAWallHostedTypeWithItsRuleForTheSelectedWindow()
+        {
+            Host host = Start();
+            host.LoadAddIns(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FenveRex.Extentions.addin"));
+            host.UIApplication.ActiveUIDocument.Selection.SetElementIds(new[] { new ElementId(70) });
+            string rule = null;
+            bool added = false, clicked = false;
+            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    var insertion = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>()
+                        .FirstOrDefault(f => f.Visible && f.Controls.OfType<ElementBrowser4Symbols>().Any());
+                    var related = System.Windows.Forms.Application.OpenForms.OfType<FenveRex.Extentions.Common.Controls.MODIFY2_TEST>().FirstOrDefault(f => f.Visible);
+                    if (insertion != null && rule == null)
+                    {
+                        rule = string.Empty;
+                        var browser = insertion.Controls.OfType<ElementBrowser4Symbols>().Single();
+                        var panel = (FamilySymbolManagementControl)typeof(ElementBrowser4Symbols).GetField("familySymbolManagementControl1",
+                            System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(browser);
+                        added = panel.AddFamilySymbol((FamilySymbol)host.Document.GetElement(new ElementId(81)));
+                        rule = added ? (string)browser._dataTable.Rows[0][FamilySymbolController.InsertRule_ParameterName] : string.Empty;
+                        insertion.Close();
+                    }
+                    else if (related != null && !clicked)
+                    {
+                        clicked = true;
+                        // Clicked after the tick, so that the timer runs on while the insertion browser is open.
+                        var button = related.Controls.OfType<System.Windows.Forms.Button>().Last();
+                        related.BeginInvoke(new Action(() => button.PerformClick()));
+                    }
+                    else if (related != null && rule != null && insertion == null)
+                        related.Close();
+                };
+                timer.Start();
+                string message;
+                host.Run("InsertByRule", out message);
+            }
+            Assert.True(added);
+            Assert.Equal("Radiators under windows", rule);
+        }
     }
 }

@@ -71,9 +71,6 @@ namespace FenveRex.Extentions.InsertElements.ByCategory
                 ref allParameters, ref commonParameters, new List<Document> { fs.Document }, false, true, ref groupingParameters);
             if (table == null)
                 return false;
-            foreach (string column in new[] { FamilySymbolController.InsertRule_ParameterName, FamilySymbolController.HostType_ParameterName })
-                if (!table.Columns.Contains(column))
-                    table.Columns.Add(column, typeof(string));
             bool added = false;
             foreach (DataRow row in table.Rows)
             {

@@ -28,6 +28,9 @@ namespace Autodesk.Revit.DB
         public View ActiveView { get; set; }
         public string Title { get; set; }
         public string PathName { get; internal set; }
+
+        // Stand-in only: the model files that this one links (ModelFile's <link file=...>), written back on save.
+        public System.Collections.Generic.List<string> LinkFiles { get; } = new System.Collections.Generic.List<string>();
         public Settings Settings { get; private set; }
         public bool IsFamilyDocument { get; set; }
         public bool IsWorkshared { get { return false; } }
@@ -243,6 +246,21 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        // Stand-in only: the elements added since a snapshot (TakeSnapshot) and those whose name, category, type or
+        // parameter values changed, for the updaters that the host runs at a transaction's commit (UpdaterRegistry).
+        internal void ChangesSince(object snapshot, List<ElementId> added, List<ElementId> modified)
+        {
+            var before = ((List<ElementState>)snapshot).ToDictionary(s => s.Element.Id.IntegerValue);
+            foreach (var element in _elements.Values)
+            {
+                ElementState state;
+                if (!before.TryGetValue(element.Id.IntegerValue, out state))
+                    added.Add(element.Id);
+                else if (state.Differs())
+                    modified.Add(element.Id);
+            }
+        }
+
         private class ElementState
         {
             private readonly string _name;
@@ -255,6 +273,15 @@ namespace Autodesk.Revit.DB
                 _name = element.Name;
                 _categoryId = element.CategoryId;
                 _values = element.ParameterList.Select(p => new KeyValuePair<Parameter, object>(p, p.RawValue)).ToList();
+                _typeId = element.GetTypeId();
+            }
+
+            private readonly ElementId _typeId;
+
+            public bool Differs()
+            {
+                return Element.Name != _name || Element.CategoryId != _categoryId || Element.GetTypeId() != _typeId
+                    || Element.ParameterList.Count != _values.Count || _values.Any(v => !Equals(v.Key.RawValue, v.Value));
             }
 
             public Element Element { get; private set; }

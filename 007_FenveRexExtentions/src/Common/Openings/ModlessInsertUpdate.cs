@@ -22,6 +22,7 @@ using FenveRex.Extentions.Common.Openings.Controllers;
 using FenveRex.Extentions.Utilities;
 using NordeMex.DebugUtilities;
 using Color = System.Drawing.Color;
+using FormWrapper = FenveRex.Extentions.Utilities.FormWrapper;
 #endregion
 
 namespace FenveRex.Extentions.Common.Openings
@@ -220,7 +221,7 @@ namespace FenveRex.Extentions.Common.Openings
             modifyFormModless.Name = "ModlessInsertUpdate";
             modifyFormModless.Size = new System.Drawing.Size(1090, 450);
             modifyFormModless.elementBrowser.bidBrowser.SelectAllRowsAfterTreeViewSelectionChanged = true;
-            modifyFormModless.FormController = new FenveRex.Extentions.Utilities.Modify2CommonCommandsForInterference();
+            modifyFormModless.FormController = new FenveRex.Extentions.Common.Controls.Modify2.Modify2CommonCommandsForInterference();
 
             MenuCommandsController mcc = new MenuCommandsController();
 

@@ -35,6 +35,21 @@ namespace Tests.Part007.Insert
         }
 
         [Fact]
+        public void TheSelectedRuleStartsTheRuleClassItsTypeNamesAndNoneForATypeWithoutOne()
+        {
+            Document document = Start().Document;
+            var symbol = new NordeMex.ElementExtentions.ElementInfoCS(document.GetElement(new ElementId(81)), false);
+            var window = new NordeMex.ElementExtentions.ElementInfoCS(document.GetElement(new ElementId(70)), false);
+            RulesConfigurationItem rule = RulesConfiguration.Deserialize().Items.Single();
+            symbol.AddOrRefreshAdditionalProperty(FamilySymbolController.SelectedConfigurationRule_ParameterName, rule);
+            var rulesMain = new RulesMain(symbol, new System.Collections.Generic.List<NordeMex.ElementExtentions.ElementInfoCS> { window });
+
+            Assert.IsType<FenveRex.Extentions.InsertElements.ByCategory.Rules.UnderWindowsPower>(rulesMain.GetRule());
+            rule.RuleType = ElementInserRulesType.Hangers;
+            Assert.Null(rulesMain.GetRule());
+        }
+
+        [Fact]
         public void ARadiatorGoesOnTheWindowsWallBelowItFacingTheSpace()
         {
             Document document = Start().Document;

@@ -35,6 +35,21 @@ namespace Tests.Part007.Insert
         }
 
         [Fact]
+        public void TheSelectedRuleStartsTheRuleClassItsTypeNamesAndNoneForATypeWithoutOne()
+        {
+            Document document = Start().Document;
+            var symbol = new NordeMex.ElementExtentions.ElementInfoCS(document.GetElement(new ElementId(81)), false);
+            var window = new NordeMex.ElementExtentions.ElementInfoCS(document.GetElement(new ElementId(70)), false);
+            RulesConfigurationItem rule = RulesConfiguration.Deserialize().Items.Single();
+            symbol.AddOrRefreshAdditionalProperty(FamilySymbolController.SelectedConfigurationRule_ParameterName, rule);
+            var rulesMain = new RulesMain(symbol, new System.Collections.Generic.List<NordeMex.ElementExtentions.ElementInfoCS> { window });
+
+            Assert.IsType<FenveRex.Extentions.InsertElements.ByCategory.Rules.UnderWindowsPower>(rulesMain.GetRule());
+            rule.RuleType = ElementInserRulesType.Hangers;
+            Assert.Null(rulesMain.GetRule());
+        }
+
+        [Fact]
         public void ARadiatorGoesOnTheWindowsWallBelowItFacingTheSpace()
         {
             Document document = Start().Document;
@@ -52,6 +67,50 @@ namespace Tests.Part007.Insert
             Assert.Equal(10, radiator.Host.Id.IntegerValue);
             Assert.True(((LocationPoint)radiator.Location).Point.IsAlmostEqualTo(new XYZ(10, 0, 0.5)));
             Assert.True(radiator.FacingOrientation.Y > 0);
+        }
+    
+
+        [Fact]
+        public void TheInsertionBrowserListsAWallHostedTypeWithItsRuleForTheSelectedWindow()
+        {
+            Host host = Start();
+            host.LoadAddIns(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FenveRex.Extentions.addin"));
+            host.UIApplication.ActiveUIDocument.Selection.SetElementIds(new[] { new ElementId(70) });
+            string rule = null;
+            bool added = false, clicked = false;
+            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    var insertion = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>()
+                        .FirstOrDefault(f => f.Visible && f.Controls.OfType<ElementBrowser4Symbols>().Any());
+                    var related = System.Windows.Forms.Application.OpenForms.OfType<FenveRex.Extentions.Common.Controls.MODIFY2_TEST>().FirstOrDefault(f => f.Visible);
+                    if (insertion != null && rule == null)
+                    {
+                        rule = string.Empty;
+                        var browser = insertion.Controls.OfType<ElementBrowser4Symbols>().Single();
+                        var panel = (FamilySymbolManagementControl)typeof(ElementBrowser4Symbols).GetField("familySymbolManagementControl1",
+                            System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(browser);
+                        added = panel.AddFamilySymbol((FamilySymbol)host.Document.GetElement(new ElementId(81)));
+                        rule = added ? (string)browser._dataTable.Rows[0][FamilySymbolController.InsertRule_ParameterName] : string.Empty;
+                        insertion.Close();
+                    }
+                    else if (related != null && !clicked)
+                    {
+                        clicked = true;
+                        // Clicked after the tick, so that the timer runs on while the insertion browser is open.
+                        var button = related.Controls.OfType<System.Windows.Forms.Button>().Last();
+                        related.BeginInvoke(new Action(() => button.PerformClick()));
+                    }
+                    else if (related != null && rule != null && insertion == null)
+                        related.Close();
+                };
+                timer.Start();
+                string message;
+                host.Run("InsertByRule", out message);
+            }
+            Assert.True(added);
+            Assert.Equal("Radiators under windows", rule);
         }
     }
 }

@@ -1940,7 +1940,7 @@ namespace NordeMex.ElementUtils
         /// <returns>The parameter value string.</returns>
         /// <param name="element">Element.</param>
         /// <param name="builtInParameter">Built in parameter.</param>
-        public static string GetParameterValueString(Element element, BuiltInParameter builtInParameter)
+        public static string GetParameterValueString(this Element element, BuiltInParameter builtInParameter)
         {
             try
             {
@@ -2011,6 +2011,14 @@ namespace NordeMex.ElementUtils
         /// <returns>The parameter value as not nullable double.</returns>
         /// <param name="oElement">O element.</param>
         /// <param name="paramName">Parameter name.</param>
+        /// <summary>
+        /// The value as a number; defaultValue where the element has no such parameter or no value.
+        /// </summary>
+        public static double GetParameterValueAsDoubleNotNullable(Element oElement, string paramName, double defaultValue)
+        {
+            return GetParameterValueAsDoubleNullable(oElement, paramName) ?? defaultValue;
+        }
+
         public static double GetParameterValueAsDoubleNotNullable(Element oElement, string paramName)
         {
             try
@@ -2037,7 +2045,7 @@ namespace NordeMex.ElementUtils
         /// </summary>
         /// <returns>The parameter value as not nullable double.</returns>
         /// <param name="param">O parameter.</param>
-        public static double GetParameterValueAsDoubleNotNullable(Parameter param)
+        public static double GetParameterValueAsDoubleNotNullable(this Parameter param)
         {
             try
             {

@@ -221,7 +221,7 @@ namespace NordeMex.ElementExtentions
 		/// room or to the space's associated room parameters. The host is resolved before the
 		/// level, because a missing level falls back to the host's level.
 		/// </summary>
-		public void Init(Element element, List<Document> linkedDocuments, bool initFull, List<DocumentInfo> linkedDocumentsInformation = null)
+		public void Init(Element element, List<Document> linkedDocuments = null, bool initFull = true, List<DocumentInfo> linkedDocumentsInformation = null)
 		{
 			if (element != null)
 			{
@@ -3603,6 +3603,24 @@ namespace NordeMex.ElementExtentions
         public override int GetHashCode()
         {
             return (int)this.Id.GetHashCode();
+        }
+
+        /// <summary>
+        /// The named parameter's value of the element as text; null where the element has no such parameter.
+        /// </summary>
+        public static string GetStringValue(Element element, string parameterName)
+        {
+            return element == null ? null : ParameterUtils.GetParameterValueString(element, parameterName);
+        }
+
+        /// <summary>
+        /// Whether the element's name, or its family's name for a family instance, holds the text.
+        /// </summary>
+        public bool IsNameContains(string text)
+        {
+            FamilyInstance instance = _Element as FamilyInstance;
+            return (_Element != null && _Element.Name != null && _Element.Name.Contains(text))
+                || (instance != null && instance.Symbol != null && instance.Symbol.FamilyName != null && instance.Symbol.FamilyName.Contains(text));
         }
     }
 }

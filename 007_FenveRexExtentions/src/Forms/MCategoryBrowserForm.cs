@@ -313,6 +313,8 @@ namespace FenveRex.Extentions.Forms
 		{
 			SetPosition();
 			_uiApp = uiApp;
+			_document = uiApp.ActiveUIDocument.Document;
+            _document = uiApp.ActiveUIDocument.Document;
 
             try
             {

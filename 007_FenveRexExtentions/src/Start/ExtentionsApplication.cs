@@ -87,10 +87,19 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "SystemWalk", "System walk", typeof(SystemWalkCommand), "Show the supply line tree of the picked element's system with the pressure drops.");
             AddButton(panel, assemblyPath, "SystemBalance", "System balance", typeof(SystemBalanceCommand), "Balance the supply and return systems from the two picked elements and write the balancing drops.");
             AddButton(panel, assemblyPath, "SprinklerRange", "Sprinkler range", typeof(SprinklerRangeCommand), "Analyse the sprinkler range of the picked range pipe from the picked point.");
+            // s7rest: the older browsers, the quantity analysis, the category picker and the type mapping.
+            AddButton(panel, assemblyPath, "AnalyseQuantities", "Analyse quantities", typeof(AnalyseQuantitiesCommand), "Group the selected elements by chosen parameters and sum their quantities.");
+            AddButton(panel, assemblyPath, "SelectCategories", "Select by category", typeof(SelectCategoriesCommand), "Pick categories; their elements in the model become the selection.");
+            AddButton(panel, assemblyPath, "ElementTypeMapping", "Type mapping", typeof(ElementTypeMappingCommand), "Map each selected element to a family type; the mapping is kept in the model.");
+            AddButton(panel, assemblyPath, "UValueBrowser", "U-values", typeof(UValueBrowserCommand), "Browse the wall, ceiling and floor types of the picked categories; types placed in the model are tinted.");
+            AddButton(panel, assemblyPath, "CompactBrowser", "Compact browser", typeof(CompactBrowserCommand), "The older element browser on the selected elements; its size and place are kept.");
             // Step 11 (issue 12, branch s11marks): sort marks, room data and chart formulas.
             AddButton(panel, assemblyPath, "SortMark", "Sort marks", typeof(SortMarkCommand), "Sort the selected elements by the chosen parameters (or a saved preset) and renumber their marks.");
             AddButton(panel, assemblyPath, "RoomData", "Room data", typeof(RoomDataCommand), "Show the wall finishing data of the selected rooms: each boundary segment's wall, finish, height and gross and net area, then floor and ceiling.");
+            AddButton(panel, assemblyPath, "RoomDataSettings", "Room data settings", typeof(RoomDataSettingsCommand), "Choose the room and wall segment properties that the room data shows.");
             AddButton(panel, assemblyPath, "ChartFormulas", "Chart formulas", typeof(ChartFormulasCommand), "In a family document, read a pressure-drop chart from its image and write the a, b and pressure drop formulas to every type.");
+            // s9open (issue 10): window openings in structural walls from a linked model.
+            AddButton(panel, assemblyPath, "WindowOpenings", "Window openings", typeof(WindowOpeningsCommand), "Compare the wall openings with the windows and doors of the linked models and open the openings browser to insert, update, agree with or undo them.");
 
             // Step 10 (issue 11, branch s10insert): virtual grid and hidden groups, insertion by rule.
             AddButton(panel, assemblyPath, "HiddenGroupInsert", "Virtual grid", typeof(HiddenGroupInsertCommand), "Place a family type on a grid over the picked room, along the picked wall, as a hidden group.");
@@ -101,6 +110,15 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "LoadUnloadedFamilies", "Load grid families", typeof(LoadUnloadedFamiliesCommand), "Load the planning origin family from the component library where it is missing.");
             AddButton(panel, assemblyPath, "DiffusersOnGrid", "Diffusers on grid", typeof(DiffusersOnGridCommand), "Place a diffuser type on the points of the picked virtual grid, bound to it.");
             AddButton(panel, assemblyPath, "SprinklersOnGrid", "Sprinklers on grid", typeof(SprinklersOnGridCommand), "Place a sprinkler type on the points of the picked virtual grid, bound to it.");
+            AddButton(panel, assemblyPath, "InsertByRule", "Insert by rule", typeof(InsertByRuleCommand), "Insert family types by their rules at the selected elements (radiators under windows).");
+
+            // Step 10 (branch s10calc): calculations, interference check, replace type.
+            AddButton(panel, assemblyPath, "ReplaceType", "Replace type", typeof(ReplaceTypeCommand), "Replace the type of the selected family instances by the type chosen in the category browser.");
+            // Step 9 (branch s9cut): cut openings from a clash report, structural openings, smart hangers.
+            AddButton(panel, assemblyPath, "CutOpenings", "Cut openings", typeof(CutOpeningsCommand), "Insert or update the openings of the element pairs of the chosen clash report and keep the pairs in the model.");
+            AddButton(panel, assemblyPath, "SmartHangersPick", "Hangers to wall", typeof(SmartHangersPickCommand), "Pick hangers (or their pipe) and a wall: turn their connection to the wall and write the distance to it.");
+            AddButton(panel, assemblyPath, "SmartHangersBatch", "Hangers (batch)", typeof(SmartHangersBatchCommand), "Turn the selected hangers' connection to the selected (or picked) wall and write the distance to it.");
+            AddButton(panel, assemblyPath, "SmartHangersDeck", "Hangers to deck", typeof(SmartHangersDeckCommand), "Attach the selected hangers vertically to the deck of the chosen categories: distance to deck and deck slope.");
             return Result.Succeeded;
         }
 

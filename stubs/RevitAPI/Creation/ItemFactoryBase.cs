@@ -62,6 +62,12 @@ namespace Autodesk.Revit.Creation
             return Place(instance, location, symbol, ElementId.InvalidElementId, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
         }
 
+        // An instance hosted by host, at the point, on the host's level (the document's hosted placement).
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, Autodesk.Revit.DB.Structure.StructuralType structuralType)
+        {
+            return ((Document)this).NewFamilyInstance(location, symbol, host, host.Document.GetElement(host.LevelId) as Level, structuralType);
+        }
+
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Level level, Autodesk.Revit.DB.Structure.StructuralType structuralType)
         {
             OwnerDocument.EnsureModifiable();
@@ -74,6 +80,29 @@ namespace Autodesk.Revit.Creation
             foreach (var data in dataList)
                 ids.Add(NewFamilyInstance(data.Location, data.Symbol, data.Level, data.StructuralType).Id);
             return ids;
+        }
+
+        // A face-based instance on the face at the point, its hand along referenceDirection; hosted by the face's element.
+        public FamilyInstance NewFamilyInstance(Face face, XYZ location, XYZ referenceDirection, FamilySymbol symbol)
+        {
+            return NewFamilyInstance(face.Reference, location, referenceDirection, symbol);
+        }
+
+        public FamilyInstance NewFamilyInstance(Reference reference, XYZ location, XYZ referenceDirection, FamilySymbol symbol)
+        {
+            OwnerDocument.EnsureModifiable();
+            FamilyInstance instance = Place(new FamilyInstance(), location, symbol, ElementId.InvalidElementId, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+            if (reference != null)
+            {
+                instance.Host = OwnerDocument.GetElement(reference.ElementId);
+                instance.HostFace = reference;
+                if (instance.Host != null)
+                {
+                    instance.LevelId = instance.Host.LevelId;
+                    instance.AddParameter("Host", StorageType.ElementId, instance.Host.Id, BuiltInParameter.INSTANCE_HOST_PARAM, true);
+                }
+            }
+            return instance;
         }
 
         // Placed at the point in the symbol's category, on the level.

@@ -89,6 +89,9 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "ChartFormulas", "Chart formulas", typeof(ChartFormulasCommand), "In a family document, read a pressure-drop chart from its image and write the a, b and pressure drop formulas to every type.");
             // Step 10 (branch s10calc): calculations, interference check, replace type.
             AddButton(panel, assemblyPath, "ReplaceType", "Replace type", typeof(ReplaceTypeCommand), "Replace the type of the selected family instances by the type chosen in the category browser.");
+            AddButton(panel, assemblyPath, "AreasSettings", "Areas settings", typeof(AreasSettingsCommand), "Set which doors and windows count, how, and which room parameters take the opening areas and floor elevations.");
+            AddButton(panel, assemblyPath, "RoomOpeningAreas", "Room opening areas", typeof(RoomOpeningAreasCommand), "Write the area of each room's doors and windows into the room.");
+            AddButton(panel, assemblyPath, "FloorElevations", "Floor elevations", typeof(FloorElevationsCommand), "Write each room's floor elevation and rough floor elevation into the room.");
 
             // Step 10 (issue 11, branch s10insert): virtual grid and hidden groups, insertion by rule.
             AddButton(panel, assemblyPath, "HiddenGroupInsert", "Virtual grid", typeof(HiddenGroupInsertCommand), "Place a family type on a grid over the picked room, along the picked wall, as a hidden group.");

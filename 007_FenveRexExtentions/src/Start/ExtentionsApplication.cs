@@ -115,6 +115,7 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "AreasSettings", "Areas settings", typeof(AreasSettingsCommand), "Set which doors and windows count, how, and which room parameters take the opening areas and floor elevations.");
             AddButton(panel, assemblyPath, "RoomOpeningAreas", "Room opening areas", typeof(RoomOpeningAreasCommand), "Write the area of each room's doors and windows into the room.");
             AddButton(panel, assemblyPath, "FloorElevations", "Floor elevations", typeof(FloorElevationsCommand), "Write each room's floor elevation and rough floor elevation into the room.");
+            AddButton(panel, assemblyPath, "InterferenceCheck", "Interference check", typeof(InterferenceCheckCommand), "Find what the selected family instances meet in their rooms, drop repeated pairs and show the clashes.");
             return Result.Succeeded;
         }
 

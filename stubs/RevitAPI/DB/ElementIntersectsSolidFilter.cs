@@ -13,7 +13,8 @@ namespace Autodesk.Revit.DB
 
         internal override bool Matches(Element other)
         {
-            if (solid.Edges.Size == 0)
+            // Rooms and spaces have no solid geometry: they meet no solid.
+            if (solid.Edges.Size == 0 || other is SpatialElement)
                 return false;
             XYZ[] a = BooleanOperationsUtils.Box(solid);
             BoundingBoxXYZ b = other.get_BoundingBox(null);

@@ -160,6 +160,58 @@ namespace FenveRex.Extentions.Common.Controls
             return true;
         }
 
+        public MODIFY2_TEST()
+        {
+        }
+
+        /// <summary>
+        /// The interference check's results window (interferenceCheck): the form the clashes are shown in
+        /// (ShowDialog with the clashes), first as a dialog, then again modeless.
+        /// </summary>
+        public MODIFY2_TEST(bool interferenceCheck) : this()
+        {
+            InterferenceCheck = interferenceCheck;
+        }
+
+        public bool InterferenceCheck;
+
+        /// <summary>
+        /// Shows the clashes of the interference check: each checked element with the elements it meets
+        /// (elementsDictionary), their spaces and the run that found them, for the browser to check again.
+        /// </summary>
+        public DialogResult ShowDialog(UIApplication uiApp, Dictionary<Element, List<Element>> elementsDictionary, Dictionary<int, int> elementSpaceDictionary,
+            FenveRex.Extentions.Utilities.InterferenceCheckInterferenceRun.I_InterferenceRun interferenceRunManager, string categorySelectedParametersXmlFile)
+        {
+            this.uiApp = uiApp;
+            Document document = uiApp.ActiveUIDocument.Document;
+            List<Document> allDocuments = new List<Document> { document };
+            List<Element> clashing = elementsDictionary.Keys.Concat(elementsDictionary.Values.SelectMany(v => v)).Distinct().ToList();
+            List<ElementInfoCS> elements = ElementInfoCS.ConvertElementsToElementInfoCSList(document, clashing, true, FilterElementFunction, CollectAdditionalInfoForElement);
+            HashSet<ElementInfoCS> selectedElements = new HashSet<ElementInfoCS>(elements);
+
+            elementBrowser.Init(categorySelectedParametersXmlFile);
+            elementBrowser.BidLibraryLocation = this.BidLibraryLocation;
+            if (this.FormController == null)
+            {
+                this.FormController = new ElementInfoControlerModify2("grouping_" + categorySelectedParametersXmlFile, categorySelectedParametersXmlFile);
+            }
+            elementBrowser.controler = this.FormController;
+            if (elementBrowser.Init(uiApp, elementsDictionary, allDocuments, elements, selectedElements, this.CategoryIds, true, ref selectedCategoriesName,
+                elementSpaceDictionary, interferenceRunManager) == false)
+            {
+                return DialogResult.Cancel;
+            }
+            if (this.elementBrowser.controler is IModifyElementsController2 controleris)
+            {
+                controleris.InitController(ref this.elementBrowser);
+            }
+            if (FormMultiConfigurationController != null)
+            {
+                FormMultiConfigurationController.InitController(ref elementBrowser, true);
+            }
+            return base.ShowDialog();
+        }
+
         protected override void buttonOK_Click(object sender, EventArgs e)
         {
             DialogResult = System.Windows.Forms.DialogResult.OK;

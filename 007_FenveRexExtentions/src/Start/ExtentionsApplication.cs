@@ -116,6 +116,7 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "RoomOpeningAreas", "Room opening areas", typeof(RoomOpeningAreasCommand), "Write the area of each room's doors and windows into the room.");
             AddButton(panel, assemblyPath, "FloorElevations", "Floor elevations", typeof(FloorElevationsCommand), "Write each room's floor elevation and rough floor elevation into the room.");
             AddButton(panel, assemblyPath, "InterferenceCheck", "Interference check", typeof(InterferenceCheckCommand), "Find what the selected family instances meet in their rooms, drop repeated pairs and show the clashes.");
+            AddButton(panel, assemblyPath, "RadiatorSizing", "Radiator sizing", typeof(RadiatorSizingCommand), "Give each radiator the weakest type of its family that covers its share of the room's heating load.");
             return Result.Succeeded;
         }
 

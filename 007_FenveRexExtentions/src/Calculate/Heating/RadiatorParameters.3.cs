@@ -32,7 +32,7 @@ namespace FenveRex.Extentions.Calculate.Heating
             {
                 var useWidthFactor = true;
                 //Find all rooms in wich is mounter some radiator
-                var roomNumbers = allRadiators.Select(p => new ElementInfoCS(p, false))
+                var roomNumbers = allRadiators.Select(p => new ElementInfoCS(p, true))
                     .Select(p => new
                     {
                         room = ElementInfoCS.GetSpatialElement(p, false),
@@ -64,7 +64,7 @@ namespace FenveRex.Extentions.Calculate.Heating
                     // All radiators whose room number matches this one. Radiators without a room
                     // give a null number and only match a null room number.
                     var elementInfos = (from radiator in allRadiators
-                                        let elementInfo = new ElementInfoCS(radiator, false)
+                                        let elementInfo = new ElementInfoCS(radiator, true)
                                         let room = ElementInfoCS.GetSpatialElement(elementInfo, false)
                                         let roomNumber = room != null ? room.GetRoomNumber() : null
                                         where roomNumber == roomNumber1

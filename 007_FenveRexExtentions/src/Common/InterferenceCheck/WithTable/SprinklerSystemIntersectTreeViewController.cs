@@ -17,6 +17,7 @@ using Autodesk.Revit.DB.Mechanical;
 using System.Drawing;
 
 using Tallenex.Mui;
+using NordeMex.GlobalConstants;
 
 #endregion
 
@@ -102,7 +103,7 @@ namespace FenveRex.Extentions.Common.InterferenceCheck.WithTable
                                 string mepName = "";
                                 Space curSPACE = null;
 
-                                ElementInfoUtils.GetFamilyAndTypeInfo(curCS.Element, out mep_category, out mepType, out mepName, out curSPACE);
+                                ElementInfoUtils.GetFamilyAndTypeInfo(curCS.Element, ref mep_category, ref mepType, ref mepName, ref curSPACE);
                                 // Label format is "<name>;  ID : <integer id>", for example "Pipe
                                 // A;  ID : 123456".
                                 childNode = parent.Nodes.Add(mepName + ";  ID : " + curCS.Element.Id.IntegerValue.ToString());
@@ -280,7 +281,7 @@ namespace FenveRex.Extentions.Common.InterferenceCheck.WithTable
                     string mepType = "";
                     string mepName = "";
                     Space curSPACE = null;
-                    ElementInfoUtils.GetFamilyAndTypeInfo(curCS.Element, out mep_category, out mepType, out mepName, out curSPACE);
+                    ElementInfoUtils.GetFamilyAndTypeInfo(curCS.Element, ref mep_category, ref mepType, ref mepName, ref curSPACE);
 
                     parent = parent.Nodes.Add(mepName + ";  ID : " + curCS.Element.Id.IntegerValue.ToString());
                     parent.Tag = new TreeViewTag(dr[GlobalConstantsBid.ColumnName_UNIQUE_ID].ToString(), dr[GlobalConstantsBid.ColumnName_UNIQUE_ID].ToString());

@@ -114,6 +114,11 @@ namespace FenveRex.Extentions.Start
 
             // Step 10 (branch s10calc): calculations, interference check, replace type.
             AddButton(panel, assemblyPath, "ReplaceType", "Replace type", typeof(ReplaceTypeCommand), "Replace the type of the selected family instances by the type chosen in the category browser.");
+            AddButton(panel, assemblyPath, "AreasSettings", "Areas settings", typeof(AreasSettingsCommand), "Set which doors and windows count, how, and which room parameters take the opening areas and floor elevations.");
+            AddButton(panel, assemblyPath, "RoomOpeningAreas", "Room opening areas", typeof(RoomOpeningAreasCommand), "Write the area of each room's doors and windows into the room.");
+            AddButton(panel, assemblyPath, "FloorElevations", "Floor elevations", typeof(FloorElevationsCommand), "Write each room's floor elevation and rough floor elevation into the room.");
+            AddButton(panel, assemblyPath, "InterferenceCheck", "Interference check", typeof(InterferenceCheckCommand), "Find what the selected family instances meet in their rooms, drop repeated pairs and show the clashes.");
+            AddButton(panel, assemblyPath, "RadiatorSizing", "Radiator sizing", typeof(RadiatorSizingCommand), "Give each radiator the weakest type of its family that covers its share of the room's heating load.");
             // Step 9 (branch s9cut): cut openings from a clash report, structural openings, smart hangers.
             AddButton(panel, assemblyPath, "CutOpenings", "Cut openings", typeof(CutOpeningsCommand), "Insert or update the openings of the element pairs of the chosen clash report and keep the pairs in the model.");
             AddButton(panel, assemblyPath, "StructuralCutOpenings", "Structural openings", typeof(StructuralCutOpeningsCommand), "Insert or update openings of the chosen type for the windows and doors (also of links) that stand in walls; keep the pairs.");

@@ -163,7 +163,7 @@ namespace FenveRex.Extentions.Common.Openings
         }
 
 
-        public static Element GetOpening(PelreLia_CutOut cutOut, List<Document> allDocuments)
+        public static Element GetOpening(ElementPair cutOut, List<Document> allDocuments)
         {
             try
             {
@@ -208,7 +208,7 @@ namespace FenveRex.Extentions.Common.Openings
         /// When true, searches currentDoc and the documents DocumentUtils returns for it. When
         /// false, searches only currentDoc.
         /// </summary>
-        public static Element GetOpening(PelreLia_CutOut rvtOpening, Document currentDoc, bool getAllDocumetsFromDocumet = true)
+        public static Element GetOpening(ElementPair rvtOpening, Document currentDoc, bool getAllDocumetsFromDocumet = true)
         {
             try
             {

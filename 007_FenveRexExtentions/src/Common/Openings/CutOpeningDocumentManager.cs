@@ -42,13 +42,13 @@ namespace FenveRex.Extentions.Common.Openings
         {
             try
             {
-                if (!string.IsNullOrWhiteSpace(elPair.Main.GUID))
+                if (!string.IsNullOrWhiteSpace(elPair.CuttingElement.GUID))
                 {
-                    var el = CommonCutOpening.GetPipe(elPair.Main.GUID, AllDocuments);
+                    var el = CommonCutOpening.GetPipe(elPair.CuttingElement.GUID, AllDocuments);
                     if (el != null)
                         return el;
                 }
-                return CommonCutOpening.GetPipe(elPair.Main.Id, AllDocuments);
+                return CommonCutOpening.GetPipe(elPair.CuttingElement.Id, AllDocuments);
             }
             catch
             { }
@@ -62,13 +62,13 @@ namespace FenveRex.Extentions.Common.Openings
         {
             try
             {
-                if (!string.IsNullOrWhiteSpace(elPair.Main.GUID))
+                if (!string.IsNullOrWhiteSpace(elPair.CuttingElement.GUID))
                 {
-                    var el = CommonCutOpening.GetPipe(elPair.Main.GUID, allDocuments);
+                    var el = CommonCutOpening.GetPipe(elPair.CuttingElement.GUID, allDocuments);
                     if (el != null)
                         return el;
                 }
-                return CommonCutOpening.GetPipe(elPair.Main.Id, allDocuments);
+                return CommonCutOpening.GetPipe(elPair.CuttingElement.Id, allDocuments);
             }
             catch
             { }
@@ -92,13 +92,13 @@ namespace FenveRex.Extentions.Common.Openings
         {
             try
             {
-                if (!string.IsNullOrWhiteSpace(elPair.Linked.GUID))
+                if (!string.IsNullOrWhiteSpace(elPair.HostElement.GUID))
                 {
-                    var el = CommonCutOpening.GetHost(elPair.Linked.GUID, AllDocuments);
+                    var el = CommonCutOpening.GetHost(elPair.HostElement.GUID, AllDocuments);
                     if (el != null)
                         return el;
                 }
-                return CommonCutOpening.GetHost(elPair.Linked.Id, AllDocuments);
+                return CommonCutOpening.GetHost(elPair.HostElement.Id, AllDocuments);
             }
             catch
             { }
@@ -108,13 +108,13 @@ namespace FenveRex.Extentions.Common.Openings
         {
             try
             {
-                if (!string.IsNullOrWhiteSpace(elPair.Linked.GUID))
+                if (!string.IsNullOrWhiteSpace(elPair.HostElement.GUID))
                 {
-                    var el = CommonCutOpening.GetHost(elPair.Linked.GUID, allDocuments);
+                    var el = CommonCutOpening.GetHost(elPair.HostElement.GUID, allDocuments);
                     if (el != null)
                         return el;
                 }
-                return CommonCutOpening.GetHost(elPair.Linked.Id, allDocuments);
+                return CommonCutOpening.GetHost(elPair.HostElement.Id, allDocuments);
             }
             catch
             { }
@@ -131,7 +131,7 @@ namespace FenveRex.Extentions.Common.Openings
             { }
             return null;
         }
-        public Element GetOpening(PelreLia_CutOut cutOut)
+        public Element GetOpening(ElementPair cutOut)
         {
             try
             {
@@ -198,7 +198,7 @@ namespace FenveRex.Extentions.Common.Openings
 
         public List<Element> GetIfcElements()
         {
-            return FenveRex.Extentions.IFC.IFC_Finder.GetIfcElements(this.AllDocuments);
+            return base.GetIfcElements();
         }
     }
 }

@@ -156,6 +156,10 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
 
         public List<ParameterInfo> ExportParameters;
 
+        public string InsulationType;
+
+        public int ProfileShape;
+
         public string IFC_GUID
         {
             get
@@ -423,6 +427,56 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
         public ElementPairCollection(List<ElementPair> elementPairs)
         {
             this.ElementPairs = elementPairs;
+        }
+
+        /// <summary>
+        /// The collection stored in the active document (empty when none is stored).
+        /// </summary>
+        public static ElementPairCollection DeserializeSchema(Autodesk.Revit.UI.UIApplication uiApp)
+        {
+            return new ElementPairCollection(ReadElementPairCollectionForDocument(uiApp.ActiveUIDocument.Document));
+        }
+
+        /// <summary>
+        /// The collection stored in the active document or, when it stores none, in the first linked
+        /// document that does; isLinked tells which of the two it came from.
+        /// </summary>
+        public static ElementPairCollection DeserializeSchemaLocalOrLinked(Autodesk.Revit.UI.UIApplication uiApp, ref bool isLinked)
+        {
+            Document doc = GetDocumentLocalOrLinked(uiApp.ActiveUIDocument.Document, out isLinked);
+            return new ElementPairCollection(ReadElementPairCollectionForDocument(doc));
+        }
+
+        public void SerializeShema(Autodesk.Revit.UI.UIApplication uiApp)
+        {
+            WriteElementPairCollectionForDocument(uiApp.ActiveUIDocument.Document);
+        }
+
+        /// <summary>
+        /// Writes the collection back where DeserializeSchemaLocalOrLinked read it: into doc, or, when
+        /// isLinked, into the linked document that stores it.
+        /// </summary>
+        public void SerializeShemaLocalOrLinked(Document doc, bool isLinked)
+        {
+            bool linked = false;
+            WriteElementPairCollectionForDocument(isLinked ? GetDocumentLocalOrLinked(doc, out linked) : doc);
+        }
+
+        private static Document GetDocumentLocalOrLinked(Document doc, out bool isLinked)
+        {
+            isLinked = false;
+            if (GetSchemaEntity(doc) == null)
+            {
+                foreach (Document linkedDoc in NordeMex.ElementUtils.DocumentUtils.GetAllDocuments(doc, true))
+                {
+                    if (linkedDoc != null && linkedDoc != doc && GetSchemaEntity(linkedDoc) != null)
+                    {
+                        isLinked = true;
+                        return linkedDoc;
+                    }
+                }
+            }
+            return doc;
         }
 
         public static void SaveElementPairs(Document doc,

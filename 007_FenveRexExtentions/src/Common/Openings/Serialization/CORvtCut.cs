@@ -37,10 +37,10 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         public CutOpeningDocumentManager CutDocumentsManager;
 
         [XmlIgnore]
-        public PelreLia_CutOuts ProjectCutOuts;
+        public ElementPairCollection ProjectCutOuts;
 
         [XmlIgnore]
-        public PelreLia_CutOuts check4DeletedCutOuts;
+        public ElementPairCollection check4DeletedCutOuts;
 
         [XmlIgnore]
         public bool check4Delete;
@@ -69,7 +69,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
             {
                 foreach (ElementPair pelreLiaElementPair in Elements)
                 {
-                    if (pelreLiaElementPair.Main.Category.Id == categoryId)
+                    if (pelreLiaElementPair.CuttingElement.Category.Id == categoryId)
                     {
                         // This keeps the result free of duplicates as decided by the pair's
                         // Equals. The overloads below do not do this.
@@ -88,7 +88,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
             {
                 foreach (ElementPair pelreLiaElementPair in Elements)
                 {
-                    if (pelreLiaElementPair.Main.Category.Id == categoryId && pelreLiaElementPair.Main.CutCategoryName == cutCategoryName)
+                    if (pelreLiaElementPair.CuttingElement.Category.Id == categoryId && pelreLiaElementPair.CuttingElement.CutCategoryName == cutCategoryName)
                     {
                         elements.Add(pelreLiaElementPair);
                     }
@@ -106,7 +106,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                 {
                     // A pair matches only when category, cut category name, host Id and element Id
                     // all agree.
-                    if (pelreLiaElementPair.Main.Category.Id == categoryId && pelreLiaElementPair.Main.CutCategoryName == cutCategoryName && pelreLiaElementPair.Linked.Id == cutObejectId && pelreLiaElementPair.Main.Id == elementID)
+                    if (pelreLiaElementPair.CuttingElement.Category.Id == categoryId && pelreLiaElementPair.CuttingElement.CutCategoryName == cutCategoryName && pelreLiaElementPair.HostElement.Id == cutObejectId && pelreLiaElementPair.CuttingElement.Id == elementID)
                     {
                         elements.Add(pelreLiaElementPair);
                     }
@@ -119,7 +119,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         /// COR-954
         /// OBSOLETE! OBSOLETE! OBSOLETE! OBSOLETE! OBSOLETE! OBSOLETE! OBSOLETE! OBSOLETE! 
         /// </summary>
-        public void AddReadElementsByMainCategoryId(ref CORvtCut cut, int categoryId, string cutCategoryName, double mainElementOffset, double insulationThickness, string insulationType, int objectID, int elementId, List<CORvtSelectedGroupParameters> parameters,CORvtCutElementForm currentElementForm)
+        public void AddReadElementsByMainCategoryId(ref CORvtCut cut, int categoryId, string cutCategoryName, double mainElementOffset, double insulationThickness, string insulationType, int objectID, int elementId, List<ParameterInfo> parameters,OpeningShape currentElementForm)
         {
             List<ElementPair> elementPairsList = GetByMainCategoryIdNew(categoryId, cutCategoryName, objectID, elementId);
 
@@ -129,11 +129,11 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                 {
                     if(pelreLiaElementPair != null)
                     {
-                        pelreLiaElementPair.Main.InsulationThickness = insulationThickness;
-                        pelreLiaElementPair.Main.InsulationType = insulationType;
-                        pelreLiaElementPair.Main.Offset = mainElementOffset;
-                        pelreLiaElementPair.Main.InitSelectedParameters(parameters);
-                        pelreLiaElementPair.Main.CurrentElementForm = currentElementForm;
+                        pelreLiaElementPair.CuttingElement.InsulationThickness = insulationThickness;
+                        pelreLiaElementPair.CuttingElement.InsulationType = insulationType;
+                        pelreLiaElementPair.CutOffset = mainElementOffset;
+                        pelreLiaElementPair.CuttingElement.BidGroupingParameters = parameters;
+                        pelreLiaElementPair.CurrentElementForm = currentElementForm;
 
                         // The matched pairs are the same objects held in this instance. Their
                         // fields change here as well, and they are shared with the target cut.
@@ -146,7 +146,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         /// <summary>
         /// COR-954
         /// </summary>
-        public void AddElementsByMainCategoryIdNew(ref CORvtCut cut, int categoryId, string cutCategoryName, double mainElementOffset, double insulationThickness, string insulationType, int objectID, int elementId, CORvtCutElementForm currentElementForm)
+        public void AddElementsByMainCategoryIdNew(ref CORvtCut cut, int categoryId, string cutCategoryName, double mainElementOffset, double insulationThickness, string insulationType, int objectID, int elementId, OpeningShape currentElementForm)
         {
             List<ElementPair> elementPairsList = GetByMainCategoryIdNew(categoryId, cutCategoryName, objectID, elementId);
 
@@ -157,10 +157,10 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                 {
                     if(pelreLiaElementPair != null)
                     {
-                        pelreLiaElementPair.Main.InsulationThickness = insulationThickness;
-                        pelreLiaElementPair.Main.InsulationType = insulationType;
-                        pelreLiaElementPair.Main.Offset = mainElementOffset;
-                        pelreLiaElementPair.Main.CurrentElementForm = currentElementForm;
+                        pelreLiaElementPair.CuttingElement.InsulationThickness = insulationThickness;
+                        pelreLiaElementPair.CuttingElement.InsulationType = insulationType;
+                        pelreLiaElementPair.CutOffset = mainElementOffset;
+                        pelreLiaElementPair.CurrentElementForm = currentElementForm;
 
                         cut.Elements.Add(pelreLiaElementPair);
                     }
@@ -171,7 +171,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         /// <summary>
         /// COR-954
         /// </summary>
-        public void AddElementsByMainCategoryIdNew(ref CORvtCut cut, int categoryId, string cutCategoryName, double mainElementOffset, int objectID, int elementId, CORvtCutElementForm currentElementForm, double insullationThickness)
+        public void AddElementsByMainCategoryIdNew(ref CORvtCut cut, int categoryId, string cutCategoryName, double mainElementOffset, int objectID, int elementId, OpeningShape currentElementForm, double insullationThickness)
         {
             List<ElementPair> elementPairsList = GetByMainCategoryIdNew(categoryId, cutCategoryName, objectID, elementId);
 
@@ -181,9 +181,9 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                 {
                     if(pelreLiaElementPair != null)
                     {
-                        pelreLiaElementPair.Main.Offset = mainElementOffset;
-                        pelreLiaElementPair.Main.CurrentElementForm = currentElementForm;
-                        pelreLiaElementPair.Main.InsulationThickness = insullationThickness;
+                        pelreLiaElementPair.CutOffset = mainElementOffset;
+                        pelreLiaElementPair.CurrentElementForm = currentElementForm;
+                        pelreLiaElementPair.CuttingElement.InsulationThickness = insullationThickness;
 
                         cut.Elements.Add(pelreLiaElementPair);
                     }  
@@ -200,25 +200,25 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                 {
                     // With a GUID, pairs match on a case-insensitive GUID or on an equal insertion
                     // point. Either test alone adds the pair.
-                    if (!String.IsNullOrWhiteSpace(elPair.Main.GUID))
+                    if (!String.IsNullOrWhiteSpace(elPair.CuttingElement.GUID))
                     {
-                        if (!String.IsNullOrWhiteSpace(pelreLiaElementPair.Main.GUID))
+                        if (!String.IsNullOrWhiteSpace(pelreLiaElementPair.CuttingElement.GUID))
                         {
-                            if (pelreLiaElementPair.Main.GUID.ToLower() == (elPair.Main.GUID.ToLower()))
+                            if (pelreLiaElementPair.CuttingElement.GUID.ToLower() == (elPair.CuttingElement.GUID.ToLower()))
                             {
                                 deleteList.Add(pelreLiaElementPair);
                             }
                         }
 
-                        bool isInsertionPointEqual = CutOutComparer.IsEqual(pelreLiaElementPair, elPair);
+                        bool isInsertionPointEqual = ElementPair.IsEqual(pelreLiaElementPair, elPair);
                         if (isInsertionPointEqual)
                         {
                             deleteList.Add(pelreLiaElementPair);
                         }
                     }
-                    else if (String.IsNullOrWhiteSpace(elPair.Main.uId))
+                    else if (String.IsNullOrWhiteSpace(elPair.CuttingElement.GUID))
                     {
-                        if (pelreLiaElementPair.Main.Id == elPair.Main.Id)
+                        if (pelreLiaElementPair.CuttingElement.Id == elPair.CuttingElement.Id)
                         {
                             deleteList.Add(pelreLiaElementPair);
                         }
@@ -239,7 +239,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         /// COR-954
         /// OBSOLETE! OBSOLETE! OBSOLETE! OBSOLETE! OBSOLETE! OBSOLETE! OBSOLETE! OBSOLETE! 
         /// </summary>
-        public void AddReadElementsByPseudoId(ref CORvtCut cut, string pseudoUID, List<ParameterInfo> parametersNew, double mainElementOffset, CORvtCutElementForm currentElementForm)
+        public void AddReadElementsByPseudoId(ref CORvtCut cut, string pseudoUID, List<ParameterInfo> parametersNew, double mainElementOffset, OpeningShape currentElementForm)
         {
             List<ElementPair> elementPairsList = GetByPseudoID(pseudoUID);
 
@@ -249,9 +249,9 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                 {
                     if(pelreLiaElementPair != null)
                     {
-                        pelreLiaElementPair.Main.Offset = mainElementOffset;
-                        pelreLiaElementPair.Main.CurrentElementForm = currentElementForm;
-                        pelreLiaElementPair.Main.ExportParameters = parametersNew;
+                        pelreLiaElementPair.CutOffset = mainElementOffset;
+                        pelreLiaElementPair.CurrentElementForm = currentElementForm;
+                        pelreLiaElementPair.CuttingElement.ExportParameters = parametersNew;
 
                         cut.Elements.Add(pelreLiaElementPair);
                     }
@@ -272,7 +272,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                 {
                     // This is plain string equality, so a null pseudoUID matches only pairs whose
                     // PseudoUID is also null.
-                    if (pelreLiaElementPair.PseudoUID == pseudoUID)
+                    if (pelreLiaElementPair.PairGuid == pseudoUID)
                     {
                         elements.Add(pelreLiaElementPair);
                     }
@@ -290,7 +290,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
 
             List<Autodesk.Revit.DB.Element> totalIfcElements = null;
 
-            PelreLia_CutOuts rvtOpenings = null;
+            ElementPairCollection rvtOpenings = null;
             // Stored openings are loaded only on the HTML read path. A load failure leaves null,
             // which turns off the already-stored fallback in the intersection checks.
             if (fromReadHTML)
@@ -316,9 +316,9 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
 
                     if (check4Joined)
                     {
-                        if (CutOutComparer.IsOpeningJoined(elementPair))
+                        if (ElementPair.IsOpeningJoined(elementPair))
                         {
-                            List<ElementPair> tmpElPairList = CutOutComparer.GetLowestLevelOpenings(elementPair);
+                            List<ElementPair> tmpElPairList = ElementPair.GetLowestLevelOpenings(elementPair);
 
                             // An empty result means this opening is a sub-opening joined into a
                             // main one. The pair itself is then kept as the single item.
@@ -336,7 +336,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
 
                         if (element == null)
                         {
-                            if (elPair.IsIFCElement)
+                            if (elPair.CuttingElement.IsIFCElement)
                             {
                                 // IFC elements are collected at most once per call and only when
                                 // some pair needs them.
@@ -350,7 +350,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                                     // First throws when no element has a matching IFC GUID. The
                                     // catch leaves the element null, so the pair is recorded as
                                     // not in the model.
-                                    element = totalIfcElements.First(x => ParameterUtils.GetParameterValueString(x, BuiltInParameter.IFC_GUID) == elPair.IFC_GUID);
+                                    element = totalIfcElements.First(x => ParameterUtils.GetParameterValueString(x, BuiltInParameter.IFC_GUID) == elPair.CuttingElement.IFC_GUID);
                                 }
                                 catch { }
                             }
@@ -371,8 +371,8 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                             }
                             else
                             {
-                                elPair.Main.oElement = element;
-                                elPair.Main.uId = element.UniqueId;
+                                elPair.CuttingElement.oElement = element;
+                                elPair.CuttingElement.GUID = element.UniqueId;
                                 bool elSide = false;
                                 if (ElementChecker.IsElementIFCElement(element, elPair))
                                     elSide = true;
@@ -391,13 +391,13 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                                         // Failures while reading insulation are swallowed, and the
                                         // thickness set earlier is left as it was.
                                         CommonOpening.GetInsullationThicknessApiUnits(element, out insThick);
-                                        elPair.Main.InsulationThickness = insThick;
+                                        elPair.CuttingElement.InsulationThickness = insThick;
                                     }
                                     catch { }
 
                                     GlobalParametersOpenings.ExcludeReason excludeReason = GlobalParametersOpenings.ExcludeReason.NotExcluded;
                                     //SKIP calculations for Element IF Element has defined IFC data
-                                    if (!elPair.IsIFCElement)
+                                    if (!elPair.CuttingElement.IsIFCElement)
                                     {
                                         if (element.Location != null && element.Location is LocationCurve)
                                         {
@@ -425,7 +425,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                                     {
                                         // IFC elements take their line from the stored location
                                         // points, not from the model element.
-                                        Line oLine = elPair.IFCElementData.LocationPoints.ToLinePositiveZ(CutDocumentsManager.CurrentProjectDocument);
+                                        Line oLine = elPair.CuttingElement.IFCElementData.LocationPoints.ToLinePositiveZ(CutDocumentsManager.CurrentProjectDocument);
 
                                         if(oLine != null)
                                         {
@@ -483,7 +483,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
 
                     if (element == null)
                     {
-                        if (elementPair.IsIFCElement)
+                        if (elementPair.CuttingElement.IsIFCElement)
                         {
                             if (totalIfcElements == null)
                             {
@@ -492,7 +492,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
 
                             try
                             {
-                                element = totalIfcElements.First(x => ParameterUtils.GetParameterValueString(x, BuiltInParameter.IFC_GUID) == elementPair.IFC_GUID);
+                                element = totalIfcElements.First(x => ParameterUtils.GetParameterValueString(x, BuiltInParameter.IFC_GUID) == elementPair.CuttingElement.IFC_GUID);
                             }
                             catch { }
                         }
@@ -511,7 +511,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                         }
                         else
                         {
-                            elementPair.Main.uId = element.UniqueId;
+                            elementPair.CuttingElement.GUID = element.UniqueId;
                             bool elSide = false;
                             if (ElementChecker.IsElementIFCElement(element, elementPair))
                                 elSide = true;
@@ -523,12 +523,12 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                             {
                                 // The element is set only after the IFC-side check. The method
                                 // above sets it before that check.
-                                elementPair.Main.oElement = element;
+                                elementPair.CuttingElement.oElement = element;
 
                                 #region  added_user_opening 
                                 GlobalParametersOpenings.ExcludeReason excludeReason = GlobalParametersOpenings.ExcludeReason.NotExcluded;
                                 //SKIP calculations for Element IF Element has defined IFC data
-                                if (!elementPair.IsIFCElement)
+                                if (!elementPair.CuttingElement.IsIFCElement)
                                 {
                                     if (element.Location != null && element.Location is LocationCurve)
                                     {
@@ -560,7 +560,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                                 }
                                 else
                                 {
-                                    Line oLine = elementPair.IFCElementData.LocationPoints.ToLinePositiveZ(CutDocumentsManager.CurrentProjectDocument);
+                                    Line oLine = elementPair.CuttingElement.IFCElementData.LocationPoints.ToLinePositiveZ(CutDocumentsManager.CurrentProjectDocument);
 
                                     if(oLine != null)
                                     {
@@ -619,13 +619,13 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
             {               
                 foreach (ElementPair zaltezaElementPair in Elements)
                 {
-                    if(zaltezaElementPair != null && zaltezaElementPair.Main != null)
+                    if(zaltezaElementPair != null && zaltezaElementPair.CuttingElement != null)
                     {
                         try
                         {
                             Autodesk.Revit.DB.Element geomElement = CutDocumentsManager.GetPipe(zaltezaElementPair);
                             int shapeEnum = (int)HangersManager.GetShape(geomElement);
-                            zaltezaElementPair.Main.ProfileShape = shapeEnum;
+                            zaltezaElementPair.CuttingElement.ProfileShape = shapeEnum;
                         }
                         catch { }
                     }    
@@ -633,7 +633,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
             }
         }
 
-        public PelreLia_CutOuts GetCurentCutOuts(bool requestFirstTime = false)
+        public ElementPairCollection GetCurentCutOuts(bool requestFirstTime = false)
         {
             // In delete-check mode the session copy is normally returned. The stored schema, local
             // or linked, is read only on a first request when no session copy exists yet.
@@ -643,7 +643,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                 {
                     if(this.check4DeletedCutOuts == null)
                     {
-                        ProjectCutOuts = PelreLia_CutOuts.DeserializeSchemaLocalOrLinked(CutDocumentsManager.uiApp, ref this.check4DeleteIsLinkedProjectInfo);
+                        ProjectCutOuts = ElementPairCollection.DeserializeSchemaLocalOrLinked(CutDocumentsManager.uiApp, ref this.check4DeleteIsLinkedProjectInfo);
                         return ProjectCutOuts;
                     }
                     else
@@ -658,12 +658,12 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
             }
             else
             {
-                PelreLia_CutOuts projectCutOuts;
+                ElementPairCollection projectCutOuts;
                 try
                 {
                     // Outside delete-check mode the schema is read again on every call. A failure
                     // returns null but leaves ProjectCutOuts as it was.
-                    ProjectCutOuts = PelreLia_CutOuts.DeserializeSchema(CutDocumentsManager.uiApp);
+                    ProjectCutOuts = ElementPairCollection.DeserializeSchema(CutDocumentsManager.uiApp);
                     projectCutOuts = ProjectCutOuts;
                 }
                 catch
@@ -674,7 +674,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
             }
         }
 
-        public void SetCutOuts(PelreLia_CutOuts cutOuts)
+        public void SetCutOuts(ElementPairCollection cutOuts)
         {
             try
             {
@@ -693,7 +693,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         /// </summary>
         /// <param name="oElementPair">Element pair for which data will be added</param>
         /// <returns>True - if line is not on surface in case of hosting by wall; if TRUE - the elementpair will be added to the list of openings</returns>
-        private bool AddData4LocationCurveLine(Autodesk.Revit.DB.Line oLine, ref ElementPair oElementPair, ref GlobalParametersOpenings.ExcludeReason excludeReason, bool overideElementForm = false, bool fromReadHTML = false, PelreLia_CutOuts rvtOpenings = null)
+        private bool AddData4LocationCurveLine(Autodesk.Revit.DB.Line oLine, ref ElementPair oElementPair, ref GlobalParametersOpenings.ExcludeReason excludeReason, bool overideElementForm = false, bool fromReadHTML = false, ElementPairCollection rvtOpenings = null)
         {
             bool hasOpDone = true;
             Transform transfLinked = null;
@@ -706,16 +706,16 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
 
                 // Neither transform is resolved without the document list and a titled owner
                 // document. The points then stay in the element's own coordinates.
-                if (CutDocumentsManager.AllDocumentsInfo != null && oElementPair.Main.oElement.Document != null && !String.IsNullOrWhiteSpace(oElementPair.Main.oElement.Document.Title))
+                if (CutDocumentsManager.AllDocumentsInfo != null && oElementPair.CuttingElement.oElement.Document != null && !String.IsNullOrWhiteSpace(oElementPair.CuttingElement.oElement.Document.Title))
                 {
                     foreach (var instInfo in CutDocumentsManager.AllDocumentsInfo)
                     {
                         // Only the first document that holds an element with the host's id
                         // supplies the linked transform. The later `transfLinked == null` test
                         // stops any further lookups.
-                        if (oElementPair.Linked != null && !String.IsNullOrEmpty(oElementPair.Linked.LinkedFileName) && instInfo.document != null && transfLinked == null)
+                        if (oElementPair.HostElement != null && !String.IsNullOrEmpty(oElementPair.HostElement.RvtFileName) && instInfo.document != null && transfLinked == null)
                         {
-                            Autodesk.Revit.DB.Element eementLinked = CollectorUtils.GetElement(instInfo.document, oElementPair.Linked.Id);
+                            Autodesk.Revit.DB.Element eementLinked = CollectorUtils.GetElement(instInfo.document, oElementPair.HostElement.Id);
                             if (eementLinked != null)
                             {
                                 transfLinked = instInfo.instance.GetTransform();
@@ -725,7 +725,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                         // Titles are compared case-insensitively. The loop stops at the first
                         // match, so a linked transform is only found in documents visited up to
                         // that point.
-                        if (instInfo.instance != null && oElementPair.Main.oElement.Document.Title.ToLower() == instInfo.documentTitle.ToLower())
+                        if (instInfo.instance != null && oElementPair.CuttingElement.oElement.Document.Title.ToLower() == instInfo.documentTitle.ToLower())
                         {
                             instDoc = instInfo.instance;
                             break;
@@ -757,23 +757,23 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                 cPoint2 = transfGlobal.OfPoint(cPoint2);
             }
 
-            oElementPair.Main.LocationLine = new CORvtCutLine();
+            oElementPair.CuttingElement.LocationLine = new LinePoints(cPoint, cPoint2);
 
-            oElementPair.Main.LocationLine.X0 = cPoint.X;
-            oElementPair.Main.LocationLine.Y0 = cPoint.Y;
-            oElementPair.Main.LocationLine.Z0 = cPoint.Z;
+            oElementPair.CuttingElement.LocationLine.P0.X = cPoint.X;
+            oElementPair.CuttingElement.LocationLine.P0.Y = cPoint.Y;
+            oElementPair.CuttingElement.LocationLine.P0.Z = cPoint.Z;
 
-            oElementPair.Main.LocationLine.X1 = cPoint2.X;
-            oElementPair.Main.LocationLine.Y1 = cPoint2.Y;
-            oElementPair.Main.LocationLine.Z1 = cPoint2.Z;
+            oElementPair.CuttingElement.LocationLine.P1.X = cPoint2.X;
+            oElementPair.CuttingElement.LocationLine.P1.Y = cPoint2.Y;
+            oElementPair.CuttingElement.LocationLine.P1.Z = cPoint2.Z;
 
             #region  added_user_opening
 
-            if (oElementPair.Main.oElement != null && oElementPair.Main.oElement is MEPCurve)
+            if (oElementPair.CuttingElement.oElement != null && oElementPair.CuttingElement.oElement is MEPCurve)
             {
                 FenveRex.Extentions.InsertElements.InsertElements.MepCurveWHVectors mepCurveWHVectors =
-                                                FenveRex.Extentions.InsertElements.InsertElements.MepCurveWidthHeightVectors
-                                                                .GetMepCurveWHVectorsByPositiveDirection(oElementPair.Main.oElement);
+                                                FenveRex.Extentions.InsertElements.InsertElements.MepCurveWHVectors
+                                                                .GetMepCurveWHVectorsByPositiveDirection(oElementPair.CuttingElement.oElement);
 
                 if (mepCurveWHVectors != null
                     && mepCurveWHVectors.WidthVector != null && mepCurveWHVectors.HeigthVector != null)
@@ -791,14 +791,14 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                         mepCurveWHVectors.WidthVector = transfGlobal.OfVector(mepCurveWHVectors.WidthVector);
                         mepCurveWHVectors.HeigthVector = transfGlobal.OfVector(mepCurveWHVectors.HeigthVector);
                     }
-                    oElementPair.Main.WidthVector = new XYZPoint(mepCurveWHVectors.WidthVector);
-                    oElementPair.Main.HeightVector = new XYZPoint(mepCurveWHVectors.HeigthVector);
+                    oElementPair.WidthVector = new XYZPoint(mepCurveWHVectors.WidthVector);
+                    oElementPair.HeightVector = new XYZPoint(mepCurveWHVectors.HeigthVector);
                 }
             }
 
-            if (oElementPair.Main.oElement.Category != null)
+            if (oElementPair.CuttingElement.oElement.Category != null)
             {
-                oElementPair.Main.InitCategory(oElementPair.Main.oElement.Category.Id.IntegerValue, oElementPair.Main.oElement.Category.Name);
+                oElementPair.CuttingElement.Category = new CategoryInfo(oElementPair.CuttingElement.oElement);
             }
 
             if (fromReadHTML)
@@ -822,28 +822,28 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         private void FillDimmensionsAndElementForm(ElementPair oElementPair, bool overideElementForm)
         {
             //If Element has defined IFC data - Form and Dimmensions can't be calculated from element parameters
-            if (!oElementPair.IsIFCElement)
+            if (!oElementPair.CuttingElement.IsIFCElement)
             {
                 double? OuterDiameter = null;
                 double? InnerDiameter = null;
 
-                OuterDiameter = CutDocumentManager.GetPipeOuterDiameter(oElementPair.Main.oElement);
-                InnerDiameter = CutDocumentManager.GetPipeInnerDiameter(oElementPair.Main.oElement);
+                OuterDiameter = CutDocumentManager.GetPipeOuterDiameter(oElementPair.CuttingElement.oElement);
+                InnerDiameter = CutDocumentManager.GetPipeInnerDiameter(oElementPair.CuttingElement.oElement);
 
                 // A round size from the pipe helpers means a cylinder. Otherwise the width, height
                 // and thickness parameters are tried as a rectangular profile.
                 if (!OuterDiameter.HasValue)
                 {
-                    OuterDiameter = ParameterUtils.GetParameterValue(oElementPair.Main.oElement, OuterSizeParameter);
-                    InnerDiameter = ParameterUtils.GetParameterValue(oElementPair.Main.oElement, InnerSizeParameter);
+                    OuterDiameter = ParameterUtils.GetParameterValueAsDoubleNullable(oElementPair.CuttingElement.oElement, OuterSizeParameter);
+                    InnerDiameter = ParameterUtils.GetParameterValueAsDoubleNullable(oElementPair.CuttingElement.oElement, InnerSizeParameter);
                     // Cable trays are tried with their own size parameters only when neither
                     // generic size parameter gave a value.
-                    if (!OuterDiameter.HasValue && !InnerDiameter.HasValue && (oElementPair.Main.oElement is Autodesk.Revit.DB.Electrical.CableTray))
+                    if (!OuterDiameter.HasValue && !InnerDiameter.HasValue && (oElementPair.CuttingElement.oElement is Autodesk.Revit.DB.Electrical.CableTray))
                     {
-                        OuterDiameter = ParameterUtils.GetParameterValue(oElementPair.Main.oElement, CableTrayOuterSizeParameter);
-                        InnerDiameter = ParameterUtils.GetParameterValue(oElementPair.Main.oElement, CableTrayInnerSizeParameter);
+                        OuterDiameter = ParameterUtils.GetParameterValueAsDoubleNullable(oElementPair.CuttingElement.oElement, CableTrayOuterSizeParameter);
+                        InnerDiameter = ParameterUtils.GetParameterValueAsDoubleNullable(oElementPair.CuttingElement.oElement, CableTrayInnerSizeParameter);
                     }
-                    var oThick = ParameterUtils.GetParameterValue(oElementPair.Main.oElement, ThicknessParameter);
+                    var oThick = ParameterUtils.GetParameterValueAsDoubleNullable(oElementPair.CuttingElement.oElement, ThicknessParameter);
 
                     // A rectangle needs all three values. Cable trays may lack a thickness, and
                     // then get 0 in the next branch. Any other element missing one of them gets no
@@ -852,39 +852,39 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                     {
                         // An existing form is kept unless it is None or an override is requested.
                         // Only the override also copies the form into CurrentElementForm.
-                        if (oElementPair.Main.ElementForm == CORvtCutElementForm.None || overideElementForm)
+                        if (oElementPair.ElementForm == default(OpeningShape) || overideElementForm)
                         {
-                            oElementPair.Main.ElementForm = CORvtCutElementForm.Rectangle;
+                            oElementPair.ElementForm = OpeningShape.Rectangle;
                             if (overideElementForm)
                             {
-                                oElementPair.Main.CurrentElementForm = oElementPair.Main.ElementForm;
+                                oElementPair.CurrentElementForm = oElementPair.ElementForm;
                             }
                         }
 
-                        oElementPair.Main.InitDimentions(OuterDiameter, InnerDiameter, oThick);
+                        oElementPair.Dimentions = new DimensionsInfo(OuterDiameter, InnerDiameter, oThick);
                     }
-                    else if (OuterDiameter.HasValue && InnerDiameter.HasValue && (oElementPair.Main.oElement is Autodesk.Revit.DB.Electrical.CableTray))
+                    else if (OuterDiameter.HasValue && InnerDiameter.HasValue && (oElementPair.CuttingElement.oElement is Autodesk.Revit.DB.Electrical.CableTray))
                     {
-                        if (oElementPair.Main.ElementForm == CORvtCutElementForm.None || overideElementForm)
+                        if (oElementPair.ElementForm == default(OpeningShape) || overideElementForm)
                         {
-                            oElementPair.Main.ElementForm = CORvtCutElementForm.Rectangle;
+                            oElementPair.ElementForm = OpeningShape.Rectangle;
                             if (overideElementForm)
                             {
-                                oElementPair.Main.CurrentElementForm = oElementPair.Main.ElementForm;
+                                oElementPair.CurrentElementForm = oElementPair.ElementForm;
                             }
                         }
 
-                        oElementPair.Main.InitDimentions(OuterDiameter, InnerDiameter, 0);
+                        oElementPair.Dimentions = new DimensionsInfo(OuterDiameter, InnerDiameter, 0);
                     }
                 }
                 else
                 {
-                    if (oElementPair.Main.ElementForm == CORvtCutElementForm.None || overideElementForm)
+                    if (oElementPair.ElementForm == default(OpeningShape) || overideElementForm)
                     {
-                        oElementPair.Main.ElementForm = CORvtCutElementForm.Cylinder;
+                        oElementPair.ElementForm = OpeningShape.Round;
                         if (overideElementForm)
                         {
-                            oElementPair.Main.CurrentElementForm = oElementPair.Main.ElementForm;
+                            oElementPair.CurrentElementForm = oElementPair.ElementForm;
                         }
                     }
 
@@ -902,7 +902,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                         // 0. The check below relies on that.
                         InnerDiameter = 0d;
                     }
-                    if(oElementPair.Main.ShapeLock)
+                    if(oElementPair.LockOpeningShape)
                     {
                         // When the shape is locked, an inner size within 0.0001 of zero is
                         // replaced by the outer size. A missing inner diameter therefore never
@@ -913,25 +913,25 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                         }
                     }
 
-                    oElementPair.Main.InitDimentions(OuterDiameter, InnerDiameter, OuterDiameterSubstractInnerDiameter);
+                    oElementPair.Dimentions = new DimensionsInfo(OuterDiameter, InnerDiameter, OuterDiameterSubstractInnerDiameter);
                 }
             }
             else
             {
-                if (oElementPair.Main.ElementForm == CORvtCutElementForm.None || overideElementForm)
+                if (oElementPair.ElementForm == default(OpeningShape) || overideElementForm)
                 {
                     // IFC data carries its own shape. It is cast straight to the element form
                     // enum, so both must keep matching values.
-                    oElementPair.Main.ElementForm = (CORvtCutElementForm)oElementPair.IFCElementData.Shape;
+                    oElementPair.ElementForm = oElementPair.CuttingElement.IFCElementData.Shape == Common.StorageClasses.Shape.Rectangular ? OpeningShape.Rectangle : OpeningShape.Round;
                     if (overideElementForm)
                     {
-                        oElementPair.Main.CurrentElementForm = oElementPair.Main.ElementForm;
+                        oElementPair.CurrentElementForm = oElementPair.ElementForm;
                     }
                 }
 
                 // Form and size for IFC elements come only from the IFC data, never from element
                 // parameters.
-                oElementPair.Main.InitDimentions(oElementPair.IFCElementData);
+                oElementPair.Dimentions = DimensionsInfo.InitDimentions(oElementPair.CuttingElement.IFCElementData);
             }
         }
 
@@ -943,54 +943,54 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         {
             #region  added_user_opening 
             // Only flexible ducts are handled. Other spline elements get no data here.
-            if (oElementPair.Main.oElement.Category.Id.IntegerValue == (int)BuiltInCategory.OST_FlexDuctCurves)
+            if (oElementPair.CuttingElement.oElement.Category.Id.IntegerValue == (int)BuiltInCategory.OST_FlexDuctCurves)
             {
-                oElementPair.Main.HermiteSpline = new HermiteSplineLine(oHermiteSpline);
+                oElementPair.CuttingElement.HermiteSpline = new HermiteSplineLine(oHermiteSpline);
 
-                if (oElementPair.Main.oElement.Category != null)
+                if (oElementPair.CuttingElement.oElement.Category != null)
                 {
-                    oElementPair.Main.InitCategory(oElementPair.Main.oElement.Category.Id.IntegerValue, oElementPair.Main.oElement.Category.Name);
+                    oElementPair.CuttingElement.Category = new CategoryInfo(oElementPair.CuttingElement.oElement);
                 }
 
                 double? OuterDiameter = null;
-                OuterDiameter = CutDocumentManager.GetPipeOuterDiameter(oElementPair.Main.oElement);
+                OuterDiameter = CutDocumentManager.GetPipeOuterDiameter(oElementPair.CuttingElement.oElement);
 
                 if (!OuterDiameter.HasValue)
                 {
-                    OuterDiameter = ParameterUtils.GetParameterValue(oElementPair.Main.oElement, OuterSizeParameter);
-                    var iDiam = ParameterUtils.GetParameterValue(oElementPair.Main.oElement, InnerSizeParameter);
-                    var oThick = ParameterUtils.GetParameterValue(oElementPair.Main.oElement, ThicknessParameter);
+                    OuterDiameter = ParameterUtils.GetParameterValueAsDoubleNullable(oElementPair.CuttingElement.oElement, OuterSizeParameter);
+                    var iDiam = ParameterUtils.GetParameterValueAsDoubleNullable(oElementPair.CuttingElement.oElement, InnerSizeParameter);
+                    var oThick = ParameterUtils.GetParameterValueAsDoubleNullable(oElementPair.CuttingElement.oElement, ThicknessParameter);
 
                     // A rectangular flexible duct needs all three sizes. Otherwise it gets no form
                     // and no dimensions.
                     if (OuterDiameter.HasValue && iDiam.HasValue && oThick.HasValue)
                     {
-                        if (oElementPair.Main.ElementForm == CORvtCutElementForm.None || overideElementForm)
+                        if (oElementPair.ElementForm == default(OpeningShape) || overideElementForm)
                         {
-                            oElementPair.Main.ElementForm = CORvtCutElementForm.Rectangle;
+                            oElementPair.ElementForm = OpeningShape.Rectangle;
                             if (overideElementForm)
                             {
-                                oElementPair.Main.CurrentElementForm = oElementPair.Main.ElementForm;
+                                oElementPair.CurrentElementForm = oElementPair.ElementForm;
                             }
                         }
 
-                        oElementPair.Main.InitDimentions(OuterDiameter, iDiam, oThick);
+                        oElementPair.Dimentions = new DimensionsInfo(OuterDiameter, iDiam, oThick);
                     }
                 }
                 else
                 {
-                    if (oElementPair.Main.ElementForm == CORvtCutElementForm.None || overideElementForm)
+                    if (oElementPair.ElementForm == default(OpeningShape) || overideElementForm)
                     {
-                        oElementPair.Main.ElementForm = CORvtCutElementForm.Cylinder;
+                        oElementPair.ElementForm = OpeningShape.Round;
                         if (overideElementForm)
                         {
-                            oElementPair.Main.CurrentElementForm = oElementPair.Main.ElementForm;
+                            oElementPair.CurrentElementForm = oElementPair.ElementForm;
                         }
                     }
 
                     // A round flexible duct gets only its outer size, with zero inner size and
                     // zero thickness.
-                    oElementPair.Main.InitDimentions(OuterDiameter, 0, 0);
+                    oElementPair.Dimentions = new DimensionsInfo(OuterDiameter, 0, 0);
                 }
             }
             #endregion
@@ -1003,14 +1003,14 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         /// <returns>Return TRUE for cases:
         /// 1. Cutting element - if intersection with floor/roof/ceiling found
         /// 2. Host - if intersection2 with walls and script detected intersection2</returns>
-        private bool CheckIntersections(ref ElementPair oElementPair, ref GlobalParametersOpenings.ExcludeReason excludeReason ,bool fromReadHTML = false, PelreLia_CutOuts rvtOpenings = null)
+        private bool CheckIntersections(ref ElementPair oElementPair, ref GlobalParametersOpenings.ExcludeReason excludeReason ,bool fromReadHTML = false, ElementPairCollection rvtOpenings = null)
         {
             bool hasOpDone = true;
             excludeReason = GlobalParametersOpenings.ExcludeReason.NotExcluded;
             List<Face> intersectionfaces = null;
 
-            XYZ loc0 = new XYZ(oElementPair.Main.LocationLine.X0, oElementPair.Main.LocationLine.Y0, oElementPair.Main.LocationLine.Z0);
-            XYZ loc1 = new XYZ(oElementPair.Main.LocationLine.X1, oElementPair.Main.LocationLine.Y1, oElementPair.Main.LocationLine.Z1);
+            XYZ loc0 = new XYZ(oElementPair.CuttingElement.LocationLine.P0.X, oElementPair.CuttingElement.LocationLine.P0.Y, oElementPair.CuttingElement.LocationLine.P0.Z);
+            XYZ loc1 = new XYZ(oElementPair.CuttingElement.LocationLine.P1.X, oElementPair.CuttingElement.LocationLine.P1.Y, oElementPair.CuttingElement.LocationLine.P1.Z);
             Line lineElem = LineUtils.NewLine(loc0, loc1, true);
 
             Autodesk.Revit.DB.Element hostElement = CutDocumentsManager.GetHost(oElementPair);
@@ -1056,8 +1056,8 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                 {
                     if (lengthen)
                     {
-                        loc0 = new XYZ(oElementPair.Main.LocationLine.X0, oElementPair.Main.LocationLine.Y0, oElementPair.Main.LocationLine.Z0);
-                        loc1 = new XYZ(oElementPair.Main.LocationLine.X1, oElementPair.Main.LocationLine.Y1, oElementPair.Main.LocationLine.Z1);
+                        loc0 = new XYZ(oElementPair.CuttingElement.LocationLine.P0.X, oElementPair.CuttingElement.LocationLine.P0.Y, oElementPair.CuttingElement.LocationLine.P0.Z);
+                        loc1 = new XYZ(oElementPair.CuttingElement.LocationLine.P1.X, oElementPair.CuttingElement.LocationLine.P1.Y, oElementPair.CuttingElement.LocationLine.P1.Z);
                         // A single hit usually means the element starts or ends inside the host. A
                         // provisional 100-unit extension at both ends lets the second search reach
                         // both faces. This extended line is not stored; only the one sized on the
@@ -1077,20 +1077,20 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                             // give 2.8 added to each end, so the line fully crosses the host with
                             // room to spare.
                             double dimmensionxyz = totalIntersectionPoint1.DistanceTo(totalIntersectionPoint2) + 2;
-                            loc0 = new XYZ(oElementPair.Main.LocationLine.X0, oElementPair.Main.LocationLine.Y0, oElementPair.Main.LocationLine.Z0);
-                            loc1 = new XYZ(oElementPair.Main.LocationLine.X1, oElementPair.Main.LocationLine.Y1, oElementPair.Main.LocationLine.Z1);
+                            loc0 = new XYZ(oElementPair.CuttingElement.LocationLine.P0.X, oElementPair.CuttingElement.LocationLine.P0.Y, oElementPair.CuttingElement.LocationLine.P0.Z);
+                            loc1 = new XYZ(oElementPair.CuttingElement.LocationLine.P1.X, oElementPair.CuttingElement.LocationLine.P1.Y, oElementPair.CuttingElement.LocationLine.P1.Z);
                             LineUtils.LengthenLine(ref loc0, ref loc1, dimmensionxyz, dimmensionxyz);
-                            oElementPair.Main.LocationLine.X0 = loc0.X;
-                            oElementPair.Main.LocationLine.Y0 = loc0.Y;
-                            oElementPair.Main.LocationLine.Z0 = loc0.Z;
+                            oElementPair.CuttingElement.LocationLine.P0.X = loc0.X;
+                            oElementPair.CuttingElement.LocationLine.P0.Y = loc0.Y;
+                            oElementPair.CuttingElement.LocationLine.P0.Z = loc0.Z;
 
-                            oElementPair.Main.LocationLine.X1 = loc1.X;
-                            oElementPair.Main.LocationLine.Y1 = loc1.Y;
-                            oElementPair.Main.LocationLine.Z1 = loc1.Z;
+                            oElementPair.CuttingElement.LocationLine.P1.X = loc1.X;
+                            oElementPair.CuttingElement.LocationLine.P1.Y = loc1.Y;
+                            oElementPair.CuttingElement.LocationLine.P1.Z = loc1.Z;
 
                             // This is cleared only on this path, where the element did not pass
                             // through the host on its own and the line had to be extended.
-                            oElementPair.Main.FullIntersect = false;
+                            oElementPair.FullIntersect = false;
                         }
                     }
                     else
@@ -1103,8 +1103,8 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                 ElementPair currentElementPair = oElementPair;
                 // The element counts as already placed if any stored opening equals it or contains
                 // it as a sub-opening. Some failed-hit rejections below are then waived.
-                if (rvtOpenings != null && rvtOpenings.CutOuts != null
-                    && rvtOpenings.CutOuts.Any(x => CutOutComparer.IsEqualOrSubOpening(currentElementPair, x.ElementPair)))
+                if (rvtOpenings != null && rvtOpenings.ElementPairs != null
+                    && rvtOpenings.ElementPairs.Any(x => ElementPair.IsEqualOrSubOpening(currentElementPair, x)))
                 {
                     isInProjectCutOuts = true;
                 }
@@ -1185,9 +1185,9 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                             {
                                 try
                                 {
-                                    if (rvtOpenings != null && rvtOpenings.CutOuts != null)
+                                    if (rvtOpenings != null && rvtOpenings.ElementPairs != null)
                                     {
-                                        if (rvtOpenings.CutOuts.Any(x => CutOutComparer.IsEqual(x.ElementPair, currentElementPair)))
+                                        if (rvtOpenings.ElementPairs.Any(x => ElementPair.IsEqual(x, currentElementPair)))
                                         {
                                             isInProjectCutOuts = true;
                                         }
@@ -1237,7 +1237,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
             {
                 foreach (ElementPair pelreLiaElementPair in Elements)
                 {
-                    Element hostElement = CollectorUtils.GetElement(CutDocumentsManager.uiApp, pelreLiaElementPair.Linked.Id);
+                    Element hostElement = CollectorUtils.GetElement(CutDocumentsManager.uiApp, pelreLiaElementPair.HostElement.Id);
                     if (hostElement != null)
                     {
                         // Walls are tested first, then floors and ceilings by type, then ceilings,
@@ -1271,8 +1271,8 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
 
         private void CalculateInsertionPointForWall(ElementPair oElementPair, Element oHostElement)
         {
-            XYZ loc0 = new XYZ(oElementPair.Main.LocationLine.X0, oElementPair.Main.LocationLine.Y0, oElementPair.Main.LocationLine.Z0);
-            XYZ loc1 = new XYZ(oElementPair.Main.LocationLine.X1, oElementPair.Main.LocationLine.Y1, oElementPair.Main.LocationLine.Z1);
+            XYZ loc0 = new XYZ(oElementPair.CuttingElement.LocationLine.P0.X, oElementPair.CuttingElement.LocationLine.P0.Y, oElementPair.CuttingElement.LocationLine.P0.Z);
+            XYZ loc1 = new XYZ(oElementPair.CuttingElement.LocationLine.P1.X, oElementPair.CuttingElement.LocationLine.P1.Y, oElementPair.CuttingElement.LocationLine.P1.Z);
             Line lineElem = LineUtils.NewLine(loc0, loc1, true);
             List<Face> intersectionfaces = null;
 
@@ -1292,7 +1292,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
             if (intersections != null && intersections.Count == 2)
             {
                 XYZ middlePoint = (intersections[0] + intersections[1]) / 2;
-                oElementPair.Main.CalculatedInsertPoint = new XYZPoint(middlePoint);
+                oElementPair.CalculatedInsertPoint = new XYZPoint(middlePoint);
             }
         }
 
@@ -1301,8 +1301,8 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         {
             List<Face> intersectionfaces = null;
 
-            XYZ loc0 = new XYZ(oElementPair.Main.LocationLine.X0, oElementPair.Main.LocationLine.Y0, oElementPair.Main.LocationLine.Z0);
-            XYZ loc1 = new XYZ(oElementPair.Main.LocationLine.X1, oElementPair.Main.LocationLine.Y1, oElementPair.Main.LocationLine.Z1);
+            XYZ loc0 = new XYZ(oElementPair.CuttingElement.LocationLine.P0.X, oElementPair.CuttingElement.LocationLine.P0.Y, oElementPair.CuttingElement.LocationLine.P0.Z);
+            XYZ loc1 = new XYZ(oElementPair.CuttingElement.LocationLine.P1.X, oElementPair.CuttingElement.LocationLine.P1.Y, oElementPair.CuttingElement.LocationLine.P1.Z);
             Line lineElem = LineUtils.NewLine(loc0, loc1, true);
 
             List<XYZ> intersections = FindIntersection.FindIntersectionsMethod(lineElem, oHostElement, ref intersectionfaces, CutDocumentsManager.uiApp);
@@ -1331,14 +1331,14 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
 
                     CommonForPROandSimple.GetPointAndFaceForRoofFloor(intersectionfaces, intersections, ref middlePoint);
                 }
-                oElementPair.Main.CalculatedInsertPoint = new XYZPoint(middlePoint);
+                oElementPair.CalculatedInsertPoint = new XYZPoint(middlePoint);
             }
         }
 
         private void CalculateInsertionPointForStructuralFraming(ElementPair oElementPair, Element oHostElement)
         {
-            XYZ loc0 = new XYZ(oElementPair.Main.LocationLine.X0, oElementPair.Main.LocationLine.Y0, oElementPair.Main.LocationLine.Z0);
-            XYZ loc1 = new XYZ(oElementPair.Main.LocationLine.X1, oElementPair.Main.LocationLine.Y1, oElementPair.Main.LocationLine.Z1);
+            XYZ loc0 = new XYZ(oElementPair.CuttingElement.LocationLine.P0.X, oElementPair.CuttingElement.LocationLine.P0.Y, oElementPair.CuttingElement.LocationLine.P0.Z);
+            XYZ loc1 = new XYZ(oElementPair.CuttingElement.LocationLine.P1.X, oElementPair.CuttingElement.LocationLine.P1.Y, oElementPair.CuttingElement.LocationLine.P1.Z);
             Line lineElem = LineUtils.NewLine(loc0, loc1, true);
 
             // For framing the intersections are computed, but no insertion point is set in this
@@ -1371,7 +1371,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
 
                     // The category filters apply only when both the stored category and the live
                     // element's category are valid. Otherwise the pair is removed.
-                    if (pelreLiaElementPair.Main.Category != null && pelreLiaElementPair.Main.Category.Id != ElementId.InvalidElementId.IntegerValue
+                    if (pelreLiaElementPair.CuttingElement.Category != null && pelreLiaElementPair.CuttingElement.Category.Id != ElementId.InvalidElementId.IntegerValue
                         && el != null && el.Category != null && el.Category.Id != ElementId.InvalidElementId)
                     {
                         // A pair survives if its element's category is a cutting category or its
@@ -1380,7 +1380,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                         {
                             addToList = false; //If it is PelreLia_Opening - don't delete!
                         }
-                        if (categoriesToCut != null && categoriesToCut.Contains(pelreLiaElementPair.Main.Category.Id))
+                        if (categoriesToCut != null && categoriesToCut.Contains(pelreLiaElementPair.CuttingElement.Category.Id))
                         {
                             addToList = false;  //If it is PelreLia_Opening - don't delete!
                         }
@@ -1445,7 +1445,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                 if (pelreLiaElementPair != null)
                 {
                     //Hosts are from links!
-                    Element findElementByLinkedId = CollectorUtils.GetElement(CutDocumentsManager.uiApp, pelreLiaElementPair.Linked.Id);
+                    Element findElementByLinkedId = CollectorUtils.GetElement(CutDocumentsManager.uiApp, pelreLiaElementPair.HostElement.Id);
                     if (findElementByLinkedId != null)
                     {
                         string findElementTypeName = ElementInfoUtils.GetFamilyAndTypeName(findElementByLinkedId);
@@ -1476,41 +1476,41 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
             // nothing is written back.
             if (check4Delete && check4DeletedCutOuts != null)
             {
-                PelreLia_CutOuts curentCutOuts = PelreLia_CutOuts.DeserializeSchemaLocalOrLinked(CutDocumentsManager.uiApp, ref check4DeleteIsLinkedProjectInfo);
+                ElementPairCollection curentCutOuts = ElementPairCollection.DeserializeSchemaLocalOrLinked(CutDocumentsManager.uiApp, ref check4DeleteIsLinkedProjectInfo);
 
                 if (curentCutOuts != null)
                 {
                     //COR-2127 - PelreLia_Cut Out Id matching started
-                    for (int idx = curentCutOuts.CutOuts.Count - 1; idx >= 0 ; idx--)
+                    for (int idx = curentCutOuts.ElementPairs.Count - 1; idx >= 0 ; idx--)
                     {
-                        PelreLia_CutOut cutOutPI = curentCutOuts.CutOuts[idx];
+                        ElementPair cutOutPI = curentCutOuts.ElementPairs[idx];
                         
                         if(cutOutPI != null)
                         {
                             // A stored cut-out whose Id is absent from the session copy counts as
                             // deleted by the user and is dropped from what gets saved.
-                            if(!check4DeletedCutOuts.CutOuts.Any(x => x.Id == cutOutPI.Id))
+                            if(!check4DeletedCutOuts.ElementPairs.Any(x => x.Id == cutOutPI.Id))
                             {
-                                curentCutOuts.CutOuts.RemoveAt(idx); //Deleted by User
+                                curentCutOuts.ElementPairs.RemoveAt(idx); //Deleted by User
                             }
                         }
                     }
 
-                    foreach (PelreLia_CutOut cutOut in check4DeletedCutOuts.CutOuts)
+                    foreach (ElementPair cutOut in check4DeletedCutOuts.ElementPairs)
                     {
                         if (cutOut != null)
                         {
                             // Session cut-outs with an Id not yet stored count as newly created
                             // and are appended. The additions come after the removals, so they are
                             // never removed again in this pass.
-                            if(!curentCutOuts.CutOuts.Any(x => x.Id == cutOut.Id))
+                            if(!curentCutOuts.ElementPairs.Any(x => x.Id == cutOut.Id))
                             {
-                                curentCutOuts.CutOuts.Add(cutOut); //Created by User
+                                curentCutOuts.ElementPairs.Add(cutOut); //Created by User
                             }
                         }
                     }
 
-                    foreach (PelreLia_CutOut cutOut in check4DeletedCutOuts.CutOuts)
+                    foreach (ElementPair cutOut in check4DeletedCutOuts.ElementPairs)
                     {
                         try
                         {
@@ -1520,8 +1520,8 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                             {
                                 // FindIndex returns -1 when no Id matches. The indexer then
                                 // throws, and the catch skips that cut-out.
-                                int idx = curentCutOuts.CutOuts.FindIndex(x => x.Id == cutOut.Id);
-                                curentCutOuts.CutOuts[idx] = cutOut; //COR-2127 - Replacement with modified PelreLia_Openings - for Min/Max Slicing as exmple - single modification is detected
+                                int idx = curentCutOuts.ElementPairs.FindIndex(x => x.Id == cutOut.Id);
+                                curentCutOuts.ElementPairs[idx] = cutOut; //COR-2127 - Replacement with modified PelreLia_Openings - for Min/Max Slicing as exmple - single modification is detected
                             }
                         }
                         catch { } //Adding new cut out phase - dont have yet Id - will come on next save

@@ -7,10 +7,6 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
     {
         Undefined = 0,
         Rectangle =1 ,
-        Cylinder  =2,
-        // Not set yet: callers test for None before giving a form.
-        None = Undefined,
-        // The round opening chosen for a cut (CurrentElementForm), beside the element's own Cylinder form.
-        Round = 3
+        Cylinder  =2
     }
 }

@@ -850,7 +850,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                     // form and no dimensions.
                     if (OuterDiameter.HasValue && InnerDiameter.HasValue && oThick.HasValue)
                     {
-                        // An existing form is kept unless it is None or an override is requested.
+                        // An existing form is kept unless it is not set (0) or an override is requested.
                         // Only the override also copies the form into CurrentElementForm.
                         if (oElementPair.ElementForm == default(OpeningShape) || overideElementForm)
                         {
@@ -920,8 +920,8 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
             {
                 if (oElementPair.ElementForm == default(OpeningShape) || overideElementForm)
                 {
-                    // IFC data carries its own shape. It is cast straight to the element form
-                    // enum, so both must keep matching values.
+                    // IFC data carries its own shape: a rectangular one gives a rectangle, any
+                    // other a round form.
                     oElementPair.ElementForm = oElementPair.CuttingElement.IFCElementData.Shape == Common.StorageClasses.Shape.Rectangular ? OpeningShape.Rectangle : OpeningShape.Round;
                     if (overideElementForm)
                     {

@@ -3,8 +3,10 @@ using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.UI;
 using FenveRex.Extentions.BID.AnalyzeQuantities;
+using Tests.Part007.Common;
 using Xunit;
 using static Tests.Part007.Browser.S7Host;
+using static Tests.Part007.Common.AddinHost;
 
 namespace Tests.Part007.Bid
 {
@@ -21,9 +23,9 @@ namespace Tests.Part007.Bid
         [Fact]
         public void TheSelectedElementsAreGroupedByLevelWithTheirCountAndCommonMark()
         {
-            var host = StartS7(300, 301, 302);
+            var host = AddinHost.Start("s7rest.xml", 300, 301, 302);
             List<string> rows = null;
-            Result result = Run(host, "AnalyseQuantities", f =>
+            Run(host, "AnalyseQuantities", out Result result, f =>
             {
                 if (!(f is FormAnalyseQuantities1 form)) return;
                 rows = Rows(form.elementBrowser.bidBrowser.DataGridView);

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Bid
@@ -12,12 +13,12 @@ namespace Tests.Part007.Bid
         [Fact]
         public void DetailLinesOfTheAreaPlanBecomeItsBoundaryLines()
         {
-            var host = BidHost.Start("areas.xml");
+            var host = AddinHost.Start("areas.xml");
             host.QueuePicks(new[] { 70, 71 });
             var messages = new List<string>();
 
             Result result;
-            BidHost.Run(host, "AreaBoundaries", out result, null, messages);
+            AddinHost.Run(host, "AreaBoundaries", out result, null, messages);
 
             Assert.Equal(Result.Succeeded, result);
             Document document = host.Document;
@@ -33,16 +34,16 @@ namespace Tests.Part007.Bid
         [Fact]
         public void LinesOfAPlanWithoutAreaSchemeOrOfMixedKindsAreLeft()
         {
-            var host = BidHost.Start("areas.xml");
+            var host = AddinHost.Start("areas.xml");
             host.QueuePicks(new[] { 72 });
             Result result;
-            BidHost.Run(host, "AreaBoundaries", out result);
+            AddinHost.Run(host, "AreaBoundaries", out result);
             Assert.Equal(Result.Succeeded, result);
             Assert.NotNull(host.Document.GetElement(new ElementId(72)));
 
             host.QueuePicks(new[] { 70, 100 });
             var messages = new List<string>();
-            BidHost.Run(host, "AreaBoundaries", out result, null, messages);
+            AddinHost.Run(host, "AreaBoundaries", out result, null, messages);
             Assert.Equal(Result.Cancelled, result);
             Assert.NotNull(host.Document.GetElement(new ElementId(70)));
             Assert.Equal(new[] { "Selected elements must be Model Curve or Detail Curve." }, messages);

@@ -10,6 +10,7 @@ using FenveRex.Extentions.BIDGUI.UserControls;
 using FenveRex.Extentions.Common.Controls;
 using NordeMex.ElementExtentions;
 using NordeMex.GlobalConstants;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Bid
@@ -76,7 +77,7 @@ namespace Tests.Part007.Bid
                 host.UIApplication.ActiveUIDocument.Selection.SetElementIds(selected.Select(id => new ElementId(id)).ToList());
             Result result;
             Exception failure = null;
-            BidHost.Run(host, "BidData", out result, form =>
+            AddinHost.Run(host, "BidData", out result, form =>
             {
                 var bidForm = form as FormBidData;
                 if (bidForm == null)
@@ -104,7 +105,7 @@ namespace Tests.Part007.Bid
         [Fact]
         public void TheDoorsOfTheChosenCategoryAreGroupedByLevelAndACellEditWritesTheMark()
         {
-            var host = BidHost.Start("biddata.xml");
+            var host = AddinHost.Start("biddata.xml");
             string[] levels = null;
             int rows = 0;
             // Nothing selected: the category picker asks, and Doors is ticked.
@@ -136,7 +137,7 @@ namespace Tests.Part007.Bid
         [Fact]
         public void CopiedValuesArePastedDownTheColumnAndChangeValueWritesEverySelectedRow()
         {
-            var host = BidHost.Start("biddata.xml");
+            var host = AddinHost.Start("biddata.xml");
             Result result = Run(host, bidData =>
             {
                 // D2, D3 copied (in row order) and pasted from 301's row: 301 gets D2, 302 gets D3.
@@ -160,7 +161,7 @@ namespace Tests.Part007.Bid
         [Fact]
         public void DeleteRemovesTheSelectedRowsElementsAndCancelUndoesTheEdits()
         {
-            var host = BidHost.Start("biddata.xml");
+            var host = AddinHost.Start("biddata.xml");
             int[] left = null;
             Run(host, bidData =>
             {
@@ -175,7 +176,7 @@ namespace Tests.Part007.Bid
 
             // Closed without OK, the dialog's changes are rolled back.
             Result result;
-            BidHost.Run(host, "BidData", out result, form =>
+            AddinHost.Run(host, "BidData", out result, form =>
             {
                 var bidData = ((FormBidData)form).bidData;
                 Application.DoEvents();
@@ -191,7 +192,7 @@ namespace Tests.Part007.Bid
         [Fact]
         public void DistinctValuesSortAndCellFiltersOrderAndNarrowTheRows()
         {
-            var host = BidHost.Start("biddata.xml");
+            var host = AddinHost.Start("biddata.xml");
             int[] sorted = null, distinct = null, byCell = null, all = null;
             Run(host, bidData =>
             {
@@ -211,14 +212,14 @@ namespace Tests.Part007.Bid
                 if (dialog is FormSortDgv)
                 {
                     // The selected column (Mark) comes checked: OK sorts by it.
-                    BidHost.Find<Button>(dialog, "buttonOK").PerformClick();
+                    AddinHost.Find<Button>(dialog, "buttonOK").PerformClick();
                     return;
                 }
                 // Of the distinct levels the second (Level 2) is picked.
-                var grid = BidHost.Find<DataGridView>(dialog, "dataGridView");
+                var grid = AddinHost.Find<DataGridView>(dialog, "dataGridView");
                 grid.ClearSelection();
                 grid.Rows[1].Cells[0].Selected = true;
-                BidHost.Find<Button>(dialog, "buttonApplyFilter").PerformClick();
+                AddinHost.Find<Button>(dialog, "buttonApplyFilter").PerformClick();
             });
 
             Assert.Equal(new[] { 302, 300, 301 }, sorted);
@@ -230,7 +231,7 @@ namespace Tests.Part007.Bid
         [Fact]
         public void ASavedConfigurationIsListedAndItsNameCannotBeSavedTwice()
         {
-            var host = BidHost.Start("biddata.xml");
+            var host = AddinHost.Start("biddata.xml");
             string name = "Cfg" + Guid.NewGuid().ToString("N").Substring(0, 6);
             var messages = new List<string>();
             List<string> listed = null;
@@ -255,7 +256,7 @@ namespace Tests.Part007.Bid
         [Fact]
         public void FramingMarksNameTheTwoCrossingGridsAtTheBeamsStart()
         {
-            var host = BidHost.Start("biddata.xml");
+            var host = AddinHost.Start("biddata.xml");
             // The start of each beam lies on two crossing grids (x 0 is "2", x 10 is "1", y 0 is "B"); one
             // selected row stands for all the beams.
             Run(host, new[] { 400, 401 }, bidData =>

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using FenveRex.Extentions.CalculateValue;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Bid
@@ -14,11 +15,11 @@ namespace Tests.Part007.Bid
         [Fact]
         public void TheFormulaOfTheDialogSetsTheChosenParameterOfEachPickedElement()
         {
-            var host = BidHost.Start("formula.xml");
+            var host = AddinHost.Start("formula.xml");
             host.QueuePicks(new[] { 201, 202 });
 
             Result result;
-            BidHost.Run(host, "CalculateValue", out result, form =>
+            AddinHost.Run(host, "CalculateValue", out result, form =>
             {
                 var list = form as SelectParameterListForm;
                 if (list != null)
@@ -27,8 +28,8 @@ namespace Tests.Part007.Bid
                     list.buttonOK.PerformClick();
                     return;
                 }
-                BidHost.Find<TextBox>(form, "TextBoxParametersCalculateFormula").Text = "Length * Unconnected Height + Round(0.4)";
-                BidHost.Find<Button>(form, "buttonCalculateFormula").PerformClick();
+                AddinHost.Find<TextBox>(form, "TextBoxParametersCalculateFormula").Text = "Length * Unconnected Height + Round(0.4)";
+                AddinHost.Find<Button>(form, "buttonCalculateFormula").PerformClick();
             });
 
             Assert.Equal(Result.Succeeded, result);

@@ -6,6 +6,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using FenveRex.Extentions.Common.Forms;
 using FenveRex.Extentions.Common.Normatives;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Bid
@@ -16,10 +17,10 @@ namespace Tests.Part007.Bid
         [Fact]
         public void TheChosenStandardFolderIsKeptOnProjectInformation()
         {
-            var host = BidHost.Start("common007.xml");
+            var host = AddinHost.Start("common007.xml");
             var listed = new List<string>();
             Result result;
-            BidHost.Run(host, "CalculationStandard", out result, form =>
+            AddinHost.Run(host, "CalculationStandard", out result, form =>
             {
                 var grid = ((FormShowData)form).dataGrid;
                 listed.AddRange(grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Directories"].Value.ToString()));

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Bid
@@ -13,18 +14,18 @@ namespace Tests.Part007.Bid
         [Fact]
         public void TheScheduleIsCreatedWithFieldsSortAndTotalsAndFoundAgainForTheUpdate()
         {
-            var host = BidHost.Start("schedule.xml");
+            var host = AddinHost.Start("schedule.xml");
             host.QueuePicks(new[] { 201 });
             var messages = new List<string>();
             string defaultName = null;
 
             Result result;
-            BidHost.Run(host, "CreateSchedule", out result, form =>
+            AddinHost.Run(host, "CreateSchedule", out result, form =>
             {
-                var name = BidHost.Find<TextBox>(form, "tbValue");
+                var name = AddinHost.Find<TextBox>(form, "tbValue");
                 defaultName = name.Text;
                 name.Text = " Wall list ";
-                BidHost.Find<Button>(form, "buttonOK").PerformClick();
+                AddinHost.Find<Button>(form, "buttonOK").PerformClick();
             }, messages);
 
             Assert.Equal(Result.Succeeded, result);
@@ -42,7 +43,7 @@ namespace Tests.Part007.Bid
             // The second run finds the schedule by its information and adds the comments of the other wall.
             host.QueuePicks(new[] { 202 });
             messages.Clear();
-            BidHost.Run(host, "CreateSchedule", out result, null, messages);
+            AddinHost.Run(host, "CreateSchedule", out result, null, messages);
 
             Assert.Equal(Result.Succeeded, result);
             Assert.Same(schedule, new FilteredElementCollector(host.Document).OfClass(typeof(ViewSchedule)).Single());

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Bid
@@ -13,15 +14,15 @@ namespace Tests.Part007.Bid
         [Fact]
         public void TheGridOfThePickedDoorsIsDrawnAsLinesAndTextsGroupedInTheView()
         {
-            var host = BidHost.Start("table.xml");
+            var host = AddinHost.Start("table.xml");
             host.QueuePicks(new[] { 300, 301 });
             var messages = new List<string>();
 
             Result result;
-            BidHost.Run(host, "DrawTable", out result, form =>
+            AddinHost.Run(host, "DrawTable", out result, form =>
             {
-                BidHost.Find<TextBox>(form, "textBoxName").Text = "Doors";
-                BidHost.Find<Button>(form, "buttonOK").PerformClick();
+                AddinHost.Find<TextBox>(form, "textBoxName").Text = "Doors";
+                AddinHost.Find<Button>(form, "buttonOK").PerformClick();
             }, messages);
 
             Assert.Equal(Result.Succeeded, result);
@@ -42,14 +43,14 @@ namespace Tests.Part007.Bid
         [Fact]
         public void RowsBeyondThePartSizeGoToAnotherPartBesideItWithTheHeaderRepeated()
         {
-            var host = BidHost.Start("table.xml");
+            var host = AddinHost.Start("table.xml");
             host.QueuePicks(new[] { 300, 301 });
 
             Result result;
-            BidHost.Run(host, "DrawTable", out result, form =>
+            AddinHost.Run(host, "DrawTable", out result, form =>
             {
-                BidHost.Find<NumericUpDown>(form, "numericUpDownRowsPerTable").Value = 1;
-                BidHost.Find<Button>(form, "buttonOK").PerformClick();
+                AddinHost.Find<NumericUpDown>(form, "numericUpDownRowsPerTable").Value = 1;
+                AddinHost.Find<Button>(form, "buttonOK").PerformClick();
             });
 
             List<TextNote> notes = new FilteredElementCollector(host.Document).OfClass(typeof(TextNote)).Cast<TextNote>().ToList();

@@ -4,8 +4,10 @@ using System.Windows.Forms;
 using Autodesk.Revit.UI;
 using FenveRex.Extentions.MappingUtilities.Forms;
 using FenveRex.Extentions.MappingUtilities.Persistance;
+using Tests.Part007.Common;
 using Xunit;
 using static Tests.Part007.Browser.S7Host;
+using static Tests.Part007.Common.AddinHost;
 
 namespace Tests.Part007.Bid
 {
@@ -27,8 +29,8 @@ namespace Tests.Part007.Bid
         [Fact]
         public void TheMappingIsStoredInTheModelAndShownAgain()
         {
-            var host = StartS7(300, 301);
-            Result result = Run(host, "ElementTypeMapping", f =>
+            var host = AddinHost.Start("s7rest.xml", 300, 301);
+            Run(host, "ElementTypeMapping", out Result result, f =>
             {
                 if (!(f is MODIFY2_Mapping form)) return;
                 DataGridView grid = form.elementBrowser.bidBrowser.DataGridView;
@@ -41,7 +43,7 @@ namespace Tests.Part007.Bid
             // Picking in the grid selected D1's element in the model: the second run is on both again.
             host.UIApplication.ActiveUIDocument.Selection.SetElementIds(new List<Autodesk.Revit.DB.ElementId> { new Autodesk.Revit.DB.ElementId(300), new Autodesk.Revit.DB.ElementId(301) });
             object d1 = null, d2 = null;
-            Run(host, "ElementTypeMapping", f =>
+            Run(host, "ElementTypeMapping", out _, f =>
             {
                 if (!(f is MODIFY2_Mapping form)) return;
                 var rows = form.elementBrowser._dataTable.Rows.Cast<System.Data.DataRow>();

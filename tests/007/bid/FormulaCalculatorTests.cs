@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using FenveRex.Extentions.Common.Forms;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Bid
@@ -27,11 +28,11 @@ namespace Tests.Part007.Bid
         [Fact]
         public void NormativesSetOnThePickedWallsAreCalculatedIntoTheirArea()
         {
-            var host = BidHost.Start("formula.xml");
+            var host = AddinHost.Start("formula.xml");
             host.QueuePicks(new[] { 201, 202 });
 
             Result result;
-            BidHost.Run(host, "FormulaCalculator", out result, form =>
+            AddinHost.Run(host, "FormulaCalculator", out result, form =>
             {
                 var grid = ((FormShowData)form).dataGrid;
                 if (form.Text == "miFormulaCalculatorSetNormatives")

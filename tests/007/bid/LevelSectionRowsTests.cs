@@ -1,4 +1,5 @@
 using Autodesk.Revit.UI;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Bid
@@ -9,11 +10,11 @@ namespace Tests.Part007.Bid
         [Fact]
         public void AColumnOverThreeStoreysGetsARowPerLevelAndAWallInOneStoreyKeepsOne()
         {
-            var host = BidHost.Start("levels.xml");
+            var host = AddinHost.Start("levels.xml");
             host.QueuePicks(new[] { 500, 501 });
 
             Result result;
-            string output = BidHost.Run(host, "LevelSectionRows", out result);
+            string output = AddinHost.Run(host, "LevelSectionRows", out result);
 
             Assert.Equal(Result.Succeeded, result);
             Assert.Contains("500\tLevel 1", output);

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using FenveRex.Extentions.Migrate2013.Schedules;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Bid
@@ -11,7 +12,7 @@ namespace Tests.Part007.Bid
         [Fact]
         public void AFieldPairedWithAnElementFiltersItsValueOutAndACountFieldMakesTheScheduleNotItemized()
         {
-            var host = BidHost.Start("schedule.xml");
+            var host = AddinHost.Start("schedule.xml");
             Document document = host.Document;
             Element wall = document.GetElement(new ElementId(201));
             using (var transaction = new Transaction(document, "test"))

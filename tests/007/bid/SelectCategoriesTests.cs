@@ -4,8 +4,10 @@ using System.Windows.Forms;
 using Autodesk.Revit.UI;
 using FenveRex.Extentions.BID;
 using FenveRex.Extentions.Common.Forms;
+using Tests.Part007.Common;
 using Xunit;
 using static Tests.Part007.Browser.S7Host;
+using static Tests.Part007.Common.AddinHost;
 
 namespace Tests.Part007.Bid
 {
@@ -20,8 +22,8 @@ namespace Tests.Part007.Bid
         [Fact]
         public void TheTickedCategoriesElementsBecomeTheSelection()
         {
-            var host = StartS7();
-            Result result = Run(host, "SelectCategories", f =>
+            var host = AddinHost.Start("s7rest.xml");
+            Run(host, "SelectCategories", out Result result, f =>
             {
                 if (!(f is FormShowData form)) return;
                 Row(form, "Doors").Cells["Selection"].Value = true;
@@ -37,7 +39,7 @@ namespace Tests.Part007.Bid
         [Fact]
         public void InSingleSelectionTheRowMadeCurrentIsTheOnlyOneTicked()
         {
-            var host = StartS7();
+            var host = AddinHost.Start("s7rest.xml");
             var picker = new ModifyElementsCategories(host.UIApplication.ActiveUIDocument.Document);
             bool ok = false;
             using (var timer = new Timer { Interval = 100 })

@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using FenveRex.Extentions.BID.WallJoins;
 using FenveRex.Extentions.BID.WallJoins.Enums;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Bid
@@ -21,7 +22,7 @@ namespace Tests.Part007.Bid
         [Fact]
         public void AWallStoppingInAnotherKeepsItsGapWhenTheOtherWallsGapChanges()
         {
-            var host = BidHost.Start("walljoins.xml");
+            var host = AddinHost.Start("walljoins.xml");
             Document document = host.Document;
             var manager = new WallJoinsManager(host.UIApplication);
 
@@ -45,7 +46,7 @@ namespace Tests.Part007.Bid
         [Fact]
         public void AFreeEndOrAnEndNeverChangedIsLeft()
         {
-            var host = BidHost.Start("walljoins.xml");
+            var host = AddinHost.Start("walljoins.xml");
             Document document = host.Document;
             var manager = new WallJoinsManager(host.UIApplication);
 

@@ -6,6 +6,7 @@ using FenveRex.Extentions.BID.WallJoins;
 using FenveRex.Extentions.BID.WallJoins.Configuration;
 using FenveRex.Extentions.BID.WallJoins.Enums;
 using FenveRex.Extentions.Common.Controls;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Bid
@@ -16,12 +17,12 @@ namespace Tests.Part007.Bid
         private static void SaveGap(Example.Host host, string millimetres)
         {
             Result result;
-            BidHost.Run(host, "WallJoinSettings", out result, form =>
+            AddinHost.Run(host, "WallJoinSettings", out result, form =>
             {
                 var dialog = (FormGetValueComboBox)form;
                 dialog.tbValue.Text = millimetres;
                 dialog.comboBoxValues.SelectedIndex = 2;
-                BidHost.Find<Button>(form, "buttonOK").PerformClick();
+                AddinHost.Find<Button>(form, "buttonOK").PerformClick();
             });
             Assert.Equal(Result.Succeeded, result);
         }
@@ -35,14 +36,14 @@ namespace Tests.Part007.Bid
         {
             host.QueuePick(id, point);
             Result result;
-            BidHost.Run(host, command, out result);
+            AddinHost.Run(host, command, out result);
             Assert.Equal(Result.Succeeded, result);
         }
 
         [Fact]
         public void AWallEndIsShortenedByTheSavedGapReversedAndItsGapChanged()
         {
-            var host = BidHost.Start("walljoins.xml");
+            var host = AddinHost.Start("walljoins.xml");
             SaveGap(host, "100");
             Assert.Equal(100 / 304.8, WallJoinsConfiguration.GetConfiguration().GapDistanceInFeet, 6);
 

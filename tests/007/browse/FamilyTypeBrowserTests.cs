@@ -3,7 +3,9 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using FenveRex.Extentions.Forms;
+using Tests.Part007.Common;
 using Xunit;
+using static Tests.Part007.Common.AddinHost;
 
 namespace Tests.Part007.Browse
 {
@@ -13,16 +15,16 @@ namespace Tests.Part007.Browse
         [Fact]
         public void OkPlacesTheChosenTypeAtThePickedPoint()
         {
-            var host = ElementsFilterTests.StartHost();
+            var host = AddinHost.Start("browse007.xml");
             host.UIApplication.ActiveUIDocument.Selection.QueuePoint(new XYZ(8, 0, 0));
             string[] types = null;
-            Result result = ElementsFilterTests.RunWithForm<MCategoryBrowserForm>(host, "FamilyTypeBrowser", form =>
+            Run(host, "FamilyTypeBrowser", out Result result, Answer<MCategoryBrowserForm>(form =>
             {
-                ListView list = ElementsFilterTests.Field<ListView>(form.catBrowser, "ListViewImages");
+                ListView list = Field<ListView>(form.catBrowser, "ListViewImages");
                 types = list.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
                 list.Items.Cast<ListViewItem>().Single(i => ((ElementId)i.Tag).IntegerValue == 30).Selected = true;
-                ElementsFilterTests.Field<Button>(form, "buttonOK").PerformClick();
-            });
+                Field<Button>(form, "buttonOK").PerformClick();
+            }));
 
             Assert.Equal(Result.Succeeded, result);
             Assert.Equal(new[] { "900 x 2100" }, types);

@@ -4,13 +4,14 @@ using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Example;
 using FenveRex.Extentions.Common.Controls;
 using FenveRex.Extentions.Common.Controls.DataReader;
 using FenveRex.Extentions.Forms;
 using FenveRex.Extentions.Forms.Moddles.UniversalBrowser2;
+using Tests.Part007.Common;
 using Xunit;
-using static Tests.Part007.Browse.ElementsFilterTests;
+using static Tests.Part007.Common.AddinHost;
+using static Tests.Part007.Common.AddinHost;
 
 namespace Tests.Part007.Browse
 {
@@ -20,36 +21,15 @@ namespace Tests.Part007.Browse
     {
         static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
 
-        static Host Start(params int[] selected)
-        {
-            var host = new Host(Path.Combine(Data, "forms.xml"));
-            host.LoadAddIns(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FenveRex.Extentions.addin"));
-            host.UIApplication.ActiveUIDocument.Selection.SetElementIds(selected.Select(id => new ElementId(id)).ToList());
-            return host;
-        }
-
         static ElementId AssemblyOf(Element element)
         {
             return element.LookupParameter(WindowsAssemblyName.AssemblyParameterName).AsElementId();
         }
 
-        /// <summary>Closes the message boxes that the form under test shows, as a user's OK does.</summary>
-        static Timer CloseMessageBoxes()
-        {
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
-            {
-                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).ToList())
-                    box.Close();
-            };
-            timer.Start();
-            return timer;
-        }
-
         [Fact]
         public void AResizedWindowTypeGetsAnAssemblyTypeOfItsSize()
         {
-            var host = Start();
+            var host = AddinHost.Start("forms.xml");
             string message;
             Assert.Equal(Result.Succeeded, host.Run("WindowUpdater", out message));
             try
@@ -78,9 +58,9 @@ namespace Tests.Part007.Browse
         [Fact]
         public void AssemblyBrowserTiesTheSelectedWindowToTheChosenAssembly()
         {
-            var host = Start(400);
+            var host = AddinHost.Start("forms.xml", 400);
             string[] assemblies = null;
-            Result result = RunWithForm<CategoryBrowserFormAssemblyForm>(host, "AssemblyBrowser", form =>
+            Run(host, "AssemblyBrowser", out Result result, Answer<CategoryBrowserFormAssemblyForm>(form =>
             {
                 var browser = Field<CategoryBrowserControl1>(form, "catBrowser");
                 ListViewItem type = Field<ListView>(browser, "ListViewImages").Items.Cast<ListViewItem>().Single(i => ((ElementId)i.Tag).IntegerValue == 40);
@@ -90,7 +70,7 @@ namespace Tests.Part007.Browse
                 assemblies = assemblyList.Items.Cast<ListViewItem>().Select(i => ((ElementId)i.Tag).IntegerValue.ToString()).ToArray();
                 assemblyList.Items.Cast<ListViewItem>().Single(i => ((ElementId)i.Tag).IntegerValue == 52).Selected = true;
                 Field<Button>(form, "buttonOK").PerformClick();
-            });
+            }));
 
             Assert.Equal(Result.Succeeded, result);
             Assert.Equal(new[] { "50", "52" }, assemblies.OrderBy(a => a));
@@ -100,10 +80,10 @@ namespace Tests.Part007.Browse
         [Fact]
         public void UniversalTypeBrowserPlacesTheTypeChosenInItsTree()
         {
-            var host = Start();
+            var host = AddinHost.Start("forms.xml");
             host.UIApplication.ActiveUIDocument.Selection.QueuePoint(new XYZ(15, 0, 3));
             string path = null;
-            Result result = RunWithForm<Form>(host, "UniversalTypeBrowser", form =>
+            Run(host, "UniversalTypeBrowser", out Result result, Answer<Form>(form =>
             {
                 var browser = form.Controls.OfType<MUniversalTypeBrowser>().Single();
                 TreeNode node = Nodes(browser.familyTree.Nodes).Single(n => n.Tag is TreeNodeTagInfo && ((TreeNodeTagInfo)n.Tag).TypeId != null
@@ -111,7 +91,7 @@ namespace Tests.Part007.Browse
                 path = node.FullPath;
                 browser.familyTree.SelectedNode = node;
                 form.AcceptButton.PerformClick();
-            });
+            }));
 
             Assert.Equal(Result.Succeeded, result);
             Assert.Equal(@"Windows\F2\1200\1200 x 1500\1200 x 1500", path);
@@ -127,13 +107,13 @@ namespace Tests.Part007.Browse
         [Fact]
         public void SharedParameterDialogBindsTheNewParameterToTheSelectedCategories()
         {
-            var host = Start(300);
-            Result result = RunWithForm<FormAddSharedParameter>(host, "AddSharedParameter", form =>
+            var host = AddinHost.Start("forms.xml", 300);
+            Run(host, "AddSharedParameter", out Result result, Answer<FormAddSharedParameter>(form =>
             {
                 Field<TextBox>(form, "textBoxName").Text = "Door closer";
                 Field<CheckBox>(form, "checkBoxInstanse").Checked = true;
                 Field<Button>(form, "buttonOk").PerformClick();
-            });
+            }));
 
             Assert.Equal(Result.Succeeded, result);
             Assert.NotNull(host.Document.GetElement(new ElementId(300)).LookupParameter("Door closer"));
@@ -143,16 +123,16 @@ namespace Tests.Part007.Browse
         [Fact]
         public void FilterDialogSavesTheCheckedFields()
         {
-            var host = Start();
+            var host = AddinHost.Start("forms.xml");
             string field = null;
-            Result result = RunWithForm<FormConfgirueFilter>(host, "ConfigureFilter", form =>
+            Run(host, "ConfigureFilter", out Result result, Answer<FormConfgirueFilter>(form =>
             {
                 var control = Field<ElementFilterControl>(form, "elementFilter");
                 ListViewItem item = Field<ListView>(control, "listViewFields").Items.Cast<ListViewItem>().Last();
                 item.Checked = true;
                 field = (string)item.Tag;
                 Field<Button>(control, "buttonOK").PerformClick();
-            });
+            }));
 
             Assert.Equal(Result.Succeeded, result);
             FenveRex.Extentions.Common.Controls.DataSerializations.ElementFilter filter;
@@ -164,17 +144,15 @@ namespace Tests.Part007.Browse
         [Fact]
         public void SpreadsheetColumnsBecomeParametersWithTheChosenRowsValues()
         {
-            var host = Start(300);
-            Result result;
-            using (CloseMessageBoxes())
-                result = RunWithForm<GeneralParameterCreatorForm>(host, "ParametersFromSpreadsheet", form =>
-                {
-                    form.dataReader.OpenFile(Path.Combine(Data, "Doors.OST_Doors.xlsx"), false);
-                    DataGridView grid = form.dataReader.bidBrowser.dataGridView;
-                    grid.ClearSelection();
-                    grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["Fire rating"].Value == "EI60").Selected = true;
-                    Field<Button>(form, "buttonCreateProjectParameters").PerformClick();
-                });
+            var host = AddinHost.Start("forms.xml", 300);
+            Run(host, "ParametersFromSpreadsheet", out Result result, Answer<GeneralParameterCreatorForm>(form =>
+            {
+                form.dataReader.OpenFile(Path.Combine(Data, "Doors.OST_Doors.xlsx"), false);
+                DataGridView grid = form.dataReader.bidBrowser.dataGridView;
+                grid.ClearSelection();
+                grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["Fire rating"].Value == "EI60").Selected = true;
+                Field<Button>(form, "buttonCreateProjectParameters").PerformClick();
+            }));
 
             Assert.Equal(Result.Succeeded, result);
             Element door = host.Document.GetElement(new ElementId(300));
@@ -185,7 +163,7 @@ namespace Tests.Part007.Browse
         [Fact]
         public void ParameterLibraryCreatesItsParametersForTheirCategories()
         {
-            var host = Start();
+            var host = AddinHost.Start("forms.xml");
             string message;
             Assert.Equal(Result.Succeeded, host.Run("ParameterLibrary", out message));
 

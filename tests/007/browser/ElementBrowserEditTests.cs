@@ -4,8 +4,10 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using FenveRex.Extentions.Common.Controls;
+using Tests.Part007.Common;
 using Xunit;
 using static Tests.Part007.Browser.S7Host;
+using static Tests.Part007.Common.AddinHost;
 
 namespace Tests.Part007.Browser
 {
@@ -34,8 +36,8 @@ namespace Tests.Part007.Browser
         [Fact]
         public void AnEditedCellWritesTheParameterInACommittedTransaction()
         {
-            var host = StartS7(300, 301);
-            Run(host, "ModifyElements", f =>
+            var host = AddinHost.Start("s7rest.xml", 300, 301);
+            Run(host, "ModifyElements", out _, f =>
             {
                 if (f is MODIFY2_TEST form) MarkOf(form, "D1").Value = "D7";
             });
@@ -58,8 +60,8 @@ namespace Tests.Part007.Browser
         [Fact]
         public void ACopiedCellPastedOnAnotherWritesItsValue()
         {
-            var host = StartS7(300, 301);
-            Run(host, "ModifyElements", f =>
+            var host = AddinHost.Start("s7rest.xml", 300, 301);
+            Run(host, "ModifyElements", out _, f =>
             {
                 if (!(f is MODIFY2_TEST form)) return;
                 Pick(form, MarkOf(form, "D1"));
@@ -74,8 +76,8 @@ namespace Tests.Part007.Browser
         [Fact]
         public void TheCoordinatesCommandWritesEachElementsPointIntoTheSelectedColumn()
         {
-            var host = StartS7(300, 301);
-            Run(host, "ModifyElements", f =>
+            var host = AddinHost.Start("s7rest.xml", 300, 301);
+            Run(host, "ModifyElements", out _, f =>
             {
                 if (!(f is MODIFY2_TEST form)) return;
                 Pick(form, MarkOf(form, "D1"), MarkOf(form, "D2"));

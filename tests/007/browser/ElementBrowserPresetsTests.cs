@@ -2,8 +2,10 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using FenveRex.Extentions.Common.Controls;
+using Tests.Part007.Common;
 using Xunit;
 using static Tests.Part007.Browser.S7Host;
+using static Tests.Part007.Common.AddinHost;
 
 namespace Tests.Part007.Browser
 {
@@ -27,29 +29,22 @@ namespace Tests.Part007.Browser
         [Fact]
         public void APresetSavedUnderANameIsOfferedAgainNextTime()
         {
-            var host = StartS7(300, 301);
+            var host = AddinHost.Start("s7rest.xml", 300, 301);
             string[] first = null;
-            Run(host, "ModifyElements", f =>
+            Run(host, "ModifyElements", out _, f =>
             {
-                if (!(f is MODIFY2_TEST form)) return;
-                // The name dialog opens inside the click: a timer of its own answers it.
-                using (var answer = new Timer { Interval = 100 })
+                if (f is FormGetValue name)
                 {
-                    answer.Tick += (s, e) =>
-                    {
-                        FormGetValue name = Application.OpenForms.OfType<FormGetValue>().FirstOrDefault(n => n.Visible);
-                        if (name == null) return;
-                        answer.Stop();
-                        name.tbValue.Text = "Doors by level";
-                        name.buttonOK.PerformClick();
-                    };
-                    answer.Start();
-                    Find<Button>(form, "_buttonSaveAs").PerformClick();
+                    name.tbValue.Text = "Doors by level";
+                    name.buttonOK.PerformClick();
                 }
+                if (!(f is MODIFY2_TEST form)) return;
+                // The name dialog opens inside the click.
+                Find<Button>(form, "_buttonSaveAs").PerformClick();
                 first = Presets(form);
             });
             string[] second = null;
-            Run(host, "ModifyElements", f =>
+            Run(host, "ModifyElements", out _, f =>
             {
                 if (f is MODIFY2_TEST form) second = Presets(form);
             });

@@ -4,8 +4,9 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using FenveRex.Extentions.Common.Controls;
+using Tests.Part007.Common;
 using Xunit;
-using static Tests.Part007.Browse.ElementsFilterTests;
+using static Tests.Part007.Common.AddinHost;
 
 namespace Tests.Part007.Browser
 {
@@ -24,14 +25,14 @@ namespace Tests.Part007.Browser
         [Fact]
         public void TheBrowserShowsTheSelectedElementsInItsGrid()
         {
-            var host = StartHost();
+            var host = AddinHost.Start("browse007.xml");
             host.UIApplication.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { new ElementId(300), new ElementId(301) });
             int rows = -1;
-            Result result = RunWithForm<MODIFY2_TEST>(host, "ModifyElements", form =>
+            Run(host, "ModifyElements", out Result result, Answer<MODIFY2_TEST>(form =>
             {
                 Application.DoEvents();
                 rows = All(form).OfType<DataGridView>().Max(g => g.Rows.Cast<DataGridViewRow>().Count(r => !r.IsNewRow));
-            });
+            }));
 
             // Closed without OK, the browser reports Failed, as its runner says.
             Assert.Equal(Result.Failed, result);

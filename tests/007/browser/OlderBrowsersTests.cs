@@ -7,8 +7,10 @@ using FenveRex.Extentions.Common.Controls;
 using FenveRex.Extentions.Common.Forms;
 using FenveRex.Extentions.UValue;
 using FenveRex.Extentions.Utilities;
+using Tests.Part007.Common;
 using Xunit;
 using static Tests.Part007.Browser.S7Host;
+using static Tests.Part007.Common.AddinHost;
 
 namespace Tests.Part007.Browser
 {
@@ -25,9 +27,9 @@ namespace Tests.Part007.Browser
         [Fact]
         public void TheCompactBrowserShowsTheSelectionAndKeepsItsSize()
         {
-            var host = StartS7(300, 301);
+            var host = AddinHost.Start("s7rest.xml", 300, 301);
             int rows = -1;
-            Result result = Run(host, "CompactBrowser", f =>
+            Run(host, "CompactBrowser", out Result result, f =>
             {
                 if (!(f is FormModifyElementsGroupingByParametersCompact form)) return;
                 rows = Rows(form.elementBrowser.BidBrowser.DataGridView).Count;
@@ -38,17 +40,17 @@ namespace Tests.Part007.Browser
             Assert.Contains("<Width>640</Width>", File.ReadAllText(ApplicationData.GetFilePath("FormSettingsManager.xml")));
 
             Size reopened = Size.Empty;
-            Run(host, "CompactBrowser", f => reopened = f.Size);
+            Run(host, "CompactBrowser", out _, f => reopened = f.Size);
             Assert.Equal(new Size(640, 420), reopened);
         }
 
         [Fact]
         public void TheUValueBrowserTintsTheWallTypesPlacedInTheModel()
         {
-            var host = StartS7();
+            var host = AddinHost.Start("s7rest.xml");
             string[] tinted = null;
             int rows = 0;
-            Result result = Run(host, "UValueBrowser", f =>
+            Run(host, "UValueBrowser", out Result result, f =>
             {
                 if (f is SelectCategoryModify2)
                 {

@@ -1,49 +1,20 @@
 using System;
 using System.Data;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;
-using Example;
 using FenveRex.Extentions.Common;
 using FenveRex.Extentions.Common.Forms;
 using Xunit;
+using static Tests.Part007.Common.AddinHost;
 
 namespace Tests.Part007.Common
 {
     [Collection("WinForms")]
     public class CommonTests
     {
-        static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
-
-        static Host StartHost()
-        {
-            var host = new Host(Path.Combine(Folder, "data", "common007.xml"));
-            host.LoadAddIns(Path.Combine(Folder, "FenveRex.Extentions.addin"));
-            return host;
-        }
-
-        // Runs the command of the button; user acts once on the first FormShowData shown, then it is closed.
-        static Result RunWithForm(Host host, string button, Action<FormShowData> user)
-        {
-            using (var timer = new Timer { Interval = 100 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    var form = Application.OpenForms.OfType<FormShowData>().FirstOrDefault(f => f.Visible);
-                    if (form == null) return;
-                    timer.Stop();
-                    user(form);
-                    form.Close();
-                };
-                timer.Start();
-                string message;
-                return host.Run(button, out message);
-            }
-        }
-
         // A right click on the control opens its context menu: Mono's Show(control, point) leaves SourceControl unset, so it is set as the click sets it.
         static void OpenContextMenu(ContextMenuStrip menu, Control control)
         {
@@ -55,18 +26,18 @@ namespace Tests.Part007.Common
         [Fact]
         public void LogWindowListsThePickedElementsAndSelectsTheElementOfTheSelectedRow()
         {
-            var host = StartHost();
+            var host = AddinHost.Start("common007.xml");
             host.QueuePicks(new[] { 201, 300 });
             string[] rows = null;
             int[] selected = null;
 
-            Result result = RunWithForm(host, "LogWindow", form =>
+            Run(host, "LogWindow", out Result result, Answer<FormShowData>(form =>
             {
                 rows = form.dataGrid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[Logger.ColumnName_LogData].Value).ToArray();
                 form.dataGrid.ClearSelection();
                 form.dataGrid.Rows[1].Selected = true;
                 selected = host.UIApplication.ActiveUIDocument.Selection.GetElementIds().Select(id => id.IntegerValue).ToArray();
-            });
+            }));
 
             Assert.Equal(Result.Succeeded, result);
             Assert.Equal(new[] { "201 Generic - 200 mm", "300 Single Door" }, rows);
@@ -77,7 +48,7 @@ namespace Tests.Part007.Common
         [Fact]
         public void SchemaManagerErasesTheSelectedSchemaOnly()
         {
-            var host = StartHost();
+            var host = AddinHost.Start("common007.xml");
             Guid erased = Guid.NewGuid(), kept = Guid.NewGuid();
             foreach (Guid guid in new[] { erased, kept })
             {
@@ -86,14 +57,14 @@ namespace Tests.Part007.Common
                 builder.Finish();
             }
 
-            Result result = RunWithForm(host, "SchemaManager", form =>
+            Run(host, "SchemaManager", out Result result, Answer<FormShowData>(form =>
             {
                 form.dataGrid.ClearSelection();
                 form.dataGrid.Rows.Cast<DataGridViewRow>().Single(r => (Guid)r.Cells["GUID"].Value == erased).Selected = true;
                 OpenContextMenu(form.GridContextMenuStrip, form.dataGrid);
                 form.GridContextMenuStrip.Items["miDeleteSchemas"].PerformClick();
                 form.GridContextMenuStrip.Close();
-            });
+            }));
 
             Assert.Equal(Result.Succeeded, result);
             Assert.Null(Schema.Lookup(erased));
@@ -103,7 +74,7 @@ namespace Tests.Part007.Common
         [Fact]
         public void RvtPersistenceKeepsItsValuesInTheProject()
         {
-            var host = StartHost();
+            var host = AddinHost.Start("common007.xml");
             var transaction = new Transaction(host.Document, "persist");
             transaction.Start();
             RvtPersistence.Init(host.UIApplication).SetValue("Key1", RvtPersistence.PersistenceTypes.KeyValue, "value 1");

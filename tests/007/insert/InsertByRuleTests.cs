@@ -1,11 +1,11 @@
 using System;
-using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Example;
 using FenveRex.Extentions.InsertElements.ByCategory;
 using FenveRex.Extentions.InsertElements.ByCategory.RulesConfiguration;
 using FenveRex.Extentions.InsertElements.InsertElements;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Insert
@@ -13,16 +13,10 @@ namespace Tests.Part007.Insert
     [Collection("WinForms")]
     public class InsertByRuleTests
     {
-        private static Host Start()
-        {
-            string folder = AppDomain.CurrentDomain.BaseDirectory;
-            return new Host(Path.Combine(folder, "data", "virtualgrid.xml"));
-        }
-
         [Fact]
         public void TheLibrarysRulesApplyToWallHostedTypesForWindowsOnly()
         {
-            Document document = Start().Document;
+            Document document = AddinHost.Start("virtualgrid.xml").Document;
             RulesConfiguration configuration = RulesConfiguration.Deserialize();
             Category windows = document.Settings.Categories.get_Item(BuiltInCategory.OST_Windows);
             Category walls = document.Settings.Categories.get_Item(BuiltInCategory.OST_Walls);
@@ -37,7 +31,7 @@ namespace Tests.Part007.Insert
         [Fact]
         public void TheSelectedRuleStartsTheRuleClassItsTypeNamesAndNoneForATypeWithoutOne()
         {
-            Document document = Start().Document;
+            Document document = AddinHost.Start("virtualgrid.xml").Document;
             var symbol = new NordeMex.ElementExtentions.ElementInfoCS(document.GetElement(new ElementId(81)), false);
             var window = new NordeMex.ElementExtentions.ElementInfoCS(document.GetElement(new ElementId(70)), false);
             RulesConfigurationItem rule = RulesConfiguration.Deserialize().Items.Single();
@@ -52,7 +46,7 @@ namespace Tests.Part007.Insert
         [Fact]
         public void ARadiatorGoesOnTheWindowsWallBelowItFacingTheSpace()
         {
-            Document document = Start().Document;
+            Document document = AddinHost.Start("virtualgrid.xml").Document;
             var window = (FamilyInstance)document.GetElement(new ElementId(70));
             window.Host = document.GetElement(new ElementId(10));
             RulesConfigurationItem rule = RulesConfiguration.Deserialize().Items.Single();
@@ -73,42 +67,23 @@ namespace Tests.Part007.Insert
         [Fact]
         public void TheInsertionBrowserListsAWallHostedTypeWithItsRuleForTheSelectedWindow()
         {
-            Host host = Start();
-            host.LoadAddIns(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FenveRex.Extentions.addin"));
-            host.UIApplication.ActiveUIDocument.Selection.SetElementIds(new[] { new ElementId(70) });
+            Host host = AddinHost.Start("virtualgrid.xml", 70);
             string rule = null;
-            bool added = false, clicked = false;
-            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            bool added = false;
+            AddinHost.Run(host, "InsertByRule", out _, f =>
             {
-                timer.Tick += (s, e) =>
+                var browser = f.Controls.OfType<ElementBrowser4Symbols>().SingleOrDefault();
+                if (browser != null)
                 {
-                    var insertion = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>()
-                        .FirstOrDefault(f => f.Visible && f.Controls.OfType<ElementBrowser4Symbols>().Any());
-                    var related = System.Windows.Forms.Application.OpenForms.OfType<FenveRex.Extentions.Common.Controls.MODIFY2_TEST>().FirstOrDefault(f => f.Visible);
-                    if (insertion != null && rule == null)
-                    {
-                        rule = string.Empty;
-                        var browser = insertion.Controls.OfType<ElementBrowser4Symbols>().Single();
-                        var panel = (FamilySymbolManagementControl)typeof(ElementBrowser4Symbols).GetField("familySymbolManagementControl1",
-                            System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(browser);
-                        added = panel.AddFamilySymbol((FamilySymbol)host.Document.GetElement(new ElementId(81)));
-                        rule = added ? (string)browser._dataTable.Rows[0][FamilySymbolController.InsertRule_ParameterName] : string.Empty;
-                        insertion.Close();
-                    }
-                    else if (related != null && !clicked)
-                    {
-                        clicked = true;
-                        // Clicked after the tick, so that the timer runs on while the insertion browser is open.
-                        var button = related.Controls.OfType<System.Windows.Forms.Button>().Last();
-                        related.BeginInvoke(new Action(() => button.PerformClick()));
-                    }
-                    else if (related != null && rule != null && insertion == null)
-                        related.Close();
-                };
-                timer.Start();
-                string message;
-                host.Run("InsertByRule", out message);
-            }
+                    var panel = (FamilySymbolManagementControl)typeof(ElementBrowser4Symbols).GetField("familySymbolManagementControl1",
+                        System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(browser);
+                    added = panel.AddFamilySymbol((FamilySymbol)host.Document.GetElement(new ElementId(81)));
+                    rule = added ? (string)browser._dataTable.Rows[0][FamilySymbolController.InsertRule_ParameterName] : string.Empty;
+                }
+                // The related elements' browser opens the insertion browser by its last button.
+                else if (f is FenveRex.Extentions.Common.Controls.MODIFY2_TEST related)
+                    related.Controls.OfType<System.Windows.Forms.Button>().Last().PerformClick();
+            });
             Assert.True(added);
             Assert.Equal("Radiators under windows", rule);
         }

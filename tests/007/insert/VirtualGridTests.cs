@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
@@ -7,71 +6,46 @@ using Autodesk.Revit.UI;
 using Example;
 using FenveRex.Extentions.Common.Forms;
 using FenveRex.Extentions.Forms;
+using Tests.Part007.Common;
 using Xunit;
+using static Tests.Part007.Common.AddinHost;
 
 namespace Tests.Part007.Insert
 {
     [Collection("WinForms")]
     public class VirtualGridTests
     {
-        private static Host Start()
-        {
-            string folder = AppDomain.CurrentDomain.BaseDirectory;
-            var host = new Host(Path.Combine(folder, "data", "virtualgrid.xml"));
-            host.LoadAddIns(Path.Combine(folder, "FenveRex.Extentions.addin"));
-            return host;
-        }
-
         // Runs the button's command; the family type browser that opens gets the type chosen (OK), the grid's
         // settings dialog is cancelled (the grid stays as placed), a message box is answered OK.
         private static Result Run(Host host, string button, int typeId)
         {
-            using (var timer = new Timer { Interval = 100 })
+            AddinHost.Run(host, button, out Result result, f =>
             {
-                timer.Tick += (s, e) =>
+                if (f is MCategoryBrowserForm browser)
                 {
-                    var browser = Application.OpenForms.OfType<MCategoryBrowserForm>().FirstOrDefault(f => f.Visible);
-                    if (browser != null)
+                    var list = Field<ListView>(browser.catBrowser, "ListViewImages");
+                    var tree = Field<TreeView>(browser.catBrowser, "familyTree");
+                    // The list shows the types of the node selected in the tree.
+                    foreach (TreeNode node in Nodes(tree.Nodes))
                     {
-                        var list = Field<ListView>(browser.catBrowser, "ListViewImages");
-                        var tree = Field<TreeView>(browser.catBrowser, "familyTree");
-                        // The list shows the types of the node selected in the tree.
-                        foreach (TreeNode node in Nodes(tree.Nodes))
-                        {
-                            tree.SelectedNode = node;
-                            var item = list.Items.Cast<ListViewItem>().FirstOrDefault(i => ((ElementId)i.Tag).IntegerValue == typeId);
-                            if (item == null)
-                                continue;
-                            item.Selected = true;
-                            break;
-                        }
-                        Field<Button>(browser, "buttonOK").PerformClick();
+                        tree.SelectedNode = node;
+                        var item = list.Items.Cast<ListViewItem>().FirstOrDefault(i => ((ElementId)i.Tag).IntegerValue == typeId);
+                        if (item == null)
+                            continue;
+                        item.Selected = true;
+                        break;
                     }
-                    var settings = Application.OpenForms.OfType<FormExtendedRuleParameters>().FirstOrDefault(f => f.Visible);
-                    if (settings != null)
-                        settings.buttonCancel.PerformClick();
-                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance) != null).ToArray())
-                        box.DialogResult = DialogResult.OK;
-                };
-                timer.Start();
-                string message;
-                return host.Run(button, out message);
-            }
+                    Field<Button>(browser, "buttonOK").PerformClick();
+                }
+                if (f is FormExtendedRuleParameters settings)
+                    settings.buttonCancel.PerformClick();
+            }, null, "OK");
+            return result;
         }
 
         private static System.Collections.Generic.IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes)
         {
             return nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
-        }
-
-        private static T Field<T>(object form, string name)
-        {
-            for (Type type = form.GetType(); ; type = type.BaseType)
-            {
-                var field = type.GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
-                if (field != null)
-                    return (T)field.GetValue(form);
-            }
         }
 
         private static FamilyInstance[] Instances(Host host, int typeId)
@@ -82,7 +56,7 @@ namespace Tests.Part007.Insert
 
         private static Host InsertGrid()
         {
-            Host host = Start();
+            Host host = AddinHost.Start("virtualgrid.xml");
             host.QueuePicks(new[] { 60, 10 });
             Assert.Equal(Result.Succeeded, Run(host, "HiddenGroupInsert", 31));
             return host;

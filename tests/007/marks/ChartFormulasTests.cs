@@ -5,8 +5,9 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using FenveRex.Extentions.Common.Controls.RoomData.Forms.ChartParser;
-using Tests.Part007.Browse;
+using Tests.Part007.Common;
 using Xunit;
+using static Tests.Part007.Common.AddinHost;
 
 namespace Tests.Part007.Marks
 {
@@ -23,8 +24,8 @@ namespace Tests.Part007.Marks
         [Fact]
         public void PickedChartPointsGiveEveryTypeItsABAndPressureDropFormulas()
         {
-            var host = SortMarkTests.StartHost("chartfamily.xml");
-            Result result = ElementsFilterTests.RunWithForm<ImageValueReader>(host, "ChartFormulas", form =>
+            var host = AddinHost.Start("chartfamily.xml");
+            Run(host, "ChartFormulas", out Result result, Answer<ImageValueReader>(form =>
             {
                 form.textBoxXStart.Text = "10";
                 form.textBoxXEnd.Text = "1000";
@@ -41,7 +42,7 @@ namespace Tests.Part007.Marks
                 form.listBoxTypes.SelectedIndex = 1;
                 Pick(form, ImageValueReader.Coordinates.TypePoint, 50, 75);
                 form.buttonCalculate.PerformClick();
-            });
+            }));
 
             Assert.Equal(Result.Succeeded, result);
             FamilyManager manager = host.Document.FamilyManager;

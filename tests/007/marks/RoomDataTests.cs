@@ -4,8 +4,9 @@ using System.Windows.Forms;
 using Autodesk.Revit.UI;
 using FenveRex.Extentions.Common.Forms;
 using FenveRex.Extentions.Utilities;
-using Tests.Part007.Browse;
+using Tests.Part007.Common;
 using Xunit;
+using static Tests.Part007.Common.AddinHost;
 
 namespace Tests.Part007.Marks
 {
@@ -15,19 +16,19 @@ namespace Tests.Part007.Marks
         [Fact]
         public void RoomDataGivesEachWallFaceItsFinishHeightAndAreasLessTheDoorInTheChosenColumns()
         {
-            var host = SortMarkTests.StartHost("rooms.xml");
-            Result chosen = ElementsFilterTests.RunWithForm<Form>(host, "RoomDataSettings", form =>
+            var host = AddinHost.Start("rooms.xml");
+            Run(host, "RoomDataSettings", out Result chosen, Answer<Form>(form =>
             {
                 foreach (string name in new[] { "RoomId", "RoomNumber", "RoomUnboundedHeight", "AreaBrutto", "AreaNetto", "Perimeter", "Length", "CalculatingHeigth", "AreaBruttoS", "AreaNettoS", "Material", "WallId" })
-                    ElementsFilterTests.Field<CheckBox>(form, name).Checked = name == "RoomNumber" || name == "AreaNettoS" || name == "Material";
-                ElementsFilterTests.Field<Button>(form, "gOK").PerformClick();
-            });
+                    Field<CheckBox>(form, name).Checked = name == "RoomNumber" || name == "AreaNettoS" || name == "Material";
+                Field<Button>(form, "gOK").PerformClick();
+            }));
             string[] columns = null;
-            Result result = ElementsFilterTests.RunWithForm<FormShowData>(host, "RoomData", form =>
-                columns = ((DataView)form.dataGrid.DataSource).Table.Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToArray());
+            Run(host, "RoomData", out Result result, Answer<FormShowData>(form =>
+                columns = ((DataView)form.dataGrid.DataSource).Table.Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToArray()));
             ApplicationData.DeleteFile("_RoomDataCompact.xml");
             DataTable shown = null;
-            ElementsFilterTests.RunWithForm<FormShowData>(host, "RoomData", form => shown = ((DataView)form.dataGrid.DataSource).Table);
+            Run(host, "RoomData", out _, Answer<FormShowData>(form => shown = ((DataView)form.dataGrid.DataSource).Table));
 
             Assert.Equal(Result.Succeeded, chosen);
             Assert.Equal(Result.Succeeded, result);

@@ -12,6 +12,7 @@ using FenveRex.Extentions.Common.Controls.SortMark.Forms;
 using FenveRex.Extentions.Common.Controls.SortMark.MultiConfig;
 using FenveRex.Extentions.Common.Forms;
 using FenveRex.Extentions.Utilities;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Marks
@@ -19,15 +20,6 @@ namespace Tests.Part007.Marks
     [Collection("WinForms")]
     public class SortMarkTests
     {
-        static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
-
-        internal static Host StartHost(string model)
-        {
-            var host = new Host(Path.Combine(Folder, "data", model));
-            host.LoadAddIns(Path.Combine(Folder, "FenveRex.Extentions.addin"));
-            return host;
-        }
-
         static string Mark(Document document, int id)
         {
             return document.GetElement(new ElementId(id)).get_Parameter(BuiltInParameter.ALL_MODEL_MARK).AsString();
@@ -41,7 +33,7 @@ namespace Tests.Part007.Marks
         [Fact]
         public void SavedPresetNumbersTheSelectionByItsSortLevels()
         {
-            var host = StartHost("marks.xml");
+            var host = AddinHost.Start("marks.xml", 401, 402, 403, 404);
             Document document = host.Document;
             string directory = Path.Combine(ApplicationData.GetApplicationDataAndToolFolder(), "SortMark");
             if (Directory.Exists(Path.Combine(directory, "OST_Furniture")))
@@ -56,33 +48,23 @@ namespace Tests.Part007.Marks
             preset.Item.Digits = 2;
             repository.Save(preset);
             repository.SetDefaultConfig(preset);
-            host.UIApplication.ActiveUIDocument.Selection.SetElementIds(new[] { 401, 402, 403, 404 }.Select(i => new ElementId(i)).ToList());
 
             string shownPreset = null;
-            Result result;
-            using (var timer = new Timer { Interval = 100 })
+            AddinHost.Run(host, "SortMark", out Result result, f =>
             {
-                timer.Tick += (s, e) =>
+                if (f is FormShowData choice)
                 {
-                    var choice = Application.OpenForms.OfType<FormShowData>().FirstOrDefault(f => f.Visible);
-                    if (choice != null)
-                    {
-                        var row = choice.dataGrid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["Parameter Name"].Value == "Mark");
-                        choice.dataGrid.ClearSelection();
-                        row.Selected = true;
-                        choice.buttonOK.PerformClick();
-                    }
-                    var form = Application.OpenForms.OfType<FormSortMark>().FirstOrDefault(f => f.Visible);
-                    if (form != null)
-                    {
-                        shownPreset = form.SelectedConfiguration.Item.ConfigurationName;
-                        form.buttonOK.PerformClick();
-                    }
-                };
-                timer.Start();
-                string message;
-                result = host.Run("SortMark", out message);
-            }
+                    var row = choice.dataGrid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["Parameter Name"].Value == "Mark");
+                    choice.dataGrid.ClearSelection();
+                    row.Selected = true;
+                    choice.buttonOK.PerformClick();
+                }
+                if (f is FormSortMark form)
+                {
+                    shownPreset = form.SelectedConfiguration.Item.ConfigurationName;
+                    form.buttonOK.PerformClick();
+                }
+            });
 
             Assert.Equal(Result.Succeeded, result);
             Assert.Equal("By X then Y", shownPreset);
@@ -92,7 +74,7 @@ namespace Tests.Part007.Marks
         [Fact]
         public void LibraryPresetsAreCopiedOnceSoThatADeletedOneStaysDeleted()
         {
-            var host = StartHost("marks.xml");
+            var host = AddinHost.Start("marks.xml");
             string root = Path.Combine(Path.GetTempPath(), "sortmark-" + Guid.NewGuid());
             var library = new SMConfigRepository(Path.Combine(root, "library", "SortMark"), Furniture(host.Document), "Mark");
             library.ReLoad();
@@ -131,7 +113,7 @@ namespace Tests.Part007.Marks
         [Fact]
         public void ElementsAreNumberedCurveByCurveAlongThePickedModelLines()
         {
-            var host = StartHost("marks.xml");
+            var host = AddinHost.Start("marks.xml");
             var config = new SMConfig(Furniture(host.Document), "Mark");
             config.SortParameters.Add(new SMSortParameter { Parameter = config.PredefinedParameters.ParameterByModelLines });
             host.QueuePicks(new[] { 900, 901 });
@@ -145,7 +127,7 @@ namespace Tests.Part007.Marks
         [Fact]
         public void EqualValuesShareANumberWithSubNumbersAndDescendingTurnsTheOrder()
         {
-            var host = StartHost("marks.xml");
+            var host = AddinHost.Start("marks.xml");
             var config = new SMConfig(Furniture(host.Document), "Mark") { EnableSubNumbering = true, UseSubNumbering = true, StartNumber = 5, Step = 5, Suffix = "a" };
             config.SortParameters.Add(new SMSortParameter { Parameter = config.PredefinedParameters.ParameterPositionY, Descending = true });
 

@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using FenveRex.Extentions.Common.StorageClasses;
 using FenveRex.Extentions.IFC;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Openings
@@ -15,7 +16,7 @@ namespace Tests.Part007.Openings
         [InlineData(1.0, 400, 240)]
         public void InsulationComesOffBothSidesUnlessItWouldLeaveNothing(double insulation, double heightMm, double widthMm)
         {
-            Document doc = OpeningsHost.Start("ifc.xml").Document;
+            Document doc = AddinHost.Start("ifc.xml").Document;
             try
             {
                 ConstantsIfc.InitDefault(doc);

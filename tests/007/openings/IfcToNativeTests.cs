@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
+using Tests.Part007.Common;
 using Xunit;
 using Result = Autodesk.Revit.UI.Result;
 
@@ -14,12 +15,12 @@ namespace Tests.Part007.Openings
         [Fact]
         public void AnImportedDuctBecomesADuctOfItsRoundedSizeAlongItsAxisAndIsDeleted()
         {
-            var host = OpeningsHost.Start("ifc.xml");
+            var host = AddinHost.Start("ifc.xml");
             host.QueuePicks(new[] { 3001 });
             var messages = new List<string>();
 
             Result result;
-            OpeningsHost.Run(host, "IfcToNative", out result, DialogResult.Yes, messages);
+            AddinHost.Run(host, "IfcToNative", out result, null, messages, "Yes");
 
             Assert.True(result == Result.Succeeded, string.Join(" | ", messages));
             Duct duct = new FilteredElementCollector(host.Document).OfClass(typeof(Duct)).Cast<Duct>().Single();

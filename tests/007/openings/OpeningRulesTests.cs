@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using Example;
 using FenveRex.Extentions.Common.Openings;
 using NordeMex.ElementExtentions;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Openings
@@ -15,7 +16,7 @@ namespace Tests.Part007.Openings
         [Fact]
         public void ACurveThroughAHostGivesItsTwoCrossingsHigherFirstWithTheirFaces()
         {
-            Host host = OpeningsHost.Start("openings.xml");
+            Host host = AddinHost.Start("openings.xml");
             Element wall = host.Document.GetElement(new ElementId(20));
             var faces = new List<Face>();
 
@@ -30,7 +31,7 @@ namespace Tests.Part007.Openings
         [Fact]
         public void ALinkedWindowsWallsAreThoseAcrossItsFacingThatItStandsIn()
         {
-            Host host = OpeningsHost.Start("openings.xml");
+            Host host = AddinHost.Start("openings.xml");
             Document doc = host.Document;
             DocumentInfo link = DocumentInfo.GetLinkedDocumentsInformation(doc).Single();
             Element window = link.document.GetElement(new ElementId(501));

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
+using Tests.Part007.Common;
 using Xunit;
 using Result = Autodesk.Revit.UI.Result;
 
@@ -12,11 +13,11 @@ namespace Tests.Part007.Openings
         [Fact]
         public void TheSupplyTreeFollowsTheFlowWithTheDropOfTheLineUpToEachElement()
         {
-            var host = OpeningsHost.Start("pipesystem.xml");
+            var host = AddinHost.Start("pipesystem.xml");
             host.QueuePicks(new[] { 10 });
 
             Result result;
-            string output = OpeningsHost.Run(host, "SystemWalk", out result, DialogResult.OK, new List<string>());
+            string output = AddinHost.Run(host, "SystemWalk", out result, null, null, "OK");
 
             Assert.Equal(Result.Succeeded, result);
             // Element, its own drop, the drop of the line from the pump up to it; the tee splits the run and the
@@ -35,11 +36,11 @@ namespace Tests.Part007.Openings
         [Fact]
         public void BalancingGivesEachTerminalTheGapToTheWorstCircuitAndWritesIt()
         {
-            var host = OpeningsHost.Start("pipesystem.xml");
+            var host = AddinHost.Start("pipesystem.xml");
             host.QueuePicks(new[] { 10, 10 });
 
             Result result;
-            string output = OpeningsHost.Run(host, "SystemBalance", out result, DialogResult.OK, new List<string>());
+            string output = AddinHost.Run(host, "SystemBalance", out result, null, null, "OK");
 
             Assert.Equal(Result.Succeeded, result);
             // Circuits (own + supply line + return line): 40: 200 + 210 + 140 = 550, 41: 150 + 180 + 130 = 460. The
@@ -54,12 +55,12 @@ namespace Tests.Part007.Openings
         [Fact]
         public void ARangePipeFedFromTheSideIsSplitAtItsSprinklerTaps()
         {
-            var host = OpeningsHost.Start("sprinklers.xml");
+            var host = AddinHost.Start("sprinklers.xml");
             host.QueuePicks(new[] { 61 });
             host.UIApplication.ActiveUIDocument.Selection.QueuePoint(new XYZ(1, 0, 3));
 
             Result result;
-            string output = OpeningsHost.Run(host, "SprinklerRange", out result, DialogResult.OK, new List<string>());
+            string output = AddinHost.Run(host, "SprinklerRange", out result, null, null, "OK");
 
             Assert.Equal(Result.Succeeded, result);
             // The tee feeds one range and goes on to a further range: a side junction, the tee the range's fitting.

@@ -11,6 +11,7 @@ using FenveRex.Extentions.Common.Controls;
 using FenveRex.Extentions.Common.Openings;
 using NordeMex.ElementExtentions;
 using NordeMex.GlobalConstants;
+using Tests.Part007.Common;
 using Xunit;
 using Result = Autodesk.Revit.UI.Result;
 
@@ -24,7 +25,7 @@ namespace Tests.Part007.Openings
         internal static ModlessInsertUpdate RunCommand(Host host)
         {
             Result result;
-            OpeningsHost.Run(host, "WindowOpenings", out result, DialogResult.OK, new List<string>());
+            AddinHost.Run(host, "WindowOpenings", out result, null, null, "OK");
             Assert.Equal(Result.Succeeded, result);
             var idling = (Delegate)typeof(UIApplication).GetField("Idling", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host.UIApplication);
             return idling.GetInvocationList().Select(d => d.Target).OfType<ModlessInsertUpdate>().Single();
@@ -88,7 +89,7 @@ namespace Tests.Part007.Openings
         [Fact]
         public void WindowsOfTheLinkedModelGetOpeningsInTheirWallThatFollowThemAndUndoReturnsToTheAgreedPlace()
         {
-            Host host = OpeningsHost.Start("openings.xml");
+            Host host = AddinHost.Start("openings.xml");
             Document doc = host.Document;
             ModlessInsertUpdate openings = RunCommand(host);
             // The linked window and door need openings in wall 20.
@@ -133,7 +134,7 @@ namespace Tests.Part007.Openings
         [Fact]
         public void AWindowDeletedFromTheLinkedModelTakesItsOpeningWithIt()
         {
-            Host host = OpeningsHost.Start("openings.xml");
+            Host host = AddinHost.Start("openings.xml");
             Document doc = host.Document;
             ModlessInsertUpdate openings = RunCommand(host);
             Process(openings, doc, Openings(openings, ElementChangeType.Add), Step.InsertUpdate);
@@ -157,7 +158,7 @@ namespace Tests.Part007.Openings
         [Fact]
         public void WithoutLinksTheModelsOwnWindowsGetOpenings()
         {
-            Host host = OpeningsHost.Start("openings-local.xml");
+            Host host = AddinHost.Start("openings-local.xml");
             ModlessInsertUpdate openings = RunCommand(host);
             List<OpeningInfo> added = Openings(openings, ElementChangeType.Add);
             Assert.Equal("-1", added.Single().linkInstanceUID);

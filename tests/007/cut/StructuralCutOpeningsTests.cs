@@ -6,6 +6,7 @@ using Autodesk.Revit.DB;
 using FenveRex.Extentions.CutOpening.PersistenceData;
 using FenveRex.Extentions.Forms;
 using Tests.Part007.Browse;
+using Tests.Part007.Common;
 using Xunit;
 using Result = Autodesk.Revit.UI.Result;
 
@@ -25,7 +26,7 @@ namespace Tests.Part007.Cut
             {
                 var browser = form as MCategoryBrowserForm;
                 if (browser == null) return;
-                ListView list = ElementsFilterTests.Field<ListView>(browser.catBrowser, "ListViewImages");
+                ListView list = AddinHost.Field<ListView>(browser.catBrowser, "ListViewImages");
                 list.Items.Cast<ListViewItem>().Single(i => ((ElementId)i.Tag).IntegerValue == 31).Selected = true;
                 ((Button)typeof(MCategoryBrowserForm).GetField("buttonOK", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(browser)).PerformClick();
             });

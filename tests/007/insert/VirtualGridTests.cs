@@ -14,7 +14,7 @@ namespace Tests.Part007.Insert
     [Collection("WinForms")]
     public class VirtualGridTests
     {
-        private static Host Start()
+        internal static Host Start()
         {
             string folder = AppDomain.CurrentDomain.BaseDirectory;
             var host = new Host(Path.Combine(folder, "data", "virtualgrid.xml"));
@@ -24,7 +24,7 @@ namespace Tests.Part007.Insert
 
         // Runs the button's command; the family type browser that opens gets the type chosen (OK), the grid's
         // settings dialog is cancelled (the grid stays as placed), a message box is answered OK.
-        private static Result Run(Host host, string button, int typeId)
+        internal static Result Run(Host host, string button, int typeId)
         {
             using (var timer = new Timer { Interval = 100 })
             {
@@ -74,13 +74,13 @@ namespace Tests.Part007.Insert
             }
         }
 
-        private static FamilyInstance[] Instances(Host host, int typeId)
+        internal static FamilyInstance[] Instances(Host host, int typeId)
         {
             return new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
                 .Where(i => i.Symbol.Id.IntegerValue == typeId).ToArray();
         }
 
-        private static Host InsertGrid()
+        internal static Host InsertGrid()
         {
             Host host = Start();
             host.QueuePicks(new[] { 60, 10 });

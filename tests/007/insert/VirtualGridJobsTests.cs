@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Example;
+using FenveRex.Extentions.Common.Forms;
+using Xunit;
+using static Tests.Part007.Insert.VirtualGridTests;
+
+namespace Tests.Part007.Insert
+{
+    [Collection("WinForms")]
+    public class VirtualGridJobsTests
+    {
+        private static XYZ[] Points(Host host, int typeId)
+        {
+            return Instances(host, typeId).Select(i => ((LocationPoint)i.Location).Point).OrderBy(p => p.X).ThenBy(p => p.Y).ToArray();
+        }
+
+        [Fact]
+        public void OnAWallTheTypeIsPlacedInARowAlongTheWall()
+        {
+            Host host = VirtualGridTests.Start();
+            host.QueuePicks(new[] { 60 });
+            host.UIApplication.ActiveUIDocument.Selection.QueuePick(new ElementId(10), new XYZ(2, 0, 0));
+            Assert.Equal(Result.Succeeded, Run(host, "HiddenGroupOnWall", 31));
+
+            XYZ[] points = Points(host, 31);
+            // Two (the default) along the 20 ft wall, at its cell centres on the wall's line.
+            Assert.Equal(new[] { 5.0, 15.0 }, points.Select(p => Math.Round(p.X, 3)));
+            Assert.All(points, p => Assert.Equal(0.0, Math.Round(p.Y, 3)));
+        }
+
+        [Fact]
+        public void ManageChangesTheGridsElevationAndTheGroupFollows()
+        {
+            Host host = InsertGrid();
+            host.UIApplication.ActiveUIDocument.Selection.SetElementIds(new[] { Instances(host, 31)[0].Id });
+            using (var timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    var settings = Application.OpenForms.OfType<FormExtendedRuleParameters>().FirstOrDefault(f => f.Visible);
+                    if (settings == null)
+                        return;
+                    timer.Stop();
+                    foreach (DataGridViewRow row in settings.dgData.Rows)
+                        if ((row.Cells["RuleParameter"].Value as FenveRex.Extentions.Common.Serializations.RuleParameters.RuleParameter)?.Name == "Diffuser_Elevation")
+                            row.Cells["Value"].Value = "8";
+                    settings.buttonOk.PerformClick();
+                };
+                timer.Start();
+                string message;
+                Assert.Equal(Result.Succeeded, host.Run("HiddenGroupManage", out message));
+            }
+            XYZ[] points = Points(host, 31);
+            Assert.NotEmpty(points);
+            Assert.All(points, p => Assert.Equal(8.0, Math.Round(p.Z, 3)));
+        }
+
+        [Fact]
+        public void LoadUnloadedFamiliesLoadsThePlanningOriginFromTheLibrary()
+        {
+            Host host = VirtualGridTests.Start();
+            Assert.Equal(Result.Succeeded, Run(host, "LoadUnloadedFamilies", 0));
+            Assert.Contains(new FilteredElementCollector(host.Document).OfClass(typeof(Family)), f => f.Name == "I_Planning_Origin");
+        }
+
+        [Fact]
+        public void SprinklersOnGridArePlacedAtTheSprinklerGridsPoints()
+        {
+            Host host = VirtualGridTests.Start();
+            host.QueuePicks(new[] { 60, 10 });
+            Assert.Equal(Result.Succeeded, Run(host, "HiddenGroupInsert", 32));
+            XYZ[] gridPoints = Points(host, 32);
+            host.QueuePicks(new[] { Instances(host, 32)[0].Id.IntegerValue });
+            Assert.Equal(Result.Succeeded, Run(host, "SprinklersOnGrid", 51));
+
+            XYZ[] sprinklers = Points(host, 51);
+            Assert.Equal(4, sprinklers.Length);
+            Assert.All(gridPoints, p => Assert.Contains(sprinklers, d => d.IsAlmostEqualTo(p)));
+        }
+    }
+}

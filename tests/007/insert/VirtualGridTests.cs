@@ -17,7 +17,7 @@ namespace Tests.Part007.Insert
     {
         // Runs the button's command; the family type browser that opens gets the type chosen (OK), the grid's
         // settings dialog is cancelled (the grid stays as placed), a message box is answered OK.
-        private static Result Run(Host host, string button, int typeId)
+        internal static Result Run(Host host, string button, int typeId)
         {
             AddinHost.Run(host, button, out Result result, f =>
             {
@@ -48,13 +48,13 @@ namespace Tests.Part007.Insert
             return nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
         }
 
-        private static FamilyInstance[] Instances(Host host, int typeId)
+        internal static FamilyInstance[] Instances(Host host, int typeId)
         {
             return new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
                 .Where(i => i.Symbol.Id.IntegerValue == typeId).ToArray();
         }
 
-        private static Host InsertGrid()
+        internal static Host InsertGrid()
         {
             Host host = AddinHost.Start("virtualgrid.xml");
             host.QueuePicks(new[] { 60, 10 });

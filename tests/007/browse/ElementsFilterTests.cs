@@ -1,8 +1,6 @@
-using System;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.UI;
-using Example;
 using FenveRex.Extentions.ElementsFilter;
 using Tests.Part007.Common;
 using Xunit;
@@ -13,13 +11,6 @@ namespace Tests.Part007.Browse
     [Collection("WinForms")]
     public class ElementsFilterTests
     {
-        // Runs the command of the button; user acts on the form of type T (kept for the tools tests).
-        internal static Result RunWithForm<T>(Host host, string button, Action<T> user) where T : Form
-        {
-            Run(host, button, out Result result, Answer(user));
-            return result;
-        }
-
         // The user checks a node's box: AfterCheck tells of a mouse action.
         internal static void Check(TreeView tree, TreeNode node)
         {

@@ -7,9 +7,15 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Example;
+using Xunit;
 
 namespace Tests.Part007.Common
 {
+    [CollectionDefinition("007 tools", DisableParallelization = true)]
+    public class ToolsCollection
+    {
+    }
+
     /// <summary>
     /// Starts the add-in in the host example on a model of tests/data and runs a command by its button name, capturing
     /// what it prints. Each form is answered once as it shows: message boxes by the button of text box (else closed),
@@ -17,7 +23,7 @@ namespace Tests.Part007.Common
     /// </summary>
     public static class AddinHost
     {
-        static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
+        public static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
 
         public static Host Start(string model, params int[] selection)
         {
@@ -64,6 +70,30 @@ namespace Tests.Part007.Common
                 }
             }
             return output.ToString();
+        }
+
+        /// <summary>Runs a command that must succeed; returns what it printed.</summary>
+        public static string Run(Host host, string button)
+        {
+            string output = Run(host, button, out Result result);
+            Assert.Equal(Result.Succeeded, result);
+            return output;
+        }
+
+        /// <summary>An answer that gives a file dialog (Mono's) the file and opens it.</summary>
+        public static Action<Form> Open(string file)
+        {
+            return f =>
+            {
+                // The file name box: the other plain combo box is the file type filter.
+                All(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && !c.Text.Contains("*")).Text = file;
+                All(f).OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
+            };
+        }
+
+        static IEnumerable<Control> All(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
         }
 
         /// <summary>An answer that acts on the forms of type T alone.</summary>

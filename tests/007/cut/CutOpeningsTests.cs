@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
 using FenveRex.Extentions.CutOpening.PersistenceData;
+using Tests.Part007.Common;
 using Xunit;
 using Result = Autodesk.Revit.UI.Result;
 
@@ -14,13 +15,13 @@ namespace Tests.Part007.Cut
         [Fact]
         public void TheReportsPairsGetOpeningsAndAreKeptSoASecondRunInsertsNone()
         {
-            var host = CutHost.Start("cutopenings.xml");
-            string pairs = Path.Combine(CutHost.Folder, "data", "cutopenings-pairs.xml");
+            var host = AddinHost.Start("cutopenings.xml");
+            string pairs = Path.Combine(AddinHost.Folder, "data", "cutopenings-pairs.xml");
             var messages = new List<string>();
 
-            Result first = CutHost.Run(host, "CutOpenings", pairs, messages);
+            string shown = AddinHost.Run(host, "CutOpenings", out Result first, AddinHost.Open(pairs), messages, "OK");
             Assert.True(first == Result.Succeeded, string.Join(" | ", messages));
-            Assert.Contains(messages, m => m.Contains("2 openings inserted"));
+            Assert.Contains("2 openings inserted", shown);
             List<FamilyInstance> openings = new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
             Assert.Equal(new[] { "Rectangular Opening", "Round Opening" }, openings.Select(o => o.Symbol.Name).OrderBy(n => n));
             Assert.All(openings, o => Assert.Equal(1001, o.Host.Id.IntegerValue));
@@ -28,21 +29,22 @@ namespace Tests.Part007.Cut
             Assert.Equal(openings.Select(o => o.UniqueId).OrderBy(g => g), stored.Select(p => p.GUID).OrderBy(g => g));
 
             messages.Clear();
-            Assert.Equal(Result.Succeeded, CutHost.Run(host, "CutOpenings", pairs, messages));
-            Assert.Contains(messages, m => m.Contains("0 openings inserted"));
+            Assert.Contains("0 openings inserted", AddinHost.Run(host, "CutOpenings", out Result second, AddinHost.Open(pairs), messages, "OK"));
+            Assert.Equal(Result.Succeeded, second);
             Assert.Equal(2, new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)).Count());
         }
 
         [Fact]
         public void APairWhosePipeIsNotInTheModelIsReportedAndGetsNoOpening()
         {
-            var host = CutHost.Start("cutopenings.xml");
+            var host = AddinHost.Start("cutopenings.xml");
             string pairs = Path.Combine(Path.GetTempPath(), "cutopenings-missing-pairs.xml");
-            File.WriteAllText(pairs, File.ReadAllText(Path.Combine(CutHost.Folder, "data", "cutopenings-pairs.xml"))
+            File.WriteAllText(pairs, File.ReadAllText(Path.Combine(AddinHost.Folder, "data", "cutopenings-pairs.xml"))
                 .Replace("2001", "9999").Replace("2002", "9998"));
             var messages = new List<string>();
 
-            Assert.Equal(Result.Succeeded, CutHost.Run(host, "CutOpenings", pairs, messages));
+            AddinHost.Run(host, "CutOpenings", out Result result, AddinHost.Open(pairs), messages, "OK");
+            Assert.Equal(Result.Succeeded, result);
 
             Assert.Contains("messageAllHtmlElementsMissing", messages);
             Assert.Empty(new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)));
@@ -51,14 +53,15 @@ namespace Tests.Part007.Cut
         [Fact]
         public void AClashTheReportNamesTwiceGetsOneOpening()
         {
-            var host = CutHost.Start("cutopenings.xml");
-            string report = File.ReadAllText(Path.Combine(CutHost.Folder, "data", "cutopenings-pairs.xml"));
+            var host = AddinHost.Start("cutopenings.xml");
+            string report = File.ReadAllText(Path.Combine(AddinHost.Folder, "data", "cutopenings-pairs.xml"));
             int start = report.IndexOf("  <ElementPair>"), end = report.IndexOf("</ElementPair>") + "</ElementPair>\n".Length;
             string twice = Path.Combine(Path.GetTempPath(), "cutopenings-twice-pairs.xml");
             File.WriteAllText(twice, report.Insert(start, report.Substring(start, end - start).Replace("0001</PairGuid>", "0003</PairGuid>")));
             var messages = new List<string>();
 
-            Assert.Equal(Result.Succeeded, CutHost.Run(host, "CutOpenings", twice, messages));
+            AddinHost.Run(host, "CutOpenings", out Result result, AddinHost.Open(twice), messages, "OK");
+            Assert.Equal(Result.Succeeded, result);
 
             Assert.Contains("messageElementPairsRead: 2", messages);
             Assert.Equal(2, new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)).Count());

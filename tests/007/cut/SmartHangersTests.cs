@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using FenveRex.Extentions.Common.Forms;
 using FenveRex.Extentions.MEP.Common.Peristance;
+using Tests.Part007.Common;
 using Xunit;
 using Result = Autodesk.Revit.UI.Result;
 
@@ -16,19 +17,18 @@ namespace Tests.Part007.Cut
         [Fact]
         public void TheSelectedHangerIsAttachedToTheFloorAboveWithItsDistanceToTheDeck()
         {
-            var host = CutHost.Start("hangers.xml");
-            host.UIApplication.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { new ElementId(5001) });
+            var host = AddinHost.Start("hangers.xml", 5001);
             var messages = new List<string>();
 
             // The categories to attach to: the user ticks Floors and confirms.
-            Result result = CutHost.Run(host, "SmartHangersDeck", null, messages, form =>
+            AddinHost.Run(host, "SmartHangersDeck", out Result result, AddinHost.Answer<FormShowData>(form =>
             {
-                var grid = ((FormShowData)form).dataGrid;
+                var grid = form.dataGrid;
                 foreach (DataGridViewRow row in grid.Rows)
                     if (((DataRowView)row.DataBoundItem).Row[2].ToString() == "Floors")
                         ((DataRowView)row.DataBoundItem).Row[1] = true;
-                ((FormShowData)form).buttonOK.PerformClick();
-            });
+                form.buttonOK.PerformClick();
+            }), messages, "OK");
 
             Assert.True(result == Result.Succeeded, string.Join(" | ", messages));
             Element hanger = host.Document.GetElement(new ElementId(5001));
@@ -42,12 +42,12 @@ namespace Tests.Part007.Cut
         [Fact]
         public void TheHangerPickedWithAWallGetsItsDistanceToTheWall()
         {
-            var host = CutHost.Start("hangers.xml");
+            var host = AddinHost.Start("hangers.xml");
             host.QueuePicks(new[] { 5001 });
             host.QueuePick(1001, new XYZ(10, 3.67, 8));
             var messages = new List<string>();
 
-            Result result = CutHost.Run(host, "SmartHangersPick", null, messages);
+            AddinHost.Run(host, "SmartHangersPick", out Result result, null, messages, "OK");
 
             Assert.True(result == Result.Succeeded, string.Join(" | ", messages));
             // From the pipe's axis (y = 0) to the wall's near face (y = 4 - 0.328).

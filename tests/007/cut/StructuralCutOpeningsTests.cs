@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using FenveRex.Extentions.CutOpening.PersistenceData;
 using FenveRex.Extentions.Forms;
-using Tests.Part007.Browse;
 using Tests.Part007.Common;
 using Xunit;
 using Result = Autodesk.Revit.UI.Result;
@@ -18,18 +17,16 @@ namespace Tests.Part007.Cut
         [Fact]
         public void TheLinkedWindowGetsAnOpeningOfTheChosenTypeInItsWallAndThePairIsKept()
         {
-            var host = CutHost.Start("structuralopenings.xml");
+            var host = AddinHost.Start("structuralopenings.xml");
             var messages = new List<string>();
 
             // The opening type: the user picks the one type of the family browser and confirms.
-            Result result = CutHost.Run(host, "StructuralCutOpenings", null, messages, form =>
+            AddinHost.Run(host, "StructuralCutOpenings", out Result result, AddinHost.Answer<MCategoryBrowserForm>(browser =>
             {
-                var browser = form as MCategoryBrowserForm;
-                if (browser == null) return;
                 ListView list = AddinHost.Field<ListView>(browser.catBrowser, "ListViewImages");
                 list.Items.Cast<ListViewItem>().Single(i => ((ElementId)i.Tag).IntegerValue == 31).Selected = true;
                 ((Button)typeof(MCategoryBrowserForm).GetField("buttonOK", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(browser)).PerformClick();
-            });
+            }), messages, "OK");
 
             Assert.True(result == Result.Succeeded, string.Join(" | ", messages));
             FamilyInstance opening = new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single();

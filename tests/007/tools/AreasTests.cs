@@ -1,7 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using FenveRex.Extentions.Common.Forms;
-using Tests.Part007.Browse;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Tools
@@ -12,16 +12,16 @@ namespace Tests.Part007.Tools
         [Fact]
         public void RoomOpeningAreasWritesTheDoorsWidthTimesHeightIntoTheChosenRoomParameter()
         {
-            var host = ReplaceTypeTests.StartCalc();
+            var host = AddinHost.Start("calc.xml");
             // The settings: the user picks (by their rows) the room parameters for the area ("Opening Area") and
             // the floor elevations ("Floor Top", "Floor Rough").
-            Result settings = ElementsFilterTests.RunWithForm<FormExtendedRuleParameters>(host, "AreasSettings", form =>
+            AddinHost.Run(host, "AreasSettings", out Result settings, AddinHost.Answer<FormExtendedRuleParameters>(form =>
             {
                 form.ParameterSet.GetRuleParameter("RoomParameter").DataSource.SetSelectedDisplayName("1");
                 form.ParameterSet.GetRuleParameter("RoomParameter4FloorAltitude").DataSource.SetSelectedDisplayName("1");
                 form.ParameterSet.GetRuleParameter("RoomParameter4FloorAltitudeRough").DataSource.SetSelectedDisplayName("2");
                 form.buttonOk.PerformClick();
-            });
+            }));
             Assert.Equal(Result.Succeeded, settings);
 
             string message;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using FenveRex.Extentions.Export;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Tools
@@ -11,9 +12,9 @@ namespace Tests.Part007.Tools
         [Fact]
         public void CostNormsCommandGivesAmountHoursAndPriceOfEachJobForThePickedWall()
         {
-            var host = ToolsHost.Start();
+            var host = AddinHost.Start("tools.xml");
             host.QueuePicks(new[] { 201 });
-            string shown = ToolsHost.Run(host, "CostNorms");
+            string shown = AddinHost.Run(host, "CostNorms");
             // 6 m3 of masonry: 2.5 h and 2.5*20 + 0.4*85 a unit; 30 m2 of plaster in units of 10 m2.
             Assert.Contains("201 M-101 Masonry wall: 6 m3, 15 h, 504", shown);
             Assert.Contains("201 P-201 Wall plaster: 3 10 m2, 9 h, 198", shown);

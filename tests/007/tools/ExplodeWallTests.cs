@@ -1,5 +1,6 @@
 using System.Linq;
 using Autodesk.Revit.DB;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Tools
@@ -10,9 +11,9 @@ namespace Tests.Part007.Tools
         [Fact]
         public void ExplodeWallCommandPutsAWallPerLayerAndTheWindowInTheWidest()
         {
-            var host = ToolsHost.Start();
+            var host = AddinHost.Start("tools.xml");
             host.QueuePicks(new[] { 201 });
-            Assert.Contains("2 walls made.", ToolsHost.Run(host, "ExplodeWall"));
+            Assert.Contains("2 walls made.", AddinHost.Run(host, "ExplodeWall"));
 
             Document document = host.Document;
             Assert.Null(document.GetElement(new ElementId(201)));

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Example;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Tools
@@ -37,17 +37,10 @@ namespace Tests.Part007.Tools
             }
         }
 
-        private static Host Start()
-        {
-            var host = new Host(Path.Combine(ToolsHost.Folder, "data", "gravity.xml"));
-            host.LoadAddIns(Path.Combine(ToolsHost.Folder, "FenveRex.Extentions.addin"));
-            return host;
-        }
-
         [Fact]
         public void GravityPointCommandPlacesAMarkerAtTheMassWeightedCentroidAndWritesTheMass()
         {
-            Host host = Start();
+            Host host = AddinHost.Start("gravity.xml");
             host.QueuePicks(new[] { 301 });
             var messages = new List<string>();
             Assert.Equal(Result.Succeeded, Run(host, messages, m => DialogResult.OK));
@@ -68,14 +61,14 @@ namespace Tests.Part007.Tools
         [Fact]
         public void AnElementWithoutMaterialIsListedAndACancelledRunKeepsNothing()
         {
-            Host host = Start();
+            Host host = AddinHost.Start("gravity.xml");
             host.QueuePicks(new[] { 301, 302 });
             var messages = new List<string>();
             Assert.Equal(Result.Cancelled, Run(host, messages, m => m == "messageInsertedGravityPoints" ? DialogResult.Cancel : DialogResult.No));
             Assert.Empty(new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)));
             Assert.Empty(new FilteredElementCollector(host.Document).OfClass(typeof(Family)));
 
-            host = Start();
+            host = AddinHost.Start("gravity.xml");
             host.QueuePicks(new[] { 302 });
             messages.Clear();
             Assert.Equal(Result.Cancelled, Run(host, messages, m => DialogResult.No));

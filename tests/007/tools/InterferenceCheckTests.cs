@@ -2,7 +2,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using FenveRex.Extentions.Common.Controls;
-using Tests.Part007.Browse;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Tools
@@ -13,14 +13,13 @@ namespace Tests.Part007.Tools
         [Fact]
         public void TheOverlappingDesksAreShownOnceAndTheDeskApartNot()
         {
-            var host = ReplaceTypeTests.StartCalc();
-            host.UIApplication.ActiveUIDocument.Selection.SetElementIds(new[] { new ElementId(810), new ElementId(811), new ElementId(812) });
+            var host = AddinHost.Start("calc.xml", 810, 811, 812);
             int[][] clashes = null;
-            Result result = ElementsFilterTests.RunWithForm<MODIFY2_TEST>(host, "InterferenceCheck", form =>
+            AddinHost.Run(host, "InterferenceCheck", out Result result, AddinHost.Answer<MODIFY2_TEST>(form =>
             {
                 clashes = form.elementBrowser.bidBrowser.ElementsDictionary
                     .Select(p => new[] { p.Key.Id.IntegerValue }.Concat(p.Value.Select(e => e.Id.IntegerValue)).ToArray()).ToArray();
-            });
+            }));
 
             Assert.Equal(Result.Succeeded, result);
             Assert.Single(clashes);

@@ -1,3 +1,4 @@
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Tools
@@ -8,9 +9,8 @@ namespace Tests.Part007.Tools
         [Fact]
         public void OpeningAreasCommandGivesTheWindowItsOpeningAndTheWallNone()
         {
-            var host = ToolsHost.Start();
-            host.UIApplication.ActiveUIDocument.Selection.SetElementIds(new[] { new Autodesk.Revit.DB.ElementId(600), new Autodesk.Revit.DB.ElementId(201) });
-            string shown = ToolsHost.Run(host, "OpeningAreas");
+            var host = AddinHost.Start("tools.xml", 600, 201);
+            string shown = AddinHost.Run(host, "OpeningAreas");
             Assert.Contains("600: 1.8 m2", shown);
             Assert.Contains("201: 0 m2", shown);
         }

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Tools
@@ -9,8 +10,8 @@ namespace Tests.Part007.Tools
         [Fact]
         public void TheRadiatorTakesTheWeakestTypeThatCoversTheRoomsLoad()
         {
-            var host = ReplaceTypeTests.StartCalc();
-            string shown = ToolsHost.Run(host, "RadiatorSizing");
+            var host = AddinHost.Start("calc.xml");
+            string shown = AddinHost.Run(host, "RadiatorSizing");
             Assert.Contains("1 radiator(s) changed type", shown);
             // 1000 W less 60 W per room is more than the 500 W type gives: the 1500 W type.
             Assert.Equal(902, ((FamilyInstance)host.Document.GetElement(new ElementId(910))).Symbol.Id.IntegerValue);
@@ -19,7 +20,7 @@ namespace Tests.Part007.Tools
         [Fact]
         public void ASizeLockedRadiatorKeepsItsType()
         {
-            var host = ReplaceTypeTests.StartCalc();
+            var host = AddinHost.Start("calc.xml");
             var radiator = (FamilyInstance)host.Document.GetElement(new ElementId(910));
             using (var transaction = new Transaction(host.Document, "lock"))
             {
@@ -27,7 +28,7 @@ namespace Tests.Part007.Tools
                 radiator.LookupParameter("Size Lock").Set(1);
                 transaction.Commit();
             }
-            Assert.Contains("0 radiator(s) changed type", ToolsHost.Run(host, "RadiatorSizing"));
+            Assert.Contains("0 radiator(s) changed type", AddinHost.Run(host, "RadiatorSizing"));
             Assert.Equal(901, radiator.Symbol.Id.IntegerValue);
         }
     }

@@ -1,13 +1,11 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Example;
 using FenveRex.Extentions.Common.Controls;
 using FenveRex.Extentions.Forms;
-using Tests.Part007.Browse;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Tools
@@ -17,24 +15,16 @@ namespace Tests.Part007.Tools
     {
         const System.Reflection.BindingFlags Flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance;
 
-        internal static Host StartCalc()
-        {
-            var host = new Host(Path.Combine(ToolsHost.Folder, "data", "calc.xml"));
-            host.LoadAddIns(Path.Combine(ToolsHost.Folder, "FenveRex.Extentions.addin"));
-            return host;
-        }
-
         [Fact]
         public void OkGivesTheSelectedDeskTheChosenType()
         {
-            var host = StartCalc();
-            host.UIApplication.ActiveUIDocument.Selection.SetElementIds(new[] { new ElementId(810) });
-            Result result = ElementsFilterTests.RunWithForm<CategoryBrowserForm>(host, "ReplaceType", form =>
+            var host = AddinHost.Start("calc.xml", 810);
+            AddinHost.Run(host, "ReplaceType", out Result result, AddinHost.Answer<CategoryBrowserForm>(form =>
             {
                 var tree = (TreeView)typeof(CategoryBrowserControl1).GetField("familyTree", Flags).GetValue(form.catBrowser);
                 tree.SelectedNode = Nodes(tree.Nodes).Single(n => (n.Tag as TreeNodeTagInfo)?.TypeId?.IntegerValue == 802);
                 ((Button)typeof(MCategoryBrowserForm).GetField("buttonOK", Flags).GetValue(form)).PerformClick();
-            });
+            }));
 
             Assert.Equal(Result.Succeeded, result);
             Assert.Equal(802, ((FamilyInstance)host.Document.GetElement(new ElementId(810))).Symbol.Id.IntegerValue);

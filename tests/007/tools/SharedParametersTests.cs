@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
 using FenveRex.Extentions.Utilities;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Tools
@@ -15,8 +16,8 @@ namespace Tests.Part007.Tools
             string file = Path.GetTempFileName();
             File.Delete(file);
             new SharedParametersSettings(false, file, "Thermal").Save();
-            var host = ToolsHost.Start();
-            string shown = ToolsHost.Run(host, "SharedParameters");
+            var host = AddinHost.Start("tools.xml");
+            string shown = AddinHost.Run(host, "SharedParameters");
 
             string written = File.ReadAllText(file);
             Assert.Contains("GROUP\t1\tThermal", written);
@@ -34,7 +35,7 @@ namespace Tests.Part007.Tools
             Assert.Equal(file, SharedParametersSettings.OpenSettings().File);
 
             // A second run finds both bound and creates nothing.
-            shown = ToolsHost.Run(host, "SharedParameters");
+            shown = AddinHost.Run(host, "SharedParameters");
             Assert.Contains("Created: \n", shown);
             Assert.Equal(2, File.ReadAllLines(file).Count(l => l.StartsWith("PARAM\t")));
         }

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Tools
@@ -9,11 +10,11 @@ namespace Tests.Part007.Tools
         [Fact]
         public void ThermalMassCommandCountsATenthOfAMetreOfEachFaceOfTheWallsType()
         {
-            var host = ToolsHost.Start();
+            var host = AddinHost.Start("tools.xml");
             host.QueuePicks(new[] { 201 });
             // 0.258 m is wider than 0.2 m: 0.1 m of brick outside (0.84 * 1800 / 0.01 * 0.1), of
             // concrete inside (0.88 * 2400 / 0.01 * 0.1).
-            Assert.Contains("Generic - 200 mm: ke = 15120, ki = 21120", ToolsHost.Run(host, "ThermalMass"));
+            Assert.Contains("Generic - 200 mm: ke = 15120, ki = 21120", AddinHost.Run(host, "ThermalMass"));
             string trace = host.Document.GetElement(new ElementId(200)).LookupParameter("Type Comments").AsString();
             Assert.Contains("Search Depth = 0.1 ki = ( (0.88 * 240000*0.1) )", trace);
         }
@@ -21,7 +22,7 @@ namespace Tests.Part007.Tools
         [Fact]
         public void AThinTypeIsSearchedHalfItsWidthFromEachFaceAndInsulationStopsTheSearch()
         {
-            var host = ToolsHost.Start();
+            var host = AddinHost.Start("tools.xml");
             Document document = host.Document;
             var type = (WallType)document.GetElement(new ElementId(200));
             // 0.05 m brick, 0.05 m insulation, 0.05 m concrete: 0.075 m from each face, but the

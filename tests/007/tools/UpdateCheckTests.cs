@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using FenveRex.Extentions.Start;
 using VersionService;
+using Tests.Part007.Common;
 using Xunit;
 using Check = FenveRex.Extentions.VersionCheck.VersionCheck;
 
@@ -44,7 +45,7 @@ namespace Tests.Part007.Tools
         {
             using (Serve("FenveRex=0102_20112345\n"))
             {
-                Assert.Contains("A newer build of FenveRex is available.", ToolsHost.Run(ToolsHost.Start(), "UpdateCheck"));
+                Assert.Contains("A newer build of FenveRex is available.", AddinHost.Run(AddinHost.Start("tools.xml"), "UpdateCheck"));
             }
         }
 

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Tools
@@ -9,11 +10,11 @@ namespace Tests.Part007.Tools
         [Fact]
         public void TheCommandMakesAWallLightFaceBasedAndLeavesADoorOnItsWall()
         {
-            var host = ToolsHost.Start();
+            var host = AddinHost.Start("tools.xml");
             host.QueuePicks(new[] { 500 });
-            ToolsHost.Run(host, "WallBasedToFaceBased");
+            AddinHost.Run(host, "WallBasedToFaceBased");
             host.QueuePicks(new[] { 510 });
-            ToolsHost.Run(host, "WallBasedToFaceBased");
+            AddinHost.Run(host, "WallBasedToFaceBased");
 
             Assert.Equal((int)FamilyHostingBehavior.Face, HostOf(host.Document, 500));
             Assert.Equal((int)FamilyHostingBehavior.Wall, HostOf(host.Document, 510));

@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using FenveRex.Extentions.Calculate.Profile;
+using Tests.Part007.Common;
 using Xunit;
 
 namespace Tests.Part007.Tools
@@ -10,17 +11,17 @@ namespace Tests.Part007.Tools
         [Fact]
         public void WallProfileCommandGivesTheOutlineOfTheExteriorFaceAndLeavesTheModel()
         {
-            var host = ToolsHost.Start();
+            var host = AddinHost.Start("tools.xml");
             host.QueuePicks(new[] { 201 });
             // 10 m by 3 m; two structure layers make no single core layer.
-            Assert.Contains("201: 4 curves, 26 m; core layer none", ToolsHost.Run(host, "WallProfile"));
+            Assert.Contains("201: 4 curves, 26 m; core layer none", AddinHost.Run(host, "WallProfile"));
             Assert.NotNull(host.Document.GetElement(new ElementId(600)));
         }
 
         [Fact]
         public void TheCoreLayerIsTheOnlyStructureLayerInTheCore()
         {
-            var host = ToolsHost.Start();
+            var host = AddinHost.Start("tools.xml");
             var wall = (Wall)host.Document.GetElement(new ElementId(201));
             wall.WallType.SetCompoundStructure(CompoundStructure.CreateSimpleCompoundStructure(new[]
             {

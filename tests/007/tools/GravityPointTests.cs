@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Example;
@@ -14,36 +12,14 @@ namespace Tests.Part007.Tools
     [Collection("007 tools")]
     public class GravityPointTests
     {
-        // Runs the command on the gravity model with the picks; its message boxes are answered by answer
-        // (their text in, the button's result out) and their texts kept in messages.
-        private static Result Run(Host host, List<string> messages, Func<string, DialogResult> answer)
-        {
-            using (var timer = new Timer { Interval = 50 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToArray())
-                    {
-                        FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                        if (text == null)
-                            continue;
-                        messages.Add((string)text.GetValue(form));
-                        form.DialogResult = answer((string)text.GetValue(form));
-                    }
-                };
-                timer.Start();
-                string message;
-                return host.Run("GravityPoint", out message);
-            }
-        }
-
         [Fact]
         public void GravityPointCommandPlacesAMarkerAtTheMassWeightedCentroidAndWritesTheMass()
         {
             Host host = AddinHost.Start("gravity.xml");
             host.QueuePicks(new[] { 301 });
             var messages = new List<string>();
-            Assert.Equal(Result.Succeeded, Run(host, messages, m => DialogResult.OK));
+            AddinHost.Run(host, "GravityPoint", out Result result, null, messages, "OK");
+            Assert.Equal(Result.Succeeded, result);
 
             Document document = host.Document;
             FamilyInstance marker = new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single();
@@ -64,14 +40,17 @@ namespace Tests.Part007.Tools
             Host host = AddinHost.Start("gravity.xml");
             host.QueuePicks(new[] { 301, 302 });
             var messages = new List<string>();
-            Assert.Equal(Result.Cancelled, Run(host, messages, m => m == "messageInsertedGravityPoints" ? DialogResult.Cancel : DialogResult.No));
+            // The boxes are answered No; the inserted points' box (OK, Cancel) has none: closed, it cancels.
+            AddinHost.Run(host, "GravityPoint", out Result result, null, messages, "No");
+            Assert.Equal(Result.Cancelled, result);
             Assert.Empty(new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)));
             Assert.Empty(new FilteredElementCollector(host.Document).OfClass(typeof(Family)));
 
             host = AddinHost.Start("gravity.xml");
             host.QueuePicks(new[] { 302 });
             messages.Clear();
-            Assert.Equal(Result.Cancelled, Run(host, messages, m => DialogResult.No));
+            AddinHost.Run(host, "GravityPoint", out result, null, messages, "No");
+            Assert.Equal(Result.Cancelled, result);
             Assert.Equal(new[] { "messageProblematicElementsFound" }, messages);
         }
     }

@@ -4,6 +4,7 @@ using System.IO;
 using FenveRex.Extentions.Common;
 using FenveRex.Extentions.Utilities;
 using Xunit;
+using static Tests.Part007.Browser.S7Host;
 
 namespace Tests.Part006
 {
@@ -13,20 +14,14 @@ namespace Tests.Part006
     [Collection("006 licence")]
     public class ApplicationDataTests : IDisposable
     {
-        private readonly string root = Path.Combine(Path.GetTempPath(), "t006ad-" + Guid.NewGuid().ToString("N"));
-        private readonly string previousConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-
-        public ApplicationDataTests()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(root).FullName);
-        }
+        // The add-in's settings in a folder of the test's own (S7Host.Isolate), its root.
+        private readonly string previous = Isolate(), root = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
 
         public void Dispose()
         {
             ConfigAppDomain.SetValue("ApplicationData_ProductUF", null);
             ConfigAppDomain.SetValue("ApplicationData_SubProductUF", null);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", previousConfigHome);
-            try { Directory.Delete(root, true); } catch { }
+            Restore(previous);
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.IO;
 using FenveRex.Extentions.Common;
 using FenveRex.Extentions.Common.Controls.Modify2MenuCommands.OrientationForm;
 using Xunit;
+using static Tests.Part007.Browser.S7Host;
 
 namespace Tests.Part007.Browser
 {
@@ -12,12 +13,11 @@ namespace Tests.Part007.Browser
     /// </summary>
     public class OrientationSettingsTests : IDisposable
     {
-        private readonly string root = Path.Combine(Path.GetTempPath(), "t007or-" + Guid.NewGuid().ToString("N"));
-        private readonly string previousConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        // The add-in's settings in a folder of the test's own (S7Host.Isolate), its root.
+        private readonly string previous = Isolate(), root = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
 
         public OrientationSettingsTests()
         {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(root).FullName);
             ConfigAppDomain.InitAppDomain("en", "FenveRex", "Extentions", "", "Extentions");
         }
 
@@ -25,8 +25,7 @@ namespace Tests.Part007.Browser
         {
             ConfigAppDomain.SetValue("ApplicationData_ProductUF", null);
             ConfigAppDomain.SetValue("ApplicationData_SubProductUF", null);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", previousConfigHome);
-            try { Directory.Delete(root, true); } catch { }
+            Restore(previous);
         }
 
         [Fact]

@@ -4,11 +4,14 @@ using Autodesk.Revit.DB;
 
 namespace Tests.Part002
 {
-    /// <summary>The stand-in model of tests/data/elements.xml: a 3D view and its type, a level, a wall type, two boxes.</summary>
+    /// <summary>
+    /// A stand-in model of tests/data: by default elements.xml (a 3D view and its type, a level, a wall type, two boxes);
+    /// geometry.xml (part 009) has a box, a placed block, two beams, a turned column.
+    /// </summary>
     internal static class Model
     {
-        internal static Document Open() =>
-            new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "elements.xml"));
+        internal static Document Open(string file = "elements.xml") =>
+            new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", file));
 
         internal static Element Get(this Document doc, int id) => doc.GetElement(new ElementId(id));
 

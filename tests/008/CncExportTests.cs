@@ -7,6 +7,7 @@ using NordeMex.ElementExtentions;
 using NordeMex.ElementExtentions.StorageClasses.CNC;
 using NordeMex.ElementExtentions.StorageClasses.CNC.DataClasses;
 using NordeMex.ElementUtils.StorageClasses;
+using Tests.Part002;
 using Xunit;
 
 namespace Tests.Part008

@@ -1,6 +1,7 @@
 using System.Linq;
 using Autodesk.Revit.DB;
 using NordeMex.ElementExtentions;
+using Tests.Part002;
 using Xunit;
 
 namespace Tests.Part008

@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using NordeMex.ElementExtentions;
+using Tests.Part002;
 using Xunit;
 
 namespace Tests.Part008

@@ -1,10 +1,11 @@
 using System;
 using System.IO;
 using Autodesk.Revit.DB;
+using Tests.Part002;
 
 namespace Tests.Part008
 {
-    /// <summary>The stand-in model of tests/data/extentions.xml: a level, a family type and two instances of it.</summary>
+    /// <summary>The stand-in model of tests/data/extentions.xml: a level, a family type and two instances of it (Get, Change: part 002's Model).</summary>
     internal static class Model
     {
         internal static Document Open(Autodesk.Revit.ApplicationServices.Application app = null, string file = "extentions.xml")
@@ -14,18 +15,6 @@ namespace Tests.Part008
             if (doc.Get(20) is FamilySymbol symbol)
                 symbol.Family = (Family)doc.Get(21);
             return doc;
-        }
-
-        internal static Element Get(this Document doc, int id) => doc.GetElement(new ElementId(id));
-
-        internal static void Change(this Document doc, Action change)
-        {
-            using (var transaction = new Transaction(doc, "test"))
-            {
-                transaction.Start();
-                change();
-                transaction.Commit();
-            }
         }
     }
 }

@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using NordeMex.ElementExtentions;
 using NordeMex.ElementExtentions.StorageClasses;
 using NordeMex.Utilities.SerializationUtils;
+using Tests.Part002;
 using Xunit;
 
 namespace Tests.Part008

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using NordeMex.ElementExtentions;
+using Tests.Part002;
 using Xunit;
 
 namespace Tests.Part008

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using NordeMex.Geometry;
+using Tests.Part002;
 using Xunit;
 
 namespace Tests.Part009
@@ -13,7 +14,7 @@ namespace Tests.Part009
         [Fact]
         public void LooseLinesAreChainedIntoClosedLoops()
         {
-            var app = Model.Open().Application;
+            var app = Model.Open("geometry.xml").Application;
             // Two squares, drawn piece by piece in mixed directions.
             var lines = new List<Curve>
             {
@@ -37,7 +38,7 @@ namespace Tests.Part009
         [Fact]
         public void CollinearPiecesAreConsolidated()
         {
-            var app = Model.Open().Application;
+            var app = Model.Open("geometry.xml").Application;
             List<Line> result = CurveArrayUtils.ConsolidateLines(app, new List<Line> { L(0, 0, 1, 0), L(3, 0, 2, 0), L(1, 0, 2, 0), L(0, 1, 0, 4) });
             Assert.Equal(2, result.Count);
             Assert.Equal(new[] { 3.0, 3.0 }, result.Select(l => System.Math.Round(l.Length, 9)));

@@ -2,6 +2,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Exceptions;
 using NordeMex.Geometry;
+using Tests.Part002;
 using Xunit;
 
 namespace Tests.Part009
@@ -11,7 +12,7 @@ namespace Tests.Part009
         [Fact]
         public void DrawUtilsDrawsModelCurvesInsideTheCallersTransaction()
         {
-            Document doc = Model.Open();
+            Document doc = Model.Open("geometry.xml");
             Assert.Throws<ModificationOutsideTransactionException>(() => DrawUtils.DrawLine(doc, XYZ.Zero, XYZ.BasisX));
             using (var t = new Transaction(doc, "Draw"))
             {
@@ -45,7 +46,7 @@ namespace Tests.Part009
         [Fact]
         public void ElementBoxesAndSectionBoxes()
         {
-            Document doc = Model.Open();
+            Document doc = Model.Open("geometry.xml");
             Assert.True(BoundingBoxUtils.GetBoundingBoxMidPoint(doc.Get(10)).IsAlmostEqualTo(new XYZ(1, 2, 1.5)));
             BoundingBoxXYZ column = BoundingBoxUtils.GetBoundingBox(doc.Get(40));
             Assert.True(column.Min.IsAlmostEqualTo(new XYZ(1, 2, 0)) && column.Max.IsAlmostEqualTo(new XYZ(2, 3, 3)));

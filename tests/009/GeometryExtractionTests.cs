@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using NordeMex.Geometry;
+using Tests.Part002;
 using Xunit;
 
 namespace Tests.Part009
@@ -12,7 +13,7 @@ namespace Tests.Part009
         [Fact]
         public void BoxElementGivesSolidFacesEdgesAndCrossings()
         {
-            Document doc = Model.Open();
+            Document doc = Model.Open("geometry.xml");
             Element box = doc.Get(10);
 
             Assert.Equal(ElementGeometryType.Solid, GeometryObjectUtils.GetElementGeometryType(box));
@@ -44,7 +45,7 @@ namespace Tests.Part009
         [Fact]
         public void PlacedInstanceIsSearchedThroughItsTransform()
         {
-            FamilyInstance beam = (FamilyInstance)Model.Open().Get(20);
+            FamilyInstance beam = (FamilyInstance)Model.Open("geometry.xml").Get(20);
 
             Assert.Equal(ElementGeometryType.Instance, GeometryObjectUtils.GetElementGeometryType(beam));
             Assert.True(TransformUtils.GetInstanceTransformOrigin(beam).IsAlmostEqualTo(new XYZ(10, 0, 0)));
@@ -76,9 +77,9 @@ namespace Tests.Part009
                 Line.CreateBound(new XYZ(0, 2, 0), new XYZ(2, 2, 0)),
                 Line.CreateBound(new XYZ(0, 2, 0), XYZ.Zero),
             };
-            Solid prism = SolidUtilities.CreateSolidByExtrusionGeometry(Model.Open().Application, square, 5);
+            Solid prism = SolidUtilities.CreateSolidByExtrusionGeometry(Model.Open("geometry.xml").Application, square, 5);
             Assert.Equal(20, prism.Volume, 6);
-            Assert.Null(SolidUtilities.CreateSolidByExtrusionGeometry(Model.Open().Application, square.Take(3).ToList(), 5));
+            Assert.Null(SolidUtilities.CreateSolidByExtrusionGeometry(Model.Open("geometry.xml").Application, square.Take(3).ToList(), 5));
         }
 
         private static List<Face> faces0;

@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using NordeMex.Geometry;
 using NordeMex.Geometry.Comparers;
+using Tests.Part002;
 using Xunit;
 
 namespace Tests.Part009
@@ -13,7 +14,7 @@ namespace Tests.Part009
         [Fact]
         public void LocationsAreReadAndSet()
         {
-            Document doc = Model.Open();
+            Document doc = Model.Open("geometry.xml");
             Element beam = doc.Get(30), other = doc.Get(31), column = doc.Get(40);
 
             Assert.True(LocationUtils.GelLocationMiddlePoint(beam).IsAlmostEqualTo(new XYZ(2, 0, 0)));

@@ -15,6 +15,9 @@ namespace Tests.Part002
 
         internal static Element Get(this Document doc, int id) => doc.GetElement(new ElementId(id));
 
+        /// <summary>A line in the plane z = 0.</summary>
+        internal static Line L(double x0, double y0, double x1, double y1) => Line.CreateBound(new XYZ(x0, y0, 0), new XYZ(x1, y1, 0));
+
         /// <summary>Runs the change in a transaction that is committed.</summary>
         internal static void Change(this Document doc, Action change)
         {

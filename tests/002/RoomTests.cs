@@ -4,13 +4,12 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Mechanical;
 using NordeMex.ElementUtils;
 using Xunit;
+using static Tests.Part002.Model;
 
 namespace Tests.Part002
 {
     public class RoomTests
     {
-        private static Line L(double x0, double y0, double x1, double y1) => Line.CreateBound(new XYZ(x0, y0, 0), new XYZ(x1, y1, 0));
-
         [Fact]
         public void RoomsAreFoundAtPointsAndGiveTheirBoundaryToANewSpace()
         {

@@ -6,13 +6,12 @@ using Autodesk.Revit.DB.Architecture;
 using NordeMex.ElementExtentions;
 using Tests.Part002;
 using Xunit;
+using static Tests.Part002.Model;
 
 namespace Tests.Part008
 {
     public class ElementInfoTests
     {
-        private static Line L(double x0, double y0, double x1, double y1) => Line.CreateBound(new XYZ(x0, y0, 0), new XYZ(x1, y1, 0));
-
         [Fact]
         public void ElementSnapshotsFillARowEach()
         {

@@ -57,13 +57,12 @@ namespace Tests.Part007.Cut
         [Fact]
         public void TheSelectedHangerGetsItsDistanceToThePickedWall()
         {
-            var host = CutHost.Start("hangers.xml");
             // The batch takes the selection (the hanger; its pipe is found from it); the wall is picked.
-            host.UIApplication.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { new ElementId(5001) });
+            var host = AddinHost.Start("hangers.xml", 5001);
             host.QueuePick(1001, new XYZ(10, 3.67, 8));
             var messages = new List<string>();
 
-            Result result = CutHost.Run(host, "SmartHangersBatch", null, messages);
+            AddinHost.Run(host, "SmartHangersBatch", out Result result, null, messages, "OK");
 
             Assert.True(result == Result.Succeeded, string.Join(" | ", messages));
             Assert.Equal(4 - 0.328083990, host.Document.GetElement(new ElementId(5001)).LookupParameter("Distance to Wall").AsDouble(), 6);

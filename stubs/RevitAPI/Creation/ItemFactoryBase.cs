@@ -116,6 +116,13 @@ namespace Autodesk.Revit.Creation
             instance.StructuralType = structuralType;
             instance.Name = symbol.Name;
             instance.SetTypeId(symbol.Id);
+            foreach (Parameter declared in symbol.InstanceParameters)
+            {
+                Parameter parameter = instance.AddParameter(declared.Definition.Name, declared.StorageType, declared.RawValue,
+                    ((InternalDefinition)declared.Definition).BuiltInParameter, declared.IsReadOnly);
+                parameter.Definition.ParameterType = declared.Definition.ParameterType;
+                parameter.GUID = declared.GUID;
+            }
             return OwnerDocument.AddElement(instance);
         }
     }

@@ -1,6 +1,6 @@
 // Stand-in for Autodesk.Revit.DB.LabelUtils: the labels users see for built-in parameters and
 // parameter groups, unit types and parameter types, made readable from their names (PG_IDENTITY_DATA is
-// "Identity Data").
+// "Identity Data"; ROOM_NUMBER is "Number" and ROOM_NAME "Name", as in the host).
 using System.Globalization;
 using System.Linq;
 
@@ -8,9 +8,14 @@ namespace Autodesk.Revit.DB
 {
     public static class LabelUtils
     {
+        // The labels that the host does not make from the names.
+        private static readonly System.Collections.Generic.Dictionary<BuiltInParameter, string> Labels =
+            new System.Collections.Generic.Dictionary<BuiltInParameter, string> { { BuiltInParameter.ROOM_NUMBER, "Number" }, { BuiltInParameter.ROOM_NAME, "Name" } };
+
         public static string GetLabelFor(BuiltInParameter parameterId)
         {
-            return Label(parameterId.ToString());
+            string label;
+            return Labels.TryGetValue(parameterId, out label) ? label : Label(parameterId.ToString());
         }
 
         public static string GetLabelFor(BuiltInParameterGroup parameterGroup)

@@ -45,6 +45,8 @@
 //      corners in order, the outer loop first; and limitOffset="H", its top above its level, 8 when left out)
 //     <Units system="metric">...</Units>                  optional, see Units for its format
 //   (family="31" on a FamilySymbol element names its Family, by id; host="ID" on a FamilyInstance its Host)
+//   (instance="true" on a FamilySymbol's <param>: an instance parameter that its family declares, with its
+//    default: the type has none such, each instance placed of it gets one)
 //   (<model family="true">: a family document with <familyParameter> and <familyType> elements, see ReadFamily)
 //   (a Room or Space element: <boundary>, repeatable, a boundary loop (the outer one first) of
 //    <segment start="X Y Z" end="X Y Z" element="ID" /> lines, element: the wall bounding it there;
@@ -112,6 +114,11 @@ namespace Autodesk.Revit.DB
                     if (p.Attribute("guid") != null) parameter.GUID = new Guid((string)p.Attribute("guid"));
                     if (p.Attribute("type") != null)
                         parameter.Definition.ParameterType = (ParameterType)Enum.Parse(typeof(ParameterType), (string)p.Attribute("type"));
+                    if ((bool?)p.Attribute("instance") == true && element is FamilySymbol)
+                    {
+                        element.ParameterList.Remove(parameter);
+                        ((FamilySymbol)element).InstanceParameters.Add(parameter);
+                    }
                 }
                 ReadGeometry(e, element);
                 document.AddElement(element);
@@ -206,7 +213,7 @@ namespace Autodesk.Revit.DB
                 if (element is View && ((View)element).ViewType != ViewType.Undefined) e.Add(new XAttribute("viewType", ((View)element).ViewType));
                 if (element is ViewPlan && ((ViewPlan)element).AreaSchemeId.IntegerValue != -1) e.Add(new XAttribute("areaScheme", ((ViewPlan)element).AreaSchemeId.IntegerValue));
                 e.Add(new XAttribute("uniqueId", element.UniqueId));
-                foreach (var parameter in element.ParameterList)
+                foreach (var parameter in element.ParameterList.Concat(symbol != null ? symbol.InstanceParameters : new List<Parameter>()))
                 {
                     var p = new XElement("param", new XAttribute("name", parameter.Definition.Name),
                         new XAttribute("storage", parameter.StorageType));
@@ -216,6 +223,7 @@ namespace Autodesk.Revit.DB
                     if (parameter.IsReadOnly) p.Add(new XAttribute("readonly", true));
                     if (parameter.IsShared) p.Add(new XAttribute("guid", parameter.GUID));
                     if (parameter.Definition.ParameterType != ParameterType.Invalid) p.Add(new XAttribute("type", parameter.Definition.ParameterType));
+                    if (symbol != null && symbol.InstanceParameters.Contains(parameter)) p.Add(new XAttribute("instance", true));
                     e.Add(p);
                 }
                 WriteGeometry(element, e);

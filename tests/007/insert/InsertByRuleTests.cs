@@ -65,27 +65,30 @@ namespace Tests.Part007.Insert
     
 
         [Fact]
-        public void TheInsertionBrowserListsAWallHostedTypeWithItsRuleForTheSelectedWindow()
+        public void ARadiatorTypeAddedInTheInsertionBrowserGoesUnderTheSelectedWindowWithFlowAndPressureDrop()
         {
             Host host = AddinHost.Start("virtualgrid.xml", 70);
-            string rule = null;
-            bool added = false;
             AddinHost.Run(host, "InsertByRule", out _, f =>
             {
                 var browser = f.Controls.OfType<ElementBrowser4Symbols>().SingleOrDefault();
                 if (browser != null)
                 {
-                    var panel = (FamilySymbolManagementControl)typeof(ElementBrowser4Symbols).GetField("familySymbolManagementControl1",
-                        System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(browser);
-                    added = panel.AddFamilySymbol((FamilySymbol)host.Document.GetElement(new ElementId(81)));
-                    rule = added ? (string)browser._dataTable.Rows[0][FamilySymbolController.InsertRule_ParameterName] : string.Empty;
+                    var panel = AddinHost.Field<FamilySymbolManagementControl>(browser, "familySymbolManagementControl1");
+                    panel.AddFamilySymbol((FamilySymbol)host.Document.GetElement(new ElementId(81)));
+                    browser.bidBrowser.dataGridView.Rows[0].Selected = true;
+                    browser.bidBrowser.btGeneric.PerformClick();
                 }
                 // The related elements' browser opens the insertion browser by its last button.
                 else if (f is FenveRex.Extentions.Common.Controls.MODIFY2_TEST related)
                     related.Controls.OfType<System.Windows.Forms.Button>().Last().PerformClick();
             });
-            Assert.True(added);
-            Assert.Equal("Radiators under windows", rule);
+
+            FamilyInstance radiator = new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                .Single(f => f.GetTypeId().IntegerValue == 81);
+            Assert.Equal(10, radiator.Host.Id.IntegerValue);
+            Assert.Equal(10, ((LocationPoint)radiator.Location).Point.X, 6);
+            Assert.True(radiator.LookupParameter("Flow").AsDouble() > 0);
+            Assert.True(radiator.LookupParameter("Pressure Drop V").AsDouble() > 0);
         }
     }
 }

@@ -64,7 +64,7 @@ namespace FenveRex.Extentions.Calculate.Heating
 					.Select(f => new
 					{
 						element = f,
-						elementInfo = new ElementInfoCS(f),
+						elementInfo = new ElementInfoCS(f, true),
 					})
 					.Select(f => new
 					{
@@ -111,7 +111,7 @@ namespace FenveRex.Extentions.Calculate.Heating
 					.Select(f => new
 					{
 						element = f,
-						elementInfo = new ElementInfoCS(f),
+						elementInfo = new ElementInfoCS(f, true),
 					})
 					.Select(f => new
 					{

@@ -82,7 +82,12 @@ namespace FenveRex.Extentions.InsertElements.ByCategory
                 }
             }
             if (added)
+            {
                 _browser._allElements.Add(info);
+                // The grid shows the table through the tree's rows: both are rebuilt with the new rows.
+                _browser.bidBrowser.UpdateTree();
+                _browser.bidBrowser.Refresh();
+            }
             return added;
         }
     }

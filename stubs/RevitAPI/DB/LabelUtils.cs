@@ -1,6 +1,6 @@
 // Stand-in for Autodesk.Revit.DB.LabelUtils: the labels users see for built-in parameters and
 // parameter groups, unit types and parameter types, made readable from their names (PG_IDENTITY_DATA is
-// "Identity Data"; ROOM_NUMBER is "Number" and ROOM_NAME "Name", as in the host).
+// "Identity Data"; ROOM_NUMBER is "Number", as in the host).
 using System.Globalization;
 using System.Linq;
 
@@ -10,7 +10,7 @@ namespace Autodesk.Revit.DB
     {
         // The labels that the host does not make from the names.
         private static readonly System.Collections.Generic.Dictionary<BuiltInParameter, string> Labels =
-            new System.Collections.Generic.Dictionary<BuiltInParameter, string> { { BuiltInParameter.ROOM_NUMBER, "Number" }, { BuiltInParameter.ROOM_NAME, "Name" } };
+            new System.Collections.Generic.Dictionary<BuiltInParameter, string> { { BuiltInParameter.ROOM_NUMBER, "Number" } };
 
         public static string GetLabelFor(BuiltInParameter parameterId)
         {

@@ -468,6 +468,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
         public void menuItemAllowWallJoinsAtEnd_ClickTask (object sender, System.EventArgs e)
         {
             var selectedElements = _elementBrowser.GetSelectedElements ();
+            StartTransactionForModeless (Tallenex.Mui.Localization.GetString ("menuItemAllowWallJoinsAtEnd"));
             foreach (var elem in selectedElements)
             {
                 if (elem is Wall)
@@ -478,6 +479,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                     Autodesk.Revit.DB.WallUtils.AllowWallJoinAtEnd (elem as Wall, 1);
                 }
             }
+            CommitModelessTransaction (false);
         }
         public void menuItemDisallowWallJoinsAtEnd_Click (object sender, EventArgs e)
         {
@@ -486,6 +488,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
         public void menuItemDisallowWallJoinsAtEnd_ClickTask (object sender, System.EventArgs e)
         {
             var selectedElements = _elementBrowser.GetSelectedElements ();
+            StartTransactionForModeless (Tallenex.Mui.Localization.GetString ("menuItemDisallowWallJoinsAtEnd"));
             foreach (var elem in selectedElements)
             {
                 if (elem is Wall)
@@ -494,6 +497,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                     Autodesk.Revit.DB.WallUtils.DisallowWallJoinAtEnd (elem as Wall, 1);
                 }
             }
+            CommitModelessTransaction (false);
         }
 
         private void menuItemWriteHandFlipOrientation_Click (object sender, EventArgs e)

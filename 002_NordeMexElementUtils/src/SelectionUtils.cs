@@ -706,21 +706,7 @@ namespace NordeMex.ElementUtils
         /// </summary>
         public static Element PromptUserToSelectInModel(this UIDocument uiDoc, ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt, ref XYZ pickedPoint)
         {
-            try
-            {
-                ((ElementSet)uiDoc.Selection.Elements).Clear();
-                var pickedObject = uiDoc.Selection.PickObject(objectType, selectionFilter, statusPrompt);
-                if (pickedObject != null)
-                {
-                    pickedPoint = pickedObject.GlobalPoint;
-                    return uiDoc.Document.GetElement(pickedObject);
-                }
-            }
-            catch (Exception ex)
-            {
-                NordeMex.DebugUtilities.DebugUtils.WriteLine(" PromptUserToSelectInModel()  ", ex);
-            }
-            return null;
+            return PromptUserToSelectInModel(uiDoc, objectType, selectionFilter, statusPrompt, out pickedPoint);
         }
 
         /// <summary>

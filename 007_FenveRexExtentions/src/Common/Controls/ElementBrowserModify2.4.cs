@@ -50,9 +50,9 @@ namespace FenveRex.Extentions.Common.Controls
 
         public void menuItemSetZone_ClickTask(object sender, EventArgs e)
         {
-            // The flag is true when the hosting form is not modal; only in that case does this
-            // method open and commit its own transaction around the zone change.
-            bool modal = !FindForm().Modal;
+            // The flag is true when the document has no open transaction: the browser's dialogs, modal
+            // or not, run outside the command's (Runner), so this method opens and commits its own.
+            bool modal = !uiApp.ActiveUIDocument.Document.IsModifiable;
             Transaction trans = null;
             try
             {

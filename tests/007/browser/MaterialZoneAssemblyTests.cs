@@ -18,7 +18,8 @@ namespace Tests.Part007.Browser
 {
     /// <summary>
     /// The element browser's material, zone and assembly commands from the grid's context menu, on s7mat.xml: doors D1 (300)
-    /// and D2 (301) in wall W1 (201) with a frame material (Oak 700; Steel 701), spaces S1 (400) and S2 (401), zones A (500), B (501).
+    /// and D2 (301, none set) in wall W1 (201) with a frame material (Oak 700; Steel 701), D3 (302) in wall W2 (202), both walls
+    /// rated EI60, spaces S1 (400) and S2 (401), zones A (500) and B (501).
     /// </summary>
     [Collection("WinForms")]
     public class MaterialZoneAssemblyTests : System.IDisposable
@@ -119,6 +120,53 @@ namespace Tests.Part007.Browser
             AssemblyInstance assembly = new FilteredElementCollector(host.UIApplication.ActiveUIDocument.Document).OfClass(typeof(AssemblyInstance)).Cast<AssemblyInstance>().Single();
             Assert.Equal("W1", assembly.AssemblyTypeName);
             Assert.Equal(new[] { 201, 300, 301 }, assembly.GetMemberIds().Select(id => id.IntegerValue).OrderBy(i => i));
+        }
+
+        [Fact]
+        public void ChangeMaterialOnAnUnsetMaterialOffersEveryMaterial()
+        {
+            var host = AddinHost.Start("s7mat.xml", 300, 301);
+            RunWith(host, form => { Show(form, "Frame Material"); Click(form, "Frame Material", new[] { "D2" }, "menuItemChangeMaterial"); },
+                Answer<FormShowData>(f => Pick(f.dataGrid, f.buttonOK, "Oak")));
+            Assert.Equal(700, Get(host, 301).LookupParameter("Frame Material").AsElementId().IntegerValue);
+        }
+
+        [Fact]
+        public void SetZoneDeletesTheZoneItEmpties()
+        {
+            var host = AddinHost.Start("s7mat.xml", 400, 401);
+            Zone(host, 500, 400, 401);
+            RunWith(host, form => Click(form, "Mark", new[] { "S1", "S2" }, "menuItemSetZone"), Answer<FormListSelector>(f => PickItem(f.listItems, f.buttonOK, "Zone B")));
+            Assert.Null(Get(host, 500));
+            Assert.Equal(2, ((Zone)Get(host, 501)).Spaces.Size);
+        }
+
+        [Fact]
+        public void SetZoneToANewZoneCreatesItNamedOnTheSpacesLevel()
+        {
+            var host = AddinHost.Start("s7mat.xml", 400, 401);
+            RunWith(host, form => Click(form, "Mark", new[] { "S1" }, "menuItemSetZone"), f =>
+            {
+                if (f is FormListSelector selector)
+                    PickItem(selector.listItems, selector.buttonOK, "<globalCaptionNewZone>");
+                else if (f is FormGetValue value)
+                {
+                    value.tbValue.Text = "Zone C";
+                    value.buttonOK.PerformClick();
+                }
+            });
+            Zone zone = ((Space)Get(host, 400)).Zone;
+            Assert.Equal(new object[] { "Zone C", 100, null }, new object[] { zone.Name, zone.LevelId.IntegerValue, ((Space)Get(host, 401)).Zone });
+        }
+
+        [Fact]
+        public void OneSelectedRowAssemblesEveryRowOneAssemblyPerHostWithTheNameMadeUnique()
+        {
+            var host = AddinHost.Start("s7mat.xml", 300, 301, 302);
+            RunWith(host, form => Click(form, "Mark", new[] { "D1" }, "menuItemCreateAssembly"), Answer<SelectParameterListForm>(f => PickItem(f.listBoxItems, f.buttonOK, "Fire Rating")));
+            var assemblies = new FilteredElementCollector(host.UIApplication.ActiveUIDocument.Document).OfClass(typeof(AssemblyInstance)).Cast<AssemblyInstance>()
+                .Select(a => a.AssemblyTypeName + ":" + string.Join(",", a.GetMemberIds().Select(id => id.IntegerValue).OrderBy(i => i)));
+            Assert.Equal(new[] { "EI60:201,300,301", "EI601:202,302" }, assemblies.OrderBy(a => a));
         }
     }
 }

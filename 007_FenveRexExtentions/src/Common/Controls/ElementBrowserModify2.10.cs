@@ -98,7 +98,7 @@ namespace FenveRex.Extentions.Common.Controls
                     if (z.Spaces.Size == 0 && !z.IsDefaultZone)
                     {
                         // remove
-                        Zone defZone = Zones.Where(t => t.Name == z.Name && t.IsDefaultZone).Single();
+                        Zone defZone = Zones.Where(t => t.Name == z.Name && !t.IsDefaultZone).Single();
                         Zones.Remove(defZone);
                         DocumentUtils.DeleteElement(uiApp.ActiveUIDocument.Document, z);
                     }

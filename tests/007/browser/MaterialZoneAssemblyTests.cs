@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Example;
+using FenveRex.Extentions.BIDGUI.Forms;
 using FenveRex.Extentions.CalculateValue;
 using FenveRex.Extentions.Common.Controls;
 using FenveRex.Extentions.Common.Forms;
@@ -113,9 +114,9 @@ namespace Tests.Part007.Browser
         }
 
         [Fact]
-        public void CreateAssemblyGroupsTheDoorsWithTheirWallNamedByTheChosenParameter()
+        public void CreateAssemblyGroupsTheSelectedDoorsWithTheirWallNamedByTheChosenParameter()
         {
-            var host = AddinHost.Start("s7mat.xml", 300, 301);
+            var host = AddinHost.Start("s7mat.xml", 300, 301, 302);
             RunWith(host, form => Click(form, "Mark", new[] { "D1", "D2" }, "menuItemCreateAssembly"), Answer<SelectParameterListForm>(f => PickItem(f.listBoxItems, f.buttonOK, "Mark")));
             AssemblyInstance assembly = new FilteredElementCollector(host.UIApplication.ActiveUIDocument.Document).OfClass(typeof(AssemblyInstance)).Cast<AssemblyInstance>().Single();
             Assert.Equal("W1", assembly.AssemblyTypeName);
@@ -167,6 +168,26 @@ namespace Tests.Part007.Browser
             var assemblies = new FilteredElementCollector(host.UIApplication.ActiveUIDocument.Document).OfClass(typeof(AssemblyInstance)).Cast<AssemblyInstance>()
                 .Select(a => a.AssemblyTypeName + ":" + string.Join(",", a.GetMemberIds().Select(id => id.IntegerValue).OrderBy(i => i)));
             Assert.Equal(new[] { "EI60:201,300,301", "EI601:202,302" }, assemblies.OrderBy(a => a));
+        }
+
+        [Fact]
+        public void CalculateAreasOfTheBidDataGridWritesEachDoorsOpeningAreaFromOneSelectedRow()
+        {
+            var host = AddinHost.Start("s7mat.xml", 300, 301, 302);
+            Run(host, "BidData", out _, f =>
+            {
+                if (f is FormBidData form)
+                {
+                    DataGridView grid = form.bidData.dataGridView;
+                    grid.ClearSelection();
+                    grid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["Mark"].Value == "D1").Cells["Mark"].Selected = true;
+                    ((ToolStripMenuItem)form.bidData.CommandsController.ContextMenu.Items["menuItemCalculateAreas"]).PerformClick();
+                    form.bidData.ButtonOK.PerformClick();
+                }
+                else if (f is FormShowData picker)
+                    Pick(picker.dataGrid, picker.buttonOK, "Opening Area");
+            });
+            Assert.Equal(new[] { 21.0, 0, 28 }, new[] { 300, 301, 302 }.Select(id => System.Math.Round(Get(host, id).LookupParameter("Opening Area").AsDouble(), 6)));
         }
     }
 }

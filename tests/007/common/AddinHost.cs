@@ -39,6 +39,7 @@ namespace Tests.Part007.Common
             var output = new StringWriter();
             Console.SetOut(output);
             var seen = new HashSet<Form>();
+            Exception failure = null;
             using (var timer = new Timer { Interval = 50 })
             {
                 timer.Tick += (s, e) =>
@@ -55,7 +56,12 @@ namespace Tests.Part007.Common
                             form.BeginInvoke((Action)(() => { if (yes != null) yes.PerformClick(); else f.Close(); }));
                         }
                         else
-                            form.BeginInvoke((Action)(() => { answer?.Invoke(f); if (f.Visible) f.Close(); }));
+                            form.BeginInvoke((Action)(() =>
+                            {
+                                // A failing answer still closes its form (else the command waits on it for ever); Run throws it.
+                                try { answer?.Invoke(f); } catch (Exception thrown) { failure = failure ?? thrown; }
+                                if (f.Visible) f.Close();
+                            }));
                     }
                 };
                 timer.Start();
@@ -69,6 +75,8 @@ namespace Tests.Part007.Common
                     Console.SetOut(console);
                 }
             }
+            if (failure != null)
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
             return output.ToString();
         }
 

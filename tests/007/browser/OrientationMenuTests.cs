@@ -1,0 +1,76 @@
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using FenveRex.Extentions.Common.Controls;
+using FenveRex.Extentions.Common.Forms;
+using Tests.Part007.Common;
+using Xunit;
+using static Tests.Part007.Browser.ContextMenuTests;
+using static Tests.Part007.Browser.S7Host;
+
+namespace Tests.Part007.Browser
+{
+    /// <summary>
+    /// The element browser's swing direction, elevation from host level and orientation menu commands, on s7menu.xml and
+    /// s7orient.xml (doors facing north and west; hangers on a rising pipe).
+    /// </summary>
+    [Collection("WinForms")]
+    public class OrientationMenuTests : System.IDisposable
+    {
+        private readonly string previous = Isolate();
+
+        public void Dispose()
+        {
+            Restore(previous);
+        }
+
+        static string Mark(Example.Host host, int id)
+        {
+            return Get(host, id).LookupParameter("Mark").AsString();
+        }
+
+        // Clicks the item on the Mark cells of the rows; the parameter chooser that follows is answered with parameter.
+        static void RunChoosing(Example.Host host, string[] marks, string item, string parameter)
+        {
+            AddinHost.Run(host, "ModifyElements", out _, f =>
+            {
+                if (f is MODIFY2_TEST form)
+                    Click(form, "Mark", marks, item);
+                if (f is FormShowData choice)
+                {
+                    choice.dataGrid.ClearSelection();
+                    choice.dataGrid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["Parameter Name"].Value == parameter).Selected = true;
+                    choice.buttonOK.PerformClick();
+                }
+            });
+        }
+
+        [Fact]
+        public void SwingDirectionWritesEachDoorsSide()
+        {
+            var host = AddinHost.Start("s7menu.xml", 300, 301);
+            ((FamilyInstance)Get(host, 301)).HandFlipped = true;
+            RunWith(host, form => Click(form, "Mark", new[] { "D1", "D2" }, "menuItemSetSwingDirection"));
+            Assert.Equal("L", Mark(host, 300));
+            Assert.Equal("R", Mark(host, 301));
+        }
+
+        [Fact]
+        public void ElevationIsTheHostsHeightAboveItsLevelAtTheElement()
+        {
+            var host = AddinHost.Start("s7orient.xml", 500, 501);
+            RunChoosing(host, new[] { "H1", "H2" }, "menuItemCalculateElevations", "Height");
+            Assert.Equal(5.0, Get(host, 500).LookupParameter("Height").AsDouble(), 6);
+            Assert.Equal(7.0, Get(host, 501).LookupParameter("Height").AsDouble(), 6);
+        }
+
+        [Fact]
+        public void OrientationWritesTheCompassPointEachDoorFaces()
+        {
+            var host = AddinHost.Start("s7orient.xml", 300, 301);
+            RunWith(host, form => Click(form, "Mark", new[] { "D1", "D2" }, "menuItemCalculateOrientation"));
+            Assert.Equal("N", Mark(host, 300));
+            Assert.Equal("W", Mark(host, 301));
+        }
+    }
+}

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using FenveRex.Extentions.Common.Controls;
+using FenveRex.Extentions.Common.Controls.Modify2MenuCommands.OrientationForm;
 using FenveRex.Extentions.Common.Forms;
 using Tests.Part007.Common;
 using Xunit;
@@ -71,6 +72,37 @@ namespace Tests.Part007.Browser
             RunWith(host, form => Click(form, "Mark", new[] { "D1", "D2" }, "menuItemCalculateOrientation"));
             Assert.Equal("N", Mark(host, 300));
             Assert.Equal("W", Mark(host, 301));
+        }
+
+        [Fact]
+        public void OneSelectedDoorStandsForAllAndEachTypesOperationGivesItsSide()
+        {
+            var host = AddinHost.Start("s7orient.xml", 302);
+            RunWith(host, form => Click(form, "Mark", new[] { "D3" }, "menuItemSetSwingDirection"));
+            // No operation: left; a left swing is written as right; a double door has no side and keeps its value.
+            Assert.Equal(new[] { "L", "L", "R", "D4" }, new[] { 300, 301, 302, 303 }.Select(i => Mark(host, i)));
+        }
+
+        [Fact]
+        public void OneSelectedHangerStandsForTheOthersAndOneWithoutHostKeepsItsHeight()
+        {
+            var host = AddinHost.Start("s7orient.xml", 500, 501, 502);
+            RunChoosing(host, new[] { "H1" }, "menuItemCalculateElevations", "Height");
+            Assert.Equal(new[] { 5.0, 7.0, 2.0 }, new[] { 500, 501, 502 }.Select(i => System.Math.Round(Get(host, i).LookupParameter("Height").AsDouble(), 6)));
+        }
+
+        [Fact]
+        public void OrientationIsWrittenAsTheSavedSettingsSay()
+        {
+            var host = AddinHost.Start("s7orient.xml", 300, 301);
+            var settings = CalculateOrientationConfig.GetConfiguration();
+            settings.Compass = CompassType.c16Point;
+            settings.IncludeAngle = true;
+            settings.Separator = ":";
+            settings.SaveCommand.Execute(null);
+            RunWith(host, form => Click(form, "Mark", new[] { "D1", "D2" }, "menuItemCalculateOrientation"));
+            Assert.Equal("N:0°", Mark(host, 300));
+            Assert.Equal("W:270°", Mark(host, 301));
         }
     }
 }

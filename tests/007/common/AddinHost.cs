@@ -39,7 +39,6 @@ namespace Tests.Part007.Common
             var output = new StringWriter();
             Console.SetOut(output);
             var seen = new HashSet<Form>();
-            Exception failure = null;
             using (var timer = new Timer { Interval = 50 })
             {
                 timer.Tick += (s, e) =>
@@ -58,9 +57,9 @@ namespace Tests.Part007.Common
                         else
                             form.BeginInvoke((Action)(() =>
                             {
-                                // A failing answer still closes its form (else the command waits on it for ever); Run throws it.
-                                try { answer?.Invoke(f); } catch (Exception thrown) { failure = failure ?? thrown; }
-                                if (f.Visible) f.Close();
+                                // A failing answer still closes its form (else the command waits on it for ever).
+                                try { answer?.Invoke(f); }
+                                finally { if (f.Visible) f.Close(); }
                             }));
                     }
                 };
@@ -75,8 +74,6 @@ namespace Tests.Part007.Common
                     Console.SetOut(console);
                 }
             }
-            if (failure != null)
-                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
             return output.ToString();
         }
 

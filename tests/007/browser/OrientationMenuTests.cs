@@ -66,12 +66,18 @@ namespace Tests.Part007.Browser
         }
 
         [Fact]
-        public void OrientationWritesTheCompassPointEachDoorFaces()
+        public void OrientationWritesTheCompassPointEachDoorFacesAsTheSavedSettingsSay()
         {
             var host = AddinHost.Start("s7orient.xml", 300, 301);
+            // Saved as the settings window's OK saves them (the window itself is WPF: it does not run here).
+            var settings = CalculateOrientationConfig.GetConfiguration();
+            settings.Compass = CompassType.c16Point;
+            settings.IncludeAngle = true;
+            settings.Separator = ":";
+            settings.SaveCommand.Execute(null);
             RunWith(host, form => Click(form, "Mark", new[] { "D1", "D2" }, "menuItemCalculateOrientation"));
-            Assert.Equal("N", Mark(host, 300));
-            Assert.Equal("W", Mark(host, 301));
+            Assert.Equal("N:0°", Mark(host, 300));
+            Assert.Equal("W:270°", Mark(host, 301));
         }
 
         [Fact]
@@ -89,20 +95,6 @@ namespace Tests.Part007.Browser
             var host = AddinHost.Start("s7orient.xml", 500, 501, 502);
             RunChoosing(host, new[] { "H1" }, "menuItemCalculateElevations", "Height");
             Assert.Equal(new[] { 5.0, 7.0, 2.0 }, new[] { 500, 501, 502 }.Select(i => System.Math.Round(Get(host, i).LookupParameter("Height").AsDouble(), 6)));
-        }
-
-        [Fact]
-        public void OrientationIsWrittenAsTheSavedSettingsSay()
-        {
-            var host = AddinHost.Start("s7orient.xml", 300, 301);
-            var settings = CalculateOrientationConfig.GetConfiguration();
-            settings.Compass = CompassType.c16Point;
-            settings.IncludeAngle = true;
-            settings.Separator = ":";
-            settings.SaveCommand.Execute(null);
-            RunWith(host, form => Click(form, "Mark", new[] { "D1", "D2" }, "menuItemCalculateOrientation"));
-            Assert.Equal("N:0°", Mark(host, 300));
-            Assert.Equal("W:270°", Mark(host, 301));
         }
     }
 }

@@ -55,7 +55,12 @@ namespace Tests.Part007.Common
                             form.BeginInvoke((Action)(() => { if (yes != null) yes.PerformClick(); else f.Close(); }));
                         }
                         else
-                            form.BeginInvoke((Action)(() => { answer?.Invoke(f); if (f.Visible) f.Close(); }));
+                            form.BeginInvoke((Action)(() =>
+                            {
+                                // A failing answer still closes its form (else the command waits on it for ever).
+                                try { answer?.Invoke(f); }
+                                finally { if (f.Visible) f.Close(); }
+                            }));
                     }
                 };
                 timer.Start();

@@ -18,9 +18,10 @@ using static Tests.Part007.Common.AddinHost;
 namespace Tests.Part007.Browser
 {
     /// <summary>
-    /// The element browser's material, zone and assembly commands from the grid's context menu, on s7mat.xml: doors D1 (300)
-    /// and D2 (301, none set) in wall W1 (201) with a frame material (Oak 700; Steel 701), D3 (302) in wall W2 (202), both walls
-    /// rated EI60, spaces S1 (400) and S2 (401), zones A (500) and B (501).
+    /// The element browser's material, zone and assembly commands from the grid's context menu (and the BID data grid's
+    /// calculate areas), on s7mat.xml: doors D1 (300, 3 x 7 ft) and D2 (301, none set, no geometry) in wall W1 (201) with a
+    /// frame material (Oak 700; Steel 701) and an opening area, D3 (302, 4 x 7 ft) in wall W2 (202), both walls rated EI60,
+    /// spaces S1 (400) and S2 (401), zones A (500) and B (501).
     /// </summary>
     [Collection("WinForms")]
     public class MaterialZoneAssemblyTests : System.IDisposable

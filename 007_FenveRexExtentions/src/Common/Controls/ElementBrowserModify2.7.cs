@@ -223,10 +223,10 @@ namespace FenveRex.Extentions.Common.Controls
         // Если в Дереве должна появиться/найтись строка/строки по Element в запускающей Форме
         if (selectedElements != null && selectedElements.Count > 0)
       {
-        // Showing every row is done once, after the first selection that follows a rebuild. The
-        // handler then unsubscribes itself and clears selectedElements so the grid is not filtered
-        // again.
-        BidBrowserModify2.ShowRow<object> showRow = (_) => { return true; };
+        // The grid keeps the rows of selectedElements, once, after the first selection that follows
+        // a rebuild. The handler then unsubscribes itself and clears selectedElements so the grid is
+        // not filtered again.
+        BidBrowserModify2.ShowRow<object> showRow = (row) => { return selectedElements.Any(el => CurrentBidBrowserSelectionPredicate(el, (DataRow)row, ((DataRow)row).Table)); };
         bidBrowser.FilterRows(showRow);
         bidBrowser.TreeAfterSelect -= new EventHandler(bidBrowser_TreeAfterSelect);
         selectedElements.Clear();

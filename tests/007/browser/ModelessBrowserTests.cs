@@ -1,0 +1,80 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Example;
+using FenveRex.Extentions.Common.Controls;
+using FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
+using Tests.Part007.Common;
+using Xunit;
+using static Tests.Part007.Browser.S7Host;
+using static Tests.Part007.Common.AddinHost;
+
+namespace Tests.Part007.Browser
+{
+    /// <summary>
+    /// The modeless element browser ("ModifyElementsModeless") on s7menu.xml: doors D1 (300) and D2 (301) in wall W1 (201).
+    /// The host's first Idling shows the prepared form owned by the host window, then registers the updater; under Mono
+    /// Show(owner) throws (README "Known limits"), so the tests show it unowned and go on as that Idling handler does.
+    /// </summary>
+    [Collection("WinForms")]
+    public class ModelessBrowserTests : IDisposable
+    {
+        private readonly string previous = Isolate();
+        private Host host;
+        private MODIFY2_TEST form;
+
+        public void Dispose()
+        {
+            // Closed, the form is torn down on the next Idling (updater and task executor gone).
+            if (form != null) { form.Close(); host.Idle(); }
+            Restore(previous);
+        }
+
+        private MODIFY2_TEST Open(params int[] selection)
+        {
+            host = AddinHost.Start("s7menu.xml", selection);
+            Assert.Equal(Result.Succeeded, (Run(host, "ModifyElementsModeless", out Result result), result).result);
+            var idling = (Delegate)typeof(UIApplication).GetField("Idling", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host.UIApplication);
+            Runner runner = idling.GetInvocationList().Select(d => d.Target).OfType<Runner>().Single();
+            form = runner.modifyFormBimTreeModless;
+            typeof(Runner).GetField("CanShowForm", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(runner, false);
+            form.Show();
+            typeof(Runner).GetMethod("RegisterUpdaterForModifyManyModlessForm", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(runner, null);
+            return form;
+        }
+
+        private string Mark(int id)
+        {
+            return host.Document.GetElement(new ElementId(id)).get_Parameter(BuiltInParameter.ALL_MODEL_MARK).AsString();
+        }
+
+        private static DataGridViewCell MarkOf(MODIFY2_TEST form, string mark)
+        {
+            DataGridView grid = form.elementBrowser.bidBrowser.DataGridView;
+            return grid.Rows.Cast<DataGridViewRow>().Single(r => !r.IsNewRow && (string)r.Cells["Mark"].Value == mark).Cells["Mark"];
+        }
+
+        [Fact]
+        public void ACellEditIsWrittenOnTheHostsNextIdlingInATransactionOfItsOwn()
+        {
+            Open(300, 301);
+            MarkOf(form, "D1").Value = "D7";
+            Assert.Equal("D1", Mark(300));
+            host.Idle();
+            Assert.Equal("D7", Mark(300));
+            Assert.False(host.Document.IsModifiable);
+        }
+    
+        [Fact]
+        public void ShowSelectedElementsKeepsTheRowsOfTheElementsSelectedInTheModel()
+        {
+            Open(300, 301, 201);
+            host.UIApplication.ActiveUIDocument.Selection.SetElementIds(new[] { new ElementId(300) });
+            ((ToolStripMenuItem)form.elementBrowser.bidBrowser.GridContextMenu.Items["menuItemFilterSelectedElemnts"]).PerformClick();
+            Assert.Equal(new[] { "D1" }, form.elementBrowser.bidBrowser.DataGridView.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => (string)r.Cells["Mark"].Value));
+        }
+    }
+}

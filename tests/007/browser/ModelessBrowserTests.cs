@@ -33,17 +33,21 @@ namespace Tests.Part007.Browser
             Restore(previous);
         }
 
-        private MODIFY2_TEST Open(params int[] selection)
+        private void Open(params int[] selection)
+        {
+            Open(null, selection);
+        }
+
+        private void Open(Action<Form> answer, params int[] selection)
         {
             host = AddinHost.Start("s7menu.xml", selection);
-            Assert.Equal(Result.Succeeded, (Run(host, "ModifyElementsModeless", out Result result), result).result);
+            Assert.Equal(Result.Succeeded, (Run(host, "ModifyElementsModeless", out Result result, answer), result).result);
             var idling = (Delegate)typeof(UIApplication).GetField("Idling", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host.UIApplication);
             Runner runner = idling.GetInvocationList().Select(d => d.Target).OfType<Runner>().Single();
             form = runner.modifyFormBimTreeModless;
             typeof(Runner).GetField("CanShowForm", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(runner, false);
             form.Show();
             typeof(Runner).GetMethod("RegisterUpdaterForModifyManyModlessForm", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(runner, null);
-            return form;
         }
 
         private string Mark(int id)
@@ -57,24 +61,63 @@ namespace Tests.Part007.Browser
             return grid.Rows.Cast<DataGridViewRow>().Single(r => !r.IsNewRow && (string)r.Cells["Mark"].Value == mark).Cells["Mark"];
         }
 
+        private string[] Marks()
+        {
+            return form.elementBrowser.bidBrowser.DataGridView.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => (string)r.Cells["Mark"].Value).ToArray();
+        }
+
         [Fact]
-        public void ACellEditIsWrittenOnTheHostsNextIdlingInATransactionOfItsOwn()
+        public void CellEditsAreWrittenOnePerHostIdlingEachInATransactionOfItsOwn()
         {
             Open(300, 301);
             MarkOf(form, "D1").Value = "D7";
-            Assert.Equal("D1", Mark(300));
+            MarkOf(form, "D2").Value = "D8";
+            Assert.Equal(new[] { "D1", "D2" }, new[] { Mark(300), Mark(301) });
             host.Idle();
-            Assert.Equal("D7", Mark(300));
+            Assert.Equal(new[] { "D7", "D2" }, new[] { Mark(300), Mark(301) });
             Assert.False(host.Document.IsModifiable);
+            host.Idle();
+            Assert.Equal("D8", Mark(301));
         }
-    
+
         [Fact]
         public void ShowSelectedElementsKeepsTheRowsOfTheElementsSelectedInTheModel()
         {
             Open(300, 301, 201);
             host.UIApplication.ActiveUIDocument.Selection.SetElementIds(new[] { new ElementId(300) });
             ((ToolStripMenuItem)form.elementBrowser.bidBrowser.GridContextMenu.Items["menuItemFilterSelectedElemnts"]).PerformClick();
-            Assert.Equal(new[] { "D1" }, form.elementBrowser.bidBrowser.DataGridView.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => (string)r.Cells["Mark"].Value));
+            Assert.Equal(new[] { "D1" }, Marks());
+        }
+
+        [Fact]
+        public void AChangeMadeInTheModelWhileTheFormIsOpenRefreshesItsRow()
+        {
+            // Nothing selected: the browser lists the category picked (its updater waits on it).
+            Open(Answer<FenveRex.Extentions.Common.Forms.FormShowData>(f =>
+            {
+                f.dataGrid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["Category"].Value == "Doors").Cells["Selection"].Value = true;
+                f.buttonOK.PerformClick();
+            }));
+            using (var transaction = new Transaction(host.Document, "Mark"))
+            {
+                transaction.Start();
+                host.Document.GetElement(new ElementId(301)).get_Parameter(BuiltInParameter.ALL_MODEL_MARK).Set("D9");
+                transaction.Commit();
+            }
+            Assert.Equal(new[] { "D1", "D9" }, Marks());
+        }
+
+        [Fact]
+        public void TheClosedFormIsTornDownOnTheNextIdlingAndTasksRunAtOnceAgain()
+        {
+            Open(300, 301);
+            form.Close();
+            form = null;
+            Assert.False(host.Idle());
+            Assert.False(UpdaterRegistry.IsUpdaterRegistered(new ModifyModlessTriger(host.UIApplication.ActiveAddInId).GetUpdaterId()));
+            bool ran = false;
+            TaskExecutor.ExecuteTaskModalOrModless(() => ran = true);
+            Assert.True(ran);
         }
     }
 }

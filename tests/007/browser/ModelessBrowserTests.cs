@@ -7,6 +7,8 @@ using Autodesk.Revit.UI;
 using Example;
 using FenveRex.Extentions.Common.Controls;
 using FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
+using NordeMex.ElementExtentions;
+using NordeMex.GlobalConstants;
 using Tests.Part007.Common;
 using Xunit;
 using static Tests.Part007.Browser.S7Host;
@@ -48,6 +50,16 @@ namespace Tests.Part007.Browser
             typeof(Runner).GetField("CanShowForm", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(runner, false);
             form.Show();
             typeof(Runner).GetMethod("RegisterUpdaterForModifyManyModlessForm", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(runner, null);
+        }
+
+        // Nothing selected: the browser lists the category picked (its updater waits on it).
+        private void OpenOnDoors()
+        {
+            Open(Answer<FenveRex.Extentions.Common.Forms.FormShowData>(f =>
+            {
+                f.dataGrid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["Category"].Value == "Doors").Cells["Selection"].Value = true;
+                f.buttonOK.PerformClick();
+            }));
         }
 
         private string Mark(int id)
@@ -92,12 +104,7 @@ namespace Tests.Part007.Browser
         [Fact]
         public void AChangeMadeInTheModelWhileTheFormIsOpenRefreshesItsRow()
         {
-            // Nothing selected: the browser lists the category picked (its updater waits on it).
-            Open(Answer<FenveRex.Extentions.Common.Forms.FormShowData>(f =>
-            {
-                f.dataGrid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["Category"].Value == "Doors").Cells["Selection"].Value = true;
-                f.buttonOK.PerformClick();
-            }));
+            OpenOnDoors();
             using (var transaction = new Transaction(host.Document, "Mark"))
             {
                 transaction.Start();
@@ -105,6 +112,23 @@ namespace Tests.Part007.Browser
                 transaction.Commit();
             }
             Assert.Equal(new[] { "D1", "D9" }, Marks());
+        }
+
+        [Fact]
+        public void ADoorAddedInTheModelWhileTheFormListsDoorsGetsARow()
+        {
+            OpenOnDoors();
+            FamilyInstance door;
+            using (var transaction = new Transaction(host.Document, "Door"))
+            {
+                transaction.Start();
+                door = host.Document.Create.NewFamilyInstance(new XYZ(16, 0, 0), (FamilySymbol)host.Document.GetElement(new ElementId(30)),
+                    host.Document.GetElement(new ElementId(201)), Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+                transaction.Commit();
+            }
+            var ids = form.elementBrowser.bidBrowser.DataGridView.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow)
+                .Select(r => ((ElementInfoCS)r.Cells[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid].Value).Element.Id.IntegerValue);
+            Assert.Equal(new[] { 300, 301, door.Id.IntegerValue }, ids);
         }
 
         [Fact]

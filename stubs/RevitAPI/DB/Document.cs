@@ -261,6 +261,12 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        // Stand-in only: the elements that the snapshot held and the document holds no more (deleted since).
+        internal List<Element> DeletedSince(object snapshot)
+        {
+            return ((List<ElementState>)snapshot).Select(s => s.Element).Where(e => !_elements.ContainsKey(e.Id.IntegerValue)).ToList();
+        }
+
         private class ElementState
         {
             private readonly string _name;

@@ -48,11 +48,11 @@ namespace Autodesk.Revit.DB
         public TransactionStatus Commit()
         {
             EnsureStarted();
-            // The updaters run on what the transaction added or changed, inside it, before its failures are processed.
+            // The updaters run on what the transaction added, changed or deleted, inside it, before its failures are processed.
             var added = new System.Collections.Generic.List<ElementId>();
             var modified = new System.Collections.Generic.List<ElementId>();
             _document.ChangesSince(_snapshot, added, modified);
-            UpdaterRegistry.RunUpdaters(_document, added, modified);
+            UpdaterRegistry.RunUpdaters(_document, added, modified, _document.DeletedSince(_snapshot));
             // The failures preprocessor sees the transaction's failures (the stand-in posts none) and
             // may turn the commit into a rollback.
             IFailuresPreprocessor preprocessor = _failureHandlingOptions.FailuresPreprocessor;

@@ -56,11 +56,11 @@ namespace Autodesk.Revit.DB
             TriggersOf(id).Add(new Trigger { Filter = filter, Change = change });
         }
 
-        // Stand-in only: called by Transaction.Commit with what the transaction added and changed. Each updater whose
+        // Stand-in only: called by Transaction.Commit with what the transaction added, changed and deleted. Each updater whose
         // triggers pass an element runs once with those elements: "ElementAddition" takes added elements, "Geometry"
         // and "Calculation" changed ones (the stand-in has no geometry of its own: any changed value counts), "Any"
-        // both.
-        internal static void RunUpdaters(Document document, ICollection<ElementId> added, ICollection<ElementId> modified)
+        // both, "ElementDeletion" deleted ones.
+        internal static void RunUpdaters(Document document, ICollection<ElementId> added, ICollection<ElementId> modified, ICollection<Element> deleted = null)
         {
             foreach (var pair in _updaters.ToList())
             {
@@ -74,8 +74,13 @@ namespace Autodesk.Revit.DB
                         Collect(document, trigger, added, data.GetAddedElementIds(), data);
                     if (kind == "Geometry" || kind == "Calculation" || kind == "Any")
                         Collect(document, trigger, modified, data.GetModifiedElementIds(), data);
+                    // A deleted element is tested as it was (the document holds it no more).
+                    if (kind == "ElementDeletion" && deleted != null)
+                        foreach (Element element in deleted.Where(e => trigger.ElementIds != null ? trigger.ElementIds.Contains(e.Id) : trigger.Filter.PassesFilter(e)))
+                            if (!data.GetDeletedElementIds().Contains(element.Id))
+                                data.GetDeletedElementIds().Add(element.Id);
                 }
-                if (data.GetAddedElementIds().Count + data.GetModifiedElementIds().Count > 0)
+                if (data.GetAddedElementIds().Count + data.GetModifiedElementIds().Count + data.GetDeletedElementIds().Count > 0)
                     pair.Value.Execute(data);
             }
         }

@@ -132,6 +132,19 @@ namespace Tests.Part007.Browser
         }
 
         [Fact]
+        public void ADoorDeletedFromTheModelWhileTheFormListsDoorsLosesItsRow()
+        {
+            OpenOnDoors();
+            using (var transaction = new Transaction(host.Document, "Delete"))
+            {
+                transaction.Start();
+                host.Document.Delete(new ElementId(301));
+                transaction.Commit();
+            }
+            Assert.Equal(new[] { "D1" }, Marks());
+        }
+
+        [Fact]
         public void TheClosedFormIsTornDownOnTheNextIdlingAndTasksRunAtOnceAgain()
         {
             Open(300, 301);

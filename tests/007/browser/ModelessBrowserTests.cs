@@ -30,8 +30,9 @@ namespace Tests.Part007.Browser
 
         public void Dispose()
         {
-            // Closed, the form is torn down on the next Idling (updater and task executor gone).
-            if (form != null) { form.Close(); host.Idle(); }
+            // Closed, the form is torn down on the next Idling (updater and task executor gone); one not yet shown on
+            // the one after (the first tries to show it).
+            if (host != null) { form?.Close(); host.Idle(); host.Idle(); }
             Restore(previous);
         }
 
@@ -43,7 +44,8 @@ namespace Tests.Part007.Browser
         private void Open(Action<Form> answer, params int[] selection)
         {
             host = AddinHost.Start("s7menu.xml", selection);
-            Assert.Equal(Result.Succeeded, (Run(host, "ModifyElementsModeless", out Result result, answer), result).result);
+            Run(host, "ModifyElementsModeless", out Result result, answer);
+            Assert.Equal(Result.Succeeded, result);
             var idling = (Delegate)typeof(UIApplication).GetField("Idling", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host.UIApplication);
             Runner runner = idling.GetInvocationList().Select(d => d.Target).OfType<Runner>().Single();
             form = runner.modifyFormBimTreeModless;

@@ -5,7 +5,8 @@ namespace Autodesk.Revit.DB
     {
         private BoundingBoxXYZ _sectionBox;
 
-        public BoundingBoxXYZ GetSectionBox() => _sectionBox;
+        // A copy, as the host gives: changing it changes the view only through SetSectionBox.
+        public BoundingBoxXYZ GetSectionBox() => _sectionBox == null ? null : new BoundingBoxXYZ { Min = _sectionBox.Min, Max = _sectionBox.Max, Transform = _sectionBox.Transform };
 
         public void SetSectionBox(BoundingBoxXYZ boundingBox)
         {

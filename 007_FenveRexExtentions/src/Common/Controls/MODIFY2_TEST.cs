@@ -130,7 +130,7 @@ namespace FenveRex.Extentions.Common.Controls
                 }
                 elementBrowser.controler = this.FormController;
 
-                if (elementBrowser.Init(uiApp, allDocuments, elements, selectedElements, this.CategoryIds, true, ref selectedCategoriesName, false) == false)
+                if (elementBrowser.Init(uiApp, allDocuments, elements, selectedElements, this.CategoryIds, true, ref selectedCategoriesName, true) == false)
                 {
                     return false;
                 }

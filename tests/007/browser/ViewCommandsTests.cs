@@ -140,12 +140,14 @@ namespace Tests.Part007.Browser
         public void ASecondIsolateFirstShowsWhatTheFirstHid()
         {
             var host = Start();
+            int[] hidden = null;
             RunWith(host, form =>
             {
                 Menu(form, "D1", "menuItemIsolateSelectedElementsInActiveView");
                 Menu(form, "W2", "menuItemIsolateSelectedElementsInActiveView");
-                Assert.Equal(new[] { 201, 203, 300 }, Hidden(host));
+                hidden = Hidden(host);
             });
+            Assert.Equal(new[] { 201, 203, 300 }, hidden);
         }
 
         [Fact]
@@ -237,9 +239,13 @@ namespace Tests.Part007.Browser
             Assert.Equal(new[] { false, true }, states);
         }
 
+        // A failure inside the dialog is thrown after it closed, so that the host still closes it (no hang).
         static void RunWith(Host host, System.Action<MODIFY2_TEST> user)
         {
-            ContextMenuTests.RunWith(host, user);
+            System.Exception failure = null;
+            ContextMenuTests.RunWith(host, form => { try { user(form); } catch (System.Exception e) { failure = e; } });
+            if (failure != null)
+                throw failure;
         }
     }
 }

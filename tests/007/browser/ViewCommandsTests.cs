@@ -151,6 +151,20 @@ namespace Tests.Part007.Browser
         }
 
         [Fact]
+        public void IsolateWithNoRowSelectedLeavesTheViewAsItIs()
+        {
+            var host = Start();
+            int[] hidden = null;
+            RunWith(host, form =>
+            {
+                Menu(form, "D1", "menuItemIsolateSelectedElementsInActiveView");
+                ContextMenuTests.Click(form, "Mark", new string[0], "menuItemIsolateSelectedElementsInActiveView");
+                hidden = Hidden(host);
+            });
+            Assert.Equal(new[] { 201, 202, 203 }, hidden);
+        }
+
+        [Fact]
         public void ClosingTheBrowserShowsWhatItHidButNotWhatTheUserHid()
         {
             var host = Start();

@@ -130,6 +130,7 @@ namespace FenveRex.Extentions.Common.Controls
                 }
                 elementBrowser.controler = this.FormController;
 
+                // The browser runs outside the command's transactions: its element manager opens its own (useModlessBem).
                 if (elementBrowser.Init(uiApp, allDocuments, elements, selectedElements, this.CategoryIds, true, ref selectedCategoriesName, true) == false)
                 {
                     return false;

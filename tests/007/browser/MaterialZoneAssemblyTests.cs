@@ -71,7 +71,7 @@ namespace Tests.Part007.Browser
         }
 
         // The context menu as it opens on the selected cells: which of the items are offered.
-        static bool Offered(MODIFY2_TEST form, string column, string mark, string item)
+        internal static bool Offered(MODIFY2_TEST form, string column, string mark, string item)
         {
             DataGridView grid = form.elementBrowser.bidBrowser.DataGridView;
             grid.ClearSelection();

@@ -81,6 +81,20 @@ namespace Tests.Part007.Browser
         }
 
         [Fact]
+        public void OrientationIsOfferedForAWallAndWritesTheCompassPointItFaces()
+        {
+            var host = AddinHost.Start("s7menu.xml", 201);
+            bool offered = false;
+            RunWith(host, form =>
+            {
+                offered = MaterialZoneAssemblyTests.Offered(form, "Mark", "W1", "menuItemCalculateOrientation");
+                Click(form, "Mark", new[] { "W1" }, "menuItemCalculateOrientation");
+            });
+            Assert.True(offered);
+            Assert.Equal("N", Mark(host, 201));
+        }
+
+        [Fact]
         public void OneSelectedDoorStandsForAllAndEachTypesOperationGivesItsSide()
         {
             var host = AddinHost.Start("s7orient.xml", 302);

@@ -143,7 +143,8 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                 menuItemDisallowWallJoinsAtEnd.Visible = walls;
                 bool instances = any && selectedElements.All(el => el is FamilyInstance);
                 menuItemWriteHandFlipOrientation.Visible = instances;
-                menuItemCalculateOrientation.Visible = instances;
+                // OrientationServices takes walls as well as family instances.
+                menuItemCalculateOrientation.Visible = any && selectedElements.All(el => el is FamilyInstance || el is Wall);
                 menuItemSetSwingDirection.Visible = instances;
                 menuItemCalculateElevations.Visible = any;
                 menuItemCreateAssembly.Visible = any;

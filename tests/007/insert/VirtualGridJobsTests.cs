@@ -34,10 +34,9 @@ namespace Tests.Part007.Insert
             Assert.All(points, p => Assert.Equal(0.0, Math.Round(p.Y, 3)));
         }
 
-        [Fact]
-        public void ManageChangesTheGridsElevationAndTheGroupFollows()
+        // Runs HiddenGroupManage on the grid's first member; the settings dialog gets edit, then OK.
+        private static void Manage(Host host, Action<FormExtendedRuleParameters> edit)
         {
-            Host host = InsertGrid();
             host.UIApplication.ActiveUIDocument.Selection.SetElementIds(new[] { Instances(host, 31)[0].Id });
             using (var timer = new Timer { Interval = 100 })
             {
@@ -47,18 +46,39 @@ namespace Tests.Part007.Insert
                     if (settings == null)
                         return;
                     timer.Stop();
-                    foreach (DataGridViewRow row in settings.dgData.Rows)
-                        if ((row.Cells["RuleParameter"].Value as FenveRex.Extentions.Common.Serializations.RuleParameters.RuleParameter)?.Name == "Diffuser_Elevation")
-                            row.Cells["Value"].Value = "8";
+                    edit(settings);
                     settings.buttonOk.PerformClick();
                 };
                 timer.Start();
                 string message;
                 Assert.Equal(Result.Succeeded, host.Run("HiddenGroupManage", out message));
             }
+        }
+
+        [Fact]
+        public void ManageChangesTheGridsElevationAndTheGroupFollows()
+        {
+            Host host = InsertGrid();
+            Manage(host, settings =>
+            {
+                foreach (DataGridViewRow row in settings.dgData.Rows)
+                    if ((row.Cells["RuleParameter"].Value as FenveRex.Extentions.Common.Serializations.RuleParameters.RuleParameter)?.Name == "Diffuser_Elevation")
+                        row.Cells["Value"].Value = "8";
+            });
             XYZ[] points = Points(host, 31);
             Assert.NotEmpty(points);
             Assert.All(points, p => Assert.Equal(8.0, Math.Round(p.Z, 3)));
+        }
+
+        [Fact]
+        public void ManageWithNothingChangedKeepsTheDistribution()
+        {
+            Host host = InsertGrid();
+            XYZ[] before = Points(host, 31);
+            // "Distribute by calculated throw" is shown unticked and left so: the counts stay, not distances.
+            Manage(host, settings => { });
+            Assert.Equal(before.Length, Points(host, 31).Length);
+            Assert.All(Points(host, 31), p => Assert.Contains(before, b => b.IsAlmostEqualTo(p)));
         }
 
         [Fact]

@@ -529,9 +529,8 @@ namespace FenveRex.Extentions.InsertElements.VirtualGrid
 
                         try
                         {
-                            // The stored checkbox is inverted here. UpdateFromRuleParameters
-                            // inverts the same value on read, so the two inversions must stay
-                            // paired.
+                            // The button switches the distribution: the checkbox is inverted here
+                            // and read as shown on OK.
                             RuleParameter pDiffuserElevation = pSet.GetRuleParameter("Calculate_Array_Distance");
                             if (pDiffuserElevation != null)
                             {
@@ -1143,11 +1142,7 @@ namespace FenveRex.Extentions.InsertElements.VirtualGrid
             Number_X = rezultParameters.GetValueInteger("Number_X", Number_X);
             Number_Y = rezultParameters.GetValueInteger("Number_Y", Number_Y);
 
-            // This value is stored inverted. The SwitchPoints path in PromptUserToUpdateParameters
-            // inverts the row before it gets here.
             Calculate_Array_Distance = rezultParameters.GetValueBoolean("Calculate_Array_Distance");
-
-            Calculate_Array_Distance = !Calculate_Array_Distance;
 
             if (gridType == VirtualGridType.Supply)
             {

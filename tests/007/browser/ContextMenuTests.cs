@@ -24,13 +24,13 @@ namespace Tests.Part007.Browser
             Restore(previous);
         }
 
-        static Element Get(Host host, int id)
+        internal static Element Get(Host host, int id)
         {
             return host.UIApplication.ActiveUIDocument.Document.GetElement(new ElementId(id));
         }
 
         // Selects the cells of the column in the rows of the given marks, then runs the menu item (and the sub item).
-        static void Click(MODIFY2_TEST form, string column, string[] marks, string item, string sub = null)
+        internal static void Click(MODIFY2_TEST form, string column, string[] marks, string item, string sub = null)
         {
             DataGridView grid = form.elementBrowser.bidBrowser.DataGridView;
             grid.ClearSelection();

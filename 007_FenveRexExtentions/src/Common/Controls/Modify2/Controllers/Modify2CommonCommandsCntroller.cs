@@ -232,9 +232,9 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                 {
                     Transaction tran = null;
                     var currentForm = _elementBrowser.FindForm ();
-                    // A modal browser form is assumed to run inside a transaction opened by its
-                    // caller, so a transaction is started here only when the form is modeless.
-                    if (!currentForm.Modal)
+                    // The browser's dialogs, modal or not, run outside the command's transactions:
+                    // one is started here unless the document already has one open.
+                    if (!_document.IsModifiable)
                     {
                         tran = TransactionUtilities.Start (_document, currentForm.Text);
                     }
@@ -338,7 +338,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                 try
                 {
                     var currentForm = _elementBrowser.FindForm ();
-                    if (!currentForm.Modal)
+                    if (!_document.IsModifiable)
                     {
                         tran = TransactionUtilities.Start (_document, currentForm.Text);
                     }

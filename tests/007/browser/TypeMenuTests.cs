@@ -1,0 +1,78 @@
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Example;
+using FenveRex.Extentions.Common.Controls;
+using FenveRex.Extentions.Common.Forms;
+using FenveRex.Extentions.Forms;
+using Tests.Part007.Common;
+using Xunit;
+using static Tests.Part007.Browser.ContextMenuTests;
+using static Tests.Part007.Browser.S7Host;
+using static Tests.Part007.Common.AddinHost;
+
+namespace Tests.Part007.Browser
+{
+    /// <summary>
+    /// The element browser's type commands (change type, replace type, replace nested type) from the grid's context menu, on
+    /// s7types.xml: doors D1 (300) and D2 (301) of type 900 x 2100 (30, family Single Door, also 1000 x 2100: 32), D3 (302) of
+    /// Double Door's 1800 x 2100 (34), window N1 (400, Fixed 600 x 600: 40, also 900 x 1200: 42), all in wall W1 (201).
+    /// </summary>
+    [Collection("WinForms")]
+    public class TypeMenuTests : System.IDisposable
+    {
+        private readonly string previous = Isolate();
+
+        public void Dispose()
+        {
+            Restore(previous);
+        }
+
+        // Runs the browser on the selection; the user acts on the browser, then answers the dialog it opens.
+        static void RunWith(Host host, System.Action<MODIFY2_TEST> user, System.Action<Form> dialog)
+        {
+            Run(host, "ModifyElements", out _, f => { if (f is MODIFY2_TEST form) user(form); else dialog(f); });
+        }
+
+        [Fact]
+        public void ChangeTypeGivesTheSelectedDoorsTheChosenTypeOfTheirFamily()
+        {
+            var host = AddinHost.Start("s7types.xml", 300, 301);
+            string[] offered = null;
+            RunWith(host, form => Click(form, "Mark", new[] { "D1", "D2" }, "menuItemChangeType"), Answer<FormShowData>(d =>
+            {
+                offered = d.dataGrid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value).ToArray();
+                d.dataGrid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[0].Value == "1000 x 2100").Selected = true;
+                d.buttonOK.PerformClick();
+            }));
+            Assert.Equal(new[] { "1000 x 2100", "900 x 2100" }, offered);
+            Assert.Equal(32, Get(host, 300).GetTypeId().IntegerValue);
+            Assert.Equal(32, Get(host, 301).GetTypeId().IntegerValue);
+        }
+
+        // Picks the type in the type browser's tree and confirms.
+        static System.Action<Form> Pick(int type)
+        {
+            return Answer<MCategoryBrowserForm>(b =>
+            {
+                var tree = Field<TreeView>(Field<CategoryBrowserControl1>(b, "catBrowser"), "familyTree");
+                tree.SelectedNode = Nodes(tree.Nodes).First(n => (n.Tag as TreeNodeTagInfo)?.TypeId?.IntegerValue == type);
+                Field<Button>(b, "buttonOK").PerformClick();
+            });
+        }
+
+        static System.Collections.Generic.IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes)
+        {
+            return nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
+        }
+
+        [Fact]
+        public void ReplaceElementGivesDoorsOfTwoFamiliesTheChosenType()
+        {
+            var host = AddinHost.Start("s7types.xml", 300, 302);
+            RunWith(host, form => Click(form, "Mark", new[] { "D1", "D3" }, "menuItemReplaceElement"), Pick(32));
+            Assert.Equal(32, Get(host, 300).GetTypeId().IntegerValue);
+            Assert.Equal(32, Get(host, 302).GetTypeId().IntegerValue);
+        }
+    }
+}

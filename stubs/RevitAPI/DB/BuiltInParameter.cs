@@ -1,6 +1,6 @@
 // Stand-in for the host's Autodesk.Revit.DB.BuiltInParameter (Revit): the members the suite names.
 // The first group carries the host's numeric values (checked against published listings, and
-// -1114101/-1114102 as the suite itself casts them). The host's values of the second group could not
+// -1114101/-1114102 and -1012843 as the suite itself casts them). The host's values of the second group could not
 // be checked here: they get numbers outside the host's range so that no two members clash; put the
 // host's value in place when it is known. Model files name parameters by member name, not number.
 namespace Autodesk.Revit.DB
@@ -14,6 +14,7 @@ namespace Autodesk.Revit.DB
         ROOM_NAME = -1006900,
         ROOM_NUMBER = -1006901,
         ALL_MODEL_INSTANCE_COMMENTS = -1010106,
+        FAMILY_HOSTING_BEHAVIOR = -1012843,
         RBS_CURVE_HEIGHT_PARAM = -1114101,
         RBS_CURVE_WIDTH_PARAM = -1114102,
 
@@ -40,7 +41,6 @@ namespace Autodesk.Revit.DB
         FAMILY_CONTENT_CURTAIN_PANEL_TYPE = -9000020,
         FAMILY_CONTENT_PART_TYPE = -9000021,
         FAMILY_HEIGHT_PARAM = -9000022,
-        FAMILY_HOSTING_BEHAVIOR = -9000023,
         FAMILY_LEVEL_PARAM = -9000024,
         FAMILY_WIDTH_PARAM = -9000025,
         FAMILY_WORK_PLANE_BASED = -9000026,

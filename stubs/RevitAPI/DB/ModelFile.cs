@@ -42,6 +42,7 @@
 //     (an element may also carry level="ID", its LevelId; a family instance with connectors
 //      partType="Elbow", the PartType of its MEP model (a fitting's); a Level elevation="Z", its Elevation;
 //      a View viewType="AreaPlan", its ViewType; a ViewPlan areaScheme="ID", its area scheme)
+//     (a WallType kind="Curtain": its Kind, a WallKind member name, Basic when left out)
 //      corners in order, the outer loop first; and limitOffset="H", its top above its level, 8 when left out)
 //     <Units system="metric">...</Units>                  optional, see Units for its format
 //   (family="31" on a FamilySymbol element names its Family, by id; host="ID" on a FamilyInstance its Host)
@@ -103,6 +104,7 @@ namespace Autodesk.Revit.DB
                 if (e.Attribute("elevation") != null && element is Level) ((Level)element).Elevation = (double)e.Attribute("elevation");
                 if (e.Attribute("limitOffset") != null && element is SpatialElement) ((SpatialElement)element).LimitOffsetValue = (double)e.Attribute("limitOffset");
                 if (e.Attribute("viewType") != null && element is View) ((View)element).ViewType = (ViewType)Enum.Parse(typeof(ViewType), (string)e.Attribute("viewType"));
+                if (e.Attribute("kind") != null && element is WallType) ((WallType)element).Kind = (WallKind)Enum.Parse(typeof(WallKind), (string)e.Attribute("kind"));
                 if (e.Attribute("areaScheme") != null && element is ViewPlan) ((ViewPlan)element).AreaSchemeId = new ElementId((int)e.Attribute("areaScheme"));
                 foreach (var p in e.Elements("param"))
                 {
@@ -211,6 +213,7 @@ namespace Autodesk.Revit.DB
                 if (element is Level) e.Add(new XAttribute("elevation", ((Level)element).Elevation));
                 if (element is SpatialElement) e.Add(new XAttribute("limitOffset", ((SpatialElement)element).LimitOffsetValue));
                 if (element is View && ((View)element).ViewType != ViewType.Undefined) e.Add(new XAttribute("viewType", ((View)element).ViewType));
+                if (element is WallType && ((WallType)element).Kind != WallKind.Basic) e.Add(new XAttribute("kind", ((WallType)element).Kind));
                 if (element is ViewPlan && ((ViewPlan)element).AreaSchemeId.IntegerValue != -1) e.Add(new XAttribute("areaScheme", ((ViewPlan)element).AreaSchemeId.IntegerValue));
                 e.Add(new XAttribute("uniqueId", element.UniqueId));
                 foreach (var parameter in element.ParameterList.Concat(symbol != null ? symbol.InstanceParameters : new List<Parameter>()))

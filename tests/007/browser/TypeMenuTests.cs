@@ -74,5 +74,35 @@ namespace Tests.Part007.Browser
             Assert.Equal(32, Get(host, 300).GetTypeId().IntegerValue);
             Assert.Equal(32, Get(host, 302).GetTypeId().IntegerValue);
         }
+
+        [Fact]
+        public void ReplaceDoorAndReplaceWindowGiveTheChosenType()
+        {
+            var doors = AddinHost.Start("s7types.xml", 300, 302);
+            RunWith(doors, form => Click(form, "Mark", new[] { "D1", "D3" }, "menuItemReplaceDoor"), Pick(32));
+            Assert.Equal(new[] { 32, 32 }, new[] { 300, 302 }.Select(i => Get(doors, i).GetTypeId().IntegerValue));
+            // A window in a wall is offered the window families that are not roof-hosted (skylights).
+            var window = AddinHost.Start("s7types.xml", 400);
+            string[] families = null;
+            RunWith(window, form => Click(form, "Mark", new[] { "N1" }, "menuItemReplaceWindow"), f =>
+            {
+                families = Nodes(Field<TreeView>(Field<CategoryBrowserControl1>(f, "catBrowser"), "familyTree").Nodes).Where(n => n.Level == 1).Select(n => n.Text).ToArray();
+                Pick(42)(f);
+            });
+            Assert.Equal(new[] { "Fixed" }, families);
+            Assert.Equal(42, Get(window, 400).GetTypeId().IntegerValue);
+        }
+
+        [Fact]
+        public void ReplaceCurtainWallPutsAWindowOfTheChosenTypeInItsPlace()
+        {
+            var host = AddinHost.Start("s7types.xml", 211);
+            RunWith(host, form => Click(form, "Mark", new[] { "C1" }, "menuItemReplaceCurtainWall"), Pick(42));
+            Document document = host.UIApplication.ActiveUIDocument.Document;
+            Assert.Null(Get(host, 211));
+            FamilyInstance placed = new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single(w => w.Symbol.Id.IntegerValue == 42);
+            Assert.Equal(201, placed.Host.Id.IntegerValue);
+            Assert.True(((LocationPoint)placed.Location).Point.IsAlmostEqualTo(new XYZ(26, 0, 0)));
+        }
     }
 }

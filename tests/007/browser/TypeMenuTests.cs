@@ -1,4 +1,6 @@
+using System.ComponentModel;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Example;
@@ -48,6 +50,27 @@ namespace Tests.Part007.Browser
             Assert.Equal(new[] { "1000 x 2100", "900 x 2100" }, offered);
             Assert.Equal(32, Get(host, 300).GetTypeId().IntegerValue);
             Assert.Equal(32, Get(host, 301).GetTypeId().IntegerValue);
+        }
+
+        // The column of the parameter, as the browser adds one that a command writes.
+        static void ShowColumn(MODIFY2_TEST form, string parameter)
+        {
+            form.elementBrowser.AddToSelectedParameters(parameter);
+            form.elementBrowser.RefreshDataLIGHT(parameter);
+        }
+
+        static readonly string[] TypeItems = { "menuItemChangeType", "menuItemReplaceElement", "menuItemReplaceWindow", "menuItemReplaceDoor", "menuItemReplaceCurtainWall", "menuItemReplaceNestedType" };
+
+        // Selects the cells of the column in the rows of the marks and opens the grid's context menu: the type commands it offers.
+        static string[] Offered(MODIFY2_TEST form, string column, params string[] marks)
+        {
+            DataGridView grid = form.elementBrowser.bidBrowser.DataGridView;
+            grid.ClearSelection();
+            foreach (DataGridViewRow row in grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow && marks.Contains((string)r.Cells["Mark"].Value)))
+                row.Cells[column].Selected = true;
+            ContextMenuStrip menu = form.elementBrowser.bidBrowser.GridContextMenu;
+            typeof(ToolStripDropDown).GetMethod("OnOpening", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { new CancelEventArgs() });
+            return TypeItems.Where(name => menu.Items[name].Available).Select(name => name.Substring("menuItem".Length)).ToArray();
         }
 
         // Picks the type in the type browser's tree and confirms.
@@ -103,6 +126,38 @@ namespace Tests.Part007.Browser
             FamilyInstance placed = new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single(w => w.Symbol.Id.IntegerValue == 42);
             Assert.Equal(201, placed.Host.Id.IntegerValue);
             Assert.True(((LocationPoint)placed.Location).Point.IsAlmostEqualTo(new XYZ(26, 0, 0)));
+        }
+
+        [Fact]
+        public void ReplaceNestedTypeWritesTheChosenTypeToTheSelectedColumn()
+        {
+            var host = AddinHost.Start("s7types.xml", 300, 301);
+            RunWith(host, form =>
+            {
+                ShowColumn(form, "Panel");
+                Click(form, "Panel", new[] { "D1", "D2" }, "menuItemReplaceNestedType");
+            }, Pick(52));
+            Assert.Equal(new[] { 52, 52 }, new[] { 300, 301 }.Select(i => Get(host, i).LookupParameter("Panel").AsElementId().IntegerValue));
+        }
+
+        [Fact]
+        public void EachTypeCommandIsOfferedWhereTheSelectionAllowsIt()
+        {
+            string[] sameFamily = null, twoFamilies = null, nested = null, window = null, walls = null;
+            RunWith(AddinHost.Start("s7types.xml", 300, 301, 302), form =>
+            {
+                sameFamily = Offered(form, "Mark", "D1", "D2");
+                twoFamilies = Offered(form, "Mark", "D1", "D3");
+                ShowColumn(form, "Panel");
+                nested = Offered(form, "Panel", "D1");
+            }, f => { });
+            RunWith(AddinHost.Start("s7types.xml", 400), form => window = Offered(form, "Mark", "N1"), f => { });
+            RunWith(AddinHost.Start("s7types.xml", 201, 211), form => walls = Offered(form, "Mark", "W1", "C1"), f => { });
+            Assert.Equal(new[] { "ChangeType", "ReplaceElement", "ReplaceDoor" }, sameFamily);
+            Assert.Equal(new[] { "ReplaceElement", "ReplaceDoor" }, twoFamilies);
+            Assert.Equal(new[] { "ChangeType", "ReplaceElement", "ReplaceDoor", "ReplaceNestedType" }, nested);
+            Assert.Equal(new[] { "ChangeType", "ReplaceElement", "ReplaceWindow" }, window);
+            Assert.Equal(new[] { "ReplaceCurtainWall" }, walls);
         }
     }
 }

@@ -104,16 +104,25 @@ namespace Tests.Part007.Browser
             var doors = AddinHost.Start("s7types.xml", 300, 302);
             RunWith(doors, form => Click(form, "Mark", new[] { "D1", "D3" }, "menuItemReplaceDoor"), Pick(32));
             Assert.Equal(new[] { 32, 32 }, new[] { 300, 302 }.Select(i => Get(doors, i).GetTypeId().IntegerValue));
-            // A window in a wall is offered the window families that are not roof-hosted (skylights).
+            // A window in a wall is offered the window families that are not roof-hosted, a skylight (in a roof) only those.
             var window = AddinHost.Start("s7types.xml", 400);
+            var skylight = AddinHost.Start("s7types.xml", 410);
+            Assert.Equal(new[] { "Fixed" }, ReplaceWindow(window, "N1", 42));
+            Assert.Equal(new[] { "Skylight" }, ReplaceWindow(skylight, "S1", 46));
+            Assert.Equal(42, Get(window, 400).GetTypeId().IntegerValue);
+            Assert.Equal(46, Get(skylight, 410).GetTypeId().IntegerValue);
+        }
+
+        // Replaces the window of the mark by the type; returns the families offered.
+        static string[] ReplaceWindow(Host host, string mark, int type)
+        {
             string[] families = null;
-            RunWith(window, form => Click(form, "Mark", new[] { "N1" }, "menuItemReplaceWindow"), f =>
+            RunWith(host, form => Click(form, "Mark", new[] { mark }, "menuItemReplaceWindow"), f =>
             {
                 families = Nodes(Field<TreeView>(Field<CategoryBrowserControl1>(f, "catBrowser"), "familyTree").Nodes).Where(n => n.Level == 1).Select(n => n.Text).ToArray();
-                Pick(42)(f);
+                Pick(type)(f);
             });
-            Assert.Equal(new[] { "Fixed" }, families);
-            Assert.Equal(42, Get(window, 400).GetTypeId().IntegerValue);
+            return families;
         }
 
         [Fact]
@@ -143,7 +152,7 @@ namespace Tests.Part007.Browser
         [Fact]
         public void EachTypeCommandIsOfferedWhereTheSelectionAllowsIt()
         {
-            string[] sameFamily = null, twoFamilies = null, nested = null, window = null, walls = null;
+            string[] sameFamily = null, twoFamilies = null, nested = null, window = null, windowAndSkylight = null, walls = null;
             RunWith(AddinHost.Start("s7types.xml", 300, 301, 302), form =>
             {
                 sameFamily = Offered(form, "Mark", "D1", "D2");
@@ -151,12 +160,17 @@ namespace Tests.Part007.Browser
                 ShowColumn(form, "Panel");
                 nested = Offered(form, "Panel", "D1");
             }, f => { });
-            RunWith(AddinHost.Start("s7types.xml", 400), form => window = Offered(form, "Mark", "N1"), f => { });
+            RunWith(AddinHost.Start("s7types.xml", 400, 410), form =>
+            {
+                window = Offered(form, "Mark", "N1");
+                windowAndSkylight = Offered(form, "Mark", "N1", "S1");
+            }, f => { });
             RunWith(AddinHost.Start("s7types.xml", 201, 211), form => walls = Offered(form, "Mark", "W1", "C1"), f => { });
             Assert.Equal(new[] { "ChangeType", "ReplaceElement", "ReplaceDoor" }, sameFamily);
             Assert.Equal(new[] { "ReplaceElement", "ReplaceDoor" }, twoFamilies);
             Assert.Equal(new[] { "ChangeType", "ReplaceElement", "ReplaceDoor", "ReplaceNestedType" }, nested);
             Assert.Equal(new[] { "ChangeType", "ReplaceElement", "ReplaceWindow" }, window);
+            Assert.Equal(new[] { "ReplaceElement" }, windowAndSkylight);
             Assert.Equal(new[] { "ReplaceCurtainWall" }, walls);
         }
     }

@@ -16,9 +16,11 @@ using static Tests.Part007.Common.AddinHost;
 namespace Tests.Part007.Browser
 {
     /// <summary>
-    /// The element browser's type commands (change type, replace type, replace nested type) from the grid's context menu, on
-    /// s7types.xml: doors D1 (300) and D2 (301) of type 900 x 2100 (30, family Single Door, also 1000 x 2100: 32), D3 (302) of
-    /// Double Door's 1800 x 2100 (34), window N1 (400, Fixed 600 x 600: 40, also 900 x 1200: 42), all in wall W1 (201).
+    /// The element browser's type commands (change type, replace element, door, window, curtain wall, replace nested type) from
+    /// the grid's context menu, on s7types.xml: doors D1 (300) and D2 (301) of type 900 x 2100 (30, family Single Door, also
+    /// 1000 x 2100: 32; their family-type parameter Panel: Glass 50, also Solid 52), D3 (302) of Double Door's 1800 x 2100 (34),
+    /// window N1 (400, Fixed 600 x 600: 40, also 900 x 1200: 42) and curtain wall C1 (211), all in wall W1 (201); skylight S1
+    /// (410, Skylight 600: 44, also Skylight 900: 46) in a roof.
     /// </summary>
     [Collection("WinForms")]
     public class TypeMenuTests : System.IDisposable

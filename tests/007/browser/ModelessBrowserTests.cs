@@ -117,6 +117,20 @@ namespace Tests.Part007.Browser
         }
 
         [Fact]
+        public void TheModelessFormsRefreshButtonReloadsTheRowsFromTheModel()
+        {
+            Open(300, 301);
+            using (var transaction = new Transaction(host.Document, "Mark"))
+            {
+                transaction.Start();
+                host.Document.GetElement(new ElementId(301)).get_Parameter(BuiltInParameter.ALL_MODEL_MARK).Set("D9");
+                transaction.Commit();
+            }
+            form.buttonAdjustView.PerformClick();
+            Assert.Equal(new[] { "D1", "D9" }, Marks());
+        }
+
+        [Fact]
         public void ADoorAddedInTheModelWhileTheFormListsDoorsGetsARow()
         {
             OpenOnDoors();

@@ -69,6 +69,16 @@ namespace Tests.Part007.Browser
             return host.Document.GetElement(new ElementId(id)).get_Parameter(BuiltInParameter.ALL_MODEL_MARK).AsString();
         }
 
+        private void SetMarkInTheModel(int id, string mark)
+        {
+            using (var transaction = new Transaction(host.Document, "Mark"))
+            {
+                transaction.Start();
+                host.Document.GetElement(new ElementId(id)).get_Parameter(BuiltInParameter.ALL_MODEL_MARK).Set(mark);
+                transaction.Commit();
+            }
+        }
+
         private static DataGridViewCell MarkOf(MODIFY2_TEST form, string mark)
         {
             DataGridView grid = form.elementBrowser.bidBrowser.DataGridView;
@@ -107,12 +117,7 @@ namespace Tests.Part007.Browser
         public void AChangeMadeInTheModelWhileTheFormIsOpenRefreshesItsRow()
         {
             OpenOnDoors();
-            using (var transaction = new Transaction(host.Document, "Mark"))
-            {
-                transaction.Start();
-                host.Document.GetElement(new ElementId(301)).get_Parameter(BuiltInParameter.ALL_MODEL_MARK).Set("D9");
-                transaction.Commit();
-            }
+            SetMarkInTheModel(301, "D9");
             Assert.Equal(new[] { "D1", "D9" }, Marks());
         }
 
@@ -120,12 +125,7 @@ namespace Tests.Part007.Browser
         public void TheModelessFormsRefreshButtonReloadsTheRowsFromTheModel()
         {
             Open(300, 301);
-            using (var transaction = new Transaction(host.Document, "Mark"))
-            {
-                transaction.Start();
-                host.Document.GetElement(new ElementId(301)).get_Parameter(BuiltInParameter.ALL_MODEL_MARK).Set("D9");
-                transaction.Commit();
-            }
+            SetMarkInTheModel(301, "D9");
             form.buttonAdjustView.PerformClick();
             Assert.Equal(new[] { "D1", "D9" }, Marks());
         }

@@ -315,7 +315,6 @@ namespace FenveRex.Extentions.Forms
 			SetPosition();
 			_uiApp = uiApp;
 			_document = uiApp.ActiveUIDocument.Document;
-            _document = uiApp.ActiveUIDocument.Document;
 
             try
             {

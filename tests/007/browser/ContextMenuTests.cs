@@ -45,6 +45,12 @@ namespace Tests.Part007.Browser
             Run(host, "ModifyElements", out _, f => { if (f is MODIFY2_TEST form) user(form); });
         }
 
+        // Runs the browser; in it the user acts, and each dialog that it opens is answered.
+        internal static void RunWith(Host host, System.Action<MODIFY2_TEST> user, System.Action<Form> dialog)
+        {
+            Run(host, "ModifyElements", out _, f => { if (f is MODIFY2_TEST form) user(form); else dialog(f); });
+        }
+
         [Fact]
         public void HandFlipWritesWhetherEachDoorIsMirrored()
         {

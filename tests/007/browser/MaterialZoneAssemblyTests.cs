@@ -33,12 +33,6 @@ namespace Tests.Part007.Browser
             Restore(previous);
         }
 
-        // Runs the browser; in it the user acts, and each dialog that it opens is answered.
-        static void RunWith(Host host, System.Action<MODIFY2_TEST> user, System.Action<Form> dialog)
-        {
-            Run(host, "ModifyElements", out _, f => { if (f is MODIFY2_TEST form) user(form); else dialog(f); });
-        }
-
         // Shows the parameter's column in the grid, as the browser adds one of its own.
         static void Show(MODIFY2_TEST form, string parameter)
         {

@@ -32,12 +32,6 @@ namespace Tests.Part007.Browser
             Restore(previous);
         }
 
-        // Runs the browser on the selection; the user acts on the browser, then answers the dialog it opens.
-        static void RunWith(Host host, System.Action<MODIFY2_TEST> user, System.Action<Form> dialog)
-        {
-            Run(host, "ModifyElements", out _, f => { if (f is MODIFY2_TEST form) user(form); else dialog(f); });
-        }
-
         [Fact]
         public void ChangeTypeGivesTheSelectedDoorsTheChosenTypeOfTheirFamily()
         {

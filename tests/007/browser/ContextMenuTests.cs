@@ -30,7 +30,7 @@ namespace Tests.Part007.Browser
         }
 
         // Selects the cells of the column in the rows of the given marks, then runs the menu item (and the sub item).
-        static void Click(MODIFY2_TEST form, string column, string[] marks, string item, string sub = null)
+        internal static void Click(MODIFY2_TEST form, string column, string[] marks, string item, string sub = null)
         {
             DataGridView grid = form.elementBrowser.bidBrowser.DataGridView;
             grid.ClearSelection();
@@ -40,7 +40,7 @@ namespace Tests.Part007.Browser
             if (sub == null) menu.PerformClick(); else menu.DropDownItems[sub].PerformClick();
         }
 
-        static void RunWith(Host host, System.Action<MODIFY2_TEST> user)
+        internal static void RunWith(Host host, System.Action<MODIFY2_TEST> user)
         {
             Run(host, "ModifyElements", out _, f => { if (f is MODIFY2_TEST form) user(form); });
         }

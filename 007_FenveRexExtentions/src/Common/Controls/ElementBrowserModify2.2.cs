@@ -239,9 +239,9 @@ namespace FenveRex.Extentions.Common.Controls
                     if (addForm.ShowDialog() == DialogResult.OK && (addForm.ParameterForCreation != null))
                     {
                         System.Windows.Forms.Form frm = this.FindForm();
-                        // Only a modeless form opens its own transaction here. In a modal form,
-                        // the document is expected to be modifiable already.
-                        if (!frm.Modal)
+                        // A modeless form opens its own transaction here; so does a modal form
+                        // when no transaction is open.
+                        if (!frm.Modal || !uiApp.ActiveUIDocument.Document.IsModifiable)
                         {
                             tx = new Transaction(uiApp.ActiveUIDocument.Document);
                             tx.Start(Localization.GetString("globalCaptionCreateNewSharedParameter"));

@@ -389,7 +389,7 @@ namespace FenveRex.Extentions.Common.Controls
         }
         /// <summary>
         /// This variant opens no transaction itself. CalculateValueWithFormulasForm opens one
-        /// around the write when the form is modeless; in that case the work is queued through the
+        /// around the write when the form is modeless or no transaction is open; when modeless, the work is queued through the
         /// task executor so that it runs where the document may be modified.
         /// </summary>
         private void miCalculateValue_Click_WithFormulasPersistance(object sender, EventArgs e) {
@@ -526,14 +526,14 @@ namespace FenveRex.Extentions.Common.Controls
                 // exception in between leaves it off.
                 ExecuteUpdater = false;
                 Transaction transaction = null;
-                if(!FindForm().Modal)
+                if(!FindForm().Modal || !uiApp.ActiveUIDocument.Document.IsModifiable)
                 {
                 transaction = new Transaction(uiApp.ActiveUIDocument.Document);
                 transaction.Start(Tallenex.Mui.Localization.GetString("menuItemCalculateValue"));
                 }
                 AssignCalculatedValuesAndRefreshDataGrid(selectedParameter.Definition.Name, formCalculateValue.ElementsAfterCalculation, result);
                 // The transaction is committed only if it is still in the Started state; a modal
-                // host form has none here.
+                // host form inside a caller's transaction has none here.
                 if (transaction != null && transaction.GetStatus() == TransactionStatus.Started)
                 {
                     transaction.Commit();

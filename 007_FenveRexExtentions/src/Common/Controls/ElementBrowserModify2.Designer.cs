@@ -26,7 +26,7 @@ namespace FenveRex.Extentions.Common.Controls
 
 
 
-            bool withTransaction = !this.FindForm().Modal;
+            bool withTransaction = !this.FindForm().Modal || !uiApp.ActiveUIDocument.Document.IsModifiable;
 
             Transaction oTr = null;
 

@@ -119,5 +119,87 @@ namespace Tests.Part007.Browser
             Assert.Contains("Fire rating", columns);
             Assert.All(new[] { 300, 301, 302 }, id => Assert.NotNull(host.UIApplication.ActiveUIDocument.Document.GetElement(new ElementId(id)).LookupParameter("Fire rating")));
         }
+
+        static string[] Marks(MODIFY2_TEST form)
+        {
+            return form.elementBrowser.bidBrowser.DataGridView.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => (string)r.Cells["Mark"].Value).ToArray();
+        }
+
+        // Cells of one column are alternatives, cells of several columns must all match; select column takes the shown rows.
+        [Fact]
+        public void FilterBySelectedDataKeepsRowsMatchingEachColumnAndRemoveFilterShowsAllAgain()
+        {
+            var host = AddinHost.Start("s7grid.xml", 300, 301, 302);
+            string[] oneColumn = null, removed = null, twoColumns = null;
+            int selected = 0;
+            RunWith(host, new[] { "Comments" }, form =>
+            {
+                DataGridView grid = form.elementBrowser.bidBrowser.DataGridView;
+                Click(form, "Comments", new[] { "D1" }, "menuItemFilterBySelectedData");
+                oneColumn = Marks(form);
+                Click(form, "Comments", new[] { "D1" }, "menuItemSelectColumn");
+                selected = grid.SelectedCells.Count;
+                Click(form, "Mark", new[] { "D1" }, "menuItemRemoveFilter");
+                removed = Marks(form);
+                grid.ClearSelection();
+                foreach (DataGridViewRow row in grid.Rows.Cast<DataGridViewRow>().Where(r => (string)r.Cells["Mark"].Value != "D3"))
+                    row.Cells["Mark"].Selected = true;
+                grid.Rows[0].Cells["Comments"].Selected = true;
+                ((ToolStripMenuItem)form.elementBrowser.bidBrowser.GridContextMenu.Items["menuItemFilterBySelectedData"]).PerformClick();
+                twoColumns = Marks(form);
+            });
+            Assert.Equal(new[] { "D1", "D3" }, oneColumn);
+            Assert.Equal(2, selected);
+            Assert.Equal(new[] { "D1", "D2", "D3" }, removed);
+            Assert.Equal(new[] { "D1" }, twoColumns);
+        }
+
+        [Fact]
+        public void DistinctValuesOffersEachValueOnceAndFiltersByThePickedOne()
+        {
+            var host = AddinHost.Start("s7grid.xml", 300, 301, 302);
+            string[] offered = null, rows = null;
+            RunWith(host, new[] { "Comments" }, form =>
+            {
+                Click(form, "Comments", new[] { "D1", "D2", "D3" }, "menuItemDistinctValues");
+                rows = Marks(form);
+            }, AddinHost.Answer<DistinctValuesForm>(f =>
+            {
+                var values = AddinHost.Find<DataGridView>(f, "dataGridView");
+                offered = values.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => Convert.ToString(r.Cells[0].Value)).ToArray();
+                values.ClearSelection();
+                values.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[0].Value == "south").Cells[0].Selected = true;
+                AddinHost.Find<Button>(f, "buttonApplyFilter").PerformClick();
+            }));
+            Assert.Equal(new[] { "north", "south" }, offered);
+            Assert.Equal(new[] { "D2" }, rows);
+        }
+
+        // The tree groups the rows by the chosen fields, one level each; a node shows its rows alone.
+        [Fact]
+        public void ConfiguredGroupingBuildsTheTreeAndANodeFiltersTheGrid()
+        {
+            var host = AddinHost.Start("s7grid.xml", 300, 301, 302);
+            string[] levels = null, marks = null, rows = null;
+            RunWith(host, new string[0], form =>
+            {
+                var browser = form.elementBrowser.bidBrowser;
+                browser.ConfigureGroupingButton.PerformClick();
+                var tree = AddinHost.Field<TreeView>(browser, "treeView");
+                TreeNode level = tree.Nodes[0].Nodes[0];
+                levels = tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+                marks = level.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+                tree.SelectedNode = level.Nodes.Cast<TreeNode>().Single(n => n.Text == "D2");
+                rows = Marks(form);
+            }, AddinHost.Answer<FenveRex.Extentions.Forms.FormConfgirueFilter>(f =>
+            {
+                // Level is chosen already; Mark is added below it.
+                AddinHost.Find<ListView>(f, "listViewFields").Items.Cast<ListViewItem>().Single(i => (string)i.Tag == "Mark").Checked = true;
+                AddinHost.Find<Button>(f, "buttonOK").PerformClick();
+            }));
+            Assert.Equal(new[] { "Level 1" }, levels);
+            Assert.Equal(new[] { "D1", "D2", "D3" }, marks);
+            Assert.Equal(new[] { "D2" }, rows);
+        }
     }
 }

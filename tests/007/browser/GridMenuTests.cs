@@ -67,10 +67,10 @@ namespace Tests.Part007.Browser
         static string[] CopyValue(string[] marks)
         {
             var host = AddinHost.Start("s7grid.xml", 300, 301, 302);
-            RunWith(host, new[] { "Comments", "IsAlsoInHost" }, form => Click(form, "Comments", marks, "menuItemCopyValue"), AddinHost.Answer<FenveRex.Extentions.Common.Forms.FormShowData>(f =>
+            RunWith(host, new[] { "Comments", "IsAlsoInHost", "Note" }, form => Click(form, "Comments", marks, "menuItemCopyValue"), AddinHost.Answer<FenveRex.Extentions.Common.Forms.FormShowData>(f =>
             {
                 f.dataGrid.ClearSelection();
-                f.dataGrid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[0].Value == "Mark").Selected = true;
+                f.dataGrid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[0].Value == "Note").Selected = true;
                 f.buttonOK.PerformClick();
             }));
             return new[] { 300, 301, 302 }.Select(id => Param(host, id, "Comments")).ToArray();
@@ -79,8 +79,8 @@ namespace Tests.Part007.Browser
         [Fact]
         public void CopyValueCopiesAnotherColumnIntoTheSelectedOneWhereTheElementIsAlsoInHost()
         {
-            Assert.Equal(new[] { "D1", "south", "north" }, CopyValue(new[] { "D1", "D2" }));
-            Assert.Equal(new[] { "D1", "south", "D3" }, CopyValue(new[] { "D1" }));
+            Assert.Equal(new[] { "n1", "south", "north" }, CopyValue(new[] { "D1", "D2" }));
+            Assert.Equal(new[] { "n1", "south", "n3" }, CopyValue(new[] { "D1" }));
         }
 
         [Fact]
@@ -200,6 +200,38 @@ namespace Tests.Part007.Browser
             Assert.Equal(new[] { "Level 1" }, levels);
             Assert.Equal(new[] { "D1", "D2", "D3" }, marks);
             Assert.Equal(new[] { "D2" }, rows);
+        }
+
+        [Fact]
+        public void ExportToExcelWritesTheShownColumnsAndRows()
+        {
+            var host = AddinHost.Start("s7grid.xml", 300, 301, 302);
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "t007grid-" + Guid.NewGuid().ToString("N") + ".xlsx");
+            RunWith(host, new[] { "Comments" }, form => AddinHost.Find<Button>(form, "buttonExport2Excel").PerformClick(), f =>
+            {
+                All(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && !c.Text.Contains("*")).Text = file;
+                All(f).OfType<Button>().First(b => b.Text.Replace("&", "") == "Save").PerformClick();
+            });
+            try
+            {
+                using (var package = new OfficeOpenXml.ExcelPackage(new System.IO.FileInfo(file)))
+                {
+                    var sheet = package.Workbook.Worksheets[1];
+                    // The headers as the grid shows them (Localization gives the keys of the built-in columns).
+                    Assert.Equal(new[] { "globalCaptionLevel", "globalCaptionMark", "Comments", "" }, Enumerable.Range(1, 4).Select(c => sheet.Cells[1, c].Text));
+                    Assert.Equal(new[] { "D1", "D2", "D3" }, Enumerable.Range(2, 3).Select(r => sheet.Cells[r, 2].Text));
+                    Assert.Equal("south", sheet.Cells[3, 3].Text);
+                }
+            }
+            finally
+            {
+                System.IO.File.Delete(file);
+            }
+        }
+
+        static System.Collections.Generic.IEnumerable<Control> All(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
         }
     }
 }

@@ -240,6 +240,14 @@ namespace FenveRex.Extentions.Common.Controls
             FilterRows(row => showRow != null && showRow(new List<object>(((DataRow)row).ItemArray)));
         }
 
+        // Each rebind of the grid raises the control's DataSourceChanged, with the grid as sender (the element
+        // browser hides its hidden columns there).
+        private void dataGridView_DataSourceChanged(object sender, EventArgs e)
+        {
+            if (DataSourceChanged != null)
+                DataSourceChanged(dataGridView, e);
+        }
+
         #region Windows Form Designer generated code
         private System.ComponentModel.IContainer components;
 
@@ -360,6 +368,7 @@ namespace FenveRex.Extentions.Common.Controls
             this.dataGridView.CellValueChanged += new System.Windows.Forms.DataGridViewCellEventHandler(this.dataGridView_CellValueChanged);
             this.dataGridView.ColumnHeaderMouseClick += new System.Windows.Forms.DataGridViewCellMouseEventHandler(this.dataGridView_ColumnHeaderMouseClick);
             this.dataGridView.DataError += new System.Windows.Forms.DataGridViewDataErrorEventHandler(this.dataGridView_DataError);
+            this.dataGridView.DataSourceChanged += new System.EventHandler(this.dataGridView_DataSourceChanged);
             this.dataGridView.Sorted += new System.EventHandler(this.dataGridView_Sorted);
             this.dataGridView.UserDeletingRow += new System.Windows.Forms.DataGridViewRowCancelEventHandler(this.dataGridView_UserDeletingRow);
             // 

@@ -24,7 +24,7 @@ namespace Tests.Part007.Browser
             Restore(previous);
         }
 
-        static Element Get(Host host, int id)
+        internal static Element Get(Host host, int id)
         {
             return host.UIApplication.ActiveUIDocument.Document.GetElement(new ElementId(id));
         }

@@ -203,6 +203,19 @@ namespace Tests.Part007.Browser
         }
 
         [Fact]
+        public void CopyToClipboardPutsTheSelectedCellsTextOnTheClipboard()
+        {
+            var host = AddinHost.Start("s7grid.xml", 300, 301, 302);
+            string text = null;
+            RunWith(host, new string[0], form =>
+            {
+                Click(form, "Mark", new[] { "D1", "D2" }, "menuItemCopyToClipboard");
+                text = Clipboard.GetText();
+            });
+            Assert.Equal(new[] { "D1", "D2" }, text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries));
+        }
+
+        [Fact]
         public void ExportToExcelWritesTheShownColumnsAndRows()
         {
             var host = AddinHost.Start("s7grid.xml", 300, 301, 302);

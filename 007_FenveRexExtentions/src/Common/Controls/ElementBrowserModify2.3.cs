@@ -389,8 +389,8 @@ namespace FenveRex.Extentions.Common.Controls
         }
         /// <summary>
         /// This variant opens no transaction itself. CalculateValueWithFormulasForm opens one
-        /// around the write when the form is modeless or no transaction is open; when modeless, the work is queued through the
-        /// task executor so that it runs where the document may be modified.
+        /// around the write when the form is modeless or no transaction is open; when modeless, the
+        /// work is queued through the task executor so that it runs where the document may be modified.
         /// </summary>
         private void miCalculateValue_Click_WithFormulasPersistance(object sender, EventArgs e) {
             String text;

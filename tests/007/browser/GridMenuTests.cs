@@ -83,16 +83,24 @@ namespace Tests.Part007.Browser
             Assert.Equal(new[] { "n1", "south", "n3" }, CopyValue(new[] { "D1" }));
         }
 
-        [Fact]
-        public void CalculateValueWritesTheFormulaOfEachRowsValues()
+        // Calculate value: the formula over each row's values goes into the selected column; one selected row stands for
+        // the whole category.
+        static string[] CalculateValue(string[] marks)
         {
             var host = AddinHost.Start("s7grid.xml", 300, 301, 302);
-            RunWith(host, new[] { "Comments" }, form => Click(form, "Comments", new[] { "D1", "D2" }, "miCalculateValue"), AddinHost.Answer<FenveRex.Extentions.CalculateValue.CalculateValue>(f =>
+            RunWith(host, new[] { "Comments" }, form => Click(form, "Comments", marks, "miCalculateValue"), AddinHost.Answer<FenveRex.Extentions.CalculateValue.CalculateValue>(f =>
             {
                 AddinHost.Find<TextBox>(f, "TextBoxParametersCalculateFormula").Text = "Mark + \"-\" + Comments";
                 AddinHost.Find<Button>(f, "buttonCalculateFormula").PerformClick();
             }));
-            Assert.Equal(new[] { "D1-north", "D2-south", "north" }, new[] { 300, 301, 302 }.Select(id => Param(host, id, "Comments")));
+            return new[] { 300, 301, 302 }.Select(id => Param(host, id, "Comments")).ToArray();
+        }
+
+        [Fact]
+        public void CalculateValueWritesTheFormulaOfEachRowsValues()
+        {
+            Assert.Equal(new[] { "D1-north", "D2-south", "north" }, CalculateValue(new[] { "D1", "D2" }));
+            Assert.Equal(new[] { "D1-north", "D2-south", "D3-north" }, CalculateValue(new[] { "D2" }));
         }
 
         [Fact]

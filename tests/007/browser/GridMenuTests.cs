@@ -199,7 +199,7 @@ namespace Tests.Part007.Browser
                 marks = level.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
                 tree.SelectedNode = level.Nodes.Cast<TreeNode>().Single(n => n.Text == "D2");
                 rows = Marks(form);
-            }, AddinHost.Answer<FenveRex.Extentions.Forms.FormConfgirueFilter>(f =>
+            }, AddinHost.Answer<FenveRex.Extentions.Forms.FormConfgirueFilterModify2>(f =>
             {
                 // Level is chosen already; Mark is added below it.
                 AddinHost.Find<ListView>(f, "listViewFields").Items.Cast<ListViewItem>().Single(i => (string)i.Tag == "Mark").Checked = true;

@@ -156,7 +156,7 @@ namespace FenveRex.Extentions.Common.Controls
             // The filter is re-read before the dialog opens, so _filterSelected reflects the state
             // before editing. GetNewlyAddedGroups depends on this snapshot.
             _controler.GetFilter(out _filter, out _filterSelected);
-            FenveRex.Extentions.Forms.FormConfgirueFilter f1 = new FenveRex.Extentions.Forms.FormConfgirueFilter(_filter, _filterSelected, ((Button)sender).Text);
+            FenveRex.Extentions.Forms.FormConfgirueFilterModify2 f1 = new FenveRex.Extentions.Forms.FormConfgirueFilterModify2(_filter, _filterSelected, ((Button)sender).Text);
             f1.ShowDialog();
             if (f1.DialogResult == DialogResult.OK)
             {

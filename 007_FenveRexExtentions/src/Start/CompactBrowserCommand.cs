@@ -6,6 +6,7 @@ using Autodesk.Revit.UI;
 using FenveRex.Extentions.Common.Controls;
 using NordeMex.ElementExtentions;
 using NordeMex.Global;
+using Tallenex.Mui;
 
 namespace FenveRex.Extentions.Start
 {
@@ -29,11 +30,18 @@ namespace FenveRex.Extentions.Start
             {
                 form = new FormModifyElementsGroupingByParametersCompact();
                 form.elementBrowser.Init(SelectedParametersFile);
-                if (!form.elementBrowser.Init(uiApp, new List<Document> { document }, selection, new HashSet<ElementInfoCS>(selection)))
+                // With its element manager: the grid's rows select their elements in the model, and its menu isolates, unhides and shows them.
+                if (!form.elementBrowser.Init(uiApp, new List<Document> { document }, selection, new HashSet<ElementInfoCS>(selection), null, null, true, true))
                 {
                     return Result.Cancelled;
                 }
-                form.ShowDialog();
+                // The element manager hides, unhides and sets the section box in sub-transactions: inside the command's transaction.
+                using (Transaction transaction = new Transaction(document, Localization.GetString("CompactBrowser")))
+                {
+                    transaction.Start();
+                    form.ShowDialog();
+                    transaction.Commit();
+                }
             }
             while (form.ExitCode == FormExitCodes.AnotherElementGroping);
             return Result.Succeeded;

@@ -22,6 +22,7 @@ namespace Autodesk.Revit.DB
         public int Erase(Element item) { return _items.RemoveAll(e => e.Id == item.Id); }
         public void Clear() { _items.Clear(); }
         public ElementSetIterator ForwardIterator() { return new ElementSetIterator(_items); }
-        public IEnumerator GetEnumerator() { return _items.GetEnumerator(); }
+        // Over a copy: the host's set lets its callers erase the element they are at while they go through it.
+        public IEnumerator GetEnumerator() { return _items.ToArray().GetEnumerator(); }
     }
 }

@@ -79,6 +79,7 @@ namespace FenveRex.Extentions.Common.Controls
             if (includeElementManager && _bem == null)
             {
                 _bem = new BidBrowserElementManagerCompact(bidBrowser, GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid, uiApp);
+                _bem.GenerateElementSelectionFunction();
             }
             return true;
         }

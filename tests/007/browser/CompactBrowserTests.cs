@@ -83,6 +83,89 @@ namespace Tests.Part007.Browser
             var host = AddinHost.Start("b1view.xml", 201, 202, 203, 300);
             Assert.Contains("[host] show elements: 300", RunWith(host, form => Click(form, "miShowElementById", "D1")));
         }
+
+        [Fact]
+        public void TheSectionBoxSpansTheLevelsOfTheTreeNodesElements()
+        {
+            var host = AddinHost.Start("b1view.xml", 201, 202, 203, 300);
+            Document doc = host.UIApplication.ActiveUIDocument.Document;
+            var view = (View3D)doc.GetElement(new ElementId(2));
+            using (var t = new Transaction(doc, "test"))
+            {
+                t.Start();
+                view.SetSectionBox(new BoundingBoxXYZ { Min = new XYZ(-50, -50, -50), Max = new XYZ(50, 50, 50) });
+                t.Commit();
+            }
+            string box = null;
+            RunWith(host, form =>
+            {
+                Find<CheckBox>(form, "checkBoxDynamicSectionBox").Checked = true;
+                TreeView tree = form.elementBrowser.BidBrowser.TreeView;
+                tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().First(n => n.Text == "Level 2");
+                box = view.GetSectionBox().Min.Z + ".." + view.GetSectionBox().Max.Z;
+            });
+            // From 1 below Level 2 to 1 below Level 3 above it.
+            Assert.Equal("9..19", box);
+        }
+
+        [Fact]
+        public void CopiedCellsArePastedFromTheSelectedCellDownInTheGridAlone()
+        {
+            var host = AddinHost.Start("b1view.xml", 201, 202, 203, 300);
+            string[] marks = null;
+            RunWith(host, form =>
+            {
+                DataGridView grid = form.elementBrowser.BidBrowser.DataGridView;
+                grid.ClearSelection();
+                grid.Rows[0].Cells["Mark"].Selected = grid.Rows[1].Cells["Mark"].Selected = true;
+                form.elementBrowser.BidBrowser.GridContextMenu.Items["miCopy"].PerformClick();
+                grid.ClearSelection();
+                grid.Rows[2].Cells["Mark"].Selected = true;
+                form.elementBrowser.BidBrowser.GridContextMenu.Items["miPaste"].PerformClick();
+                marks = grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => (string)r.Cells["Mark"].Value).ToArray();
+            });
+            // Rows by level: W1, D1, W2, W3; the browser writes nothing into the model.
+            Assert.Equal(new[] { "W1", "D1", "W1", "D1" }, marks);
+            Assert.Equal("W2", host.UIApplication.ActiveUIDocument.Document.GetElement(new ElementId(202)).LookupParameter("Mark").AsString());
+        }
+
+        [Fact]
+        public void FilterBySelectedDataKeepsTheRowsOfTheCellsValuesUntilTheFilterIsRemoved()
+        {
+            var host = AddinHost.Start("b1view.xml", 201, 202, 203, 300);
+            int filtered = 0, all = 0;
+            RunWith(host, form =>
+            {
+                DataGridView grid = form.elementBrowser.BidBrowser.DataGridView;
+                grid.ClearSelection();
+                grid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["Mark"].Value == "D1").Cells["Level"].Selected = true;
+                form.elementBrowser.BidBrowser.GridContextMenu.Items["menuItemFilterBySelectedData"].PerformClick();
+                filtered = Rows(grid).Count;
+                form.elementBrowser.BidBrowser.GridContextMenu.Items["menuItemRemoveFilter"].PerformClick();
+                all = Rows(grid).Count;
+            });
+            // W1 and D1 stand on Level 1.
+            Assert.Equal(2, filtered);
+            Assert.Equal(4, all);
+        }
     
+        [Fact]
+        public void TheTypeMappingDialogIsolatesAndUnhidesInsideItsCommandsTransaction()
+        {
+            var host = AddinHost.Start("b1view.xml", 201, 202, 203, 300);
+            int[] isolated = null, unhidden = null;
+            Run(host, "ElementTypeMapping", out _, Answer<FenveRex.Extentions.MappingUtilities.Forms.MODIFY2_Mapping>(form =>
+            {
+                DataGridView grid = form.elementBrowser.bidBrowser.DataGridView;
+                grid.ClearSelection();
+                grid.Rows.Cast<DataGridViewRow>().First(r => !r.IsNewRow && (string)r.Cells["Mark"].Value == "D1").Selected = true;
+                form.elementBrowser.bidBrowser.GridContextMenu.Items["menuItemIsolateSelectedElementsInActiveView"].PerformClick();
+                isolated = Hidden(host);
+                form.elementBrowser.bidBrowser.GridContextMenu.Items["menuItemUnhideHiddenElements"].PerformClick();
+                unhidden = Hidden(host);
+            }));
+            Assert.Equal(new[] { 201, 202, 203 }, isolated);
+            Assert.Empty(unhidden);
+        }
     }
 }

@@ -130,6 +130,30 @@ namespace Tests.Part007.Browser
         }
 
         [Fact]
+        public void CalculateValueWritesEachSelectedRowsResultIntoItsCell()
+        {
+            var host = AddinHost.Start("b1view.xml", 201, 202, 203, 300);
+            string[] marks = null;
+            Run(host, "CompactBrowser", out _, f =>
+            {
+                if (f is FormModifyElementsGroupingByParametersCompact form)
+                {
+                    DataGridView grid = form.elementBrowser.BidBrowser.DataGridView;
+                    grid.ClearSelection();
+                    grid.Rows[0].Cells["Mark"].Selected = grid.Rows[2].Cells["Mark"].Selected = true;
+                    form.elementBrowser.BidBrowser.GridContextMenu.Items["miCalculateValue"].PerformClick();
+                    marks = grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => (string)r.Cells["Mark"].Value).ToArray();
+                }
+                else if (f is FenveRex.Extentions.CalculateValue.CalculateValue calculator)
+                {
+                    calculator.TextBoxParametersCalculateFormula.Text = "Mark + \"-\" + Level";
+                    Find<Button>(calculator, "buttonCalculateFormula").PerformClick();
+                }
+            });
+            Assert.Equal(new[] { "W1-Level 1", "D1", "W2-Level 2", "W3" }, marks);
+        }
+
+        [Fact]
         public void FilterBySelectedDataKeepsTheRowsOfTheCellsValuesUntilTheFilterIsRemoved()
         {
             var host = AddinHost.Start("b1view.xml", 201, 202, 203, 300);
@@ -166,6 +190,68 @@ namespace Tests.Part007.Browser
             }));
             Assert.Equal(new[] { 201, 202, 203 }, isolated);
             Assert.Empty(unhidden);
+        }
+    
+        [Fact]
+        public void SelectColumnSelectsTheElementsOfAllRowsInTheModel()
+        {
+            var host = AddinHost.Start("b1view.xml", 201, 202, 203, 300);
+            RunWith(host, form =>
+            {
+                DataGridView grid = form.elementBrowser.BidBrowser.DataGridView;
+                grid.ClearSelection();
+                grid.Rows[0].Cells["Mark"].Selected = true;
+                form.elementBrowser.BidBrowser.GridContextMenu.Items["menuItemSelectColumn"].PerformClick();
+            });
+            Assert.Equal(new[] { 201, 202, 203, 300 }, Selected(host));
+        }
+
+        [Fact]
+        public void SearchKeepsTheRowsWhoseCellBeginsWithTheText()
+        {
+            var host = AddinHost.Start("b1view.xml", 201, 202, 203, 300);
+            string[] marks = null;
+            Run(host, "CompactBrowser", out _, f =>
+            {
+                if (f is FormModifyElementsGroupingByParametersCompact form)
+                {
+                    DataGridView grid = form.elementBrowser.BidBrowser.DataGridView;
+                    grid.ClearSelection();
+                    grid.Rows[0].Cells["Mark"].Selected = true;
+                    form.elementBrowser.BidBrowser.GridContextMenu.Items["menuItemSearch"].PerformClick();
+                    marks = grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => (string)r.Cells["Mark"].Value).ToArray();
+                }
+                else if (f is FormGetValueComboBox search)
+                {
+                    search.tbValue.Text = "W";
+                    Find<Button>(search, "buttonOK").PerformClick();
+                }
+            });
+            Assert.Equal(new[] { "W1", "W2", "W3" }, marks);
+        }
+
+        [Fact]
+        public void ChangeValueSetsEverySelectedCellInTheGrid()
+        {
+            var host = AddinHost.Start("b1view.xml", 201, 202, 203, 300);
+            string[] marks = null;
+            Run(host, "CompactBrowser", out _, f =>
+            {
+                if (f is FormModifyElementsGroupingByParametersCompact form)
+                {
+                    DataGridView grid = form.elementBrowser.BidBrowser.DataGridView;
+                    grid.ClearSelection();
+                    grid.Rows[1].Cells["Mark"].Selected = grid.Rows[3].Cells["Mark"].Selected = true;
+                    form.elementBrowser.BidBrowser.GridContextMenu.Items["menuItemChangeValue"].PerformClick();
+                    marks = grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => (string)r.Cells["Mark"].Value).ToArray();
+                }
+                else if (f is FormGetValue value)
+                {
+                    value.tbValue.Text = "X";
+                    value.buttonOK.PerformClick();
+                }
+            });
+            Assert.Equal(new[] { "W1", "X", "W2", "X" }, marks);
         }
     }
 }

@@ -253,5 +253,39 @@ namespace Tests.Part007.Browser
             });
             Assert.Equal(new[] { "W1", "X", "W2", "X" }, marks);
         }
+    
+        [Fact]
+        public void ClosingTheBrowserShowsWhatItHid()
+        {
+            var host = AddinHost.Start("b1view.xml", 201, 202, 203, 300);
+            RunWith(host, form => Click(form, "miIsolateSelectedElementsInActiveView", "D1"));
+            Assert.Empty(Hidden(host));
+        }
+
+        [Fact]
+        public void DistinctValuesKeepTheRowsOfTheValuesChosen()
+        {
+            var host = AddinHost.Start("b1view.xml", 201, 202, 203, 300);
+            string[] marks = null;
+            Run(host, "CompactBrowser", out _, f =>
+            {
+                if (f is FormModifyElementsGroupingByParametersCompact form)
+                {
+                    DataGridView grid = form.elementBrowser.BidBrowser.DataGridView;
+                    grid.ClearSelection();
+                    grid.Rows[0].Cells["Level"].Selected = true;
+                    form.elementBrowser.BidBrowser.GridContextMenu.Items["menuItemDistinctValues"].PerformClick();
+                    marks = grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => (string)r.Cells["Mark"].Value).ToArray();
+                }
+                else if (f is DistinctValuesForm values)
+                {
+                    DataGridView list = Find<DataGridView>(values, "dataGridView");
+                    list.ClearSelection();
+                    list.Rows.Cast<DataGridViewRow>().First(r => Equals(r.Cells["Level"].Value, "Level 3")).Cells["Level"].Selected = true;
+                    Find<Button>(values, "buttonApplyFilter").PerformClick();
+                }
+            });
+            Assert.Equal(new[] { "W3" }, marks);
+        }
     }
 }

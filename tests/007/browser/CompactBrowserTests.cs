@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Example;
 using FenveRex.Extentions.Common.Controls;
+using FenveRex.Extentions.Forms;
 using Tests.Part007.Common;
 using Xunit;
 using static Tests.Part007.Browser.S7Host;
@@ -286,6 +287,30 @@ namespace Tests.Part007.Browser
                 }
             });
             Assert.Equal(new[] { "W3" }, marks);
+        }
+    
+        [Fact]
+        public void GroupingByTheDocumentInsteadOfTheLevelRebuildsTheTree()
+        {
+            var host = AddinHost.Start("b1view.xml", 201, 202, 203, 300);
+            string[] nodes = null;
+            Run(host, "CompactBrowser", out _, f =>
+            {
+                if (f is FormModifyElementsGroupingByParametersCompact form)
+                {
+                    form.elementBrowser.BidBrowser.ConfigureGroupingButton.PerformClick();
+                    nodes = form.elementBrowser.BidBrowser.TreeView.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+                }
+                else if (f is FormConfgirueFilter filter)
+                {
+                    var control = Field<ElementFilterControl>(filter, "elementFilter");
+                    var fields = Field<ListView>(control, "listViewFields").Items.Cast<ListViewItem>().ToList();
+                    fields.First(i => (string)i.Tag == "Level").Checked = false;
+                    fields.First(i => (string)i.Tag == "Document").Checked = true;
+                    Field<Button>(control, "buttonOK").PerformClick();
+                }
+            });
+            Assert.Equal(new[] { "b1view.xml" }, nodes);
         }
     }
 }

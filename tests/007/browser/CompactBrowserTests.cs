@@ -312,5 +312,26 @@ namespace Tests.Part007.Browser
             });
             Assert.Equal(new[] { "b1view.xml" }, nodes);
         }
+    
+        [Fact]
+        public void SortOrdersTheRowsByTheSelectedCellsColumn()
+        {
+            var host = AddinHost.Start("b1view.xml", 201, 202, 203, 300);
+            string[] marks = null;
+            Run(host, "CompactBrowser", out _, f =>
+            {
+                if (f is FormModifyElementsGroupingByParametersCompact form)
+                {
+                    DataGridView grid = form.elementBrowser.BidBrowser.DataGridView;
+                    grid.ClearSelection();
+                    grid.Rows[3].Cells["Mark"].Selected = true;
+                    try { form.elementBrowser.BidBrowser.GridContextMenu.Items["menuItemSort"].PerformClick(); } catch (System.Exception e) { System.IO.File.WriteAllText("/tmp/b8c/sort.txt", e.ToString()); }
+                    marks = grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => (string)r.Cells["Mark"].Value).ToArray();
+                }
+                else if (f is FormConfgirueFilter sort)
+                    Find<Button>(sort, "buttonOK").PerformClick();
+            });
+            Assert.Equal(new[] { "D1", "W1", "W2", "W3" }, marks);
+        }
     }
 }

@@ -304,6 +304,8 @@ namespace Tests.Part007.Browser
                 else if (f is FormConfgirueFilter filter)
                 {
                     var control = Field<ElementFilterControl>(filter, "elementFilter");
+                    // The chooser lists the fields of the checked groups (Document and Level stand in Architectural).
+                    control.listViewGroups.Items.Cast<ListViewItem>().First(i => (string)i.Tag == "Architectural").Checked = true;
                     var fields = Field<ListView>(control, "listViewFields").Items.Cast<ListViewItem>().ToList();
                     fields.First(i => (string)i.Tag == "Level").Checked = false;
                     fields.First(i => (string)i.Tag == "Document").Checked = true;
@@ -325,7 +327,7 @@ namespace Tests.Part007.Browser
                     DataGridView grid = form.elementBrowser.BidBrowser.DataGridView;
                     grid.ClearSelection();
                     grid.Rows[3].Cells["Mark"].Selected = true;
-                    try { form.elementBrowser.BidBrowser.GridContextMenu.Items["menuItemSort"].PerformClick(); } catch (System.Exception e) { System.IO.File.WriteAllText("/tmp/b8c/sort.txt", e.ToString()); }
+                    form.elementBrowser.BidBrowser.GridContextMenu.Items["menuItemSort"].PerformClick();
                     marks = grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => (string)r.Cells["Mark"].Value).ToArray();
                 }
                 else if (f is FormConfgirueFilter sort)

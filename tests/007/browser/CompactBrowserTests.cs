@@ -13,8 +13,8 @@ using static Tests.Part007.Common.AddinHost;
 namespace Tests.Part007.Browser
 {
     /// <summary>
-    /// The compact browser's element manager from its button (CompactBrowser), on b1view.xml: walls W1 (201), W2 (202),
-    /// W3 (203), door D1 (300) in W1, a 3D view (2) active.
+    /// The compact browser's jobs from its button (CompactBrowser), and the type-mapping dialog's isolate, on b1view.xml:
+    /// walls W1 (201), W2 (202), W3 (203), door D1 (300) in W1, a 3D view (2) active; the grid's rows by level: W1, D1, W2, W3.
     /// </summary>
     [Collection("WinForms")]
     public class CompactBrowserTests : System.IDisposable

@@ -294,6 +294,7 @@ namespace Tests.Part007.Browser
         {
             var host = AddinHost.Start("b1view.xml", 201, 202, 203, 300);
             string[] nodes = null;
+            bool levelChosen = false;
             Run(host, "CompactBrowser", out _, f =>
             {
                 if (f is FormModifyElementsGroupingByParametersCompact form)
@@ -304,7 +305,8 @@ namespace Tests.Part007.Browser
                 else if (f is FormConfgirueFilter filter)
                 {
                     var control = Field<ElementFilterControl>(filter, "elementFilter");
-                    // The chooser lists the fields of the checked groups (Document and Level stand in Architectural).
+                    // The chosen field (Level) is listed before any group is checked; the others stand in Architectural.
+                    levelChosen = Field<ListView>(control, "listViewFields").Items.Cast<ListViewItem>().Any(i => (string)i.Tag == "Level" && i.Checked);
                     control.listViewGroups.Items.Cast<ListViewItem>().First(i => (string)i.Tag == "Architectural").Checked = true;
                     var fields = Field<ListView>(control, "listViewFields").Items.Cast<ListViewItem>().ToList();
                     fields.First(i => (string)i.Tag == "Level").Checked = false;
@@ -312,6 +314,7 @@ namespace Tests.Part007.Browser
                     Field<Button>(control, "buttonOK").PerformClick();
                 }
             });
+            Assert.True(levelChosen);
             Assert.Equal(new[] { "b1view.xml" }, nodes);
         }
     

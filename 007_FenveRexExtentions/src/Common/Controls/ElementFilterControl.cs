@@ -68,8 +68,8 @@ namespace FenveRex.Extentions.Common.Controls
         }
 
         /// <summary>
-        /// The chosen fields first, in their order, then the other fields of the checked groups (all
-        /// fields when the filter has no groups).
+        /// The chosen fields first, in their order (whatever their groups), then the other fields of the
+        /// checked groups (all fields when the filter has no groups).
         /// </summary>
         private void FillFields()
         {
@@ -83,7 +83,7 @@ namespace FenveRex.Extentions.Common.Controls
             listViewFields.Items.Clear();
             foreach (string name in checkedFields)
             {
-                Field field = fields.FirstOrDefault(f => f.Name == name);
+                Field field = (_filter.Fields ?? new List<Field>()).FirstOrDefault(f => f.Name == name);
                 if (field != null)
                     AddField(field, true);
             }

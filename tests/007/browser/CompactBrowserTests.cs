@@ -43,6 +43,29 @@ namespace Tests.Part007.Browser
             return printed;
         }
 
+        // The browser on W1, D1, W2 and W3: the column's cells of the rows selected, the item clicked and its dialog
+        // answered; the grid's marks after.
+        static string[] MarksAfter(string item, string column, int[] rows, System.Action<Form> dialog)
+        {
+            var host = AddinHost.Start("b1view.xml", 201, 202, 203, 300);
+            string[] marks = null;
+            Run(host, "CompactBrowser", out _, f =>
+            {
+                if (f is FormModifyElementsGroupingByParametersCompact form)
+                {
+                    DataGridView grid = form.elementBrowser.BidBrowser.DataGridView;
+                    grid.ClearSelection();
+                    foreach (int row in rows)
+                        grid.Rows[row].Cells[column].Selected = true;
+                    form.elementBrowser.BidBrowser.GridContextMenu.Items[item].PerformClick();
+                    marks = grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => (string)r.Cells["Mark"].Value).ToArray();
+                }
+                else
+                    dialog(f);
+            });
+            return marks;
+        }
+
         static int[] Hidden(Host host)
         {
             Document doc = host.UIApplication.ActiveUIDocument.Document;
@@ -133,24 +156,11 @@ namespace Tests.Part007.Browser
         [Fact]
         public void CalculateValueWritesEachSelectedRowsResultIntoItsCell()
         {
-            var host = AddinHost.Start("b1view.xml", 201, 202, 203, 300);
-            string[] marks = null;
-            Run(host, "CompactBrowser", out _, f =>
+            string[] marks = MarksAfter("miCalculateValue", "Mark", new[] { 0, 2 }, Answer<FenveRex.Extentions.CalculateValue.CalculateValue>(calculator =>
             {
-                if (f is FormModifyElementsGroupingByParametersCompact form)
-                {
-                    DataGridView grid = form.elementBrowser.BidBrowser.DataGridView;
-                    grid.ClearSelection();
-                    grid.Rows[0].Cells["Mark"].Selected = grid.Rows[2].Cells["Mark"].Selected = true;
-                    form.elementBrowser.BidBrowser.GridContextMenu.Items["miCalculateValue"].PerformClick();
-                    marks = grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => (string)r.Cells["Mark"].Value).ToArray();
-                }
-                else if (f is FenveRex.Extentions.CalculateValue.CalculateValue calculator)
-                {
-                    calculator.TextBoxParametersCalculateFormula.Text = "Mark + \"-\" + Level";
-                    Find<Button>(calculator, "buttonCalculateFormula").PerformClick();
-                }
-            });
+                calculator.TextBoxParametersCalculateFormula.Text = "Mark + \"-\" + Level";
+                Find<Button>(calculator, "buttonCalculateFormula").PerformClick();
+            }));
             Assert.Equal(new[] { "W1-Level 1", "D1", "W2-Level 2", "W3" }, marks);
         }
 
@@ -210,48 +220,22 @@ namespace Tests.Part007.Browser
         [Fact]
         public void SearchKeepsTheRowsWhoseCellBeginsWithTheText()
         {
-            var host = AddinHost.Start("b1view.xml", 201, 202, 203, 300);
-            string[] marks = null;
-            Run(host, "CompactBrowser", out _, f =>
+            string[] marks = MarksAfter("menuItemSearch", "Mark", new[] { 0 }, Answer<FormGetValueComboBox>(search =>
             {
-                if (f is FormModifyElementsGroupingByParametersCompact form)
-                {
-                    DataGridView grid = form.elementBrowser.BidBrowser.DataGridView;
-                    grid.ClearSelection();
-                    grid.Rows[0].Cells["Mark"].Selected = true;
-                    form.elementBrowser.BidBrowser.GridContextMenu.Items["menuItemSearch"].PerformClick();
-                    marks = grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => (string)r.Cells["Mark"].Value).ToArray();
-                }
-                else if (f is FormGetValueComboBox search)
-                {
-                    search.tbValue.Text = "W";
-                    Find<Button>(search, "buttonOK").PerformClick();
-                }
-            });
+                search.tbValue.Text = "W";
+                Find<Button>(search, "buttonOK").PerformClick();
+            }));
             Assert.Equal(new[] { "W1", "W2", "W3" }, marks);
         }
 
         [Fact]
         public void ChangeValueSetsEverySelectedCellInTheGrid()
         {
-            var host = AddinHost.Start("b1view.xml", 201, 202, 203, 300);
-            string[] marks = null;
-            Run(host, "CompactBrowser", out _, f =>
+            string[] marks = MarksAfter("menuItemChangeValue", "Mark", new[] { 1, 3 }, Answer<FormGetValue>(value =>
             {
-                if (f is FormModifyElementsGroupingByParametersCompact form)
-                {
-                    DataGridView grid = form.elementBrowser.BidBrowser.DataGridView;
-                    grid.ClearSelection();
-                    grid.Rows[1].Cells["Mark"].Selected = grid.Rows[3].Cells["Mark"].Selected = true;
-                    form.elementBrowser.BidBrowser.GridContextMenu.Items["menuItemChangeValue"].PerformClick();
-                    marks = grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => (string)r.Cells["Mark"].Value).ToArray();
-                }
-                else if (f is FormGetValue value)
-                {
-                    value.tbValue.Text = "X";
-                    value.buttonOK.PerformClick();
-                }
-            });
+                value.tbValue.Text = "X";
+                value.buttonOK.PerformClick();
+            }));
             Assert.Equal(new[] { "W1", "X", "W2", "X" }, marks);
         }
     
@@ -266,26 +250,13 @@ namespace Tests.Part007.Browser
         [Fact]
         public void DistinctValuesKeepTheRowsOfTheValuesChosen()
         {
-            var host = AddinHost.Start("b1view.xml", 201, 202, 203, 300);
-            string[] marks = null;
-            Run(host, "CompactBrowser", out _, f =>
+            string[] marks = MarksAfter("menuItemDistinctValues", "Level", new[] { 0 }, Answer<DistinctValuesForm>(values =>
             {
-                if (f is FormModifyElementsGroupingByParametersCompact form)
-                {
-                    DataGridView grid = form.elementBrowser.BidBrowser.DataGridView;
-                    grid.ClearSelection();
-                    grid.Rows[0].Cells["Level"].Selected = true;
-                    form.elementBrowser.BidBrowser.GridContextMenu.Items["menuItemDistinctValues"].PerformClick();
-                    marks = grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => (string)r.Cells["Mark"].Value).ToArray();
-                }
-                else if (f is DistinctValuesForm values)
-                {
-                    DataGridView list = Find<DataGridView>(values, "dataGridView");
-                    list.ClearSelection();
-                    list.Rows.Cast<DataGridViewRow>().First(r => Equals(r.Cells["Level"].Value, "Level 3")).Cells["Level"].Selected = true;
-                    Find<Button>(values, "buttonApplyFilter").PerformClick();
-                }
-            });
+                DataGridView list = Find<DataGridView>(values, "dataGridView");
+                list.ClearSelection();
+                list.Rows.Cast<DataGridViewRow>().First(r => Equals(r.Cells["Level"].Value, "Level 3")).Cells["Level"].Selected = true;
+                Find<Button>(values, "buttonApplyFilter").PerformClick();
+            }));
             Assert.Equal(new[] { "W3" }, marks);
         }
     
@@ -321,21 +292,7 @@ namespace Tests.Part007.Browser
         [Fact]
         public void SortOrdersTheRowsByTheSelectedCellsColumn()
         {
-            var host = AddinHost.Start("b1view.xml", 201, 202, 203, 300);
-            string[] marks = null;
-            Run(host, "CompactBrowser", out _, f =>
-            {
-                if (f is FormModifyElementsGroupingByParametersCompact form)
-                {
-                    DataGridView grid = form.elementBrowser.BidBrowser.DataGridView;
-                    grid.ClearSelection();
-                    grid.Rows[3].Cells["Mark"].Selected = true;
-                    form.elementBrowser.BidBrowser.GridContextMenu.Items["menuItemSort"].PerformClick();
-                    marks = grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => (string)r.Cells["Mark"].Value).ToArray();
-                }
-                else if (f is FormConfgirueFilter sort)
-                    Find<Button>(sort, "buttonOK").PerformClick();
-            });
+            string[] marks = MarksAfter("menuItemSort", "Mark", new[] { 3 }, Answer<FormConfgirueFilter>(sort => Find<Button>(sort, "buttonOK").PerformClick()));
             Assert.Equal(new[] { "D1", "W1", "W2", "W3" }, marks);
         }
     }

@@ -39,8 +39,8 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
             listViewFields.Dock = DockStyle.Fill;
             Controls.Add(listViewFields);
             Controls.Add(buttons);
-            buttonMoveUp.Click += (sender, e) => MoveSelected(-1);
-            buttonMoveDown.Click += (sender, e) => MoveSelected(1);
+            buttonMoveUp.Click += (sender, e) => Common.Controls.ElementFilterControl.MoveSelectedField(listViewFields, -1);
+            buttonMoveDown.Click += (sender, e) => Common.Controls.ElementFilterControl.MoveSelectedField(listViewFields, 1);
             buttonOK.Click += buttonOK_Click;
             buttonCancel.Click += buttonCancel_Click;
         }
@@ -60,19 +60,6 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                 item.Checked = selected.Contains(field.Name);
                 listViewFields.Items.Add(item);
             }
-        }
-
-        private void MoveSelected(int step)
-        {
-            if (listViewFields.SelectedItems.Count == 0)
-                return;
-            ListViewItem item = listViewFields.SelectedItems[0];
-            int index = item.Index + step;
-            if (index < 0 || index >= listViewFields.Items.Count)
-                return;
-            listViewFields.Items.Remove(item);
-            listViewFields.Items.Insert(index, item);
-            item.Selected = true;
         }
 
         private void buttonOK_Click(object sender, EventArgs e)

@@ -40,8 +40,8 @@ namespace FenveRex.Extentions.Common.Controls
             Controls.Add(listViewGroups);
             Controls.Add(buttons);
             listViewGroups.ItemChecked += (sender, e) => { if (!_filling) FillFields(); };
-            buttonMoveUp.Click += (sender, e) => MoveSelectedField(-1);
-            buttonMoveDown.Click += (sender, e) => MoveSelectedField(1);
+            buttonMoveUp.Click += (sender, e) => MoveSelectedField(listViewFields, -1);
+            buttonMoveDown.Click += (sender, e) => MoveSelectedField(listViewFields, 1);
             buttonOK.Click += buttonOK_Click;
         }
 
@@ -101,7 +101,8 @@ namespace FenveRex.Extentions.Common.Controls
             listViewFields.Items.Add(listViewItem);
         }
 
-        private void MoveSelectedField(int step)
+        // Moves the list's selected item by step places (also the BID form's sort control's buttons).
+        internal static void MoveSelectedField(ListView listViewFields, int step)
         {
             if (listViewFields.SelectedItems.Count == 0)
                 return;

@@ -1,12 +1,7 @@
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using FenveRex.Extentions.InsertElements;
 using FenveRex.Extentions.InsertElements.HiddenGroup;
-using FenveRex.Extentions.InsertElements.VirtualGrid;
-using FenveRex.Extentions.Utilities;
-using Tallenex.Mui;
-using ConfigAppDomain = FenveRex.NetworkLicense.ExtentionFunctions.ConfigAppDomain;
 
 namespace FenveRex.Extentions.Start
 {

@@ -47,6 +47,18 @@ namespace Tests.Part007.Cut
             string output = AddinHost.Run(host, "StructuralCutOpenings", out result, chooseType, messages, "OK");
             Assert.Contains("0 openings inserted, 0 updated, 1 pairs", output);
             Assert.Single(new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)));
+
+            // The link moved by (4, 0, 0): the kept pair's opening follows its window, none is added.
+            using (var move = new Transaction(host.Document, "Move the link"))
+            {
+                move.Start();
+                ElementTransformUtils.MoveElement(host.Document, new ElementId(900), new XYZ(4, 0, 0));
+                move.Commit();
+            }
+            output = AddinHost.Run(host, "StructuralCutOpenings", out result, chooseType, messages, "OK");
+            Assert.Contains("0 openings inserted, 1 updated, 1 pairs", output);
+            opening = new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single();
+            Assert.True(((LocationPoint)opening.Location).Point.IsAlmostEqualTo(new XYZ(9, 0, 3), 1e-6), ((LocationPoint)opening.Location).Point.ToString());
         }
     }
 }

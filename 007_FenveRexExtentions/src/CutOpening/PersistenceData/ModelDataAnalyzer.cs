@@ -1312,8 +1312,8 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
         }
         /// <summary>
         /// Returns the windows and doors not yet represented in existing. A local element matches
-        /// when the pair GUID and cutting GUID both equal its UniqueId. A linked element must also
-        /// match the link instance GUID, compared case-insensitively. Elements of other categories
+        /// when a pair's cutting GUID equals its UniqueId. A linked element must also match the
+        /// link instance GUID, compared case-insensitively. Elements of other categories
         /// are dropped. When existing is empty, the input list itself is returned.
         /// </summary>
         public static List<ElementAndDocumentInformation> FilterOutExistingOpeningInfo(List<ElementAndDocumentInformation> localFileWindowsDoors, List<ElementPair> existing)
@@ -1334,14 +1334,14 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                         {
                             if (el.DocInfo.instance == null)
                             {
-                                if (!existing.Any(x => x.GUID == el.oElement.UniqueId && x.CuttingElement.GUID == el.oElement.UniqueId))
+                                if (!existing.Any(x => x.CuttingElement.GUID == el.oElement.UniqueId))
                                 {
                                     temp.Add(el);
                                 }
                             }
                             else
                             {
-                                if (!existing.Any(x => x.GUID == el.oElement.UniqueId && x.CuttingElement.GUID == el.oElement.UniqueId && x.CuttingElement.LinkedDocInstancesGUID.ToLower() == el.DocInfo.instance.UniqueId.ToLower()))
+                                if (!existing.Any(x => x.CuttingElement.GUID == el.oElement.UniqueId && x.CuttingElement.LinkedDocInstancesGUID.ToLower() == el.DocInfo.instance.UniqueId.ToLower()))
                                 {
                                     temp.Add(el);
                                 }

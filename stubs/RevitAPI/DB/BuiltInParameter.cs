@@ -1,8 +1,10 @@
 // Stand-in for the host's Autodesk.Revit.DB.BuiltInParameter (Revit): the members the suite names.
-// The first group carries the host's numeric values (checked against published listings, and
-// -1114101/-1114102 and -1012843 as the suite itself casts them). The host's values of the second group could not
-// be checked here: they get numbers outside the host's range so that no two members clash; put the
-// host's value in place when it is known. Model files name parameters by member name, not number.
+// The first group carries the host's numeric values, checked against published listings of them; each
+// number that the suite's own code casts or keeps as a plain id (the curve and cable tray sizes,
+// -1114101/-1114102 and -1140121/-1140122, the system parameters, the phase, the mark, the room name, the
+// host behaviour) is carried by the member that the host gives that number. The host's values of the second
+// group could not be checked here: they get numbers outside the host's range so that no two members clash;
+// put the host's value in place when it is known. Model files name parameters by member name, not number.
 namespace Autodesk.Revit.DB
 {
     public enum BuiltInParameter
@@ -14,9 +16,15 @@ namespace Autodesk.Revit.DB
         ROOM_NAME = -1006900,
         ROOM_NUMBER = -1006901,
         ALL_MODEL_INSTANCE_COMMENTS = -1010106,
+        PHASE_CREATED = -1012100,
         FAMILY_HOSTING_BEHAVIOR = -1012843,
-        RBS_CURVE_HEIGHT_PARAM = -1114101,
-        RBS_CURVE_WIDTH_PARAM = -1114102,
+        RBS_CURVE_WIDTH_PARAM = -1114101,
+        RBS_CURVE_HEIGHT_PARAM = -1114102,
+        RBS_CABLETRAY_HEIGHT_PARAM = -1140121,
+        RBS_CABLETRAY_WIDTH_PARAM = -1140122,
+        RBS_SYSTEM_NAME_PARAM = -1140324,
+        RBS_SYSTEM_CLASSIFICATION_PARAM = -1140325,
+        RBS_DUCT_SYSTEM_TYPE_PARAM = -1140333,
 
         ALL_MODEL_DESCRIPTION = -9000001,
         ALL_MODEL_FAMILY_NAME = -9000002,
@@ -63,11 +71,8 @@ namespace Autodesk.Revit.DB
         LEGEND_COMPONENT_VIEW = -9000043,
         LEVEL_PARAM = -9000044,
         OMNICLASS_DESCRIPTION = -9000045,
-        PHASE_CREATED = -9000046,
         PHY_MATERIAL_PARAM_STRUCTURAL_DENSITY = -9000047,
         RBS_ADSK_PARAM_SLOPE_VALUE = -9000048,
-        RBS_CABLETRAY_HEIGHT_PARAM = -9000049,
-        RBS_CABLETRAY_WIDTH_PARAM = -9000050,
         RBS_CALCULATED_SURFACE_AREA = -9000051,
         RBS_CONDUIT_INNER_DIAM_PARAM = -9009001,
         RBS_CONDUIT_OUTER_DIAM_PARAM = -9009002,
@@ -75,7 +80,6 @@ namespace Autodesk.Revit.DB
         RBS_CURVE_LENGTH_PARAM = -9000053,
         RBS_CURVE_SURFACE_AREA = -9000054,
         RBS_DUCT_FLOW_DIRECTION_PARAM = -9000055,
-        RBS_DUCT_SYSTEM_TYPE_PARAM = -9000056,
         RBS_INSULATION_THICKNESS_FOR_PIPE = -9000057,
         RBS_PIPE_DIAMETER_PARAM = -9000058,
         RBS_PIPE_FLUID_DENSITY_PARAM = -9000059,
@@ -86,8 +90,6 @@ namespace Autodesk.Revit.DB
         RBS_PIPING_SYSTEM_TYPE_PARAM = -9000063,
         RBS_PRESSURE_DROP = -9000064,
         RBS_START_LEVEL_PARAM = -9000065,
-        RBS_SYSTEM_CLASSIFICATION_PARAM = -9000066,
-        RBS_SYSTEM_NAME_PARAM = -9000067,
         RBS_SYSTEM_TYPE_PARAM = -9000068,
         RBS_VELOCITY = -9000069,
         ROOF_ATTR_THICKNESS_PARAM = -9000070,

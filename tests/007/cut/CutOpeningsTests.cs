@@ -25,10 +25,10 @@ namespace Tests.Part007.Cut
             List<FamilyInstance> openings = new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
             Assert.Equal(new[] { "Rectangular Opening", "Round Opening" }, openings.Select(o => o.Symbol.Name).OrderBy(n => n));
             Assert.All(openings, o => Assert.Equal(1001, o.Host.Id.IntegerValue));
-            // The round opening of the pipe takes its outer diameter (D), the rectangular one of the tray its sizes (b, h).
+            // The round opening of the pipe takes its outer diameter (D), the rectangular one of the tray its width (b) and height (h).
             Assert.Equal(0.375, openings.Single(o => o.Symbol.Name == "Round Opening").LookupParameter("D").AsDouble(), 6);
             FamilyInstance rectangular = openings.Single(o => o.Symbol.Name == "Rectangular Opening");
-            Assert.Equal(new[] { 0.8, 1.3 }, new[] { rectangular.LookupParameter("b").AsDouble(), rectangular.LookupParameter("h").AsDouble() });
+            Assert.Equal(new[] { 1.3, 0.8 }, new[] { rectangular.LookupParameter("b").AsDouble(), rectangular.LookupParameter("h").AsDouble() });
             List<ElementPair> stored = ElementPairCollection.ReadElementPairCollectionForDocument(host.Document);
             Assert.Equal(openings.Select(o => o.UniqueId).OrderBy(g => g), stored.Select(p => p.GUID).OrderBy(g => g));
 

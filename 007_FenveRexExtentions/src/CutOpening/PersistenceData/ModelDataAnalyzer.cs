@@ -558,7 +558,7 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                     {
                         oElementPair.ElementForm = OpeningShape.Rectangle;
                         oElementPair.CurrentElementForm = oElementPair.ElementForm;
-                        oElementPair.Dimentions = new DimensionsInfo(rectangularWidth, rectangularHeigth, wall_thikness);
+                        oElementPair.Dimentions = new DimensionsInfo(rectangularHeigth, rectangularWidth, wall_thikness);
                     }
                     else
                     {
@@ -566,7 +566,7 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                         {
                             oElementPair.ElementForm = OpeningShape.Rectangle;
                             oElementPair.CurrentElementForm = oElementPair.ElementForm;
-                            oElementPair.Dimentions = new DimensionsInfo(rectangularWidth, rectangularHeigth, 0);
+                            oElementPair.Dimentions = new DimensionsInfo(rectangularHeigth, rectangularWidth, 0);
                         }
                     }
                 }
@@ -629,7 +629,7 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                         // existing form is kept. CurrentElementForm is not updated on this path.
                         if (oElementPair.ElementForm == OpeningShape.Round)
                             oElementPair.ElementForm = OpeningShape.Rectangle;
-                        oElementPair.Dimentions = new DimensionsInfo(rectangularWidth, rectangularHeigth, wall_thikness);
+                        oElementPair.Dimentions = new DimensionsInfo(rectangularHeigth, rectangularWidth, wall_thikness);
                     }
                 }
                 else

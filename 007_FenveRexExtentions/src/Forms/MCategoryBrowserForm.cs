@@ -544,6 +544,8 @@ namespace FenveRex.Extentions.Forms
 		public void cbKeepOldDimensionsCallBack(EventHandler handler)
 		{
 			checkBoxKeepOldDimensions.CheckedChanged += handler;
+			// The handler starts from the box as the designer ticks it, not only from its later changes.
+			handler(checkBoxKeepOldDimensions, EventArgs.Empty);
 		}
 
 		#endregion

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -163,7 +164,9 @@ namespace FenveRex.Extentions.Forms
             Parameter th = type == null ? null : type.get_Parameter(BuiltInParameter.FAMILY_HEIGHT_PARAM);
             if (tw == null || (Math.Abs(tw.AsDouble() - width) < 1e-9 && (height == null || th == null || Math.Abs(th.AsDouble() - height.AsDouble()) < 1e-9)))
                 return;
-            ElementType copy = type.Duplicate(type.Name + " " + Math.Round(width * 304.8) + (height == null ? "" : "x" + Math.Round(height.AsDouble() * 304.8)));
+            string name = type.Name + " " + Math.Round(width * 304.8) + (height == null ? "" : "x" + Math.Round(height.AsDouble() * 304.8));
+            // Another element of the same old size takes the copy made for the first (a family's type names are unique).
+            ElementType copy = (type as FamilySymbol)?.Family.Symbols.Cast<FamilySymbol>().FirstOrDefault(s => s.Name == name) ?? type.Duplicate(name);
             copy.get_Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM).Set(width);
             if (height != null && copy.get_Parameter(BuiltInParameter.FAMILY_HEIGHT_PARAM) != null)
                 copy.get_Parameter(BuiltInParameter.FAMILY_HEIGHT_PARAM).Set(height.AsDouble());

@@ -20,7 +20,7 @@ namespace Tests.Part007.Browser
     /// the grid's context menu, on s7types.xml: doors D1 (300) and D2 (301) of type 900 x 2100 (30, family Single Door, also
     /// 1000 x 2100: 32; their family-type parameter Panel: Glass 50, also Solid 52), D3 (302) of Double Door's 1800 x 2100 (34),
     /// window N1 (400, Fixed 600 x 600: 40, also 900 x 1200: 42) and curtain wall C1 (211), all in wall W1 (201); skylight S1
-    /// (410, Skylight 600: 44, also Skylight 900: 46) in a roof.
+    /// (410, Skylight 600: 44, also Skylight 900: 46) in a roof. The door types are as wide and high as their names say.
     /// </summary>
     [Collection("WinForms")]
     public class TypeMenuTests : System.IDisposable
@@ -97,9 +97,14 @@ namespace Tests.Part007.Browser
         [Fact]
         public void ReplaceDoorAndReplaceWindowGiveTheChosenType()
         {
-            var doors = AddinHost.Start("s7types.xml", 300, 302);
-            RunWith(doors, form => Click(form, "Mark", new[] { "D1", "D3" }, "menuItemReplaceDoor"), Pick(32));
-            Assert.Equal(new[] { 32, 32 }, new[] { 300, 302 }.Select(i => Get(doors, i).GetTypeId().IntegerValue));
+            // "Keep old dimensions" is ticked as the browser opens: each door takes a copy of the chosen type at its old size,
+            // the doors of one size the same copy.
+            var doors = AddinHost.Start("s7types.xml", 300, 301, 302);
+            RunWith(doors, form => Click(form, "Mark", new[] { "D1", "D2", "D3" }, "menuItemReplaceDoor"), Pick(32));
+            Assert.Equal(new[] { "1000 x 2100 900x2100", "1000 x 2100 900x2100", "1000 x 2100 1800x2100" },
+                new[] { 300, 301, 302 }.Select(i => ((FamilyInstance)Get(doors, i)).Symbol.Name));
+            Assert.Equal(5.905511811, ((FamilyInstance)Get(doors, 302)).Symbol.get_Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM).AsDouble(), 6);
+            Assert.Equal(3.280839895, Get(doors, 32).get_Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM).AsDouble(), 6);
             // A window in a wall is offered the window families that are not roof-hosted, a skylight (in a roof) only those.
             var window = AddinHost.Start("s7types.xml", 400);
             var skylight = AddinHost.Start("s7types.xml", 410);

@@ -28,7 +28,7 @@ namespace Autodesk.Revit.Creation
         public DetailCurve NewDetailCurve(View view, Curve geometryCurve)
         {
             OwnerDocument.EnsureModifiable();
-            var detailCurve = new DetailCurve { GeometryCurve = geometryCurve, OwnerViewId = view.Id, Location = new LocationCurve(geometryCurve) };
+            var detailCurve = new DetailCurve { GeometryCurve = geometryCurve, OwnerViewId = view.Id };
             detailCurve.CategoryId = new ElementId(BuiltInCategory.OST_Lines);
             return OwnerDocument.AddElement(detailCurve);
         }

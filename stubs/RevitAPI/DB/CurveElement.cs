@@ -3,12 +3,11 @@ namespace Autodesk.Revit.DB
 {
     public class CurveElement : Element
     {
-        // Stand-in only: a curve element read from a model file takes its location's curve.
-        private Curve _geometryCurve;
+        // The element's curve is its location's curve: setting one sets the other, moving or copying moves both.
         public Curve GeometryCurve
         {
-            get { return _geometryCurve ?? (Location as LocationCurve)?.Curve; }
-            set { _geometryCurve = value; }
+            get { return (Location as LocationCurve)?.Curve; }
+            set { if (Location is LocationCurve) ((LocationCurve)Location).Curve = value; else Location = new LocationCurve(value); }
         }
         public SketchPlane SketchPlane { get; set; }
 

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
@@ -32,8 +33,15 @@ namespace Tests.Part007.Bid
             Assert.Equal(new[] { "D1", "D2", "Double Door", "Id", "Mark", "Name", "Single Door", "300", "301" }.OrderBy(t => t),
                 notes.Select(n => n.Text).OrderBy(t => t));
             Assert.All(notes, n => Assert.Equal(10, n.OwnerViewId.IntegerValue));
-            // Four horizontal lines (3 rows) and four vertical lines (3 columns).
-            Assert.Equal(8, new FilteredElementCollector(document).OfClass(typeof(DetailCurve)).ToElements().Count);
+            // Four horizontal lines (3 rows) stepped down from the top one by the row height, and four vertical lines
+            // (3 columns) stepped right from the left one by the column width: the grid that the lines close.
+            List<Curve> lines = new FilteredElementCollector(document).OfClass(typeof(DetailCurve)).Cast<DetailCurve>().Select(c => c.GeometryCurve).ToList();
+            Assert.Equal(8, lines.Count);
+            double width = lines.Max(c => c.GetEndPoint(1).X - c.GetEndPoint(0).X), height = lines.Max(c => c.GetEndPoint(0).Y - c.GetEndPoint(1).Y);
+            Assert.Equal(new[] { 0, -height / 3, -height * 2 / 3, -height }.Select(y => Math.Round(y, 6)),
+                lines.Where(c => c.GetEndPoint(0).Y == c.GetEndPoint(1).Y).Select(c => Math.Round(c.GetEndPoint(0).Y, 6)).OrderByDescending(y => y));
+            Assert.Equal(new[] { 0, width / 3, width * 2 / 3, width }.Select(x => Math.Round(x, 6)),
+                lines.Where(c => c.GetEndPoint(0).X == c.GetEndPoint(1).X).Select(c => Math.Round(c.GetEndPoint(0).X, 6)).OrderBy(x => x));
             Group group = new FilteredElementCollector(document).OfClass(typeof(Group)).Cast<Group>().Single();
             Assert.Equal("Doors", group.Name);
             Assert.Equal("Doors", document.ActiveView.Name);

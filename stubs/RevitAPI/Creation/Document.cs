@@ -1,4 +1,5 @@
 // Stand-in for Autodesk.Revit.Creation.Document (Revit API): creates elements in a project document.
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
@@ -104,7 +105,7 @@ namespace Autodesk.Revit.Creation
             return OwnerDocument.AddElement(new Zone { Name = "Zone", LevelId = level.Id, CreatedPhaseId = phase == null ? ElementId.InvalidElementId : phase.Id });
         }
 
-        // The elements become the group's members.
+        // The elements become the group's members (their GroupId).
         public Group NewGroup(System.Collections.Generic.ICollection<ElementId> elementIds)
         {
             OwnerDocument.EnsureModifiable();
@@ -119,6 +120,14 @@ namespace Autodesk.Revit.Creation
                 member.GroupId = group.Id;
                 group.MemberIds.Add(id);
             }
+            // Made of the elements of one view (detail lines, text notes), the group is that view's. Its place is the
+            // middle of its members' extents.
+            var members = group.MemberIds.Select(OwnerDocument.GetElement).ToList();
+            if (members.Count > 0 && members.All(m => m.ViewSpecific && m.OwnerViewId == members[0].OwnerViewId))
+                group.OwnerViewId = members[0].OwnerViewId;
+            var points = members.Select(m => m.get_BoundingBox(null)).Where(b => b != null).SelectMany(b => new[] { b.Min, b.Max }).ToList();
+            group.Location = new LocationPoint(points.Count == 0 ? XYZ.Zero : new XYZ(points.Min(p => p.X) + points.Max(p => p.X),
+                points.Min(p => p.Y) + points.Max(p => p.Y), points.Min(p => p.Z) + points.Max(p => p.Z)) / 2);
             return group;
         }
 

@@ -37,7 +37,7 @@ namespace Autodesk.Revit.Creation
         public TextNote NewTextNote(View view, XYZ origin, XYZ baseVec, XYZ upVec, double lineWidth, TextAlignFlags textAlign, string text)
         {
             OwnerDocument.EnsureModifiable();
-            var note = new TextNote { Text = text, Coord = origin, Width = lineWidth, OwnerViewId = view.Id, Location = new LocationPoint(origin, 0) };
+            var note = new TextNote { Text = text, Coord = origin, Width = lineWidth, OwnerViewId = view.Id };
             note.CategoryId = new ElementId(BuiltInCategory.OST_TextNotes);
             note.AddParameter("Horizontal Align", StorageType.Integer, (int)textAlign, BuiltInParameter.TEXT_ALIGN_HORZ, false);
             return OwnerDocument.AddElement(note);

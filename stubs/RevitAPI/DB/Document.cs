@@ -77,6 +77,9 @@ namespace Autodesk.Revit.DB
                 if (id == null || !_elements.TryGetValue(id.IntegerValue, out element)) continue;
                 _elements.Remove(id.IntegerValue);
                 deleted.Add(id);
+                // A group's members go with it.
+                if (element is Group)
+                    deleted.AddRange(Delete(((Group)element).GetMemberIds()));
             }
             return deleted;
         }

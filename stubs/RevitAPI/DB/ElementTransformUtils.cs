@@ -12,6 +12,9 @@ namespace Autodesk.Revit.DB
             Element element = Get(document, elementToMove);
             if (element.Location == null || !element.Location.Move(translation))
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The element cannot be moved.");
+            // A group's members move with it.
+            if (element is Group)
+                MoveElements(document, ((Group)element).GetMemberIds(), translation);
         }
 
         public static void MoveElements(Document document, ICollection<ElementId> elementsToMove, XYZ translation)

@@ -80,6 +80,8 @@
 //    entities only)
 //   (a ViewSchedule scheduleCategory="OST_Walls": its definition's category, with <field parameter="ID"
 //    fieldType="Instance" heading="..." totals="true" />, repeatable: its fields in order; a TextNote text="...")
+//   (group="ID" on an element: the Group it is a member of (its GroupId); a Group's place is its <location point>,
+//    its view its ownerView)
 //   </model>
 //
 // Lengths, areas and the like are in the host's internal units (feet, square feet, radians).
@@ -130,6 +132,7 @@ namespace Autodesk.Revit.DB
                 if (e.Attribute("type") != null) element.SetTypeId(new ElementId((int)e.Attribute("type")));
                 if (e.Attribute("ownerView") != null) element.OwnerViewId = new ElementId((int)e.Attribute("ownerView"));
                 if (e.Attribute("level") != null) element.LevelId = new ElementId((int)e.Attribute("level"));
+                if (e.Attribute("group") != null) element.GroupId = new ElementId((int)e.Attribute("group"));
                 if (e.Attribute("elevation") != null && element is Level) ((Level)element).Elevation = (double)e.Attribute("elevation");
                 if (e.Attribute("limitOffset") != null && element is SpatialElement) ((SpatialElement)element).LimitOffsetValue = (double)e.Attribute("limitOffset");
                 if (e.Attribute("viewType") != null && element is View) ((View)element).ViewType = (ViewType)Enum.Parse(typeof(ViewType), (string)e.Attribute("viewType"));
@@ -173,6 +176,9 @@ namespace Autodesk.Revit.DB
             foreach (var e in root.Elements("element").Where(x => x.Attribute("host") != null))
                 ((FamilyInstance)document.GetElement(new ElementId((int)e.Attribute("id")))).Host =
                     document.GetElement(new ElementId((int)e.Attribute("host")));
+            // A group's members name it: <element ... group="40">.
+            foreach (var member in document.Elements.Where(x => x.GroupId.IntegerValue != -1).ToList())
+                ((Group)document.GetElement(member.GroupId)).MemberIds.Add(member.Id);
             foreach (var link in root.Elements("link"))
                 document.LinkFiles.Add(Path.GetFullPath(Path.Combine(Path.GetDirectoryName(document.PathName), (string)link.Attribute("file"))));
             if (root.Attribute("activeView") != null)
@@ -262,6 +268,7 @@ namespace Autodesk.Revit.DB
                 if (instance != null && instance.FacingFlipped) e.Add(new XAttribute("facingFlipped", true));
                 if (instance != null && instance.HandFlipped) e.Add(new XAttribute("handFlipped", true));
                 if (element.LevelId.IntegerValue != -1) e.Add(new XAttribute("level", element.LevelId.IntegerValue));
+                if (element.GroupId.IntegerValue != -1) e.Add(new XAttribute("group", element.GroupId.IntegerValue));
                 if (element is Level) e.Add(new XAttribute("elevation", ((Level)element).Elevation));
                 if (element is SpatialElement) e.Add(new XAttribute("limitOffset", ((SpatialElement)element).LimitOffsetValue));
                 if (element is View && ((View)element).ViewType != ViewType.Undefined) e.Add(new XAttribute("viewType", ((View)element).ViewType));
@@ -430,7 +437,6 @@ namespace Autodesk.Revit.DB
             if (note != null)
             {
                 note.Text = (string)e.Attribute("text");
-                note.Coord = element.Location is LocationPoint ? ((LocationPoint)element.Location).Point : null;
             }
         }
 

@@ -9,7 +9,12 @@ namespace Autodesk.Revit.DB
 
         public string Text { get; set; }
 
-        public XYZ Coord { get; set; }
+        // The note's point is its location's point: moving the note moves it.
+        public XYZ Coord
+        {
+            get { return (Location as LocationPoint)?.Point; }
+            set { Location = new LocationPoint(value); }
+        }
 
         public TextNoteType TextNoteType
         {

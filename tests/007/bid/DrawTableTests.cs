@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
@@ -46,6 +47,50 @@ namespace Tests.Part007.Bid
             Assert.Equal("Doors", group.Name);
             Assert.Equal("Doors", document.ActiveView.Name);
             Assert.Single(messages);
+        }
+
+        [Fact]
+        public void TheUpdateTickReplacesTheTableOfTheSavedModelWhereItStood()
+        {
+            var host = AddinHost.Start("table.xml");
+            Action<Form> answer = form =>
+            {
+                AddinHost.Find<TextBox>(form, "textBoxName").Text = "Doors";
+                AddinHost.Find<Button>(form, "buttonOK").PerformClick();
+            };
+            host.QueuePicks(new[] { 300, 301 });
+            AddinHost.Run(host, "DrawTable", out Result result, answer);
+            // The user moves the table; the model is saved and opened again.
+            Group old = new FilteredElementCollector(host.Document).OfClass(typeof(Group)).Cast<Group>().Single();
+            var move = new Transaction(host.Document, "Move");
+            move.Start();
+            ElementTransformUtils.MoveElement(host.Document, old.Id, new XYZ(10, 5, 0));
+            move.Commit();
+            XYZ place = ((LocationPoint)old.Location).Point;
+            string saved = Path.Combine(Path.GetTempPath(), "table-drawn.xml");
+            host.Document.SaveAs(saved);
+            host = AddinHost.Start(saved);
+            File.Delete(saved);
+            host.QueuePicks(new[] { 300, 301 });
+            var messages = new List<string>();
+
+            AddinHost.Run(host, "DrawTable", out result, form =>
+            {
+                AddinHost.Find<CheckBox>(form, "checkBoxUpdate").Checked = true;
+                answer(form);
+            }, messages);
+
+            Assert.Single(messages);
+            Document document = host.Document;
+            Group group = new FilteredElementCollector(document).OfClass(typeof(Group)).Cast<Group>().Single();
+            Assert.NotEqual(old.Id, group.Id);
+            Assert.True(((LocationPoint)group.Location).Point.IsAlmostEqualTo(place));
+            Assert.Equal(9, new FilteredElementCollector(document).OfClass(typeof(TextNote)).ToElements().Count);
+            List<Curve> lines = new FilteredElementCollector(document).OfClass(typeof(DetailCurve)).Cast<DetailCurve>().Select(c => c.GeometryCurve).ToList();
+            Assert.Equal(8, lines.Count);
+            // The table's top left corner moved with it.
+            Assert.Equal(10, lines.Min(c => c.GetEndPoint(0).X), 6);
+            Assert.Equal(5, lines.Max(c => c.GetEndPoint(0).Y), 6);
         }
 
         [Fact]

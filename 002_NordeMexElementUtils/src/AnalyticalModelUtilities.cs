@@ -276,7 +276,7 @@ namespace NordeMex.ElementUtils
                         // never be added to a hub.
                         Curve c = LocationUtils.GetLocationCurveCurve(beam);
                         if (c != null)
-                            memebersLocationCurves.Add(beam, c);
+                            memebersLocationCurves[beam] = c;
                     }
                 }
 

@@ -1341,7 +1341,7 @@ namespace NordeMex.ElementUtils
                             optimalSet = FindOptimalBeamSet(uiApp, fi, unionBeams, SortOptimization);
                         }
 
-                        if (q == 1)
+                        if (q == 1 && familyOptimalBeam != null)
                         {
                             FamilyInstance newBeam = _CreateBeam(uiApp, fi, familyOptimalBeam);
 
@@ -1358,7 +1358,7 @@ namespace NordeMex.ElementUtils
                         {
                             // A null second slot means no matching pair was found, so slot 0 holds
                             // the single-beam fallback.
-                            if (optimalSet[1] == null)
+                            if (optimalSet[1] == null && optimalSet[0] != null)
                             {
                                 FamilyInstance newBeam1 = _CreateBeam(uiApp, fi, optimalSet[0]);
 
@@ -1461,9 +1461,11 @@ namespace NordeMex.ElementUtils
 
                 if (curtainWall.WallType.Kind == WallKind.Curtain)
                 {
-                    // If no curtain type fits, optimalCurtainBeam is null and is passed straight
-                    // to creation.
+                    // If no curtain type fits, optimalCurtainBeam is null and the wall is
+                    // skipped.
                     optimalCurtainBeam = FindCurtainOptimalBeam(uiApp, curtainWall, unionBeams, SortOptimization);
+                    if (optimalCurtainBeam == null)
+                        continue;
 
                     FamilyInstance newBeam = CreateCurtainBeam(uiApp, curtainWall, optimalCurtainBeam);
 

@@ -105,6 +105,10 @@ namespace NordeMex.ElementUtils
                 // Each id is cast to BuiltInCategory and looked up in the active document only.
                 // Ids with no category there give a null here.
                 category = categories.get_Item((BuiltInCategory)id);
+                if (category == null)
+                {
+                    continue;
+                }
                 // Names are joined with ", " and no trailing separator. For example, two ids give
                 // "Walls, Floors", and an empty filter gives an empty string.
                 if (firstTime)
@@ -298,9 +302,8 @@ namespace NordeMex.ElementUtils
                                 }
                                 else
                                 {
-                                    // A name already held in a map also ends the loop over all
-                                    // remaining categories.
-                                    break;
+                                    // A name already held in a map skips only this category.
+                                    continue;
                                 }
                             }
                         }
@@ -435,12 +438,10 @@ namespace NordeMex.ElementUtils
                                     if (categoryId != -1)
                                     {
                                         Category category = NordeMex.ElementUtils.CollectorUtils.GetCategory(doc, categoryId);
-                                        if (category != null)
+                                        if (category != null && !retrievedCategories.ContainsKey(category.Name))
                                         {
                                             // Keyed by name, so a category that is also found in a
-                                            // second document throws on the duplicate key. The
-                                            // surrounding catch then ends the whole lookup with
-                                            // whatever has been collected so far.
+                                            // later document keeps the one found first.
                                             retrievedCategories.Add(category.Name, category);
                                         }
                                     }

@@ -23,7 +23,7 @@ namespace NordeMex.ElementUtils.Comparers
 
         public int GetHashCode(Category cat)
         {
-            return cat.GetHashCode();
+            return cat.Id.IntegerValue.GetHashCode();
         }
     }
 }

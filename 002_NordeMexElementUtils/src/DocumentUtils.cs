@@ -116,7 +116,7 @@ namespace NordeMex.ElementUtils
             {
                 if (doc != null)
                 {
-                    string rvt = documentName + ".rfa";
+                    string rvt = documentName + ".rvt";
                     foreach (Document d in doc.Application.Documents)
                     {
                         if (d.Title == documentName ||

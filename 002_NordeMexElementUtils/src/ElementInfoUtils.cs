@@ -457,7 +457,7 @@ namespace NordeMex.ElementUtils
 
         /// <summary>
         /// Returns 0 when no source applies; sources are tried in order: beam section, host area,
-        /// top area, MEP surface area, then curve surface area times length on the element and then
+        /// top area, MEP surface area, then curve surface area on the element and then
         /// on its type.
         /// </summary>
         public static double CalculateArea(Element element)
@@ -502,9 +502,9 @@ namespace NordeMex.ElementUtils
                             Parameter parameter3 = ParameterUtils.GetParameter(element, BuiltInParameter.RBS_CURVE_LENGTH_PARAM);
                             if (parameter2 != null && parameter3 != null)
                             {
-                                // The two parameters are multiplied as given, so the result is
-                                // only meaningful if the surface value is per unit length.
-                                result = parameter2.AsDouble() * parameter3.AsDouble();
+                                // The surface parameter already holds the total outer area, so
+                                // it is used as given.
+                                result = parameter2.AsDouble();
                             }
                             else
                             {
@@ -514,7 +514,7 @@ namespace NordeMex.ElementUtils
                                     parameter3 = ParameterUtils.GetParameter(type, BuiltInParameter.RBS_CURVE_LENGTH_PARAM);
                                     if (parameter2 != null && parameter3 != null)
                                     {
-                                        result = parameter2.AsDouble() * parameter3.AsDouble();
+                                        result = parameter2.AsDouble();
                                     }
                                 }
                             }
@@ -830,11 +830,11 @@ namespace NordeMex.ElementUtils
                 if (element != null)
                 {
                     object parameterValue = ParameterUtils.GetParameterValue(element, BuiltInParameter.RBS_SYSTEM_NAME_PARAM);
-                    if (parameterValue == null)
+                    if (!(parameterValue is ElementId))
                     {
                         parameterValue = ParameterUtils.GetParameterValue(element, BuiltInParameter.RBS_DUCT_SYSTEM_TYPE_PARAM);
                     }
-                    if (parameterValue == null)
+                    if (!(parameterValue is ElementId))
                     {
                         parameterValue = ParameterUtils.GetParameterValue(element, BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM);
                     }

@@ -26,7 +26,7 @@ namespace NordeMex.ElementUtils.ExtensibleStorageUtils
                 {
                     foreach (Schema schema in schemas)
                     {
-                        if (schema != null)
+                        if (schema != null && schema.ReadAccessGranted())
                         {
                             var entity = element.GetEntity(schema);
                             if (entity != null && entity.IsValid())

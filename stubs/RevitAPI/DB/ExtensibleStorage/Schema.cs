@@ -57,6 +57,9 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             schema.entities = new ConditionalWeakTable<Element, Entity>();
         }
 
+        // The stand-in enforces no access levels: every schema can be read.
+        public bool ReadAccessGranted() => true;
+
         public Field GetField(string fieldName)
         {
             return fields.FirstOrDefault(f => f.FieldName == fieldName);

@@ -126,9 +126,9 @@ namespace NordeMex.ElementUtils.ExtensibleStorageUtils
                     fBuilder.SetDocumentation(documentation);
                 }
 
-                // Only non-string fields get a unit type; strings carry none, so unitType is
-                // ignored for them.
-                if (type != typeof(string))
+                // Only fields whose type needs units get a unit type; other types carry none, so
+                // unitType is ignored for them.
+                if (fBuilder.NeedsUnits())
                 {
                     fBuilder.SetUnitType(unitType);
                 }
@@ -171,7 +171,7 @@ namespace NordeMex.ElementUtils.ExtensibleStorageUtils
                     fBuilder.SetDocumentation(documentation);
                 }
 
-                if (type != typeof(string))
+                if (fBuilder.NeedsUnits())
                 {
                     fBuilder.SetUnitType(unitType);
                 }

@@ -26,9 +26,12 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             return this;
         }
 
+        public bool NeedsUnits() =>
+            ValueType == typeof(double) || ValueType == typeof(float) || ValueType == typeof(XYZ) || ValueType == typeof(UV);
+
         public FieldBuilder SetUnitType(UnitType unitType)
         {
-            if (ValueType != typeof(double) && ValueType != typeof(float) && ValueType != typeof(XYZ) && ValueType != typeof(UV))
+            if (!NeedsUnits())
                 throw new InvalidOperationException("Only floating-point fields take a unit type.");
             UnitType = unitType;
             return this;

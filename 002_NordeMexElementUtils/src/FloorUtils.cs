@@ -147,8 +147,9 @@ namespace NordeMex.ElementUtils
         }
 
         /// <summary>
-        /// Projects the origin vertically onto the top face and reads the normal there, rather than
-        /// using a stored face normal. On failure it returns Zero rather than throwing.
+        /// Projects the centre of the top face's first triangle (the origin when there is no top
+        /// face) vertically onto the top face and reads the normal there, rather than using a
+        /// stored face normal. On failure it returns Zero rather than throwing.
         /// </summary>
         public static XYZ GetFloorNormal(Floor floor )
         {
@@ -157,6 +158,15 @@ namespace NordeMex.ElementUtils
                 // instead of below ( we can do that, but it is not precise. ) XYZ point = facePreviousFloor.FaceNormal  we create the below: 
 
                 XYZ testPoint = XYZ.Zero;
+
+                IList<Reference> topFaceReferences = GetFaceReferences(floor, LayerType.Top);
+                Face topFace = (topFaceReferences != null && topFaceReferences.Count > 0) ? floor.GetGeometryObjectFromReference(topFaceReferences[0]) as Face : null;
+
+                if (topFace != null)
+                {
+                    MeshTriangle triangle = topFace.Triangulate().get_Triangle(0);
+                    testPoint = (triangle.get_Vertex(0) + triangle.get_Vertex(1) + triangle.get_Vertex(2)) / 3.0;
+                }
 
                 XYZ pProjection = floor.GetVerticalProjectionPoint(testPoint, FloorFace.Top);
                 XYZ pNormal = floor.GetNormalAtVerticalProjectionPoint(pProjection, FloorFace.Top);
@@ -297,7 +307,7 @@ namespace NordeMex.ElementUtils
 
                 if (!VectorUtils.IsVectorsEqual(turnRotate.Inverse.OfVector(floorTurnedHostVector).Normalize(), XYZ.BasisZ, angleAccuracy))
                 {
-                    turnRotate = Transform.CreateRotationAtPoint(floorStartPointDirection, -angleBetweenFloorTurnedHostVectorAndBasisZ, XYZ.Zero);
+                    turnRotate = Transform.CreateRotationAtPoint(floorTurnedStartPointDirection, -angleBetweenFloorTurnedHostVectorAndBasisZ, XYZ.Zero);
                 }
 
                 // Composition order matters: downRotate is applied after turnRotate when the

@@ -673,8 +673,15 @@ namespace NordeMex.Geometry
             try
             {
                 XYZ sp = XYZ.Zero;
-                // Normal is sampled at the top face point above the origin, so it assumes a planar
-                // floor.
+                // Normal is sampled at the top face point above the centre of the first top face's
+                // first triangle, so the point lies over the floor wherever the floor is.
+                System.Collections.Generic.IList<Reference> tops = HostObjectUtils.GetTopFaces(floor);
+                Face top = tops.Count > 0 ? floor.GetGeometryObjectFromReference(tops[0]) as Face : null;
+                if (top != null)
+                {
+                    MeshTriangle triangle = top.Triangulate().get_Triangle(0);
+                    sp = (triangle.get_Vertex(0) + triangle.get_Vertex(1) + triangle.get_Vertex(2)) / 3.0;
+                }
                 XYZ pp = floor.GetVerticalProjectionPoint(sp, FloorFace.Top);
                 XYZ norm = floor.GetNormalAtVerticalProjectionPoint(pp, FloorFace.Top);
                 return RoundOffMicroValues(norm);

@@ -15,6 +15,9 @@ namespace Autodesk.Revit.DB
 
         public IList<XYZ> Vertices { get; }
 
+        public MeshTriangle get_Triangle(int index) =>
+            new MeshTriangle(System.Array.ConvertAll(_triangles[index], i => Vertices[i]));
+
         internal override GeometryObject TransformedBy(Transform transform) =>
             new Mesh(((List<XYZ>)Vertices).ConvertAll(transform.OfPoint), _triangles);
     }

@@ -133,8 +133,8 @@ namespace NordeMex.ElementUtils
                 //get all elements
                 List<Element> eleList = GetGroupElements(groupElement);
 
-                // Members are copied from a single GetGroupElements call with no recursion, so a
-                // nested group shows up as its Group element and not as that group's own members.
+                // Members are copied from GetGroupElements, and a nested group adds its Group
+                // element followed by that group's own members, gathered recursively.
                 if (eleList != null && eleList.Count > 0)
                 {
                     allGroupElements = new List<Element>();
@@ -143,6 +143,11 @@ namespace NordeMex.ElementUtils
                         if (e != null)
                         {
                                 allGroupElements.Add(e);
+                                List<Element> nested = e is Group ? GetAllGroupElements((Group)e) : null;
+                                if (nested != null)
+                                {
+                                    allGroupElements.AddRange(nested);
+                                }
                         }
                     }
                 }

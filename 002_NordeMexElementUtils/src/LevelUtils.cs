@@ -205,7 +205,7 @@ namespace NordeMex.ElementUtils
         /// Sources are tried in a fixed order and the first that yields a Level wins: LevelId, then
         /// FAMILY_LEVEL_PARAM, then GEOM_LEVEL_PARAM for trusses only, then RBS_START_LEVEL_PARAM,
         /// then the level of the room from SpatialElementUtils.GetRoom, then ROOM_LEVEL_ID. After
-        /// those come text names from comments and SCHEDULE_LEVEL_PARAM, then LEVEL_PARAM, and last
+        /// those come the comment text, then SCHEDULE_LEVEL_PARAM as a level or name, then LEVEL_PARAM, and last
         /// the element itself if it is a level. Moving a step changes which level wins for elements
         /// that carry more than one of these.
         /// </summary>
@@ -302,10 +302,22 @@ namespace NordeMex.ElementUtils
             {
                 try
                 {
-                    // This returns even when AsString gives null, so LEVEL_PARAM is only reached
-                    // when this parameter is absent.
-                    levelName = schedulelevel1Param.AsString();
-                    return;
+                    if (schedulelevel1Param.StorageType == StorageType.ElementId)
+                    {
+                        Level scheduleLevel = CollectorUtils.GetElement(element.Document, schedulelevel1Param.AsElementId()) as Level;
+                        if (scheduleLevel != null)
+                        {
+                            level = scheduleLevel;
+                            return;
+                        }
+                    }
+                    else
+                    {
+                        // A text value returns even when AsString gives null, so LEVEL_PARAM is
+                        // then not reached.
+                        levelName = schedulelevel1Param.AsString();
+                        return;
+                    }
                 }
                 catch
                 {

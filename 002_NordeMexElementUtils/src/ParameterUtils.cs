@@ -1402,7 +1402,7 @@ namespace NordeMex.ElementUtils
                     else
                     {
                         //overcoming bug FB2-78099 of set parameter with string and convert to internal value 28.05.2018.
-                        double d = ConvertToInternalUnits((double)value, p.DisplayUnitType);
+                        double d = ConvertToInternalUnits(Convert.ToDouble(value), p.DisplayUnitType);
                         return p.Set(d);
                     }
                 }
@@ -2363,9 +2363,19 @@ namespace NordeMex.ElementUtils
                     else
                     {
                         //overcoming bug FB2-78099 of set parameter with string and convert to internal value 28.05.2018.
-                        double d = ConvertToInternalUnits((double)value, parameter.DisplayUnitType);
+                        double d = ConvertToInternalUnits(Convert.ToDouble(value), parameter.DisplayUnitType);
                         familyDoc.FamilyManager.Set(parameter, d);
                     }
+                }
+                else if (!(value is DBNull) && value != null && parameter.StorageType == StorageType.Integer)
+                {
+                    bool b;
+                    int i = (value is string && bool.TryParse((string)value, out b)) ? (b ? 1 : 0) : Convert.ToInt32(value);
+                    familyDoc.FamilyManager.Set(parameter, i);
+                }
+                else if (parameter.StorageType == StorageType.ElementId && (value is ElementId || value is Element))
+                {
+                    familyDoc.FamilyManager.Set(parameter, value is Element ? ((Element)value).Id : (ElementId)value);
                 }
                 else
                 {
@@ -2373,7 +2383,7 @@ namespace NordeMex.ElementUtils
                     try
                     {
                         // A null value makes ToString throw, which is caught, so an empty string
-                        // is then set. Non-double values are always set as text.
+                        // is then set. Remaining values are set as text.
                         value_as_string = value.ToString();
                     }
                     catch

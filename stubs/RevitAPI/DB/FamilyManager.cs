@@ -98,6 +98,16 @@ namespace Autodesk.Revit.DB
             SetValue(familyParameter, StorageType.Double, value);
         }
 
+        public void Set(FamilyParameter familyParameter, int value)
+        {
+            SetValue(familyParameter, StorageType.Integer, value);
+        }
+
+        public void Set(FamilyParameter familyParameter, ElementId value)
+        {
+            SetValue(familyParameter, StorageType.ElementId, value);
+        }
+
         public void Set(FamilyParameter familyParameter, string value)
         {
             SetValue(familyParameter, StorageType.String, value);

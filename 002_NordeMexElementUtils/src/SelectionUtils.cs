@@ -1007,7 +1007,7 @@ namespace NordeMex.ElementUtils
 
                         // The instance parameter is tried first; the type parameter is checked
                         // only when the instance does not match.
-                        if (prm != null && prm.StorageType == StorageType.String && prm.AsString().ToLower().Equals(valueForCheck.ToLower()))
+                        if (prm != null && prm.StorageType == StorageType.String && prm.AsString() != null && prm.AsString().ToLower().Equals(valueForCheck.ToLower()))
                         {
                            return pickedElement;
                         }
@@ -1016,7 +1016,7 @@ namespace NordeMex.ElementUtils
                         {
                             var type = (pickedElement as FamilyInstance).Symbol;
                             prm = ParameterUtils.GetParameter(type, builtInParameter);
-                            if (prm != null && prm.StorageType == StorageType.String && prm.AsString().ToLower().Equals(valueForCheck.ToLower()))
+                            if (prm != null && prm.StorageType == StorageType.String && prm.AsString() != null && prm.AsString().ToLower().Equals(valueForCheck.ToLower()))
                             {
                                 return pickedElement;
                             }

@@ -902,10 +902,10 @@ namespace NordeMex.ElementUtils
                 Level oLevel = LevelUtils.Level(oRoom);
 
                 // Height is the upper level elevation plus the limit offset, minus the base level
-                // elevation, plus the base offset. Example: upper 12, limit offset 1, base level
-                // 0, base offset 0.5 gives 13.5. UpperLimit or the level being null throws here. A
+                // elevation, minus the base offset. Example: upper 12, limit offset 1, base level
+                // 0, base offset 0.5 gives 12.5. UpperLimit or the level being null throws here. A
                 // null room returns -1.
-                returnVal = oRoom.UpperLimit.Elevation + oRoom.LimitOffset - oLevel.Elevation + oRoom.BaseOffset;
+                returnVal = oRoom.UpperLimit.Elevation + oRoom.LimitOffset - oLevel.Elevation - oRoom.BaseOffset;
             }
 
             return returnVal;
@@ -1149,10 +1149,10 @@ namespace NordeMex.ElementUtils
 
                         var setComparison = oFace.Intersect(oCurve, out results);
 
-                        // Only Subset results, meaning the curve meets the face at points, are
-                        // collected. A face is added once per intersection, so oFaces stays
+                        // Overlap results, meaning the curve meets the face at points, and Subset
+                        // results are collected. A face is added once per intersection, so oFaces stays
                         // index-aligned with the returned points.
-                        if (setComparison == SetComparisonResult.Subset)
+                        if (setComparison == SetComparisonResult.Overlap || setComparison == SetComparisonResult.Subset)
                         {
                             foreach (var oResult in results)
                             {
@@ -1333,10 +1333,9 @@ namespace NordeMex.ElementUtils
                         resultRoom = rooms.FirstOrDefault();
                     }
 
-                    // When roomFirst is true this returns resultRoom even when it is null, so a
-                    // found space is never returned in that case. The check below for resultRoom
-                    // can only run with resultRoom null.
-                    if (roomFirst || resultRoom != null)
+                    // When roomFirst is true a found room is returned first. Otherwise a found
+                    // space is preferred, then a found room.
+                    if (roomFirst && resultRoom != null)
                     {
                         return resultRoom;
                     }

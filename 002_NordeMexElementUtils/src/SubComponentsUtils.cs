@@ -265,6 +265,7 @@ namespace NordeMex.ElementUtils
                                                 if (fiOfItemSubComponents != null && fiOfItemSubComponents.Count > 0)
                                                 {
                                                     GetAllLowestLevelSubcomonents(fiOfItem, ref result, false);
+                                                    result.Remove(fiOfItem);
                                                 }
                                                 else
                                                 {

@@ -235,7 +235,7 @@ namespace NordeMex.ElementUtils
                     XYZ vectorOfRelatedCurve = VectorUtils.GetVectorOfCurve(horizontalNormalized);
                     XYZ dirVector = VectorUtils.GetFamilyInstanceCrossProduct(familyInstance);
                     Double angle2 = vectorOfRelatedCurve.AngleOnPlaneTo(familyInstance.HandOrientation, dirVector);
-                    Double angle3 = angle - angle2;
+                    Double angle3 = angle2 - angle;
                     try
                     {
                         if (Math.Abs(angle3) > 0.001)

@@ -405,10 +405,12 @@ namespace NordeMex.ElementUtils
             try
             {
                 isometricView3D = View3D.CreateIsometric(doc, CollectorUtils.GetViewFamilyType(doc, ViewFamily.ThreeDimensional).Id);
-                // Eye position and up direction are kept from the default isometric view and only
-                // the forward direction is replaced; viewDirection has to be perpendicular to the
-                // up direction or the orientation throws.
-                ViewOrientation3D myViewOrientation = new ViewOrientation3D(isometricView3D.GetOrientation().EyePosition, isometricView3D.GetOrientation().UpDirection, viewDirection);
+                // Eye position is kept from the default isometric view, the forward direction is
+                // replaced, and the default up direction is projected to be perpendicular to it.
+                XYZ forward = viewDirection.Normalize();
+                XYZ up = isometricView3D.GetOrientation().UpDirection;
+                up = (up - forward.Multiply(up.DotProduct(forward))).Normalize();
+                ViewOrientation3D myViewOrientation = new ViewOrientation3D(isometricView3D.GetOrientation().EyePosition, up, viewDirection);
                 isometricView3D.SetOrientation(myViewOrientation);
             }
             catch (Exception ex)

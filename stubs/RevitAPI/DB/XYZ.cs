@@ -68,6 +68,7 @@ namespace Autodesk.Revit.DB
         public XYZ Negate() => new XYZ(-X, -Y, -Z);
         public XYZ Add(XYZ source) => this + source;
         public XYZ Subtract(XYZ source) => this - source;
+        public XYZ Multiply(double value) => this * value;
         public XYZ Divide(double value) => this / value;
 
         public static XYZ operator +(XYZ a, XYZ b) => new XYZ(a.X + b.X, a.Y + b.Y, a.Z + b.Z);

@@ -161,13 +161,14 @@ namespace FenveRex.UnitUtilities
             {
                 case DisplayUnitType.DUT_FEET_FRACTIONAL_INCHES:
 
-                    // Math.Floor rounds negative lengths toward minus infinity. So -0.5 ft becomes
-                    // -1' plus 6".
-                    double feet = Math.Floor(value);
-                    string sfeet_ = (Convert.ToInt64(feet)).ToString() + "' - ";
+                    // Negative lengths are split on their size and the sign is put in front. So
+                    // -0.5 ft becomes -0' plus 6".
+                    string sign = value < 0 ? "-" : "";
+                    double feet = Math.Floor(Math.Abs(value));
+                    string sfeet_ = sign + (Convert.ToInt64(feet)).ToString() + "' - ";
                     // Fractional support cuts down to 1/64 only, so we utilize the accuracy setting in transform to get 3/32, 1/16 etc.
                     accuracy = 1.0 / CovertFromAPI(DisplayUnitType.DUT_FRACTIONAL_INCHES, fo.GetRounding());
-                    double inchVal = CovertFromAPI(DisplayUnitType.DUT_FRACTIONAL_INCHES, value - feet);
+                    double inchVal = CovertFromAPI(DisplayUnitType.DUT_FRACTIONAL_INCHES, Math.Abs(value) - feet);
 
                     string inchVal_s = MakeFraction(inchVal, accuracy, false);
                     // When the inch part rounds up to a whole foot, it carries into feet. For
@@ -177,9 +178,12 @@ namespace FenveRex.UnitUtilities
                     if (inchVal_s == "12")
                     {
                         feet += 1;
-                        sfeet_ = Convert.ToInt64(feet).ToString() + "' - ";
+                        sfeet_ = sign + Convert.ToInt64(feet).ToString() + "' - ";
                         inchVal_s = "0";
                     }
+                    // A negative value that rounds to zero keeps no sign.
+                    if (feet == 0 && inchVal_s == "0")
+                        sfeet_ = "0' - ";
                     string sinches_ = inchVal_s + "\"";
                     return (sfeet_ + sinches_);
 
@@ -249,19 +253,23 @@ namespace FenveRex.UnitUtilities
             {
                 case DisplayUnitType.DUT_FEET_FRACTIONAL_INCHES:
 
-                    double feet = Math.Floor(value);
-                    string sfeet_ = (Convert.ToInt64(feet)).ToString() + "' - ";
+                    string sign = value < 0 ? "-" : "";
+                    double feet = Math.Floor(Math.Abs(value));
+                    string sfeet_ = sign + (Convert.ToInt64(feet)).ToString() + "' - ";
                     // Fractional support cuts down to 1/64 only, so we utilize the accuracy setting in transform to get 3/32, 1/16 etc.
                     accuracy = 1.0 / CovertFromAPI(DisplayUnitType.DUT_FRACTIONAL_INCHES, fo.Accuracy);
-                    double inchVal = CovertFromAPI(DisplayUnitType.DUT_FRACTIONAL_INCHES, value - feet);
+                    double inchVal = CovertFromAPI(DisplayUnitType.DUT_FRACTIONAL_INCHES, Math.Abs(value) - feet);
 
                     string inchVal_s = MakeFraction(inchVal, accuracy, false);
                     if (inchVal_s == "12")
                     {
                         feet += 1;
-                        sfeet_ = Convert.ToInt64(feet).ToString() + "' - ";
+                        sfeet_ = sign + Convert.ToInt64(feet).ToString() + "' - ";
                         inchVal_s = "0";
                     }
+                    // A negative value that rounds to zero keeps no sign.
+                    if (feet == 0 && inchVal_s == "0")
+                        sfeet_ = "0' - ";
                     string sinches_ = inchVal_s + "\"";
                     return (sfeet_ + sinches_);
 
@@ -279,8 +287,8 @@ namespace FenveRex.UnitUtilities
 
         /// <summary>
         /// Formats a value as its whole part plus a reduced fraction over LargestDenominator. For
-        /// example 5.1875 with 16 gives "5 3/16". Negative values floor first, so -0.25 gives "-1
-        /// 3/4". Any exception returns "".
+        /// example 5.1875 with 16 gives "5 3/16". Negative values are formatted by size with the
+        /// sign in front, so -0.25 gives "-0 1/4". Any exception returns "".
         /// </summary>
         public static string MakeFraction(double DecimalNumber, double LargestDenominator = 64, bool bShowDash = false)
         {
@@ -290,11 +298,12 @@ namespace FenveRex.UnitUtilities
             try
             {
                 //Round decimal to largest fraction
-                intV = Math.Floor(DecimalNumber);
+                string sign = DecimalNumber < 0 && Math.Round(Math.Abs(DecimalNumber) * LargestDenominator) > 0 ? "-" : "";
+                intV = Math.Floor(Math.Abs(DecimalNumber));
                 denInt = LargestDenominator;
                 // The numerator is the remainder scaled to the denominator and rounded to a whole
                 // count.
-                numInt = Math.Round(denInt * Math.Abs((DecimalNumber - intV)), 0);
+                numInt = Math.Round(denInt * (Math.Abs(DecimalNumber) - intV), 0);
                 // When the remainder rounds to zero, only the integer is printed, with no
                 // fraction.
                 if (Math.Abs(numInt) > 0.001)
@@ -309,14 +318,14 @@ namespace FenveRex.UnitUtilities
                     {
                         intV++;
                         numInt = 0;
-                        sRes = intV.ToString();
+                        sRes = sign + intV.ToString();
                     }
                     else
-                        sRes = (Convert.ToInt64(intV)).ToString() + (bShowDash ? "-" : " ") + new Fraction(Convert.ToInt64(numInt), Convert.ToInt64(LargestDenominator)).ToString();
+                        sRes = sign + (Convert.ToInt64(intV)).ToString() + (bShowDash ? "-" : " ") + new Fraction(Convert.ToInt64(numInt), Convert.ToInt64(LargestDenominator)).ToString();
                 }
                 else
                 {
-                    sRes = Convert.ToInt64(intV).ToString();
+                    sRes = sign + Convert.ToInt64(intV).ToString();
                 }
 
                 return sRes;

@@ -117,6 +117,15 @@ namespace Tests.Part005
         }
 
         [Fact]
+        public void NegativeLengthsArePrintedByTheirSizeWithTheSignInFront()
+        {
+            // Half a foot below zero is minus six inches, not -1' plus 6".
+            Assert.Equal("-0' - 6\"", MyUnit.CovertFromAPI_Fractional(Imperial(), UnitType.UT_Length, -0.5));
+            Assert.Equal("0' - 0\"", MyUnit.CovertFromAPI_Fractional(Imperial(), UnitType.UT_Length, -1e-9));
+            Assert.Equal("-0 1/4", MyUnit.MakeFraction(-0.25, 16));
+        }
+
+        [Fact]
         public void FormatsAndParsesTextAsTheProjectShowsIt()
         {
             Document doc = Metric();

@@ -361,7 +361,7 @@ namespace FenveRex.Extentions.BID.AnalyzeQuantities
                 }
                 // This strips the leading " AND " (five characters) added before the first
                 // condition. For grouping columns A and B the filter becomes "A=... AND B=...".
-                filter = filter.Substring(5);
+                filter = filter.Length > 0 ? filter.Substring(5) : filter;
                 dtvProperties = new DataView(dtAllElements, filter, "", DataViewRowState.CurrentRows);
                 // end DataView for each row
 

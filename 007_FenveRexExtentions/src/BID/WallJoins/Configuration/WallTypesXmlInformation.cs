@@ -132,8 +132,8 @@ namespace FenveRex.Extentions.BID.WallJoins.Configuration
                 try
                 {
                     // The first entry whose type name matches wins, so two families sharing a type
-                    // name cannot be told apart here.
-                    wi = _wallTypes.Where(x => x.TypeName.Equals(typeName)).FirstOrDefault();
+                    // name cannot be told apart here. An entry without a type name does not match.
+                    wi = _wallTypes.Where(x => string.Equals(x.TypeName, typeName)).FirstOrDefault();
                 }
                 catch (Exception)
                 {
@@ -158,9 +158,9 @@ namespace FenveRex.Extentions.BID.WallJoins.Configuration
                 WallTypeGapInformation wi = null;
                 try
                 {
-                    // An entry without a type or family name makes Equals throw, which is caught
-                    // and returns null.
-                    wi = _wallTypes.Where(x => x.TypeName.Equals(typeName) && x.TypeFamilyName.Equals(familyName)).FirstOrDefault();
+                    // An entry without a type or family name does not match and does not stop the
+                    // search.
+                    wi = _wallTypes.Where(x => string.Equals(x.TypeName, typeName) && string.Equals(x.TypeFamilyName, familyName)).FirstOrDefault();
                 }
                 catch (Exception)
                 {
@@ -284,9 +284,8 @@ namespace FenveRex.Extentions.BID.WallJoins.Configuration
             {
                 try
                 {
-                    // An entry with a null name makes Equals throw, which is caught and treated as
-                    // no match.
-                    return _wallTypes.Any(x => x.TypeName.Equals(gapInfo.TypeName) && x.TypeFamilyName.Equals(gapInfo.TypeFamilyName));
+                    // An entry with a null name does not match and does not stop the search.
+                    return _wallTypes.Any(x => string.Equals(x.TypeName, gapInfo.TypeName) && string.Equals(x.TypeFamilyName, gapInfo.TypeFamilyName));
                 }
                 catch (Exception)
                 {   

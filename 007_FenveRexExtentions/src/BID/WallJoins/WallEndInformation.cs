@@ -82,7 +82,7 @@ namespace FenveRex.Extentions.BID.WallJoins
 		public List<Wall> GetJoiningWalls(Document doc)
 		{
 			List<Wall> retList = new List<Wall>();
-			foreach (var item in JoinsTo)
+			foreach (var item in JoinsTo ?? new List<IdWallEndType>())
 			{
 				Wall w = WallUtilities.GetWall(new ElementId(item.IdInt), doc);
 				if (w != null)
@@ -99,7 +99,7 @@ namespace FenveRex.Extentions.BID.WallJoins
         public List<Wall> GetMiddleJoiningWalls(Document doc)
         {
             List<Wall> retList = new List<Wall>();
-            foreach (var item in JoinsTo)
+            foreach (var item in JoinsTo ?? new List<IdWallEndType>())
             {
 				if (item.EndType == WallEndType.Midlle)
 				{
@@ -157,7 +157,7 @@ namespace FenveRex.Extentions.BID.WallJoins
 		{
 			// The joining wall's stored data is looked up at the end by which it joins this one. A
 			// missing entry throws inside the try, and that wall is then counted as not shortened.
-			foreach (var item in JoinsTo)
+			foreach (var item in JoinsTo ?? new List<IdWallEndType>())
 			{
 				var wall = item.GetWall(doc);
 				if (wall != null)
@@ -194,16 +194,25 @@ namespace FenveRex.Extentions.BID.WallJoins
 		/// </summary>
 		internal double GetFirstConnectingShorthenedWallGap(Document doc)
 		{
-            foreach (var item in JoinsTo)
+            foreach (var item in JoinsTo ?? new List<IdWallEndType>())
             {
                 var wall = item.GetWall(doc);
                 if (wall != null)
                 {
                     WallEnds we = WallJoinsPersistance.GetWallJoinInformation(wall);
 
-                    if (we != null && we.wallEnds[item.EndType].Shortened)
+                    if (we != null)
                     {
-						return we.wallEnds[item.EndType].GapDistance;
+                        try
+                        {
+                            if (we.wallEnds[item.EndType].Shortened)
+                            {
+                                return we.wallEnds[item.EndType].GapDistance;
+                            }
+                        }
+                        catch
+                        {
+                        }
                     }
 
                 }

@@ -186,7 +186,7 @@ namespace FenveRex.Extentions.BID.WallJoins
         {
             wallEnds[endType].RestoreOriginal(Id, uiApp, endType);
 
-            foreach (IdWallEndType iwet in wallEnds[endType].JoinsTo)
+            foreach (IdWallEndType iwet in wallEnds[endType].JoinsTo ?? new System.Collections.Generic.List<IdWallEndType>())
             {
                 Wall w = iwet.GetWall(uiApp.ActiveUIDocument.Document);
                 if (w != null)
@@ -233,7 +233,7 @@ namespace FenveRex.Extentions.BID.WallJoins
         /// </summary>
         private void AllowJoining(WallEndType endType, UIApplication uiApp)
         {
-            foreach (IdWallEndType iwet in wallEnds[endType].JoinsTo)
+            foreach (IdWallEndType iwet in wallEnds[endType].JoinsTo ?? new System.Collections.Generic.List<IdWallEndType>())
             {
                 Wall w = iwet.GetWall(uiApp.ActiveUIDocument.Document);
                 if (w != null)
@@ -366,7 +366,7 @@ namespace FenveRex.Extentions.BID.WallJoins
             {
                 if (endType == WallEndType.Midlle)
                 {
-                    foreach (IdWallEndType iwet in wallEnds[endType].JoinsTo)
+                    foreach (IdWallEndType iwet in wallEnds[endType].JoinsTo ?? new System.Collections.Generic.List<IdWallEndType>())
                     {
                         Wall w = iwet.GetWall(uiApp.ActiveUIDocument.Document);
 
@@ -404,7 +404,7 @@ namespace FenveRex.Extentions.BID.WallJoins
 
             if (pt != null)
             {
-                foreach (IdWallEndType iwet in wallEnds[endType].JoinsTo)
+                foreach (IdWallEndType iwet in wallEnds[endType].JoinsTo ?? new System.Collections.Generic.List<IdWallEndType>())
                 {
                     Wall w = iwet.GetWall(uiApp.ActiveUIDocument.Document);
 

@@ -419,7 +419,10 @@ namespace FenveRex.Extentions.BID.WallJoins
                     if (ptProject != null)
                     {
                         var dirVector = VectorUtils.GetVector(pt, ptProject);
-                        var wallVector = (lc.Curve as Line).Direction;
+                        var wallLine = lc.Curve as Line;
+                        if (wallLine == null)
+                            return -1.0;
+                        var wallVector = wallLine.Direction;
 
                         // The projection counts only if it lies along this wall's axis in either
                         // direction, meaning the joined wall is straight ahead of this end.

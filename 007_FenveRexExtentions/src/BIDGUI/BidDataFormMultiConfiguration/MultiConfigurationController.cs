@@ -402,6 +402,8 @@ namespace FenveRex.Extentions.BIDGUI.BidDataFormMultiConfiguration
         /// </summary>
         public void SetSavedConfiguration(ComboBox comboBox = null, Category category = null)
         {
+            bool wasLoaded = IsLoaded;
+            IsLoaded = false;
             try
             {
                 ComboBox source = _comboBoxSavedConfiguration;
@@ -433,6 +435,10 @@ namespace FenveRex.Extentions.BIDGUI.BidDataFormMultiConfiguration
             {
                 DebugUtils.WriteLine(" SetSavedConfiguration()  ", e);
 
+            }
+            finally
+            {
+                IsLoaded = wasLoaded;
             }
 
         }

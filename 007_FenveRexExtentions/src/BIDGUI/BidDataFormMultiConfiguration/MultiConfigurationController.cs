@@ -1102,6 +1102,13 @@ namespace FenveRex.Extentions.BIDGUI.BidDataFormMultiConfiguration
                     {
                         string dspFFN = null;
                         string dsgFFN = null;
+                        GetFiles(fileName, out dspFFN, out dsgFFN);
+                        if (!string.Equals(fileName, oldConfigurationName, StringComparison.OrdinalIgnoreCase) && File.Exists(dspFFN))
+                        {
+                            MessageBoxUtilities.ShowText(Localization.GetString("messageConfiguration001", fileName),
+                                MessageBoxIcon.Warning);
+                            return;
+                        }
                         GetFiles(oldConfigurationName, out dspFFN, out dsgFFN);
                         InputOutputUtilities.DeleteFile(dspFFN);
                         InputOutputUtilities.DeleteFile(dsgFFN);

@@ -179,6 +179,14 @@ namespace FenveRex.Extentions.BIDGUI.BidDataFormMultiConfiguration
 
                 if (!string.IsNullOrEmpty(newConfigurationName))
                 {
+                    GetFiles(newConfigurationName, out paramFile, out grouFile);
+                    if (!string.Equals(newConfigurationName, configurationName, StringComparison.OrdinalIgnoreCase) &&
+                        System.IO.File.Exists(paramFile))
+                    {
+                        MessageBoxUtilities.ShowText(Mui.Localization.GetString("messageConfiguration001", newConfigurationName), MessageBoxIcon.Warning);
+                        return;
+                    }
+
                     //delete old files
                     GetFiles(configurationName, out paramFile, out grouFile);
                     InputOutputUtilities.DeleteFile(paramFile);

@@ -328,7 +328,8 @@ namespace FenveRex.Extentions.BIDGUI.ElementViewController
                                 // The top of the box is the first level above the highest selected
                                 // one. For levels at 0, 10 and 20 with only 10 selected, the box
                                 // runs from 9 to 19. With nothing above, 100 is used instead, so
-                                // selecting 20 gives 19 to 99.
+                                // selecting 20 gives 19 to 99. From 100 up, the top is 100 above
+                                // the highest selected level.
                                 var nextlevels = alllevels.Where(level => level.ProjectElevation > maxSelected);
                                 double minHigherthenMaxSelected = 0d;
                                 if (nextlevels.Count() > 0)
@@ -337,7 +338,7 @@ namespace FenveRex.Extentions.BIDGUI.ElementViewController
                                 }
                                 else
                                 {
-                                    minHigherthenMaxSelected = 100d;
+                                    minHigherthenMaxSelected = maxSelected < 100d ? 100d : maxSelected + 100d;
                                 }
 
                                 // Both bounds are lowered by 1 (Revit internal units are feet).
@@ -437,8 +438,8 @@ namespace FenveRex.Extentions.BIDGUI.ElementViewController
                             .ToList();
 
                             // If the element has no level, the box spans all levels. It runs from
-                            // the lowest level minus 1 to 99 above zero, because nothing lies
-                            // above the highest level.
+                            // the lowest level minus 1 to 99 above zero, or to 99 above the highest
+                            // level when that is 100 or more, because nothing lies above it.
                             if (selectedelevation == null || (selectedelevation != null && selectedelevation.Count() == 0))
                             {
                                 selectedelevation = alllevels;
@@ -455,7 +456,7 @@ namespace FenveRex.Extentions.BIDGUI.ElementViewController
                             }
                             else
                             {
-                                minHigherthenMaxSelected = 100d;
+                                minHigherthenMaxSelected = maxSelected < 100d ? 100d : maxSelected + 100d;
                             }
 
                             minSelected = minSelected - 1D;
@@ -648,7 +649,7 @@ namespace FenveRex.Extentions.BIDGUI.ElementViewController
                     _docHolder.StartSubTransaction();
 
                     // Vertical range: from 1 below the level found for point.Z to 1 below the next
-                    // higher level, or 99 if there is none.
+                    // higher level, or 99 if there is none (99 above the level when it is 100 or more).
                     Autodesk.Revit.DB.Level levelm = LevelUtils.GetLevelByElevation(point.Z, false, document, true);
                     double minSelected = levelm.ProjectElevation;
                     double maxSelected = levelm.ProjectElevation;
@@ -661,7 +662,7 @@ namespace FenveRex.Extentions.BIDGUI.ElementViewController
                     }
                     else
                     {
-                        minHigherthenMaxSelected = 100d;
+                        minHigherthenMaxSelected = maxSelected < 100d ? 100d : maxSelected + 100d;
                     }
 
                     minSelected = minSelected - 1D;
@@ -675,7 +676,7 @@ namespace FenveRex.Extentions.BIDGUI.ElementViewController
                     p1 = p1.GetXYZWithZ(minSelected);
                     p2 = p2.GetXYZWithZ(minHigherthenMaxSelected);
 
-                    BoundingBoxXYZ currentBox = new BoundingBoxXYZ() { Min = p1.GetXYZMax(p2), Max = p1.GetXYZMax(p2), Enabled = true };
+                    BoundingBoxXYZ currentBox = new BoundingBoxXYZ() { Min = new XYZ(Math.Min(p1.X, p2.X), Math.Min(p1.Y, p2.Y), Math.Min(p1.Z, p2.Z)), Max = p1.GetXYZMax(p2), Enabled = true };
 
                     BoundingBoxUtils.SetSectionBox(ref view3D, currentBox);
 

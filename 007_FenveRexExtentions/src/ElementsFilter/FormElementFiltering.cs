@@ -638,10 +638,11 @@ namespace FenveRex.Extentions.ElementsFilter
 
         private void fElementFiltering_FormClosing(object sender, FormClosingEventArgs e)
         {
-            locationX = this.Location.X;
-            locationY = this.Location.Y;
-            height = this.Height;
-            width = this.Width;
+            System.Drawing.Rectangle bounds = this.WindowState == FormWindowState.Normal ? this.Bounds : this.RestoreBounds;
+            locationX = bounds.X;
+            locationY = bounds.Y;
+            height = bounds.Height;
+            width = bounds.Width;
             // The last setup is written to the application's filter file on every close, including
             // Cancel.
             CollectSettings();

@@ -350,10 +350,11 @@ namespace FenveRex.Extentions.Forms
         /// </summary>
         private void Form2_FormClosing(object sender, FormClosingEventArgs e)
         {
-            locationX = Location.X;
-            locationY = Location.Y;
-            formHeight = Height;
-            formWidth = Width;
+            System.Drawing.Rectangle bounds = WindowState == FormWindowState.Normal ? Bounds : RestoreBounds;
+            locationX = bounds.X;
+            locationY = bounds.Y;
+            formHeight = bounds.Height;
+            formWidth = bounds.Width;
             splitterDistance = catBrowser.getSplitterDistance();
         }
 

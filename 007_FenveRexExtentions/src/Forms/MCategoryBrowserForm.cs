@@ -690,10 +690,11 @@ namespace FenveRex.Extentions.Forms
 
 		private void Form2_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
 		{
-			locationX = Location.X;
-			locationY = Location.Y;
-			formHeight = Height;
-			formWidth = Width;
+			System.Drawing.Rectangle bounds = WindowState == System.Windows.Forms.FormWindowState.Normal ? Bounds : RestoreBounds;
+			locationX = bounds.X;
+			locationY = bounds.Y;
+			formHeight = bounds.Height;
+			formWidth = bounds.Width;
 			splitterDistance = catBrowser.getSplitterDistance();
 		}
 

@@ -192,10 +192,11 @@ namespace FenveRex.Extentions.UValue
 
         private void ModifyForm_FormClosing(object sender, EventArgs e)
         {
-            locationX = this.Location.X;
-            locationY = this.Location.Y;
-            formHeight = this.Height;
-            formWidth = this.Width;
+            System.Drawing.Rectangle bounds = this.WindowState == FormWindowState.Normal ? this.Bounds : this.RestoreBounds;
+            locationX = bounds.X;
+            locationY = bounds.Y;
+            formHeight = bounds.Height;
+            formWidth = bounds.Width;
         }
 
         /// <summary>

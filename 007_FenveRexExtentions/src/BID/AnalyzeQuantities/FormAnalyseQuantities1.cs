@@ -213,10 +213,11 @@ namespace FenveRex.Extentions.BID.AnalyzeQuantities
         private void FormAnalyseQuantities1_FormClosing(object sender, FormClosingEventArgs e)
         {
             // Saved on closing so the next instance reopens at the same place and size.
-            locationX = this.Location.X;
-            locationY = this.Location.Y;
-            height = this.Height;
-            width = this.Width;
+            System.Drawing.Rectangle bounds = this.WindowState == FormWindowState.Normal ? this.Bounds : this.RestoreBounds;
+            locationX = bounds.X;
+            locationY = bounds.Y;
+            height = bounds.Height;
+            width = bounds.Width;
         }
 
         public void CloseDataRefresh()

@@ -86,11 +86,12 @@ namespace FenveRex.Extentions.BIDGUI.Forms
 
         private void SavePosition()
         {
-            locationX = this.Location.X;
-            locationY = this.Location.Y;
+            System.Drawing.Rectangle bounds = this.WindowState == FormWindowState.Normal ? this.Bounds : this.RestoreBounds;
+            locationX = bounds.X;
+            locationY = bounds.Y;
             
-            height = this.Height;
-            width = this.Width;
+            height = bounds.Height;
+            width = bounds.Width;
 
             try
             {

@@ -704,10 +704,11 @@ namespace FenveRex.Extentions.Common.Controls
     private void SelectElementsForm_FormClosing(object sender, FormClosingEventArgs e)
     {
       // Saved on every close, including Cancel, so the next instance reopens where this one was.
-      locationX = this.Location.X;
-      locationY = this.Location.Y;
-      height = this.Height;
-      width = this.Width;
+      System.Drawing.Rectangle bounds = this.WindowState == FormWindowState.Normal ? this.Bounds : this.RestoreBounds;
+      locationX = bounds.X;
+      locationY = bounds.Y;
+      height = bounds.Height;
+      width = bounds.Width;
     }
 
     /// <summary>

@@ -155,10 +155,11 @@ namespace FenveRex.Extentions.Common.FormSettings
 
         public FormData(Form form)
         {
-            X = form.Location.X;
-            Y = form.Location.Y;
-            Height = form.Height;
-            Width = form.Width;
+            System.Drawing.Rectangle bounds = form.WindowState == FormWindowState.Normal ? form.Bounds : form.RestoreBounds;
+            X = bounds.X;
+            Y = bounds.Y;
+            Height = bounds.Height;
+            Width = bounds.Width;
 
             // save splitter distance
             SplitContainer splitter = GetSplitter(form);

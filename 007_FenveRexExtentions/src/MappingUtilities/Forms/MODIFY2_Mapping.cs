@@ -769,10 +769,11 @@ namespace FenveRex.Extentions.MappingUtilities.Forms
 
         private void SaveFormLocation()
         {
-            locationX = this.Location.X;
-            locationY = this.Location.Y;
-            height = this.Height;
-            width = this.Width;
+            System.Drawing.Rectangle bounds = this.WindowState == FormWindowState.Normal ? this.Bounds : this.RestoreBounds;
+            locationX = bounds.X;
+            locationY = bounds.Y;
+            height = bounds.Height;
+            width = bounds.Width;
             try
             {
                 splitterDistance = elementBrowser.bidBrowser.splitContainer1.SplitterDistance;

@@ -994,10 +994,11 @@ namespace FenveRex.Extentions.Common.Controls.DataReader
         {
             // Position and size are kept in static fields, so the next instance in the same
             // session reopens where this one was closed.
-            locationX = this.Location.X;
-            locationY = this.Location.Y;
-            height = Height;
-            width = Width;
+            System.Drawing.Rectangle bounds = this.WindowState == FormWindowState.Normal ? this.Bounds : this.RestoreBounds;
+            locationX = bounds.X;
+            locationY = bounds.Y;
+            height = bounds.Height;
+            width = bounds.Width;
 
         }
         private void SetPosition()

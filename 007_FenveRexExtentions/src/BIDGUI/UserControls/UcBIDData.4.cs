@@ -333,6 +333,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                             // Writing the values happens afterwards, element by element.
                             List<ElementAndObject> valuesList = area_calculator.Calculate(elements);
                             EndSubTransaction(true, false);
+                            subTransaction.RollBack();
 
 
                             if (valuesList != null && valuesList.Count > 0) {

@@ -491,7 +491,15 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
             {
                 this.AddToSelectedAndAllParametersIfNotExist(selectedParameterInfo);
                 List<object> selectedCalculatedValues = calculateValueWithFormulas.SelectedCalculatedValues;
-                this.AssignCalculatedValuesAndRefreshDataGrid(((ParameterInfoBase)selectedParameterInfo).Name, calculateValueWithFormulas.ElementsAfterCalculation, selectedCalculatedValues);
+                try
+                {
+                    this.AssignCalculatedValuesAndRefreshDataGrid(((ParameterInfoBase)selectedParameterInfo).Name, calculateValueWithFormulas.ElementsAfterCalculation, selectedCalculatedValues);
+                }
+                catch
+                {
+                    this.ExecuteUpdater = true;
+                    throw;
+                }
             }
             // Edited formulas are saved even when the calculation dialog was cancelled, as long as
             // the calculator reports UpdateFormulas.
@@ -511,14 +519,22 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
             this.StartTransaction(Localization.GetString("menuItemCalculateValue"));
             List<Element> elementList1 = new List<Element>();
             int num = 0;
-            foreach (Element element in elements)
+            try
             {
-                Parameter parameterInstanceOrType = NordeMex.ElementUtils.ParameterUtils.GetParameter_InstanceOrType(element, parameterName);
-                if (parameterInstanceOrType != (Parameter)null && NordeMex.ElementUtils.ParameterUtils.SetParameterValue(parameterInstanceOrType, result[num]))
-                    elementList1.Add(element);
-                // The index moves forward for every element, including those with no parameter or
-                // a failed set, so the results stay aligned with their elements.
-                ++num;
+                foreach (Element element in elements)
+                {
+                    Parameter parameterInstanceOrType = NordeMex.ElementUtils.ParameterUtils.GetParameter_InstanceOrType(element, parameterName);
+                    if (parameterInstanceOrType != (Parameter)null && NordeMex.ElementUtils.ParameterUtils.SetParameterValue(parameterInstanceOrType, result[num]))
+                        elementList1.Add(element);
+                    // The index moves forward for every element, including those with no parameter or
+                    // a failed set, so the results stay aligned with their elements.
+                    ++num;
+                }
+            }
+            catch
+            {
+                this.EndTransaction(true, false);
+                throw;
             }
             if (elementList1 != null && elementList1.Count > 0)
             {

@@ -203,6 +203,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                     catch (Autodesk.Revit.Exceptions.InvalidOperationException ex)
                     {
                         DebugUtils.WriteLine(ex);
+                        processedElements = new List<Element>();
                         return false;
                     }
                 }
@@ -642,6 +643,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                     {
                         // This return leaves from inside the try, so the finally call to
                         // EndTransaction(true) still runs.
+                        ExecuteUpdater = true;
                         return;
                     }
 

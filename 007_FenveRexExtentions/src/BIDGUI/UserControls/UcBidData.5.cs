@@ -178,26 +178,33 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 		{
 			ExecuteUpdater = false;
 
-			// The transaction is named after the localized menu text when the command comes from
-			// the grid. Otherwise the sender's own text is used.
-			StartTransaction(sender.ToString().ToLower().Contains("datagrid") ? Localization.GetString("menuItemReplaceNestedType") : sender.ToString());
-
-			bool hasChange = ReplaceNestedTypeCommand.ReplaceNestedType(DocumentHolder.UiApp, dataGridView);
-
-			// Commits only if the replace command reports a change; an unchanged model is rolled
-			// back.
-			if (hasChange)
+			try
 			{
-				EndTransaction();
+				// The transaction is named after the localized menu text when the command comes from
+				// the grid. Otherwise the sender's own text is used.
+				StartTransaction(sender.ToString().ToLower().Contains("datagrid") ? Localization.GetString("menuItemReplaceNestedType") : sender.ToString());
 
-				RefreshAllDataByUpdatingInfoAndSavedParameters();
+				bool hasChange = ReplaceNestedTypeCommand.ReplaceNestedType(DocumentHolder.UiApp, dataGridView);
+
+				// Commits only if the replace command reports a change; an unchanged model is rolled
+				// back.
+				if (hasChange)
+				{
+					EndTransaction();
+
+					RefreshAllDataByUpdatingInfoAndSavedParameters();
+				}
+				else
+				{
+					EndTransaction(true);
+				}
 			}
-			else
+			finally
 			{
 				EndTransaction(true);
-			}
 
-			ExecuteUpdater = true;
+				ExecuteUpdater = true;
+			}
 
 		}
 

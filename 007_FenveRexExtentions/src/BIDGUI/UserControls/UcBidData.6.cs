@@ -439,7 +439,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
             var frmFormatForm = new TableDataFormatForm(dataGridView, BidDataHolder.DocumentHolder.UiApp,
                 actioner);
             // A modeless host needs the format form to open its own transaction.
-            frmFormatForm.initTransaction4Modless = !myForm.Modal;
+            frmFormatForm.initTransaction4Modless = myForm != null && !myForm.Modal;
             frmFormatForm.ShowDialog();
         }
 

@@ -508,6 +508,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 
             // Clear triggers
             this.ClearTriggers();
+            addTriggerWithNowCategories();
             #region Local Functions
             #region F:void addTriggerWithNowCategories()
             // Re-registers the modeless trigger for the categories in this selector.
@@ -754,6 +755,22 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                 }
                 #endregion
 
+            }
+            #endregion
+
+            #region Catch
+            // Catch
+            catch (Exception ex)
+            {
+                // Debug
+                DebugUtils.DebugExeption(ex);
+            }
+            #endregion
+
+            #region Finally
+            // Finally
+            finally
+            {
                 // Debug
                 DebugUtils.PrintAndLog($"UcBidData. Activated triggers...", false, false);
 
@@ -767,15 +784,6 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                         this.DocumentHolder.UiApp
                     ).selectedCategories
                 );
-            }
-            #endregion
-
-            #region Catch
-            // Catch
-            catch (Exception ex)
-            {
-                // Debug
-                DebugUtils.DebugExeption(ex);
             }
             #endregion
         }

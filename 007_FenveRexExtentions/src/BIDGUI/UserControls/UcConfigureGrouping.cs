@@ -1056,17 +1056,12 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 					foreach (var itemField in listViewFields.Items)
 					{
 						var field = (ListViewItem)itemField;
-						var fieldIsInFilterSelectedParameters = true;
+						var fieldIsInFilterSelectedParameters = false;
 						foreach (var filterField in _filter.Fields)
 						{
-							if (filterField.GroupCollection.Any(x => x == "Selected Parameters"))
+							if ((field.Tag as string) == filterField.Name)
 							{
-								fieldIsInFilterSelectedParameters = true;
-								break;
-							}
-							else if (field.Text == filterField.Name)
-							{
-								fieldIsInFilterSelectedParameters = false;
+								fieldIsInFilterSelectedParameters = filterField.GroupCollection.Any(x => x == "Selected Parameters");
 								break;
 							}
 						}
@@ -1163,11 +1158,12 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
         }
 
         /// <summary>
-        /// Moves each selected field to its saved position, going in filter order. A later move can
-        /// shift an item placed earlier.
+        /// Moves each selected field to its saved position. The selected fields are taken out first
+        /// and put back in order of saved position, so each lands at its saved index.
         /// </summary>
         private void AddSelectedFieldsWithIndexes(ElementFilterSelected _filterSelected)
         {
+            var moved = new List<KeyValuePair<int, ListViewItem>>();
             foreach (var actualField in _filter.Fields)
             {
                 try
@@ -1175,7 +1171,10 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                     var field = actualField;
                     if (_filterSelected.Fields.Any(x => x == field.Name) && ContainsField(field.Name))
                     {
-                        SelectField(field.Name, _filterSelected.Indexes[_filterSelected.Fields.IndexOf(field.Name)]);
+                        int savedIndex = _filterSelected.Indexes[_filterSelected.Fields.IndexOf(field.Name)];
+                        var movedItem = listViewFields.Items.Cast<ListViewItem>().First(x => (x.Tag as string) == field.Name);
+                        moved.Add(new KeyValuePair<int, ListViewItem>(savedIndex, movedItem));
+                        listViewFields.Items.Remove(movedItem);
                     }
                 }
                 catch
@@ -1185,6 +1184,10 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 
 
 
+            }
+            foreach (var pair in moved.OrderBy(x => x.Key))
+            {
+                listViewFields.Items.Insert(Math.Min(pair.Key, listViewFields.Items.Count), pair.Value);
             }
         }
 
@@ -1623,6 +1626,11 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 
         private void btCancel_Click(object sender, EventArgs e)
         {
+            if (_filterSelected != null)
+            {
+                _filterSelected.Fields = originalSelectedFields;
+                _filterSelected.Groups = originalSelectedGroups;
+            }
             FindForm().Close();
         }
 

@@ -151,7 +151,10 @@ namespace FenveRex.Extentions.Calculate.Heating
 							FoundRadiatorsData radiatorsData =
 								GetAdditionalHeatingElements(spatialElement, ref allRadiatorElements, false);
 
-							radiatorsData.CheckBehavior(family);
+							if (radiatorsData != null)
+							{
+								radiatorsData.CheckBehavior(family);
+							}
 
 							// "Радиаторы с поведением -Включить в расчет мощности-"
 							if (radiatorsData != null)
@@ -221,7 +224,7 @@ namespace FenveRex.Extentions.Calculate.Heating
 
 								// Indices are removed from highest to lowest so that earlier
 								// removals do not shift the positions still waiting to be removed.
-								foreach (int index in rangeIndex.OrderByDescending(n => n))
+								foreach (int index in rangeIndex.Distinct().OrderByDescending(n => n))
 								{
 									roomNumber_A.RemoveAt(index);
 								}

@@ -167,7 +167,7 @@ namespace FenveRex.Extentions.Calculate.Heating
                                     }
                                 }
                             }
-                            foreach (var item in remove.OrderByDescending(p => p))
+                            foreach (var item in remove.Distinct().OrderByDescending(p => p))
                             {
                                 allWindowsElementInfo.RemoveAt(item);
                             }

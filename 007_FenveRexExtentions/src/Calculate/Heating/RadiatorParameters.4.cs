@@ -76,12 +76,12 @@ namespace FenveRex.Extentions.Calculate.Heating
                 // test repeats itself, and the repeat has no effect.
                 if (radiatorInstance != null && radiatorInstance != null && radiatorInstance.Symbol != null)
                 {
-                    powerCalculatedP = ParameterUtils.GetParameter(radiatorInstance.Symbol, PowerCalculated_ParameterName);
+                    powerCalculatedP = ParameterUtils.GetParameter(radiatorInstance.Symbol, PowerCalculated_ParameterName) ?? powerCalculatedP;
                 }
                 flowP = ParameterUtils.GetParameter(radiatorElement, Flow_ParameterName);
                 if (radiatorInstance != null && radiatorInstance != null && radiatorInstance.Symbol != null)
                 {
-                    flowP = ParameterUtils.GetParameter(radiatorInstance.Symbol, Flow_ParameterName);
+                    flowP = ParameterUtils.GetParameter(radiatorInstance.Symbol, Flow_ParameterName) ?? flowP;
                 }
             }
         }

@@ -24,6 +24,34 @@ namespace Tests.Part007.Tools
         }
 
         [Fact]
+        public void ARadiatorWithAKCoefficientGetsThePressureDropOfItsFlowThroughItsPipe()
+        {
+            var host = AddinHost.Start("calc.xml");
+            using (var transaction = new Transaction(host.Document, "K"))
+            {
+                transaction.Start();
+                foreach (int type in new[] { 901, 902 })
+                {
+                    Element symbol = host.Document.GetElement(new ElementId(type));
+                    symbol.LookupParameter("kv").Set(0.0);
+                    symbol.AddParameter("K Coefficient", StorageType.Double, 2.0);
+                    symbol.AddParameter("Nominal Diameter", StorageType.Double, 0.02 / 0.3048);
+                    foreach (string name in new[] { "Factor a", "Factor b", "helpFlow", "helpLength", "helpPressure" })
+                        symbol.AddParameter(name, StorageType.Double, 0.0);
+                }
+                transaction.Commit();
+            }
+            AddinHost.Run(host, "RadiatorSizing");
+            var radiator = (FamilyInstance)host.Document.GetElement(new ElementId(910));
+            // K / 2 times a water density of 980 kg/m3 times the squared speed in the 20 mm pipe, in pascals.
+            double flow = radiator.LookupParameter("Flow").AsDouble() * 0.028316846592;
+            double speed = flow / (3.14 * 0.02 * 0.02 / 4);
+            double pascals = 2.0 / 2 * 980 * speed * speed;
+            Assert.True(pascals > 1);
+            Assert.Equal(pascals, UnitUtils.ConvertFromInternalUnits(radiator.LookupParameter("Pressure Drop R").AsDouble(), DisplayUnitType.DUT_PASCALS), 3);
+        }
+
+        [Fact]
         public void ASizeLockedRadiatorKeepsItsType()
         {
             var host = AddinHost.Start("calc.xml");

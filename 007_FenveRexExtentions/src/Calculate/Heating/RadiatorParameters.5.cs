@@ -45,9 +45,10 @@ namespace FenveRex.Extentions.Calculate.Heating
                 if (K > 0 && kv <= 0)
                 {
                     // Turbulent drop for a local resistance K: K times half of flow squared, with
-                    // 0.98 as a density-like factor, divided by pipe cross-section area pi·d²/4
-                    // (pi taken as 3.14). The trailing "* 1" leaves the value unchanged.
-                    Value = System.Math.Pow(helpFlowValue, 2) * K / 2 * 0.98 / (3.14 * System.Math.Pow(helpNominalDiameterValue, 2) / 4) * 1;
+                    // 0.98 as a density-like factor, divided by the square of pipe cross-section
+                    // area pi·d²/4 (pi taken as 3.14). Flow is converted from litres to cubic
+                    // metres, and the trailing "* 1000" turns the density from kg/l into kg/m³.
+                    Value = System.Math.Pow(helpFlowValue / 1000, 2) * K / 2 * 0.98 / System.Math.Pow(3.14 * System.Math.Pow(helpNominalDiameterValue, 2) / 4, 2) * 1000;
                 }
                 else
                 {
@@ -179,9 +180,8 @@ namespace FenveRex.Extentions.Calculate.Heating
 
             Autodesk.Revit.DB.Mechanical.Space space = eci.Space;
             Autodesk.Revit.DB.Mechanical.Zone zone = null;
-            // Assumes eci.Space is not null; a radiator outside any space throws here. With no
-            // zone the result stays 0.
-            if (space.Zone != null)
+            // A radiator outside any space has no zone. With no zone the result stays 0.
+            if (space != null && space.Zone != null)
             {
                 zone = space.Zone;
                 zoneTemperature = NordeMex.ElementUtils.ParameterUtils.GetParameterValueAsDoubleNotNullable(zone, Autodesk.Revit.DB.BuiltInParameter.ZONE_DESIGN_HEATING_TEMPERATURE);
@@ -489,7 +489,7 @@ namespace FenveRex.Extentions.Calculate.Heating
                                 .Select(x => new { x = x, space = ElementInfoCS.GetSpatialElement(x.eci, false) })
                                 .Select(x => new { x = x, st = ElementInfoCS.GetStringValue(x.x.x.GetObjectType() as Element, "SubTotal") })
                                 .Select(x => new { x = x, fi = x.x.x.x as FamilyInstance })
-                                .Where(x => x.fi != null && IsRadiator(x.fi) && x.x.x.space.Number == roomNumber).Select(x => x.fi).ToList();
+                                .Where(x => x.fi != null && IsRadiator(x.fi) && x.x.x.space != null && x.x.x.space.Number == roomNumber).Select(x => x.fi).ToList();
 
                             foreach (FamilyInstance fi in radiatorList)
                                 Radiators.Add(fi);

@@ -59,14 +59,13 @@ namespace FenveRex.Extentions.Calculate.Heating
                     roomsElements = new List<Element>();
                     multiCategoryCollector.OfCategory(BuiltInCategory.OST_MechanicalEquipment).WhereElementIsNotElementType();
 
-                    // GetSpatialElement can return null here and e.se.Number is read without a
-                    // check, so an element outside any room throws. That exception falls to the
-                    // outer catch and ends the whole update, not just one room.
+                    // GetSpatialElement can return null here, so elements outside any room are
+                    // dropped before e.se.Number is read.
                     var allRadiators1 = multiCategoryCollector.Select(e => new { e, fi = e as FamilyInstance }).
                         Select(e => new { e, info = new ElementInfoCS(e.e, true) }).
                         Select(e => new { e, se = ElementInfoCS.GetSpatialElement(e.info, false) }).
                         Select(e => new { e, tc= FlatValue.GetPhysicalValues(e.e.e.e.Parameter("FactorTC").Value) }).
-                        Where(e => e.e.e.info.IsNameContains(ValveAndTermostat_FamilyName) && e.tc != null).
+                        Where(e => e.e.e.info.IsNameContains(ValveAndTermostat_FamilyName) && e.tc != null && e.e.se != null).
                         Select(e => new { fi = e.e.e.e.fi, se = e.e.se, el = e.e.se.Number }).ToList();
 
 

@@ -99,7 +99,7 @@ namespace FenveRex.Extentions.Calculate.Intersections
          }
 
       /// <summary>
-      /// The rotation takes the angle from -Y to facingDirection around Z, measured in the XY plane
+      /// The rotation reverses the angle from -Y to facingDirection around Z, measured in the XY plane
       /// about the origin, so a box that is axis-aligned in the facing frame can be tested with an
       /// axis-aligned check.
       /// </summary>
@@ -113,7 +113,7 @@ namespace FenveRex.Extentions.Calculate.Intersections
 
          double angle = source.AngleOnPlaneTo(facingDirection, XYZ.BasisZ);
 
-         t = Transform.CreateRotationAtPoint(XYZ.BasisZ, angle, XYZ.Zero);
+         t = Transform.CreateRotationAtPoint(XYZ.BasisZ, -angle, XYZ.Zero);
          }
 
       /// <summary>

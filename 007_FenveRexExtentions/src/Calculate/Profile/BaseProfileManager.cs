@@ -135,8 +135,9 @@ namespace FenveRex.Extentions.Calculate.Profile
                 }
 
                 CurveArray newArr = new CurveArray();
-                // A successful join replaces the raw edges with four joined lines.
-                if (IsCurveArrayRectangleAndJoinSegments(hostObject.Document.Application, ref realCurves, out newArr))
+                // A successful join replaces the raw edges with four joined lines. Outlines that
+                // contain a non-line edge are not joined and keep their raw edges.
+                if (realCurves.Cast<Curve>().All(c => c is Line) && IsCurveArrayRectangleAndJoinSegments(hostObject.Document.Application, ref realCurves, out newArr))
                 {
                     curvearr = newArr;
                 }
@@ -241,7 +242,7 @@ namespace FenveRex.Extentions.Calculate.Profile
                 }
 
                 CurveArray newArr = new CurveArray();
-                if (IsCurveArrayRectangleAndJoinSegments(hostObject.Document.Application, ref realCurves, out newArr))
+                if (realCurves.Cast<Curve>().All(c => c is Line) && IsCurveArrayRectangleAndJoinSegments(hostObject.Document.Application, ref realCurves, out newArr))
                 {
                     curvearr = newArr;
                 }

@@ -165,7 +165,7 @@ namespace FenveRex.Extentions.Calculate.Profile
                 CurveArray correctCurveArr = new CurveArray();
 
                 //IsCurveArrayRectangle
-                if (IsCurveArrayRectangleAndJoinSegments(wall.Document.Application, ref crvArr, out correctCurveArr))
+                if (crvArr.Cast<Curve>().All(c => c is Line) && IsCurveArrayRectangleAndJoinSegments(wall.Document.Application, ref crvArr, out correctCurveArr))
                     outputC = correctCurveArr;
 
                 // Any non-empty merge result replaces the raw edges, even when it does not have
@@ -282,7 +282,7 @@ namespace FenveRex.Extentions.Calculate.Profile
                 CurveArray correctCurveArr = new CurveArray();
 
                 //IsCurveArrayRectangle
-                if (IsCurveArrayRectangleAndJoinSegments(wall.Document.Application, ref crvArr, out correctCurveArr))
+                if (crvArr.Cast<Curve>().All(c => c is Line) && IsCurveArrayRectangleAndJoinSegments(wall.Document.Application, ref crvArr, out correctCurveArr))
                     outputC = correctCurveArr;
 
                 // A non-empty merge result always wins over the raw edges, whether or not it is a
@@ -409,7 +409,7 @@ namespace FenveRex.Extentions.Calculate.Profile
                 CurveArray correctCurveArr = new CurveArray();
 
                 //IsCurveArrayRectangle
-                if (IsCurveArrayRectangleAndJoinSegments(wall.Document.Application, ref crvArr, out correctCurveArr))
+                if (crvArr.Cast<Curve>().All(c => c is Line) && IsCurveArrayRectangleAndJoinSegments(wall.Document.Application, ref crvArr, out correctCurveArr))
                     outputC = correctCurveArr;
 
                 // A non-empty merge result replaces the raw multi-loop edges.

@@ -235,7 +235,7 @@ namespace FenveRex.Extentions.Calculate.Profile
             var list = new List<CompoundStructureLayerInfo>();
             try
             {
-                var allLayers = GetAllLayers();
+                var allLayers = HostObjectProfileUtilities.GetAllLayers(wall);
                 if (allLayers != null && allLayers.Count > 0)
                 {
                     var num = 0.0;
@@ -276,7 +276,7 @@ namespace FenveRex.Extentions.Calculate.Profile
             var list = new List<CompoundStructureLayerInfo>();
             try
             {
-                var allLayers = GetAllLayers();
+                var allLayers = HostObjectProfileUtilities.GetAllLayers(floor);
                 if (allLayers != null && allLayers.Count > 0)
                 {
                     var num = 0.0;
@@ -299,7 +299,7 @@ namespace FenveRex.Extentions.Calculate.Profile
                         var num2 = (-0.5 * width) - num + (thicknessFromLayers / 2.0);
                         if (IsLayersEqual(compoundStructureLayerInfo, _neededLayer))
                         {
-                            var xyz2 = normalAtVerticalProjectionPoint * num2;
+                            var xyz2 = normalAtVerticalProjectionPoint.Negate() * num2;
                             var curve2 = LineUtils.NewLineBound(CurveUtils.GetEndPoint(curve, 0) + xyz2, CurveUtils.GetEndPoint(curve, 1) + xyz2);
                             list.Add(new CompoundStructureLayerInfo(compoundStructureLayerInfo.Layer, curve2, thicknessFromLayers, num, compoundStructureLayerInfo.IsInCoreBoundary, compoundStructureLayerInfo.IsExteriorFromCore));
                         }

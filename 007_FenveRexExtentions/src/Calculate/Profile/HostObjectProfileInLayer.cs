@@ -280,9 +280,11 @@ namespace FenveRex.Extentions.Calculate.Profile
                 if (allLayers != null && allLayers.Count > 0)
                 {
                     var num = 0.0;
-                    var xyz = Autodesk.Revit.DB.XYZ.Zero;
-                    // The bottom face at the XY origin serves as the reference point; moving half
-                    // the layer-stack thickness against the bottom normal places it mid-depth.
+                    var bottomFace = floor.GetGeometryObjectFromReference(HostObjectUtils.GetBottomFaces(floor)[0]) as Face;
+                    var triangle = bottomFace.Triangulate().get_Triangle(0);
+                    var xyz = (triangle.get_Vertex(0) + triangle.get_Vertex(1) + triangle.get_Vertex(2)) / 3.0;
+                    // The bottom face under a point inside it serves as the reference point; moving
+                    // half the layer-stack thickness against the bottom normal places it mid-depth.
                     var verticalProjectionPoint = floor.GetVerticalProjectionPoint(xyz, FloorFace.Bottom);
                     var normalAtVerticalProjectionPoint = floor.GetNormalAtVerticalProjectionPoint(verticalProjectionPoint, FloorFace.Bottom);
                     var thicknessFromLayers = CompoundStructureLayerUtils.GetThicknessFromLayers(floor);

@@ -221,8 +221,8 @@ namespace FenveRex.Extentions.Calculate.Profile
         }
 
         /// <summary>
-        /// The floor version builds a reference line through the floor mid-thickness, under the
-        /// top-face point projected from the origin, and offsets each layer along the top-face
+        /// The floor version builds a reference line through the floor mid-thickness, under a
+        /// point inside the top face, and offsets each layer along the top-face
         /// normal.
         /// </summary>
         public static List<CompoundStructureLayerInfo> GetAllLayers(Floor floor)
@@ -244,7 +244,9 @@ namespace FenveRex.Extentions.Calculate.Profile
 
                     if (layers != null)
                     {
-                        XYZ ptStart = XYZ.Zero;
+                        Face topFace = floor.GetGeometryObjectFromReference(HostObjectUtils.GetTopFaces(floor)[0]) as Face;
+                        MeshTriangle tri = topFace.Triangulate().get_Triangle(0);
+                        XYZ ptStart = (tri.get_Vertex(0) + tri.get_Vertex(1) + tri.get_Vertex(2)) / 3.0;
                         XYZ ptOnFloor = floor.GetVerticalProjectionPoint(ptStart, FloorFace.Top);
 
                         XYZ orient = floor.GetNormalAtVerticalProjectionPoint(ptOnFloor, FloorFace.Top);

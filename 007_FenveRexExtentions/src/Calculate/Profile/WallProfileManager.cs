@@ -509,7 +509,7 @@ namespace FenveRex.Extentions.Calculate.Profile
         /// <summary>
         /// Picks the two profile curves whose midpoints, projected onto the location line, lie
         /// farthest from its middle: one along the line's direction and one against it. The loop is
-        /// split at those two curves. The group with the higher summed Z is returned as the top,
+        /// split at those two curves. The group with the higher average Z is returned as the top,
         /// and the other group is given back as the bottom. The two picked curves are the side
         /// curves.
         /// </summary>
@@ -641,14 +641,13 @@ namespace FenveRex.Extentions.Calculate.Profile
                         }
                     }
 
-                    // These are sums of the curves' mid-heights, not averages, so a group with
-                    // more curves can outweigh a group that sits higher. For example, two curves
-                    // at Z 1 give 2, which beats one curve at Z 1.5.
-                    double bottomAvZ = profileSideCurvesTmp.Sum(x => AverageZOfCurve(x));
-                    double mayBeBottomAvZ = profileBottomCurves.Sum(x => AverageZOfCurve(x));
+                    // These are averages of the curves' mid-heights, so the number of curves in a
+                    // group does not decide which group sits higher. An empty group counts as 0.
+                    double bottomAvZ = profileSideCurvesTmp.Select(x => AverageZOfCurve(x)).DefaultIfEmpty(0).Average();
+                    double mayBeBottomAvZ = profileBottomCurves.Select(x => AverageZOfCurve(x)).DefaultIfEmpty(0).Average();
 
-                    // The group with the lower sum ends up as the bottom curves, and the group
-                    // with the higher sum is returned as the top.
+                    // The group with the lower average ends up as the bottom curves, and the group
+                    // with the higher average is returned as the top.
                     if (bottomAvZ < mayBeBottomAvZ)
                     {
                         List<Curve> tmp = profileSideCurvesTmp;
@@ -877,10 +876,10 @@ namespace FenveRex.Extentions.Calculate.Profile
                         }
                     }
 
-                    // These are sums of mid-heights, so the number of curves in each group affects
-                    // which group becomes the top.
-                    double bottomAvZ = profileSideCurvesTmp.Sum(x => AverageZOfCurve(x));
-                    double mayBeBottomAvZ = profileBottomCurves.Sum(x => AverageZOfCurve(x));
+                    // These are averages of mid-heights, so the number of curves in each group does
+                    // not affect which group becomes the top. An empty group counts as 0.
+                    double bottomAvZ = profileSideCurvesTmp.Select(x => AverageZOfCurve(x)).DefaultIfEmpty(0).Average();
+                    double mayBeBottomAvZ = profileBottomCurves.Select(x => AverageZOfCurve(x)).DefaultIfEmpty(0).Average();
 
                     if (bottomAvZ < mayBeBottomAvZ)
                     {

@@ -193,6 +193,26 @@ namespace Tests.Part007.Bid
         }
 
         [Fact]
+        public void ARowDeletedAfterASortStaysOutOfTheTreesRows()
+        {
+            var host = AddinHost.Start("biddata.xml");
+            int[] shown = null;
+            Run(host, bidData =>
+            {
+                Select(bidData, "Mark", 300);
+                Click(bidData, "menuItemSort");
+                bidData.dataGridView.ClearSelection();
+                Row(bidData, 301).Selected = true;
+                Click(bidData, "menuItemDeleteRows");
+                bidData.treeView.SelectedNode = bidData.treeView.Nodes[0].Nodes[0];
+                bidData.treeView.SelectedNode = bidData.treeView.Nodes[0];
+                shown = Ids(bidData).OrderBy(id => id).ToArray();
+            }, dialog => AddinHost.Find<Button>(dialog, "buttonOK").PerformClick());
+
+            Assert.Equal(new[] { 300, 302 }, shown);
+        }
+
+        [Fact]
         public void DistinctValuesSortAndCellFiltersOrderAndNarrowTheRows()
         {
             var host = AddinHost.Start("biddata.xml");

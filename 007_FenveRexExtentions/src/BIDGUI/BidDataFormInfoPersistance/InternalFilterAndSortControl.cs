@@ -272,6 +272,7 @@ namespace FenveRex.Extentions.BIDGUI.BidDataFormInfoPersistance
             try
             {
                 DataTable dt = _bidData.dataGridView.DataSource as DataTable;
+                Dictionary<DataRow, DataRow> previousRows = new Dictionary<DataRow, DataRow>(_bidData._newOldRows);
 
                 _bidData._newOldRows.Clear();
 
@@ -298,7 +299,7 @@ namespace FenveRex.Extentions.BIDGUI.BidDataFormInfoPersistance
                             }
 
                             tmp.Rows.Add(newRow);
-                            _bidData._newOldRows.Add(newRow, newRow);
+                            _bidData._newOldRows.Add(newRow, previousRows.ContainsKey(rowView.Row) ? previousRows[rowView.Row] : rowView.Row);
                         }
                     }
                     else

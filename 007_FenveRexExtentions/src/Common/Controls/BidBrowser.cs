@@ -1643,6 +1643,7 @@ namespace FenveRex.Extentions.Common.Controls
                 // path; a SortDataEvent handler must fill the new table and the map itself.
                 // Without a bound DataTable nothing happens.
                 DataTable t = dataGridView.DataSource as DataTable;
+                Dictionary<DataRow, DataRow> previousRows = new Dictionary<DataRow, DataRow>(_newOldRows);
                 _newOldRows.Clear();
                 if (t != null)
                 {
@@ -1663,7 +1664,7 @@ namespace FenveRex.Extentions.Common.Controls
                                 }
                             }
                             tmpTable.Rows.Add(selectedRow);
-                            _newOldRows.Add(selectedRow, selectedRow);
+                            _newOldRows.Add(selectedRow, previousRows.ContainsKey(drView.Row) ? previousRows[drView.Row] : drView.Row);
                         }
                     }
                     else
@@ -1906,8 +1907,7 @@ namespace FenveRex.Extentions.Common.Controls
                     TreeNode selectedNode = this.treeView.SelectedNode;
                     DataRow newRow = _dataTable.NewRow();
 
-                    // Cell i is written to column i of the new row, so grid columns must follow
-                    // _dataTable's column order.
+                    // Each cell is written to the column of the same name in the new row.
                     CloneWithValues(selectedRow, newRow);
 
                     // When the grid shows every row, the grid index is used as the table index.
@@ -1957,11 +1957,11 @@ namespace FenveRex.Extentions.Common.Controls
                 // copied one.
                 if (rowFrom.Cells[i].OwningColumn.Name.ToLower().Equals("guid"))
                 {
-                    rowTo[i] = Guid.NewGuid().ToString();
+                    rowTo[rowFrom.Cells[i].OwningColumn.Name] = Guid.NewGuid().ToString();
                 }
                 else
                 {
-                    rowTo[i] = rowFrom.Cells[i].Value;
+                    rowTo[rowFrom.Cells[i].OwningColumn.Name] = rowFrom.Cells[i].Value;
                 }
             }
             return rowTo;

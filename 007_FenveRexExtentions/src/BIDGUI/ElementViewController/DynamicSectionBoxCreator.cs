@@ -565,10 +565,10 @@ namespace FenveRex.Extentions.BIDGUI.ElementViewController
                                 min = new XYZ(outline.MinimumPoint.X, outline.MinimumPoint.Y, outline.MinimumPoint.Z - 1D);
                                 max = new XYZ(outline.MaximumPoint.X, outline.MaximumPoint.Y, outline.MaximumPoint.Z + 1D);
                             }
-                            // This test uses the values after the padding above. When it passes,
+                            // This test uses the raw outline, as the one above. When it passes,
                             // the corners are taken again from the raw outline, and the top is
                             // lowered by 0.5.
-                            if (Math.Abs(min.Z - max.Z) >= 4d)
+                            if (Math.Abs(outline.MinimumPoint.Z - outline.MaximumPoint.Z) >= 4d)
                             {
                                 min = new XYZ(outline.MinimumPoint.X, outline.MinimumPoint.Y, outline.MinimumPoint.Z);
                                 max = new XYZ(outline.MaximumPoint.X, outline.MaximumPoint.Y, outline.MaximumPoint.Z - 0.5);

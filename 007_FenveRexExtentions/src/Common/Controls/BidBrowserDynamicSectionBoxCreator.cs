@@ -187,8 +187,8 @@ namespace FenveRex.Extentions.Common.Controls
                         else
                         {
                             // With no level above, the top falls back to a fixed elevation of 100
-                            // before the offset below.
-                            max1 = 100;
+                            // before the offset below, or to 100 above a level already that high.
+                            max1 = maxSelected < 100 ? 100 : maxSelected + 100;
                         }
 
                         // Both ends drop by 1. Example: levels at 0, 10 and 20 with only 10
@@ -383,7 +383,7 @@ namespace FenveRex.Extentions.Common.Controls
                                 // Boxes 4 or more units tall keep their bottom and lose 0.5 from
                                 // the top. Both tests read the outline's unpadded points. Heights
                                 // from 3 up to 4 are left as they are.
-                                if (Math.Abs(min.Z - max.Z) >= 4)
+                                if (Math.Abs(outline.MinimumPoint.Z - outline.MaximumPoint.Z) >= 4)
                                 {
                                     min = new XYZ(outline.MinimumPoint.X, outline.MinimumPoint.Y, outline.MinimumPoint.Z);
                                     max = new XYZ(outline.MaximumPoint.X, outline.MaximumPoint.Y, outline.MaximumPoint.Z - 0.5);

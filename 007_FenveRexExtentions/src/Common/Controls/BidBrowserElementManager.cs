@@ -37,6 +37,7 @@ namespace FenveRex.Extentions.Common.Controls
         /// on the unhide menu item and when the form closes.
         /// </summary>
         protected ElementSet _hiddenElements;
+        private Autodesk.Revit.DB.View _hiddenView;
 
         protected Form _form;
 
@@ -481,6 +482,7 @@ namespace FenveRex.Extentions.Common.Controls
                 subTransUnHide = new SubTransaction(_document);
                 if (subTransUnHide.Start().Equals(TransactionStatus.Started))
                 {
+                    _hiddenView = view;
                     FilteredElementCollector collector = new FilteredElementCollector(view.Document, view.Id);
                     ICollection<Element> elements = collector.WhereElementIsNotElementType().ToElements();
                     foreach (Element elem in elements)
@@ -498,11 +500,11 @@ namespace FenveRex.Extentions.Common.Controls
 
                     // Only elements that really became hidden are kept, so unhiding later touches
                     // nothing this call did not hide.
-                    foreach (Element element in _hiddenElements)
+                    foreach (Element element in _hiddenElements.Cast<Element>().ToList())
                         if (!element.IsHidden(view))
                             _hiddenElements.Erase(element);
 
-                    foreach (Element element in elementsToIsolate)
+                    foreach (Element element in elementsToIsolate.Cast<Element>().ToList())
                         if (element != null && !element.IsHidden(view))
                             elementsToIsolate.Erase(element);
                 }
@@ -549,7 +551,7 @@ namespace FenveRex.Extentions.Common.Controls
         }
 
         /// <summary>
-        /// Unhides each element still hidden in the active view one at a time, then empties the
+        /// Unhides each element still hidden in the view it was hidden in one at a time, then empties the
         /// given set, so a second call does nothing.
         /// </summary>
         private void UnhideHiddenElements(ElementSet elements)
@@ -563,11 +565,11 @@ namespace FenveRex.Extentions.Common.Controls
                     if (subTransUnHide.Start().Equals(TransactionStatus.Started))
                     {
                         foreach (Element element in elements)
-                            if (element != null && element.IsHidden(_document.ActiveView))
+                            if (element != null && element.IsHidden(_hiddenView ?? _document.ActiveView))
                             {
                                 ElementSet listHiddenElements = new ElementSet();
                                 listHiddenElements.Insert(element);
-                                ViewUtils.UnHideElements(_document.ActiveView, listHiddenElements);
+                                ViewUtils.UnHideElements(_hiddenView ?? _document.ActiveView, listHiddenElements);
                             }
 
                         elements.Clear();

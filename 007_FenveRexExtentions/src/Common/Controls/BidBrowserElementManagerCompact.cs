@@ -41,6 +41,7 @@ namespace FenveRex.Extentions.Common.Controls
         protected bool _linkedFile;
         protected Panel _panel;
         protected bool _isLoaded;
+        private View _hiddenView;
 
         #region CTORS
 
@@ -364,9 +365,9 @@ namespace FenveRex.Extentions.Common.Controls
 
         private void miIsolateSelectedElementsInActiveView_Click(object sender, EventArgs e)
         {
-            // Assumes a selection pass has already run; _selectedElements is null until
+            // _selectedElements is null until
             // RetrieveSelectedRows is first called.
-            _selectedElements.Clear();
+            if (_selectedElements != null) { _selectedElements.Clear(); }
             RetrieveSelectedRows();
             ElementSet elementsToIsolate = new ElementSet();
 
@@ -401,6 +402,7 @@ namespace FenveRex.Extentions.Common.Controls
             // Start the SubTransaction
             if (t.Start() == TransactionStatus.Started)
             {
+                _hiddenView = view;
                 //First of all collect all element in active view
                 FilteredElementCollector collector = (new FilteredElementCollector(view.Document, view.Id));
                 ICollection<Element> elements = collector.WhereElementIsNotElementType().ToElements();
@@ -430,7 +432,7 @@ namespace FenveRex.Extentions.Common.Controls
                 
 
                 //Check if element is hidden and if not delete it from hiddenElements collection
-                foreach (Element e in _hiddenElements)
+                foreach (Element e in _hiddenElements.Cast<Element>().ToList())
                 {
                     if (!e.IsHidden(view))
                     {
@@ -439,7 +441,7 @@ namespace FenveRex.Extentions.Common.Controls
                 }
 
                 //Erace from selected elements collection element, that is not hidden
-                foreach (Element e in elementsToIsolate)
+                foreach (Element e in elementsToIsolate.Cast<Element>().ToList())
                 {
                     if ((e != null) && !e.IsHidden(view))
                     {
@@ -482,7 +484,7 @@ namespace FenveRex.Extentions.Common.Controls
         #region HIDING ELEMENTS
 
         /// <summary>
-        /// Unhides one element at a time, and only those still hidden in the active view. The
+        /// Unhides one element at a time, and only those still hidden in the view they were hidden in. The
         /// passed set is then cleared; callers pass _hiddenElements, so that record is emptied too.
         /// </summary>
         private void UnhideHiddenElements(ElementSet elements)
@@ -495,11 +497,11 @@ namespace FenveRex.Extentions.Common.Controls
                 {
                     foreach (Element element in elements)
                     {
-                        if ((element != null) && element.IsHidden(_document.ActiveView))
+                        if ((element != null) && element.IsHidden(_hiddenView ?? _document.ActiveView))
                         {
                             ElementSet e = new ElementSet();
                             e.Insert(element);
-                            ViewUtils.UnHideElements(_document.ActiveView, e);
+                            ViewUtils.UnHideElements(_hiddenView ?? _document.ActiveView, e);
                         }
                     }
 

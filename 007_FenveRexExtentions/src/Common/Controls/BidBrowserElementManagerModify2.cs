@@ -51,6 +51,7 @@ namespace FenveRex.Extentions.Common.Controls
         /// List of hidden Revit <see cref="Element"/> objects.
         /// </summary>
         protected ElementSet _hiddenElements;
+        private View _hiddenView;
 
         /// <summary>
         /// Is the parent form a modeless form
@@ -1042,6 +1043,7 @@ namespace FenveRex.Extentions.Common.Controls
                 subTransationIsolate = new SubTransaction(_document);
                 if (subTransationIsolate.Start() == TransactionStatus.Started)
                 {
+                    _hiddenView = view;
                     FilteredElementCollector viewElementCollector = new FilteredElementCollector(view.Document, view.Id);
                     ICollection<Element> viewElements = viewElementCollector.WhereElementIsNotElementType().ToElements();
 
@@ -1065,11 +1067,11 @@ namespace FenveRex.Extentions.Common.Controls
                         MessageBox.Show("ERROR: " + ex.Message);
                     }
 
-                    foreach (Element element in _hiddenElements)
+                    foreach (Element element in _hiddenElements.Cast<Element>().ToList())
                     {
                         if (!element.IsHidden(view)) { _hiddenElements.Erase(element); }
                     }
-                    foreach (Element element in elementsToIsolate)
+                    foreach (Element element in elementsToIsolate.Cast<Element>().ToList())
                     {
                         // This removes from the caller's set every isolated element that is still
                         // visible. When the method returns, the set holds only the isolated
@@ -1169,14 +1171,14 @@ namespace FenveRex.Extentions.Common.Controls
                         foreach (Element e in elements)
                         {
                             // Each element is unhidden on its own, and only if it is still hidden
-                            // in the active view. Elements the user already unhid by hand are
+                            // in the view they were hidden in. Elements the user already unhid by hand are
                             // passed over.
-                            if (e != null && e.IsHidden(_document.ActiveView))
+                            if (e != null && e.IsHidden(_hiddenView ?? _document.ActiveView))
                             {
                                 // A single-element set is built for each unhide call.
                                 ElementSet eset = new ElementSet();
                                 eset.Insert(e);
-                                ViewUtils.UnHideElements(_document.ActiveView, eset);
+                                ViewUtils.UnHideElements(_hiddenView ?? _document.ActiveView, eset);
                             }
                         }
                         // The tracked set is emptied inside the sub-transaction, before the

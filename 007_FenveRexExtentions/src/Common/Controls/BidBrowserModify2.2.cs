@@ -87,9 +87,8 @@ namespace FenveRex.Extentions.Common.Controls
                             if (!string.IsNullOrEmpty(number))
                                 name = number;
                         }
-                        // param is dereferenced here without a null check, so a spatial element
-                        // lacking ROOM_NUMBER throws at this point.
-                        spaceNode = new TreeNode(spaceElement.Category.Name + " " +  param.Definition.Name + " : "  + name);
+                        // A spatial element lacking ROOM_NUMBER is shown without the parameter name.
+                        spaceNode = new TreeNode(spaceElement.Category.Name + " " +  (param != null ? param.Definition.Name : string.Empty) + " : "  + name);
                     }
                     else
                         spaceNode = new TreeNode(FenveRex.Extentions.Utilities.TranslationUtilities.GetMessageText("globalCaptionEmptyPlus"));

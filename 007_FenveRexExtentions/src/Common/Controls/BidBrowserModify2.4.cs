@@ -602,7 +602,8 @@ namespace FenveRex.Extentions.Common.Controls
                 DataTable dataTable = dataGridView.DataSource
                     as DataTable;
                 // The row map is rebuilt from scratch. In the default path each new row maps to
-                // itself, because the sorted copy replaces the grid table.
+                // the source row of the grid row it was copied from.
+                var previousRows = _newOldRows.ToDictionary(p => p.Key, p => p.Value);
                 _newOldRows.Clear();
                 if (dataTable != null)
                 {
@@ -627,7 +628,7 @@ namespace FenveRex.Extentions.Common.Controls
                                 }
                             }
                             tmpTable.Rows.Add(newRow);
-                            _newOldRows.Add(newRow, newRow);
+                            _newOldRows.Add(newRow, previousRows.ContainsKey(rowView.Row) ? previousRows[rowView.Row] : newRow);
                         }
                     }
                     else

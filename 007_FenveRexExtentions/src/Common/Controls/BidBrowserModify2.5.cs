@@ -80,7 +80,7 @@ namespace FenveRex.Extentions.Common.Controls
 						if (definition != null)
 						{
 							Parameter parameter = ParameterUtils.GetParameter(element, definition);
-							switch (parameter.StorageType)
+							switch (parameter?.StorageType)
 							{
 								case StorageType.Integer:
 									if (parameter.Definition.ParameterType == ParameterType.YesNo)
@@ -191,6 +191,10 @@ namespace FenveRex.Extentions.Common.Controls
 					catch (Exception ex)
 					{
 						DebugUtils.WriteLine(ex);
+						if (!this.IsAssemblyTypeNameInUse(text2))
+						{
+							break;
+						}
 						text2 = item2.Value + num5;
 						num5++;
 					}
@@ -297,7 +301,7 @@ namespace FenveRex.Extentions.Common.Controls
 					if (definition != null)
 					{
 						Parameter parameter = ParameterUtils.GetParameter(element, definition);
-						switch (parameter.StorageType)
+						switch (parameter?.StorageType)
 						{
 							case StorageType.Integer:
 								if (parameter.Definition.ParameterType == ParameterType.YesNo)
@@ -394,6 +398,10 @@ namespace FenveRex.Extentions.Common.Controls
 					catch (Exception ex)
 					{
 						DebugUtils.WriteLine(ex);
+						if (!this.IsAssemblyTypeNameInUse(text2))
+						{
+							break;
+						}
 						text2 = item3.Value + num5;
 						num5++;
 					}
@@ -523,6 +531,11 @@ namespace FenveRex.Extentions.Common.Controls
 				DebugUtils.WriteLine(" aaaa  ", ex);
 			}
 			return false;
+		}
+
+		private bool IsAssemblyTypeNameInUse(string name)
+		{
+			return new FilteredElementCollector(this._uiApp.ActiveUIDocument.Document).OfClass(typeof(AssemblyInstance)).Cast<AssemblyInstance>().Any((AssemblyInstance a) => string.Equals(a.AssemblyTypeName, name, StringComparison.OrdinalIgnoreCase));
 		}
 
 		private void dataGridView_UserDeletingRow(object sender, DataGridViewRowCancelEventArgs e)

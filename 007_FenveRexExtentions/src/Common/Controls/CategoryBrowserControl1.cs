@@ -315,7 +315,7 @@ namespace FenveRex.Extentions.Common.Controls
 
         /// <summary>
         /// Here the set holds family or type ids, not category ids, and it is also stored as
-        /// familyHash; fillTreeViewFiltered then walks it as the outer loop of categories.
+        /// familyHash; fillTreeViewFiltered then walks the categories of its elements.
         /// </summary>
         public void Init(UIApplication uiApp, HashSet<ElementId> familiesHash, bool filteredFamilies)
         {
@@ -611,10 +611,15 @@ namespace FenveRex.Extentions.Common.Controls
                     .Select(g => Tuple.Create(g.Key, g.GroupBy(c => c.Family.Name, c => c)));
 
                 bool isFamilySymbol = false;
-                // The outer loop runs over familyHash, and a family is placed under a root only
-                // when its category id equals the current outer id, so a family lands in a root
-                // only if its category id is also in the set.
-                foreach (var cat in familyHash)
+                // The outer loop runs over the distinct categories of the filtered elements, and a
+                // family is placed under a root only when its category id equals the current
+                // outer id.
+                foreach (var cat in filteredFamilies
+                    .Select(id => CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, id))
+                    .Select(el => el is Family ? (el as Family).FamilyCategory.Id : (el is FamilySymbol ? el.Category.Id : null))
+                    .Where(c => c != null)
+                    .GroupBy(c => c.IntegerValue)
+                    .Select(g => g.First()))
                 {
                     TreeNode typeRootNode = null;
                     foreach (var elementItem in filteredFamilies)
@@ -625,7 +630,7 @@ namespace FenveRex.Extentions.Common.Controls
                         {
                             Family family = element as Family;
 
-                            if (family.FamilyCategory.Id == cat)
+                            if (family.FamilyCategory.Id.IntegerValue == cat.IntegerValue)
                             {
                                 if (typeRootNode == null)
                                 {
@@ -1725,6 +1730,7 @@ namespace FenveRex.Extentions.Common.Controls
             TreeNodeTagInfo tagInfo = (TreeNodeTagInfo)e.Node.Tag;
             if (tagInfo == null)
                 return;
+            this.ImageListImagesLarge.Images.Clear();
 
             if (e.Node.Level == 0)
             {
@@ -2172,8 +2178,8 @@ namespace FenveRex.Extentions.Common.Controls
             // Both the height and the width parameter are read twice, once as a number and once as
             // display text; the display text is what appears in the label, and the numbers are
             // only passed through.
-            string width = ParameterUtils.GetParameter(elementFs, BuiltInParameter.CTR_HEIGHT).AsValueString();
-            string height = ParameterUtils.GetParameter(elementFs, BuiltInParameter.CTR_WIDTH).AsValueString();
+            string width = ParameterUtils.GetParameter(elementFs, BuiltInParameter.CTR_WIDTH).AsValueString();
+            string height = ParameterUtils.GetParameter(elementFs, BuiltInParameter.CTR_HEIGHT).AsValueString();
             getWithoutEmptyDecimals(parameterRoomHeight, parameterRoomWidth, ref width, ref height);
             findUnitNameAddin(elementFs.Name, ref first, ref second, ref separatorX);
             string name = string.Empty;
@@ -2298,10 +2304,10 @@ namespace FenveRex.Extentions.Common.Controls
                 parameterRoomWidth2 = parameterRoomWidth;
             }
 
-            string width = NordeMex.ElementUtils.ParameterUtils.GetParameter(windowElement, BuiltInParameter.CTR_HEIGHT).AsValueString();
-            string height = NordeMex.ElementUtils.ParameterUtils.GetParameter(windowElement, BuiltInParameter.CTR_WIDTH).AsValueString();
-            string width1 = NordeMex.ElementUtils.ParameterUtils.GetParameter(fs, BuiltInParameter.CTR_HEIGHT).AsValueString();
-            string height1 = NordeMex.ElementUtils.ParameterUtils.GetParameter(fs, BuiltInParameter.CTR_WIDTH).AsValueString();
+            string width = NordeMex.ElementUtils.ParameterUtils.GetParameter(windowElement, BuiltInParameter.CTR_WIDTH).AsValueString();
+            string height = NordeMex.ElementUtils.ParameterUtils.GetParameter(windowElement, BuiltInParameter.CTR_HEIGHT).AsValueString();
+            string width1 = NordeMex.ElementUtils.ParameterUtils.GetParameter(fs, BuiltInParameter.CTR_WIDTH).AsValueString();
+            string height1 = NordeMex.ElementUtils.ParameterUtils.GetParameter(fs, BuiltInParameter.CTR_HEIGHT).AsValueString();
             string width2 = null;
             string height2 = null;
 

@@ -51,7 +51,7 @@ namespace FenveRex.Extentions.Common.Controls.DataReader
                         }
                         else
                         {
-                            retDict.Add(col.ColumnName, new DataReaderParameterInfo(ParameterType.Text));
+                            retDict.Add(col.ColumnName, new DataReaderParameterInfo(ParameterType.Text, UnitType.UT_Undefined, DisplayUnitType.DUT_UNDEFINED));
                         }
                     }
                 }

@@ -83,10 +83,10 @@ namespace FenveRex.Extentions.Common.Controls.DataReader
                         // empty key would collide across types.
                         continue;
                     }
-                    // Match is by exact string: Item4 always ends with a trailing space from the
-                    // join, so it equals the enum name only if that name ends in a space; as
-                    // written the else branch decides the group.
-                    var ut = nPUCollectori.Where(w => w.Item4.Equals(parameterTypesName)).FirstOrDefault();
+                    // Match is by exact string once the spaces added by the join are removed, so
+                    // "HVAC Power " is compared as "HVACPower"; the else branch decides the group
+                    // only when no unit type matches.
+                    var ut = nPUCollectori.Where(w => w.Item4.Replace(" ", string.Empty).Equals(parameterTypesName)).FirstOrDefault();
                     if (ut != null)
                     {
                         if (!temp.ContainsKey(ut.Item3))

@@ -161,7 +161,7 @@ namespace FenveRex.Extentions.Common.Controls.DataSerializations
 
 		static public ElementFilter Load(string filename)
 		{
-			ElementFilter result = null;
+			ElementFilter result = new ElementFilter();
 
 			result.SerializationName = filename;
 

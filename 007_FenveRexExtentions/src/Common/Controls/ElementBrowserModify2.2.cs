@@ -747,12 +747,17 @@ namespace FenveRex.Extentions.Common.Controls
                     catch (Exception)
                     {
                         // Any failure while setting the value rolls back this method's own
-                        // transaction. The exception is swallowed, and the grid cell keeps the
-                        // edited value.
+                        // transaction. The exception is swallowed, and the grid is reloaded from
+                        // the model so it shows the stored value.
                         if (tx != null)
                         {
                             TransactionUtilities.RollBack(tx);
                         }
+                        try
+                        {
+                            this.RefreshDataHEAVY(false, false);
+                        }
+                        catch { }
                     }
 
                 }

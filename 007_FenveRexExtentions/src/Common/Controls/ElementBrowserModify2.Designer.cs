@@ -105,6 +105,8 @@ namespace FenveRex.Extentions.Common.Controls
 
                         Parameter selectedParameter = ParameterUtils.GetParameter(selectedRowHostElement, parameterName);
 
+                        string selectedParameterName = selectedParameter != null ? selectedParameter.Definition.Name : null;
+
                         IEnumerable<Tuple<String, Parameter>> Parameters = bidBrowser.dataGridView.Columns.Cast<DataGridViewColumn>().Where(col => col.HeaderCell.Value.ToString()
                         != Localization.GetString("globalCaptionEditUnit"))
                         .Select(coli => new Tuple<String, Parameter>(coli.HeaderCell.Value.ToString(), ParameterUtils.GetParameter(selectedRowHostElement, coli.HeaderCell.Value.ToString())))
@@ -171,7 +173,7 @@ namespace FenveRex.Extentions.Common.Controls
                                         {
 
                                             selectedParameter =
-                                            ParameterUtils.GetParameter(element, selectedParameter.Definition.Name);
+                                            ParameterUtils.GetParameter(element, selectedParameterName);
 
                                             switch (selectedParameter.StorageType)
                                             {

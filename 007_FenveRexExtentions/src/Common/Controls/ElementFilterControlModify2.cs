@@ -941,12 +941,12 @@ namespace FenveRex.Extentions.Common.Controls
                         var deleteL = true;
                         foreach (var field in _filter.Fields)
                         {
-                            if (field.GroupCollection.Any(x => x == "Selected Parameters"))
+                            if ((item.Tag as string) == field.Name && field.GroupCollection.Any(x => x == "Selected Parameters"))
                             {
                                 deleteL = true;
                                 break;
                             }
-                            else if (item.Text == field.Name)
+                            else if ((item.Tag as string) == field.Name)
                             {
                                 deleteL = false;
                                 break;
@@ -1111,7 +1111,7 @@ namespace FenveRex.Extentions.Common.Controls
             // Tag always holds Name, and all lookups and serialization key on it.
             listItem.Tag = field.Name;
             listItem.Checked = itemChecked;
-            if (!ListViewItemsConains(listItem.Tag as string))
+            if (!ContainsField(listItem.Tag as string))
                 this.listViewFields.Items.Add(listItem);
             // The column is resized after each add, so long captions stay visible without a manual
             // refresh.

@@ -94,7 +94,7 @@ namespace FenveRex.Extentions.Common.Controls
                                 Parameter p = ParameterInfo.GetParameterInstanceOrType(e.Element, pi, ref isParameterInstance);
                                 if (p != null)
                                 {
-                                    if (!allParameters.ContainsKey(pi.Name))
+                                    if (!allParameters.ContainsKey(pi.Name) && !allParameters.ContainsKey(p.Definition.Name))
                                     {
                                         allParameters.Add(p.Definition.Name, pi);
                                     }

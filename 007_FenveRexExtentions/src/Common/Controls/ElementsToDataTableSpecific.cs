@@ -312,7 +312,7 @@ namespace FenveRex.Extentions.Common.Controls
                 dataRow[GlobalConstantsBid.ZALTEZAElementHIDParameters_ParameterName] = hashSetOfParameterNamesNotReadOnly;
                 
                 dataRow["Type"] = e.Element.Name;
-                dataRow["Document"] = e.Element.Document;
+                dataRow["Document"] = e.Element.Document.Title;
                 dataRow["Id"] = e.Id;
                 dataRow["Category"] = e.Category;
                 dataRow["Phase"] = e.Phase;

@@ -47,6 +47,7 @@ namespace FenveRex.Extentions.Common.Controls
 
         public FamilySearchControl()
         {
+            InitializeComponent();
         }
 
         /// <summary>

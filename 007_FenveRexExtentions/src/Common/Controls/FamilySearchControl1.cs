@@ -284,8 +284,8 @@ namespace FenveRex.Extentions.Common.Controls
                             Parameter pDepthFamily = ParameterUtils.GetParameter(f, BuiltInParameter.FAMILY_HEIGHT_PARAM);
                             Parameter pWidth = ParameterUtils.GetParameter(e, BuiltInParameter.FAMILY_WIDTH_PARAM);
                             Parameter pDepth = ParameterUtils.GetParameter(e, BuiltInParameter.FAMILY_HEIGHT_PARAM);
-                            Double width = pWidth.AsDouble();
-                            Double depth = pDepth.AsDouble();
+                            Double width = pWidth != null ? pWidth.AsDouble() : 0.0;
+                            Double depth = pDepth != null ? pDepth.AsDouble() : 0.0;
                             // 0.0001 is in Revit internal length units. A type is skipped only
                             // when both width and height are below it. For example, width 3.0 and
                             // height 0 is kept.

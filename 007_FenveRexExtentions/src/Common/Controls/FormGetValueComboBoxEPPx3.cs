@@ -92,6 +92,7 @@ namespace FenveRex.Extentions.Common.Controls
             {
                 case "System.Boolean":
                     checkBoxValue.Visible = true;
+                    this.Height += checkBoxValue.Bottom - comboBoxValues2.Bottom;
                     checkBoxValue.Focus();
                     checkBoxValue.Select();
                     break;
@@ -102,6 +103,7 @@ namespace FenveRex.Extentions.Common.Controls
                 case "System.Integer":
                     labelValue.Visible = true;
                     tbValue.Visible = true;
+                    this.Height += tbValue.Bottom - comboBoxValues2.Bottom;
                     tbValue.Focus();
                     tbValue.Select();
                     break;

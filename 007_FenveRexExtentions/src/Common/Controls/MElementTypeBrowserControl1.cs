@@ -967,11 +967,13 @@ namespace FenveRex.Extentions.Common.Controls
             {
                 Element element = NordeMex.ElementUtils.CollectorUtils.GetElement(_document, elementId);
                 FamilyInstance fi = (FamilyInstance) element;
+                // Only the first selected instance of each family is kept, so every kept instance
+                // adds exactly one dictionary entry.
+                if (winToAssemblyFamily.ContainsKey(fi.Symbol.Family))
+                    continue;
                 instances.Add(fi);
                 names.Add(fi.Symbol.Name);
                 _families.Add(fi.Symbol.Family);
-                // Dictionary.Add throws ArgumentException when two selected instances share a
-                // family, so the selection may hold at most one instance per family.
                 winToAssemblyFamily.Add(fi.Symbol.Family, fi.Symbol.Name);
             }
 
@@ -1828,7 +1830,7 @@ namespace FenveRex.Extentions.Common.Controls
 
         /// <summary>
         /// Dispatches on tree depth. Level 0 lists all children of a root, level 1 shows the node
-        /// itself, and level 2 shows one family symbol. A node without a tag leaves the list
+        /// itself or, for a family node, its types, and level 2 shows one family symbol. A node without a tag leaves the list
         /// unchanged.
         /// </summary>
         private void familyTree_AfterSelect(object sender, TreeViewEventArgs e)
@@ -1864,7 +1866,7 @@ namespace FenveRex.Extentions.Common.Controls
         }
 
         /// <summary>
-        /// One list item per child node. A child without a preview gets a blank bitmap, and that
+        /// One list item per child type node. A child without a preview gets a blank bitmap, and that
         /// bitmap is also stored back in the tag so later visits reuse it.
         /// </summary>
         private void addCategoryImagesToListView(ElementId catId, TreeNode rootNode)
@@ -1890,8 +1892,11 @@ namespace FenveRex.Extentions.Common.Controls
                     // shows an image under that key.
                     ImageListImagesLarge.Images.Add(tagInfo.TypeId.IntegerValue.ToString(), tagInfo.PreviewImage);
                     Element element = NordeMex.ElementUtils.CollectorUtils.GetElement(_document, tagInfo.TypeId);
-                    // The hard cast requires each child's id to resolve to an ElementType.
-                    ElementType fsTemp = (ElementType) element;
+                    // Children whose id does not resolve to an ElementType, such as family nodes,
+                    // are skipped.
+                    ElementType fsTemp = element as ElementType;
+                    if (fsTemp == null)
+                        continue;
                     listItem.Text = NordeMex.ElementUtils.ParameterUtils.GetParameterValue(fsTemp, BuiltInParameter.SYMBOL_NAME_PARAM) as string;
 
                     if (assemblys)
@@ -1995,7 +2000,7 @@ namespace FenveRex.Extentions.Common.Controls
         }
 
         /// <summary>
-        /// Shows a single item for the node itself. Any failure while building it is swallowed,
+        /// Shows a single item for a type node, or the types under a family node. Any failure while building it is swallowed,
         /// leaving the list empty.
         /// </summary>
         private void addTypeImagesToListView(ElementId elementId, TreeNode rootNode)
@@ -2010,6 +2015,12 @@ namespace FenveRex.Extentions.Common.Controls
                 {
                     TreeNode tn = rootNode;
                     TreeNodeTagInfo tagInfo = (TreeNodeTagInfo) tn.Tag;
+
+                    if (NordeMex.ElementUtils.CollectorUtils.GetElement(_document, tagInfo.TypeId) is Family)
+                    {
+                        addCategoryImagesToListView(tagInfo.CategoryId, rootNode);
+                        return;
+                    }
 
                     if (tagInfo.PreviewImage == null)
                     {

@@ -90,7 +90,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                                 // A row without an element object is still listed, captioned only
                                 // by its unique ID.
                                 ElementInfoCS elementInfoCS = dr[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid] as ElementInfoCS;
-                                if (elementInfoCS != null)
+                                if (elementInfoCS != null && elementInfoCS.Element != null)
                                 {
                                     string familyName = "";
                                     string typeName = "";
@@ -127,6 +127,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                     }
                 }
             }
+            this.bidBrowser.treeView.EndUpdate();
             root.Expand();
 
             // With a single group under the root, that group is expanded too so the user sees one

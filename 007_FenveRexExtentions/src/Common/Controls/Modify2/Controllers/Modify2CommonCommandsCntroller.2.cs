@@ -171,11 +171,16 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                 if (element != null && !DocumentUtils.IsActiveUIDocument(uiApp, element.Document))
                     return false;
             }
-            // Only the first element's category is tested here, and any window first makes the
-            // result true unless skylights and windows are mixed; the count loop below runs only
-            // when the first element is not a window.
-            if (selectedElements[0].Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
+            // When the first element is a window, every other element must be a window too, and
+            // skylights and windows must not be mixed; the count loop below runs only when the
+            // first element is not a window.
+            if (selectedElements.Count > 0 && selectedElements[0] != null && selectedElements[0].Category != null
+                && selectedElements[0].Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
             {
+                if (selectedElements.Any(x => x != null && (x.Category == null || x.Category.Id.IntegerValue != (int)BuiltInCategory.OST_Windows)))
+                {
+                    return false;
+                }
                 var ids = selectedElements.GetElementIds();
                 if (ids.isAtLeastOneSkylightAndOneWindow(_uiApp))
                 {
@@ -190,7 +195,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
             }
             foreach (var element in selectedElements)
             {
-                if (element.Category == null)
+                if (element == null || element.Category == null)
                 {
                     return false;
                 }
@@ -199,8 +204,8 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                     windowFoundCount++;
                 }
             }
-            // An empty list gives false because of the zero check; the indexing above already
-            // needs at least one element.
+            // An empty list gives false because of the zero check; the first-element test above
+            // is skipped for it.
             if (windowFoundCount == selectedElements.Count)
             {
                 if (windowFoundCount != 0)

@@ -195,7 +195,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
             Autodesk.Revit.DB.Family fam = null;
             // The dialog lists only the types of a single family, so a mixed-family selection is
             // refused before the list is built.
-            if (!CheckIfChangeTypeIsAvailable (selectedElements, out fam))
+            if (!CheckIfChangeTypeIsAvailable (selectedElements, out fam) || fam == null)
             {
                 return;
             }

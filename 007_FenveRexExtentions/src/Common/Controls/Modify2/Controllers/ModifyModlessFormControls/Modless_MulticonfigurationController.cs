@@ -158,6 +158,12 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessF
                 {
                     string targetParametersData = null;
                     string groupingConfigurationData = null;
+                    GetFiles(configurationName, out targetParametersData, out groupingConfigurationData);
+                    if (!string.Equals(configurationName, oldName, StringComparison.OrdinalIgnoreCase) && File.Exists(targetParametersData))
+                    {
+                        Utilities.MessageBoxUtilities.ShowText(Localization.GetString("messageConfiguration001", configurationName), MessageBoxIcon.Warning);
+                        return;
+                    }
                     // The files of the old name are deleted first; the new name's files are then
                     // rebuilt from the working files instead of being moved.
                     GetFiles(oldName, out targetParametersData, out groupingConfigurationData);

@@ -421,7 +421,12 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                 }
 
                 if (comboBox == null)
+                {
+                    bool wasLoaded = IsLoaded;
+                    IsLoaded = false;
                     SetSavedConfigurationItem();
+                    IsLoaded = wasLoaded;
+                }
             }
             catch (Exception ex)
             {
@@ -1008,6 +1013,16 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
 
                     if (!string.IsNullOrEmpty(newName))
                     {
+                        string dspExisting = null;
+                        string dsgExisting = null;
+                        GetFiles(newName, out dspExisting, out dsgExisting);
+                        if (!string.Equals(newName, selected, StringComparison.OrdinalIgnoreCase) && File.Exists(dspExisting))
+                        {
+                            //selectedParameters file exists
+                            MessageBoxUtilities.ShowText(Localization.GetString("messageConfiguration001", newName), MessageBoxIcon.Warning);
+                            return;
+                        }
+
                         string dspOld = null;
                         string dsgOld = null;
                         GetFiles(selected, out dspOld, out dsgOld);

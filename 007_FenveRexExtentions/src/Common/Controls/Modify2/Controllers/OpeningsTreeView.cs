@@ -138,9 +138,8 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                     TreeViewTag tvTag = new TreeViewTag(fieldName, Guid.NewGuid().ToString(), "New Opening");
                     DataRow drBid = bidBrowser.GetAditionalInfoDataRowUniqueID(bidBrowser.AdditionalInfo, originalDataRow[GlobalConstantsBid.ColumnName_UNIQUE_ID].ToString());
 
-                    // Throws if no additional-info row exists for the opening, because drBid is
-                    // not checked for null here.
-                    tvTag.OpeningInf = drBid[GlobalConstantsBid.ColumnName_OpeningInfo] as OpeningInfo;
+                    // Leaves OpeningInf null if no additional-info row exists for the opening.
+                    tvTag.OpeningInf = drBid != null ? drBid[GlobalConstantsBid.ColumnName_OpeningInfo] as OpeningInfo : null;
 
 
 
@@ -358,7 +357,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                                 {
 
                                 }
-                                if (val)
+                                if (val && cType1 == ElementChangeType.Change)
                                 {
                                     switch (cType1)
                                     {
@@ -367,9 +366,8 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                                         case ElementChangeType.Add:
                                             break;
                                         case ElementChangeType.Change:
-                                            // Only a Change value creates a node; the other cases
-                                            // leave groupingNode null, and that null is then
-                                            // dereferenced just below.
+                                            // Only a Change value reaches this switch; other values
+                                            // take the branch below, which always creates a node.
                                             groupingNode = parent.Nodes.Add("New Opening");
                                             tag = new TreeViewTag(groupingField, Guid.NewGuid().ToString(), "New Opening", cc);
                                             break;

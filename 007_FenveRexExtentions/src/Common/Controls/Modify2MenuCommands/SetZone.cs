@@ -85,8 +85,8 @@ namespace FenveRex.Extentions.Common.Controls.Modify2MenuCommands
                 // other rows are not checked.
                 var zone = uiApp.ActiveUIDocument.Document.Create.NewZone(NordeMex.ElementUtils.LevelUtils.Level(space), phase);
                 zone.Name = newZoneName;
-                // The new zone is cached only when a zone with the same name is already listed.
-                if (zones.Any(x => x.Name == newZoneName))
+                // The new zone is cached only when no zone with the same name is already listed.
+                if (!zones.Any(x => x.Name == newZoneName))
                 {
                     zones.Add(zone);
                 }

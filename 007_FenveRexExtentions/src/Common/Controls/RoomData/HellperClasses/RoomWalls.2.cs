@@ -503,13 +503,13 @@ namespace FenveRex.Extentions.Common.Controls.RoomData.HellperClasses
                             if (o_1 is Autodesk.Revit.DB.BoundarySegmentArray)
                             {
                                 // dut is taken once, from the first room that has a boundary loop.
-                                // It is the volume parameter's display unit, or millimetres if
-                                // that parameter is missing, and it is used for every later room.
+                                // It is the document's length display unit, or millimetres if
+                                // the volume parameter is missing, and it is used for every later room.
                                 if (parDependency == null)
                                 {
                                     parDependency = ParameterUtils.GetParameter(oRoom, BuiltInParameter.ROOM_VOLUME);
                                     if (parDependency == null) dut = DisplayUnitType.DUT_MILLIMETERS;
-                                    else dut = parDependency.DisplayUnitType;
+                                    else dut = uiApp.ActiveUIDocument.Document.GetUnits().GetFormatOptions(UnitType.UT_Length).DisplayUnits;
                                 }
 
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 
 using AcProducts.DataBase.Product;
@@ -235,8 +236,8 @@ namespace FenveRex.Extentions.Common.Controls.RoomData.HellperClasses
                 // Builds a filter for wall rows whose end point matches this row's start point
                 // within 0.001 on each axis, because the coordinates are doubles and exact
                 // equality would rarely match. The values are put into the filter text with
-                // ToString, so the expression depends on how the current culture formats a double.
-                string filter = "WallId is not null AND (LineEndX - " + drNew["LineStartX"].ToString() + ") > (-0.001)  AND (LineEndX - " + drNew["LineStartX"].ToString() + ") < (0.001)  AND (LineEndY - " + drNew["LineStartY"].ToString() + ") > (-0.001)  AND (LineEndY - " + drNew["LineStartY"].ToString() + ") < (0.001)  AND (LineEndZ - " + drNew["LineStartZ"].ToString() + ") > (-0.001)  AND (LineEndZ - " + drNew["LineStartZ"].ToString() + ") < (0.001) ";
+                // the invariant culture, so the expression does not depend on the current culture.
+                string filter = "WallId is not null AND (LineEndX - " + Convert.ToString(drNew["LineStartX"], CultureInfo.InvariantCulture) + ") > (-0.001)  AND (LineEndX - " + Convert.ToString(drNew["LineStartX"], CultureInfo.InvariantCulture) + ") < (0.001)  AND (LineEndY - " + Convert.ToString(drNew["LineStartY"], CultureInfo.InvariantCulture) + ") > (-0.001)  AND (LineEndY - " + Convert.ToString(drNew["LineStartY"], CultureInfo.InvariantCulture) + ") < (0.001)  AND (LineEndZ - " + Convert.ToString(drNew["LineStartZ"], CultureInfo.InvariantCulture) + ") > (-0.001)  AND (LineEndZ - " + Convert.ToString(drNew["LineStartZ"], CultureInfo.InvariantCulture) + ") < (0.001) ";
                 // At most two passes: first a wall row ending where this row starts, then a wall
                 // row starting where this row ends. The loop stops as soon as the match count is
                 // not exactly one, so zero or several candidates leave the row without a wall.
@@ -276,7 +277,7 @@ namespace FenveRex.Extentions.Common.Controls.RoomData.HellperClasses
                         {
                             // Second pass: compare this row's end point with the start point of
                             // the wall rows, using the same 0.001 tolerance on each axis.
-                            filter = "WallId is not null AND (LineStartX - " + drNew["LineEndX"].ToString() + ") > (-0.001)  AND (LineStartX - " + drNew["LineEndX"].ToString() + ") < (0.001)  AND (LineStartY - " + drNew["LineEndY"].ToString() + ") > (-0.001)  AND (LineStartY - " + drNew["LineEndY"].ToString() + ") < (0.001)  AND (LineStartZ - " + drNew["LineEndZ"].ToString() + ") > (-0.001)  AND (LineStartZ - " + drNew["LineEndZ"].ToString() + ") < (0.001) ";
+                            filter = "WallId is not null AND (LineStartX - " + Convert.ToString(drNew["LineEndX"], CultureInfo.InvariantCulture) + ") > (-0.001)  AND (LineStartX - " + Convert.ToString(drNew["LineEndX"], CultureInfo.InvariantCulture) + ") < (0.001)  AND (LineStartY - " + Convert.ToString(drNew["LineEndY"], CultureInfo.InvariantCulture) + ") > (-0.001)  AND (LineStartY - " + Convert.ToString(drNew["LineEndY"], CultureInfo.InvariantCulture) + ") < (0.001)  AND (LineStartZ - " + Convert.ToString(drNew["LineEndZ"], CultureInfo.InvariantCulture) + ") > (-0.001)  AND (LineStartZ - " + Convert.ToString(drNew["LineEndZ"], CultureInfo.InvariantCulture) + ") < (0.001) ";
                             second = true;
                         }
                     }

@@ -193,9 +193,9 @@ namespace FenveRex.Extentions.Common.Controls.SortMark
 					{
 						return "";
 					}
-                    // ParameterType.Text is always passed here, not parameterType, so a new
-                    // parameter is created as Text whatever type the caller asked for.
-                    InstaceTextParametersGetter.CreateNewSharedParamter(doc, returnValue, (BuiltInParameterGroup)formGetValueComboBox.comboBoxValues.SelectedValue, sharedParameterGroup, ParameterType.Text, category);
+                    // The requested parameterType is passed here, so a new parameter is
+                    // created with the type the caller asked for.
+                    InstaceTextParametersGetter.CreateNewSharedParamter(doc, returnValue, (BuiltInParameterGroup)formGetValueComboBox.comboBoxValues.SelectedValue, sharedParameterGroup, parameterType, category);
 					return returnValue;
 				}
 				catch
@@ -312,7 +312,7 @@ namespace FenveRex.Extentions.Common.Controls.SortMark
 					{
 						return "";
 					}
-					// Unlike GetAllVisibleNotReadOnlyParameters, the requested parameterType is
+					// As in GetAllVisibleNotReadOnlyParameters, the requested parameterType is
 					// passed on, so the new parameter matches the listed type.
 					InstaceTextParametersGetter.CreateNewSharedParamter(doc, returnValue, (BuiltInParameterGroup)formGetValueComboBox.comboBoxValues.SelectedValue, sharedParameterGroup, parameterType, category);
 					return returnValue;

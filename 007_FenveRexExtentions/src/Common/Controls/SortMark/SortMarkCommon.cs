@@ -169,6 +169,7 @@ namespace FenveRex.Extentions.Common.Controls.SortMark
                     if (element.Category != null)
                     {
                         category = element.Category;
+                        elements.Add(element);
                     }
                     if (category != null)
                     {

@@ -35,6 +35,7 @@ namespace FenveRex.Extentions.Common.Forms
             this.tableLayoutPanelBrowsingControls.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
             this.tableLayoutPanelBrowsingControls.Controls.Add(this.labelFile, 0, 0);
             this.tableLayoutPanelBrowsingControls.Controls.Add(this.textBoxPath, 1, 0);
+            this.tableLayoutPanelBrowsingControls.Controls.Add(this.comboBoxPath, 1, 0);
             this.tableLayoutPanelBrowsingControls.Controls.Add(this.buttonBrowse, 2, 0);
             this.tableLayoutPanelBrowsingControls.Dock = System.Windows.Forms.DockStyle.Fill;
             this.tableLayoutPanelBrowsingControls.Location = new System.Drawing.Point(0, 0);

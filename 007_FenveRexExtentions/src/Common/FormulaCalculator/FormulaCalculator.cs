@@ -503,7 +503,7 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
                     }
 
                     NormativeDataItem ffItem = foundFormulaData[i].GetItem(nm.Name);
-                    if (ffItem.Value.HasValue == false) {
+                    if (ffItem == null || ffItem.Value.HasValue == false) {
                         continue;
                     }
 
@@ -592,7 +592,7 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
                     int index = formattedValue.LastIndexOf(",");
                     if (index > -1) {
                         try {
-                            _changedValue = Convert.ToDouble(formattedValue.Replace(",", "."));
+                            _changedValue = Convert.ToDouble(formattedValue.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
                         }
                         catch (Exception ex) {
                             _changedValue = null;

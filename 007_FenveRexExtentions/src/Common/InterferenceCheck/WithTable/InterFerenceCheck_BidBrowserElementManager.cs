@@ -64,15 +64,15 @@ namespace FenveRex.Extentions.Common.InterferenceCheck.WithTable
                 }
 
 
-                foreach (Element e in _hiddenElements)
+                foreach (Element e in _hiddenElements.Cast<Element>().ToList())
                 {
                     if (!(e.IsHidden(view))) // checks to see if the element actually got hidden in the view
                         _hiddenElements.Erase(e); // if it doesn't, it's taken out of the list
                 }
 
-                foreach (Element e in elementsToIsolate)
+                foreach (Element e in elementsToIsolate.Cast<Element>().ToList())
                 {
-                    if (e != null && !e.IsHidden(view))
+                    if (e != null && e.IsHidden(view))
                         elementsToIsolate.Erase(e);
                 }
                 // Regenerate and refresh before the commit so the active view shows the hidden

@@ -37,8 +37,12 @@ namespace FenveRex.Extentions.Common
         static List<Dictionary<string, object>> Read(string fileContents, List<string> requiredColumns = null)
         {
             var data = new List<Dictionary<string, object>>();
-            // Lines split only on CRLF; a file with bare LF line ends becomes one line.
-            var lines = Microsoft.VisualBasic.Strings.Split(fileContents, "\r\n");
+            // Lines split on CRLF or on bare LF.
+            var lines = fileContents.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None);
+            if (lines.Length < 2)
+            {
+                return null;
+            }
             var cols = ReadLineToHeader(lines[0]);
             if (cols == null)
             {
@@ -54,18 +58,21 @@ namespace FenveRex.Extentions.Common
                 }
             }
 
-            // A file with only one line throws here, since lines[1] does not exist.
+            // A file with fewer than two lines has already returned null above.
             var colTypes = ReadLineToTypes(lines[1], cols);
             if (colTypes == null)
             {
                 return null;
             }
 
-            // Every line after the types becomes a record, so a trailing empty line still yields a
-            // record with all nulls unless a column is required.
+            // Every line after the types becomes a record; a trailing empty line is skipped.
             for (var i = 2; i <= (lines.Length) - 1; i++)
             {
                 var line = lines[i];
+                if (i == lines.Length - 1 && line.Length == 0)
+                {
+                    continue;
+                }
                 var record = ReadLineToRow(line, cols, colTypes, requiredColumns);
                 if (record != null)
                 {

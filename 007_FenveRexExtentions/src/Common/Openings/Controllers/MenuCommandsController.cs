@@ -810,7 +810,11 @@ namespace FenveRex.Extentions.Common.Openings.Controllers
                     _elementBrowser.bidBrowser.UpdateTree();
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.ShowMessage1(ex.Message, MessageBoxIcon.Error, true, false);
+                try { _elementBrowser.bidBrowser.UpdateTree(); } catch { }
+            }
         }
 
         private void ProccesOpeningsAgreeWithChanges(List<OpeningInfo> openings)
@@ -836,7 +840,11 @@ namespace FenveRex.Extentions.Common.Openings.Controllers
                 }
 
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.ShowMessage1(ex.Message, MessageBoxIcon.Error, true, false);
+                try { _elementBrowser.bidBrowser.UpdateTree(); } catch { }
+            }
         }
 
         private void ProccesOpeningsUndoChanges(List<OpeningInfo> openings)
@@ -863,7 +871,11 @@ namespace FenveRex.Extentions.Common.Openings.Controllers
 
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.ShowMessage1(ex.Message, MessageBoxIcon.Error, true, false);
+                try { _elementBrowser.bidBrowser.UpdateTree(); } catch { }
+            }
         }
 
         /// <summary>

@@ -37,10 +37,10 @@ namespace FenveRex.Extentions.Common.Openings
 
         public List<DocumentInfo> AllDocumentsInfo { get { return allDocumentsInfo; } set { allDocumentsInfo = value; } }
         /// <summary>
-        /// Selects entries whose instance is null, the opposite filter from LinkedDocuments, so the
-        /// two lists do not describe the same entries.
+        /// Selects entries whose instance is not null, the same filter as LinkedDocuments, so the
+        /// two lists describe the same entries.
         /// </summary>
-        public List<DocumentInfo> LinkedDocumentsInfo => allDocumentsInfo.Where(x => x.instance == null).Select(y => y).ToList();
+        public List<DocumentInfo> LinkedDocumentsInfo => allDocumentsInfo.Where(x => x.instance != null).Select(y => y).ToList();
         public List<Document> LinkedDocuments => allDocumentsInfo.Where(x => x.instance != null).Select(y => y.document).ToList();
 
 

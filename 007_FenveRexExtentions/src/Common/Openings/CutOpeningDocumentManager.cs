@@ -162,10 +162,9 @@ namespace FenveRex.Extentions.Common.Openings
                         // match, and a hit sets linkedFile to true.
                         if (!string.IsNullOrEmpty(file))
                         {
-                            // An element without a category would throw here; the catch then ends
-                            // the whole search and returns null, so documents later in the list
-                            // are never checked.
-                            if (hostEl != null && doc.Title == file && (hostEl.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Floors ||
+                            // An element without a category is skipped, so documents later in the
+                            // list are still checked.
+                            if (hostEl != null && hostEl.Category != null && doc.Title == file && (hostEl.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Floors ||
                                 hostEl.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Walls ||
                                 hostEl.Category.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralFraming ||
                                 hostEl.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Roofs))
@@ -176,7 +175,7 @@ namespace FenveRex.Extentions.Common.Openings
                         }
                         else
                         {
-                            if (hostEl != null && (hostEl.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Floors ||
+                            if (hostEl != null && hostEl.Category != null && (hostEl.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Floors ||
                                 hostEl.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Walls ||
                                 hostEl.Category.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralFraming ||
                                 hostEl.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Roofs))

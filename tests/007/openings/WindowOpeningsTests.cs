@@ -168,5 +168,30 @@ namespace Tests.Part007.Openings
             Assert.Equal(20, opening.Host.Id.IntegerValue);
             Assert.True(OpeningPoint(host.Document).IsAlmostEqualTo(new XYZ(5, 0, 3)));
         }
+
+        // A window through two walls, the second lining the first, gets an opening in each, and both are kept.
+        [Fact]
+        public void AWindowThroughTwoWallsKeepsTheOpeningOfEach()
+        {
+            string model = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "openings-two-walls.xml");
+            System.IO.File.WriteAllText(model, System.IO.File.ReadAllText(System.IO.Path.Combine(AddinHost.Folder, "data", "openings-local.xml")).Replace("</model>",
+                "  <element id=\"21\" class=\"Wall\" category=\"OST_Walls\" name=\"Concrete 250\" type=\"10\" level=\"1\" uniqueId=\"wall-21\">\n" +
+                "    <location start=\"0 -0.82 0\" end=\"20 -0.82 0\" />\n    <box min=\"0 -1.23 0\" max=\"20 -0.41 10\" />\n  </element>\n</model>"));
+            try
+            {
+                Host host = AddinHost.Start(model);
+                ModlessInsertUpdate openings = RunCommand(host);
+                // The window's proposal for the first wall places the openings of both.
+                Process(openings, host.Document, Openings(openings, ElementChangeType.Add).Take(1).ToList(), Step.InsertUpdate);
+
+                var persistence = OpeningsProjectInfoPersistence.Init(host.Document, false);
+                Assert.Equal(new[] { 20, 21 }, persistence.GetAllOpeningInfo().Where(i => i.formOpeningFromUID == "window-501")
+                    .Select(i => ((FamilyInstance)host.Document.GetElement(i.openingUID)).Host.Id.IntegerValue).OrderBy(id => id));
+            }
+            finally
+            {
+                System.IO.File.Delete(model);
+            }
+        }
     }
 }

@@ -48,6 +48,7 @@ namespace FenveRex.Extentions.Common.Openings
                     // windows are in the current model.
                     if (LinkedDocumentInformationData!=null)
                     {
+                        bool previousInfoRemoved = false;
                         List<DocumentInfo> lDI = DocumentInfo.GetLinkedDocumentEPP(LinkedDocumentInformationData, linkedWindow);
                         foreach (DocumentInfo docnfo in lDI)
                         {
@@ -140,6 +141,7 @@ namespace FenveRex.Extentions.Common.Openings
                                     // A sub-transaction per opening, so a failed placement does
                                     // not undo the openings already placed in the outer
                                     // transaction.
+                                    FamilyInstance previousOpening = createdOpening;
                                     SubTransaction subtransMove = new SubTransaction(currentDocument);
                                     subtransMove.Start();
                                     try
@@ -166,7 +168,7 @@ namespace FenveRex.Extentions.Common.Openings
                                     // Committed even when creation threw, so createdOpening may
                                     // still hold the opening from an earlier wall.
                                     subtransMove.Commit();
-                                    if (createdOpening != null)
+                                    if (createdOpening != null && createdOpening != previousOpening)
                                     {
                                         try
                                         {
@@ -193,10 +195,12 @@ namespace FenveRex.Extentions.Common.Openings
                                             createdOpening.MoveElement(XYZ.Zero);
                                         }
                                         catch { }
-                                        // The old record is removed before the new one is stored
-                                        // under the created opening's UniqueId. Its newOpeningUID
-                                        // is carried into the new record.
-                                        openingsPersistance.RemoveOpeningInfo(openingInfo);
+                                        // The incoming record is removed once, before the first new
+                                        // one is stored under the created opening's UniqueId. Its
+                                        // newOpeningUID is carried into the new record.
+                                        if (!previousInfoRemoved)
+                                            openingsPersistance.RemoveOpeningInfo(openingInfo);
+                                        previousInfoRemoved = true;
                                         openingInfo = new OpeningInfo(createdOpening.UniqueId, linkedWindow.UniqueId, docnfo.instance.UniqueId,
                                         wallFilter.UniqueId, openingInfo.newOpeningUID, createdOpening.Id.IntegerValue,
                                         hasWidthHeight);
@@ -248,6 +252,7 @@ namespace FenveRex.Extentions.Common.Openings
                         double openingHdim = 1;
                         CommonOpening.GetDimensions(linkedWindow, ref openingWdim, ref openingHdim, linkedWindow.Document);
 
+                        bool previousInfoRemoved = false;
                         foreach (var wallFilter in wallsFilter)
                         {
                             if (!CommonOpening.IsWallValid(wallFilter))
@@ -301,6 +306,7 @@ namespace FenveRex.Extentions.Common.Openings
                             XYZ p = new XYZ(p1.XYZPoint.X, p1.XYZPoint.Y, transWindowLocP.Z);
                             try
                             {
+                                FamilyInstance previousOpening = createdOpening;
                                 SubTransaction subtransMove = new SubTransaction(currentDocument);
                                 subtransMove.Start();
                                 try
@@ -322,7 +328,7 @@ namespace FenveRex.Extentions.Common.Openings
 
                                 }
                                 subtransMove.Commit();
-                                if (createdOpening != null)
+                                if (createdOpening != null && createdOpening != previousOpening)
                                 {
                                     try
                                     {
@@ -345,7 +351,9 @@ namespace FenveRex.Extentions.Common.Openings
                                         createdOpening.MoveElement(XYZ.Zero);
                                     }
                                     catch { }
-                                    openingsPersistance.RemoveOpeningInfo(openingInfo);
+                                    if (!previousInfoRemoved)
+                                        openingsPersistance.RemoveOpeningInfo(openingInfo);
+                                    previousInfoRemoved = true;
                                     // "-1" stands in for the link instance id, and the record is
                                     // always marked as having width and height.
                                     openingInfo = new OpeningInfo(createdOpening.UniqueId, linkedWindow.UniqueId, "-1",

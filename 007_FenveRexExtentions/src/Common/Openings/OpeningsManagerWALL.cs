@@ -355,10 +355,10 @@ namespace FenveRex.Extentions.Common.Openings
 
                             // The host also counts as changed when the recorded wall is no longer
                             // among the valid walls found around the window's current box.
-                            bool hostChanged = true;
+                            bool hostChanged = wall != null;
                             foreach (var wall1 in wallf)
                             {
-                                if (wall1 != null)
+                                if (wall1 != null && wall != null)
                                 {
                                     if (wall1.Id == wall.Id)
                                     {
@@ -707,7 +707,7 @@ namespace FenveRex.Extentions.Common.Openings
                                         // The stored cutting wall is compared against the walls
                                         // found around the window. If it is not found, the last
                                         // valid wall visited becomes the new host.
-                                        if (w.Id == cuttingFace.Id)
+                                        if (cuttingFace == null || w.Id == cuttingFace.Id)
                                         {
                                             hostChanged = false;
                                             break;
@@ -731,13 +731,13 @@ namespace FenveRex.Extentions.Common.Openings
                                         // the target wall, at the window point projected onto the
                                         // wall's location line and kept at the window's height. If
                                         // the projection fails, the stored position is used
-                                        // instead.
+                                        // instead, or the old point if none is stored.
                                         Transaction t1 = new Transaction(currentDoc, "a");
                                         t1.Start();
                                         try
                                         {
+                                            XYZ l = item.extendedInfo != null ? item.extendedInfo.Position.GetXYZ() : LocationUtils.GetLocationPointPoint(opening);
                                             DocumentUtils.DeleteElement(opening);
-                                            XYZ l = item.extendedInfo.Position.GetXYZ();
                                             try
                                             {
                                                 var lc = LocationUtils.GetLocationCurve(targetWall);

@@ -550,7 +550,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                                             else if (lControl.Curve is HermiteSpline)
                                             {
                                                 var oHermiteSpline = (HermiteSpline)(lControl.Curve);
-                                                if (excludeReason != GlobalParametersOpenings.ExcludeReason.NotExcluded)
+                                                if (excludeReason == GlobalParametersOpenings.ExcludeReason.NotExcluded)
                                                 {
                                                     AddData4LocationCurveHermiteSpline(oHermiteSpline, ref elementPair);
                                                 }
@@ -682,7 +682,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                 // merged result instead.
                 if (!check4Delete)
                 {
-                    ProjectCutOuts.SerializeShema(CutDocumentsManager.uiApp);
+                    cutOuts.SerializeShema(CutDocumentsManager.uiApp);
                 }
             }
             catch { }

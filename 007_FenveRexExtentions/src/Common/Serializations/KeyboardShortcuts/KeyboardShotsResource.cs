@@ -57,6 +57,8 @@ namespace FenveRex.Extentions.Common.Serializations.KeyboardShortcuts
 
                     // The file contents are wrapped in a RevitShortcuts element so they
                     // deserialize into this class.
+                    text = text.TrimStart();
+                    if (text.StartsWith("<?xml")) { text = text.Substring(text.IndexOf("?>") + 2); }
                     text = "<RevitShortcuts>" + text + "</RevitShortcuts>";
 
                     resourceLines = NordeMex.Utilities.SerializationUtils.Serializer.DeserializeXml(text, typeof(RevitShortcuts)) as RevitShortcuts;

@@ -25,6 +25,11 @@ namespace FenveRex.Extentions.Start
             Document document = uiApp.ActiveUIDocument.Document;
             string libraryLocation = LibraryUtilities.GetLibraryLocation(document.DisplayUnitSystem, ConfigAppDomain.GetComponentLibaryPathToMetricOrImperial(), true);
             ParameterDefinitions library = ParameterDefinitions.DeserializeXml(uiApp, libraryLocation, LibraryFileName, SharedParameters.tools4RevitSharedFile);
+            if (library == null)
+            {
+                message = "Parameter library not read: " + System.IO.Path.Combine(libraryLocation ?? "", LibraryFileName);
+                return Result.Failed;
+            }
 
             DataTable missing;
             string checkMessage = null;

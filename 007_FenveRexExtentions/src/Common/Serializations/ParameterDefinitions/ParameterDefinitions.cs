@@ -86,6 +86,10 @@ namespace FenveRex.Extentions.Common.Serializations.ParameterDefinitions
             oParameterDefinitions.InitFolders(libraryLocation, builtInParametersFileName, sharedParametersFileName);
             oParameterDefinitions.InituiApp(uiApp);
             ParameterDefinitions result = oParameterDefinitions.DeserializeXml();
+            if (result == null)
+            {
+                return null;
+            }
             // The deserialized object is a new instance whose paths, group and document were not
             // in the XML, so it needs the folders and the application set again before it can
             // create or check parameters.

@@ -70,16 +70,18 @@ namespace FenveRex.Extentions.CutOpening.HtmlParser
                 && CutDocuments.AllDocuments != null
                 && OpenHtmlDocument(ref fullFilePath))
             {
-                // The document is read before DoEvents runs, so a page still loading when this
-                // line is reached may give no rows.
-                var htmlDoc = wbData.Document;
+                // The document is read after DoEvents has run until the page is loaded, or for at
+                // most a minute where the browser never loads it.
                 try
                 {
                     // Pumps the message loop so the browser can process the loaded page before its
                     // rows are read; any failure here is ignored.
-                    Application.DoEvents();
+                    var loadUntil = System.DateTime.Now.AddMinutes(1);
+                    while (wbData.ReadyState != WebBrowserReadyState.Complete && System.DateTime.Now < loadUntil)
+                        Application.DoEvents();
                 }
                 catch { }
+                var htmlDoc = wbData.Document;
                 var htmlElems = htmlDoc.GetElementsByTagName("tr");
 
                 bool isLinkedReversed = false;
@@ -151,8 +153,8 @@ namespace FenveRex.Extentions.CutOpening.HtmlParser
             foreach (var tableRow in htmlTableRowElems)
             {
                 HtmlElement tableRowElem = (HtmlElement)tableRow;
-                // Rows with fewer cells than the pipe column index throw here and are not caught,
-                // so every table row must have at least three cells.
+                // Rows without both the pipe and host cells, such as title rows, are skipped.
+                if (tableRowElem.Children.Count <= System.Math.Max(pipeColumnIndex, hostColumnIndex)) continue;
                 var idColumnCell = tableRowElem.Children[pipeColumnIndex];
 
                 if (idColumnCell.InnerText != null)

@@ -492,9 +492,9 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
             // in the document.
             UpdateElementPairEntries(elementPairs, ref existingPairs);
 
-            // When the merged list is empty or null nothing is written, so deleting the last
-            // stored pair leaves the old XML in the storage untouched.
-            if (!existingPairs.IsNullOrEmpty())
+            // When the merged list is null nothing is written; an empty list is still written,
+            // so deleting the last stored pair replaces the old XML in the storage.
+            if (existingPairs != null)
             {
                 ElementPairCollection elementPairCollection
                     = new ElementPairCollection(existingPairs);

@@ -267,6 +267,7 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                                     XYZ point = new XYZ(pointAndWall.Point.X, pointAndWall.Point.Y, (pointAndWall.AdditionalData as XYZ).Z);
                                     try
                                     {
+                                        FamilyInstance createdBefore = element;
                                         SubTransaction subTransaction = new SubTransaction(cutDocumentManager.CurrentProjectDocument);
                                         subTransaction.Start();
                                         try
@@ -280,8 +281,8 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                                                 // A zero move followed by setting the location
                                                 // forces the instance onto the exact point after
                                                 // Revit's hosted placement. If either step throws,
-                                                // the sub-transaction is rolled back, but element
-                                                // still refers to the created instance.
+                                                // the sub-transaction is rolled back and element
+                                                // goes back to the instance of an earlier wall.
                                                 TransformationUtils.MoveElement(element, XYZ.Zero, true);
                                                 (element.Location as Autodesk.Revit.DB.LocationPoint).Point = point;
 
@@ -290,11 +291,17 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                                             catch
                                             {
                                                 subTransaction.RollBack();
+                                                element = createdBefore;
                                             }//end try
                                         }
                                         catch
-                                        { }//end try
-                                        if (element != null)
+                                        {
+                                            if (subTransaction.GetStatus() == TransactionStatus.Started)
+                                            {
+                                                subTransaction.RollBack();
+                                            }
+                                        }//end try
+                                        if (element != null && element != createdBefore)
                                         {
                                             try
                                             {
@@ -721,9 +728,9 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                         }
                     }
 
-                    // Checks stop at the first offset that differs, so the later out values keep
-                    // 0. UpdatePair then stores those zeros when accepting the change.
-                    if (result == ElementChangeType.None)
+                    // Every offset is read, also after one differs, so UpdatePair stores the
+                    // current values when accepting the change.
+                    if (result == ElementChangeType.None || result == ElementChangeType.ChangeCutOffset)
                     {
                         // check additional top cut offset
                         pCutOffset = oElement.GetMultiLanguageParameter(Common.Openings.GlobalParametersOpenings.ParameterName_Additional_Top_Cut_Offset);
@@ -737,7 +744,7 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                         }
                     }
 
-                    if (result == ElementChangeType.None)
+                    if (result == ElementChangeType.None || result == ElementChangeType.ChangeCutOffset)
                     {
                         // check additional bottom cut offset
                         pCutOffset = oElement.GetMultiLanguageParameter(Common.Openings.GlobalParametersOpenings.ParameterName_Additional_Bottom_Cut_Offset);
@@ -811,7 +818,7 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                 // insulationThickness
                 if (result == ElementChangeType.None && CuttingElement.oElement != null)
                 {
-                    var pInsulationThickness = oElement.GetParameter(BuiltInParameter.RBS_INSULATION_THICKNESS_FOR_PIPE);
+                    var pInsulationThickness = CuttingElement.oElement.GetParameter(BuiltInParameter.RBS_INSULATION_THICKNESS_FOR_PIPE);
                     if (pInsulationThickness != null && pInsulationThickness.StorageType == StorageType.Double)
                     {
                         newInsulationThickness = pInsulationThickness.GetParameterValueAsDoubleNotNullable();
@@ -1060,9 +1067,8 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                 ElementChangeType resultChangeHost = CheckHost(ref newHostData);
                 if (resultChangeHost != ElementChangeType.None)
                 {
-                    // This uses newHostData.Element, not HostElement, which CheckHost compares
-                    // against.
-                    HostElement = new HostElement(newHostData.Element);
+                    // This uses newHostData.HostElement, the host that CheckHost found.
+                    HostElement = new HostElement(newHostData.HostElement);
                 }
 
                 // A zero move makes Revit regenerate the instance after the parameter changes.
@@ -1309,12 +1315,11 @@ PointUtils.GetMiddlePoint(l0, l1));
         /// <param name="object_width"></param>
         private void DefineIfRoundOpeningShouldBeReplacedByRectangular(double horizontal_delta, double vertical_d, ref double object_width)
         {
-            // When the pass is slanted, a round cutting element placed in a rectangular opening
-            // uses Dim1 as its half-width too. The repeated shape test is the same condition
-            // twice.
+            // When the pass is slanted, a round cutting element placed in a round opening uses
+            // Dim1, its outer diameter, as its half-width too.
             if (horizontal_delta > 0.001 || vertical_d > 0.001)
             {
-                if (CurrentElementForm == OpeningShape.Round && CurrentElementForm == OpeningShape.Round)
+                if (ElementForm == OpeningShape.Round && CurrentElementForm == OpeningShape.Round)
                 {
                     object_width = Dimentions.Dim1 / 2;
                 }
@@ -1872,8 +1877,8 @@ PointUtils.GetMiddlePoint(l0, l1));
             {
                 Wall wall = HostElement.oElement as Wall;
                 // Wall thickness is the sum of its compound layer widths. A wall type with no
-                // compound structure throws here, and the exception is not caught.
-                foreach (var layer in wall.WallType.GetCompoundStructure().GetLayers())
+                // compound structure adds nothing.
+                foreach (var layer in wall.WallType.GetCompoundStructure()?.GetLayers() ?? new List<CompoundStructureLayer>())
                 {
                     if (layer != null)
                     {
@@ -2760,8 +2765,7 @@ PointUtils.GetMiddlePoint(l0, l1));
             {
                 if (elementInfo != null && elementInfo.Element != null)
                 {
-                    // This tests for the opening category, not curve categories.
-                    return IsOpening(elementInfo.Element);
+                    return IsMepCurve(elementInfo.Element);
                 }
             }
             catch

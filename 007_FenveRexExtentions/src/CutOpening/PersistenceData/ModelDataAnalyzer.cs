@@ -802,7 +802,7 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                         {
                             Wall wall = host as Wall;
                             double offset = 0;
-                            foreach (CompoundStructureLayer layer in wall.WallType.GetCompoundStructure().GetLayers())
+                            foreach (CompoundStructureLayer layer in wall.WallType.GetCompoundStructure()?.GetLayers() ?? new List<CompoundStructureLayer>())
                             {
                                 if (layer != null)
                                     offset += layer.Width;

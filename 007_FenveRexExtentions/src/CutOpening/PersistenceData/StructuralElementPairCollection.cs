@@ -83,10 +83,10 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
             // Update
             UpdateElementPairEntries(elementPairs, ref doclist);
             // Save
-            if (!doclist.IsNullOrEmpty())
+            if (doclist != null)
             {
-                // The merged list is written only when it has entries, so a merge that deletes
-                // every stored pair leaves the old data in the document unchanged.
+                // The merged list is written even when empty, so a merge that deletes
+                // every stored pair clears the stored data.
                 var openingFormworkPairCollection = new StructuralElementPairCollection(doclist);
                 openingFormworkPairCollection.WriteElementPairCollectionForDocument(doc);
             }

@@ -331,8 +331,8 @@ namespace FenveRex.Extentions.CutOpening.TableBuilderHelper
         }
 
         /// <summary>
-        /// A row whose cell value is null throws on ToString, and the catch then drops the whole
-        /// result, not just that row.
+        /// Rows whose cell value is null, DBNull or blank are skipped; other rows still give their
+        /// ids.
         /// </summary>
         public static List<string> GetDistinctPairGuids(List<DataGridViewRow> dgvRows)
         {
@@ -343,6 +343,7 @@ namespace FenveRex.Extentions.CutOpening.TableBuilderHelper
                 {
                     list =
                         dgvRows.Where(r =>
+                            r.Cells[Constants.ColumnName_PairGuid].Value != null &&
                             !(r.Cells[Constants.ColumnName_PairGuid].Value is System.DBNull) &&
                             !string.IsNullOrWhiteSpace(r.Cells[Constants.ColumnName_PairGuid].Value.ToString())
                             ).Select(r => r.Cells[Constants.ColumnName_PairGuid].Value.ToString()).Distinct().ToList();

@@ -487,14 +487,18 @@ namespace FenveRex.Extentions.DrawDataTable
                     }
                 }
                 // Only a new table renames the view and the group type, and only when a name is
-                // given. On update the group type takes the view name so the next update finds it
-                // again.
+                // given; otherwise the group type takes the view name. On update the group type
+                // takes the view name so the next update finds it again.
                 if (!update)
                 {
                     if (draftingName != "")
                     {
                         view.ViewName = draftingName;
                         gr.GroupType.Name = draftingName;
+                    }
+                    else
+                    {
+                        gr.GroupType.Name = view.Name;
                     }
                 }
                 else
@@ -515,6 +519,11 @@ namespace FenveRex.Extentions.DrawDataTable
             }
             catch
             {
+                try
+                {
+                    FormProgressThread.Finish();
+                }
+                catch { }
                 try
                 {
                     // If no transaction was started, trans is null here and the resulting

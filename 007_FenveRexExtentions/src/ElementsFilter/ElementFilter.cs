@@ -829,10 +829,11 @@ namespace FenveRex.Extentions.ElementsFilter
                             // come from the same props array, so they always match.
                             PropertyInfo p = props.Single(pr => pr.Name == lev);
                             // A property already used by the current filters takes the current
-                            // filter's value, so the base selection always keeps its own values.
+                            // filter's value, or the new filter's value when this current filter
+                            // leaves it unset, so the base selection always keeps its own values.
                             if (equalLevels.Contains(lev))
                             {
-                                v = p.GetValue(prFilter);
+                                v = p.GetValue(prFilter) ?? p.GetValue(newF);
                                 // When both sides set the same property to different values, the
                                 // pair describes no common elements and is dropped, unless
                                 // fillMissingValuesFromCurrent asks to keep the current value

@@ -27,5 +27,15 @@ namespace Tests.Part007.Browse
 
             Assert.Equal(new[] { new ElementFilterInfo { Document = "a.rvt", Category = "Doors", Level = "Level 1" } }, extended);
         }
+
+        [Fact]
+        public void ExtendingKeepsTheNewValueWhereACurrentFilterLeavesThatLevelUnset()
+        {
+            var current = new[] { new ElementFilterInfo { Level = "Level 1" }, new ElementFilterInfo { Category = "Walls" } };
+
+            var extended = ElementFilter.ExtendFilters(new[] { new ElementFilterInfo { Category = "Doors" } }, current).ToList();
+
+            Assert.Equal(new[] { new ElementFilterInfo { Level = "Level 1", Category = "Doors" } }, extended);
+        }
     }
 }

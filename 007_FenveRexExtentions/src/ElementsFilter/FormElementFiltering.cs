@@ -425,7 +425,7 @@ namespace FenveRex.Extentions.ElementsFilter
                             // On any failure the scan stops for all remaining documents and the
                             // message is shown. Elements added before the failure are dropped with
                             // the catalog.
-                            _catalogCS = null;
+                            _catalogCS = new HashSet<ElementInfoCS>();
                             GC.Collect();
                             MessageBox.Show(ex.Message);
                             return;

@@ -121,6 +121,7 @@ namespace FenveRex.Extentions.ElementsFilter.Forms
             if (fixedCategories != null)
             {
                 this._fixedIndices = new List<int>();
+                var fixedItems = new List<ListViewItem>();
                 foreach (var category in fixedCategories)
                 {
                     var index = this.listViewFilterLevelList.Items[category];
@@ -143,8 +144,10 @@ namespace FenveRex.Extentions.ElementsFilter.Forms
                         this.listViewFilterLevelList.Items.Insert(insIndex, index);
                     }
 
-                    this._fixedIndices.Add(insIndex);
+                    fixedItems.Add(index);
                 }
+
+                this._fixedIndices = fixedItems.ConvertAll(item => item.Index);
             }
         }
 
@@ -225,7 +228,11 @@ namespace FenveRex.Extentions.ElementsFilter.Forms
         {
             for (var i = 0; i <= filterLevelSelected.Count() - 1; i++)
             {
-                this.listViewFilterLevelList.Items[i].Checked = filterLevelSelected[i];
+                var item = this.listViewFilterLevelList.Items[filterLevelNames[i]];
+                if (item != null)
+                {
+                    item.Checked = filterLevelSelected[i];
+                }
             }
         }
 
@@ -237,6 +244,11 @@ namespace FenveRex.Extentions.ElementsFilter.Forms
                 {
                     var i = selected.Index;
                     var selectedItem = selected;
+                    if (this._fixedIndices != null && this._fixedIndices.Remove(i - 1))
+                    {
+                        this._fixedIndices.Add(i);
+                    }
+
                     this.listViewFilterLevelList.Items.RemoveAt(i);
                     this.listViewFilterLevelList.Items.Insert(i - 1, selectedItem).Selected = true;
                 }
@@ -252,6 +264,11 @@ namespace FenveRex.Extentions.ElementsFilter.Forms
                 {
                     var index = selected.Index;
                     var selectedItem = selected;
+                    if (this._fixedIndices != null && this._fixedIndices.Remove(index + 1))
+                    {
+                        this._fixedIndices.Add(index);
+                    }
+
                     this.listViewFilterLevelList.Items.RemoveAt(index);
                     this.listViewFilterLevelList.Items.Insert(index + 1, selectedItem).Selected = true;
                 }

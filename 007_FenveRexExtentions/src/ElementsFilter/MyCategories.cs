@@ -297,22 +297,12 @@ namespace FenveRex.Extentions.ElementsFilter
         return oRet;
       }
 
-      DataTable dt = null;
+      // The model categories are read on every call. CategoriesCache holds the insert
+      // categories of GetCategories4ElementInsert and is not used here.
+      DataTable dt = new DataTable(GlobalConstants.Global_Categories);
+      dt.Columns.Add(GlobalConstants.Global_Id, typeof(int));
+      dt.Columns.Add(GlobalConstants.Global_Name);
       bool bHatCaches = false;
-      // CategoriesCache is shared with GetCategories4ElementInsert and is set only in
-      // FillCategories. Once it is set, this method returns those insert categories instead of
-      // reading the model categories.
-      if (CategoriesCache != null)
-      {
-        dt = CategoriesCache;
-        bHatCaches = true;
-      }
-      else
-      {
-        dt = new DataTable(GlobalConstants.Global_Categories);
-        dt.Columns.Add(GlobalConstants.Global_Id, typeof(int));
-        dt.Columns.Add(GlobalConstants.Global_Name);
-      }
 
       // NONE-Eintrag behandeln, falls erwünscht
       if (bAddNone)
@@ -329,8 +319,6 @@ namespace FenveRex.Extentions.ElementsFilter
       }
       else
       {
-        // When the table is the cache, this deletion changes the cached table for all later
-        // callers.
         if ((dt.Rows.Count > 0) && ((int)dt.Rows[0][GlobalConstants.Global_Id] == -1))
         {
           dt.Rows[0].Delete();

@@ -125,7 +125,7 @@ namespace FenveRex.Extentions.ElementsFilter
             foreach (TreeNode child in node.Nodes)
             {
                 if (child.CountSelectedDescendantNodes() > 0
-                    && !(node.Tag != null && (node.CountAllDescendantNodes() == node.CountSelectedDescendantNodes())))
+                    && !(treatFullAsLeafs && node.Tag != null && (node.CountAllDescendantNodes() == node.CountSelectedDescendantNodes())))
                 {
                     result.Nodes.Add(child.GetOnlySelected(treatFullAsLeafs));
                 }

@@ -12,12 +12,12 @@ namespace FenveRex.Extentions.ElementsFilter
         #region Constructors and Destructors
 
         /// <summary>
-        /// The source enumerator is taken once, here. Every later GetEnumerator wraps that same
-        /// enumerator, so a second pass resumes where the first one stopped.
+        /// The source sequence is kept here. Every later GetEnumerator takes a fresh enumerator
+        /// from it, so each pass starts from the beginning.
         /// </summary>
         public TypedEnumerable(IEnumerable enumerable)
         {
-            this.iterator = enumerable.GetEnumerator();
+            this.enumerable = enumerable;
         }
 
         public TypedEnumerable(IEnumerator iterator)
@@ -30,6 +30,8 @@ namespace FenveRex.Extentions.ElementsFilter
         #region Fields
 
         private IEnumerator iterator;
+
+        private IEnumerable enumerable;
 
         #endregion
 
@@ -51,7 +53,7 @@ namespace FenveRex.Extentions.ElementsFilter
         
         public IEnumerator<T> GetEnumerator()
         {
-            return new TypedEnumerator<T>(this.iterator);
+            return new TypedEnumerator<T>(this.enumerable != null ? this.enumerable.GetEnumerator() : this.iterator);
         }
 
         #endregion

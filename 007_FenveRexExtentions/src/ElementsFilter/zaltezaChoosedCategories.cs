@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Data;
+using System.Globalization;
 using System.Windows.Forms;
 using Autodesk.Revit.UI;
 
@@ -102,9 +103,9 @@ namespace FenveRex.Extentions.ElementsFilter
             string rowFilter = "";
             foreach (zaltezaChoosedCategoryGroupingField oGroupField in this.GroupingFields)
             {
-                // Only the id field takes this branch. A DBNull value gives an "is null" test, and
-                // a string is inserted unquoted as a bare value. Any other value type adds " AND "
-                // with no condition after it.
+                // Only the id field takes this branch. A DBNull value gives an "is null" test, a
+                // string is inserted as a quoted literal, and any other value is inserted in
+                // invariant culture form.
                 if (oGroupField.FieldName == GlobalConstants.Global_Id)
                 {
                     string tmpfilter = " AND ";
@@ -118,7 +119,12 @@ namespace FenveRex.Extentions.ElementsFilter
                     else if (obj is string)
                     {
                         string strValue = (string)obj;
-                        tmpfilter += "[" + oGroupField.FieldName + "]=" + strValue;
+                        tmpfilter += "[" + oGroupField.FieldName + "]='" + strValue.Replace("'", "''") + "'";
+                    }
+                    else
+                    {
+                        tmpfilter += "[" + oGroupField.FieldName + "]="
+                            + Convert.ToString(obj, CultureInfo.InvariantCulture);
                     }
 
                     rowFilter += tmpfilter;

@@ -216,7 +216,7 @@ namespace FenveRex.Extentions.ExplodeWall
 
             familyInstances = new List<FamilyInstanceInformation>();
 
-            foreach (FamilyInstance familyInstance in modelElementCollector)
+            foreach (FamilyInstance familyInstance in modelElementCollector.OfType<FamilyInstance>())
             {
                 Parameter hostParameter = ParameterUtils.GetParameter(familyInstance, BuiltInParameter.INSTANCE_HOST_PARAM);
                 // The host id is compared with wallId, so wallId must be set before this runs.

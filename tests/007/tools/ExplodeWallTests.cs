@@ -49,5 +49,25 @@ namespace Tests.Part007.Tools
             Assert.True(window.FacingFlipped && window.HandFlipped);
             Assert.True(window.HandOrientation.IsAlmostEqualTo(XYZ.BasisY));
         }
+
+        [Fact]
+        public void AWallOnAFoundationSlabIsExplodedToo()
+        {
+            // A foundation slab under the wall: a floor in the structural foundation category, no family instance.
+            string model = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "explode-foundation.xml");
+            System.IO.File.WriteAllText(model, System.IO.File.ReadAllText(System.IO.Path.Combine(AddinHost.Folder, "data", "tools.xml")).Replace("</model>",
+                "  <element id=\"990\" class=\"Floor\" category=\"OST_StructuralFoundation\" name=\"Foundation slab\" level=\"100\">\n" +
+                "    <box min=\"-2 -2 -1\" max=\"35 2 0.1\" />\n  </element>\n</model>"));
+            try
+            {
+                var host = AddinHost.Start(model);
+                host.QueuePicks(new[] { 201 });
+                Assert.Contains("2 walls made.", AddinHost.Run(host, "ExplodeWall"));
+            }
+            finally
+            {
+                System.IO.File.Delete(model);
+            }
+        }
     }
 }

@@ -526,12 +526,13 @@ namespace FenveRex.Extentions.Forms
 
         /// <summary>
         /// Resolves a FamilySymbol from the current selection, taking the symbol of an instance if
-        /// needed. fs stays null for any other element, and fs.Name would then throw. The result
+        /// needed. fs stays null for any other element, and the handler then returns. The result
         /// from the naming dialog is written into the controller, so _cbc must have been set by the
         /// controller overload of Initialize.
         /// </summary>
         private void buttonTypeNameConfiguration_Click(object sender, EventArgs e)
         {
+            if (selectedElementId == null || this._cbc == null) return;
             Element type = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, selectedElementId);
             FamilySymbol fs = null;
             if (type is FamilyInstance)
@@ -544,6 +545,7 @@ namespace FenveRex.Extentions.Forms
                 fs = (FamilySymbol)type;
             }
 
+            if (fs == null) return;
             NamingConfigurationForm ncf = new NamingConfigurationForm();
             String strTypeNameFormat = "";
             String ZoneName = "";

@@ -267,6 +267,7 @@ namespace FenveRex.Extentions.Forms
 		{
 			SetPosition();
 			_uiApp = uiApp;
+			_document = uiApp.ActiveUIDocument.Document;
             familySearchControl.SetuiApp(uiApp);
             HashSet<ElementId> familyHash = new HashSet<ElementId>();
 

@@ -377,14 +377,23 @@ namespace FenveRex.Extentions.Forms
                                         // follows whichever separator the length string used.
                                         if (indexOfLengthDot == -1)
                                         {
-                                            indexLengthLength = indexLengthComma;
-                                            indexLengthHeigth = indexHeigthComma;
+                                            if (indexLengthComma != -1)
+                                            {
+                                                indexLengthLength = indexLengthComma;
+                                            }
+                                            if (indexHeigthComma != -1)
+                                            {
+                                                indexLengthHeigth = indexHeigthComma;
+                                            }
                                         }
                                         else
                                         {
 
                                             indexLengthLength = indexOfLengthDot;
-                                            indexLengthHeigth = indexOfHeigthDot;
+                                            if (indexOfHeigthDot != -1)
+                                            {
+                                                indexLengthHeigth = indexOfHeigthDot;
+                                            }
                                         }
                                     }
                                     catch { }

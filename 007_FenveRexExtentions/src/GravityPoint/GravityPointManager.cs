@@ -1353,7 +1353,7 @@ namespace FenveRex.Extentions.GravityPoint
                 ComputeOneGravityPointForAllElements(allRods, ref trussGravityPoint, originLocation, ref elementsWhichDoNotHaveUnitWeightOrMaterial, ref mass);
                 if (trussGravityPoint != null)
                 {
-                    elementGravityPoints.Add(new ElementsPointDouble(trussGravityPoint, new List<Element>() { e }, mass));
+                    elementGravityPoints.Add(new ElementsPointDouble(trussGravityPoint, new List<Element>() { parentElement }, mass));
                 }
             }
         }
@@ -1902,8 +1902,8 @@ namespace FenveRex.Extentions.GravityPoint
         /// <summary>
         /// Returns a centroid only for elements that have exactly one solid with area, volume and
         /// edges. Geometric centre only, with no mass weighting. Other elements are explained in
-        /// logMessage, one line each. An element whose solid list is null throws inside the loop,
-        /// which aborts the whole call and returns null.
+        /// logMessage, one line each. An element whose solid list is null is logged as having no
+        /// solids.
         /// </summary>
         public static Dictionary<Element, XYZ> GetLocationPointForGravityCenter(List<Element> elements, ref string logMessage)
         {
@@ -1914,7 +1914,7 @@ namespace FenveRex.Extentions.GravityPoint
                 {
                     List<Solid> solids = SolidUtilities.GetSolids(element);
                     List<Solid> solidsAways = new List<Solid>();
-                    foreach (Solid s in solids)
+                    foreach (Solid s in solids ?? new List<Solid>())
                     {
                         try
                         {

@@ -319,9 +319,9 @@ namespace FenveRex.Extentions.IFC
                                 return Result.Succeeded;
                             }
                             FamilyInstance fi = selected as FamilyInstance;
-                            // A non-instance pick restarts the loop without committing, leaving
-                            // that transaction open while a new one is started.
-                            if (fi == null) continue;
+                            // A non-instance pick rolls back its empty transaction and restarts
+                            // the loop.
+                            if (fi == null) { tr.RollBack(); continue; }
                             if (!InsertMepCurve(deleteSelectedElements, selected, category))
                             {
                                 tr.RollBack();
@@ -486,6 +486,7 @@ namespace FenveRex.Extentions.IFC
                         MessageBoxUtilities.ShowMessage1(message, System.Windows.Forms.MessageBoxIcon.Error, true);
                         return false;
                     }
+                    return false;
                 }
                 return true;
             }

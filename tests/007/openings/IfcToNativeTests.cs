@@ -34,6 +34,20 @@ namespace Tests.Part007.Openings
         }
 
         [Fact]
+        public void APickThatIsNoFamilyInstanceIsPassedOverAndTheNextPickIsMade()
+        {
+            var host = AddinHost.Start("ifc.xml");
+            var other = new Element { CategoryId = new ElementId(BuiltInCategory.OST_DuctCurves), Name = "IfcDuctSegment" };
+            host.Document.AddElement(other);
+            host.QueuePicks(new[] { other.Id.IntegerValue, 3001 });
+
+            AddinHost.Run(host, "IfcToNative", out Result result, null, null, "Yes");
+
+            Assert.Equal(Result.Succeeded, result);
+            Assert.Single(new FilteredElementCollector(host.Document).OfClass(typeof(Duct)));
+        }
+
+        [Fact]
         public void ADuctThatCannotBeMadeCancelsTheCommandAndTheHostUndoesTheDuctsMadeBefore()
         {
             var host = AddinHost.Start("ifc.xml");

@@ -207,13 +207,13 @@ namespace FenveRex.Extentions.InsertElements.ByCategory
             // has no nodes.
             TreeViewEventArgs t = new TreeViewEventArgs(bidBrowser.treeView.Nodes[0]);
             bidBrowser.treeView_AfterSelect(null, t);
-            // With useModlessBem set and no manager yet, _bem stays null and the call below
-            // throws.
+            // With useModlessBem set and no manager yet, _bem stays null and no selection
+            // function is generated here.
             if (_bem == null)
             {
                 if (!useModlessBem)
                     _bem = new BidBrowserElementManagerModify2(bidBrowser, GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid, uiApp, pnDynamicSection);
-                _bem.GenerateElementSelectionFunction();
+                _bem?.GenerateElementSelectionFunction();
             }
             return true;
         }

@@ -61,6 +61,8 @@ namespace FenveRex.Extentions.InsertElements
             if (groupIds != null)
             {
                 List<FamilyInstance> newVgGroupElements = new List<FamilyInstance>();
+                FamilyInstance docSource = vgGroupElements.FirstOrDefault(x => x != null);
+                Document doc = docSource != null ? docSource.Document : null;
                 foreach (FamilyInstance fi in vgGroupElements)
                 {
                     if (fi != null && groupIds.Any(x => x == fi.Id.IntegerValue))
@@ -74,7 +76,7 @@ namespace FenveRex.Extentions.InsertElements
                 }
                 // Ids stored for elements no longer present are removed from groupIds, and
                 // deletion is attempted for each. The list passed in is changed in place.
-                if (vgGroupElements.Count > 0)
+                if (doc != null)
                 {
 
                     // The loop walks backwards so that RemoveAt does not shift indices still
@@ -86,7 +88,7 @@ namespace FenveRex.Extentions.InsertElements
                             ElementId eId = new ElementId(groupIds[i]);
                             if (eId.IntegerValue != -1)
                             {
-                                DocumentUtils.DeleteElement(vgGroupElements[0].Document, eId);
+                                DocumentUtils.DeleteElement(doc, eId);
                                 groupIds.RemoveAt(i);
                             }
                         }

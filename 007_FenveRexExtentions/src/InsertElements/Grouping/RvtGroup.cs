@@ -1109,6 +1109,8 @@ namespace FenveRex.Extentions.InsertElements.Grouping
             }
 
             // Persistence
+            if (groupElements.Count > 0)
+            {
                 if (!diffusers)
                 {
                     GroupProjectInfoPersistence entity = GroupProjectInfoPersistence.Init(doc, true);
@@ -1121,6 +1123,7 @@ namespace FenveRex.Extentions.InsertElements.Grouping
                     entity.SetGroupIds(RvtGroup.GetGroup(groupElements[0].Fi), InsertedElement.ToElementIds(groupElements));
                     entity.Serialize(false);
                 }
+            }
 
             return groupElements;
         }

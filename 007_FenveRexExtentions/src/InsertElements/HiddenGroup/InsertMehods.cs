@@ -267,14 +267,16 @@ namespace FenveRex.Extentions.InsertElements.HiddenGroup
         /// <summary>
         /// Creates a floor at the given elevation inside its own transaction and hides it in the
         /// active view when that view allows it. Any exception is swallowed and the floor, or null,
-        /// is returned, so the transaction may be left uncommitted.
+        /// is returned, and a transaction that was started is still committed.
         /// </summary>
         public static Floor CreteTmpFloor(SpatialElement spatialElement, double elevation)
         {
             Floor tmpFloor = null;
+            bool started = false;
             try
             {
                 GlobalTransaction.StartTransaction();
+                started = true;
                 tmpFloor = SpecialGrid.CreateFloors(spatialElement, elevation);
                 if (tmpFloor != null)
                 {
@@ -286,10 +288,21 @@ namespace FenveRex.Extentions.InsertElements.HiddenGroup
                         view.HideElements(eids);
                     }
                 }
+                started = false;
                 GlobalTransaction.CommitTransaction();
             }
             catch
             {
+                if (started)
+                {
+                    try
+                    {
+                        GlobalTransaction.CommitTransaction();
+                    }
+                    catch
+                    {
+                    }
+                }
             }
             return tmpFloor;
         }

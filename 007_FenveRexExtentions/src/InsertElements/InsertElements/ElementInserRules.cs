@@ -757,7 +757,7 @@ namespace FenveRex.Extentions.InsertElements.InsertElements
                 try
                 {
                     CutFailureReason cutFailureReason;
-                    if (SolidSolidCutUtils.CanElementCutElement(connectTo, insertedElement, out cutFailureReason))
+                    if (SolidSolidCutUtils.CanElementCutElement(insertedElement, connectTo, out cutFailureReason))
                     {
                         SolidSolidCutUtils.AddCutBetweenSolids(insertedElement.Document
                             , connectTo, insertedElement, false);

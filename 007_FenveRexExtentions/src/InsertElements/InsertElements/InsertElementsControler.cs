@@ -93,12 +93,11 @@ namespace FenveRex.Extentions.InsertElements.InsertElements
         {
             try
             {
-                // While this flag is set, SelectionChanged events raised by clearing DataSource
-                // are ignored, so no stored rule choice is overwritten.
+                // While this flag is set, SelectionChanged events raised by clearing and binding
+                // DataSource are ignored, so no stored rule choice is overwritten.
                 _setsNull = true;
                 _dataGridViewRules.DataSource = null;
                 _dataGridViewParameters.DataSource = null;
-                _setsNull = false;
                 if (dataTable != null)
                 {
 
@@ -111,7 +110,7 @@ namespace FenveRex.Extentions.InsertElements.InsertElements
 
                     _dataGridViewRules.Columns["Name"].HeaderText = Rules_HeaderText;
 
-
+                    _setsNull = false;
 
                     SetRulesSelection();
 
@@ -121,6 +120,10 @@ namespace FenveRex.Extentions.InsertElements.InsertElements
             catch (Exception ex)
             {
                 DebugUtils.WriteLine(" SetRules(DataTable dataTable)  ", ex);
+            }
+            finally
+            {
+                _setsNull = false;
             }
          }
 

@@ -123,8 +123,9 @@ namespace FenveRex.Extentions.InsertElements.InsertElements
                    
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, menuItemCalcElevationFromHostLevel.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             finally
             {

@@ -65,6 +65,7 @@ namespace FenveRex.Extentions.InsertElements.VirtualGrid.Binding
             if (groupIds != null)
             {
                 var result = new List<FamilyInstance>();
+                var doc = vgGroupElements.FirstOrDefault(x => x != null)?.Document;
                 foreach (var fi in vgGroupElements)
                 {
                     if (fi != null && groupIds.Any(x => x == fi.Id.IntegerValue))
@@ -74,7 +75,7 @@ namespace FenveRex.Extentions.InsertElements.VirtualGrid.Binding
                 }
                 // An empty list has no document to delete through, so stale stored ids are then
                 // kept.
-                if (vgGroupElements.Count > 0)
+                if (doc != null)
                 {
                     // Walks backwards so RemoveAt does not shift ids still to be checked.
                     for (int i = groupIds.Count - 1; i >= 0; i--)
@@ -84,7 +85,7 @@ namespace FenveRex.Extentions.InsertElements.VirtualGrid.Binding
                             var elId = new ElementId(groupIds[i]);
                             if (elId.IntegerValue != -1)
                             {
-                                DocumentUtils.DeleteElement(vgGroupElements[0].Document, elId);
+                                DocumentUtils.DeleteElement(doc, elId);
                                 groupIds.RemoveAt(i);
                             }
                         }

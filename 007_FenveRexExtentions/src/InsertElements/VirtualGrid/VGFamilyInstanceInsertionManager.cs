@@ -130,10 +130,13 @@ namespace FenveRex.Extentions.InsertElements.VirtualGrid
 
 
                         }
-                        catch { }
+                        catch (Exception ex)
+                        {
+                            TaskDialog.Show(formCaption, ex.Message);
+                        }
 
                         // The temporary floor is deleted whether placement succeeded or not,
-                        // because the catch above swallows every failure and execution always
+                        // because the catch above handles every failure and execution always
                         // reaches this point.
                         if (tmpFloor != null)
                         {
@@ -247,7 +250,10 @@ namespace FenveRex.Extentions.InsertElements.VirtualGrid
                             
 
                         }
-                        catch { }
+                        catch (Exception ex)
+                        {
+                            TaskDialog.Show(caption, ex.Message);
+                        }
 
                         // The temporary floor is removed even when grouping or placement threw an
                         // exception.

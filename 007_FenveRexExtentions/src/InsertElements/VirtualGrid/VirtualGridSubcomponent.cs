@@ -106,6 +106,8 @@ namespace FenveRex.Extentions.InsertElements.VirtualGrid
                 // The bounding box is only a coarse first pass. Boxes of neighbouring rooms
                 // overlap, so exact room membership is tested further down.
                 BoundingBoxXYZ bb = se.get_BoundingBox(null);
+                if (bb == null)
+                    continue;
 
                 Outline roomOutline = new Outline(bb.Min, bb.Max);
                 if (roomOutline == null)
@@ -182,6 +184,8 @@ namespace FenveRex.Extentions.InsertElements.VirtualGrid
             {
                 string roomId = se.UniqueId;
                 BoundingBoxXYZ bb = se.get_BoundingBox(null);
+                if (bb == null)
+                    continue;
 
                 Outline roomOutline = new Outline(bb.Min, bb.Max);
                 if (roomOutline == null)

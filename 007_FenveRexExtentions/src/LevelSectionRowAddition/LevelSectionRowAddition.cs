@@ -67,6 +67,8 @@ namespace FenveRex.Extentions.LevelSectionRowAddition
                 Autodesk.Revit.DB.XYZ vMinPt = null;
                 Autodesk.Revit.DB.XYZ vMaxPt = null;
                 BoundingBoxXYZ bbox = elem.get_BoundingBox(view3D);
+                if (bbox == null)
+                    continue;
                 vMinPt = bbox.Min;
                 vMaxPt = bbox.Max;
 

@@ -123,6 +123,7 @@ namespace FenveRex.Extentions.MEP.Common
                         XYZ connectionOrientationI = rotatedFamiyAndConnection.GetConnectionOrientation();
                         if (connectionOrientationI == null)
                         {
+                            SubTransactionUtilities.RollBack(subTransaction);
                             break;
                         }
 
@@ -994,9 +995,10 @@ namespace FenveRex.Extentions.MEP.Common
                 DocumentContainer dc = new DocumentContainer(_uiApp, true);
                 foreach (DocumentInfo di in dc.AllDocumentsInfo)
                 {
-                    attachTo = NordeMex.ElementUtils.CollectorUtils.GetElement(di.document, ati.UID);
-                    if (attachTo != null)
+                    Element docElement = NordeMex.ElementUtils.CollectorUtils.GetElement(di.document, ati.UID);
+                    if (docElement != null)
                     {
+                        attachTo = docElement;
                         if (attachTo is Wall)
                         {
                             direction = di.OfVectorInMainDocument((attachTo as Wall).Orientation);

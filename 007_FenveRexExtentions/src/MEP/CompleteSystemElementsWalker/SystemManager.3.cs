@@ -50,6 +50,7 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
             }
             // The leaf's line drop is added here and the parent loop adds the parent's line drop
             // next, so each element's line drop is counted once as the walk climbs.
+            num = 0.0;
             num += systemTreeElement.TotalLineDrop;
             systemTreeElement = systemTreeElement.Parent;
             SystemTreeElement systemTreeElement2 = systemTreeElement;

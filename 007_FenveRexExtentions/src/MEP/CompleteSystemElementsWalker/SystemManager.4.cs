@@ -47,8 +47,8 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                         if (centerRadius != null && nominalDiameter != null)
                         {
                             // The ratio is multiplied by 10 and truncated to an int. For example,
-                            // diameter 0.2 and radius 0.4 give 5, which falls in the first band.
-                            int mr = (int)(nominalDiameter.AsDouble() / centerRadius.AsDouble() * 10);
+                            // radius 0.4 and diameter 0.2 give 20, which falls in the third band.
+                            int mr = (int)(centerRadius.AsDouble() / nominalDiameter.AsDouble() * 10);
                             // The bands are tested in order and each later match overwrites kT. An
                             // mr of exactly 7 passes the first two tests, so it ends at 0.35, not
                             // 1.0.
@@ -284,6 +284,7 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                 line1 = LineUtils.MakeLineUnbound(line1);
                 line2 = LineUtils.MakeLineUnbound(line2);
                 XYZ pointIntersect = IntersectionUtils.GetLinesIntersectionPoint(line1, line2);
+                if (pointIntersect == null) return;
                 double RD = 0;
                 if (pointIntersect != null)
                 {
@@ -512,9 +513,10 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
             {
                 kT = 1;
             }
-            // This uses the raw Velocity without unit conversion or the 9807 factor, so its scale
-            // differs from the elbow and transition results.
-            te.PressureDrop = kT * Math.Pow(te.Velocity, 2) / (2 * g);
+            // This uses the converted velocity and the 9807 factor, on the same scale as the
+            // elbow and transition results.
+            double vel = FenveRex.UnitUtilities.MyUnit.CovertFromAPI(DisplayUnitType.DUT_METERS_PER_SECOND, te.Velocity);
+            te.PressureDrop = FenveRex.UnitUtilities.MyUnit.CovertToAPI(kT * Math.Pow(vel, 2) / (2 * g) * 9807, DisplayUnitType.DUT_PASCALS);
         }
 
         public event CancelEventHandler ElementValidationHandler
@@ -671,10 +673,10 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
             try
             {
                 // p approximates the oval perimeter from the half axes. For w = h = 1 it equals π,
-                // and the result is about 0.989.
+                // and the result is about 1.001, the circle's own diameter.
                 double p = 2 * Math.PI * Math.Pow(0.5 * (Math.Pow((w / 2), 2) + Math.Pow((h / 2), 2)), 0.5);
                 double A = Math.PI * w * h / 4;
-                eqD = 1.55 * Math.Pow(A, 5.0 / 8) / Math.Pow(p, 0.2);
+                eqD = 1.55 * Math.Pow(A, 5.0 / 8) / Math.Pow(p, 0.25);
             }
             catch
             {

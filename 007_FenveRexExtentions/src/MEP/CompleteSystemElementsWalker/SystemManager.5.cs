@@ -450,7 +450,7 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
             if (child.Element != null)
             {
                 if (child.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting &&
-                                            child.Childs != null && parent.Childs.Count == 1 && child.Childs[0].Element != null &&
+                                            child.Childs != null && child.Childs.Count == 1 && child.Childs[0].Element != null &&
                                              child.Childs[0].Element is MEPCurve && IsRangePipe(child.Childs[0].Element) ||
                                              (child.Element is MEPCurve && IsRangePipe(child.Element)))
                 {

@@ -522,19 +522,18 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                     //else branch pipe dont waste anytime --> continue with normal flow
                     else
                     {
-                        isbranchPipe = false;
 
 
-                        // Here the direction is always toward end 0. This ordering is correct only
-                        // when the entry is at end 1. When the entry is at end 0 the vector has
-                        // zero length.
+                        // The direction points from the entry toward the far end of the pipe.
                         var middleLine = NordeMex.Geometry.LineUtils.NewLineBound(NordeMex.Geometry.CurveUtils.GetEndPoint(originalCurve, 0), NordeMex.Geometry.CurveUtils.GetEndPoint(originalCurve, 1));
+                        XYZ farEndPoint = connectorPoint.DistanceTo(NordeMex.Geometry.CurveUtils.GetEndPoint(originalCurve, 0)) > connectorPoint.DistanceTo(NordeMex.Geometry.CurveUtils.GetEndPoint(originalCurve, 1)) ? NordeMex.Geometry.CurveUtils.GetEndPoint(originalCurve, 0) : NordeMex.Geometry.CurveUtils.GetEndPoint(originalCurve, 1);
 
                         Dictionary<XYZ, Connector> PotentialConnectorsDictionary = new Dictionary<XYZ, Connector>();
-                        var connectorOrderAndPointDictionary = CollectAndGroupConnectorDictionaryWhichLieOnLineWithDirection(connectorPoint, m, middleLine, originalCurve, (NordeMex.Geometry.CurveUtils.GetEndPoint(originalCurve, 0) - connectorPoint).Normalize(), ref PotentialConnectorsDictionary, d);
+                        var connectorOrderAndPointDictionary = CollectAndGroupConnectorDictionaryWhichLieOnLineWithDirection(connectorPoint, m, middleLine, originalCurve, (farEndPoint - connectorPoint).Normalize(), ref PotentialConnectorsDictionary, d);
                         //goto and build all elements direction based on order!
                         if (connectorOrderAndPointDictionary != null && connectorOrderAndPointDictionary.Count > 0)
                         {
+                            isbranchPipe = false;
                             SystemTreeElement invisiblePoint = null;
                             // e is passed by ref, so BuildTreeWithInvisible may replace the node
                             // that the later AddChild calls attach to.

@@ -254,8 +254,8 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                     invisiblePoint.AddChild(newSTE);
 
                     SystemTreeElement newInvisiblePoint = new SystemTreeElement();
-                    invisiblePoint.directConnectionToPipe = true;
-                    invisiblePoint.invisiblePointId = Guid.NewGuid();
+                    newInvisiblePoint.directConnectionToPipe = true;
+                    newInvisiblePoint.invisiblePointId = Guid.NewGuid();
                     // Numbered startIndex + 1, which equals the group's key when keys run 1, 2, 3
                     // without gaps.
                     newInvisiblePoint.orderNumber = startIndex + 1;

@@ -34,6 +34,25 @@ namespace Tests.Part007.Openings
         }
 
         [Fact]
+        public void AStartWithoutASystemClassificationIsWalkedToo()
+        {
+            var host = AddinHost.Start("pipesystem.xml");
+            using (var t = new Transaction(host.Document, "clear"))
+            {
+                t.Start();
+                host.Document.GetElement(new ElementId(10)).get_Parameter(BuiltInParameter.RBS_SYSTEM_CLASSIFICATION_PARAM).Set((string)null);
+                t.Commit();
+            }
+            host.QueuePicks(new[] { 10 });
+
+            Result result;
+            string output = AddinHost.Run(host, "SystemWalk", out result, null, null, "OK");
+
+            Assert.Equal(Result.Succeeded, result);
+            Assert.Contains("System walk: 10\t0\t0\n  50\t10\t0", Text(output));
+        }
+
+        [Fact]
         public void BalancingGivesEachTerminalTheGapToTheWorstCircuitAndWritesIt()
         {
             var host = AddinHost.Start("pipesystem.xml");

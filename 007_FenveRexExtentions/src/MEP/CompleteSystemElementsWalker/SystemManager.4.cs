@@ -713,7 +713,7 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
 
             SetSystemTypeEnumeration(eSystem);
             bool checkSystemClasification = false;
-            if (rbsSystemLine != null)
+            if (rbsSystemLine != null && rbsSystemLine.AsString() != null)
             {
                 // The classification filter is enabled only when the start element is in a supply
                 // or return system. Otherwise, every connected system element is walked.

@@ -325,10 +325,10 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker {
 
             // equilibramos desde abajo hacia arriba
             foreach (SystemTreeElement e in tree.Childs) {
-                // An already balanced child returns true at once, which skips the remaining
-                // children and the equalisation of this node.
+                // An already balanced child is skipped, and the remaining children are still
+                // visited.
                 if (e.Balanced) {
-                    return true;
+                    continue;
                 }
 
                 helper = helper & BalanceSystem(e, direction);
@@ -1546,9 +1546,13 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker {
                 PreasureDropStandard = 1;
             }
 
-            // This result is not passed through the unit conversions used by the elbow and
+            // This result is passed through the same unit conversions used by the elbow and
             // transition calculations.
-            te.PressureDrop = PreasureDropStandard * Math.Pow(te.Velocity, 2) / (2 * g);
+            double velocityReal = MyUnit.CovertFromAPI(DisplayUnitType.DUT_METERS_PER_SECOND, te.Velocity);
+
+            double preasureDropReal = PreasureDropStandard * Math.Pow(velocityReal, 2) / (2 * g) * 9807;
+
+            te.PressureDrop = MyUnit.CovertToAPI(preasureDropReal, DisplayUnitType.DUT_PASCALS);
         }
 
         /// <summary>
@@ -1703,7 +1707,7 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker {
             SetSystemTypeEnumeration(eSystem);
 
             bool direccionSystemClasification = false;
-            if (pClasification != null) {
+            if (pClasification != null && pClasification.AsString() != null) {
                 if (pClasification.AsString().IndexOf(SystemGlobalParameters.returnDirection) >= 0 || pClasification.AsString().IndexOf(SystemGlobalParameters.supplyDirection) >= 0) {
                     direccionSystemClasification = true;
                 }

@@ -58,14 +58,14 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker
                 }
                 return false;
             }
-            // The assigned value is ignored: setting either true or false writes 1, and nothing
+            // Setting true writes 1 and setting false writes 0, and nothing
             // happens when the parameter is missing.
             set
             {
                 Parameter p = ParameterUtils.GetParameter(e, SystemGlobalParameters.Balanced_ParameterName);
                 if (p != null)
                 {
-                    p.Set(1);
+                    p.Set(value ? 1 : 0);
                 }
             }
         }

@@ -372,10 +372,10 @@ namespace FenveRex.Extentions.MappingUtilities.Forms
             DataGridView dgv = (DataGridView)sender;
             if (!(dgv.Rows[e.RowIndex].Cells[e.ColumnIndex] is System.Windows.Forms.DataGridViewComboBoxCell))
             {
-                var hashset = (HashSet<string>)dgv.Rows[e.RowIndex].Cells[GlobalConstantsBid.ZALTEZAElementHIDParameters_ParameterName].Value;
-                var elementInfoCS = (ElementInfoCS)dgv.Rows[e.RowIndex].Cells[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid].Value;
+                var hashset = dgv.Rows[e.RowIndex].Cells[GlobalConstantsBid.ZALTEZAElementHIDParameters_ParameterName].Value as HashSet<string>;
+                var elementInfoCS = dgv.Rows[e.RowIndex].Cells[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid].Value as ElementInfoCS;
 
-                if (!hashset.Contains(dgv.Columns[e.ColumnIndex].Name) || elementInfoCS.ReadOnly == true)
+                if (hashset == null || elementInfoCS == null || !hashset.Contains(dgv.Columns[e.ColumnIndex].Name) || elementInfoCS.ReadOnly == true)
                 {
                     e.Cancel = true;
                 }

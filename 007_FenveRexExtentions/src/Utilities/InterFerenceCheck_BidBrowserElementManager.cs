@@ -20,6 +20,7 @@ namespace FenveRex.Extentions.Utilities
         public string _transactionName = Localization.GetString("commandInterferenceCheck");
         public bool _changing = false;
         public Action<Action> _enqueTasksModeless = null;
+        private Autodesk.Revit.DB.View _isolatedView = null;
         public InterFerenceCheck_BidBrowserElementManager(BidBrowserModify2 formBidBrowser, string elementObjectColumnName, UIApplication uiApp, Panel panel, string transactionName , Action<Action> enqueTasksModeless)
 
                 : base(formBidBrowser,
@@ -54,12 +55,12 @@ namespace FenveRex.Extentions.Utilities
                 trIsolate = new Transaction(_document);
                 trIsolate.Start(_transactionName);
                 // Restores what an earlier isolate hid before hiding again, so isolations don't
-                // stack. This call goes through the override, so it is queued rather than run
-                // inline.
+                // stack. This call runs inline inside the open transaction.
                 if (_hiddenElements.Size > 0)
                 {
-                    UnhideHiddenElements(_hiddenElements);
+                    UnhideHiddenElementsTask(_hiddenElements);
                 }
+                _isolatedView = view;
                 // Collects only non-type elements visible in this view. Elements already hidden
                 // are skipped, so a later restore unhides only what this method hid.
                 FilteredElementCollector collector = new FilteredElementCollector(view.Document, view.Id);
@@ -88,16 +89,16 @@ namespace FenveRex.Extentions.Utilities
                     MessageBox.Show("ERROR: " + ex.Message);
                 }
 
-                foreach (Element elem in _hiddenElements)
+                foreach (Element elem in _hiddenElements.Cast<Element>().ToList())
                 {
                     if (!elem.IsHidden(view))
                         _hiddenElements.Erase(elem);
                 }
-                foreach (Element elem in elementsToIsolate)
+                foreach (Element elem in elementsToIsolate.Cast<Element>().ToList())
                 {
                     if (elem != null)
                     {
-                        if (!elem.IsHidden(view))
+                        if (elem.IsHidden(view))
                             elementsToIsolate.Erase(elem);
                     }
                 }
@@ -164,15 +165,16 @@ namespace FenveRex.Extentions.Utilities
                         {
                             if (elem != null)
                             {
-                                // Visibility is checked against the document's active view, not a
-                                // passed view. Elements that are no longer hidden are skipped.
-                                if (elem.IsHidden(this._document.ActiveView))
+                                // Visibility is checked against the view the elements were hidden
+                                // in. Elements that are no longer hidden are skipped.
+                                Autodesk.Revit.DB.View hideView = _isolatedView ?? this._document.ActiveView;
+                                if (elem.IsHidden(hideView))
                                 {
                                     // Unhides one element per call, so a single element that fails
                                     // does not take the others with it.
                                     ElementSet set = new ElementSet();
                                     set.Insert(elem);
-                                    NordeMex.ElementUtils.ViewUtils.UnHideElements(_document.ActiveView, set);
+                                    NordeMex.ElementUtils.ViewUtils.UnHideElements(hideView, set);
                                 }
                             }
                         }

@@ -615,6 +615,10 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheck
                 // The two cross products give the circle's in-plane axes, which are perpendicular
                 // to the curve direction.
                 XYZ supportingAxis1 = axis.CrossProduct(XYZ.BasisZ);
+                if (supportingAxis1.IsZeroLength())
+                {
+                    supportingAxis1 = axis.CrossProduct(XYZ.BasisX);
+                }
 
                 XYZ supportingAxis2 = axis.CrossProduct(supportingAxis1);
 

@@ -185,16 +185,16 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheckInterferenceRun
                                     excludeIds.Add(hostElementInfo.HostElement.Id);
                                 #endregion
                                 excludeIds.Add(fi.Id);
-                                // The same collector is filtered again for each solid. WherePasses
-                                // adds to the collector's filters, so later solids are tested
-                                // together with the earlier solid filters.
+                                // Each solid is tested with its own collector, since WherePasses
+                                // adds to a collector's filters and would otherwise combine the
+                                // solid filters.
                                 proCollector.Excluding(excludeIds);
                                 foreach (Solid proximitySolid in solids)
                                 {
                                     if (proximitySolid != null)
                                     {
                                         ElementIntersectsSolidFilter elementIntersectsSolidFilter = new ElementIntersectsSolidFilter(proximitySolid);
-                                        IList<Element> intersectingElements2 = proCollector.WherePasses(elementIntersectsSolidFilter).ToElements();
+                                        IList<Element> intersectingElements2 = new FilteredElementCollector(fi.Document, checkElements).Excluding(excludeIds).WherePasses(elementIntersectsSolidFilter).ToElements();
                                         if (intersectingElements2 != null && intersectingElements2.Count > 0)
                                         {
                                             if (intersectingElements == null)

@@ -234,7 +234,7 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheckInterferenceRun
                                     excludeIds.Add(hostElementInfo.HostElement.Id);
                                 #endregion
                                 excludeIds.Add(element.Id);
-                                // Exclusions are set once and apply to every solid filter that
+                                // The same exclusions apply to every solid filter that
                                 // follows.
                                 proCollector.Excluding(excludeIds);
                                 foreach (Solid proximitySolid in solids)
@@ -242,10 +242,9 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheckInterferenceRun
                                     if (proximitySolid != null)
                                     {
                                         ElementIntersectsSolidFilter elementIntersectsSolidFilter = new ElementIntersectsSolidFilter(proximitySolid);
-                                        // WherePasses narrows this shared collector, so the
-                                        // filters from earlier solids stay applied for later
-                                        // solids.
-                                        IList<Element> intersectingElements2 = proCollector.WherePasses(elementIntersectsSolidFilter).ToElements();
+                                        // Each solid filters a fresh collector with the same
+                                        // exclusions, so earlier filters do not carry over.
+                                        IList<Element> intersectingElements2 = new FilteredElementCollector(element.Document, checkElements).Excluding(excludeIds).WherePasses(elementIntersectsSolidFilter).ToElements();
                                         if (intersectingElements2 != null && intersectingElements2.Count > 0)
                                         {
                                             if (intersectingElements == null)

@@ -583,6 +583,11 @@ namespace FenveRex.Extentions.Utilities
                 modifyForm.elementBrowser.bidBrowser.initTransaction4Modless = true;
                 modifyForm.ExcludeFormulasForCalculatingValue = true;
                 modifyForm.ShowDialog(_uiApp, _elementIntersectionDictionary,elementSpaceDictionary, InterferenceRunManager, "InterferenceCheck_SelectedParameters.xml");
+                if (transaction != null)
+                {
+                    transaction.Commit();
+                    transaction.Dispose();
+                }
 
 
 

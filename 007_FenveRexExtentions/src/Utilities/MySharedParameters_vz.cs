@@ -182,8 +182,8 @@ namespace FenveRex.Extentions.Utilities
 					}
 					bool flag3 = false;
 					string text = "";
-					Definition definition = value2;
 					CategorySet categorySet = app.Application.Create.NewCategorySet();
+					Definition definition = new Definition(value2.Name, value2.ParameterType, value2.ParameterGroup, value2.InstanceParameter, categorySet, value2.Visible);
 					foreach (Category category2 in value2.Categories)
 					{
 						if (!dictionary[value2.Name].Contains(category2))
@@ -198,9 +198,9 @@ namespace FenveRex.Extentions.Utilities
 						bool flag4 = false;
 						try
 						{
-							// Definition is the same object as value2, so this overwrites the
-							// caller's Categories with only the missing ones.
-							definition.Categories = categorySet;
+							// Definition is a copy of value2 whose categories are the missing ones
+							// plus those already bound.
+							foreach (Category category3 in dictionary[value2.Name]) categorySet.Insert(category3);
 							flag4 = InsertParameterBindings(app, oDocument, definitionGroup, definition);
 							flag2 = true;
 						}
@@ -309,11 +309,11 @@ namespace FenveRex.Extentions.Utilities
 			bool result = false;
 			if (doc == null)
 			{
-				result = app.ActiveUIDocument.Document.ParameterBindings.Insert(definition, elementBinding, paramDef.ParameterGroup);
+				result = app.ActiveUIDocument.Document.ParameterBindings.Insert(definition, elementBinding, paramDef.ParameterGroup) || app.ActiveUIDocument.Document.ParameterBindings.ReInsert(definition, elementBinding, paramDef.ParameterGroup);
 			}
 			else
 			{
-				result = doc.ParameterBindings.Insert(definition, elementBinding, paramDef.ParameterGroup);
+				result = doc.ParameterBindings.Insert(definition, elementBinding, paramDef.ParameterGroup) || doc.ParameterBindings.ReInsert(definition, elementBinding, paramDef.ParameterGroup);
 			}
 			return result;
 		}

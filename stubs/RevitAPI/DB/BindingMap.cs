@@ -35,6 +35,11 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
+        public bool ReInsert(Definition key, Binding item, BuiltInParameterGroup parameterGroup)
+        {
+            return ReInsert(key, item);
+        }
+
         public bool Remove(Definition key)
         {
             int index = key == null ? -1 : IndexOf(key);

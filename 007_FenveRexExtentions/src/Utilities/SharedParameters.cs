@@ -98,8 +98,8 @@ namespace FenveRex.Extentions.Utilities
 
             // Every requested name gets an empty entry in either the instance maps or the type
             // maps, depending on TypeBinded. The scan below indexes these maps with the binding's
-            // name directly. A document binding of the other kind than the one requested would
-            // therefore find no entry and throw KeyNotFoundException.
+            // name directly. A document binding of the other kind than the one requested has no
+            // entry, so the scan skips it.
             Dictionary<string, CategorySet> allInstCatSet = new Dictionary<string, CategorySet>();
             Dictionary<string, CategorySet> allTypeCatSet = new Dictionary<string, CategorySet>();
 
@@ -134,7 +134,7 @@ namespace FenveRex.Extentions.Utilities
 
                 if (paramDefs.ContainsKey(key))
                 {
-                    if (curBinding is InstanceBinding)
+                    if (curBinding is InstanceBinding && allInstCatSet.ContainsKey(key))
                     {
                         InstanceBinding curInBinding = (InstanceBinding)curBinding;
                         foreach (Category curCat in curInBinding.Categories)
@@ -148,7 +148,7 @@ namespace FenveRex.Extentions.Utilities
                         allInstanceBinding[key][allInstanceBinding[key].Count] = curInBinding;
                         allInstanceBindingDef[key][allInstanceBindingDef[key].Count] = curDef;
                     }
-                    else if (curBinding is TypeBinding)
+                    else if (curBinding is TypeBinding && allTypeCatSet.ContainsKey(key))
                     {
                         TypeBinding curTyBinding = (TypeBinding)curBinding;
                         foreach (Category curCat in curTyBinding.Categories)
@@ -1016,14 +1016,15 @@ namespace FenveRex.Extentions.Utilities
                         {
                             return;
                         }
-                        // Categories are inserted into the set held by the existing binding, but
-                        // the binding is not reinserted into the document map here.
+                        // Categories are inserted into the set held by the existing binding, and
+                        // the binding is then reinserted into the document map.
                         var categorySet = existingParameter.BindingType as ElementBinding;
                         foreach (var category in categories)
                         {
                             if (!categorySet.Categories.Contains(category))
                                 categorySet.Categories.Insert(category);
                         }
+                        document.ParameterBindings.ReInsert(existingParameter.DefinitionInfo, categorySet);
 
                         return;
                     }

@@ -74,7 +74,7 @@ namespace FenveRex.Extentions.VersionCheck
                         string currentMinorVersion = string.Empty;
 
                         // The minor version is padded to two digits. For example, major 3 and
-                        // minor 7 give "307".
+                        // minor 7 give "0307".
                         if (minorVersion < 10)
                         {
                             currentMinorVersion = 0 + minorVersion.ToString();
@@ -84,9 +84,9 @@ namespace FenveRex.Extentions.VersionCheck
                             currentMinorVersion = minorVersion.ToString();
                         }
 
-                        // Example: major 3, minor 7, build 12345 gives "307_20112345", which has
+                        // Example: major 3, minor 7, build 12345 gives "0307_20112345", which has
                         // the same shape as the service reply.
-                        string updateBuildVersion = currentPackagePackageDefinitionVersionMajor +
+                        string updateBuildVersion = currentPackagePackageDefinitionVersionMajor.ToString("00") +
                             currentMinorVersion + "_" + "201" +
                             currentPackagePackageVersionBuild.ToString();
 

@@ -57,13 +57,15 @@ namespace Tests.Part007.Tools
         [Fact]
         public void OnlyANewerMinorOrBuildOfAWellFormedReplyAsksForAnUpdate()
         {
-            using (Serve("Same=1002_20112345\nNewer=1002_20112346\nOdd=10.2\n"))
+            using (Serve("Same=1002_20112345\nNewer=1002_20112346\nOdd=10.2\nNine=0902_20112345\n"))
             {
                 Assert.False(Check.IsUpdateRequiredForCurrentBuild("Same", 2, 10, 12345));
                 Assert.True(Check.IsUpdateRequiredForCurrentBuild("Newer", 2, 10, 12345));
                 Assert.True(Check.IsUpdateRequiredForCurrentBuild("Same", 1, 10, 12345));
                 Assert.False(Check.IsUpdateRequiredForCurrentBuild("Odd", 2, 10, 12345));
                 Assert.False(Check.IsUpdateRequiredForCurrentBuild("Unknown", 2, 10, 12345));
+                // A one-digit major is written with two digits, as the reply has it.
+                Assert.False(Check.IsUpdateRequiredForCurrentBuild("Nine", 2, 9, 12345));
             }
             // No service listening: no update.
             PointServiceAt("http://127.0.0.1:" + FreePort() + "/WebServices/SoftwareInformation.asmx");

@@ -1843,15 +1843,16 @@ namespace NordeMex.ElementExtentions
                             // while the last entry is queried with the point unchanged.
                             for (int i = 0; i < linkedDocuments.Count; i++)
                             {
+                                XYZ probePoint = point;
                                 if (i != linkedDocuments.Count - 1)
                                 {
-                                    // The point is transformed in place and is not reset between
-                                    // iterations. Each later document therefore receives the point
-                                    // as already moved by the earlier transforms.
-                                    DocumentInfo.TransformPointToLinkedDocument(linkedDocuments[linkedDocuments.Count - 1], linkedDocuments[i], ref point);
+                                    // A copy of the original point is transformed for each
+                                    // document, so every document receives the point moved only
+                                    // by its own transform.
+                                    DocumentInfo.TransformPointToLinkedDocument(linkedDocuments[linkedDocuments.Count - 1], linkedDocuments[i], ref probePoint);
                                 }
 
-                                Room tempRoom = linkedDocuments[i].GetRoomAtPoint(point);
+                                Room tempRoom = linkedDocuments[i].GetRoomAtPoint(probePoint);
                                 if (tempRoom != null)
                                 {
                                     room = tempRoom;

@@ -251,7 +251,7 @@ namespace NordeMex.ElementExtentions
                     {
                         // Compares the parameter id with the built-in enum values; shared and
                         // project parameters have other ids and always pass.
-                        proceed = parameter.Id.IntegerValue != (int)BuiltInParameter.WALL_HEIGHT_TYPE &&
+                        proceed = parameter.Id.IntegerValue != (int)BuiltInParameter.WALL_USER_HEIGHT_PARAM &&
                                   parameter.Id.IntegerValue != (int)BuiltInParameter.WALL_TOP_OFFSET &&
                                   parameter.Id.IntegerValue != (int)BuiltInParameter.WALL_BASE_OFFSET;
                     }

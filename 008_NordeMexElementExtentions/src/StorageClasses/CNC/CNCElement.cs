@@ -1037,9 +1037,9 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
             {
               var lenthOfLap = Math.Abs(distanceFromStartOrEndCalculated - distanceFromEndCalculated) - commandConfig.CommandLength;
               var lapCount = (int)Math.Ceiling(lenthOfLap / commandConfig.CommandLength);
-              // Here the spacing is taken from the lap length, not the whole span. With span 10
-              // and length 3, the steps are 7 / 4 = 1.75.
-              var avarageDIstanceFromOfLap = lenthOfLap / (lapCount + 1);
+              // Spacing divides the whole span into lapCount + 1 equal steps. With span 10
+              // and length 3, the steps are 10 / 4 = 2.5.
+              var avarageDIstanceFromOfLap = Math.Abs(distanceFromStartOrEndCalculated - distanceFromEndCalculated) / (lapCount + 1);
               var lastItemInLap = distanceFromStartOrEndCalculated;
 
               if(distanceFromEndCalculated < distanceFromStartOrEndCalculated)
@@ -1245,7 +1245,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
       {
         // Face Offset is used when the facing line meets the other member's line in the plane;
         // otherwise Cut Offset is used.
-        var directionLineMemberLocation = LineUtils.NewLineBound(midMember, member.InstanceElement.FacingOrientation * 9999);
+        var directionLineMemberLocation = LineUtils.NewLineBound(midMember, midMember + member.InstanceElement.FacingOrientation * 9999);
 
         directionLineMemberLocation = ProjectionUtils.LineProjectationOnPlane(testPlane, directionLineMemberLocation);
 
@@ -1545,10 +1545,15 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
 
     private bool IsConnectionPerpendicullar(CNCElement connectedMember)
     {
-      // Uses the remainder by 90°, so only slopes at or just above a multiple of 90° count. A
-      // slope a hair below 90° leaves a remainder near π/2 and is treated as not perpendicular.
-      // Both members must pass the test.
-      return ((Math.Abs(Slope % (Math.PI / 2)) < 0.001) && (Math.Abs(connectedMember.Slope % (Math.PI / 2)) < 0.001));
+      // Uses the remainder by 90°, so slopes within a small tolerance on either side of a
+      // multiple of 90° count. Both members must pass the test.
+      return (IsRightAngleMultiple(Slope) && IsRightAngleMultiple(connectedMember.Slope));
+    }
+
+    private static bool IsRightAngleMultiple(double angle)
+    {
+      double remainder = Math.Abs(angle % (Math.PI / 2));
+      return remainder < 0.001 || (Math.PI / 2 - remainder) < 0.001;
     }
   }
 }

@@ -60,5 +60,35 @@ namespace Tests.Part008
                 File.Delete(path);
             }
         }
+
+        [Fact]
+        public void ExportingAgainToTheSameFileWritesTheSameFileWithItsHeader()
+        {
+            var app = new Autodesk.Revit.ApplicationServices.Application();
+            Document doc = Model.Open(app, "frame.xml");
+            var frame = new TrussMembers
+            {
+                ParentElement = doc.Get(1),
+                _docHolder = new DocumentContainer(new UIApplication(app) { ActiveUIDocument = new UIDocument(doc) }),
+                CncExportDestination = TypeOfCncExport.ExportFileClasic,
+                GetCncCommandInfo = command => new CncCommandInfo(command, command.ToString().ToUpperInvariant(), 0, 0, 0),
+            };
+            List<CNCElement> plates = CncElementUtils.ExtractLocationCurvesForTrussMembers(new List<FamilyInstance> { (FamilyInstance)doc.Get(10) }, CNCElementType.Beam);
+            frame.CollectedConnectedMembersForFramingElements(null, plates, plates, CNCElementType.Beam);
+            frame.CollectTrussFramingElementCommands(frame.AllTrussMembers, DisplayUnitType.DUT_MILLIMETERS);
+            string path = Path.Combine(Path.GetTempPath(), "cnc-" + System.Guid.NewGuid().ToString("N") + ".txt");
+            try
+            {
+                frame.ExportData(frame.AllTrussMembers, ref path, "Frames", CncType.Howick);
+                string first = File.ReadAllText(path);
+                Assert.StartsWith("Frames", first);
+                frame.ExportData(frame.AllTrussMembers, ref path, "Frames", CncType.Howick);
+                Assert.Equal(first, File.ReadAllText(path));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }

@@ -1276,7 +1276,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
                     mode = FileMode.Append;
                 }
 
-                bool fileExist = File.Exists(filePath);
+                bool fileExist = mode == FileMode.Append && File.Exists(filePath);
                 using (FileStream fs = new FileStream(filePath, mode))
                 {
                     using (TextWriter sw = new StreamWriter(fs))
@@ -1355,7 +1355,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
                     mode = FileMode.Append;
                 }
 
-                bool fileExist = File.Exists(filePath);
+                bool fileExist = mode == FileMode.Append && File.Exists(filePath);
                 using (FileStream fs = new FileStream(filePath, mode))
                 {
                     using (TextWriter writer = new StreamWriter(fs))

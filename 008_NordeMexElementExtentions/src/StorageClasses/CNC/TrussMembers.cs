@@ -44,8 +44,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
         /// </summary>
         public List<TrussMember> Webs = new List<TrussMember>();
         /// <summary>
-        /// Never filled in the code shown, so GetCNCElementType returns Stud unless it is populated
-        /// elsewhere.
+        /// Filled by CollectTrussMembers; GetCNCElementType returns Stud for any id not listed here.
         /// </summary>
         private List<int> chordsIds = new List<int>();
 
@@ -90,6 +89,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
                     ref allCollectedMembers,
                     ref allCollectedChords, ref ids,
                     ref allCollectedWebs);
+                this.chordsIds = ids;
 
                 var memebersLocationCurvesAll = CncElementUtils.ExtractLocationCurvesForTrussMembers(allCollectedMembers,
                      CNCElementType.Undefined);

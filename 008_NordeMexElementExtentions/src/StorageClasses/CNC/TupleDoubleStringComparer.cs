@@ -19,11 +19,11 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
             return (x.Item2 == y.Item2) && (NordeMex.Utilities.DoubleUtilities.IsDoublesEqual(x.Item1, y.Item1));
         }
         /// <summary>
-        /// Uses the tuple's own hash of the exact double, so hashing is stricter than Equals.
+        /// Hashes only the string, since doubles within tolerance must share a hash code.
         /// </summary>
         public int GetHashCode(Tuple<double, string> obj)
         {
-            return obj.GetHashCode();
+            return EqualityComparer<string>.Default.GetHashCode(obj.Item2);
         }
     }
 }

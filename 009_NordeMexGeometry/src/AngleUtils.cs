@@ -302,15 +302,15 @@ namespace NordeMex.Geometry
         /// </summary>
         public static double HorAngleOnPlane(XYZ vectorFrom, XYZ vectorTo, XYZ normal, XYZ point = null, Document oDocument = null)
         {
-            if (Math.Abs(vectorFrom.Z - 1) < 0.01)
+            if (Math.Abs(vectorFrom.Normalize().Z - 1) < 0.01)
             {
                 // A direction pointing straight up has no horizontal component to measure against,
-                // so the angle is reported as zero instead of calling AngleOnPlaneTo. Only a unit
-                // vector near +Z is caught; an unnormalized vertical vector of length 2 passes
-                // through.
+                // so the angle is reported as zero instead of calling AngleOnPlaneTo. The test is
+                // made on the unit direction, so any upward vertical vector is caught whatever its
+                // length.
                 return 0;
             }
-            if (Math.Abs(vectorTo.Z - 1) < 0.01)
+            if (Math.Abs(vectorTo.Normalize().Z - 1) < 0.01)
             {
                 return 0;
             }

@@ -428,7 +428,7 @@ namespace NordeMex.Geometry
             if (outline.MinimumPoint.DistanceTo(mo) < outline.MaximumPoint.DistanceTo(mo))
                 outline.MinimumPoint = outline.MinimumPoint + expandVector * lengthenDistance;
             else
-                outline.MaximumPoint = outline.MaximumPoint + expandVector.Negate() * lengthenDistance;
+                outline.MaximumPoint = outline.MaximumPoint + expandVector * lengthenDistance;
         }
 
         public static void Expand(BoundingBoxXYZ bbox, XYZ expandVector, double lengthenDistance)
@@ -438,7 +438,7 @@ namespace NordeMex.Geometry
             if (bbox.Min.DistanceTo(mo) < bbox.Max.DistanceTo(mo))
                 bbox.Min = bbox.Min + expandVector * lengthenDistance;
             else
-                bbox.Max = bbox.Max + expandVector.Negate() * lengthenDistance;
+                bbox.Max = bbox.Max + expandVector * lengthenDistance;
         }
 
         /// <summary>
@@ -451,7 +451,7 @@ namespace NordeMex.Geometry
             if (Min.DistanceTo(mo) < Max.DistanceTo(mo))
                 Min = Min + expandVector * lengthenDistance;
             else
-                Max = Max + expandVector.Negate() * lengthenDistance;
+                Max = Max + expandVector * lengthenDistance;
         }
 
 

@@ -26,11 +26,10 @@ namespace NordeMex.Geometry.Comparers
             _direction = direction;
             if(t != null)
             {
-                // The transform changes only the direction used in the test; the line is still
-                // built from the direction as given.
+                // The transform changes the direction used both for the line and in the test.
                 _direction = t.Inverse.OfVector(_direction);
             }
-            _tstLine = LineUtils.NewLineUnbound(XYZ.Zero, direction);
+            _tstLine = LineUtils.NewLineUnbound(XYZ.Zero, _direction);
         }
 
         /// <summary>
@@ -48,7 +47,9 @@ namespace NordeMex.Geometry.Comparers
                 var p0 = ProjectionUtils.GetPointProjected(_tstLine, x.Origin);
                 var p1 = ProjectionUtils.GetPointProjected(_tstLine, y.Origin);
                 // The vector from p0 to p1 is compared with the direction itself, so a non-unit
-                // direction or coinciding origins give 1.
+                // direction gives 1; coinciding origins give 0.
+                if (p0.IsAlmostEqualTo(p1))
+                    return 0;
                 if (VectorUtils.GetVector(p0, p1).IsAlmostEqualTo(_direction))
                     return -1;
                 else return 1;

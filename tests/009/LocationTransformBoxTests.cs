@@ -68,6 +68,7 @@ namespace Tests.Part009
             var points = new List<XYZ> { new XYZ(3, 9, 0), new XYZ(-2, 0, 0), new XYZ(1, -4, 0) };
             points.Sort(new XYZ_ByDirectionComparer(XYZ.BasisX, null));
             Assert.Equal(new[] { -2.0, 1.0, 3.0 }, points.Select(p => p.X));
+            Assert.Single(new[] { new XYZ(1, 2, 3), new XYZ(1, 2, 3) }.Distinct(new XYZEqualityComparer()));
 
             Line a = Line.CreateBound(XYZ.Zero, new XYZ(2, 0, 0)), b = Line.CreateBound(new XYZ(2, 0, 0), XYZ.Zero);
             var comparer = new LineComparer();

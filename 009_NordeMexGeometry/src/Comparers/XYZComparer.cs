@@ -19,11 +19,14 @@ namespace NordeMex.Geometry.Comparers
         {
             var a1 = (Autodesk.Revit.DB.XYZ)a;
             var b1 = (Autodesk.Revit.DB.XYZ)b;
-            // Almost-equal points give 0; every other pair gives 1 in both orders, so this does
-            // not give a sort order.
+            // Almost-equal points give 0; every other pair is ordered by X, then Y, then Z.
             if (a1.IsAlmostEqualTo(b1))
                 return 0;
-            return 1;
+            if (a1.X != b1.X)
+                return a1.X.CompareTo(b1.X);
+            if (a1.Y != b1.Y)
+                return a1.Y.CompareTo(b1.Y);
+            return a1.Z.CompareTo(b1.Z);
         }
     }
    
@@ -55,7 +58,11 @@ namespace NordeMex.Geometry.Comparers
             MyXYZ otherVertex = (MyXYZ)obj;
             if (otherVertex.point.IsAlmostEqualTo(this.point))
                 return 0;
-            return 1;
+            if (this.point.X != otherVertex.point.X)
+                return this.point.X.CompareTo(otherVertex.point.X);
+            if (this.point.Y != otherVertex.point.Y)
+                return this.point.Y.CompareTo(otherVertex.point.Y);
+            return this.point.Z.CompareTo(otherVertex.point.Z);
         }
 
         /// <summary>
@@ -69,8 +76,7 @@ namespace NordeMex.Geometry.Comparers
             MyXYZ bx1 = b1 as MyXYZ;
             MyXYZ bx2 = b2 as MyXYZ;
 
-            // Equality uses tolerance while the hash uses the exact point, so almost-equal points
-            // can land in different buckets.
+            // Equality uses tolerance; the hash is the same for all points so Equals decides.
             if (bx1.point.IsAlmostEqualTo(bx2.point))
                 return true;
             return false;
@@ -83,8 +89,8 @@ namespace NordeMex.Geometry.Comparers
         /// <returns></returns>
         int IEqualityComparer.GetHashCode(object bx)
         {
-            // Hash of the wrapped point only.
-            return ((MyXYZ)bx).point.GetHashCode();
+            // Same hash for every point, so tolerant Equals decides.
+            return 0;
         }
     }
 
@@ -101,7 +107,7 @@ namespace NordeMex.Geometry.Comparers
         /// <returns></returns>
         public   bool Equals(Autodesk.Revit.DB.XYZ b1, Autodesk.Revit.DB.XYZ b2)
         {
-            // Tolerant equality paired with the exact hash below.
+            // Tolerant equality paired with the constant hash below.
             if (b1.IsAlmostEqualTo(b2))
                 return true;
             return false;
@@ -115,7 +121,7 @@ namespace NordeMex.Geometry.Comparers
         public int GetHashCode(Autodesk.Revit.DB.XYZ bx)
         {
             // Points must hash the same to reach Equals in hashed collections.
-            return bx.GetHashCode();
+            return 0;
         }
     }
 
@@ -145,7 +151,7 @@ namespace NordeMex.Geometry.Comparers
         public int GetHashCode(Autodesk.Revit.DB.XYZ bx)
         {
             // Hashed lookups only call Equals for points whose hashes match.
-            return bx.GetHashCode();
+            return 0;
         }
     }
 }

@@ -21,7 +21,9 @@ namespace NordeMex.Geometry.Comparers
                 var p0 = ProjectionUtils.GetPointProjected(_tstLine, x);
                 var p1 = ProjectionUtils.GetPointProjected(_tstLine, y);
                 // -1 when y lies further along the direction than x; any other case gives 1, and
-                // equal points also give 1.
+                // equal points give 0.
+                if (p0.IsAlmostEqualTo(p1))
+                    return 0;
                 if (VectorUtils.GetVector(p0, p1).IsAlmostEqualTo(_direction))
                     return -1;
                 else return 1;

@@ -33,9 +33,12 @@ namespace NordeMex.Geometry
                 {
                     var edgeArrayF = face.EdgeLoops.get_Item(0);
                     var edgeArrayff = f.EdgeLoops.get_Item(0);
-                    // The loop only runs over the edges of this face's first loop; if the other
-                    // face's first loop has fewer edges, get_Item goes out of range and throws
-                    // rather than returning false.
+                    // The first loops must hold the same number of edges before they are
+                    // compared edge by edge.
+                    if (edgeArrayF.Size != edgeArrayff.Size)
+                    {
+                        return false;
+                    }
                     for (var i = 0; i < edgeArrayF.Size; i++)
                     {
                         if (!CurveUtils.IsCurvesEqual(edgeArrayF.get_Item(i).AsCurve(), edgeArrayff.get_Item(i).AsCurve()))
@@ -295,6 +298,11 @@ namespace NordeMex.Geometry
                 foreach (Autodesk.Revit.DB.Edge edge in edgeArray)
                 {
                     var points = edge.Tessellate().ToList();
+                    // An edge tessellated against the chain direction is read from its far end.
+                    if (pPrew != null && points.Count > 1 && pPrew.DistanceTo(points[0]) >= 0.001 && pPrew.DistanceTo(points[points.Count - 1]) < 0.001)
+                    {
+                        points.Reverse();
+                    }
                     var i = 0;
                     while (i < points.Count - 1)
                     {
@@ -868,14 +876,21 @@ namespace NordeMex.Geometry
             var lines = new List<Line>();
             foreach (GeometryObject geomObj in geomElem)
             {
-                // Every top-level object is cast to GeometryInstance and then used without a
-                // check, so an element whose geometry holds a bare Solid makes this throw.
+                // Only GeometryInstance objects are read; other top-level objects are skipped.
                 var geomInst = geomObj as GeometryInstance;
+                if (geomInst == null)
+                {
+                    continue;
+                }
                 var gSymbol = geomInst.SymbolGeometry;
                 var geomElem2 = gSymbol as GeometryElement;
                 foreach (GeometryObject geomObj2 in geomElem2)
                 {
                     var solid = geomObj2 as Solid;
+                    if (solid == null || solid.Faces == null || solid.Faces.Size == 0)
+                    {
+                        continue;
+                    }
                     var currFace = solid.Faces.get_Item(0);
                     faceRef = currFace.Reference;
                     //STOP INSIDE THE LOOP

@@ -69,6 +69,9 @@ namespace Tests.Part009
             Assert.Equal(4, cylinder.Faces.Cast<Face>().Count());
             List<XYZ> hits = IntersectionUtils.FindIntersectionsMethod(Line.CreateBound(new XYZ(0, 5.3, 2), new XYZ(10, 5.3, 2)), cylinder, ref faces0, null);
             Assert.Equal(new[] { 4.6, 5.4 }, hits.Select(p => Math.Round(p.X, 9)).OrderBy(x => x));
+            // The side's top arc runs against the loop; the loop still comes back whole.
+            List<CurveLoop> side = FaceUtils.GetCurveLoopList(Model.Open("geometry.xml"), cylinder.Faces.Cast<Face>().First(f => f is CylindricalFace));
+            Assert.False(side.Single().IsOpen());
 
             var square = new List<Curve>
             {

@@ -12,6 +12,8 @@ namespace Autodesk.Revit.DB
 
         internal FaceArray(IEnumerable<Face> items) { _items.AddRange(items); }
 
+        public int Size => _items.Count;
+
         public Face get_Item(int index) => _items[index];
         public void Append(Face item) => _items.Add(item);
         public FaceArrayIterator ForwardIterator() => new FaceArrayIterator(_items);

@@ -299,12 +299,14 @@ namespace NordeMex.Geometry
         /// <param name="sketchPlaneName"></param>
         public static void CreateAndAssignNewWorkplaneTransaction(Autodesk.Revit.DB.Document doc, string trName, string sketchPlaneName)
         {
-            // No exception is caught here, so an error from the creation step leaves this method
-            // before Commit.
-            Autodesk.Revit.DB.Transaction tr = new Autodesk.Revit.DB.Transaction(doc, trName);
-            tr.Start();
-            CreateAndAssignNewWorkplane(doc, sketchPlaneName);
-            tr.Commit();
+            // No exception is caught here; an error from the creation step leaves this method
+            // before Commit, and disposing the transaction then rolls it back.
+            using (Autodesk.Revit.DB.Transaction tr = new Autodesk.Revit.DB.Transaction(doc, trName))
+            {
+                tr.Start();
+                CreateAndAssignNewWorkplane(doc, sketchPlaneName);
+                tr.Commit();
+            }
         }
 
         /// <summary>

@@ -36,6 +36,8 @@ namespace Tests.Part009
             }
             Assert.Equal(7, doc.Elements.OfType<ModelCurve>().Count());
 
+            // With no active view the creation throws; its transaction is not left open.
+            Assert.Throws<System.NullReferenceException>(() => PlaneUtils.CreateAndAssignNewWorkplaneTransaction(doc, "Work plane", "WP"));
             var view = (View)doc.Get(1);
             doc.ActiveView = view;
             PlaneUtils.CreateAndAssignNewWorkplaneTransaction(doc, "Work plane", "WP");

@@ -25,9 +25,9 @@ namespace NordeMex.Geometry
                     oOption.DetailLevel = ViewDetailLevel.Fine;
                     oOption.IncludeNonVisibleObjects = true;
                     GeometryElement ge = inst.GetOriginalGeometry(oOption);
-                    // GetTransformed returns a new element and its result is discarded here, so
-                    // the solids returned below stay in the family's own coordinates.
-                    ge.GetTransformed(inst.GetTransform());
+                    // GetTransformed returns a new element, which is kept so that the solids
+                    // returned below are in the instance's model position.
+                    ge = ge.GetTransformed(inst.GetTransform());
                     return GetSolids(ge);
                 }
             } catch {

@@ -57,6 +57,7 @@ namespace Tests.Part009
             List<XYZ> points = IntersectionUtils.FindIntersectionsMethodEPP(through, beam, out faces, null, out t);
             Assert.Equal(new[] { 10.0, 11.0 }, points.Select(p => Math.Round(p.X, 9)).OrderBy(x => x));
             Assert.True(t.Origin.IsAlmostEqualTo(new XYZ(10, 0, 0)));
+            Assert.True(SolidUtilities.GetOriginalGeometryForFamilyInstance(beam).Single().ComputeCentroid().IsAlmostEqualTo(new XYZ(10.5, 0.5, 0.5)));
             Assert.Equal(2, IntersectionUtils.GetIntersections(through, beam, out faces).Count);
             Assert.Equal(2, IntersectionUtils.GetIntersectingFaces(through, FaceUtils.GetFacesAll(beam)).Count);
         }

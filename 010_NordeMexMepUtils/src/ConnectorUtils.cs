@@ -947,6 +947,7 @@ namespace NordeMex.MepUtils
                             if (connse.Shape != res)
                             {
                                 result = ConnectorProfileType.Invalid;
+                                res = null;
                                 break;
                             }
                         }

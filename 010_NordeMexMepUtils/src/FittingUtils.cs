@@ -246,13 +246,19 @@ namespace NordeMex.MepUtils
                     }
                 }
 
-                FamilyInstance fi = pipe.Document.Create.NewTakeoffFitting(connector, pipe);
-                // Restoring is skipped if the creation throws, which leaves the borrowed type on
-                // the pipe.
-                if (originalPipeType != null)
+                FamilyInstance fi = null;
+                try
                 {
-                    originalPipe.PipeType = originalPipeType;
-                    TransformationUtils.MoveElement(originalPipe, XYZ.Zero, false);
+                    fi = pipe.Document.Create.NewTakeoffFitting(connector, pipe);
+                }
+                finally
+                {
+                    // The borrowed type is handed back even if the creation throws.
+                    if (originalPipeType != null)
+                    {
+                        originalPipe.PipeType = originalPipeType;
+                        TransformationUtils.MoveElement(originalPipe, XYZ.Zero, false);
+                    }
                 }
 
 
@@ -372,11 +378,14 @@ namespace NordeMex.MepUtils
                         {
                             var trial = false;
                             // If the first connector is not parallel to mainVector within 0.001,
-                            // pairs 2 and 3 are passed first so that the run along mainVector
-                            // becomes the main run.
+                            // the pair without the first connector is passed first so that the run
+                            // along mainVector becomes the main run.
                             if (mainVector != null && !VectorUtils.IsCollinearVectors(mainVector, connectors[0].CoordinateSystem.BasisZ, 0.001))
                             {
-                                fi = NewCrossFitting(_document, connectors[2], connectors[3], connectors[0], connectors[1]);
+                                if (LocationUtils.IsCollinearLocationCurveCurves(connectors[0].Owner, connectors[2].Owner))
+                                    fi = NewCrossFitting(_document, connectors[1], connectors[3], connectors[0], connectors[2]);
+                                else
+                                    fi = NewCrossFitting(_document, connectors[2], connectors[3], connectors[0], connectors[1]);
                                 trial = true;
                             }
                             if (!trial)

@@ -48,6 +48,30 @@ namespace Tests.Part010
         }
 
         [Fact]
+        public void ACrossTakesTheRunAlongTheMainVectorAsItsMainRun()
+        {
+            var m = new MepModel();
+            m.Pipe(-3, 0, 0, 0); m.Pipe(0, -3, 0, 0); m.Pipe(0, 0, 3, 0); m.Pipe(0, 0, 0, 3);
+            FamilyInstance cross = null;
+            FittingUtils.AddFittings(m.Doc, P(0, 0), ref cross, XYZ.BasisY);
+
+            Assert.All(ConnectorUtils.GetConnectors(cross).Take(2),
+                c => Assert.True(c.CoordinateSystem.BasisZ.CrossProduct(XYZ.BasisY).IsZeroLength()));
+        }
+
+        [Fact]
+        public void AFailedTakeoffGivesTheBranchItsOwnTypeBack()
+        {
+            var m = new MepModel();
+            m.PipeType.RoutingPreferenceManager.PreferredJunctionType = PreferredJunctionType.Tap;
+            Pipe main = m.Pipe(0, 10, 10, 10), tap = m.Pipe(4, 10, 4, 14);
+            main.PipeType = m.Doc.AddElement(new PipeType { Name = "No fittings", CategoryId = new ElementId(BuiltInCategory.OST_PipeCurves) });
+
+            Assert.Null(FittingUtils.NewTakeoffFitting(End(tap, 4, 10), main));
+            Assert.Equal(m.PipeType.Id, tap.PipeType.Id);
+        }
+
+        [Fact]
         public void CapsAndDampersAreKnownByTheirFamilyPartType()
         {
             var m = new MepModel();

@@ -200,9 +200,8 @@ namespace NordeMex.MepUtils
         }
 
         /// <summary>
-        /// Moves a curve into mepSystem using the connectors of its current system rather than
-        /// those of the curve itself. A curve with no system throws on the first access, and the
-        /// error is logged.
+        /// Moves a curve into mepSystem using the curve's own connectors. Errors are logged and
+        /// swallowed.
         /// </summary>
         public static void MoveElement2MEPSystemMEPCurve(MEPSystem mepSystem, MEPCurve element2Move)
         {
@@ -212,7 +211,7 @@ namespace NordeMex.MepUtils
 
                 List<MEPSystem> mepSystems = new List<MEPSystem>();
 
-                foreach (Connector c in element2Move.MEPSystem.ConnectorManager.Connectors)
+                foreach (Connector c in element2Move.ConnectorManager.Connectors)
                 {
                     mepSystems.Add(c.MEPSystem);
                 }
@@ -252,7 +251,7 @@ namespace NordeMex.MepUtils
                 if (es2.Size > 0) mepSystem.Remove(ElementUtils.GeneralUtils.GetElementIds(es2));
 
 
-                mepSystem.Add(element2Move.MEPSystem.ConnectorManager.Connectors);
+                mepSystem.Add(element2Move.ConnectorManager.Connectors);
             }
             catch (Exception ex)
             {

@@ -61,6 +61,21 @@ namespace Tests.Part010
         }
 
         [Fact]
+        public void APipeMovesToAnotherSystemWithItsOwnConnectors()
+        {
+            var m = new MepModel();
+            Pipe a = m.Pipe(0, 0, 5, 0);
+            PipingSystem supply = PipingSystem.Create(m.Doc, ElementId.InvalidElementId, "Supply");
+            PipingSystem other = PipingSystem.Create(m.Doc, ElementId.InvalidElementId, "Other");
+            supply.Add(a.ConnectorManager.Connectors);
+
+            MepSystemUtils.MoveElement2MEPSystemMEPCurve(other, a);
+
+            Assert.Equal(other.Id, MepSystemUtils.GetSystemTypeId(a));
+            Assert.Empty(supply.Elements.Cast<Element>());
+        }
+
+        [Fact]
         public void AFittingTurnsToFollowItsPipe()
         {
             var m = new MepModel();

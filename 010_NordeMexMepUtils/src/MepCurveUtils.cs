@@ -676,7 +676,7 @@ namespace NordeMex.MepUtils
                                     {
                                         //
                                         Connector connector2 = ConnectorUtils.GetConnectorFarthest(
-                                            connectors,
+                                            connectors1,
                                             c.Origin);
 
                                         //

@@ -17,12 +17,12 @@ namespace NordeMex.Utilities.Comparers
         }
 
         /// <summary>
-        /// The hash comes from the exact bit value, so two doubles this comparer calls equal can
-        /// still hash differently and land in different buckets.
+        /// The hash is the same for every value, so two doubles this comparer calls equal always
+        /// land in the same bucket and are then told apart by Equals.
         /// </summary>
         public int GetHashCode(double p)
         {
-            int hCode = p.GetHashCode();
+            int hCode = 0;
             return hCode;
         }
     }

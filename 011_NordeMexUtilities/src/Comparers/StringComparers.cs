@@ -8,6 +8,20 @@ namespace NordeMex.Utilities.Comparers
 {
 	public class StringComparers
 	{
+		internal static int CompareNumericChunks(string a, string b)
+		{
+			a = a.TrimEnd('\0');
+			b = b.TrimEnd('\0');
+			bool negA = a[0] == '-';
+			bool negB = b[0] == '-';
+			string digitsA = (negA ? a.Substring(1) : a).TrimStart('0');
+			string digitsB = (negB ? b.Substring(1) : b).TrimStart('0');
+			if (digitsA.Length == 0) negA = false;
+			if (digitsB.Length == 0) negB = false;
+			if (negA != negB) return negA ? -1 : 1;
+			int cmp = digitsA.Length != digitsB.Length ? digitsA.Length.CompareTo(digitsB.Length) : Math.Sign(string.CompareOrdinal(digitsA, digitsB));
+			return negA ? -cmp : cmp;
+		}
 	}
 
 	#region Generic Comparer
@@ -141,12 +155,10 @@ namespace NordeMex.Utilities.Comparers
                 int result;
 
                 // A chunk is numeric when it starts with a digit or with '-' and then a digit.
-                // int.Parse fails on runs longer than int can hold, such as "99999999999".
+                // Numeric chunks of any length, such as "99999999999", are compared by value.
                 if ((char.IsDigit(space1[0]) || (space1[0] == '-' && char.IsDigit(space1[1]))) && (char.IsDigit(space2[0]) || (space2[0] == '-' && char.IsDigit(space2[1]))))
                 {
-                    int thisNumericChunk = int.Parse(str1);
-                    int thatNumericChunk = int.Parse(str2);
-                    result = thisNumericChunk.CompareTo(thatNumericChunk);
+                    result = StringComparers.CompareNumericChunks(str1, str2);
                 }
                 else
                 {
@@ -253,9 +265,7 @@ namespace NordeMex.Utilities.Comparers
 
                 if ((char.IsDigit(space1[0]) || (space1[0] == '-' && char.IsDigit(space1[1]))) && (char.IsDigit(space2[0]) || (space2[0] == '-' && char.IsDigit(space2[1]))))
                 {
-                    int thisNumericChunk = int.Parse(str1);
-                    int thatNumericChunk = int.Parse(str2);
-                    result = thisNumericChunk.CompareTo(thatNumericChunk);
+                    result = StringComparers.CompareNumericChunks(str1, str2);
                 }
                 else
                 {

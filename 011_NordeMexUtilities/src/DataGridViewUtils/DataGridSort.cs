@@ -173,10 +173,27 @@ namespace NordeMex.Utilities.DataGridViewUtils
             // Only bound columns with a Binding are supported; the binding path must name a string
             // column of the table.
             var boundColumn = column as DataGridBoundColumn;
-            var binding = boundColumn.Binding as System.Windows.Data.Binding;
+            var binding = boundColumn == null ? null : boundColumn.Binding as System.Windows.Data.Binding;
+            if (binding == null)
+            {
+                return;
+            }
             string str = binding.Path.Path;
             
-            dataView = GetSorted(dataView, this.direction, str);
+            try
+            {
+                dataView = GetSorted(dataView, this.direction, str);
+            }
+            catch (InvalidOperationException)
+            {
+                // An empty table: CopyToDataTable has no rows to copy.
+                return;
+            }
+            catch (InvalidCastException)
+            {
+                // A column that does not hold strings.
+                return;
+            }
             (sender as System.Windows.Controls.DataGrid).ItemsSource = dataView;
         }
 

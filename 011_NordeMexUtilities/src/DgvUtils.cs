@@ -99,9 +99,8 @@ namespace NordeMex.Utilities
 
                             foreach (DataGridViewRow row in dataGridView.Rows)
                             {
-                                // A null cell value passes this check, and then ToString throws,
-                                // so the whole method returns null.
-                                if (row.Cells[column.Name].Value != DBNull.Value)
+                                // Null and DBNull cell values are skipped.
+                                if (row.Cells[column.Name].Value != null && row.Cells[column.Name].Value != DBNull.Value)
                                 {
                                     Double currentCell = Convert.ToDouble(g.MeasureString(row.Cells[column.Name].Value.ToString(),
                                         dataGridView.Font).Width);
@@ -234,7 +233,7 @@ namespace NordeMex.Utilities
                         int indexRowCount = dataGridViewCurrent.RowCount;
                         for (int indexRow = indexRowCurrent + 1; indexRow < indexRowCount; indexRow++)
                         {
-                            if (dataGridViewCurrent.Rows[indexRow].Visible)
+                            if (dataGridViewCurrent.Rows[indexRow].Visible && dataGridViewCurrent.Rows[indexRow].Cells[strKeyFieldName].Value != null)
                             {
                                 string strKeyFieldValueThisShi =
                                     (dataGridViewCurrent.Rows[indexRow].Cells[strKeyFieldName].Value.ToString()).ToUpper();
@@ -253,7 +252,7 @@ namespace NordeMex.Utilities
                         // already searched.
                         for (int indexRow = 0; indexRow < indexRowCount; indexRow++)
                         {
-                            if (dataGridViewCurrent.Rows[indexRow].Visible)
+                            if (dataGridViewCurrent.Rows[indexRow].Visible && dataGridViewCurrent.Rows[indexRow].Cells[strKeyFieldName].Value != null)
                             {
                                 string strKeyFieldValueThisShi =
                                     (dataGridViewCurrent.Rows[indexRow].Cells[strKeyFieldName].Value.ToString()).ToUpper();
@@ -549,10 +548,11 @@ namespace NordeMex.Utilities
             List<DataGridViewRow> lstFoundRows = new List<DataGridViewRow>();
             try
             {
-                // A null cell value throws inside the query, and the catch then returns an empty
-                // list, not a partial one.
+                // Rows with a null or DBNull cell value are skipped; any other error returns an
+                // empty list, not a partial one.
                 lstFoundRows = dgv.Rows.Cast<DataGridViewRow>().Where(
                     r =>
+                    r.Cells[columnName].Value != null &&
                     !(r.Cells[columnName].Value is DBNull) &&
                     r.Cells[columnName].Value.ToString() == columnValue).Select(r => r).ToList();
             }

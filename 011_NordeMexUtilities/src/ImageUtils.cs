@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Windows.Interop;
 using System.Windows.Media;
 
@@ -10,15 +11,27 @@ namespace NordeMex.Utilities
 {
     public class ImageUtils
     {
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         public static ImageSource ConvertImageSource(System.Drawing.Bitmap bitmap)
         {
-            // Each call creates a GDI bitmap handle that is never released here; callers
-            // converting many bitmaps should keep that in mind.
-            ImageSource imageSource = Imaging.CreateBitmapSourceFromHBitmap(
-                    bitmap.GetHbitmap(),
+            // Each call creates a GDI bitmap handle that is released once the conversion is done.
+            IntPtr hBitmap = bitmap.GetHbitmap();
+            ImageSource imageSource;
+            try
+            {
+                imageSource = Imaging.CreateBitmapSourceFromHBitmap(
+                    hBitmap,
                     IntPtr.Zero,
                     System.Windows.Int32Rect.Empty,
                     System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
             return imageSource;
         }
         /// <summary>
@@ -29,11 +42,7 @@ namespace NordeMex.Utilities
         {
             if (image != null)
             {
-                return Imaging.CreateBitmapSourceFromHBitmap(
-                    image.GetHbitmap(),
-                    IntPtr.Zero,
-                    System.Windows.Int32Rect.Empty,
-                    System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                return ConvertImageSource(image);
             }
             return null;
         }
@@ -101,9 +110,12 @@ namespace NordeMex.Utilities
                 {
                     using (FileStream fs = System.IO.File.Open(filePath, System.IO.FileMode.Open, FileAccess.Read))
                     {
-                        // The image is created from a stream that is disposed right after; GDI+
-                        // may need the stream kept alive, so later use of this image can fail.
-                        img = System.Drawing.Image.FromStream(fs);
+                        // The file is copied to a memory stream that stays alive with the image,
+                        // since GDI+ may need the source stream for the image's lifetime.
+                        MemoryStream ms = new MemoryStream();
+                        fs.CopyTo(ms);
+                        ms.Position = 0;
+                        img = System.Drawing.Image.FromStream(ms);
                     }
                     fileIsValid = true;
                 }

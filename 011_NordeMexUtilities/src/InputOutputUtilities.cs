@@ -32,7 +32,7 @@ namespace NordeMex.Utilities
             }
         }
         /// <summary>
-        /// The destination is deleted first so Copy without overwrite does not fail. Success is
+        /// An existing destination is overwritten by the copy. Success is
         /// judged by the file existing afterwards.
         /// </summary>
         public static bool CopyFile(string sourceFileName, string destFileName)
@@ -41,8 +41,9 @@ namespace NordeMex.Utilities
             bool isSucseesfullyCoppied = false;
             try
             {
-                DeleteFile(destFileName);
-                File.Copy(sourceFileName, destFileName);
+                // A file copied onto itself is left as it is.
+                if (!string.Equals(Path.GetFullPath(sourceFileName), Path.GetFullPath(destFileName), StringComparison.OrdinalIgnoreCase))
+                    File.Copy(sourceFileName, destFileName, true);
                 if (System.IO.File.Exists(destFileName))
                 {
                     isSucseesfullyCoppied = true;
@@ -254,6 +255,7 @@ namespace NordeMex.Utilities
             try
             {
                 //Now Create all of the directories
+                Directory.CreateDirectory(destDirectory);
                 foreach (string newPath in Directory.GetDirectories(sourceDirectory, "*", SearchOption.AllDirectories))
                 {
                     try

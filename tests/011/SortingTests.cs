@@ -57,6 +57,9 @@ namespace Tests.Part011
             Assert.True(fast.Compare("x-5", "x3") < 0);
             Assert.True(fast.Compare("ab", "abc") < 0);
             Assert.True(invariant.Compare("B2", "b10") < 0);
+            // Digit runs past int's range, such as long serial numbers, still compare by value.
+            Assert.True(fast.Compare("SN99999999999", "SN100") > 0);
+            Assert.True(invariant.Compare("sn-99999999999", "SN-100") < 0);
             Assert.Equal(0, fast.Compare("a", null));
 
             var nodes = new List<TreeNode> { new TreeNode("n10"), new TreeNode("n9") };

@@ -37,6 +37,10 @@ namespace Tests.Part011
             File.WriteAllText(P("copy.txt"), "old");
             Assert.True(InputOutputUtilities.CopyFile(P("notes.txt"), P("copy.txt")));
             Assert.Equal("notes.txt", File.ReadAllText(P("copy.txt")));
+            // A failed copy, or one onto itself, leaves the destination as it was.
+            Assert.False(InputOutputUtilities.CopyFile(P("absent.txt"), P("copy.txt")));
+            Assert.True(InputOutputUtilities.CopyFile(P("copy.txt"), P("copy.txt")));
+            Assert.Equal("notes.txt", File.ReadAllText(P("copy.txt")));
 
             // A folder that holds .txt files is not reused: a numbered sibling is made.
             string folder = dir;

@@ -46,6 +46,27 @@ namespace Tests.Part011
         }
 
         [Fact]
+        public void GridHelpersSkipTheEmptyNewRow()
+        {
+            using (var form = new Form())
+            {
+                // The default grid keeps an empty new row at the bottom, whose cells hold null.
+                var grid = new DataGridView { DataSource = Table() };
+                form.Controls.Add(grid);
+                form.Show();
+
+                Assert.Equal(2, DgvUtils.FindRowsByColumnsAndValue(grid, "Name", "a").Count);
+                Assert.NotNull(DgvUtils.GetColumnWidthsForDataGridView(grid));
+
+                // From the last row, "b" passes the new row and wraps round to the second row.
+                grid.Columns["Name"].ReadOnly = true;
+                grid.CurrentCell = grid.Rows[2].Cells["Name"];
+                new DgvUtils { KeyFieldName = "Name" }.DataGridView_SetCurrentCell(grid, new KeyPressEventArgs('b'));
+                Assert.Equal(1, grid.CurrentCell.RowIndex);
+            }
+        }
+
+        [Fact]
         public void TableRowsAreFoundAndReadWithTheExactType()
         {
             List<DataRow> rows = DtUtilities.FindRowsByColumnsAndValue(Table(), "Name", "b");

@@ -54,36 +54,9 @@ namespace Tests.Part008
                 Assert.Equal(new[] { "   S2 C89", "   00000 SWAGE", "   02438 STRAIGHT_CUT", "   02438 SWAGE" },
                     lines.Skip(lines.IndexOf("   S2 C89")).Take(4));
                 Assert.Equal(2 + 5 * 1 + 2 * 5 + 3 * 3, lines.Count);
-            }
-            finally
-            {
-                File.Delete(path);
-            }
-        }
-
-        [Fact]
-        public void ExportingAgainToTheSameFileWritesTheSameFileWithItsHeader()
-        {
-            var app = new Autodesk.Revit.ApplicationServices.Application();
-            Document doc = Model.Open(app, "frame.xml");
-            var frame = new TrussMembers
-            {
-                ParentElement = doc.Get(1),
-                _docHolder = new DocumentContainer(new UIApplication(app) { ActiveUIDocument = new UIDocument(doc) }),
-                CncExportDestination = TypeOfCncExport.ExportFileClasic,
-                GetCncCommandInfo = command => new CncCommandInfo(command, command.ToString().ToUpperInvariant(), 0, 0, 0),
-            };
-            List<CNCElement> plates = CncElementUtils.ExtractLocationCurvesForTrussMembers(new List<FamilyInstance> { (FamilyInstance)doc.Get(10) }, CNCElementType.Beam);
-            frame.CollectedConnectedMembersForFramingElements(null, plates, plates, CNCElementType.Beam);
-            frame.CollectTrussFramingElementCommands(frame.AllTrussMembers, DisplayUnitType.DUT_MILLIMETERS);
-            string path = Path.Combine(Path.GetTempPath(), "cnc-" + System.Guid.NewGuid().ToString("N") + ".txt");
-            try
-            {
+                // Exporting again to the same file writes the same file, with its header.
                 frame.ExportData(frame.AllTrussMembers, ref path, "Frames", CncType.Howick);
-                string first = File.ReadAllText(path);
-                Assert.StartsWith("Frames", first);
-                frame.ExportData(frame.AllTrussMembers, ref path, "Frames", CncType.Howick);
-                Assert.Equal(first, File.ReadAllText(path));
+                Assert.Equal(lines, File.ReadAllLines(path));
             }
             finally
             {

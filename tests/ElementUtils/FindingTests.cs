@@ -1,0 +1,22 @@
+using System.Linq;
+using Autodesk.Revit.DB;
+using NordeMex.ElementUtils;
+using Xunit;
+
+namespace Tests.ElementUtils
+{
+    public class FindingTests
+    {
+        [Fact]
+        public void ElementsAreFoundByOutlineAndByCategory()
+        {
+            var doc = Model.Open();
+
+            // Corners given in either order; the box reaches 2 feet above the higher one.
+            var near = FilteredElementCollectorUtils.GetFilteredElementCollectorByOutlinePoints(doc, new XYZ(3, 3, 0), new XYZ(-1, -1, 0), 2);
+            Assert.Equal(new[] { 10 }, near.ToElementIds().Select(id => id.IntegerValue));
+
+            Assert.Equal(new[] { 10, 11 }, CollectorUtils.GetElementsOfCategory(doc, BuiltInCategory.OST_GenericModel).Select(e => e.Id.IntegerValue).OrderBy(i => i));
+        }
+    }
+}

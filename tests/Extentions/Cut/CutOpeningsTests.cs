@@ -1,0 +1,74 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.DB;
+using FenveRex.Extentions.CutOpening.PersistenceData;
+using Tests.Extentions.Common;
+using Xunit;
+using Result = Autodesk.Revit.UI.Result;
+
+namespace Tests.Extentions.Cut
+{
+    [Collection("WinForms")]
+    public class CutOpeningsTests
+    {
+        [Fact]
+        public void TheReportsPairsGetSizedOpeningsAndAreKeptSoASecondRunChangesNone()
+        {
+            var host = AddinHost.Start("cutopenings.xml");
+            string pairs = Path.Combine(AddinHost.Folder, "data", "cutopenings-pairs.xml");
+            var messages = new List<string>();
+
+            string shown = AddinHost.Run(host, "CutOpenings", out Result first, AddinHost.Open(pairs), messages, "OK");
+            Assert.True(first == Result.Succeeded, string.Join(" | ", messages));
+            Assert.Contains("2 openings inserted", shown);
+            List<FamilyInstance> openings = new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
+            Assert.Equal(new[] { "Rectangular Opening", "Round Opening" }, openings.Select(o => o.Symbol.Name).OrderBy(n => n));
+            Assert.All(openings, o => Assert.Equal(1001, o.Host.Id.IntegerValue));
+            // The round opening of the pipe takes its outer diameter (D), the rectangular one of the tray its width (b) and height (h).
+            Assert.Equal(0.375, openings.Single(o => o.Symbol.Name == "Round Opening").LookupParameter("D").AsDouble(), 6);
+            FamilyInstance rectangular = openings.Single(o => o.Symbol.Name == "Rectangular Opening");
+            Assert.Equal(new[] { 1.3, 0.8 }, new[] { rectangular.LookupParameter("b").AsDouble(), rectangular.LookupParameter("h").AsDouble() });
+            List<ElementPair> stored = ElementPairCollection.ReadElementPairCollectionForDocument(host.Document);
+            Assert.Equal(openings.Select(o => o.UniqueId).OrderBy(g => g), stored.Select(p => p.GUID).OrderBy(g => g));
+
+            messages.Clear();
+            Assert.Contains("0 openings inserted, 0 updated", AddinHost.Run(host, "CutOpenings", out Result second, AddinHost.Open(pairs), messages, "OK"));
+            Assert.Equal(Result.Succeeded, second);
+            Assert.Equal(2, new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)).Count());
+        }
+
+        [Fact]
+        public void APairWhosePipeIsNotInTheModelIsReportedAndGetsNoOpening()
+        {
+            var host = AddinHost.Start("cutopenings.xml");
+            string pairs = Path.Combine(Path.GetTempPath(), "cutopenings-missing-pairs.xml");
+            File.WriteAllText(pairs, File.ReadAllText(Path.Combine(AddinHost.Folder, "data", "cutopenings-pairs.xml"))
+                .Replace("2001", "9999").Replace("2002", "9998"));
+            var messages = new List<string>();
+
+            AddinHost.Run(host, "CutOpenings", out Result result, AddinHost.Open(pairs), messages, "OK");
+            Assert.Equal(Result.Succeeded, result);
+
+            Assert.Contains("messageAllHtmlElementsMissing", messages);
+            Assert.Empty(new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)));
+        }
+
+        [Fact]
+        public void AClashTheReportNamesTwiceGetsOneOpening()
+        {
+            var host = AddinHost.Start("cutopenings.xml");
+            string report = File.ReadAllText(Path.Combine(AddinHost.Folder, "data", "cutopenings-pairs.xml"));
+            int start = report.IndexOf("  <ElementPair>"), end = report.IndexOf("</ElementPair>") + "</ElementPair>\n".Length;
+            string twice = Path.Combine(Path.GetTempPath(), "cutopenings-twice-pairs.xml");
+            File.WriteAllText(twice, report.Insert(start, report.Substring(start, end - start).Replace("0001</PairGuid>", "0003</PairGuid>")));
+            var messages = new List<string>();
+
+            AddinHost.Run(host, "CutOpenings", out Result result, AddinHost.Open(twice), messages, "OK");
+            Assert.Equal(Result.Succeeded, result);
+
+            Assert.Contains("messageElementPairsRead: 2", messages);
+            Assert.Equal(2, new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)).Count());
+        }
+    }
+}

@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using FenveRex.Extentions.CutOpening.PersistenceData;
+using FenveRex.Extentions.Forms;
+using Tests.Extentions.Common;
+using Xunit;
+using Result = Autodesk.Revit.UI.Result;
+
+namespace Tests.Extentions.Cut
+{
+    [Collection("WinForms")]
+    public class StructuralCutOpeningsTests
+    {
+        [Fact]
+        public void TheLinkedWindowGetsAnOpeningOfTheChosenTypeInItsWallAndThePairIsKept()
+        {
+            var host = AddinHost.Start("structuralopenings.xml");
+            var messages = new List<string>();
+
+            // The opening type: the user picks the one type of the family browser (shown by its name) and confirms.
+            string shown = null;
+            Action<Form> chooseType = AddinHost.Answer<MCategoryBrowserForm>(browser =>
+            {
+                ListView list = AddinHost.Field<ListView>(browser.catBrowser, "ListViewImages");
+                ListViewItem type = list.Items.Cast<ListViewItem>().Single(i => ((ElementId)i.Tag).IntegerValue == 31);
+                shown = type.Text;
+                type.Selected = true;
+                ((Button)typeof(MCategoryBrowserForm).GetField("buttonOK", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(browser)).PerformClick();
+            });
+            AddinHost.Run(host, "StructuralCutOpenings", out Result result, chooseType, messages, "OK");
+
+            Assert.True(result == Result.Succeeded, string.Join(" | ", messages));
+            Assert.Equal("1000 x 1000", shown);
+            FamilyInstance opening = new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single();
+            Assert.Equal(20, opening.Host.Id.IntegerValue);
+            // The window at (3, 0, 3) of the link moved by (2, 0, 0).
+            Assert.True(((LocationPoint)opening.Location).Point.IsAlmostEqualTo(new XYZ(5, 0, 3), 1e-6), ((LocationPoint)opening.Location).Point.ToString());
+            ElementPair pair = StructuralElementPairCollection.ReadElementPairCollectionForDocument(host.Document).Single();
+            Assert.Equal(opening.UniqueId, pair.GUID);
+            Assert.Equal(501, pair.CuttingElement.Id);
+
+            // Run again: the window's wall already has its opening (found by its geometry at the window), nothing is added.
+            string output = AddinHost.Run(host, "StructuralCutOpenings", out result, chooseType, messages, "OK");
+            Assert.Contains("0 openings inserted, 0 updated, 1 pairs", output);
+            Assert.Single(new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)));
+
+            // The link moved by (4, 0, 0): the kept pair's opening follows its window, none is added.
+            using (var move = new Transaction(host.Document, "Move the link"))
+            {
+                move.Start();
+                ElementTransformUtils.MoveElement(host.Document, new ElementId(900), new XYZ(4, 0, 0));
+                move.Commit();
+            }
+            output = AddinHost.Run(host, "StructuralCutOpenings", out result, chooseType, messages, "OK");
+            Assert.Contains("0 openings inserted, 1 updated, 1 pairs", output);
+            opening = new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single();
+            Assert.True(((LocationPoint)opening.Location).Point.IsAlmostEqualTo(new XYZ(9, 0, 3), 1e-6), ((LocationPoint)opening.Location).Point.ToString());
+        }
+    }
+}

@@ -32,7 +32,7 @@ namespace FenveRex.Extentions.Common.Controls
 			AssemblyCreationController assemblyCreationController = new AssemblyCreationController();
 			// Groups are keyed by HostID text and sorted as strings, so "10" comes before "9". The
 			// key can be null for elements without a host.
-			IEnumerable<IGrouping<string, ElementInfoCS>> enumerable = from p in
+			IEnumerable<IGrouping<string, ElementInfoCS>> hostGroups = from p in
 				from row in elementsForAssemblies
 				select new
 				{
@@ -42,7 +42,7 @@ namespace FenveRex.Extentions.Common.Controls
 			group p.Val by p.HostID.HostID into g
 			orderby g.Key
 			select g;
-			int num = 1;
+			int lastNamingIndex = 1;
 			// Shows a parameter picker for the first element's host. If the user cancels, picks
 			// nothing, or the first HostID is not an integer, nothing is created and no
 			// transaction starts.
@@ -51,7 +51,7 @@ namespace FenveRex.Extentions.Common.Controls
 			{
 				return;
 			}
-			int num2 = 0;
+			int createdCount = 0;
 			Dictionary<AssemblyInstance, string> dictionary = new Dictionary<AssemblyInstance, string>();
 			Transaction transaction = new Transaction(this._uiApp.ActiveUIDocument.Document);
 			transaction.SetName("Create Assembly Instance");
@@ -60,78 +60,78 @@ namespace FenveRex.Extentions.Common.Controls
 			failureHandlingOptions.SetClearAfterRollback(clearAfterRollback: true);
 			transaction.SetFailureHandlingOptions(failureHandlingOptions);
 			transaction.Start();
-			using (IEnumerator<IGrouping<string, ElementInfoCS>> enumerator = enumerable.GetEnumerator())
+			using (IEnumerator<IGrouping<string, ElementInfoCS>> enumerator = hostGroups.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
-					IGrouping<string, ElementInfoCS> current = enumerator.Current;
-					ElementId elementId = null;
-					List<ElementId> list2 = new List<ElementId>();
-					int res2;
+					IGrouping<string, ElementInfoCS> hostGroup = enumerator.Current;
+					ElementId categoryId = null;
+					List<ElementId> assemblyElementIds = new List<ElementId>();
+					int hostIdValue;
 					// A key that does not parse as an integer (null or text) adds no host element
 					// and leaves the name and category empty. The group's own elements are still
 					// passed to CreateAssembly.
-					bool flag = int.TryParse(current.Key, out res2);
-					string text = "";
-					if (flag)
+					bool hostIdParsed = int.TryParse(hostGroup.Key, out hostIdValue);
+					string hostParameterValue = "";
+					if (hostIdParsed)
 					{
-						ElementId elementId2 = new ElementId(res2);
-						Element element = CollectorUtils.GetElement(this._uiApp.ActiveUIDocument.Document, elementId2);
+						ElementId hostId = new ElementId(hostIdValue);
+						Element hostElement = CollectorUtils.GetElement(this._uiApp.ActiveUIDocument.Document, hostId);
 						if (definition != null)
 						{
-							Parameter parameter = ParameterUtils.GetParameter(element, definition);
+							Parameter parameter = ParameterUtils.GetParameter(hostElement, definition);
 							switch (parameter?.StorageType)
 							{
 								case StorageType.Integer:
 									if (parameter.Definition.ParameterType == ParameterType.YesNo)
 									{
-										text = ((parameter.AsInteger() > 0) ? GlobalConstantsBid.Bool_true : GlobalConstantsBid.Bool_false);
+										hostParameterValue = ((parameter.AsInteger() > 0) ? GlobalConstantsBid.Bool_true : GlobalConstantsBid.Bool_false);
 									}
 									else
 									{
-										text = parameter.AsInteger().ToString();
+										hostParameterValue = parameter.AsInteger().ToString();
 									}
 									break;
 								case StorageType.Double:
 									{
 										// The double is converted out of internal API units before
 										// it becomes part of the name.
-										double num3 = MyUnit.CovertFromApiWithRounding(parameter);
-										text = num3.ToString();
+										double value = MyUnit.CovertFromApiWithRounding(parameter);
+										hostParameterValue = value.ToString();
 										break;
 									}
 								case StorageType.String:
-									text = parameter.AsString();
+									hostParameterValue = parameter.AsString();
 									break;
 								case StorageType.ElementId:
 									{
-										ElementId elementId3 = parameter.AsElementId();
-										if (elementId3 != null && elementId3.IntegerValue >= 0)
+										ElementId valueId = parameter.AsElementId();
+										if (valueId != null && valueId.IntegerValue >= 0)
 										{
-											Element element2 = CollectorUtils.GetElement(this._uiApp.ActiveUIDocument.Document, elementId3);
-											text = element2.Name;
+											Element valueElement = CollectorUtils.GetElement(this._uiApp.ActiveUIDocument.Document, valueId);
+											hostParameterValue = valueElement.Name;
 										}
 										else
 										{
-											text = "";
+											hostParameterValue = "";
 										}
 										break;
 									}
 							}
 						}
-						if (element != null && element.Category != null)
+						if (hostElement != null && hostElement.Category != null)
 						{
-							elementId = element.Category.Id;
+							categoryId = hostElement.Category.Id;
 						}
 						// An id of -1 means no host, so the whole group is skipped, including its
 						// elements.
-						if (elementId2 == null || elementId2.IntegerValue == -1)
+						if (hostId == null || hostId.IntegerValue == -1)
 						{
 							continue;
 						}
-						list2.Add(elementId2);
+						assemblyElementIds.Add(hostId);
 					}
-					foreach (ElementInfoCS item in current)
+					foreach (ElementInfoCS item in hostGroup)
 					{
 						int id = -1;
 						// If reading Id throws, that element is dropped and the rest of the group
@@ -144,17 +144,17 @@ namespace FenveRex.Extentions.Common.Controls
 						{
 							continue;
 						}
-						ElementId elementId4 = new ElementId(id);
-						if (elementId4 != null && elementId4.IntegerValue != -1)
+						ElementId memberId = new ElementId(id);
+						if (memberId != null && memberId.IntegerValue != -1)
 						{
-							list2.Add(elementId4);
+							assemblyElementIds.Add(memberId);
 						}
 					}
-					// CreateAssembly receives num and the dictionary by reference. It can advance
+					// CreateAssembly receives lastNamingIndex and the dictionary by reference. It can advance
 					// the counter and records each new instance with the name it should get.
-					if (assemblyCreationController.CreateAssembly(list2, elementId, this._uiApp.ActiveUIDocument.Document, text, ref num, ref dictionary))
+					if (assemblyCreationController.CreateAssembly(assemblyElementIds, categoryId, this._uiApp.ActiveUIDocument.Document, hostParameterValue, ref lastNamingIndex, ref dictionary))
 					{
-						num2++;
+						createdCount++;
 					}
 				}
 			}
@@ -163,16 +163,16 @@ namespace FenveRex.Extentions.Common.Controls
 			// new-assembly message.
 			transaction.Commit();
 			transaction.Start();
-			// num4 never changes, so the numeric suffix always starts at 1. For a duplicate name
+			// firstSuffix never changes, so the numeric suffix always starts at 1. For a duplicate name
 			// "W1" the attempts are "W11", "W12", and so on.
-			int num4 = 1;
-			foreach (KeyValuePair<AssemblyInstance, string> item2 in dictionary)
+			int firstSuffix = 1;
+			foreach (KeyValuePair<AssemblyInstance, string> namedAssembly in dictionary)
 			{
-				string text2 = item2.Value;
-				int num5 = 1;
-				if (num4 > 1)
+				string typeName = namedAssembly.Value;
+				int suffix = 1;
+				if (firstSuffix > 1)
 				{
-					num5 = num4;
+					suffix = firstSuffix;
 				}
 				bool renamed = false;
 				// Setting the type name throws when the name is already in use. The loop then
@@ -182,28 +182,28 @@ namespace FenveRex.Extentions.Common.Controls
 				{
 					try
 					{
-						if (!string.IsNullOrWhiteSpace(text2))
+						if (!string.IsNullOrWhiteSpace(typeName))
 						{
-							item2.Key.AssemblyTypeName = text2;
+							namedAssembly.Key.AssemblyTypeName = typeName;
 						}
 						renamed = true;
 					}
 					catch (Exception ex)
 					{
 						DebugUtils.WriteLine(ex);
-						if (!this.IsAssemblyTypeNameInUse(text2))
+						if (!this.IsAssemblyTypeNameInUse(typeName))
 						{
 							break;
 						}
-						text2 = item2.Value + num5;
-						num5++;
+						typeName = namedAssembly.Value + suffix;
+						suffix++;
 					}
 				}
 			}
 			transaction.Commit();
-			if (num2 != 0)
+			if (createdCount != 0)
 			{
-				MessageBox.Show(num2 + " assembly(-s) created.", Localization.GetString("messageBoxCaptionMessage"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
+				MessageBox.Show(createdCount + " assembly(-s) created.", Localization.GetString("messageBoxCaptionMessage"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
 			}
 		}
 
@@ -219,11 +219,11 @@ namespace FenveRex.Extentions.Common.Controls
 				ElementId id = new ElementId(intValue);
 				Element element = CollectorUtils.GetElement(this._uiApp.ActiveUIDocument.Document, id);
 				List<string> list = new List<string>();
-				foreach (Parameter item in ParameterUtils.ParametersSet(element))
+				foreach (Parameter hostParameter in ParameterUtils.ParametersSet(element))
 				{
-					if (item != null && item.Definition != null)
+					if (hostParameter != null && hostParameter.Definition != null)
 					{
-						list.Add(item.Definition.Name);
+						list.Add(hostParameter.Definition.Name);
 					}
 				}
 				// Names are sorted before the dialog is shown, so SelectedId indexes this sorted
@@ -260,7 +260,7 @@ namespace FenveRex.Extentions.Common.Controls
 		private void GroubByHostIdAndCreateAssemblies(DataTable dt, string nameTemplate)
 		{
 			AssemblyCreationController assemblyCreationController = new AssemblyCreationController();
-			IOrderedEnumerable<IGrouping<string, DataRow>> orderedEnumerable = from p in
+			IOrderedEnumerable<IGrouping<string, DataRow>> hostGroups = from p in
 				from row in dt.AsEnumerable()
 				select new
 				{
@@ -270,7 +270,7 @@ namespace FenveRex.Extentions.Common.Controls
 			group p.Val by p.HostID into g
 			orderby g.Key
 			select g;
-			int num = 1;
+			int lastNamingIndex = 1;
 			// Unlike the list version, this overload tries each integer HostID group in order
 			// until the user confirms a parameter.
 			Definition definition = this.FindHostElementsParameters(dt);
@@ -278,7 +278,7 @@ namespace FenveRex.Extentions.Common.Controls
 			{
 				return;
 			}
-			int num2 = 0;
+			int createdCount = 0;
 			Dictionary<AssemblyInstance, string> dictionary = new Dictionary<AssemblyInstance, string>();
 			Transaction transaction = new Transaction(this._uiApp.ActiveUIDocument.Document);
 			transaction.SetName("Create Assembly Instance");
@@ -287,100 +287,100 @@ namespace FenveRex.Extentions.Common.Controls
 			failureHandlingOptions.SetClearAfterRollback(clearAfterRollback: true);
 			transaction.SetFailureHandlingOptions(failureHandlingOptions);
 			transaction.Start();
-			foreach (IGrouping<string, DataRow> item in orderedEnumerable)
+			foreach (IGrouping<string, DataRow> hostGroup in hostGroups)
 			{
-				ElementId elementId = null;
-				List<ElementId> list2 = new List<ElementId>();
-				int res2;
-				bool flag = int.TryParse(item.Key, out res2);
-				string text = "";
-				if (flag)
+				ElementId categoryId = null;
+				List<ElementId> assemblyElementIds = new List<ElementId>();
+				int hostIdValue;
+				bool hostIdParsed = int.TryParse(hostGroup.Key, out hostIdValue);
+				string hostParameterValue = "";
+				if (hostIdParsed)
 				{
-					ElementId elementId2 = new ElementId(res2);
-					Element element = CollectorUtils.GetElement(this._uiApp.ActiveUIDocument.Document, elementId2);
+					ElementId hostId = new ElementId(hostIdValue);
+					Element hostElement = CollectorUtils.GetElement(this._uiApp.ActiveUIDocument.Document, hostId);
 					if (definition != null)
 					{
-						Parameter parameter = ParameterUtils.GetParameter(element, definition);
+						Parameter parameter = ParameterUtils.GetParameter(hostElement, definition);
 						switch (parameter?.StorageType)
 						{
 							case StorageType.Integer:
 								if (parameter.Definition.ParameterType == ParameterType.YesNo)
 								{
-									text = ((parameter.AsInteger() > 0) ? GlobalConstantsBid.Bool_true : GlobalConstantsBid.Bool_false);
+									hostParameterValue = ((parameter.AsInteger() > 0) ? GlobalConstantsBid.Bool_true : GlobalConstantsBid.Bool_false);
 								}
 								else
 								{
-									text = parameter.AsInteger().ToString();
+									hostParameterValue = parameter.AsInteger().ToString();
 								}
 								break;
 							case StorageType.Double:
 								{
-									double num3 = MyUnit.CovertFromApiWithRounding(parameter);
-									text = num3.ToString();
+									double value = MyUnit.CovertFromApiWithRounding(parameter);
+									hostParameterValue = value.ToString();
 									break;
 								}
 							case StorageType.String:
-								text = parameter.AsString();
+								hostParameterValue = parameter.AsString();
 								break;
 							case StorageType.ElementId:
 								{
-									ElementId elementId3 = parameter.AsElementId();
-									if (elementId3 != null && elementId3.IntegerValue >= 0)
+									ElementId valueId = parameter.AsElementId();
+									if (valueId != null && valueId.IntegerValue >= 0)
 									{
-										Element element2 = CollectorUtils.GetElement(this._uiApp.ActiveUIDocument.Document, elementId3);
-										text = element2.Name;
+										Element valueElement = CollectorUtils.GetElement(this._uiApp.ActiveUIDocument.Document, valueId);
+										hostParameterValue = valueElement.Name;
 									}
 									else
 									{
-										text = "";
+										hostParameterValue = "";
 									}
 									break;
 								}
 						}
 					}
-					if (element != null && element.Category != null)
+					if (hostElement != null && hostElement.Category != null)
 					{
-						elementId = element.Category.Id;
+						categoryId = hostElement.Category.Id;
 					}
-					if (elementId2 == null || elementId2.IntegerValue == -1)
+					if (hostId == null || hostId.IntegerValue == -1)
 					{
 						continue;
 					}
-					list2.Add(elementId2);
+					assemblyElementIds.Add(hostId);
 				}
-				foreach (DataRow item2 in item)
+				foreach (DataRow row in hostGroup)
 				{
-					object obj = item2[GlobalConstantsBid.ColumnName_Id];
+					object idValue = row[GlobalConstantsBid.ColumnName_Id];
 					int id = -1;
 					try
 					{
-						id = (int)obj;
+						id = (int)idValue;
 					}
 					catch
 					{
 						continue;
 					}
-					ElementId elementId4 = new ElementId(id);
-					if (elementId4 != null && elementId4.IntegerValue != -1)
+					ElementId memberId = new ElementId(id);
+					if (memberId != null && memberId.IntegerValue != -1)
 					{
-						list2.Add(elementId4);
+						assemblyElementIds.Add(memberId);
 					}
 				}
-				if (assemblyCreationController.CreateAssembly(list2, elementId, this._uiApp.ActiveUIDocument.Document, text, ref num, ref dictionary))
+				if (assemblyCreationController.CreateAssembly(assemblyElementIds, categoryId, this._uiApp.ActiveUIDocument.Document, hostParameterValue, ref lastNamingIndex, ref dictionary))
 				{
-					num2++;
+					createdCount++;
 				}
 			}
 			transaction.Commit();
 			transaction.Start();
-			int num4 = 1;
-			foreach (KeyValuePair<AssemblyInstance, string> item3 in dictionary)
+			int firstSuffix = 1;
+			foreach (KeyValuePair<AssemblyInstance, string> namedAssembly in dictionary)
 			{
-				string text2 = item3.Value;
-				int num5 = 1;
-				if (num4 > 1)
+				string typeName = namedAssembly.Value;
+				int suffix = 1;
+				if (firstSuffix > 1)
 				{
-					num5 = num4;
+					suffix = firstSuffix;
 				}
 				bool renamed = false;
 				while (!renamed)
@@ -389,28 +389,28 @@ namespace FenveRex.Extentions.Common.Controls
 					{
 						// An assembly whose current type name already starts with the wanted text
 						// is left unchanged. This keeps a name the controller has already applied.
-						if (!AssemblyCreationController.IsAssemblyTypeNameStartingWithString(item3.Key.AssemblyTypeName, text2))
+						if (!AssemblyCreationController.IsAssemblyTypeNameStartingWithString(namedAssembly.Key.AssemblyTypeName, typeName))
 						{
-							item3.Key.AssemblyTypeName = text2;
+							namedAssembly.Key.AssemblyTypeName = typeName;
 						}
 						renamed = true;
 					}
 					catch (Exception ex)
 					{
 						DebugUtils.WriteLine(ex);
-						if (!this.IsAssemblyTypeNameInUse(text2))
+						if (!this.IsAssemblyTypeNameInUse(typeName))
 						{
 							break;
 						}
-						text2 = item3.Value + num5;
-						num5++;
+						typeName = namedAssembly.Value + suffix;
+						suffix++;
 					}
 				}
 			}
 			transaction.Commit();
-			if (num2 != 0)
+			if (createdCount != 0)
 			{
-				MessageBox.Show(num2 + " assembly(-s) created.", "Message", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
+				MessageBox.Show(createdCount + " assembly(-s) created.", "Message", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
 			}
 		}
 
@@ -430,18 +430,18 @@ namespace FenveRex.Extentions.Common.Controls
 			group p.Val by p.HostID into g
 			orderby g.Key
 			select g;
-			foreach (IGrouping<string, DataRow> item in groups)
+			foreach (IGrouping<string, DataRow> hostGroup in groups)
 			{
-				if (int.TryParse(item.Key, out int intValue))
+				if (int.TryParse(hostGroup.Key, out int intValue))
 				{
 					ElementId id = new ElementId(intValue);
 					Element element = CollectorUtils.GetElement(this._uiApp.ActiveUIDocument.Document, id);
 					List<string> list = new List<string>();
-					foreach (Parameter item2 in ParameterUtils.ParametersSet(element))
+					foreach (Parameter hostParameter in ParameterUtils.ParametersSet(element))
 					{
-						if (item2 != null && item2.Definition != null)
+						if (hostParameter != null && hostParameter.Definition != null)
 						{
-							list.Add(item2.Definition.Name);
+							list.Add(hostParameter.Definition.Name);
 						}
 					}
 					list.Sort();

@@ -72,11 +72,11 @@ namespace FenveRex.Extentions.Common.Controls
             { 
                 showAllFamilySymbols = value;
                 this.ListViewImages.Clear();
-                TreeNode zzc1 = familyTree.SelectedNode;
+                TreeNode selectedNode = familyTree.SelectedNode;
                 // Clearing the selection and then restoring it makes AfterSelect fire even though
                 // the node itself has not changed.
                 familyTree.SelectedNode = null;
-                familyTree.SelectedNode = zzc1;
+                familyTree.SelectedNode = selectedNode;
                 this.ListViewImages.Refresh();
             }
         }
@@ -176,9 +176,9 @@ namespace FenveRex.Extentions.Common.Controls
             {
                 if (familyTree.Nodes.Count > 0)
                 {
-                    foreach (TreeNode zzz1node in familyTree.Nodes)
+                    foreach (TreeNode rootNode in familyTree.Nodes)
                     {
-                        SetExpandedNode(zzz1node, initialElementsTypeId);
+                        SetExpandedNode(rootNode, initialElementsTypeId);
                     }
                     // None of the selected types is present in this category's tree, so the first
                     // node is used instead.
@@ -232,14 +232,14 @@ namespace FenveRex.Extentions.Common.Controls
                         if (node.Parent != null)
                         {
                             bool expandParent = true;
-                            TreeNode nn1 = node.Parent;
+                            TreeNode ancestor = node.Parent;
 
                             while (expandParent)
                             {
-                                nn1.Expand();
-                                nn1 = nn1.Parent;
+                                ancestor.Expand();
+                                ancestor = ancestor.Parent;
 
-                                if (nn1 == null)
+                                if (ancestor == null)
                                 {
                                     expandParent = false;
                                 }
@@ -597,14 +597,14 @@ namespace FenveRex.Extentions.Common.Controls
         {
             try
             {
-                // This first grouping is not read below; only groups1 drives the tree.
+                // This first grouping is not read below; only categoryFamilyGroups drives the tree.
                 var groups =
                     filteredFamilies.Select(e => Tuple.Create(e, CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, e) as FamilySymbol))
                     .Where(a => a.Item2 != null)
                     .GroupBy(a => a.Item2.Category.Name, a => a.Item2)
                     .OrderBy(g => g.Key);
 
-                var groups1 =
+                var categoryFamilyGroups =
                     filteredFamilies.Select(e => Tuple.Create(e, CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, e) as FamilySymbol))
                     .Where(a => a.Item2 != null)
                     .GroupBy(a => a.Item2.Category.Name, a => a.Item2)
@@ -688,7 +688,7 @@ namespace FenveRex.Extentions.Common.Controls
                             // loops end after it; Family ids that come later in the set are not
                             // added, and roots already built for earlier outer ids stay in the
                             // tree.
-                            foreach (var item in groups1)
+                            foreach (var item in categoryFamilyGroups)
                             {
                                 typeRootNode = null;
                            
@@ -824,14 +824,14 @@ namespace FenveRex.Extentions.Common.Controls
 
                 // Types are sorted by category name and then type name before grouping, so within
                 // each family the leaves appear in type-name order.
-                var categories1 = familyTypeNames.GroupBy(group => group.Family.Name, group => group).OrderBy(g => g.Key);
+                var familyGroups = familyTypeNames.GroupBy(group => group.Family.Name, group => group).OrderBy(g => g.Key);
                 TreeNode rootNode = new TreeNode(fsList[0].Category.Name);
                 rootNode.Tag = new TreeNodeTagInfo(catgory, null, null);
-                foreach (var category in categories1)
+                foreach (var familyGroup in familyGroups)
                 {
-                    TreeNode category1 = new TreeNode(category.Key.ToString());
+                    TreeNode familyNode = new TreeNode(familyGroup.Key.ToString());
                     FamilySymbol elementSymbol = null;
-                    foreach (FamilySymbol fs in category)
+                    foreach (FamilySymbol fs in familyGroup)
                     {
                         TreeNode type = new TreeNode(fs.Name);
                         elementSymbol = fs;
@@ -866,10 +866,10 @@ namespace FenveRex.Extentions.Common.Controls
                             tagInfo = new TreeNodeTagInfo(catgory, fs.Id, fs.GetPreviewImage(new Size(128, 128)));
                         }
                         type.Tag = tagInfo;
-                        category1.Nodes.Add(type);
+                        familyNode.Nodes.Add(type);
                     }
-                    category1.Tag = new TreeNodeTagInfo(catgory, elementSymbol.Family.Id, null);
-                    rootNode.Nodes.Add(category1);
+                    familyNode.Tag = new TreeNodeTagInfo(catgory, elementSymbol.Family.Id, null);
+                    rootNode.Nodes.Add(familyNode);
                 }
                 familyTree.Nodes.Add(rootNode);
             }
@@ -1009,33 +1009,33 @@ namespace FenveRex.Extentions.Common.Controls
 
 
 
-            foreach (KeyValuePair<ElementId, Family> item1 in windows)
+            foreach (KeyValuePair<ElementId, Family> windowFamily in windows)
             {
-                foreach (FamilySymbol item12 in item1.Value.Symbols)
+                foreach (FamilySymbol windowType in windowFamily.Value.Symbols)
                 {
                 
                     DataRow newRow = _dataTableAssemblies.NewRow();
-                    newRow["CategoryID"] = item12.Category.Id;
-                    newRow["CategoryName"] = item12.Category.Name;
-                    newRow["FamilyID"] = item1.Key;
-                    newRow["FamilyName"] = item1.Value.Name;
-                    newRow["TypeID"] = item12.Id;
-                    newRow["TypeName"] = item12.Name;
+                    newRow["CategoryID"] = windowType.Category.Id;
+                    newRow["CategoryName"] = windowType.Category.Name;
+                    newRow["FamilyID"] = windowFamily.Key;
+                    newRow["FamilyName"] = windowFamily.Value.Name;
+                    newRow["TypeID"] = windowType.Id;
+                    newRow["TypeName"] = windowType.Name;
                     _dataTableAssemblies.Rows.Add(newRow);
                     ListViewItem lvi = new ListViewItem();         
-                    Bitmap bmp = item12.GetPreviewImage(new Size(128, 128));
+                    Bitmap bmp = windowType.GetPreviewImage(new Size(128, 128));
                     // A type without a preview gets a blank 128x128 bitmap, so every item keeps an
                     // image under its key.
                     if (bmp == null)
                         bmp = new Bitmap(128, 128);
                     // Images are keyed by the type id as text, and the list view item reads its
                     // image by that same key.
-                    imageListAssemblies.Images.Add(item12.Id.IntegerValue.ToString(), bmp);
-                    Element element = NordeMex.ElementUtils.CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, item12.Id);
+                    imageListAssemblies.Images.Add(windowType.Id.IntegerValue.ToString(), bmp);
+                    Element element = NordeMex.ElementUtils.CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, windowType.Id);
                     var fsteme = element as FamilySymbol;
                     lvi.Text = (string)NordeMex.ElementUtils.ParameterUtils.GetParameterValue(fsteme, BuiltInParameter.SYMBOL_NAME_PARAM);
-                    lvi.ImageKey = item12.Id.IntegerValue.ToString();
-                    lvi.Tag = item12.Id;
+                    lvi.ImageKey = windowType.Id.IntegerValue.ToString();
+                    lvi.Tag = windowType.Id;
                     this.assemblyListView.Items.Add(lvi);
 
                 }
@@ -1151,24 +1151,24 @@ namespace FenveRex.Extentions.Common.Controls
                                       orderby fs.Category.Name, fs.Name
                                       select f;
 
-                var categories1 = familyTypeNames.GroupBy(group => group.Family.Name, group => group).OrderBy(g => g.Key);
+                var familyGroups = familyTypeNames.GroupBy(group => group.Family.Name, group => group).OrderBy(g => g.Key);
                 TreeNode rootNode = new TreeNode(fsList[0].Category.Name);
                 rootNode.Tag = new TreeNodeTagInfo(catgory, null, null);
 
-                foreach (var category in categories1)
+                foreach (var familyGroup in familyGroups)
                 {
-                    TreeNode category1 = new TreeNode(category.Key.ToString());
+                    TreeNode familyNode = new TreeNode(familyGroup.Key.ToString());
                     FamilySymbol elementSymbol = null;
-                    foreach (FamilySymbol fs in category)
+                    foreach (FamilySymbol fs in familyGroup)
                     {
                         TreeNode type = new TreeNode(fs.Name);
                         elementSymbol = fs;
                         TreeNodeTagInfo tagInfo = new TreeNodeTagInfo(catgory, fs.Id, fs.GetPreviewImage(new Size(128, 128)));
                         type.Tag = tagInfo;
-                        category1.Nodes.Add(type);
+                        familyNode.Nodes.Add(type);
                     }
-                    category1.Tag = new TreeNodeTagInfo(catgory, elementSymbol.Family.Id, null);
-                    rootNode.Nodes.Add(category1);
+                    familyNode.Tag = new TreeNodeTagInfo(catgory, elementSymbol.Family.Id, null);
+                    rootNode.Nodes.Add(familyNode);
                 }
                 familyTree.Nodes.Add(rootNode);
 
@@ -1378,9 +1378,9 @@ namespace FenveRex.Extentions.Common.Controls
                             // The flag is cleared so that the walk below selects the first
                             // matching leaf again, even when an earlier walk had already set it.
                             _nodeSelected = false;
-                            foreach (TreeNode zzz1node in familyTree.Nodes)
+                            foreach (TreeNode rootNode in familyTree.Nodes)
                             {
-                                SetExpandedNode(zzz1node, initialElementsTypeId);
+                                SetExpandedNode(rootNode, initialElementsTypeId);
                             }
 
                             if (this._nodeSelected == false)
@@ -1660,24 +1660,24 @@ namespace FenveRex.Extentions.Common.Controls
                                           orderby fs.Category.Name, fs.Name
                                           select f;
 
-                    var categories1 = familyTypeNames.GroupBy(group => group.Family.Name, group => group).OrderBy(g => g.Key);
+                    var familyGroups = familyTypeNames.GroupBy(group => group.Family.Name, group => group).OrderBy(g => g.Key);
                     TreeNode rootNode = new TreeNode(fsList[0].Category.Name);
 
                     rootNode.Tag = new TreeNodeTagInfo(item, null, null);
-                    foreach (var category in categories1)
+                    foreach (var familyGroup in familyGroups)
                     {
-                        TreeNode category1 = new TreeNode(category.Key.ToString());
+                        TreeNode familyNode = new TreeNode(familyGroup.Key.ToString());
                         FamilySymbol elementSymbol = null;
-                        foreach (FamilySymbol fs in category)
+                        foreach (FamilySymbol fs in familyGroup)
                         {
                             TreeNode type = new TreeNode(fs.Name);
                             elementSymbol = fs;
                             TreeNodeTagInfo tagInfo = new TreeNodeTagInfo(item, fs.Id, fs.GetPreviewImage(new Size(128, 128)));
                             type.Tag = tagInfo;
-                            category1.Nodes.Add(type);
+                            familyNode.Nodes.Add(type);
                         }
-                        category1.Tag = new TreeNodeTagInfo(item, elementSymbol.Family.Id, null);
-                        rootNode.Nodes.Add(category1);
+                        familyNode.Tag = new TreeNodeTagInfo(item, elementSymbol.Family.Id, null);
+                        rootNode.Nodes.Add(familyNode);
                     }
                     this.familyTree.Nodes.Add(rootNode);
                 }
@@ -1696,24 +1696,24 @@ namespace FenveRex.Extentions.Common.Controls
                                       orderby fs.Category.Name, fs.Name
                                       select f;
 
-                var categories1 = familyTypeNames.GroupBy(group => group.Family.Name, group => group).OrderBy(g => g.Key);
+                var familyGroups = familyTypeNames.GroupBy(group => group.Family.Name, group => group).OrderBy(g => g.Key);
                 TreeNode rootNode = new TreeNode(fsList[0].Category.Name);
 
                 rootNode.Tag = new TreeNodeTagInfo(categoryId, null, null);
-                foreach (var category in categories1)
+                foreach (var familyGroup in familyGroups)
                 {
-                    TreeNode category1 = new TreeNode(category.Key.ToString());
+                    TreeNode familyNode = new TreeNode(familyGroup.Key.ToString());
                     FamilySymbol elementSymbol = null;
-                    foreach (FamilySymbol fs in category)
+                    foreach (FamilySymbol fs in familyGroup)
                     {
                         TreeNode type = new TreeNode(fs.Name);
                         elementSymbol = fs;
                         TreeNodeTagInfo tagInfo = new TreeNodeTagInfo(categoryId, fs.Id, fs.GetPreviewImage(new Size(128, 128)));
                         type.Tag = tagInfo;
-                        category1.Nodes.Add(type);
+                        familyNode.Nodes.Add(type);
                     }
-                    category1.Tag = new TreeNodeTagInfo(categoryId, elementSymbol.Family.Id, null);
-                    rootNode.Nodes.Add(category1);
+                    familyNode.Tag = new TreeNodeTagInfo(categoryId, elementSymbol.Family.Id, null);
+                    rootNode.Nodes.Add(familyNode);
                 }
                 this.familyTree.Nodes.Add(rootNode);
             }
@@ -1790,10 +1790,10 @@ namespace FenveRex.Extentions.Common.Controls
                         ElementId assemblyId = this.GetAssemblyId(fs);
                         if (assemblyId != null)
                         {
-                            Element element1 = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, assemblyId);
-                            FamilySymbol fssy1 = element1 as FamilySymbol;
+                            Element assemblyElement = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, assemblyId);
+                            FamilySymbol assemblySymbol = assemblyElement as FamilySymbol;
 
-                            lvi.Text += "\n" + fssy1.Family.Name + " : " + this.getWxH(fssy1);
+                            lvi.Text += "\n" + assemblySymbol.Family.Name + " : " + this.getWxH(assemblySymbol);
                         }
 
 
@@ -1878,9 +1878,9 @@ namespace FenveRex.Extentions.Common.Controls
                     ElementId assemblyId = this.GetAssemblyId(fs);
                     if (assemblyId != null)
                     {
-                        Element element1 = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, assemblyId);
-                        FamilySymbol fssy1 = element1 as FamilySymbol;
-                        lvi.Text += "\n" + fssy1.Family.Name + " : " + this.getWxH(fssy1);
+                        Element assemblyElement = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, assemblyId);
+                        FamilySymbol assemblySymbol = assemblyElement as FamilySymbol;
+                        lvi.Text += "\n" + assemblySymbol.Family.Name + " : " + this.getWxH(assemblySymbol);
                     }
                 }
 
@@ -1981,9 +1981,9 @@ namespace FenveRex.Extentions.Common.Controls
                 ElementId assemblyId = this.GetAssemblyId(fs);
                 if (assemblyId != null)
                 {
-                    Element element1 = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, assemblyId);
-                    FamilySymbol fssy1 = element1 as FamilySymbol;
-                    lvi.Text += "\n" + fssy1.Family.Name + " : " + this.getWxH(fssy1);
+                    Element assemblyElement = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, assemblyId);
+                    FamilySymbol assemblySymbol = assemblyElement as FamilySymbol;
+                    lvi.Text += "\n" + assemblySymbol.Family.Name + " : " + this.getWxH(assemblySymbol);
                 }
             }
 
@@ -2172,15 +2172,15 @@ namespace FenveRex.Extentions.Common.Controls
             string second = string.Empty;
             string separatorX = string.Empty;
 
-            double parameterRoomHeight = ParameterUtils.GetParameter(elementFs, BuiltInParameter.CTR_HEIGHT).AsDouble();
-            double parameterRoomWidth = ParameterUtils.GetParameter(elementFs, BuiltInParameter.CTR_WIDTH).AsDouble();
+            double typeHeight = ParameterUtils.GetParameter(elementFs, BuiltInParameter.CTR_HEIGHT).AsDouble();
+            double typeWidth = ParameterUtils.GetParameter(elementFs, BuiltInParameter.CTR_WIDTH).AsDouble();
 
             // Both the height and the width parameter are read twice, once as a number and once as
             // display text; the display text is what appears in the label, and the numbers are
             // only passed through.
             string width = ParameterUtils.GetParameter(elementFs, BuiltInParameter.CTR_WIDTH).AsValueString();
             string height = ParameterUtils.GetParameter(elementFs, BuiltInParameter.CTR_HEIGHT).AsValueString();
-            getWithoutEmptyDecimals(parameterRoomHeight, parameterRoomWidth, ref width, ref height);
+            getWithoutEmptyDecimals(typeHeight, typeWidth, ref width, ref height);
             findUnitNameAddin(elementFs.Name, ref first, ref second, ref separatorX);
             string name = string.Empty;
             // With no separator found in the type name, "x" is used, so the label always has one
@@ -2242,32 +2242,32 @@ namespace FenveRex.Extentions.Common.Controls
         /// </summary>
         public void getWithoutEmptyDecimals(double number1, double number2, ref string stringNumber1, ref string stringNumber2)
         {
-            string a1 = number1.ToString();
-            string a2 = number2.ToString();
-            int index1 = a1.Length;
-            int index2 = a2.Length;
-            index1 = a1.Length;
-            index2 = a2.Length;
+            string numberText1 = number1.ToString();
+            string numberText2 = number2.ToString();
+            int commaIndex1 = numberText1.Length;
+            int commaIndex2 = numberText2.Length;
+            commaIndex1 = numberText1.Length;
+            commaIndex2 = numberText2.Length;
             // The lengths taken from number1 and number2 above are overwritten here and never
             // used; the cut positions come from the formatted strings alone.
-            index1 = stringNumber1.LastIndexOf(",");
-            index2 = stringNumber2.LastIndexOf(",");
-            int index11 = stringNumber1.LastIndexOf(".");
-            int index21 = stringNumber2.LastIndexOf(".");
+            commaIndex1 = stringNumber1.LastIndexOf(",");
+            commaIndex2 = stringNumber2.LastIndexOf(",");
+            int pointIndex1 = stringNumber1.LastIndexOf(".");
+            int pointIndex2 = stringNumber2.LastIndexOf(".");
             // Commas are checked before points, so a string such as "1.200,5" is cut at the comma
             // and keeps its grouping point, giving "1.200".
-            if (index1 != -1 && index2 != -1)
+            if (commaIndex1 != -1 && commaIndex2 != -1)
             {
                 // Everything from the separator on is dropped, not only zero decimals, so "900,5"
                 // also becomes "900".
-                stringNumber1 = stringNumber1.Substring(0, index1);
-                stringNumber2 = stringNumber2.Substring(0, index2);
+                stringNumber1 = stringNumber1.Substring(0, commaIndex1);
+                stringNumber2 = stringNumber2.Substring(0, commaIndex2);
                 return;
             }
-            if (index11 != -1 && index21 != -1)
+            if (pointIndex1 != -1 && pointIndex2 != -1)
             {
-                stringNumber1 = stringNumber1.Substring(0, index11);
-                stringNumber2 = stringNumber2.Substring(0, index21);
+                stringNumber1 = stringNumber1.Substring(0, pointIndex1);
+                stringNumber2 = stringNumber2.Substring(0, pointIndex2);
                 return;
             }
         }
@@ -2282,47 +2282,47 @@ namespace FenveRex.Extentions.Common.Controls
                 fs = fi.Symbol;
             }
 
-            double parameterRoomHeight = (double)NordeMex.ElementUtils.ParameterUtils.GetParameterValue(windowElement, BuiltInParameter.CTR_HEIGHT);
-            double parameterRoomWidth = (double)NordeMex.ElementUtils.ParameterUtils.GetParameterValue(windowElement, BuiltInParameter.CTR_WIDTH);
+            double instanceHeight = (double)NordeMex.ElementUtils.ParameterUtils.GetParameterValue(windowElement, BuiltInParameter.CTR_HEIGHT);
+            double instanceWidth = (double)NordeMex.ElementUtils.ParameterUtils.GetParameterValue(windowElement, BuiltInParameter.CTR_WIDTH);
 
-            double parameterRoomHeight1 = (double)NordeMex.ElementUtils.ParameterUtils.GetParameterValue(fs, BuiltInParameter.CTR_HEIGHT);
-            double parameterRoomWidth1 = (double)NordeMex.ElementUtils.ParameterUtils.GetParameterValue(fs, BuiltInParameter.CTR_WIDTH);
+            double typeHeight = (double)NordeMex.ElementUtils.ParameterUtils.GetParameterValue(fs, BuiltInParameter.CTR_HEIGHT);
+            double typeWidth = (double)NordeMex.ElementUtils.ParameterUtils.GetParameterValue(fs, BuiltInParameter.CTR_WIDTH);
 
-            double parameterRoomHeight2 = 0;
-            double parameterRoomWidth2 = 0;
+            double shownHeight = 0;
+            double shownWidth = 0;
             // Zero in both numeric values is taken to mean the element carries no size of its own,
             // so the pair from the type is used; a nonzero value in either one keeps both instance
             // values together, so width and height never come from different elements.
-            if (parameterRoomHeight == 0 && parameterRoomWidth == 0)
+            if (instanceHeight == 0 && instanceWidth == 0)
             {
-                parameterRoomHeight2 = parameterRoomHeight1;
-                parameterRoomWidth2 = parameterRoomWidth1;
+                shownHeight = typeHeight;
+                shownWidth = typeWidth;
             }
             else
             {
-                parameterRoomHeight2 = parameterRoomHeight;
-                parameterRoomWidth2 = parameterRoomWidth;
+                shownHeight = instanceHeight;
+                shownWidth = instanceWidth;
             }
 
             string width = NordeMex.ElementUtils.ParameterUtils.GetParameter(windowElement, BuiltInParameter.CTR_WIDTH).AsValueString();
             string height = NordeMex.ElementUtils.ParameterUtils.GetParameter(windowElement, BuiltInParameter.CTR_HEIGHT).AsValueString();
-            string width1 = NordeMex.ElementUtils.ParameterUtils.GetParameter(fs, BuiltInParameter.CTR_WIDTH).AsValueString();
-            string height1 = NordeMex.ElementUtils.ParameterUtils.GetParameter(fs, BuiltInParameter.CTR_HEIGHT).AsValueString();
-            string width2 = null;
-            string height2 = null;
+            string typeWidthText = NordeMex.ElementUtils.ParameterUtils.GetParameter(fs, BuiltInParameter.CTR_WIDTH).AsValueString();
+            string typeHeightText = NordeMex.ElementUtils.ParameterUtils.GetParameter(fs, BuiltInParameter.CTR_HEIGHT).AsValueString();
+            string widthText = null;
+            string heightText = null;
 
             // This test compares the display string with "0.0" and "0,0" so it matches under
             // either a point or a comma decimal separator; a zero shown in any other form, such as
             // "0" or with a unit suffix, falls through and the instance strings are kept.
             if (width == "0.0" || width == "0,0")
             {
-                width2 = width1;
-                height2 = height1;
+                widthText = typeWidthText;
+                heightText = typeHeightText;
             }
             else
             {
-                width2 = width;
-                height2 = height;
+                widthText = width;
+                heightText = height;
             }
 
 
@@ -2330,12 +2330,12 @@ namespace FenveRex.Extentions.Common.Controls
 
             // The numeric pair passed here is not read by getWithoutEmptyDecimals; only the two
             // strings are cut, so the result depends on the formatted text alone.
-            getWithoutEmptyDecimals(parameterRoomHeight2, parameterRoomWidth2, ref width2, ref height2);
+            getWithoutEmptyDecimals(shownHeight, shownWidth, ref widthText, ref heightText);
 
             // Example: strings "1200,0" and "1500,0" give "1200x1500"; the separator is always a
             // lowercase "x" here, unlike FormatDefaultName, which reuses the separator found in
             // the type name.
-            return width2 + "x" + height2;
+            return widthText + "x" + heightText;
         }
 
         /// <summary>

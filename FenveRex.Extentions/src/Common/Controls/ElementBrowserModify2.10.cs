@@ -663,7 +663,7 @@ namespace FenveRex.Extentions.Common.Controls
                     existingRowFilterGrid.AddRange(bidBrowser.RowFilterGrid);
                 }
 
-                var zzz = false;
+                var selectionCleared = false;
                 do
                 {
                     // Any filter already on the grid is rebuilt by this call, which is why the
@@ -701,13 +701,13 @@ namespace FenveRex.Extentions.Common.Controls
                     // no rows, the saved set is cleared and the data is refreshed once more
                     // without the selection filter. The loop also stops on the first pass when
                     // rows remain or when newElementsCreated skips the filter.
-                    if (zzz || bidBrowser.dataGridView.RowCount != 0)
+                    if (selectionCleared || bidBrowser.dataGridView.RowCount != 0)
                     {
                         break;
                     }
-                    zzz = true;
+                    selectionCleared = true;
                     currentSelectedRowsFromGridView.Clear();
-                } while (zzz);
+                } while (selectionCleared);
 
                 // Filters and sort are restored after the selection filter, then the UI data is
                 // collected and applied to the grid in that order.

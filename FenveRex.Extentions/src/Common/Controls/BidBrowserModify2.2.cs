@@ -119,11 +119,11 @@ namespace FenveRex.Extentions.Common.Controls
                                     // already set.
                                     if (dataRow != null)
                                     {
-                                        // Only the display name returned through name1 is used;
+                                        // Only the display name returned through familyTypeName is used;
                                         // the family, type and space outputs are ignored.
-                                        string ff = string.Empty; string tn = string.Empty; string name1 = string.Empty; Autodesk.Revit.DB.Mechanical.Space space = null;
-                                        NordeMex.ElementUtils.ElementInfoUtils.GetFamilyAndTypeInfo(element.Key, ref ff, ref tn, ref name1, ref space);
-                                        TreeNode elNode = new TreeNode(name1 + ";  ID : " + element.Key.Id.IntegerValue);
+                                        string familyName = string.Empty; string typeName = string.Empty; string familyTypeName = string.Empty; Autodesk.Revit.DB.Mechanical.Space space = null;
+                                        NordeMex.ElementUtils.ElementInfoUtils.GetFamilyAndTypeInfo(element.Key, ref familyName, ref typeName, ref familyTypeName, ref space);
+                                        TreeNode elNode = new TreeNode(familyTypeName + ";  ID : " + element.Key.Id.IntegerValue);
                                         catNode.Nodes.Add(elNode);
                                         // TreeNode instances are fresh each time, so this key
                                         // check always finds nothing; each node maps to a single
@@ -147,10 +147,10 @@ namespace FenveRex.Extentions.Common.Controls
                                                     dataRow = GetDataRowByElementId(join.Id.IntegerValue);
                                                     if (dataRow != null)
                                                     {
-                                                        string ff1 = string.Empty; string tn1 = string.Empty; string name2 = string.Empty; 
-                                                        Autodesk.Revit.DB.Mechanical.Space space1 = null;
-                                                        NordeMex.ElementUtils.ElementInfoUtils.GetFamilyAndTypeInfo(join, ref ff1, ref tn1, ref name2, ref space1);
-                                                        TreeNode joinNode = new TreeNode(name2 + ";  ID : " + join.Id.IntegerValue);
+                                                        string joinFamilyName = string.Empty; string joinTypeName = string.Empty; string joinFamilyTypeName = string.Empty; 
+                                                        Autodesk.Revit.DB.Mechanical.Space joinSpace = null;
+                                                        NordeMex.ElementUtils.ElementInfoUtils.GetFamilyAndTypeInfo(join, ref joinFamilyName, ref joinTypeName, ref joinFamilyTypeName, ref joinSpace);
+                                                        TreeNode joinNode = new TreeNode(joinFamilyTypeName + ";  ID : " + join.Id.IntegerValue);
                                                         elNode.Nodes.Add(joinNode);
                                                         if (!_treeRows.ContainsKey(joinNode))
                                                             _treeRows.Add(joinNode, new List<DataRow>());
@@ -184,9 +184,9 @@ namespace FenveRex.Extentions.Common.Controls
                     {
                         child.Expand();
                         if (child.Nodes != null && child.Nodes.Count > 0)
-                            foreach (TreeNode child1 in child.Nodes)
+                            foreach (TreeNode grandchild in child.Nodes)
                             {
-                                child1.Expand();
+                                grandchild.Expand();
                             }
                     }
 

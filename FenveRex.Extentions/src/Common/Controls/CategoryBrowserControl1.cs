@@ -417,7 +417,7 @@ namespace FenveRex.Extentions.Common.Controls
             foreach (var group in groups)
             {
                 TreeNode familyNode = new TreeNode(group.Key.ToString());
-                FamilySymbol fst = null;
+                FamilySymbol lastType = null;
                 foreach (DataRow row in group)
                 {
                     TreeNode typeNode = new TreeNode(row["TypeName"].ToString());
@@ -435,7 +435,7 @@ namespace FenveRex.Extentions.Common.Controls
                         isFirst = true;
                     }
                     FamilySymbol fs = elementType as FamilySymbol;
-                    fst = fs;
+                    lastType = fs;
                     TreeNodeTagInfo tagInfo = null;
                     if (this.changeImage)
                     {
@@ -502,7 +502,7 @@ namespace FenveRex.Extentions.Common.Controls
                 }
                 // The family node's tag is taken from the last type read in the group; a group is
                 // never empty because GroupBy creates groups only from rows.
-                familyNode.Tag = new TreeNodeTagInfo(catId, fst.Family.Id, null);
+                familyNode.Tag = new TreeNodeTagInfo(catId, lastType.Family.Id, null);
 
                 typeRootNode.Nodes.Add(familyNode);
             }
@@ -926,21 +926,21 @@ namespace FenveRex.Extentions.Common.Controls
             // relying on enumeration following insertion order, which holds for a Dictionary that
             // has had no removals.
             int index = 0;
-            foreach (KeyValuePair<Family, string> item1 in finalWindowElements)
+            foreach (KeyValuePair<Family, string> windowFamily in finalWindowElements)
             {
                 FamilyInstance fi = familyInstances[index];
                 index++;
-                foreach (FamilySymbol item in item1.Key.Symbols)
+                foreach (FamilySymbol item in windowFamily.Key.Symbols)
                 {
                     // The type is found again by name within its family, so the row's TypeID is a
                     // type with that name.
-                    if (item.Name == item1.Value)
+                    if (item.Name == windowFamily.Value)
                     {
                         DataRow newRow = DataTable.NewRow();
                         newRow["CategoryID"] = item.Category.Id;
                         newRow["CategoryName"] = item.Category.Name;
-                        newRow["FamilyID"] = item1.Key.Id;
-                        newRow["FamilyName"] = item1.Key.Name;
+                        newRow["FamilyID"] = windowFamily.Key.Id;
+                        newRow["FamilyName"] = windowFamily.Key.Name;
                         newRow["TypeID"] = item.Id;
                         newRow["TypeName"] = item.Name;
                         newRow["InstanceID"] = fi.Id;
@@ -1032,8 +1032,8 @@ namespace FenveRex.Extentions.Common.Controls
                     // image by that same key.
                     imageListAssemblies.Images.Add(windowType.Id.IntegerValue.ToString(), bmp);
                     Element element = NordeMex.ElementUtils.CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, windowType.Id);
-                    var fsteme = element as FamilySymbol;
-                    lvi.Text = (string)NordeMex.ElementUtils.ParameterUtils.GetParameterValue(fsteme, BuiltInParameter.SYMBOL_NAME_PARAM);
+                    var windowSymbol = element as FamilySymbol;
+                    lvi.Text = (string)NordeMex.ElementUtils.ParameterUtils.GetParameterValue(windowSymbol, BuiltInParameter.SYMBOL_NAME_PARAM);
                     lvi.ImageKey = windowType.Id.IntegerValue.ToString();
                     lvi.Tag = windowType.Id;
                     this.assemblyListView.Items.Add(lvi);
@@ -1509,7 +1509,7 @@ namespace FenveRex.Extentions.Common.Controls
                                   orderby fs.Category.Name, fs.Name
                                   select f;
             var filteredFamilies = familyTypeNames.GroupBy(fsp => fsp.Family.Name).OrderBy(g => g.Key);
-            List<Family> skyrightFamilies = new List<Family>();
+            List<Family> skylightFamilies = new List<Family>();
             foreach (var groupFamily in filteredFamilies)
             {
                 foreach (FamilySymbol fs in groupFamily)
@@ -1517,12 +1517,12 @@ namespace FenveRex.Extentions.Common.Controls
                     int functionParameterValue = (int)ParameterUtils.GetParameterValue(fs.Family, BuiltInParameter.FUNCTION_PARAM);
                     if (functionParameterValue == 4)
                     {
-                        skyrightFamilies.Add(fs.Family);
+                        skylightFamilies.Add(fs.Family);
                         break;
                     }
                 }
             }
-            return skyrightFamilies;
+            return skylightFamilies;
         }
 
         /// <summary>
@@ -1607,7 +1607,7 @@ namespace FenveRex.Extentions.Common.Controls
             {
                 TreeNode family = new TreeNode(groupFamily.Key.ToString());
                 bool isSkylightFamily = false;
-                FamilySymbol fse = null;
+                FamilySymbol lastType = null;
                 foreach (FamilySymbol fs in groupFamily)
                 {
                     int functionParameterValue = (int)ParameterUtils.GetParameterValue(fs.Family, BuiltInParameter.FUNCTION_PARAM);
@@ -1620,14 +1620,14 @@ namespace FenveRex.Extentions.Common.Controls
                     }
 
                     TreeNode type = new TreeNode(fs.Name);
-                    fse = fs;
+                    lastType = fs;
                     TreeNodeTagInfo tagInfo = new TreeNodeTagInfo(categoryId, fs.Id, fs.GetPreviewImage(new Size(128, 128)));
                     type.Tag = tagInfo;
                     family.Nodes.Add(type);
                 }
                 if (isSkylightFamily == false)
                 {
-                    family.Tag = new TreeNodeTagInfo(categoryId, fse.Family.Id, null);
+                    family.Tag = new TreeNodeTagInfo(categoryId, lastType.Family.Id, null);
                     rootNode.Nodes.Add(family);
                 }
 
@@ -1842,8 +1842,8 @@ namespace FenveRex.Extentions.Common.Controls
 
                 if (element is FamilySymbol)
                 {
-                    FamilySymbol fs1 = element as FamilySymbol;
-                    string assemblyName = this.FormatDefaultName(fs1);
+                    FamilySymbol assemblySymbol = element as FamilySymbol;
+                    string assemblyName = this.FormatDefaultName(assemblySymbol);
                     assemblyWxH = " / " + assemblyName;
                 }
          

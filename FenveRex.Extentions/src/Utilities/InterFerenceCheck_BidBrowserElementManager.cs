@@ -460,7 +460,7 @@ namespace FenveRex.Extentions.Utilities
                         }
                         // An inner failure is swallowed, so the transaction still commits whatever
                         // changes were made before the throw.
-                        _dynamicSectionBox.BoxLevelsWithSelectedElement222( elements , _document);
+                        _dynamicSectionBox.BoxSelectedElements( elements , _document);
 
                     }
                     else

@@ -117,29 +117,29 @@ namespace FenveRex.Extentions.Common.Controls
                 }
                 // Sorted copy used as the fallback when no row yields a level.
                 IEnumerable<Level> allLevels = levels.OrderBy(level => level.ProjectElevation);
-                List<Level> selectedCells = new List<Level>();
+                List<Level> rowLevels = new List<Level>();
 
-                foreach (DataGridViewRow cell in dataGridView.Rows)
+                foreach (DataGridViewRow row in dataGridView.Rows)
                 {
-                    var elementInfo = cell.Cells[_objectColumnName].Value as ElementInfoCS;
+                    var elementInfo = row.Cells[_objectColumnName].Value as ElementInfoCS;
                     if (elementInfo != null && elementInfo.Element != null)
                     {
                         var level = LevelUtils.GetLevel(elementInfo.Element);
                         if (level != null)
                         {
-                            selectedCells.Add(level);
+                            rowLevels.Add(level);
                         }
                     }
                     else
                     {
-                        var element = cell.Cells[_objectColumnName].Value as Element;
+                        var element = row.Cells[_objectColumnName].Value as Element;
                         if (element != null)
                         {
                             var selectedLevel = LevelUtils.GetLevel(element);
 
                             if (selectedLevel != null)
                             {
-                                selectedCells.Add(selectedLevel);
+                                rowLevels.Add(selectedLevel);
                             }
                         }
                     }
@@ -161,7 +161,7 @@ namespace FenveRex.Extentions.Common.Controls
 
                         ParameterUtils.SetParameterValue(view3d, BuiltInParameter.VIEWER_MODEL_CLIP_BOX_ACTIVE, true);
 
-                        IEnumerable<Level> selectedlevels = selectedCells.OrderBy(level => level.ProjectElevation);
+                        IEnumerable<Level> selectedlevels = rowLevels.OrderBy(level => level.ProjectElevation);
                         // With no selected levels, all levels are used. Min then comes from the
                         // lowest level and max from the top level, which has nothing above it and
                         // falls back to 100. If the model has no levels, ElementAt throws and the
@@ -179,27 +179,27 @@ namespace FenveRex.Extentions.Common.Controls
                         // The top of the box is the nearest level strictly above the highest
                         // selected one, not the selected level itself.
                         IEnumerable<Level> allaboveSelectedlevels = levels.Where(level => level.ProjectElevation > maxSelected);
-                        double max1 = 0;
+                        double boxTop = 0;
                         if (allaboveSelectedlevels.Count() > 0)
                         {
-                            max1 = allaboveSelectedlevels.Min(level => level.ProjectElevation);
+                            boxTop = allaboveSelectedlevels.Min(level => level.ProjectElevation);
                         }
                         else
                         {
                             // With no level above, the top falls back to a fixed elevation of 100
                             // before the offset below, or to 100 above a level already that high.
-                            max1 = maxSelected < 100 ? 100 : maxSelected + 100;
+                            boxTop = maxSelected < 100 ? 100 : maxSelected + 100;
                         }
 
                         // Both ends drop by 1. Example: levels at 0, 10 and 20 with only 10
                         // selected give Z from 9 to 19, so the box shows level 10 and stops just
                         // below level 20.
                         min = min - 1;
-                        max1 = max1 - 1;
+                        boxTop = boxTop - 1;
 
                         BoundingBoxXYZ box = BoundingBoxUtils.GetSectionBox(view3d);
 
-                        SetSectionBox(box, new XYZ(box.Min.X, box.Min.Y, min), new XYZ(box.Max.X, box.Max.Y, max1));
+                        SetSectionBox(box, new XYZ(box.Min.X, box.Min.Y, min), new XYZ(box.Max.X, box.Max.Y, boxTop));
 
                         BoundingBoxUtils.SetSectionBox(ref view3d, box);
                         t.Commit();
@@ -243,14 +243,14 @@ namespace FenveRex.Extentions.Common.Controls
                 }
                 IEnumerable<Level> allLevels = levels.OrderBy(level => level.ProjectElevation);
 
-                List<Level> selectedCells = new List<Level>();
+                List<Level> elementLevels = new List<Level>();
                 if (elem != null)
                 {
                     var selectedLevel = LevelUtils.GetLevel(elem);
 
                     if (selectedLevel != null)
                     {
-                        selectedCells.Add(selectedLevel);
+                        elementLevels.Add(selectedLevel);
                     }
                 }
 
@@ -261,7 +261,7 @@ namespace FenveRex.Extentions.Common.Controls
                     t = new SubTransaction(_doc.Document);
                     if (t.Start() == TransactionStatus.Started)
                     {
-                        IEnumerable<Level> selectedlevels = selectedCells.OrderBy(level => level.ProjectElevation);
+                        IEnumerable<Level> selectedlevels = elementLevels.OrderBy(level => level.ProjectElevation);
                         if (selectedlevels.Count() == 0)
                         {
                             selectedlevels = allLevels;
@@ -337,7 +337,7 @@ namespace FenveRex.Extentions.Common.Controls
         /// bounding box are ignored. When none have one, or the list is empty, the view's box is
         /// unchanged but the transaction is still committed.
         /// </summary>
-        public void BoxLevelsWithSelectedElement222(List<Element> elements, Document document)
+        public void BoxSelectedElements(List<Element> elements, Document document)
         {
             SubTransaction t = null;
             try
@@ -407,15 +407,15 @@ namespace FenveRex.Extentions.Common.Controls
                                     // above.
                                     v1 = PointUtils.GetXYZWithZ(v1, 0);
                                     v2 = PointUtils.GetXYZWithZ(v2, 0);
-                                    BoundingBoxXYZ bb_ = new BoundingBoxXYZ() { Min = p1, Max = p2, Enabled = true };
-                                    bb_.Expand3(v1, v2, 5);
-                                    p1 = bb_.Min;
-                                    p2 = bb_.Max;
+                                    BoundingBoxXYZ expandedBox = new BoundingBoxXYZ() { Min = p1, Max = p2, Enabled = true };
+                                    expandedBox.Expand3(v1, v2, 5);
+                                    p1 = expandedBox.Min;
+                                    p2 = expandedBox.Max;
                                     p1 = PointUtils.GetXYZWithZ(p1, min.Z);
                                     p2 = PointUtils.GetXYZWithZ(p2, max.Z);
-                                    BoundingBoxXYZ bb = new BoundingBoxXYZ() { Min = p1, Max = p2, Enabled = true };
-                                    SetSectionBox(bb, p1, p2);
-                                    BoundingBoxUtils.SetSectionBox(ref view3d, bb);
+                                    BoundingBoxXYZ sectionBox = new BoundingBoxXYZ() { Min = p1, Max = p2, Enabled = true };
+                                    SetSectionBox(sectionBox, p1, p2);
+                                    BoundingBoxUtils.SetSectionBox(ref view3d, sectionBox);
 
                                 }
                             }

@@ -830,7 +830,7 @@ namespace FenveRex.Extentions.Common.Controls
                         }
                         catch
                         { }
-                        _dynamicSectionBox.BoxLevelsWithSelectedElement222(elements, _document);
+                        _dynamicSectionBox.BoxSelectedElements(elements, _document);
 
                     }
 

@@ -291,12 +291,12 @@ namespace FenveRex.Extentions.Common.Controls
         /// </param>
         private void miDistinctValues_Click(object sender, EventArgs e)
         {
-            // Only editable columns are offered, except the field045 column, which is always left
+            // Only editable columns are offered, except the element id column, which is always left
             // out. A column with several selected cells is listed once.
             var selCols = from cell in 
                               dataGridView.SelectedCells.Cast<DataGridViewCell>()
                           where dataGridView.Columns[cell.ColumnIndex].ReadOnly == false &&
-                          dataGridView.Columns[cell.ColumnIndex].Name != field045
+                          dataGridView.Columns[cell.ColumnIndex].Name != elementIdColumnName
                           select dataGridView.Columns[cell.ColumnIndex];
             IEnumerable<DataGridViewColumn>
                 selectedColumns = selCols.Distinct();

@@ -50,7 +50,7 @@ namespace FenveRex.Extentions.Common.Controls
         private static Dictionary<string, bool> _selectedClashDepenedence;
 
         // The column that the distinct-values filter never offers.
-        private string field045 = GlobalConstantsBid.ColumnName_ElementID;
+        private string elementIdColumnName = GlobalConstantsBid.ColumnName_ElementID;
 
         // Shows the grid's table instead of ShowTmpTable's own code when set (openings).
         public FenveRex.Extentions.Common.Controls.Modify2.Controllers.IDislapayDataTable _displayDTController;

@@ -22,11 +22,11 @@ namespace FenveRex.Extentions.Common.Controls
             // A transaction is opened only when the hosting form is modeless; when the form is
             // modal the caller is expected to hold the document change, so no transaction is
             // started here.
-            bool flag = !(FindForm().Modal);
+            bool isModeless = !(FindForm().Modal);
             Transaction transaction = null;
             try
             {
-                if (flag) {
+                if (isModeless) {
                     try {
                         // A failure to create or start the transaction is swallowed, so the copy
                         // still runs; the later Commit then throws on a null or unstarted
@@ -199,7 +199,7 @@ namespace FenveRex.Extentions.Common.Controls
                 // The commit sits in finally so that changes made before an exception or early
                 // return are still committed rather than left open.
                 try {
-                if (flag) {
+                if (isModeless) {
                     transaction.Commit();
                 }
                 }
@@ -214,10 +214,10 @@ namespace FenveRex.Extentions.Common.Controls
         /// only for a modeless host form, and every path ends in a commit.
         /// </summary>
         private void miCalculateValue_Click_NEW(object sender, EventArgs e) {
-            bool flag = !(FindForm().Modal);
+            bool isModeless = !(FindForm().Modal);
             Transaction transaction = null;
             try {
-                if (flag) {
+                if (isModeless) {
                     try {
                         transaction = new Transaction(uiApp.ActiveUIDocument.Document);
                         transaction.Start(Tallenex.Mui.Localization.GetString("menuItemCalculateValue"));
@@ -288,7 +288,7 @@ namespace FenveRex.Extentions.Common.Controls
             catch {}
             finally {
                 try {
-                if (flag) {
+                if (isModeless) {
                     transaction.Commit();
                 }
                 }

@@ -623,9 +623,9 @@ namespace FenveRex.Extentions.Common.Controls
 															}
 															if (gotId)
 															{
-																var currentelem2 = new ElementInfoCS(el, true);
-																selectedElements.Add(currentelem2);
-																allElements.Add(currentelem2);
+																var elementInfo = new ElementInfoCS(el, true);
+																selectedElements.Add(elementInfo);
+																allElements.Add(elementInfo);
 															}
 														}
 													}

@@ -82,9 +82,9 @@ namespace FenveRex.Extentions.Common.Controls
                       }
                       if (valueElementId)
                       {
-                        ElementInfoCS elInfo2 = new ElementInfoCS(e, true);
-                        selectedElements.Add(elInfo2);
-                        allElements.Add(elInfo2);
+                        ElementInfoCS elementInfo = new ElementInfoCS(e, true);
+                        selectedElements.Add(elementInfo);
+                        allElements.Add(elementInfo);
                       }
                     }
                   }

@@ -20,14 +20,14 @@ namespace FenveRex.Extentions.Common.Controls
             #region ZkopirujParametrDoTvaru
 
             string parameterName = null;
-            List<Element> selectedElements1 = null;
+            List<Element> elementsToChange = null;
             DataGridView inputDataGridView = bidBrowser.DataGridView;
             bool byTypeInstance = false;
             Category cat = null;
 
             // A false result means the data could not be gathered or the user cancelled, so
             // nothing is calculated.
-            if (!Modify2MenuCommands.CopyHostElementMarkCommand.CopyHostElementMarkGetDataFromDataGridREFACTORED(out byTypeInstance, ref cat, ref parameterName, ref selectedElements1, ref inputDataGridView, uiApp.ActiveUIDocument.Document, true))
+            if (!Modify2MenuCommands.CopyHostElementMarkCommand.CopyHostElementMarkGetDataFromDataGridREFACTORED(out byTypeInstance, ref cat, ref parameterName, ref elementsToChange, ref inputDataGridView, uiApp.ActiveUIDocument.Document, true))
             {
                 return;
             }
@@ -51,9 +51,9 @@ namespace FenveRex.Extentions.Common.Controls
 
             // When only one element is selected, the calculation applies to all listed elements
             // and all visible rows instead of just that one.
-            if (selectedElements1.Count == 1)
+            if (elementsToChange.Count == 1)
             {
-                selectedElements1 = GetAllElementsAsElements();
+                elementsToChange = GetAllElementsAsElements();
                 dataRows = GetAllRows().Where(rr => rr.Visible).ToList();
             }
 
@@ -63,7 +63,7 @@ namespace FenveRex.Extentions.Common.Controls
                 try
                 {
                     List<DataGridViewCell> selectedCells = new List<DataGridViewCell>();
-                    int ii = -1;
+                    int selectedColumnIndex = -1;
 
                     // Only the first column whose cell is selected in the first selected row is
                     // collected. One cell is taken from each row in dataRows, in that order, so
@@ -72,12 +72,12 @@ namespace FenveRex.Extentions.Common.Controls
                     {
                         foreach (var row in dataRows)
                         {
-                            if ((ii == -1) && (selectedRow.Cells[column.Index].Selected))
+                            if ((selectedColumnIndex == -1) && (selectedRow.Cells[column.Index].Selected))
                             {
-                                ii = column.Index;
+                                selectedColumnIndex = column.Index;
                             }
 
-                            if ((ii == column.Index) && (selectedRow.Cells[column.Index].Selected))
+                            if ((selectedColumnIndex == column.Index) && (selectedRow.Cells[column.Index].Selected))
                             {
                                 selectedCells.Add(row.Cells[column.Index]);
                             }
@@ -110,7 +110,7 @@ namespace FenveRex.Extentions.Common.Controls
                         // calculation dialog receives.
                         for (int c = 0; c <= kvpcil.Count - 1; c++)
                         {
-                            List<object> selectedColumnValues1 = new List<object>();
+                            List<object> selectedColumnValues = new List<object>();
 
                             foreach (var row in dataRows)
                             {
@@ -123,8 +123,8 @@ namespace FenveRex.Extentions.Common.Controls
                                 // calculation.
                                 if (selectedParameter == null)
                                 {
-                                    Element hostType1 = ElementInfoUtils.GetObjectTypeAsElement(element, null);
-                                    selectedParameter = ParameterUtils.GetParameter(hostType1, kvpcil[c].Key);
+                                    Element elementType = ElementInfoUtils.GetObjectTypeAsElement(element, null);
+                                    selectedParameter = ParameterUtils.GetParameter(elementType, kvpcil[c].Key);
                                 }
 
                                 // The value shown in the grid column with the parameter's name is
@@ -134,7 +134,7 @@ namespace FenveRex.Extentions.Common.Controls
                                 // entry.
                                 try
                                 {
-                                    selectedColumnValues1.Add(row.Cells[selectedParameter.Definition.Name].Value);
+                                    selectedColumnValues.Add(row.Cells[selectedParameter.Definition.Name].Value);
                                 }
                                 catch
                                 {
@@ -143,11 +143,11 @@ namespace FenveRex.Extentions.Common.Controls
                                     {
                                         parameterValue = DBNull.Value;
                                     }
-                                    selectedColumnValues1.Add(parameterValue);
+                                    selectedColumnValues.Add(parameterValue);
                                 }
                             }
 
-                            selectedColumnValuesList.Add(selectedColumnValues1);
+                            selectedColumnValuesList.Add(selectedColumnValues);
                         }
 
                         CalculateValue.CalculateValue calculateValue = new CalculateValue.CalculateValue(kvpcil, selectedColumnValuesList, selectedParameterOriginal.StorageType);
@@ -163,10 +163,10 @@ namespace FenveRex.Extentions.Common.Controls
 
                             List<object> calculatedValues = calculateValue.SelectedCalculatedValues;
 
-                            // calculatedValues is matched to selectedElements1 by position, so
+                            // calculatedValues is matched to elementsToChange by position, so
                             // both must follow the same row order and count.
                             int index = 0;
-                            foreach (Element elementToChange in selectedElements1)
+                            foreach (Element elementToChange in elementsToChange)
                             {
                                 Parameter parameterToChange = ParameterUtils.GetParameter(elementToChange, parameterName);
 

@@ -2439,8 +2439,8 @@ namespace FenveRex.Extentions.Common.Controls
             paramValues.Add(GlobalConstantsBid.ParameterName_NestLevel, nestLevel);
 
 
-            var asssemblyCategory_Name_pi = new ParameterInfo(GlobalConstantsBid.ParameterName_Assembly_Family, StorageType.String, "globalCaptionAssemblyCategory");
-            paramValues.Add(GlobalConstantsBid.ParameterName_Assembly_Category, asssemblyCategory_Name_pi);
+            var assemblyCategory_Name_pi = new ParameterInfo(GlobalConstantsBid.ParameterName_Assembly_Family, StorageType.String, "globalCaptionAssemblyCategory");
+            paramValues.Add(GlobalConstantsBid.ParameterName_Assembly_Category, assemblyCategory_Name_pi);
             var assemblyName_Name_pi = new ParameterInfo(GlobalConstantsBid.ParameterName_Assembly_Family, StorageType.String, "globalCaptionAssemblyFamily");
             paramValues.Add(GlobalConstantsBid.ParameterName_Assembly_Family, assemblyName_Name_pi);
             var assemblyType_Name_pi = new ParameterInfo(GlobalConstantsBid.ParameterName_Assembly_Type, StorageType.String, "globalCaptionAssemblyType");

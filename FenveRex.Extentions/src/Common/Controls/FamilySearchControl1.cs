@@ -75,18 +75,18 @@ namespace FenveRex.Extentions.Common.Controls
             comboBoxSearchType.SelectedItem = Localization.GetString("comboBoxItemSearchControlSearchFamilyName");
         }
 
-        public void SetuiApp(UIApplication cd)
+        public void SetuiApp(UIApplication uiApp)
         {
-            _uiApp = cd;
+            _uiApp = uiApp;
         }
 
         /// <summary>
         /// Stores the caller's set itself, so later changes the caller makes to it show up in
         /// searches.
         /// </summary>
-        public void SetFamilyIdHash(HashSet<ElementId> fh)
+        public void SetFamilyIdHash(HashSet<ElementId> familyIdHash)
         {
-            _familyIdHash = fh;
+            _familyIdHash = familyIdHash;
         }
 
         public void SetAssemblyCategoryId(ElementId categoryId)

@@ -70,14 +70,14 @@ namespace FenveRex.Extentions.Common.Controls
       this._type = valueType;
       this._typeString = this._type.ToString();
 
-      var _switchTarget = this._typeString;
-      if (_switchTarget == "System.Boolean")
+      var typeString = this._typeString;
+      if (typeString == "System.Boolean")
       {
         this.checkBoxValue.Visible = true;
         this.checkBoxValue.Focus();
         this.checkBoxValue.Select();
       }
-      else if (_switchTarget == "System.String" || _switchTarget == "System.Double" || _switchTarget == "System.Int32" || _switchTarget == "System.Int16" || _switchTarget == "System.Integer")
+      else if (typeString == "System.String" || typeString == "System.Double" || typeString == "System.Int32" || typeString == "System.Int16" || typeString == "System.Integer")
       {
         this.labelValue.Visible = true;
         this.tbValue.Visible = true;
@@ -92,8 +92,8 @@ namespace FenveRex.Extentions.Common.Controls
     /// Will use controls: labelValue and tbValue.
     /// </summary>
     /// <param name="formCaption"></param>
-    /// <param name="oCell1"></param>
-    public FormGetValueComboBox(string formCaption, DataGridViewCell oCell1) : this(formCaption, oCell1.ValueType)
+    /// <param name="cell"></param>
+    public FormGetValueComboBox(string formCaption, DataGridViewCell cell) : this(formCaption, cell.ValueType)
     {
     }
     #endregion
@@ -108,20 +108,20 @@ namespace FenveRex.Extentions.Common.Controls
         return;
       }
 
-      var _switchTarget = this._typeString;
-      if (_switchTarget == "System.Boolean")
+      var typeString = this._typeString;
+      if (typeString == "System.Boolean")
       {
         this.ReturnValue = this.checkBoxValue.Checked.ToString();
       }
-      else if (_switchTarget == "System.String")
+      else if (typeString == "System.String")
       {
         this.ReturnValue = this.tbValue.Text;
       }
-      else if (_switchTarget == "System.Double")
+      else if (typeString == "System.Double")
       {
         this.ReturnValue = this.tbValue.Text;
       }
-      else if (_switchTarget == "System.Int32" || _switchTarget == "System.Int16" || _switchTarget == "System.Integer")
+      else if (typeString == "System.Int32" || typeString == "System.Int16" || typeString == "System.Integer")
       {
         this.ReturnValue = this.tbValue.Text;
       }
@@ -179,20 +179,20 @@ namespace FenveRex.Extentions.Common.Controls
         validate = Microsoft.VisualBasic.TriState.True;
       }
 
-      var _switchTarget = ctrl.Name;
-      if (_switchTarget == "tbValue")
+      var controlName = ctrl.Name;
+      if (controlName == "tbValue")
       {
-        var _switchTarget1 = this._typeString;
-        if (_switchTarget1 == "System.Double")
+        var typeString = this._typeString;
+        if (typeString == "System.Double")
         {
           return MyGUI.CheckNumber(ref ctrl, DOUBLE_MIN_VALUE, DOUBLE_MAX_VALUE, validate, this.digitsAfterDecimal);
         }
-        else if (_switchTarget1 == "System.Int32" || _switchTarget1 == "System.Int16" || _switchTarget1 == "System.Integer")
+        else if (typeString == "System.Int32" || typeString == "System.Int16" || typeString == "System.Integer")
         {
           // Integers are limited to plus or minus 100,000,000 with no decimals.
           return MyGUI.CheckNumber(ref ctrl, -100000000, 100000000, validate, 0);
         }
-        else if (_switchTarget1 == "System.String")
+        else if (typeString == "System.String")
         {
           return MyGUI.CheckText(ref ctrl, validate, this.ForceTextNotNull);
         }

@@ -116,8 +116,8 @@ namespace FenveRex.Extentions.Common.Controls
         /// <summary>
         /// The cell's ValueType decides which input control is shown.
         /// </summary>
-        public FormGetValueComboBoxEPPx3(string formCaption, DataGridViewCell oCell1)
-            : this(formCaption, oCell1.ValueType)
+        public FormGetValueComboBoxEPPx3(string formCaption, DataGridViewCell cell)
+            : this(formCaption, cell.ValueType)
         {
         }
 

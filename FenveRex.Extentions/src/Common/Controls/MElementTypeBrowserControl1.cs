@@ -158,9 +158,9 @@ namespace FenveRex.Extentions.Common.Controls
 
             if (familyTree.Nodes.Count > 0)
             {
-                foreach (TreeNode tr in familyTree.Nodes)
+                foreach (TreeNode rootNode in familyTree.Nodes)
                 {
-                    SetExpandedNode(tr, intialElementsTypeId);
+                    SetExpandedNode(rootNode, intialElementsTypeId);
                 }
 
                 if (!_nodeSelected)
@@ -214,14 +214,14 @@ namespace FenveRex.Extentions.Common.Controls
                                 if (node.Parent != null)
                                 {
                                     bool breakflag = true;
-                                    TreeNode pr = node.Parent;
+                                    TreeNode ancestor = node.Parent;
                                     // Climbs to the root so a matched type node is visible even
                                     // inside a collapsed category.
                                     while (breakflag)
                                     {
-                                        pr.Expand();
-                                        pr = pr.Parent;
-                                        if (pr == null)
+                                        ancestor.Expand();
+                                        ancestor = ancestor.Parent;
+                                        if (ancestor == null)
                                             breakflag = false;
                                     }
                                 }
@@ -235,9 +235,9 @@ namespace FenveRex.Extentions.Common.Controls
 
                 // Children are visited even after a match, so every matching type is expanded, not
                 // only the selected one.
-                foreach (TreeNode tr in node.Nodes)
+                foreach (TreeNode childNode in node.Nodes)
                 {
-                    SetExpandedNode(tr, intialElementsTypeId);
+                    SetExpandedNode(childNode, intialElementsTypeId);
                 }
             }
         }
@@ -477,7 +477,7 @@ namespace FenveRex.Extentions.Common.Controls
 
             familyTree.Nodes.Clear();
 
-            bool flag = false;
+            bool rootNamed = false;
             // All families go under a single root node for the given category. Its text is taken
             // from the first element seen, so with an empty table the root has no caption.
             TreeNode catNode = new TreeNode();
@@ -499,10 +499,10 @@ namespace FenveRex.Extentions.Common.Controls
                     ElementId typeId = (ElementId) item["TypeId"];
                     Element element = NordeMex.ElementUtils.CollectorUtils.GetElement(_document, typeId);
 
-                    if (!flag)
+                    if (!rootNamed)
                     {
                         catNode.Text = element.Category.Name;
-                        flag = true;
+                        rootNamed = true;
                     }
 
                     // The hard cast assumes every row in the table describes a FamilySymbol.
@@ -1459,9 +1459,9 @@ namespace FenveRex.Extentions.Common.Controls
                         if (intialElementsTypeId != null && intialElementsTypeId.Count > 0)
                         {
                             _nodeSelected = false;
-                            foreach (TreeNode tr in familyTree.Nodes)
+                            foreach (TreeNode rootNode in familyTree.Nodes)
                             {
-                                SetExpandedNode(tr, intialElementsTypeId);
+                                SetExpandedNode(rootNode, intialElementsTypeId);
                             }
 
                             if (!_nodeSelected)
@@ -2531,37 +2531,37 @@ namespace FenveRex.Extentions.Common.Controls
         public void getWithoutEmptyDecimals(double number1, double number2, ref string stringNumber1,
             ref string stringNumber2)
         {
-            string tmpNumber1 = number1.ToString();
-            string tmpNumber2 = number2.ToString();
+            string numberText1 = number1.ToString();
+            string numberText2 = number2.ToString();
 
-            int indexNumber1;
-            int indexNumber2;
+            int commaIndex1;
+            int commaIndex2;
 
-            indexNumber1 = tmpNumber1.Length;
-            indexNumber2 = tmpNumber2.Length;
+            commaIndex1 = numberText1.Length;
+            commaIndex2 = numberText2.Length;
 
-            int lasIndex1 = tmpNumber1.Length;
-            int lasIndex2 = tmpNumber2.Length;
+            int pointIndex1 = numberText1.Length;
+            int pointIndex2 = numberText2.Length;
 
             // Both strings must use the same decimal mark for either to be cut, so the pair always
             // keeps matching precision.
-            indexNumber1 = stringNumber1.LastIndexOf(",");
-            indexNumber2 = stringNumber2.LastIndexOf(",");
+            commaIndex1 = stringNumber1.LastIndexOf(",");
+            commaIndex2 = stringNumber2.LastIndexOf(",");
 
-            lasIndex1 = stringNumber1.LastIndexOf(".");
-            lasIndex2 = stringNumber2.LastIndexOf(".");
+            pointIndex1 = stringNumber1.LastIndexOf(".");
+            pointIndex2 = stringNumber2.LastIndexOf(".");
 
-            if (indexNumber1 != -1 && indexNumber2 != -1)
+            if (commaIndex1 != -1 && commaIndex2 != -1)
             {
-                stringNumber1 = stringNumber1.Substring(0, indexNumber1);
-                stringNumber2 = stringNumber2.Substring(0, indexNumber2);
+                stringNumber1 = stringNumber1.Substring(0, commaIndex1);
+                stringNumber2 = stringNumber2.Substring(0, commaIndex2);
             }
             else
             {
-                if (lasIndex1 != -1 && lasIndex2 != -1)
+                if (pointIndex1 != -1 && pointIndex2 != -1)
                 {
-                    stringNumber1 = stringNumber1.Substring(0, lasIndex1);
-                    stringNumber2 = stringNumber2.Substring(0, lasIndex2);
+                    stringNumber1 = stringNumber1.Substring(0, pointIndex1);
+                    stringNumber2 = stringNumber2.Substring(0, pointIndex2);
                 }
             }
         }
@@ -2582,64 +2582,64 @@ namespace FenveRex.Extentions.Common.Controls
 
             if (windowElement is FamilyInstance)
             {
-                FamilyInstance fs = (FamilyInstance) windowElement;
-                windowFs = fs.Symbol;
+                FamilyInstance windowInstance = (FamilyInstance) windowElement;
+                windowFs = windowInstance.Symbol;
             }
 
             // The unboxing casts require both the element and its type to expose width and height
             // as doubles; a missing parameter throws.
-            double curPixelWidth =
+            double instanceWidth =
                 (double)NordeMex.ElementUtils.ParameterUtils.GetParameterValue(windowElement, BuiltInParameter.FURNITURE_WIDTH);
-            double curPixelHeight =
+            double instanceHeight =
                 (double) NordeMex.ElementUtils.ParameterUtils.GetParameterValue(windowElement, BuiltInParameter.FURNITURE_HEIGHT);
 
-            double pWidth =
+            double typeWidth =
                 (double)NordeMex.ElementUtils.ParameterUtils.GetParameterValue(windowFs, BuiltInParameter.FURNITURE_WIDTH);
-            double pHeight =
+            double typeHeight =
                 (double)NordeMex.ElementUtils.ParameterUtils.GetParameterValue(windowFs, BuiltInParameter.FURNITURE_HEIGHT);
 
-            double pWidthREAL = 0.0;
-            double pHeightREAL = 0.0;
+            double shownWidth = 0.0;
+            double shownHeight = 0.0;
 
-            if (curPixelWidth == 0.0 && curPixelHeight == 0.0)
+            if (instanceWidth == 0.0 && instanceHeight == 0.0)
             {
-                pWidthREAL = pWidth;
-                pHeightREAL = pHeight;
+                shownWidth = typeWidth;
+                shownHeight = typeHeight;
             }
             else
             {
-                pWidthREAL = curPixelWidth;
-                pHeightREAL = curPixelHeight;
+                shownWidth = instanceWidth;
+                shownHeight = instanceHeight;
             }
 
-            string one =
+            string instanceWidthText =
                 NordeMex.ElementUtils.ParameterUtils.GetParameter(windowElement, BuiltInParameter.FURNITURE_WIDTH).AsValueString();
-            string two =
+            string instanceHeightText =
                 NordeMex.ElementUtils.ParameterUtils.GetParameter(windowElement, BuiltInParameter.FURNITURE_HEIGHT).AsValueString();
-            string three =
+            string typeWidthText =
                 NordeMex.ElementUtils.ParameterUtils.GetParameter(windowFs, BuiltInParameter.FURNITURE_WIDTH).AsValueString();
-            string four =
+            string typeHeightText =
                 NordeMex.ElementUtils.ParameterUtils.GetParameter(windowFs, BuiltInParameter.FURNITURE_HEIGHT).AsValueString();
 
-            string i1;
-            string i2;
+            string widthText;
+            string heightText;
 
             // Only the zero spellings "0.0" and "0,0" trigger the fallback to the type; any other
             // zero formatting keeps the instance values.
-            if (one == "0.0" || one == "0,0")
+            if (instanceWidthText == "0.0" || instanceWidthText == "0,0")
             {
-                i1 = three;
-                i2 = four;
+                widthText = typeWidthText;
+                heightText = typeHeightText;
             }
             else
             {
-                i1 = one;
-                i2 = two;
+                widthText = instanceWidthText;
+                heightText = instanceHeightText;
             }
 
-            getWithoutEmptyDecimals(pWidthREAL, pHeightREAL, ref i1, ref i2);
+            getWithoutEmptyDecimals(shownWidth, shownHeight, ref widthText, ref heightText);
 
-            return (i1 + "x" + i2);
+            return (widthText + "x" + heightText);
         }
 
         private void ListViewImages_ItemDrag(object sender, ItemDragEventArgs e)

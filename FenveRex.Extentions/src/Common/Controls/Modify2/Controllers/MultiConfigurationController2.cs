@@ -165,11 +165,11 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
         {
             try
             {
-                TableLayoutPanel pnDynamicSection123 = GuiControlUtils.GetControlByName(_elementBrowser, "tableLayoutPanel1") as TableLayoutPanel;
-                if (pnDynamicSection123 != null)
+                TableLayoutPanel browserLayoutPanel = GuiControlUtils.GetControlByName(_elementBrowser, "tableLayoutPanel1") as TableLayoutPanel;
+                if (browserLayoutPanel != null)
                 {
-                    pnDynamicSection123.Margin = new Padding(0);
-                    pnDynamicSection123.Padding = new Padding(0);
+                    browserLayoutPanel.Margin = new Padding(0);
+                    browserLayoutPanel.Padding = new Padding(0);
                     _elementBrowser.pnDynamicSection123.Visible = false; // dodao da se sakrije sekcija ovog panela, jer sadrzi nepravilne mogucnosti za koje nisam siguran dal se koriste.
 
                     _tableLayoutPanelConfigurationControls = new TableLayoutPanel();
@@ -344,10 +344,10 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                     _tableLayoutPanelTopControls.RowStyles.Add(new System.Windows.Forms.RowStyle());
                     _tableLayoutPanelTopControls.Size = new System.Drawing.Size(608, 29);
                     _tableLayoutPanelTopControls.TabIndex = 0;
-                    pnDynamicSection123.Controls.Add(_tableLayoutPanelTopControls, 0, 0);
+                    browserLayoutPanel.Controls.Add(_tableLayoutPanelTopControls, 0, 0);
                     // Mono only: its table gives a cell to the first control set there, hidden or not (.NET skips hidden
                     // ones), so the section hidden above, set first, would hold cell 0, 0 and push this bar below the browser.
-                    pnDynamicSection123.Controls.SetChildIndex(_elementBrowser.pnDynamicSection123, pnDynamicSection123.Controls.Count - 1);
+                    browserLayoutPanel.Controls.SetChildIndex(_elementBrowser.pnDynamicSection123, browserLayoutPanel.Controls.Count - 1);
 
                     _tableLayoutPanelConfigurationControls.ResumeLayout(false);
                     _tableLayoutPanelConfigurationControls.PerformLayout();

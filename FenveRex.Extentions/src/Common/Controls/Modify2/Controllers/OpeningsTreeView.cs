@@ -176,12 +176,12 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                             nodeName = family + ": " + type;
 
                         }
-                        TreeNode taa = parentNodeRelations.Nodes.Add(nodeName);
-                        if (!bidBrowser._treeRows.ContainsKey(taa))
+                        TreeNode openingNode = parentNodeRelations.Nodes.Add(nodeName);
+                        if (!bidBrowser._treeRows.ContainsKey(openingNode))
                         {
-                            bidBrowser._treeRows.Add(taa, new List<DataRow>());
+                            bidBrowser._treeRows.Add(openingNode, new List<DataRow>());
                         }
-                        bidBrowser._treeRows[taa].Add(originalDataRow);
+                        bidBrowser._treeRows[openingNode].Add(originalDataRow);
 
 
                     }
@@ -196,38 +196,38 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                     foreach (DataRow dataRowsub in relatedRows)
                     {
                         DataRow drr = dataRowsub;
-                        TreeNode nodeUniqueId1 = null;
-                        TreeViewTag nodeUniqueId2 = null;
+                        TreeNode relatedNode = null;
+                        TreeViewTag relatedTag = null;
                         // Related rows get a category-named leaf when they carry element info,
                         // otherwise a leaf named by their unique ID.
                         ElementInfoCS elm = drr[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid] as ElementInfoCS;
                         if (elm != null)
                         {
 
-                            string family3 = "";
-                            string type3 = "";
+                            string relatedFamily = "";
+                            string relatedType = "";
 
-                            string category3 = "";
-                            Autodesk.Revit.DB.Mechanical.Space spaseofnew3 = null;
-                            ElementInfoUtils.GetFamilyAndTypeInfo(elm.Element, ref family3, ref type3, ref category3, ref spaseofnew3);
-                            nodeUniqueId1 = parentNodeRelations.Nodes.Add(category3);
-                            nodeUniqueId2 = new TreeViewTag("ahaaa", dataRowsub[GlobalConstantsBid.ColumnName_UNIQUE_ID].ToString());
+                            string relatedCategory = "";
+                            Autodesk.Revit.DB.Mechanical.Space relatedSpace = null;
+                            ElementInfoUtils.GetFamilyAndTypeInfo(elm.Element, ref relatedFamily, ref relatedType, ref relatedCategory, ref relatedSpace);
+                            relatedNode = parentNodeRelations.Nodes.Add(relatedCategory);
+                            relatedTag = new TreeViewTag("ahaaa", dataRowsub[GlobalConstantsBid.ColumnName_UNIQUE_ID].ToString());
 
                         }
                         else
                         {
-                            nodeUniqueId1 = parentNodeRelations.Nodes.Add(dataRowsub[GlobalConstantsBid.ColumnName_UNIQUE_ID].ToString());
-                            nodeUniqueId2 = new TreeViewTag("ahaaa", dataRowsub[GlobalConstantsBid.ColumnName_UNIQUE_ID].ToString());
+                            relatedNode = parentNodeRelations.Nodes.Add(dataRowsub[GlobalConstantsBid.ColumnName_UNIQUE_ID].ToString());
+                            relatedTag = new TreeViewTag("ahaaa", dataRowsub[GlobalConstantsBid.ColumnName_UNIQUE_ID].ToString());
 
                         }
 
 
-                        nodeUniqueId1.Tag = nodeUniqueId2;
-                        if (!bidBrowser._treeRows.ContainsKey(nodeUniqueId1))
+                        relatedNode.Tag = relatedTag;
+                        if (!bidBrowser._treeRows.ContainsKey(relatedNode))
                         {
-                            bidBrowser._treeRows.Add(nodeUniqueId1, new List<DataRow>());
+                            bidBrowser._treeRows.Add(relatedNode, new List<DataRow>());
                         }
-                        bidBrowser._treeRows[nodeUniqueId1].Add(drr);
+                        bidBrowser._treeRows[relatedNode].Add(drr);
                     }
 
                 }
@@ -345,11 +345,11 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                                 string family = string.Empty;
                                 string type = string.Empty;
                                 Autodesk.Revit.DB.Mechanical.Space space = null;
-                                ElementChangeType cType1 = ElementChangeType.None;
+                                ElementChangeType changeType = ElementChangeType.None;
                                 bool val = false;
                                 try
                                 {
-                                    cType1 = (ElementChangeType)dr[groupingField];
+                                    changeType = (ElementChangeType)dr[groupingField];
                                     val = true;
 
                                 }
@@ -357,9 +357,9 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                                 {
 
                                 }
-                                if (val && cType1 == ElementChangeType.Change)
+                                if (val && changeType == ElementChangeType.Change)
                                 {
-                                    switch (cType1)
+                                    switch (changeType)
                                     {
                                         case ElementChangeType.None:
                                             break;
@@ -487,14 +487,14 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                             string category = "";
                             Autodesk.Revit.DB.Mechanical.Space space = null;
                             ElementInfoUtils.GetFamilyAndTypeInfo(elementofnew.Element, ref family, ref type, ref category, ref space);
-                            TreeNode ddd = parent.Nodes.Add(category);
-                            ddd.Tag = new TreeViewTag("ahaaa", dr[GlobalConstantsBid.ColumnName_UNIQUE_ID]);
+                            TreeNode categoryNode = parent.Nodes.Add(category);
+                            categoryNode.Tag = new TreeViewTag("ahaaa", dr[GlobalConstantsBid.ColumnName_UNIQUE_ID]);
                             
-                            if (!bidBrowser._treeRows.ContainsKey(ddd))
+                            if (!bidBrowser._treeRows.ContainsKey(categoryNode))
                             {
-                                bidBrowser._treeRows.Add(ddd, new List<System.Data.DataRow>());
+                                bidBrowser._treeRows.Add(categoryNode, new List<System.Data.DataRow>());
                             }
-                            bidBrowser._treeRows[ddd].Add(dr);
+                            bidBrowser._treeRows[categoryNode].Add(dr);
 
                         }
                         

@@ -38,10 +38,10 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                 {
                     if (!t.Columns.Contains(groupField))
                     {
-                        DataColumn ccc = t.Columns.Add(groupField, dataTable.Columns[groupField].DataType);
+                        DataColumn groupColumn = t.Columns.Add(groupField, dataTable.Columns[groupField].DataType);
                         // Grouping columns are read-only, so the grid cannot edit the values the
                         // tree is grouped by.
-                        ccc.ReadOnly = true;
+                        groupColumn.ReadOnly = true;
                     }
 
                 }

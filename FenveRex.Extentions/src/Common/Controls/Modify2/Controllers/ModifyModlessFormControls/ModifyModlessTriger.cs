@@ -193,12 +193,12 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessF
 
                     foreach (ElementId newId in newElIds)
                     {
-                        Element el1 = CollectorUtils.GetElement(_document, newId);
+                        Element newElement = CollectorUtils.GetElement(_document, newId);
                         // Added elements the browser does not accept are filtered out before any
                         // table work.
-                        if (modifyFormModless.elementBrowser.Check(el1))
+                        if (modifyFormModless.elementBrowser.Check(newElement))
                         {
-                            newElements.Add(el1);
+                            newElements.Add(newElement);
                         }
                     }
 
@@ -237,9 +237,9 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessF
 
                             if (tableToAdd != null && tableToAdd.Rows.Count > 0)
                             {
-                                foreach (DataRow rowTemp in tableToAdd.Rows)
+                                foreach (DataRow addedRow in tableToAdd.Rows)
                                 {
-                                    DataRow rowDet = modifyFormModless.elementBrowser._dataTable.NewRow();
+                                    DataRow browserRow = modifyFormModless.elementBrowser._dataTable.NewRow();
                                     // Only columns that already exist in the browser table are
                                     // copied. A column missing from the new row throws, and that
                                     // cell is left empty instead of dropping the row.
@@ -247,14 +247,14 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessF
                                     {
                                         try
                                         {
-                                            rowDet[column.ColumnName] = rowTemp[column.ColumnName];
+                                            browserRow[column.ColumnName] = addedRow[column.ColumnName];
                                         }
                                         catch
                                         {
                                         }
                                     }
 
-                                    modifyFormModless.elementBrowser._dataTable.Rows.Add(rowDet);
+                                    modifyFormModless.elementBrowser._dataTable.Rows.Add(browserRow);
 
                                 }
                              
@@ -272,25 +272,25 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessF
                         }
                     }
 
-                    ICollection<ElementId> deletedIdsTemp = data.GetDeletedElementIds();
-                    if (deletedIdsTemp != null && deletedIdsTemp.Count > 0)
+                    ICollection<ElementId> deletedElementIds = data.GetDeletedElementIds();
+                    if (deletedElementIds != null && deletedElementIds.Count > 0)
                     {
                         Document document = data.GetDocument();
                         HashSet<Int32> deletedIds = new HashSet<int>();
 
-                        foreach (ElementId elementIdTemp in deletedIdsTemp)
+                        foreach (ElementId deletedId in deletedElementIds)
                         {
-                            if (elementIdTemp != null)
+                            if (deletedId != null)
                             {
                                 // The HashSet skips ids that were already seen. An id is kept only
                                 // when it no longer resolves to an element, so ids that still
                                 // exist in the document are never removed from the browser.
-                                if (!(deletedIds.Contains(elementIdTemp.IntegerValue)))
+                                if (!(deletedIds.Contains(deletedId.IntegerValue)))
                                 {
-                                    Element element = CollectorUtils.GetElement(document, elementIdTemp);
+                                    Element element = CollectorUtils.GetElement(document, deletedId);
                                     if (element == null)
                                     {
-                                        deletedIds.Add(elementIdTemp.IntegerValue);
+                                        deletedIds.Add(deletedId.IntegerValue);
                                     }
                                 }
                             }
@@ -306,20 +306,20 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessF
                     {
                         foreach (ElementId elementId in modifiedIds)
                         {
-                            bool yn = false;
-                            int Elements2_Id_int = elementId.IntegerValue;
+                            bool alreadyHandled = false;
+                            int modifiedIdValue = elementId.IntegerValue;
                             // Modified ids are looked up in _document, while deletions use the
                             // document from the updater data.
-                            Element el1 = CollectorUtils.GetElement(_document, elementId);
-                            if (modifyFormModless.elementBrowser.IsElementInSelectedCategories(el1))
+                            Element modifiedElement = CollectorUtils.GetElement(_document, elementId);
+                            if (modifyFormModless.elementBrowser.IsElementInSelectedCategories(modifiedElement))
                             {
                                 if (newElIds != null)
                                 {
-                                    foreach (ElementId newIdTemp in newElIds)
+                                    foreach (ElementId addedId in newElIds)
                                     {
-                                        if (newIdTemp.IntegerValue == Elements2_Id_int)
+                                        if (addedId.IntegerValue == modifiedIdValue)
                                         {
-                                            yn = true;
+                                            alreadyHandled = true;
                                             break;
                                         }
                                     }
@@ -328,23 +328,23 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessF
                                 // An id that also appears among the added or deleted ids was
                                 // already handled by the blocks above, so it is not refreshed a
                                 // second time.
-                                if (!yn)
+                                if (!alreadyHandled)
                                 {
-                                    if (deletedIdsTemp != null)
+                                    if (deletedElementIds != null)
                                     {
-                                        foreach (ElementId deletedIdTemp_2 in deletedIdsTemp)
+                                        foreach (ElementId deletedId in deletedElementIds)
                                         {
-                                            if (deletedIdTemp_2.IntegerValue == Elements2_Id_int)
+                                            if (deletedId.IntegerValue == modifiedIdValue)
                                             {
-                                                yn = true;
+                                                alreadyHandled = true;
                                                 break;
                                             }
                                         }
                                     }
 
-                                    if (!yn)
+                                    if (!alreadyHandled)
                                     {
-                                        modifyFormModless.elementBrowser.UpdateData(el1);
+                                        modifyFormModless.elementBrowser.UpdateData(modifiedElement);
                                     }
                                 }
 

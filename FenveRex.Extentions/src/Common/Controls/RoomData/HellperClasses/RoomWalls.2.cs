@@ -294,15 +294,15 @@ namespace FenveRex.Extentions.Common.Controls.RoomData.HellperClasses
 
                 if (bdsaa != null)
                 {
-                    foreach (object o_1 in bdsaa)
+                    foreach (object boundaryLoop in bdsaa)
                     {
-                        if (o_1 is Autodesk.Revit.DB.BoundarySegmentArray)
+                        if (boundaryLoop is Autodesk.Revit.DB.BoundarySegmentArray)
                         {
-                            Autodesk.Revit.DB.BoundarySegmentArray bdsa = o_1 as Autodesk.Revit.DB.BoundarySegmentArray;
-                            System.Collections.IEnumerator o_2 = bdsa.GetEnumerator();
-                            while (o_2.MoveNext())
+                            Autodesk.Revit.DB.BoundarySegmentArray bdsa = boundaryLoop as Autodesk.Revit.DB.BoundarySegmentArray;
+                            System.Collections.IEnumerator segmentEnumerator = bdsa.GetEnumerator();
+                            while (segmentEnumerator.MoveNext())
                             {
-                                Autodesk.Revit.DB.BoundarySegment bds = o_2.Current as Autodesk.Revit.DB.BoundarySegment;
+                                Autodesk.Revit.DB.BoundarySegment bds = segmentEnumerator.Current as Autodesk.Revit.DB.BoundarySegment;
                                 
                                 // Segments with no element, such as room separation boundaries,
                                 // are routed to AddRoomsWallsRowEmptyElement instead of getting a
@@ -320,7 +320,7 @@ namespace FenveRex.Extentions.Common.Controls.RoomData.HellperClasses
                                     // increase after a row is actually added.
                                     drIn["zaltezaId"] = zaltezaId;
 
-                                    if (o_2.Current is Autodesk.Revit.DB.BoundarySegment)
+                                    if (segmentEnumerator.Current is Autodesk.Revit.DB.BoundarySegment)
                                     {
                                             drIn["RoomId"] = room.Id.IntegerValue;
                                             drIn["RoomElement"] = room;
@@ -360,12 +360,12 @@ namespace FenveRex.Extentions.Common.Controls.RoomData.HellperClasses
                                 else
                                 {
                                     Room roomCurrent = room;
-                                    AddRoomsWallsRowEmptyElement(uiApp, ref dtWalls, ref dtHostedObjects, ref dtDoors, ref dtWindows, ref dtGenericModels, ref bds, ref zaltezaId, ref o_2, ref roomCurrent, dut);
+                                    AddRoomsWallsRowEmptyElement(uiApp, ref dtWalls, ref dtHostedObjects, ref dtDoors, ref dtWindows, ref dtGenericModels, ref bds, ref zaltezaId, ref segmentEnumerator, ref roomCurrent, dut);
                                 }
 
-                            }//while (o_2.MoveNext())
-                        }//if (o_1 is BoundarySegmentArray)
-                    }//foreach (object o_1 in bdsaa)
+                            }//while (segmentEnumerator.MoveNext())
+                        }//if (boundaryLoop is BoundarySegmentArray)
+                    }//foreach (object boundaryLoop in bdsaa)
                 }//if (bdsaa != null)
             }//foreach (Room room in roomList)
 
@@ -497,10 +497,10 @@ namespace FenveRex.Extentions.Common.Controls.RoomData.HellperClasses
                     {
                         Autodesk.Revit.DB.BoundarySegmentArrayArray bdsaa = GetBoundarySegmentArrayArray(oRoom);
 
-                        foreach (object o_1 in bdsaa)
+                        foreach (object boundaryLoop in bdsaa)
                         {
 
-                            if (o_1 is Autodesk.Revit.DB.BoundarySegmentArray)
+                            if (boundaryLoop is Autodesk.Revit.DB.BoundarySegmentArray)
                             {
                                 // dut is taken once, from the first room that has a boundary loop.
                                 // It is the document's length display unit, or millimetres if
@@ -513,29 +513,29 @@ namespace FenveRex.Extentions.Common.Controls.RoomData.HellperClasses
                                 }
 
 
-                                Autodesk.Revit.DB.BoundarySegmentArray bdsa = o_1 as Autodesk.Revit.DB.BoundarySegmentArray;
-                                System.Collections.IEnumerator o_2 = bdsa.GetEnumerator();
-                                while (o_2.MoveNext())
+                                Autodesk.Revit.DB.BoundarySegmentArray bdsa = boundaryLoop as Autodesk.Revit.DB.BoundarySegmentArray;
+                                System.Collections.IEnumerator segmentEnumerator = bdsa.GetEnumerator();
+                                while (segmentEnumerator.MoveNext())
                                 {
 
-                                    Autodesk.Revit.DB.BoundarySegment bds = o_2.Current as Autodesk.Revit.DB.BoundarySegment;
+                                    Autodesk.Revit.DB.BoundarySegment bds = segmentEnumerator.Current as Autodesk.Revit.DB.BoundarySegment;
                                     if (bds.Element != null)
                                     {
                                         if (bds.Element is Wall)
                                         {
-                                            AddRoomsWallsRow(uiApp, ref dtDisplay, ref dtWalls, ref dtHostedObjects, ref dtDoors, ref dtWindows, ref dtGenericModels, ref bds, ref zaltezaId, ref o_2, ref oRoom, dut);
+                                            AddRoomsWallsRow(uiApp, ref dtDisplay, ref dtWalls, ref dtHostedObjects, ref dtDoors, ref dtWindows, ref dtGenericModels, ref bds, ref zaltezaId, ref segmentEnumerator, ref oRoom, dut);
                                         }
                                         else if (analyseRooms & bds.Element is ModelCurve)
                                         {
-                                            AddRoomsModelCurveRow(uiApp, ref dtDisplay, ref dtWalls, ref dtHostedObjects, ref dtDoors, ref dtWindows, ref dtGenericModels, ref bds, ref zaltezaId, ref o_2, ref oRoom, dut);
+                                            AddRoomsModelCurveRow(uiApp, ref dtDisplay, ref dtWalls, ref dtHostedObjects, ref dtDoors, ref dtWindows, ref dtGenericModels, ref bds, ref zaltezaId, ref segmentEnumerator, ref oRoom, dut);
                                         }
                                     }
-                                    else AddRoomsWallsRowEmptyElement(uiApp, ref dtDisplay, ref dtWalls, ref dtHostedObjects, ref dtDoors, ref dtWindows, ref dtGenericModels, ref bds, ref zaltezaId, ref o_2, ref oRoom, dut);
+                                    else AddRoomsWallsRowEmptyElement(uiApp, ref dtDisplay, ref dtWalls, ref dtHostedObjects, ref dtDoors, ref dtWindows, ref dtGenericModels, ref bds, ref zaltezaId, ref segmentEnumerator, ref oRoom, dut);
 
-                             }//while (o_2.MoveNext())
-                            }//if (o_1 is BoundarySegmentArray)
+                             }//while (segmentEnumerator.MoveNext())
+                            }//if (boundaryLoop is BoundarySegmentArray)
 
-                        }//foreach (object o_1 in bdsaa)
+                        }//foreach (object boundaryLoop in bdsaa)
 
                         // Ceilings and floors are added after the room's wall rows, so their zaltezaId
                         // values follow those walls.

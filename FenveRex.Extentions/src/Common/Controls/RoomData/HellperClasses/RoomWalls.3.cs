@@ -263,7 +263,7 @@ using System.Collections;
         /// holds values rounded to 3 places in display units, while the rows-walls table keeps raw
         /// internal values used for later geometry.
         /// </summary>
-        private static void AddRoomsWallsRowEmptyElement(UIApplication uiApp, ref DataTable dtDisplyData, ref DataTable dtRoomsWalls, ref DataTable dtHostedObjects, ref DataTable dtDoors, ref DataTable dtWindows, ref DataTable dtGenericModels, ref BoundarySegment oBoundarySegment, ref int zaltezaId, ref System.Collections.IEnumerator iter1, ref Room oRoom, DisplayUnitType oDisplayUnitType)
+        private static void AddRoomsWallsRowEmptyElement(UIApplication uiApp, ref DataTable dtDisplyData, ref DataTable dtRoomsWalls, ref DataTable dtHostedObjects, ref DataTable dtDoors, ref DataTable dtWindows, ref DataTable dtGenericModels, ref BoundarySegment oBoundarySegment, ref int zaltezaId, ref System.Collections.IEnumerator segmentEnumerator, ref Room oRoom, DisplayUnitType oDisplayUnitType)
         {
             DataRow RowDisplyData = dtDisplyData.NewRow();
             DataRow RowRoomsWalls = dtRoomsWalls.NewRow();
@@ -271,7 +271,7 @@ using System.Collections;
             RowRoomsWalls["zaltezaId"] = zaltezaId;
             // When the iterator is not on a segment, empty rows are still added, so zaltezaId
             // numbering stays continuous.
-            if (iter1.Current is BoundarySegment)
+            if (segmentEnumerator.Current is BoundarySegment)
             {
                 RowDisplyData["RoomId"] = oRoom.Id.IntegerValue;
                 RowDisplyData["RoomElement"] = oRoom;
@@ -328,7 +328,7 @@ using System.Collections;
         /// separation line). The curve is stored in the WallId/WallElement columns so these rows
         /// line up with wall rows. oBoundarySegment.Element is expected to be a ModelCurve.
         /// </summary>
-        private static void AddRoomsModelCurveRow(UIApplication uiApp, ref DataTable dtDisplyData, ref DataTable dtRoomsWalls, ref DataTable dtHostedObjects, ref DataTable dtDoors, ref DataTable dtWindows, ref DataTable dtGenericModels, ref BoundarySegment oBoundarySegment, ref int zaltezaId, ref System.Collections.IEnumerator iter1, ref Room oRoom, DisplayUnitType oDisplayUnitType)
+        private static void AddRoomsModelCurveRow(UIApplication uiApp, ref DataTable dtDisplyData, ref DataTable dtRoomsWalls, ref DataTable dtHostedObjects, ref DataTable dtDoors, ref DataTable dtWindows, ref DataTable dtGenericModels, ref BoundarySegment oBoundarySegment, ref int zaltezaId, ref System.Collections.IEnumerator segmentEnumerator, ref Room oRoom, DisplayUnitType oDisplayUnitType)
         {
             DataRow RowDisplyData = dtDisplyData.NewRow();
             DataRow RowRoomsWalls = dtRoomsWalls.NewRow();
@@ -346,7 +346,7 @@ using System.Collections;
                 RowRoomsWalls["WallHeight"] = pHeight.AsDouble();
             RowDisplyData["zaltezaId"] = zaltezaId;
             RowRoomsWalls["zaltezaId"] = zaltezaId;
-            if (iter1.Current is BoundarySegment)
+            if (segmentEnumerator.Current is BoundarySegment)
             {
                 RowDisplyData["RoomId"] = oRoom.Id.IntegerValue;
                 RowDisplyData["RoomElement"] = oRoom;

@@ -20,7 +20,7 @@ namespace FenveRex.Extentions.Common.Controls.RoomData.HellperClasses
         static void AddRoomsWallsRow(UIApplication uiApp, ref DataTable dtDisplyData,
             ref DataTable dtRoomsWalls, ref DataTable dtHostedObjects, ref DataTable dtDoors,
             ref DataTable dtWindows, ref DataTable dtGenericModels, ref BoundarySegment oBoundarySegment,
-            ref int zaltezaId, ref IEnumerator iter1, ref Room oRoom, DisplayUnitType oDisplayUnitType)
+            ref int zaltezaId, ref IEnumerator segmentEnumerator, ref Room oRoom, DisplayUnitType oDisplayUnitType)
         {
             // drW feeds the display table with values rounded to display units; drR keeps raw API
             // values, which are internal feet, for later geometry work.
@@ -56,7 +56,7 @@ namespace FenveRex.Extentions.Common.Controls.RoomData.HellperClasses
 
             // Room and curve data are filled only while the enumerator is still on a
             // BoundarySegment. Otherwise the rows are still added, with only the wall columns set.
-            if (iter1.Current is BoundarySegment)
+            if (segmentEnumerator.Current is BoundarySegment)
             {
                 drW["RoomId"] = oRoom.Id.IntegerValue;
                 drW["RoomElement"] = oRoom;

@@ -321,14 +321,14 @@ namespace FenveRex.Extentions.Common.Controls.RoomData.HellperClasses
         /// <summary>
         /// AddRoomsWallsRowEmptyElement for the calculation table alone.
         /// </summary>
-        private static void AddRoomsWallsRowEmptyElement(UIApplication uiApp, ref DataTable dtRoomsWalls, ref DataTable dtHostedObjects, ref DataTable dtDoors, ref DataTable dtWindows, ref DataTable dtGenericModels, ref BoundarySegment oBoundarySegment, ref int zaltezaId, ref System.Collections.IEnumerator iter1, ref Room oRoom, DisplayUnitType oDisplayUnitType)
+        private static void AddRoomsWallsRowEmptyElement(UIApplication uiApp, ref DataTable dtRoomsWalls, ref DataTable dtHostedObjects, ref DataTable dtDoors, ref DataTable dtWindows, ref DataTable dtGenericModels, ref BoundarySegment oBoundarySegment, ref int zaltezaId, ref System.Collections.IEnumerator segmentEnumerator, ref Room oRoom, DisplayUnitType oDisplayUnitType)
         {
             DataTable display = new DataTable("RoomCurves");
             AddColumns(display, typeof(int), "zaltezaId", "RoomId");
             AddColumns(display, typeof(Element), "RoomElement");
             AddColumns(display, typeof(string), "RoomNumber", "CurveType");
             AddColumns(display, typeof(double), "ApproximateLength", "Length", "RoomUnboundedHeight");
-            AddRoomsWallsRowEmptyElement(uiApp, ref display, ref dtRoomsWalls, ref dtHostedObjects, ref dtDoors, ref dtWindows, ref dtGenericModels, ref oBoundarySegment, ref zaltezaId, ref iter1, ref oRoom, oDisplayUnitType);
+            AddRoomsWallsRowEmptyElement(uiApp, ref display, ref dtRoomsWalls, ref dtHostedObjects, ref dtDoors, ref dtWindows, ref dtGenericModels, ref oBoundarySegment, ref zaltezaId, ref segmentEnumerator, ref oRoom, oDisplayUnitType);
         }
         #endregion
     }

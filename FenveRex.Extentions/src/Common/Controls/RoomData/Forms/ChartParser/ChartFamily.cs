@@ -1037,7 +1037,7 @@ namespace FenveRex.Extentions.Common.Controls.RoomData.Forms.ChartParser
             double[] X = new double[nC];
             double[] Y = new double[nC];
             double[] W = new double[nC];
-            double ZZZ;
+            double absDiagonal;
             int I;
             int J;
             int i;
@@ -1057,10 +1057,10 @@ namespace FenveRex.Extentions.Common.Controls.RoomData.Forms.ChartParser
                 int j1 = 0;
                 while (j1 < nC)
                 {
-                    ZZZ = Math.Abs(V[j1, j1]);
-                    if ((ZZZ > BIG && W[j1] != 0))
+                    absDiagonal = Math.Abs(V[j1, j1]);
+                    if ((absDiagonal > BIG && W[j1] != 0))
                     {
-                        BIG = ZZZ;
+                        BIG = absDiagonal;
                         I = j1;
                     }
                     j1 = j1 + 1;

@@ -579,8 +579,8 @@ namespace FenveRex.Extentions.Common.Controls.DataReader
         public static object GetParameterGroup(string parameterGroup)
         {
             // Every case label is lower case, so mixed-case input such as "PG_Data" still matches.
-            var tempparameterGroup = parameterGroup.ToLower();
-            switch (tempparameterGroup)
+            var lowerParameterGroup = parameterGroup.ToLower();
+            switch (lowerParameterGroup)
             {
                 // This switch accepts more identifiers than StandartGroupeNames produces, such as
                 // the railing, truss and stair groups. Identifiers from that map therefore

@@ -16,7 +16,7 @@ namespace FenveRex.Extentions.Common.Controls.DataReader
         /// </summary>
         public static Dictionary<UnitGroup, Dictionary<string, ParameterType>> GetGroupedParameterTypesByUnitGroup(Document doc)
         {
-            Dictionary<UnitGroup, Dictionary<string, ParameterType>> temp = new Dictionary<UnitGroup, Dictionary<string, ParameterType>>();
+            Dictionary<UnitGroup, Dictionary<string, ParameterType>> groupedTypes = new Dictionary<UnitGroup, Dictionary<string, ParameterType>>();
             List<UnitType> utList = ParameterUtils.GetUniyTypesList();
             List<Tuple<string, UnitType, UnitGroup, string>> nPUCollectori = new List<Tuple<string, UnitType, UnitGroup, string>>();
             foreach (UnitType item in utList)
@@ -89,15 +89,15 @@ namespace FenveRex.Extentions.Common.Controls.DataReader
                     var ut = nPUCollectori.Where(w => w.Item4.Replace(" ", string.Empty).Equals(parameterTypesName)).FirstOrDefault();
                     if (ut != null)
                     {
-                        if (!temp.ContainsKey(ut.Item3))
+                        if (!groupedTypes.ContainsKey(ut.Item3))
                         {
-                            temp.Add(ut.Item3, new Dictionary<string, ParameterType>());
+                            groupedTypes.Add(ut.Item3, new Dictionary<string, ParameterType>());
                         }
                         // Duplicate labels within a group are dropped silently; the first type
                         // reached in the enumeration order keeps the label.
-                        if (!temp[ut.Item3].ContainsKey(label))
+                        if (!groupedTypes[ut.Item3].ContainsKey(label))
                         {
-                            temp[ut.Item3].Add(label, item);
+                            groupedTypes[ut.Item3].Add(label, item);
                         }
                     }
                     else
@@ -149,13 +149,13 @@ namespace FenveRex.Extentions.Common.Controls.DataReader
                                 ug = UnitGroup.Electrical;
                                 break;
                         }
-                        if (!temp.ContainsKey(ug))
+                        if (!groupedTypes.ContainsKey(ug))
                         {
-                            temp.Add(ug, new Dictionary<string, ParameterType>());
+                            groupedTypes.Add(ug, new Dictionary<string, ParameterType>());
                         }
-                        if (!temp[ug].ContainsKey(label))
+                        if (!groupedTypes[ug].ContainsKey(label))
                         {
-                            temp[ug].Add(label, item);
+                            groupedTypes[ug].Add(label, item);
                         }
                     }
                 }
@@ -163,7 +163,7 @@ namespace FenveRex.Extentions.Common.Controls.DataReader
                 {
                 }
             }
-            return temp;
+            return groupedTypes;
         }
 
         /// <summary>
@@ -173,7 +173,7 @@ namespace FenveRex.Extentions.Common.Controls.DataReader
         /// </summary>
         public static List<NameParameterType> GetParameterTypesAndNames()
         {
-            List<NameParameterType> temp = new List<NameParameterType>();
+            List<NameParameterType> groupedTypes = new List<NameParameterType>();
             var pTlist = ParameterUtils.GetParameterTypesList();
             foreach (ParameterType item in pTlist)
             {
@@ -195,7 +195,7 @@ namespace FenveRex.Extentions.Common.Controls.DataReader
                     {
                         continue;
                     }
-                    temp.Add(new NameParameterType(label, item));
+                    groupedTypes.Add(new NameParameterType(label, item));
                 }
                 catch
                 {
@@ -203,11 +203,11 @@ namespace FenveRex.Extentions.Common.Controls.DataReader
             }
             // The null test never fails since temp is always assigned; the count test only skips
             // sorting an empty list.
-            if (temp != null && temp.Count > 0)
+            if (groupedTypes != null && groupedTypes.Count > 0)
             {
-                temp = temp.OrderBy(k => k.Name).ToList();
+                groupedTypes = groupedTypes.OrderBy(k => k.Name).ToList();
             }
-            return temp;
+            return groupedTypes;
         }
 
         /// <summary>
@@ -216,7 +216,7 @@ namespace FenveRex.Extentions.Common.Controls.DataReader
         /// </summary>
         public static Dictionary<string, ParameterType> GetParameterTypesDictionary()
         {
-            Dictionary<string, ParameterType> temp = new Dictionary<string, ParameterType>();
+            Dictionary<string, ParameterType> groupedTypes = new Dictionary<string, ParameterType>();
             var pTlist = ParameterUtils.GetParameterTypesList();
             foreach (ParameterType item in pTlist)
             {
@@ -231,24 +231,24 @@ namespace FenveRex.Extentions.Common.Controls.DataReader
                     }
                     // GetLabelFor is called twice per type; both calls must return the same string
                     // for the key check to protect the Add.
-                    if (!temp.ContainsKey(LabelUtils.GetLabelFor(item)))
+                    if (!groupedTypes.ContainsKey(LabelUtils.GetLabelFor(item)))
                     {
-                        temp.Add(LabelUtils.GetLabelFor(item), item);
+                        groupedTypes.Add(LabelUtils.GetLabelFor(item), item);
                     }
                 }
                 catch
                 {
                 }
             }
-            if (temp != null && temp.Count > 0)
+            if (groupedTypes != null && groupedTypes.Count > 0)
             {
                 // Dictionary order is not guaranteed by contract, but in practice a fresh
                 // Dictionary with no removals enumerates in insertion order, which is why
                 // rebuilding it after OrderBy gives callers the entries sorted by label.
-                temp = temp.OrderBy(k => k.Key).ToDictionary(keyItem => keyItem.Key,
+                groupedTypes = groupedTypes.OrderBy(k => k.Key).ToDictionary(keyItem => keyItem.Key,
                                                             valItem => valItem.Value);
             }
-            return temp;
+            return groupedTypes;
         }
 
         /// <summary>

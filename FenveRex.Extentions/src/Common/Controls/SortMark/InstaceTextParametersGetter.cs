@@ -558,16 +558,16 @@ namespace FenveRex.Extentions.Common.Controls.SortMark
         /// </summary>
         private static bool IfToUseCurrentSharedFile()
         {
-            bool flag;
+            bool useCurrentSharedFile;
             try
             {
-                flag = bool.Parse(ConfigAppDomain.GetValue("FenveRex.Extentions.UseCurrentSharedFile", "false"));
+                useCurrentSharedFile = bool.Parse(ConfigAppDomain.GetValue("FenveRex.Extentions.UseCurrentSharedFile", "false"));
             }
             catch
             {
                 return false;
             }
-            return flag;
+            return useCurrentSharedFile;
         }
 
 

@@ -462,7 +462,7 @@ namespace FenveRex.Extentions.Common.Controls
                             }
                         }
 
-                        ElementInfoControlerModify2 controler2 = (object)this.controler as ElementInfoControlerModify2;
+                        ElementInfoControlerModify2 controler2 = this.controler as ElementInfoControlerModify2;
                         if (controler2 == null)
                             this.controler = new ElementInfoControlerModify2(groupingFilePreffix + selectedParametersFilePreffix + selectedCategory + ".xml", selectedParametersFilePreffix + selectedCategory + ".xml", null);
                         else

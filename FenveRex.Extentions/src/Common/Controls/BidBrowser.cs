@@ -635,12 +635,12 @@ namespace FenveRex.Extentions.Common.Controls
                         cellSelected[c.ColumnIndex] = true;
                     }
                 }
-                bool cs = true;
+                bool allCellsMatch = true;
                 foreach (bool valueCellSelected in cellSelected.Values)
                 {
                     if (!valueCellSelected)
                     {
-                        cs = false;
+                        allCellsMatch = false;
                         break;
                     }
                 }
@@ -658,7 +658,7 @@ namespace FenveRex.Extentions.Common.Controls
                 {
                     originalRow = row;
                 }
-                if (cs)
+                if (allCellsMatch)
                 {
                     DataRow selectedRow = tmpTable.NewRow();
                     foreach (DataColumn col in tmpTable.Columns)
@@ -694,12 +694,12 @@ namespace FenveRex.Extentions.Common.Controls
                         cellSelected[col.Index] = true;
                     }
                 }
-                bool cs = true;
+                bool allCellsMatch = true;
                 foreach (bool valueCellSelected in cellSelected.Values)
                 {
                     if (!valueCellSelected)
                     {
-                        cs = false;
+                        allCellsMatch = false;
                         break;
                     }
                 }
@@ -715,7 +715,7 @@ namespace FenveRex.Extentions.Common.Controls
                     originalRow = row;
                 }
                 
-                if (cs)
+                if (allCellsMatch)
                 {
                     DataRow selectedRow = tmpTable.NewRow();
                     foreach (DataColumn col in tmpTable.Columns)

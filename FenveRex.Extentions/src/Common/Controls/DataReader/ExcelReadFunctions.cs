@@ -128,19 +128,19 @@ namespace FenveRex.Extentions.Common.Controls.DataReader
                         EReaderRange cell = sheet.Cells[i, j];
                         if (dt.Columns[DrIterator].DataType.Equals(typeof(double)))
                         {
-                            double test = 0;
+                            double number = 0;
                             try
                             {
                                 // TryParse does not throw; a value that cannot be parsed is stored
                                 // as 0.
-                                double.TryParse(cell.Text, out test);
+                                double.TryParse(cell.Text, out number);
                             }
                             catch(Exception ex)
                             {
                                 Logger.WriteLine(String.Format("During value '{0}' parsing error occuered : {1}", cell.Text, ex.Message));
                             }
 
-                            dr[DrIterator] = test;
+                            dr[DrIterator] = number;
                         }
                         else
                         {

@@ -304,7 +304,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                         {
                             TreeViewTag tag = null;
                             string change="";
-                            System.Drawing.Color cc = System.Drawing.Color.Black;
+                            System.Drawing.Color nodeColor = System.Drawing.Color.Black;
                             try {
                                 if (dr[groupingField] is ElementChangeType)
                                 {
@@ -312,7 +312,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
 
                                         ElementChangeType cType = (ElementChangeType)dr[groupingField];
                                         change = cType.GetName();
-                                        cc = cType.GetColor();
+                                        nodeColor = cType.GetColor();
                                     
                                 }
                             }
@@ -326,17 +326,17 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                             if (groupingFieldValue == null || string.IsNullOrEmpty(groupingFieldValue.ToString()))
                             {
                                 groupingNode = parent.Nodes.Add(FenveRex.Extentions.Utilities.TranslationUtilities.GetMessageText("globalCaptionEmptyPlus"));
-                                tag = new TreeViewTag(groupingField, groupingFieldValue, change, cc);
+                                tag = new TreeViewTag(groupingField, groupingFieldValue, change, nodeColor);
                             }
                             else if(change!="")
                             {
                                 groupingNode = parent.Nodes.Add(change);
-                                tag = new TreeViewTag(groupingField, groupingFieldValue, change, cc);
+                                tag = new TreeViewTag(groupingField, groupingFieldValue, change, nodeColor);
                             }
                             else  if (!InvisibleGroupingFields.Contains(groupingField))
                             {
                                 groupingNode = parent.Nodes.Add(groupingFieldValue.ToString());
-                                tag = new TreeViewTag(groupingField, groupingFieldValue, change, cc);
+                                tag = new TreeViewTag(groupingField, groupingFieldValue, change, nodeColor);
                             }
                             else 
                             {
@@ -369,7 +369,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                                             // Only a Change value reaches this switch; other values
                                             // take the branch below, which always creates a node.
                                             groupingNode = parent.Nodes.Add("New Opening");
-                                            tag = new TreeViewTag(groupingField, Guid.NewGuid().ToString(), "New Opening", cc);
+                                            tag = new TreeViewTag(groupingField, Guid.NewGuid().ToString(), "New Opening", nodeColor);
                                             break;
                                         case ElementChangeType.Same:
                                             break;
@@ -386,13 +386,13 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                                     {
                                         ElementInfoUtils.GetFamilyAndTypeInfo(elm.Element, ref family, ref type, ref category, ref space);
                                         groupingNode = parent.Nodes.Add(category);
-                                        tag = new TreeViewTag(groupingField, groupingFieldValue, change, cc);
+                                        tag = new TreeViewTag(groupingField, groupingFieldValue, change, nodeColor);
                                     }
                                     else
                                     {
                                         groupingNode = parent.Nodes.Add("New Window Opening");
 
-                                        tag = new TreeViewTag(groupingField, groupingFieldValue, change, cc);
+                                        tag = new TreeViewTag(groupingField, groupingFieldValue, change, nodeColor);
                                     }
                                 }
 
@@ -400,7 +400,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                             }
 
                             groupingNode.Tag = tag;
-                            groupingNode.ForeColor = cc;
+                            groupingNode.ForeColor = nodeColor;
 
                         }
                         parent = groupingNode;

@@ -206,9 +206,9 @@ namespace FenveRex.Extentions.Common.Controls.RoomData.HellperClasses
                                     // The segments must be ordered head to tail. Each next start
                                     // has to meet the previous end, otherwise the chain is not one
                                     // straight run.
-                                    double test = line_02.GetEndPoint(0).DistanceTo(line_01.GetEndPoint(1));
+                                    double gap = line_02.GetEndPoint(0).DistanceTo(line_01.GetEndPoint(1));
 
-                                    if (Math.Abs(test) < 0.0001)
+                                    if (Math.Abs(gap) < 0.0001)
                                     {
                                         point_02 = line_02.GetEndPoint(1);
                                         line_01 = line_02.Clone() as Line;

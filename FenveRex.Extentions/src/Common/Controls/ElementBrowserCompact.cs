@@ -191,9 +191,9 @@ namespace FenveRex.Extentions.Common.Controls
                         {
                             bool contains = false;
                             //if the defined selected categories container contains this category, mark it as selected else remove the selected state on it.
-                            foreach (Category c1 in _selectedCategories)
+                            foreach (Category selectedCategory in _selectedCategories)
                             {
-                                if (c1.Name == cat.Name)
+                                if (selectedCategory.Name == cat.Name)
                                 {
                                     contains = true;
                                     break;

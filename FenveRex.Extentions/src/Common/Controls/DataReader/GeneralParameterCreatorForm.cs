@@ -277,8 +277,8 @@ namespace FenveRex.Extentions.Common.Controls.DataReader
                                     }
                                     if (_elementsList[0] is FamilyInstance && ((FamilyInstance)_elementsList[0]).Symbol != null)
                                     {
-                                        ParameterSet parameterSet1 = ((FamilyInstance)_elementsList[0]).Symbol.ParametersSet();
-                                        foreach (Parameter p in parameterSet1)
+                                        ParameterSet typeParameterSet = ((FamilyInstance)_elementsList[0]).Symbol.ParametersSet();
+                                        foreach (Parameter p in typeParameterSet)
                                         {
                                             if (p != null && fileInfos.Contains(p.Definition.Name))
                                             {
@@ -591,9 +591,9 @@ namespace FenveRex.Extentions.Common.Controls.DataReader
                                                 // matches, ignoring case, a linked document's title.
                                                 // Elements from a link are not edited, so only
                                                 // host-document elements are written.
-                                                for (int x0 = 0; x0 < infos.Count; x0++)
+                                                for (int linkIndex = 0; linkIndex < infos.Count; linkIndex++)
                                                 {
-                                                    if (infos[x0].documentTitle.ToLower().Equals(element.Document.Title.ToLower()))
+                                                    if (infos[linkIndex].documentTitle.ToLower().Equals(element.Document.Title.ToLower()))
                                                     {
                                                         isPartOfLink = true;
                                                         break;
@@ -785,9 +785,9 @@ namespace FenveRex.Extentions.Common.Controls.DataReader
                                             if (infos != null && infos.Count > 0)
                                             {
 
-                                                for (int x0 = 0; x0 < infos.Count; x0++)
+                                                for (int linkIndex = 0; linkIndex < infos.Count; linkIndex++)
                                                 {
-                                                    if (infos[x0].documentTitle.ToLower().Equals(element.Document.Title.ToLower()))
+                                                    if (infos[linkIndex].documentTitle.ToLower().Equals(element.Document.Title.ToLower()))
                                                     {
                                                         isPartOfLink = true;
                                                         break;

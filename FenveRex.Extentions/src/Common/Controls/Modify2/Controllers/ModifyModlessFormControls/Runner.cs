@@ -251,8 +251,8 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessF
             // FormController is never left null.
             if (menuController == null)
             {
-                ElementInfoControlerModify2 menuController2 = new Modify2BidCntroller();
-                modifyFormBimTreeModless.FormController = menuController2;
+                ElementInfoControlerModify2 defaultMenuController = new Modify2BidCntroller();
+                modifyFormBimTreeModless.FormController = defaultMenuController;
             }
             else
             {
@@ -476,8 +476,8 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessF
 
             if (menuController == null)
             {
-                ElementInfoControlerModify2 menuController2 = new Modify2BidCntroller();
-                modifyFormBimTreeModless.FormController = menuController2;
+                ElementInfoControlerModify2 defaultMenuController = new Modify2BidCntroller();
+                modifyFormBimTreeModless.FormController = defaultMenuController;
             }
             else
             {

@@ -30,7 +30,7 @@ namespace FenveRex.Extentions.Common.Controls.DefineConnections
         /// </summary>
         public void SetLoads(HashSet<ElementInfoCS> elementsInfo, string accordingTo, bool goodCooperation)
         {
-            int a = 0;
+            int processedCount = 0;
             string mark = Tallenex.Mui.Localization.GetString("labelElement");
             // The framing instances are collected once and reused as the candidate pool for every
             // selected beam.
@@ -45,7 +45,7 @@ namespace FenveRex.Extentions.Common.Controls.DefineConnections
                 {
                     if (true)
                     {
-                        a = a + 1;
+                        processedCount = processedCount + 1;
                         string FramingNeeded;
 
                         var typElem = CollectorUtils.GetElement(selectedElem.Document, selectedElem.GetTypeId());
@@ -96,15 +96,15 @@ namespace FenveRex.Extentions.Common.Controls.DefineConnections
                                                        endPoint,
                                                        locationCurveCurve
                                                    };
-                            foreach (var g in FamInstancesGood)
+                            foreach (var piece in FamInstancesGood)
                             {
                                 // Pieces without a "g" value are not counted on either side.
-                                var grElement = g.familyInstance.GetParameterValueAsDoubleNullable("g");
+                                var grElement = piece.familyInstance.GetParameterValueAsDoubleNullable("g");
                                 if (grElement.HasValue)
                                 {
                                     // Pieces whose axis gives no intersection point with the beam
                                     // axis are skipped.
-                                    var intPoint = IntersectionUtils.GetLinesIntersectionPoint(g.locationCurveCurve as Line, locationCurveElem as Line);
+                                    var intPoint = IntersectionUtils.GetLinesIntersectionPoint(piece.locationCurveCurve as Line, locationCurveElem as Line);
                                     if (intPoint != null)
                                     {
                                         XYZ proectedOnCurveDirection;
@@ -113,15 +113,15 @@ namespace FenveRex.Extentions.Common.Controls.DefineConnections
                                         // bears on the beam. That end's extension is used, and the
                                         // direction points from the intersection into the piece
                                         // body.
-                                        if (intPoint.DistanceTo(g.startPoint) < intPoint.DistanceTo(g.endPoint))
+                                        if (intPoint.DistanceTo(piece.startPoint) < intPoint.DistanceTo(piece.endPoint))
                                         {
-                                            proectedOnCurveDirection = (g.endPoint - intPoint).Normalize();
-                                            extension = g.familyInstance.GetParameterValueAsDoubleNotNullable("Start Extension");
+                                            proectedOnCurveDirection = (piece.endPoint - intPoint).Normalize();
+                                            extension = piece.familyInstance.GetParameterValueAsDoubleNotNullable("Start Extension");
                                         }
                                         else
                                         {
-                                            proectedOnCurveDirection = (g.startPoint - intPoint).Normalize();
-                                            extension = g.familyInstance.GetParameterValueAsDoubleNotNullable("End Extension");
+                                            proectedOnCurveDirection = (piece.startPoint - intPoint).Normalize();
+                                            extension = piece.familyInstance.GetParameterValueAsDoubleNotNullable("End Extension");
                                         }
                                         // The beam's start-to-end vector and the piece's direction
                                         // decide which side the piece lies on. Any result other
@@ -133,7 +133,7 @@ namespace FenveRex.Extentions.Common.Controls.DefineConnections
                                                 if (grElement > maxgr)
                                                 {
                                                     maxgr = grElement.Value;
-                                                    famInstmax = g.familyInstance;
+                                                    famInstmax = piece.familyInstance;
                                                     eemax = extension;
                                                 }
                                                 break;
@@ -141,7 +141,7 @@ namespace FenveRex.Extentions.Common.Controls.DefineConnections
                                                 if (grElement > mingr)
                                                 {
                                                     mingr = grElement.Value;
-                                                    famInstmin = g.familyInstance;
+                                                    famInstmin = piece.familyInstance;
                                                     eemin = extension;
                                                 }
                                                 break;

@@ -24,8 +24,8 @@ namespace FenveRex.Extentions.Common.Controls.SortMark
         /// </summary>
         public static bool Sort(UIApplication uiApp, Category category, string parameterName, ref List<Element> sortElements, string defaultConfigurationPath, bool setFormLocationByMouse = false, bool setSortByLines = true)
         {
-            List<Element> coolElements;
-            return Sort(uiApp, category, parameterName, ref sortElements, out coolElements, defaultConfigurationPath, setFormLocationByMouse, setSortByLines);
+            List<Element> sortedElements;
+            return Sort(uiApp, category, parameterName, ref sortElements, out sortedElements, defaultConfigurationPath, setFormLocationByMouse, setSortByLines);
         }
 
         /// <summary>

@@ -188,8 +188,8 @@ namespace FenveRex.Extentions.Common.Controls.SortMark
                     elements = new List<Element>();
                     parameterName = dg.Columns[dg.SelectedCells[0].ColumnIndex].Name;
 
-                    List<DataGridViewRow> roww = DgvUtils.GetSelectedRows(dg);
-                    foreach (DataGridViewRow row in roww)
+                    List<DataGridViewRow> selectedRows = DgvUtils.GetSelectedRows(dg);
+                    foreach (DataGridViewRow row in selectedRows)
                     {
                         element = CollectorUtils.GetElement(doc, (int)row.Cells["Id"].Value);
                         if (element.Category != null)
@@ -262,8 +262,8 @@ namespace FenveRex.Extentions.Common.Controls.SortMark
                     Element element = null;
 
                     elements = new List<Element>();
-                    List<DataGridViewRow> roww = DgvUtils.GetSelectedRows(dg);
-                    foreach (DataGridViewRow row in roww)
+                    List<DataGridViewRow> selectedRows = DgvUtils.GetSelectedRows(dg);
+                    foreach (DataGridViewRow row in selectedRows)
                     {
                         element = CollectorUtils.GetElement(doc, (int)row.Cells["Id"].Value);
                         if (element.Category != null)

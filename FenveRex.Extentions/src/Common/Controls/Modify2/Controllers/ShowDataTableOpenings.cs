@@ -112,9 +112,9 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                             // non-bool value throws, and the catch drops that row as well.
                             if (t.Columns.Contains(GlobalConstantsBid.ZALTEZARowVisible_ParameterName))
                             {
-                                bool isvalsiblt = (bool)t.Rows[i][GlobalConstantsBid.ZALTEZARowVisible_ParameterName];
+                                bool isVisible = (bool)t.Rows[i][GlobalConstantsBid.ZALTEZARowVisible_ParameterName];
 
-                                if (!isvalsiblt)
+                                if (!isVisible)
                                     t.Rows.Remove(t.Rows[i]);
                             }
                             else

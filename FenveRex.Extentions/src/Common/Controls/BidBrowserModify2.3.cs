@@ -32,16 +32,14 @@ namespace FenveRex.Extentions.Common.Controls
             ElementFilterSelected elemFilterSelected;
             ElementFilter elemFilter;
             _controler.GetFilter(out elemFilter, out elemFilterSelected);
-            ElementFieldGroups res = GetNewlyAddedGroups(elemFilterSelected.Groups);
-            return res;
+            return GetNewlyAddedGroups(elemFilterSelected.Groups);
         }
         public ElementFieldGroups GetSelectedGroups()
         {
             ElementFilterSelected elemFilterSelected;
             ElementFilter elemFilter;
             _controler.GetFilter(out elemFilter, out elemFilterSelected);
-            ElementFieldGroups res = GetAllGroups(elemFilterSelected.Groups);
-            return res;
+            return GetAllGroups(elemFilterSelected.Groups);
         }
 
         /// <summary>

@@ -600,8 +600,7 @@ namespace FenveRex.Extentions.Common.Controls
         {
             IEnumerable<DataGridViewCell> cells = this.bidBrowser.dataGridView.SelectedCells.Cast<DataGridViewCell>();
             IEnumerable<DataGridViewRow> rows = cells.Select(cell => cell.OwningRow).Distinct();
-            List<DataGridViewRow> list = rows.ToList();
-            return list;
+            return rows.ToList();
         }
 
         //a method that returns hashset element type of the selected cells (unique ones) from the grid

@@ -36,8 +36,7 @@ namespace FenveRex.Extentions.Common.Controls
         {
             // A row appears once per selected cell, so Distinct collapses rows that have several
             // selected cells.
-            var rows = (from WinForms.DataGridViewCell cell in bidBrowser.dataGridView.SelectedCells select cell.OwningRow).Distinct().ToList();
-            return rows;
+            return (from WinForms.DataGridViewCell cell in bidBrowser.dataGridView.SelectedCells select cell.OwningRow).Distinct().ToList();
         }
 
         /// <summary>

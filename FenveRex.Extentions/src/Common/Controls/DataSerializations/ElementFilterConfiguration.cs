@@ -212,8 +212,7 @@ namespace FenveRex.Extentions.Common.Controls.DataSerializations
 		{
 			try
 			{
-				ElementFilterSelected filterSelected = (ElementFilterSelected)ApplicationData.DeserializeXml(typeof(ElementFilterSelected), SerializationName);
-				return filterSelected;
+				return (ElementFilterSelected)ApplicationData.DeserializeXml(typeof(ElementFilterSelected), SerializationName);
 			}
 			catch (Exception exceptione)
 			{
@@ -229,8 +228,7 @@ namespace FenveRex.Extentions.Common.Controls.DataSerializations
 		/// </summary>
 		public ElementFilterSelected DeserializeAllFields()
 		{
-			ElementFilterSelected filterSelected = (ElementFilterSelected)ApplicationData.DeserializeXml(typeof(ElementFilterSelected),  "all_" + SerializationName);
-			return filterSelected;
+			return (ElementFilterSelected)ApplicationData.DeserializeXml(typeof(ElementFilterSelected),  "all_" + SerializationName);
 		}
 
 

@@ -1251,8 +1251,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                     if (!string.IsNullOrWhiteSpace(config))// assuming only exceptions are null or empty string.
                     {
                         string dsgFFNold = ApplicationData.GetFileName(Path.Combine(_folder, FilePrefixGroup + config + ".xml"), ApplicationData.FileExistsAction.None);
-                        string UID = ElementFilterSelected.DeserializeXml(dsgFFNold).UID;
-                        return UID;
+                        return ElementFilterSelected.DeserializeXml(dsgFFNold).UID;
                     }
                 }
             }

@@ -223,8 +223,7 @@ namespace FenveRex.Extentions.Common.Controls.RoomData.HellperClasses
                             // more than one curve it is null only if the loop never ran.
                             if (point_02 != null)
                             {
-                                Line line = LineUtils.NewLineBound(point_01, point_02);
-                                return line;
+                                return LineUtils.NewLineBound(point_01, point_02);
                             }
                             else return null;
                         }

@@ -157,8 +157,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessF
             }
             OnlySelected = onlySelected;
 
-            Autodesk.Revit.UI.Result res = ModifyElementsModless(controllerMC, menuController, libraryPath,categoryIds);
-            return res;
+            return ModifyElementsModless(controllerMC, menuController, libraryPath,categoryIds);
         }
         /// <summary>
         /// Builds and configures the form and subscribes to Idling. It returns Succeeded even when
@@ -389,8 +388,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessF
             }
             OnlySelected = onlySelected;
 
-            Autodesk.Revit.UI.Result res = ModifyElementsModal(controllerMC, menuController, libraryPath, categoryIds);
-            return res;
+            return ModifyElementsModal(controllerMC, menuController, libraryPath, categoryIds);
         }
         /// <summary>
         /// Returns Succeeded only when the dialog closes with OK. Any other result, or an
@@ -683,8 +681,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessF
         public IntPtr GetRevitHandle()
         {
             System.Diagnostics.Process p = System.Diagnostics.Process.GetCurrentProcess();
-            IntPtr h = p.MainWindowHandle;
-            return h;
+            return p.MainWindowHandle;
         }
 
         #region IWin32Window Members

@@ -191,9 +191,9 @@ namespace FenveRex.Extentions.Common.Controls
                         {
                             bool contains = false;
                             //if the defined selected categories container contains this category, mark it as selected else remove the selected state on it.
-                            foreach (Category c1 in _selectedCategories)
+                            foreach (Category selectedCategory in _selectedCategories)
                             {
-                                if (c1.Name == cat.Name)
+                                if (selectedCategory.Name == cat.Name)
                                 {
                                     contains = true;
                                     break;
@@ -600,8 +600,7 @@ namespace FenveRex.Extentions.Common.Controls
         {
             IEnumerable<DataGridViewCell> cells = this.bidBrowser.dataGridView.SelectedCells.Cast<DataGridViewCell>();
             IEnumerable<DataGridViewRow> rows = cells.Select(cell => cell.OwningRow).Distinct();
-            List<DataGridViewRow> list = rows.ToList();
-            return list;
+            return rows.ToList();
         }
 
         //a method that returns hashset element type of the selected cells (unique ones) from the grid

@@ -38,10 +38,10 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                 {
                     if (!t.Columns.Contains(groupField))
                     {
-                        DataColumn ccc = t.Columns.Add(groupField, dataTable.Columns[groupField].DataType);
+                        DataColumn groupColumn = t.Columns.Add(groupField, dataTable.Columns[groupField].DataType);
                         // Grouping columns are read-only, so the grid cannot edit the values the
                         // tree is grouped by.
-                        ccc.ReadOnly = true;
+                        groupColumn.ReadOnly = true;
                     }
 
                 }
@@ -112,9 +112,9 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers
                             // non-bool value throws, and the catch drops that row as well.
                             if (t.Columns.Contains(GlobalConstantsBid.ZALTEZARowVisible_ParameterName))
                             {
-                                bool isvalsiblt = (bool)t.Rows[i][GlobalConstantsBid.ZALTEZARowVisible_ParameterName];
+                                bool isVisible = (bool)t.Rows[i][GlobalConstantsBid.ZALTEZARowVisible_ParameterName];
 
-                                if (!isvalsiblt)
+                                if (!isVisible)
                                     t.Rows.Remove(t.Rows[i]);
                             }
                             else

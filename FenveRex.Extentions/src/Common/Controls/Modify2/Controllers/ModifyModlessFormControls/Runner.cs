@@ -157,8 +157,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessF
             }
             OnlySelected = onlySelected;
 
-            Autodesk.Revit.UI.Result res = ModifyElementsModless(controllerMC, menuController, libraryPath,categoryIds);
-            return res;
+            return ModifyElementsModless(controllerMC, menuController, libraryPath,categoryIds);
         }
         /// <summary>
         /// Builds and configures the form and subscribes to Idling. It returns Succeeded even when
@@ -251,8 +250,8 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessF
             // FormController is never left null.
             if (menuController == null)
             {
-                ElementInfoControlerModify2 menuController2 = new Modify2BidCntroller();
-                modifyFormBimTreeModless.FormController = menuController2;
+                ElementInfoControlerModify2 defaultMenuController = new Modify2BidCntroller();
+                modifyFormBimTreeModless.FormController = defaultMenuController;
             }
             else
             {
@@ -389,8 +388,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessF
             }
             OnlySelected = onlySelected;
 
-            Autodesk.Revit.UI.Result res = ModifyElementsModal(controllerMC, menuController, libraryPath, categoryIds);
-            return res;
+            return ModifyElementsModal(controllerMC, menuController, libraryPath, categoryIds);
         }
         /// <summary>
         /// Returns Succeeded only when the dialog closes with OK. Any other result, or an
@@ -476,8 +474,8 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessF
 
             if (menuController == null)
             {
-                ElementInfoControlerModify2 menuController2 = new Modify2BidCntroller();
-                modifyFormBimTreeModless.FormController = menuController2;
+                ElementInfoControlerModify2 defaultMenuController = new Modify2BidCntroller();
+                modifyFormBimTreeModless.FormController = defaultMenuController;
             }
             else
             {
@@ -683,8 +681,7 @@ namespace FenveRex.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessF
         public IntPtr GetRevitHandle()
         {
             System.Diagnostics.Process p = System.Diagnostics.Process.GetCurrentProcess();
-            IntPtr h = p.MainWindowHandle;
-            return h;
+            return p.MainWindowHandle;
         }
 
         #region IWin32Window Members

@@ -308,8 +308,8 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                                         {
                                             List<ElementId> visitedConnectorsIds = new List<ElementId>();
                                             List<SystemTreeElement> newElements = new List<SystemTreeElement>();
-                                            SystemTreeElement temp = new SystemTreeElement(c2.Owner);
-                                            SystemTreeElement qqqq = null;
+                                            SystemTreeElement firstElement = new SystemTreeElement(c2.Owner);
+                                            SystemTreeElement firstFittingToAdd = null;
 
                                             //Ignore elements
                                             elementsToOmmitForRangePipeLeave = new List<int>
@@ -326,9 +326,9 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
 
                                             //Get next fitting in this leave
                                             BuildSystemTreeWithInvisiblePoints(
-                                                true, ref lastInUpDirection, c2, temp,
+                                                true, ref lastInUpDirection, c2, firstElement,
                                                 visitedConnectorsIds, newElements, false,
-                                                ref qqqq, false, null);
+                                                ref firstFittingToAdd, false, null);
 
                                             firstPipeWithTapsId = null;
                                             elementsToOmmitForRangePipeLeave = null;
@@ -341,7 +341,7 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                                             // distribution.
                                             if (!lastInUpDirection)
                                             {
-                                                CheckForSprinkler(temp, ref isSprinkler);
+                                                CheckForSprinkler(firstElement, ref isSprinkler);
                                             }
 
                                             if (!isSprinkler)
@@ -350,7 +350,7 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                                                 connectionStatus = ConnectionStatus.EndingFitting;
                                             #endregion
 
-                                            temp = null;
+                                            firstElement = null;
                                             return;
 
                                         }
@@ -494,8 +494,8 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
 
                                             List<ElementId> visitedConnectorsIds = new List<ElementId>();
                                             List<SystemTreeElement> newElements = new List<SystemTreeElement>();
-                                            SystemTreeElement temp = new SystemTreeElement(c2.Owner);
-                                            SystemTreeElement qqqq = null;
+                                            SystemTreeElement firstElement = new SystemTreeElement(c2.Owner);
+                                            SystemTreeElement firstFittingToAdd = null;
 
                                             //Ignore elements
                                             elementsToOmmitForRangePipeLeave = new List<int>
@@ -506,9 +506,9 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                                             };
 
                                             BuildSystemTreeWithInvisiblePoints(
-                                                true, ref nextDistribution, c2, temp,
+                                                true, ref nextDistribution, c2, firstElement,
                                                 visitedConnectorsIds, newElements, false,
-                                                ref qqqq, false, null);
+                                                ref firstFittingToAdd, false, null);
 
                                             firstPipeWithTapsId = null;
                                             elementsToOmmitForRangePipeLeave = null;
@@ -518,12 +518,12 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
 
                                             #region Sprinkler
                                             bool sprinkler = false;
-                                            CheckForSprinkler(temp, ref sprinkler);
+                                            CheckForSprinkler(firstElement, ref sprinkler);
 
                                             if (sprinkler)
                                                 closingFittings++;
 
-                                            temp = null;
+                                            firstElement = null;
                                             #endregion
 
                                         }
@@ -700,50 +700,50 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
 
             // Supply leaves are grouped by their parent's Id so that siblings on one branch can be
             // balanced together.
-            Dictionary<ElementId, List<SystemTreeElement>> ss = new Dictionary<ElementId, List<SystemTreeElement>>();
+            Dictionary<ElementId, List<SystemTreeElement>> supplyLeavesByParent = new Dictionary<ElementId, List<SystemTreeElement>>();
 
             foreach (SystemTreeElement ste in leavesSupply.Values)
             {
-                SystemTreeElement hhh = ste.Parent;
+                SystemTreeElement parent = ste.Parent;
 
-                if (!ss.ContainsKey(hhh.Id))
-                    ss.Add(hhh.Id, new List<SystemTreeElement>());
+                if (!supplyLeavesByParent.ContainsKey(parent.Id))
+                    supplyLeavesByParent.Add(parent.Id, new List<SystemTreeElement>());
 
-                ss[hhh.Id].Add(ste);
+                supplyLeavesByParent[parent.Id].Add(ste);
             }
 
-            Dictionary<ElementId, List<SystemTreeElement>> rr = new Dictionary<ElementId, List<SystemTreeElement>>();
+            Dictionary<ElementId, List<SystemTreeElement>> returnLeavesByParent = new Dictionary<ElementId, List<SystemTreeElement>>();
 
             foreach (SystemTreeElement ste in leavesReturn.Values)
             {
-                SystemTreeElement hhh = ste.Parent;
+                SystemTreeElement parent = ste.Parent;
 
-                if (!rr.ContainsKey(hhh.Id))
-                    rr.Add(hhh.Id, new List<SystemTreeElement>());
+                if (!returnLeavesByParent.ContainsKey(parent.Id))
+                    returnLeavesByParent.Add(parent.Id, new List<SystemTreeElement>());
 
-                rr[hhh.Id].Add(ste);
+                returnLeavesByParent[parent.Id].Add(ste);
             }
 
 
             foreach (SystemTreeElement ste in leavesSupply.Values)
             {
-                var zz1 = ss[ste.Parent.Id];
-                SystemTreeElement asaAA = leavesReturn[ste.Id];
-                var zz2 = rr[asaAA.Parent.Id];
+                var supplySiblings = supplyLeavesByParent[ste.Parent.Id];
+                SystemTreeElement returnLeaf = leavesReturn[ste.Id];
+                var returnSiblings = returnLeavesByParent[returnLeaf.Parent.Id];
 
-                if (!ste.Optimized && !asaAA.Optimized)
+                if (!ste.Optimized && !returnLeaf.Optimized)
                 {
 
                     // Only the smaller sibling group is balanced, either the supply side or the
                     // return side, and a tie goes to the return side. BalanceSet marks its members
                     // Optimized, so later leaves of the same group skip this step.
-                    if (zz1.Count < zz2.Count)
+                    if (supplySiblings.Count < returnSiblings.Count)
                     {
-                        BalanceSet(zz1);
+                        BalanceSet(supplySiblings);
                     }
                     else
                     {
-                        BalanceSet(zz2);
+                        BalanceSet(returnSiblings);
                     }
                 }
             }
@@ -756,22 +756,22 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
             // would throw here.
             SystemTreeElement parent = set[0].Parent;
 
-            foreach(var kk in set)
+            foreach(var member in set)
             {
-                if (kk.PressureDropB < minPD)
-                    minPD = kk.PressureDropB;
+                if (member.PressureDropB < minPD)
+                    minPD = member.PressureDropB;
             }
 
-            foreach (var kk in set)
+            foreach (var member in set)
             {
-                Autodesk.Revit.DB.Parameter p1 = ParameterUtils.GetParameter(kk.Element, SystemGlobalParameters.PressureDropB_ParameterName);
+                Autodesk.Revit.DB.Parameter p1 = ParameterUtils.GetParameter(member.Element, SystemGlobalParameters.PressureDropB_ParameterName);
 
                 // Subtracting the smallest B in the group moves the part the siblings share up to
                 // their common parent, and the member with the smallest B ends at 0. Example: B
                 // values 4, 6 and 9 give the parent 4 and the children 0, 2 and 5.
-                kk.PressureDropB = kk.PressureDropB - minPD;
-                p1.Set(kk.PressureDropB);
-                kk.Optimized = true;
+                member.PressureDropB = member.PressureDropB - minPD;
+                p1.Set(member.PressureDropB);
+                member.Optimized = true;
             }
 
             Autodesk.Revit.DB.Parameter p = ParameterUtils.GetParameter(parent.Element, SystemGlobalParameters.PressureDropB_ParameterName);

@@ -22,21 +22,21 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
         private SystemManager.GetSectionResult GetSectionPressureDrop(SystemTreeElement e, TreeWalkDirection direction)
         {
             SystemTreeElement systemTreeElement = e;
-            double num = 0.0;
+            double sectionDrop = 0.0;
             SystemManager.GetSectionResult result;
             // Only Childs[0] is followed, so side branches are never added to the section total.
             while (systemTreeElement.Childs.Count > 0)
             {
                 systemTreeElement = systemTreeElement.Childs[0];
-                num += systemTreeElement.TotalLineDrop;
+                sectionDrop += systemTreeElement.TotalLineDrop;
                 // The line drop of an unbalanced element counts toward the section, but its own
                 // pressure drop does not, because the section ends at that element.
                 if (!systemTreeElement.Balanced)
                 {
-                    result = new SystemManager.GetSectionResult(systemTreeElement.Id, num);
+                    result = new SystemManager.GetSectionResult(systemTreeElement.Id, sectionDrop);
                     return result;
                 }
-                num += systemTreeElement.TotalPressureDrop;
+                sectionDrop += systemTreeElement.TotalPressureDrop;
             }
             // The last element of the main line must be a recorded leaf of the matching direction,
             // or the dictionary lookup throws KeyNotFoundException.
@@ -50,25 +50,25 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
             }
             // The leaf's line drop is added here and the parent loop adds the parent's line drop
             // next, so each element's line drop is counted once as the walk climbs.
-            num = 0.0;
-            num += systemTreeElement.TotalLineDrop;
+            sectionDrop = 0.0;
+            sectionDrop += systemTreeElement.TotalLineDrop;
             systemTreeElement = systemTreeElement.Parent;
-            SystemTreeElement systemTreeElement2 = systemTreeElement;
+            SystemTreeElement lastElement = systemTreeElement;
             while (systemTreeElement != null)
             {
-                num += systemTreeElement.TotalLineDrop;
+                sectionDrop += systemTreeElement.TotalLineDrop;
                 if (!systemTreeElement.Balanced)
                 {
-                    result = new SystemManager.GetSectionResult(systemTreeElement.Id, num);
+                    result = new SystemManager.GetSectionResult(systemTreeElement.Id, sectionDrop);
                     return result;
                 }
-                num += systemTreeElement.TotalPressureDrop;
-                systemTreeElement2 = systemTreeElement;
+                sectionDrop += systemTreeElement.TotalPressureDrop;
+                lastElement = systemTreeElement;
                 systemTreeElement = systemTreeElement.Parent;
             }
-            // systemTreeElement2 is the last non-null element reached, the root of the upward
+            // lastElement is the last non-null element reached, the root of the upward
             // chain. If the leaf has no parent, it is the leaf itself.
-            return new SystemManager.GetSectionResult(systemTreeElement2.Id, num);
+            return new SystemManager.GetSectionResult(lastElement.Id, sectionDrop);
         }
 
         /// <summary>
@@ -89,9 +89,9 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                         // The element is detached from its parent, but its Childs list is not
                         // cleared, so the children are reattached to the grandparent here.
                         current.Parent.RemoveChild(current);
-                        foreach (SystemTreeElement current2 in current.Childs)
+                        foreach (SystemTreeElement child in current.Childs)
                         {
-                            current.Parent.AddChild(current2);
+                            current.Parent.AddChild(child);
                         }
                     }
                     current.Balanced = true;
@@ -113,10 +113,10 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
             Parameter parameter = e.Element.GetParameter(BuiltInParameter.RBS_DUCT_FLOW_DIRECTION_PARAM);
             if (parameter != null)
             {
-                string text = parameter.AsString();
+                string flowDirection = parameter.AsString();
                 // A blank flow direction parameter does not stop the walk; only a non-empty value
                 // that lacks d's direction text rejects the element.
-                if (!string.IsNullOrEmpty(text) && text.IndexOf(d.GetDirection()) < 0)
+                if (!string.IsNullOrEmpty(flowDirection) && flowDirection.IndexOf(d.GetDirection()) < 0)
                 {
                     return false;
                 }
@@ -152,11 +152,11 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                 // neighbour connectors that flow in, so the tree runs with the flow.
                 if (c.ConnectorType != ConnectorType.Reference && c.Domain == Domain.DomainPiping && c.Direction == d.GetFlowOut())
                 {
-                    foreach (Connector c2 in c.AllRefs)
+                    foreach (Connector refConnector in c.AllRefs)
                     {
-                        if (c2.ConnectorType != ConnectorType.Reference && c2.Direction == d.GetFlowIn())
+                        if (refConnector.ConnectorType != ConnectorType.Reference && refConnector.Direction == d.GetFlowIn())
                         {
-                            SystemTreeElement systemTreeElement = new SystemTreeElement(c2.Owner);
+                            SystemTreeElement systemTreeElement = new SystemTreeElement(refConnector.Owner);
                             if (this.BuildTree(d, systemTreeElement, visited, elements, leaves))
                             {
                                 e.AddChild(systemTreeElement);
@@ -190,7 +190,7 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
             List<ElementId> visited = new List<ElementId>();
             Dictionary<ElementId, SystemTreeElement> leaves = new Dictionary<ElementId, SystemTreeElement>();
             SystemTreeElement systemTreeElement = new SystemTreeElement(eSystem);
-            List<SystemTreeElement> list = new List<SystemTreeElement>();
+            List<SystemTreeElement> elements = new List<SystemTreeElement>();
             // Dictionary.Add throws if eSystem was already registered, so one manager instance can
             // build a tree from a given element only once.
             this.elementConnectors.Add(eSystem.Id.IntegerValue, new Dictionary<XYZ, SystemTypeEnumeration.ConnectorFlowDirection>());
@@ -205,11 +205,11 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                     ConnectorManager connectorManager = mEPCurve.ConnectorManager;
                     if (connectorManager != null)
                     {
-                        foreach (Connector current in connectorManager.Connectors)
+                        foreach (Connector connector in connectorManager.Connectors)
                         {
-                            if (current.Origin.DistanceTo(conectorToGoFrom.Origin) > 0.001 && this.elementConnectors.ContainsKey(eSystem.Id.IntegerValue) && !this.elementConnectors[eSystem.Id.IntegerValue].ContainsKey(current.Origin))
+                            if (connector.Origin.DistanceTo(conectorToGoFrom.Origin) > 0.001 && this.elementConnectors.ContainsKey(eSystem.Id.IntegerValue) && !this.elementConnectors[eSystem.Id.IntegerValue].ContainsKey(connector.Origin))
                             {
-                                this.elementConnectors[eSystem.Id.IntegerValue].Add(current.Origin, SystemTypeEnumeration.ConnectorFlowDirection.IN);
+                                this.elementConnectors[eSystem.Id.IntegerValue].Add(connector.Origin, SystemTypeEnumeration.ConnectorFlowDirection.IN);
                             }
                         }
                     }
@@ -217,26 +217,26 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
             }
             // The start is passed as firstConnector=true, so BuildSystemTree does not register
             // this element again and also takes side branches along the curve.
-            this.BuildSystemTree(conectorToGoFrom, systemTreeElement, visited, list, leaves, true);
+            this.BuildSystemTree(conectorToGoFrom, systemTreeElement, visited, elements, leaves, true);
             if (SelectOnlyInModel == false)
             {
                 if (DesingPointMode == false)
-                    this.SetLineDrop(list);
+                    this.SetLineDrop(elements);
             }
             return systemTreeElement;
         }
 
         /// <summary>
         /// Recursive walk across both piping and HVAC domains. For each element it records which
-        /// connector carries flow in and which carries it out, and builds the child tree. The cel
+        /// connector carries flow in and which carries it out, and builds the child tree. The elementValidation
         /// callback can cancel the walk at any element before it is processed.
         /// </summary>
         private bool BuildSystemTree(Connector connectorToGoFrom, SystemTreeElement e, List<ElementId> visited, List<SystemTreeElement> elements, Dictionary<ElementId, SystemTreeElement> leaves, bool firstConnector)
         {
-            if (this.cel != null)
+            if (this.elementValidation != null)
             {
                 CancelEventArgs cancelEventArgs = new CancelEventArgs();
-                this.cel(e, cancelEventArgs);
+                this.elementValidation(e, cancelEventArgs);
                 if (cancelEventArgs.Cancel)
                 {
                     return false;
@@ -275,29 +275,29 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
             {
                 this.elementConnectors.Add(connectorToGoFrom.Owner.Id.IntegerValue, new Dictionary<XYZ, SystemTypeEnumeration.ConnectorFlowDirection>());
                 this.elementConnectors[connectorToGoFrom.Owner.Id.IntegerValue].Add(connectorToGoFrom.Origin, SystemTypeEnumeration.ConnectorFlowDirection.OUT);
-                foreach (Connector current in connectorManager.Connectors)
+                foreach (Connector connector in connectorManager.Connectors)
                 {
                     // The 0.001 tolerance treats connectors at the same point as the entry
                     // connector. The key check skips origins that are already recorded, so
                     // Dictionary.Add cannot throw on them.
-                    if (current.Origin.DistanceTo(connectorToGoFrom.Origin) > 0.001 && this.elementConnectors.ContainsKey(connectorToGoFrom.Owner.Id.IntegerValue) && !this.elementConnectors[connectorToGoFrom.Owner.Id.IntegerValue].ContainsKey(current.Origin))
+                    if (connector.Origin.DistanceTo(connectorToGoFrom.Origin) > 0.001 && this.elementConnectors.ContainsKey(connectorToGoFrom.Owner.Id.IntegerValue) && !this.elementConnectors[connectorToGoFrom.Owner.Id.IntegerValue].ContainsKey(connector.Origin))
                     {
-                        this.elementConnectors[connectorToGoFrom.Owner.Id.IntegerValue].Add(current.Origin, SystemTypeEnumeration.ConnectorFlowDirection.IN);
+                        this.elementConnectors[connectorToGoFrom.Owner.Id.IntegerValue].Add(connector.Origin, SystemTypeEnumeration.ConnectorFlowDirection.IN);
                     }
                 }
             }
-            Parameter parameter2 = e.Element.GetParameter(SystemGlobalParameters.PressureDrop_ParameterName);
-            if (parameter2 != null)
+            Parameter pressureDropParameter = e.Element.GetParameter(SystemGlobalParameters.PressureDrop_ParameterName);
+            if (pressureDropParameter != null)
             {
                 // A pressure drop stored on the element takes the place of a computed one.
                 // CalculateSupplyLine computes one only when this value is 0.
-                e.PressureDrop = parameter2.AsDouble();
+                e.PressureDrop = pressureDropParameter.AsDouble();
 
             }
             elements.Add(e);
             leaves.Add(e.Id, e);
 
-            Dictionary<int, List<XYZ>> dictionary = null;
+            Dictionary<int, List<XYZ>> orderedOrigins = null;
             if (e.Element is MEPCurve)
             {
                 // A curve with more than two connectors has taps along its length. Their order
@@ -306,11 +306,11 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                 {
                     try
                     {
-                        MEPCurve mEPCurve2 = (MEPCurve)e.Element;
-                        Curve curve = (mEPCurve2.Location as LocationCurve).Curve;
+                        MEPCurve mEPCurve = (MEPCurve)e.Element;
+                        Curve curve = (mEPCurve.Location as LocationCurve).Curve;
                         double length = curve.Length;
-                        Dictionary<XYZ, double> dictionary2 = new Dictionary<XYZ, double>();
-                        XYZ xYZ = connectorToGoFrom.Origin;
+                        Dictionary<XYZ, double> connectorsCurveProjections = new Dictionary<XYZ, double>();
+                        XYZ basePointToMeasure = connectorToGoFrom.Origin;
                         // On the first element, the reference point moves to the connector whose
                         // distance from the start is within 0.0001 of the curve length, which is
                         // the far end.
@@ -320,51 +320,51 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                             {
                                 if (length - connector.Origin.DistanceTo(connectorToGoFrom.Origin) < 0.0001)
                                 {
-                                    xYZ = connector.Origin;
+                                    basePointToMeasure = connector.Origin;
                                 }
                             }
                         }
-                        foreach (Connector connector2 in connectorManager.Connectors)
+                        foreach (Connector connector in connectorManager.Connectors)
                         {
                             // The cast to Line yields null for a curve that is not a line. Any
                             // exception this causes is swallowed, and the taps are then left
                             // unnumbered.
-                            XYZ pointProjectedPerpendicular = ProjectionUtils.GetPointProjectedPerpendicular(curve as Line, connector2.Origin);
+                            XYZ pointProjectedPerpendicular = ProjectionUtils.GetPointProjectedPerpendicular(curve as Line, connector.Origin);
                             // Only taps strictly between the ends count. A tap exactly at the
                             // length is excluded.
-                            if (pointProjectedPerpendicular.DistanceTo(xYZ) > 0.001 && pointProjectedPerpendicular.DistanceTo(xYZ) < length)
+                            if (pointProjectedPerpendicular.DistanceTo(basePointToMeasure) > 0.001 && pointProjectedPerpendicular.DistanceTo(basePointToMeasure) < length)
                             {
-                                dictionary2.Add(connector2.Origin, pointProjectedPerpendicular.DistanceTo(xYZ));
+                                connectorsCurveProjections.Add(connector.Origin, pointProjectedPerpendicular.DistanceTo(basePointToMeasure));
                             }
                         }
-                        if (dictionary2 != null && dictionary2.Count > 0)
+                        if (connectorsCurveProjections != null && connectorsCurveProjections.Count > 0)
                         {
                             // Sorted by distance. Taps within 0.0001 of each other (opposite taps
                             // at one point) share a group, numbered 1, 2, 3 along the line.
                             // Example: distances 2.0, 2.00005 and 5.0 give groups 1 and 2.
-                            dictionary2 = (from x in dictionary2
+                            connectorsCurveProjections = (from x in connectorsCurveProjections
                                            orderby x.Value
                                            select x).ToDictionary((KeyValuePair<XYZ, double> x) => x.Key, (KeyValuePair<XYZ, double> x) => x.Value);
-                            dictionary = new Dictionary<int, List<XYZ>>();
-                            List<XYZ> list = new List<XYZ>();
-                            int num = 1;
-                            foreach (KeyValuePair<XYZ, double> current2 in dictionary2)
+                            orderedOrigins = new Dictionary<int, List<XYZ>>();
+                            List<XYZ> originsAlreadyInserted = new List<XYZ>();
+                            int groupNumber = 1;
+                            foreach (KeyValuePair<XYZ, double> originA in connectorsCurveProjections)
                             {
-                                if (!this.CheckIfIsInserted(current2.Key, list))
+                                if (!this.CheckIfIsInserted(originA.Key, originsAlreadyInserted))
                                 {
-                                    List<XYZ> list2 = new List<XYZ>();
-                                    list2.Add(current2.Key);
-                                    list.Add(current2.Key);
-                                    foreach (KeyValuePair<XYZ, double> current3 in dictionary2)
+                                    List<XYZ> sameDistanceOrigins = new List<XYZ>();
+                                    sameDistanceOrigins.Add(originA.Key);
+                                    originsAlreadyInserted.Add(originA.Key);
+                                    foreach (KeyValuePair<XYZ, double> originB in connectorsCurveProjections)
                                     {
-                                        if (!this.CheckIfIsInserted(current3.Key, list2) && !this.CheckIfIsInserted(current3.Key, list) && Math.Abs(current2.Value - current3.Value) < 0.0001)
+                                        if (!this.CheckIfIsInserted(originB.Key, sameDistanceOrigins) && !this.CheckIfIsInserted(originB.Key, originsAlreadyInserted) && Math.Abs(originA.Value - originB.Value) < 0.0001)
                                         {
-                                            list2.Add(current3.Key);
-                                            list.Add(current3.Key);
+                                            sameDistanceOrigins.Add(originB.Key);
+                                            originsAlreadyInserted.Add(originB.Key);
                                         }
                                     }
-                                    dictionary.Add(num, list2);
-                                    num++;
+                                    orderedOrigins.Add(groupNumber, sameDistanceOrigins);
+                                    groupNumber++;
                                 }
                             }
                         }
@@ -378,26 +378,26 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
             // 0.001 of the start, or at or beyond the curve length away from it.
             if (firstConnector)
             {
-                double num2 = 0.0;
+                double mepLength = 0.0;
                 if (e.Element is MEPCurve)
                 {
-                    MEPCurve mEPCurve3 = (MEPCurve)e.Element;
-                    LocationCurve locationCurve = mEPCurve3.Location as LocationCurve;
-                    num2 = locationCurve.Curve.Length;
+                    MEPCurve mEPCurve = (MEPCurve)e.Element;
+                    LocationCurve locationCurve = mEPCurve.Location as LocationCurve;
+                    mepLength = locationCurve.Curve.Length;
                 }
                 foreach (Connector c in connectorManager.Connectors)
                 {
-                    if (firstConnector && c.Origin.DistanceTo(connectorToGoFrom.Origin) > 0.001 && c.Origin.DistanceTo(connectorToGoFrom.Origin) < num2 && c.ConnectorType != ConnectorType.Reference && (c.Domain == Domain.DomainPiping || c.Domain == Domain.DomainHvac))
+                    if (firstConnector && c.Origin.DistanceTo(connectorToGoFrom.Origin) > 0.001 && c.Origin.DistanceTo(connectorToGoFrom.Origin) < mepLength && c.ConnectorType != ConnectorType.Reference && (c.Domain == Domain.DomainPiping || c.Domain == Domain.DomainHvac))
                     {
-                        foreach (Connector c2 in c.AllRefs)
+                        foreach (Connector refConnector in c.AllRefs)
                         {
-                            if (c2.ConnectorType != ConnectorType.Reference)
+                            if (refConnector.ConnectorType != ConnectorType.Reference)
                             {
-                                SystemTreeElement systemTreeElement = new SystemTreeElement(c2.Owner);
-                                if (this.BuildSystemTree(c2, systemTreeElement, visited, elements, leaves, false))
+                                SystemTreeElement systemTreeElement = new SystemTreeElement(refConnector.Owner);
+                                if (this.BuildSystemTree(refConnector, systemTreeElement, visited, elements, leaves, false))
                                 {
-                                    if (dictionary != null)
-                                        this.SetAdditionalInfoForTreeElement(c, ref systemTreeElement, dictionary);
+                                    if (orderedOrigins != null)
+                                        this.SetAdditionalInfoForTreeElement(c, ref systemTreeElement, orderedOrigins);
                                     e.AddChild(systemTreeElement);
                                     leaves.Remove(e.Id);
                                 }
@@ -406,26 +406,26 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                     }
                 }
             }
-            foreach (Connector c3 in connectorManager.Connectors)
+            foreach (Connector c in connectorManager.Connectors)
             {
                 // After the first element, every connector is followed. On the first element, only
                 // the connector at the start point is followed.
-                if (!firstConnector || c3.Origin.DistanceTo(connectorToGoFrom.Origin) <= 0.001)
+                if (!firstConnector || c.Origin.DistanceTo(connectorToGoFrom.Origin) <= 0.001)
                 {
-                    if (c3.ConnectorType != ConnectorType.Reference)
+                    if (c.ConnectorType != ConnectorType.Reference)
                     {
-                        if (c3.Domain == Domain.DomainPiping || c3.Domain == Domain.DomainHvac)
+                        if (c.Domain == Domain.DomainPiping || c.Domain == Domain.DomainHvac)
                         {
-                            foreach (Connector c4 in c3.AllRefs)
+                            foreach (Connector refConnector in c.AllRefs)
                             {
-                                if (c4.ConnectorType != ConnectorType.Reference)
+                                if (refConnector.ConnectorType != ConnectorType.Reference)
                                 {
-                                    SystemTreeElement systemTreeElement2 = new SystemTreeElement(c4.Owner);
-                                    if (this.BuildSystemTree(c4, systemTreeElement2, visited, elements, leaves, false))
+                                    SystemTreeElement systemTreeElement = new SystemTreeElement(refConnector.Owner);
+                                    if (this.BuildSystemTree(refConnector, systemTreeElement, visited, elements, leaves, false))
                                     {
-                                        if (dictionary != null)
-                                            this.SetAdditionalInfoForTreeElement(c3, ref systemTreeElement2, dictionary);
-                                        e.AddChild(systemTreeElement2);
+                                        if (orderedOrigins != null)
+                                            this.SetAdditionalInfoForTreeElement(c, ref systemTreeElement, orderedOrigins);
+                                        e.AddChild(systemTreeElement);
                                         leaves.Remove(e.Id);
                                     }
                                 }
@@ -456,9 +456,9 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                 {
                     if (item.Value != null)
                     {
-                        foreach (XYZ xYZ in item.Value)
+                        foreach (XYZ origin in item.Value)
                         {
-                            if (xYZ.DistanceTo(c.Origin) < 0.001)
+                            if (origin.DistanceTo(c.Origin) < 0.001)
                             {
                                 child.directConnectionToPipe = true;
                                 child.orderNumber = item.Key;
@@ -479,9 +479,9 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
         private bool CheckIfIsInserted(XYZ origin, List<XYZ> alreadyInserted)
         {
             bool result = false;
-            foreach (XYZ xYZ in alreadyInserted)
+            foreach (XYZ originAlreadyInserted in alreadyInserted)
             {
-                if (xYZ.GetHashCode() == origin.GetHashCode())
+                if (originAlreadyInserted.GetHashCode() == origin.GetHashCode())
                 {
                     result = true;
                 }
@@ -496,13 +496,13 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
         /// </summary>
         public void SetLineDrop(List<SystemTreeElement> elements)
         {
-            foreach (SystemTreeElement current in elements)
+            foreach (SystemTreeElement element in elements)
             {                
-                SystemTreeElement systemTreeElement = this.BuildLine(current.Element);
+                SystemTreeElement systemTreeElement = this.BuildLine(element.Element);
                 if (systemTreeElement.ConnectorIn != null || systemTreeElement.ConnectorOut != null)
                 {
                     this.CalculateSupplyLine(systemTreeElement, false);
-                    current.TotalLineDrop = systemTreeElement.TotalLineDrop;
+                    element.TotalLineDrop = systemTreeElement.TotalLineDrop;
                 }
             }
         }
@@ -532,8 +532,8 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
             Parameter parameter = e.Element.GetParameter(BuiltInParameter.RBS_DUCT_FLOW_DIRECTION_PARAM);
             // Throws if the element has no flow direction parameter. Only recorded elements get
             // here, and those already passed that check.
-            string text = parameter.AsString();
-            if (text == null)
+            string flowDirection = parameter.AsString();
+            if (flowDirection == null)
             {
                 return false;
             }
@@ -553,21 +553,21 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
             {
                 return false;
             }
-            Parameter parameter2 = e.Element.GetParameter(SystemGlobalParameters.PressureDrop_ParameterName);
-            if (parameter2 != null)
+            Parameter valueParameter = e.Element.GetParameter(SystemGlobalParameters.PressureDrop_ParameterName);
+            if (valueParameter != null)
             {
-                e.PressureDrop = parameter2.AsDouble();
+                e.PressureDrop = valueParameter.AsDouble();
             }
             // Pipe velocity is tried first, then the general velocity, so both pipes and ducts
             // supply one.
-            parameter2 = e.Element.GetParameter(BuiltInParameter.RBS_PIPE_VELOCITY_PARAM);
-            if (parameter2 == null)
+            valueParameter = e.Element.GetParameter(BuiltInParameter.RBS_PIPE_VELOCITY_PARAM);
+            if (valueParameter == null)
             {
-                parameter2 = e.Element.GetParameter(BuiltInParameter.RBS_VELOCITY);
+                valueParameter = e.Element.GetParameter(BuiltInParameter.RBS_VELOCITY);
             }
-            if (parameter2 != null)
+            if (valueParameter != null)
             {
-                e.Velocity = parameter2.AsDouble();
+                e.Velocity = valueParameter.AsDouble();
 
             }
             foreach (Connector c in connectorManager.Connectors)
@@ -588,22 +588,22 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                             {
                                 e.ConnectorOut = c;
                             }
-                            foreach (Connector c2 in c.AllRefs)
+                            foreach (Connector refConnector in c.AllRefs)
                             {
-                                if (c2.ConnectorType != ConnectorType.Reference && this.elementConnectors.ContainsKey(c2.Owner.Id.IntegerValue) && this.ContainsOrigin(c2, this.elementConnectors[c2.Owner.Id.IntegerValue]))
+                                if (refConnector.ConnectorType != ConnectorType.Reference && this.elementConnectors.ContainsKey(refConnector.Owner.Id.IntegerValue) && this.ContainsOrigin(refConnector, this.elementConnectors[refConnector.Owner.Id.IntegerValue]))
                                 {
-                                    if (c2.Domain == Domain.DomainPiping || c2.Domain == Domain.DomainHvac)
+                                    if (refConnector.Domain == Domain.DomainPiping || refConnector.Domain == Domain.DomainHvac)
                                     {
-                                        if (this.GetConnectorsDirection(c2, this.elementConnectors[c2.Owner.Id.IntegerValue]) == SystemTypeEnumeration.ConnectorFlowDirection.OUT)
+                                        if (this.GetConnectorsDirection(refConnector, this.elementConnectors[refConnector.Owner.Id.IntegerValue]) == SystemTypeEnumeration.ConnectorFlowDirection.OUT)
                                         {
-                                            SystemTreeElement systemTreeElement = new SystemTreeElement(c2.Owner);
-                                            if (this.GetConnectorsDirection(c2, this.elementConnectors[c2.Owner.Id.IntegerValue]) == SystemTypeEnumeration.ConnectorFlowDirection.OUT)
+                                            SystemTreeElement systemTreeElement = new SystemTreeElement(refConnector.Owner);
+                                            if (this.GetConnectorsDirection(refConnector, this.elementConnectors[refConnector.Owner.Id.IntegerValue]) == SystemTypeEnumeration.ConnectorFlowDirection.OUT)
                                             {
-                                                systemTreeElement.ConnectorOut = c2;
+                                                systemTreeElement.ConnectorOut = refConnector;
                                             }
                                             else
                                             {
-                                                systemTreeElement.ConnectorIn = c2;
+                                                systemTreeElement.ConnectorIn = refConnector;
                                             }
                                             if (systemTreeElement.ConnectorOut != null)
                                             {
@@ -717,7 +717,7 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
         public void UpdateTotalLineDrop(SystemTreeElement te, bool stop)
         {
             SystemTreeElement systemTreeElement = te;
-            double num = 0.0;
+            double lineDrop = 0.0;
             while (systemTreeElement.Childs.Count > 0)
             {
                 systemTreeElement = systemTreeElement.Childs[0];
@@ -731,9 +731,9 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                         }
                     }
                 }
-                num += systemTreeElement.PressureDrop;
+                lineDrop += systemTreeElement.PressureDrop;
             }
-            te.TotalLineDrop = num;
+            te.TotalLineDrop = lineDrop;
         }
     }
 }

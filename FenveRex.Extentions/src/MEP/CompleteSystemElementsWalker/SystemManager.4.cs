@@ -48,17 +48,17 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                         {
                             // The ratio is multiplied by 10 and truncated to an int. For example,
                             // radius 0.4 and diameter 0.2 give 20, which falls in the third band.
-                            int mr = (int)(centerRadius.AsDouble() / nominalDiameter.AsDouble() * 10);
-                            // The bands are tested in order and each later match overwrites kT. An
-                            // mr of exactly 7 passes the first two tests, so it ends at 0.35, not
+                            int ratio = (int)(centerRadius.AsDouble() / nominalDiameter.AsDouble() * 10);
+                            // The bands are tested in order and each later match overwrites kT. A
+                            // ratio of exactly 7 passes the first two tests, so it ends at 0.35, not
                             // 1.0.
-                            if (mr <= 7)
+                            if (ratio <= 7)
                                 kT = 1.0;
-                            if (mr >= 7 && mr < 15)
+                            if (ratio >= 7 && ratio < 15)
                                 kT = 0.35;
-                            if (mr >= 15 && mr < 25)
+                            if (ratio >= 15 && ratio < 25)
                                 kT = 0.2;
-                            if (mr >= 25)
+                            if (ratio >= 25)
                                 kT = 0.15;
                         }
                         else
@@ -162,28 +162,28 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                             }
                         }
                     }
-                    Parameter viscosityp = null;
+                    Parameter densityParameter = null;
                     if (pSystem != null)
                     {
                         // The fluid density of the piping system is read into this variable. A
                         // missing or non-double parameter leaves it at 0, which makes the piping
                         // drop 0.
-                        viscosityp = pSystem.GetParameter(BuiltInParameter.RBS_PIPE_FLUID_DENSITY_PARAM);
+                        densityParameter = pSystem.GetParameter(BuiltInParameter.RBS_PIPE_FLUID_DENSITY_PARAM);
                     }
-                    double viscosity = 0;
-                    if (viscosityp != null && viscosityp.StorageType == StorageType.Double)
+                    double density = 0;
+                    if (densityParameter != null && densityParameter.StorageType == StorageType.Double)
                     {
-                        viscosity = viscosityp.AsDouble();
+                        density = densityParameter.AsDouble();
                     }
                     try
                     {
                         // If unit conversion throws, the value falls back to 0 rather than
                         // aborting the update.
-                        viscosity = FenveRex.UnitUtilities.MyUnit.CovertFromAPI(DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER, viscosity);
+                        density = FenveRex.UnitUtilities.MyUnit.CovertFromAPI(DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER, density);
                     }
                     catch
                     {
-                        viscosity = 0;
+                        density = 0;
                     }
                     double presureDropL = 0;
                     double vel = FenveRex.UnitUtilities.MyUnit.CovertFromAPI(DisplayUnitType.DUT_METERS_PER_SECOND, te.Velocity);
@@ -191,7 +191,7 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                     {
                         // For piping systems the loss is kT·v²/2·ρ in pascals. For example, kT =
                         // 0.3, v = 2 m/s and ρ = 1000 give 600 Pa.
-                        presureDropL = kT * Math.Pow(vel, 2) / 2 * viscosity;
+                        presureDropL = kT * Math.Pow(vel, 2) / 2 * density;
                     }
                     else
                     {
@@ -377,12 +377,12 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
         }
 
         /// <summary>
-        /// Returns a velocity despite the variable name. It first uses the owner's pipe velocity or
+        /// Returns a velocity. It first uses the owner's pipe velocity or
         /// duct velocity parameter, and otherwise recurses through referenced connectors.
         /// </summary>
         private double GetVelocityFromAnyNearestElementToInConnector(Connector connector)
         {
-            double pressureDrop = 0;
+            double velocity = 0;
             try
             {
                 if (connector.Owner != null)
@@ -394,9 +394,9 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                     }
                     if(parameter!=null)
                     {
-                        pressureDrop = parameter.AsDouble();
+                        velocity = parameter.AsDouble();
                     }
-                    if(pressureDrop < 0.001 && connector.AllRefs !=null && connector.AllRefs.Size > 0)
+                    if(velocity < 0.001 && connector.AllRefs !=null && connector.AllRefs.Size > 0)
                     {
                         foreach(Connector c in connector.AllRefs)
                         {
@@ -424,13 +424,13 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                                 }
                                 if(cFound!=null)
                                 {
-                                    pressureDrop = GetVelocityFromAnyNearestElementToInConnector(c);
+                                    velocity = GetVelocityFromAnyNearestElementToInConnector(c);
                                     // The first neighbour yielding more than 0.001 wins. Any
                                     // exception ends the search with whatever has been found so
                                     // far.
-                                    if (pressureDrop > 0.001)
+                                    if (velocity > 0.001)
                                     {
-                                        return pressureDrop;
+                                        return velocity;
                                     }
                                 }
                             }
@@ -442,7 +442,7 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
             {
 
             }
-            return pressureDrop;
+            return velocity;
         }
         private double GetVelocityFromNearesParent(SystemTreeElement te)
         {
@@ -521,8 +521,8 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
 
         public event CancelEventHandler ElementValidationHandler
         {
-            add { cel += value; }
-            remove { cel -= value; }
+            add { elementValidation += value; }
+            remove { elementValidation -= value; }
         }
         #region Properties
 
@@ -705,7 +705,7 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
         public SystemTreeElement BuildLineTree(Element eSystem, TreeWalkDirection.Direction direction, bool SelectOnlyInModel, bool DesignPointMode = false)
         {
             List<ElementId> visited = new List<ElementId>();
-            Dictionary<ElementId, SystemTreeElement> uncked = new Dictionary<ElementId, SystemTreeElement>();
+            Dictionary<ElementId, SystemTreeElement> leaves = new Dictionary<ElementId, SystemTreeElement>();
             //Build the tree   
             SystemTreeElement res = new SystemTreeElement(eSystem);
             List<SystemTreeElement> allelements = new List<SystemTreeElement>();
@@ -723,7 +723,7 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                 }
             }
             this.BuildSystemTree(new TreeWalkDirection(direction),
-                 res, visited, allelements, uncked, checkSystemClasification);
+                 res, visited, allelements, leaves, checkSystemClasification);
             // Line totals are computed only for full calculations, not for model selection or
             // design-point mode.
             if (SelectOnlyInModel == false && DesignPointMode == false)
@@ -804,11 +804,11 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                                 {
                                     if (cRef.Direction == d.GetFlowIn())
                                     {
-                                        SystemTreeElement o = new SystemTreeElement(cRef.Owner);
+                                        SystemTreeElement child = new SystemTreeElement(cRef.Owner);
                                         // A child is attached only when its own walk accepted it.
-                                        if (this.BuildSystemTree(d, o, visited, elements, leaves, checkSystemClasification))
+                                        if (this.BuildSystemTree(d, child, visited, elements, leaves, checkSystemClasification))
                                         {
-                                            e.AddChild(o);
+                                            e.AddChild(child);
                                             leaves.Remove(e.Id);
                                         }
                                     }

@@ -95,18 +95,18 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                     if (refConnector.Direction != direction.GetFlowOut())
                         continue;
 
-                    var e2 = new SystemTreeElement(refConnector.Owner);
+                    var teNew = new SystemTreeElement(refConnector.Owner);
 
                     if (direction.WalkDirection.Equals(TreeWalkDirection.ConnectorIn))
-                        e2.ConnectorOut = refConnector;
+                        teNew.ConnectorOut = refConnector;
                     else
-                        e2.ConnectorIn = refConnector;
+                        teNew.ConnectorIn = refConnector;
 
 
                     // A neighbour that fails the checks above is not added as a child, and its own
                     // neighbours are not reached through it.
-                    if (BuildLine(e2, visited, direction))
-                        e.AddChild(e2);
+                    if (BuildLine(teNew, visited, direction))
+                        e.AddChild(teNew);
                 }
             }
 
@@ -341,22 +341,22 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                                     int count = 0;
                                     if (systemTreeElement.Childs != null)
                                     {
-                                        foreach (var val in systemTreeElement.Childs)
+                                        foreach (var child in systemTreeElement.Childs)
                                         {
-                                            if (val.Element != null)
+                                            if (child.Element != null)
                                             {
 
-                                                if (val.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting)
+                                                if (child.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting)
                                                 {
                                                     bool stop1 = false;
-                                                    CountDistributionRange(ref stop1, val, ref distributionCount, ref rangeCount, ref count, ref elementsPipeFixtureInformation);
+                                                    CountDistributionRange(ref stop1, child, ref distributionCount, ref rangeCount, ref count, ref elementsPipeFixtureInformation);
                                                 }
-                                                else if (!IsRangePipe(val.Element))
+                                                else if (!IsRangePipe(child.Element))
                                                     distributionCount = distributionCount + 1;
                                                 else
                                                 {
-                                                    if (elementsPipeFixtureInformation != null && elementsPipeFixtureInformation.ContainsKey(val.Element.Id.IntegerValue.ToString()))
-                                                        count = count + elementsPipeFixtureInformation[val.Element.Id.IntegerValue.ToString()].SK;
+                                                    if (elementsPipeFixtureInformation != null && elementsPipeFixtureInformation.ContainsKey(child.Element.Id.IntegerValue.ToString()))
+                                                        count = count + elementsPipeFixtureInformation[child.Element.Id.IntegerValue.ToString()].SK;
                                                     rangeCount = rangeCount + 1;
                                                 }
 
@@ -364,10 +364,10 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
 
                                             // A single-child fitting below the junction may sit on
                                             // the range; it is checked so that it gets OnRange.
-                                            if (val.Element != null && val.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting &&
-                                                val.Childs != null && val.Childs.Count == 1)
+                                            if (child.Element != null && child.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting &&
+                                                child.Childs != null && child.Childs.Count == 1)
                                             {
-                                                CheckFittingIfIsOfTypeOnRange(val, val);
+                                                CheckFittingIfIsOfTypeOnRange(child, child);
                                             }
                                         }
                                     }
@@ -392,35 +392,35 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
 
                             systemTreeElement.SystemTreeElementAdditionalInfo.FittingType = FittingType.Sprinkler;
 
-                            foreach (var val in systemTreeElement.Childs)
+                            foreach (var child in systemTreeElement.Childs)
                             {
-                                if (val.Element != null)
+                                if (child.Element != null)
                                 {
-                                    if (val.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting ||
-                                        (val.Element is MEPCurve && !IsRangePipe(val.Element)))
+                                    if (child.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting ||
+                                        (child.Element is MEPCurve && !IsRangePipe(child.Element)))
                                     {
-                                        if (val.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting &&
-                                            val.Childs.Count == 1 && val.Childs[0].Element != null && val.Childs[0].Element is MEPCurve &&
-                                            !IsRangePipe(val.Childs[0].Element))
+                                        if (child.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting &&
+                                            child.Childs.Count == 1 && child.Childs[0].Element != null && child.Childs[0].Element is MEPCurve &&
+                                            !IsRangePipe(child.Childs[0].Element))
                                         {
-                                            if (val.SystemTreeElementAdditionalInfo == null)
-                                                val.SystemTreeElementAdditionalInfo = new SystemTreeElementAdditionalInfo();
-                                            val.SystemTreeElementAdditionalInfo.PipeAssignedType = PipeAssignedType.Sprinkler;
-                                            SetAsSprinklerTypeAllLeaveas(val);
+                                            if (child.SystemTreeElementAdditionalInfo == null)
+                                                child.SystemTreeElementAdditionalInfo = new SystemTreeElementAdditionalInfo();
+                                            child.SystemTreeElementAdditionalInfo.PipeAssignedType = PipeAssignedType.Sprinkler;
+                                            SetAsSprinklerTypeAllLeaveas(child);
                                         }
                                         else
                                         {
-                                            if (val.SystemTreeElementAdditionalInfo == null)
-                                                val.SystemTreeElementAdditionalInfo = new SystemTreeElementAdditionalInfo();
-                                            val.SystemTreeElementAdditionalInfo.PipeAssignedType = PipeAssignedType.Sprinkler;
-                                            SetAsSprinklerTypeAllLeaveas(val);
+                                            if (child.SystemTreeElementAdditionalInfo == null)
+                                                child.SystemTreeElementAdditionalInfo = new SystemTreeElementAdditionalInfo();
+                                            child.SystemTreeElementAdditionalInfo.PipeAssignedType = PipeAssignedType.Sprinkler;
+                                            SetAsSprinklerTypeAllLeaveas(child);
                                         }
 
-                                        if (val.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting)
+                                        if (child.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting)
                                         {
-                                            if (val.SystemTreeElementAdditionalInfo == null)
-                                                val.SystemTreeElementAdditionalInfo = new SystemTreeElementAdditionalInfo();
-                                            val.SystemTreeElementAdditionalInfo.FittingType = FittingType.Sprinkler;
+                                            if (child.SystemTreeElementAdditionalInfo == null)
+                                                child.SystemTreeElementAdditionalInfo = new SystemTreeElementAdditionalInfo();
+                                            child.SystemTreeElementAdditionalInfo.FittingType = FittingType.Sprinkler;
                                         }
                                     }
                                 }
@@ -478,17 +478,17 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
             bool res = false;
             try
             {
-                foreach (var val in systemTreeElement.Childs)
+                foreach (var child in systemTreeElement.Childs)
                 {
                     bool sprinklerFound = false;
-                    CheckIfSystemtTreeElemetnGoesToSprinkler(val, ref sprinklerFound);
+                    CheckIfSystemtTreeElemetnGoesToSprinkler(child, ref sprinklerFound);
 
                     if (sprinklerFound)
                     {
-                        if (val.SystemTreeElementAdditionalInfo == null)
-                            val.SystemTreeElementAdditionalInfo = new SystemTreeElementAdditionalInfo();
-                        val.SystemTreeElementAdditionalInfo.PipeAssignedType = PipeAssignedType.Sprinkler;
-                        SetAsSprinklerTypeAllLeaveas(val);
+                        if (child.SystemTreeElementAdditionalInfo == null)
+                            child.SystemTreeElementAdditionalInfo = new SystemTreeElementAdditionalInfo();
+                        child.SystemTreeElementAdditionalInfo.PipeAssignedType = PipeAssignedType.Sprinkler;
+                        SetAsSprinklerTypeAllLeaveas(child);
                         res = true;
                     }
                 }
@@ -516,9 +516,9 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
 
                 if (!sprinklerFound && systemTreeElement.Childs != null && systemTreeElement.Childs.Count > 0)
                 {
-                    foreach (var val in systemTreeElement.Childs)
+                    foreach (var child in systemTreeElement.Childs)
                     {
-                        CheckIfSystemtTreeElemetnGoesToSprinkler(val, ref sprinklerFound);
+                        CheckIfSystemtTreeElemetnGoesToSprinkler(child, ref sprinklerFound);
 
                         if (sprinklerFound)
                             break;
@@ -542,43 +542,43 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
 
                 if (systemTreeElement.Childs != null)
                 {
-                    foreach (var val in systemTreeElement.Childs)
+                    foreach (var child in systemTreeElement.Childs)
                     {
-                        if (val.Element != null && val.Element is MEPCurve && IsRangePipe(val.Element))
+                        if (child.Element != null && child.Element is MEPCurve && IsRangePipe(child.Element))
                             continue;
 
-                        if (val.InvisiblePoint || (val.Element != null && val.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting))
+                        if (child.InvisiblePoint || (child.Element != null && child.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting))
                         {
-                            var val1 = val;
-                            if (val.Element is FamilyInstance)
+                            var child1 = child;
+                            if (child.Element is FamilyInstance)
                             {
-                                var familyInstance = (FamilyInstance)val.Element;
+                                var familyInstance = (FamilyInstance)child.Element;
                                 var mechanicalFitting = familyInstance.MEPModel as MechanicalFitting;
 
                                 if (mechanicalFitting.PartType == PartType.Cross || mechanicalFitting.PartType == PartType.Tee || mechanicalFitting.PartType == PartType.Elbow)
                                 {
-                                    JunctionCheck(ref val1, new Dictionary<string, PipeFixtureInformation>());
+                                    JunctionCheck(ref child1, new Dictionary<string, PipeFixtureInformation>());
                                 }
                             }
-                            else if (val.InvisiblePoint)
+                            else if (child.InvisiblePoint)
                             {
-                                JunctionCheck(ref val1, new Dictionary<string, PipeFixtureInformation>());
+                                JunctionCheck(ref child1, new Dictionary<string, PipeFixtureInformation>());
                             }
 
-                            if (val1.SystemTreeElementAdditionalInfo != null && val1.SystemTreeElementAdditionalInfo.FittingType == FittingType.Range)
+                            if (child1.SystemTreeElementAdditionalInfo != null && child1.SystemTreeElementAdditionalInfo.FittingType == FittingType.Range)
                             {
                                 childContainsDistributionFitting = true;
                             }
                             // The reset runs whether or not a match was found, which discards any
                             // classification this element had before.
-                            val1.SystemTreeElementAdditionalInfo = new SystemTreeElementAdditionalInfo();
+                            child1.SystemTreeElementAdditionalInfo = new SystemTreeElementAdditionalInfo();
 
                             if (childContainsDistributionFitting)
                                 break;
                         }
 
-                        if (!childContainsDistributionFitting && val.Childs != null && val.Childs.Count > 0)
-                            CheckChildsForDistributionFittings(val, ref childContainsDistributionFitting);
+                        if (!childContainsDistributionFitting && child.Childs != null && child.Childs.Count > 0)
+                            CheckChildsForDistributionFittings(child, ref childContainsDistributionFitting);
                     }
                 }
             }

@@ -10,7 +10,7 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
     public partial class SystemManager
     {
         // Handlers of ElementValidationHandler: asked before each element of the walk, they may cancel it.
-        private CancelEventHandler cel;
+        private CancelEventHandler elementValidation;
 
         /// <summary>
         /// A pipe marked as a sprinkler range pipe (part 010's rule); any other element is not.

@@ -350,21 +350,21 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                     ConnectionStatus status = ConnectionStatus.Empty;
 
 
-                    Element tmpElementCon = null;
+                    Element connectedElement = null;
 
-                    CheckConnector(c, ref status, ref tmpElementCon, new List<ElementId>());
+                    CheckConnector(c, ref status, ref connectedElement, new List<ElementId>());
 
                     // A fitting that has a distribution branch at either end wins at once, and no
                     // further classification is done.
                     if (status == ConnectionStatus.ConnectedToFittingWithDistribution)
                     {
-                        startFitting = tmpElementCon;
+                        startFitting = connectedElement;
 
                         return c;
                     }
                     else
                     {
-                        statuses.Add(new Tuple<Connector, ConnectionStatus, Element>(c, status, tmpElementCon));
+                        statuses.Add(new Tuple<Connector, ConnectionStatus, Element>(c, status, connectedElement));
                     }
                 }
 
@@ -446,7 +446,7 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                 // are then compared pairwise below.
                 List<Tuple<ConnectionStatus, Connector, Element, Element>> statusesForGoingThroughLeaves = new List<Tuple<ConnectionStatus, Connector, Element, Element>>();
 
-                int kk = 0;
+                int endIndex = 0;
 
                 // if it is other configuration we should go
                 foreach (Tuple<Connector, ConnectionStatus, Element> t in statuses)
@@ -493,7 +493,7 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
 
                     statusesForGoingThroughLeaves.Add(new Tuple<ConnectionStatus, Connector, Element, Element>(newStatus, connectorInformation, lastRangePipeInLeave, pParentElement));
 
-                    kk++;
+                    endIndex++;
                 }
 
                 // The pairs below are checked in this order: an open end against a closing

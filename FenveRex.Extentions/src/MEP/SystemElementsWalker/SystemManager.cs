@@ -37,26 +37,26 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker {
         /// </summary>
         public event CancelEventHandler ElementValidationHandler {
             add {
-                CancelEventHandler handler2;
+                CancelEventHandler previous;
                 CancelEventHandler elementValidationEvent = this.ElementValidationEvent;
                 do {
-                    handler2 = elementValidationEvent;
-                    CancelEventHandler value2 = (CancelEventHandler)Delegate.Combine(handler2, value);
-                    elementValidationEvent = Interlocked.CompareExchange<CancelEventHandler>(ref this.ElementValidationEvent, value2, handler2);
+                    previous = elementValidationEvent;
+                    CancelEventHandler combined = (CancelEventHandler)Delegate.Combine(previous, value);
+                    elementValidationEvent = Interlocked.CompareExchange<CancelEventHandler>(ref this.ElementValidationEvent, combined, previous);
                 }
-                while (elementValidationEvent != handler2);
+                while (elementValidationEvent != previous);
             }
             // Same retry loop as add, using Delegate.Remove; removing a handler that is not
             // subscribed leaves the delegate unchanged.
             remove {
-                CancelEventHandler handler2;
+                CancelEventHandler previous;
                 CancelEventHandler elementValidationEvent = this.ElementValidationEvent;
                 do {
-                    handler2 = elementValidationEvent;
-                    CancelEventHandler value2 = (CancelEventHandler)Delegate.Remove(handler2, value);
-                    elementValidationEvent = Interlocked.CompareExchange<CancelEventHandler>(ref this.ElementValidationEvent, value2, handler2);
+                    previous = elementValidationEvent;
+                    CancelEventHandler remaining = (CancelEventHandler)Delegate.Remove(previous, value);
+                    elementValidationEvent = Interlocked.CompareExchange<CancelEventHandler>(ref this.ElementValidationEvent, remaining, previous);
                 }
-                while (elementValidationEvent != handler2);
+                while (elementValidationEvent != previous);
             }
         }
 
@@ -321,7 +321,7 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker {
         /// this node for a later round.
         /// </summary>
         private Boolean BalanceSystem(SystemTreeElement tree, TreeWalkDirection direction) {
-            Boolean helper = true;
+            Boolean childrenBalanced = true;
 
             // equilibramos desde abajo hacia arriba
             foreach (SystemTreeElement e in tree.Childs) {
@@ -331,13 +331,13 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker {
                     continue;
                 }
 
-                helper = helper & BalanceSystem(e, direction);
+                childrenBalanced = childrenBalanced & BalanceSystem(e, direction);
             }
             // El ultimo nivel es el que viene de la criba por lo que lo separamos y
             // requerimos que todos los lineas (excepto las de extremo solidarias al radiador) 
             // se exigen (x+1) veces dentro del sector para equilibrar
-            if (!helper) {
-                return helper;
+            if (!childrenBalanced) {
+                return childrenBalanced;
             }
 
             // With no child or one child there is nothing to compare, so the child is only marked.
@@ -354,7 +354,7 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker {
 
             foreach (SystemTreeElement c in tree.Childs) {
                 GetSectionResult result = GetSectionPressureDrop(c, direction);
-                double helper2 = c.PressureDrop + c.TotalLineDrop + result.sectionDrop;
+                double branchDrop = c.PressureDrop + c.TotalLineDrop + result.sectionDrop;
 
                 // All siblings must end their sections at the same element; if any differs, false
                 // is returned before any value is written.
@@ -365,8 +365,8 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker {
                     return false;
                 }
 
-                if (helper2 > maxPreasureDrop) {
-                    maxPreasureDrop = helper2;
+                if (branchDrop > maxPreasureDrop) {
+                    maxPreasureDrop = branchDrop;
                 }
             }
 
@@ -375,10 +375,10 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker {
             // null check.
             foreach (SystemTreeElement c in tree.Childs) {
                 GetSectionResult result = GetSectionPressureDrop(c, direction);
-                double helper2 = c.PressureDrop + c.TotalLineDrop + result.sectionDrop;
+                double branchDrop = c.PressureDrop + c.TotalLineDrop + result.sectionDrop;
                 Parameter ps = ParameterUtils.GetParameter(c.Element, SystemGlobalParameters.PressureDropB_ParameterName);
-                ps.Set(maxPreasureDrop - helper2);
-                c.PressureDropB = maxPreasureDrop - helper2;
+                ps.Set(maxPreasureDrop - branchDrop);
+                c.PressureDropB = maxPreasureDrop - branchDrop;
 
                 c.Balanced = true;
                 SetLeavesBalanced(c);
@@ -1139,17 +1139,17 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker {
                     // The ratio diameter / centre radius is multiplied by 10 and truncated to an
                     // int before the bands are tested. Example: diameter 0.1 and radius 0.2 give
                     // 5, which falls in the first band and sets the coefficient to 1.
-                    int htwtr = (int)((pdiameter.AsDouble() / pCR.AsDouble()) * 10);
-                    if (htwtr <= 7) {
+                    int ratio = (int)((pdiameter.AsDouble() / pCR.AsDouble()) * 10);
+                    if (ratio <= 7) {
                         PreasureDropStandard = 1;
                     }
-                    if (htwtr >= 7 && htwtr < 15) {
+                    if (ratio >= 7 && ratio < 15) {
                         PreasureDropStandard = 0.35;
                     }
-                    if (htwtr >= 15 && htwtr < 25) {
+                    if (ratio >= 15 && ratio < 25) {
                         PreasureDropStandard = 0.20;
                     }
-                    if (htwtr >= 25) {
+                    if (ratio >= 25) {
                         PreasureDropStandard = 0.15;
                     }
                 }
@@ -1169,8 +1169,8 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker {
 
             if (mf.PartType == PartType.Tee) {
 
-                int suplyAux = 0;
-                int returnAux = 0;
+                int inCount = 0;
+                int outCount = 0;
                 // Connector angles are in radians, scaled by 100 and truncated. A quarter turn of
                 // about 1.5708 becomes 157 and a straight path becomes 0, so the tee cases below
                 // match on these integers only.
@@ -1182,11 +1182,11 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker {
                 foreach (Connector c in mf.ConnectorManager.Connectors) {
                     if (c.Domain == Domain.DomainPiping) {
                         if (c.Direction == FlowDirectionType.In) {
-                            suplyAux++;
+                            inCount++;
                         }
 
                         if (c.Direction == FlowDirectionType.Out) {
-                            returnAux++;
+                            outCount++;
                         }
                     }
                 }
@@ -1197,38 +1197,38 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker {
                     // scaled angles, and whether the fitting exposes both the centre-radius and
                     // nominal-diameter parameters. A tee that matches none of the cases keeps a
                     // coefficient of 0.
-                    if (suplyAux == 1 && returnAux == 2 && angulIn == 0 && angulOut == 157) {
+                    if (inCount == 1 && outCount == 2 && angulIn == 0 && angulOut == 157) {
                         PreasureDropStandard = 1.9;
                     }
-                    if (suplyAux == 2 && returnAux == 1 && angulIn == 157 && angulOut == 0) {
+                    if (inCount == 2 && outCount == 1 && angulIn == 157 && angulOut == 0) {
                         PreasureDropStandard = 0.4;
                     }
-                    if (suplyAux == 1 && returnAux == 2 && angulIn == 0 && angulOut == 0) {
+                    if (inCount == 1 && outCount == 2 && angulIn == 0 && angulOut == 0) {
                         PreasureDropStandard = 0.3;
                     }
-                    if (suplyAux == 2 && returnAux == 1 && angulIn == 0 && angulOut == 0) {
+                    if (inCount == 2 && outCount == 1 && angulIn == 0 && angulOut == 0) {
                         PreasureDropStandard = 0.2;
                     }
 
                 }
                 else {
 
-                    if (suplyAux == 1 && returnAux == 2 && angulIn == 0 && angulOut == 157) {
+                    if (inCount == 1 && outCount == 2 && angulIn == 0 && angulOut == 157) {
                         PreasureDropStandard = 1.3;
                     }
-                    if (suplyAux == 2 && returnAux == 1 && angulIn == 157 && angulOut == 0) {
+                    if (inCount == 2 && outCount == 1 && angulIn == 157 && angulOut == 0) {
                         PreasureDropStandard = 0.9;
                     }
-                    if (suplyAux == 1 && returnAux == 2 && angulIn == 0 && angulOut == 0) {
+                    if (inCount == 1 && outCount == 2 && angulIn == 0 && angulOut == 0) {
                         PreasureDropStandard = 0.3;
                     }
-                    if (suplyAux == 2 && returnAux == 1 && angulIn == 0 && angulOut == 0) {
+                    if (inCount == 2 && outCount == 1 && angulIn == 0 && angulOut == 0) {
                         PreasureDropStandard = 0.6;
                     }
-                    if (suplyAux == 2 && returnAux == 1 && angulIn == 0 && angulOut == 157) {
+                    if (inCount == 2 && outCount == 1 && angulIn == 0 && angulOut == 157) {
                         PreasureDropStandard = 3;
                     }
-                    if (suplyAux == 1 && returnAux == 2 && angulIn == 157 && angulOut == 0) {
+                    if (inCount == 1 && outCount == 2 && angulIn == 157 && angulOut == 0) {
                         PreasureDropStandard = 1.5;
                     }
 
@@ -1241,31 +1241,31 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker {
             if (pSystem != null)
                 pDensity = ParameterUtils.GetParameter(pSystem, (BuiltInParameter)mep_ids.RBS_PIPING_FLUID_DENSITY);
 
-            Double PreasureDropReal = 0;
+            Double DensityReal = 0;
             if (pDensity != null && pDensity.StorageType == StorageType.Double) {
-                PreasureDropReal = pDensity.AsDouble();
+                DensityReal = pDensity.AsDouble();
 
             }
 
 
             try {
-                PreasureDropReal = MyUnit.CovertFromAPI(DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER, PreasureDropReal);
+                DensityReal = MyUnit.CovertFromAPI(DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER, DensityReal);
             }
             catch {
-                PreasureDropReal = 0;
+                DensityReal = 0;
             }
             //KG/M3;
-            double PreasureDropReal2 = 0;
-            double VelocityReal2 = MyUnit.CovertFromAPI(DisplayUnitType.DUT_METERS_PER_SECOND, te.Velocity);
+            double PreasureDropReal = 0;
+            double VelocityReal = MyUnit.CovertFromAPI(DisplayUnitType.DUT_METERS_PER_SECOND, te.Velocity);
             //m/s
             if (pSystem != null) {
-                PreasureDropReal2 = PreasureDropStandard * Math.Pow(VelocityReal2, 2) / 2 * PreasureDropReal;
+                PreasureDropReal = PreasureDropStandard * Math.Pow(VelocityReal, 2) / 2 * DensityReal;
             }
             else {
                 double g = 9.8;
-                PreasureDropReal2 = PreasureDropStandard * Math.Pow(VelocityReal2, 2) / (2 * g) * 9807;
+                PreasureDropReal = PreasureDropStandard * Math.Pow(VelocityReal, 2) / (2 * g) * 9807;
             }
-            te.PressureDrop = MyUnit.CovertToAPI(PreasureDropReal2, DisplayUnitType.DUT_PASCALS);
+            te.PressureDrop = MyUnit.CovertToAPI(PreasureDropReal, DisplayUnitType.DUT_PASCALS);
         }
 
         public void UpdatePressureDropForDuctFitting(SystemTreeElement te) {
@@ -1487,18 +1487,18 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker {
                 // The drop is only written when both an upstream and a downstream velocity were
                 // found. Otherwise PressureDrop keeps its previous value.
                 if (velocityAtConnectorIn > 0 && velocityAtConnectorOut > 0) {
-                    double d = velocityAtConnectorIn / velocityAtConnectorOut;
+                    double velocityRatio = velocityAtConnectorIn / velocityAtConnectorOut;
 
                     if (Math.Abs(angle - Math.PI / 2) < 0.001) {
-                        coeficiente = 0.415 * Math.Log(d) - 0.0099;
+                        coeficiente = 0.415 * Math.Log(velocityRatio) - 0.0099;
                     }
                     else {
-                        coeficiente = -0.58038182760732 * (Math.Pow(Math.Log10(d), 2)) + 0.68996565826337 * Math.Log10(d) - 0.0002862281611 * angle;
+                        coeficiente = -0.58038182760732 * (Math.Pow(Math.Log10(velocityRatio), 2)) + 0.68996565826337 * Math.Log10(velocityRatio) - 0.0002862281611 * angle;
                     }
 
                     // A velocity ratio within 0.001 of 1 overrides the fitted curves with a
                     // coefficient of 1.
-                    if (Math.Abs(d - 1) < 0.001) {
+                    if (Math.Abs(velocityRatio - 1) < 0.001) {
                         coeficiente = 1;
                     }
 
@@ -1599,27 +1599,27 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker {
                 p = null;
             }
 
-            HashSet<int> s = new HashSet<int>();
-            s.Add((int)BuiltInCategory.OST_PipeFitting);
-            s.Add((int)BuiltInCategory.OST_DuctFitting);
-            s.Add((int)BuiltInCategory.OST_CableTrayFitting);
-            s.Add((int)BuiltInCategory.OST_ConduitFitting);
+            HashSet<int> fittingCategories = new HashSet<int>();
+            fittingCategories.Add((int)BuiltInCategory.OST_PipeFitting);
+            fittingCategories.Add((int)BuiltInCategory.OST_DuctFitting);
+            fittingCategories.Add((int)BuiltInCategory.OST_CableTrayFitting);
+            fittingCategories.Add((int)BuiltInCategory.OST_ConduitFitting);
 
-            if (e.Element != null && e.Element.Category != null && e.Element.Category.Id != null && s.Contains(e.Element.Category.Id.IntegerValue)) {
+            if (e.Element != null && e.Element.Category != null && e.Element.Category.Id != null && fittingCategories.Contains(e.Element.Category.Id.IntegerValue)) {
                 p = null;
             }
 
 
             // en el caso de que sea una caldera o un elemento de la lista con que pintas el conector, buscamos esa perdida
-            HashSet<int> s2 = new HashSet<int>();
-            s2.Add((int)BuiltInCategory.OST_DuctTerminal);
-            s2.Add((int)BuiltInCategory.OST_MechanicalEquipment);
-            s2.Add((int)BuiltInCategory.OST_DuctAccessory);
-            s2.Add((int)BuiltInCategory.OST_PipeAccessory);
-            s2.Add((int)BuiltInCategory.OST_PlumbingFixtures);
-            s2.Add((int)BuiltInCategory.OST_Sprinklers);
+            HashSet<int> connectorDropCategories = new HashSet<int>();
+            connectorDropCategories.Add((int)BuiltInCategory.OST_DuctTerminal);
+            connectorDropCategories.Add((int)BuiltInCategory.OST_MechanicalEquipment);
+            connectorDropCategories.Add((int)BuiltInCategory.OST_DuctAccessory);
+            connectorDropCategories.Add((int)BuiltInCategory.OST_PipeAccessory);
+            connectorDropCategories.Add((int)BuiltInCategory.OST_PlumbingFixtures);
+            connectorDropCategories.Add((int)BuiltInCategory.OST_Sprinklers);
             try {
-                if (e.Element != null && e.Element.Category != null && e.Element.Category.Id != null && s2.Contains(e.Element.Category.Id.IntegerValue)) {
+                if (e.Element != null && e.Element.Category != null && e.Element.Category.Id != null && connectorDropCategories.Contains(e.Element.Category.Id.IntegerValue)) {
                     foreach (Connector c in cm.Connectors) {
                         if (c != null) {
                             if (c.ConnectorType != ConnectorType.Reference && c.Direction == d.GetFlowIn()) {

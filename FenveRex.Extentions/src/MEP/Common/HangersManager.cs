@@ -100,10 +100,10 @@ namespace FenveRex.Extentions.MEP.Common
                             Line test = LineUtils.NewLineUnbound(lp, wallOrientaton);
                             List<Face> faces = null;
                             List<XYZ> intersections = test.GetIntersections(wall, out faces);
-                            XYZ ponll = intersections.Select(item => new { item, dist = lp.DistanceTo(item) })
+                            XYZ nearestPoint = intersections.Select(item => new { item, dist = lp.DistanceTo(item) })
                                 .OrderBy(a => a.dist).Select(a => a.item)
                                 .FirstOrDefault();
-                            controlPoint = lp.GetVector(ponll);
+                            controlPoint = lp.GetVector(nearestPoint);
                         }
 
                         if (!lcVector.IsVertical())
@@ -315,10 +315,10 @@ namespace FenveRex.Extentions.MEP.Common
 
                 ProgressUtilities.ShowByCode("messgeUpdatingProject");
 
-                int ic = mepCurves.Count;
-                string sic = ic.ToString();
+                int curveCount = mepCurves.Count;
+                string curveCountText = curveCount.ToString();
                 int i = 0;
-                Progress.ProgressInit(ic);
+                Progress.ProgressInit(curveCount);
                 if ((mepCurves == null || mepCurves.Count <= 0))
                 {
                     foreach (Element model in intModels)
@@ -339,7 +339,7 @@ namespace FenveRex.Extentions.MEP.Common
                 {
                     i = i + 1;
                     Progress.ProgressNext();
-                    Progress.SetComment(i.ToString() + " / " + sic);
+                    Progress.SetComment(i.ToString() + " / " + curveCountText);
                     string uid = mepCurve.UniqueId;
                     List<FamilyInstance> fis = mepHangers.Select(item => new {item, host = item.GetHost()})
                         .Select(a => new {a, id = a.host==null ? "" : a.host.UniqueId})
@@ -354,21 +354,21 @@ namespace FenveRex.Extentions.MEP.Common
 
             return Result.Succeeded;
         }
-        void SetDistanceTo(Element wall, XYZ vector, FamilyInstance fi1, XYZ ponll)
+        void SetDistanceTo(Element wall, XYZ vector, FamilyInstance hanger, XYZ pointOnLocationLine)
         {
             try
             {
                 _document.RegenerateDocument();
-                Line l = LineUtils.NewLineUnbound(ponll, vector);
+                Line l = LineUtils.NewLineUnbound(pointOnLocationLine, vector);
                 List<Face> faces = null;
                 List<XYZ> intersections = l.GetIntersections(wall, out faces);
-                XYZ npoint = intersections.Select(item => new { item, dist = ponll.DistanceTo(item) })
+                XYZ npoint = intersections.Select(item => new { item, dist = pointOnLocationLine.DistanceTo(item) })
                     .OrderBy(a => a.dist).Select(a => a.item)
                     .FirstOrDefault();
                 if (npoint != null)
                 {
-                    double dist = ponll.DistanceTo(npoint);
-                    fi1.SetParameterValue(DistanceToWall_ParameterName,
+                    double dist = pointOnLocationLine.DistanceTo(npoint);
+                    hanger.SetParameterValue(DistanceToWall_ParameterName,
                         dist);
                 }
             }
@@ -629,24 +629,24 @@ namespace FenveRex.Extentions.MEP.Common
             {
                 try
                 {
-                    Line l1 = LineUtils.NewLineBound(pointOnLocationLine, fi.FacingOrientation * 3000);
-                    double lww1 =  mepCurve.GetParameterValueAsDoubleNotNullable((BuiltInParameter) (-1114102));
-                    double lww2 =  mepCurve.GetParameterValueAsDoubleNotNullable((BuiltInParameter) (-1114101));
-                    var lll = planarFacesV
-                        .Select(item => new {item, points1 = l1.GetIntersections(item.face)})
+                    Line facingLine = LineUtils.NewLineBound(pointOnLocationLine, fi.FacingOrientation * 3000);
+                    double curveWidth =  mepCurve.GetParameterValueAsDoubleNotNullable((BuiltInParameter) (-1114102));
+                    double curveHeight =  mepCurve.GetParameterValueAsDoubleNotNullable((BuiltInParameter) (-1114101));
+                    var crossedFaces = planarFacesV
+                        .Select(item => new {item, points1 = facingLine.GetIntersections(item.face)})
                         .Where(a => a.points1 != null && a.points1.Count > 0)
                         .Select(a => new {len = a.item.leng, a})
                         .ToList();
                     
-                    if (Math.Abs(lll.First().len - lww1) <0.001)
+                    if (Math.Abs(crossedFaces.First().len - curveWidth) <0.001)
                     {
-                        fi.SetParameterValue(wParamName, lww2);
-                        fi.SetParameterValue(hParamName, lww1);
+                        fi.SetParameterValue(wParamName, curveHeight);
+                        fi.SetParameterValue(hParamName, curveWidth);
                     }
                     else
                     {
-                        fi.SetParameterValue(wParamName, lww1);
-                        fi.SetParameterValue(hParamName, lww2);
+                        fi.SetParameterValue(wParamName, curveWidth);
+                        fi.SetParameterValue(hParamName, curveHeight);
                     }
                 }
                 catch { }
@@ -1376,8 +1376,8 @@ namespace FenveRex.Extentions.MEP.Common
                     return null;
                 }
 
-                XYZ poPrCu = curve.GetPointProjected(point);
-                if (poPrCu == null)
+                XYZ pointOnCurve = curve.GetPointProjected(point);
+                if (pointOnCurve == null)
                 {
                     return null;
                 }
@@ -1388,13 +1388,13 @@ namespace FenveRex.Extentions.MEP.Common
                 if (para != null && para.StorageType == StorageType.Double &&
                     para.Definition.ParameterType == ParameterType.Angle)
                 {
-                    double valueString = para.AsDouble();
+                    double angle = para.AsDouble();
 
                     XYZ direction = curve.GetVectorOfCurve() * -1;
-                    point0 = point.GetPointRotated(poPrCu, direction, valueString);
+                    point0 = point.GetPointRotated(pointOnCurve, direction, angle);
                 }
 
-                return point0.GetVector(poPrCu);
+                return point0.GetVector(pointOnCurve);
             }
             catch (Exception e)
             {
@@ -1438,31 +1438,31 @@ namespace FenveRex.Extentions.MEP.Common
                     return false;
                 }
 
-                RotatedFamilyAndConnection vvv = new RotatedFamilyAndConnection(familyInstance);
+                RotatedFamilyAndConnection rotatedFamilyAndConnection = new RotatedFamilyAndConnection(familyInstance);
                 Line pickedLine = LineUtils.NewLineUnbound(point, familyInstance.FacingOrientation);
                 List<Face> faces = null;
                 List<XYZ> intersections = pickedLine.GetIntersections(wall, out faces);
-                XYZ ponll = intersections.Select(item => new { item, dist = pp.DistanceTo(item) })
+                XYZ nearestPoint = intersections.Select(item => new { item, dist = pp.DistanceTo(item) })
                     .OrderBy(a => a.dist).Select(a => a.item)
                     .FirstOrDefault();
-                if (ponll == null)
+                if (nearestPoint == null)
                 {
                     return false;
                 }
 
-                XYZ ponll1 = ponll;
-                XYZ vll = point.GetVector(ponll1);
-                vll.AngleTo(familyInstance.FacingOrientation);
-                bool isRotated = false;
+                XYZ nearestPoint1 = nearestPoint;
+                XYZ wallDirection = point.GetVector(nearestPoint1);
+                wallDirection.AngleTo(familyInstance.FacingOrientation);
+                bool isFromType = false;
                 Parameter para = familyInstance.GetParameter_InstanceOrType(ConnectionRotated_ParameterName,
-                    ref isRotated);
+                    ref isFromType);
                 if (para != null && para.StorageType == StorageType.Double &&
                     para.Definition.ParameterType == ParameterType.Angle)
                 {
-                    vvv.PointConnectorToDirection(vll);
+                    rotatedFamilyAndConnection.PointConnectorToDirection(wallDirection);
                 }
 
-                SetDistanceTo(wall, vll, familyInstance, pp);
+                SetDistanceTo(wall, wallDirection, familyInstance, pp);
                 AddNewAttachment(familyInstance, wall, ConnectionType_H_RuleParameterName);
                 return true;
             }
@@ -1480,8 +1480,8 @@ namespace FenveRex.Extentions.MEP.Common
             List<FamilyInstance> hangers = new List<FamilyInstance>();
             try
             {
-                bool isRotated = false; 
-                ISelectionFilter selFilter = new ConnectionRotatedFilter(isRotated);
+                bool allowHosts = false; 
+                ISelectionFilter selFilter = new ConnectionRotatedFilter(allowHosts);
                 List<Element> selectedElements = new List<Element>();
                 if (!dontPrompt)
                 {
@@ -1542,9 +1542,9 @@ namespace FenveRex.Extentions.MEP.Common
                     List<FamilyInstance> hangersAttachedToMepcurves = new List<FamilyInstance>();
                     if (hosts.Count > 0)
                     {
-                        foreach (Element fi in hosts)
+                        foreach (Element host in hosts)
                         {
-                            GetHangers(ref hangersAttachedToMepcurves, fi);
+                            GetHangers(ref hangersAttachedToMepcurves, host);
                         }
                     }
                     

@@ -253,18 +253,18 @@ namespace FenveRex.Extentions.MEP.Common.Peristance
             if (attachment != null && !string.IsNullOrWhiteSpace(attachment.UID))
             {
                 Element connectTo; 
-                bool last = false;
+                bool sameTypeAsRule = false;
                 try
                 {
                     FenveRex.Extentions.Common.Serializations.RuleParameters.RuleParameter rpType = Rule.RuleParameters.GetRuleParameter(HangersManager.ConnectionType_RuleParameterName);
                     if (rpType.ValueString == attachment.ConnectionType)
                     {
-                        last = true;
+                        sameTypeAsRule = true;
                     }
                 }
                 catch { }
 
-                if (!last)
+                if (!sameTypeAsRule)
                 {
                     var ints = hangerManager.GetIntersection(hanger, attachment, oCurve, out connectTo);
                     hangerManager.AttachHanger(hanger, host, attachment.ConnectionType, ints, true);

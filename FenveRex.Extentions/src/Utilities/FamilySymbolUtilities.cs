@@ -239,7 +239,7 @@ namespace FenveRex.Extentions.Utilities
 
         public static string FormatDefaultName(FamilySymbol fs, double widthAPI, double heightAPI, IDimensionManager dimensionManager)
         {
-            var ww = MyUnit.GetDispalyUnitRounding(GetLengthDisplayUnitType(fs), UnitType.UT_Length, fs.Document);
+            var rounding = MyUnit.GetDispalyUnitRounding(GetLengthDisplayUnitType(fs), UnitType.UT_Length, fs.Document);
             double widthN = MyUnit.ConvertFromApiWithRounding(widthAPI, GetLengthDisplayUnitType(fs),
                                                                 UnitType.UT_Length, fs.Document, true, false);
             double heightN = MyUnit.ConvertFromApiWithRounding(heightAPI, GetLengthDisplayUnitType(fs),
@@ -304,9 +304,9 @@ namespace FenveRex.Extentions.Utilities
         /// Valid here means only that no type in the family already has this exact, case-sensitive
         /// name.
         /// </summary>
-        public static bool IsFamilyTypeNameValid(string name, Family assemblyF)
+        public static bool IsFamilyTypeNameValid(string name, Family family)
         {
-            foreach (FamilySymbol f in assemblyF.Symbols)
+            foreach (FamilySymbol f in family.Symbols)
             {
                 if (f.Name == name)
                 {

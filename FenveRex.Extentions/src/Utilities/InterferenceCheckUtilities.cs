@@ -730,14 +730,14 @@ namespace FenveRex.Extentions.Utilities
 
                     EventHandler callbackRefresh = new EventHandler(CallbackfRefresh);
 
-                    InterferenceCheckUpdater antilock = new InterferenceCheckUpdater(_uiApp.ActiveAddInId);
-                    antilock._document = _uiApp.ActiveUIDocument.Document;
-                    antilock.elementIds = elementIds;
+                    InterferenceCheckUpdater updater = new InterferenceCheckUpdater(_uiApp.ActiveAddInId);
+                    updater._document = _uiApp.ActiveUIDocument.Document;
+                    updater.elementIds = elementIds;
                     // The refresh callback is assigned after RegisterUpdater has been called on
                     // the same instance, so it only needs to be set before the updater first
                     // fires.
-                    antilock.RegisterUpdater(antilock);
-                    antilock.callbackRefresh = callbackRefresh;
+                    updater.RegisterUpdater(updater);
+                    updater.callbackRefresh = callbackRefresh;
                 }
                 catch
                 {
@@ -1150,12 +1150,12 @@ namespace FenveRex.Extentions.Utilities
                                                         {
                                                             minMaxDistance = defaultRadius;
                                                         }
-                                                        XYZ temp = new XYZ(minPoint.X, minPoint.Y, maxPoint.Z);
+                                                        XYZ pointForHeight = new XYZ(minPoint.X, minPoint.Y, maxPoint.Z);
                                                         // Height is the Z extent of the bounding box. The
                                                         // cylinder is therefore exactly as tall as the
                                                         // element's box, measured from the location point
                                                         // along the instance's Z axis.
-                                                        double height = temp.DistanceTo(minPoint);
+                                                        double height = pointForHeight.DistanceTo(minPoint);
 
 
                                                         CurveLoop baseLoop = new CurveLoop();

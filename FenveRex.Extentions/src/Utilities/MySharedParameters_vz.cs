@@ -112,27 +112,27 @@ namespace FenveRex.Extentions.Utilities
 		public static void CreateSharedParameters(UIApplication app, string FileName, string GroupName, Dictionary<string, Definition> paramDefs, Document oDocument = null, bool RecreateParameterList = true)
 		{
 			FormProgressThread.ProgressComment("Creating shared parameters file");
-			bool flag = false;
-			bool flag2 = false;
+			bool recreateFile = false;
+			bool parametersBound = false;
 			DefinitionGroup definitionGroup;
-			Dictionary<string, CategorySet> dictionary;
+			Dictionary<string, CategorySet> boundCategories;
 			Dictionary<string, Dictionary<int, ElementBinding>> binddings;
 			Dictionary<string, Dictionary<int, Autodesk.Revit.DB.Definition>> defs;
 			while (true)
 			{
-				definitionGroup = CreateParametersDefinitionGroup(app, FileName, GroupName, paramDefs, ref flag);
+				definitionGroup = CreateParametersDefinitionGroup(app, FileName, GroupName, paramDefs, ref recreateFile);
 				if (definitionGroup == null)
 				{
 					return;
 				}
-				dictionary = new Dictionary<string, CategorySet>();
+				boundCategories = new Dictionary<string, CategorySet>();
 				binddings = new Dictionary<string, Dictionary<int, ElementBinding>>();
 				defs = new Dictionary<string, Dictionary<int, Autodesk.Revit.DB.Definition>>();
-				foreach (Definition value in paramDefs.Values)
+				foreach (Definition paramDef in paramDefs.Values)
 				{
-					dictionary[value.Name] = new CategorySet();
-					binddings[value.Name] = new Dictionary<int, ElementBinding>();
-					defs[value.Name] = new Dictionary<int, Autodesk.Revit.DB.Definition>();
+					boundCategories[paramDef.Name] = new CategorySet();
+					binddings[paramDef.Name] = new Dictionary<int, ElementBinding>();
+					defs[paramDef.Name] = new Dictionary<int, Autodesk.Revit.DB.Definition>();
 				}
 				FormProgressThread.ProgressComment("Checking shared parameters");
 				DefinitionBindingMapIterator definitionBindingMapIterator = null;
@@ -149,9 +149,9 @@ namespace FenveRex.Extentions.Utilities
 						ElementBinding elementBinding = binding as ElementBinding;
 						foreach (Category category in elementBinding.Categories)
 						{
-							if (!dictionary[name].Contains(category))
+							if (!boundCategories[name].Contains(category))
 							{
-								dictionary[name].Insert(category);
+								boundCategories[name].Insert(category);
 							}
 						}
 						// Bindings and definitions are keyed by insertion count, so index 0 is the
@@ -163,46 +163,46 @@ namespace FenveRex.Extentions.Utilities
 				FormProgressThread.ProgressComment("Creating shared parameters");
 				// After the second pass the loop always exits, even if bindings still miss
 				// categories.
-				if (flag || CheckBindings(paramDefs, binddings, defs, dictionary))
+				if (recreateFile || CheckBindings(paramDefs, binddings, defs, boundCategories))
 				{
 					break;
 				}
-				flag = true;
+				recreateFile = true;
 			}
-			foreach (Definition value2 in paramDefs.Values)
+			foreach (Definition paramDef in paramDefs.Values)
 			{
-				if (binddings[value2.Name].Count > 0)
+				if (binddings[paramDef.Name].Count > 0)
 				{
 					// Only the first existing definition's type is compared; a mismatch is
 					// reported and the parameter is skipped, not rebound.
-					if (defs[value2.Name][0].ParameterType != value2.ParameterType)
+					if (defs[paramDef.Name][0].ParameterType != paramDef.ParameterType)
 					{
-						Interaction.MsgBox("Shared parameter '" + value2.Name + "' already exists and has a wrong type.\r\n'" + value2.Name + "' must be type of '" + value2.ParameterType.ToString() + "'.\r\nDelete this parameter and run configuration one more time.", MsgBoxStyle.Exclamation, "Error");
+						Interaction.MsgBox("Shared parameter '" + paramDef.Name + "' already exists and has a wrong type.\r\n'" + paramDef.Name + "' must be type of '" + paramDef.ParameterType.ToString() + "'.\r\nDelete this parameter and run configuration one more time.", MsgBoxStyle.Exclamation, "Error");
 						continue;
 					}
-					bool flag3 = false;
-					string text = "";
+					bool categoriesMissing = false;
+					string missingCategoryNames = "";
 					CategorySet categorySet = app.Application.Create.NewCategorySet();
-					Definition definition = new Definition(value2.Name, value2.ParameterType, value2.ParameterGroup, value2.InstanceParameter, categorySet, value2.Visible);
-					foreach (Category category2 in value2.Categories)
+					Definition definition = new Definition(paramDef.Name, paramDef.ParameterType, paramDef.ParameterGroup, paramDef.InstanceParameter, categorySet, paramDef.Visible);
+					foreach (Category category in paramDef.Categories)
 					{
-						if (!dictionary[value2.Name].Contains(category2))
+						if (!boundCategories[paramDef.Name].Contains(category))
 						{
-							text = text + category2.Name + "\r\n";
-							flag3 = true;
-							categorySet.Insert(category2);
+							missingCategoryNames = missingCategoryNames + category.Name + "\r\n";
+							categoriesMissing = true;
+							categorySet.Insert(category);
 						}
 					}
-					if (flag3)
+					if (categoriesMissing)
 					{
-						bool flag4 = false;
+						bool inserted = false;
 						try
 						{
-							// Definition is a copy of value2 whose categories are the missing ones
+							// Definition is a copy of paramDef whose categories are the missing ones
 							// plus those already bound.
-							foreach (Category category3 in dictionary[value2.Name]) categorySet.Insert(category3);
-							flag4 = InsertParameterBindings(app, oDocument, definitionGroup, definition);
-							flag2 = true;
+							foreach (Category boundCategory in boundCategories[paramDef.Name]) categorySet.Insert(boundCategory);
+							inserted = InsertParameterBindings(app, oDocument, definitionGroup, definition);
+							parametersBound = true;
 						}
 						catch (Exception)
 						{
@@ -211,17 +211,17 @@ namespace FenveRex.Extentions.Utilities
 						{
 							// Runs also when the insert threw, because the failure flag stays
 							// false.
-							if (!flag4)
+							if (!inserted)
 							{
-								Interaction.MsgBox("Unable to add categories to existing shared parameter.\r\nShared parameter '" + value2.Name + "' already exists.\r\n\r\nDelete parameter and run configuration one more time or add these categories to parameter:\r\n" + text, MsgBoxStyle.Exclamation, "Error");
+								Interaction.MsgBox("Unable to add categories to existing shared parameter.\r\nShared parameter '" + paramDef.Name + "' already exists.\r\n\r\nDelete parameter and run configuration one more time or add these categories to parameter:\r\n" + missingCategoryNames, MsgBoxStyle.Exclamation, "Error");
 							}
 						}
 					}
 				}
 				else
 				{
-					InsertParameterBindings(app, oDocument, definitionGroup, value2);
-					flag2 = true;
+					InsertParameterBindings(app, oDocument, definitionGroup, paramDef);
+					parametersBound = true;
 				}
 			}
 			FormProgressThread.ProgressComment("");
@@ -231,7 +231,7 @@ namespace FenveRex.Extentions.Utilities
 				// applied to a new project made from the DefaultTemplate named in the host
 				// executable's ini file, and that project is closed without saving. The recursive
 				// call passes a document, so it does not recurse again.
-				if (RecreateParameterList && flag2 && oDocument == null)
+				if (RecreateParameterList && parametersBound && oDocument == null)
 				{
 					string fileName = Process.GetCurrentProcess().MainModule.FileName;
 					// Swaps the executable's extension for "ini", e.g. C:\App\host.exe becomes
@@ -240,13 +240,13 @@ namespace FenveRex.Extentions.Utilities
 					if (File.Exists(fileName))
 					{
 						IniReader iniReader = new IniReader(fileName);
-						string text2 = iniReader.ReadString("Directories", "DefaultTemplate", "");
-						if (!string.IsNullOrEmpty(text2))
+						string templatePath = iniReader.ReadString("Directories", "DefaultTemplate", "");
+						if (!string.IsNullOrEmpty(templatePath))
 						{
-							text2 = Path.Combine(Path.GetDirectoryName(fileName), text2);
-							if (File.Exists(text2))
+							templatePath = Path.Combine(Path.GetDirectoryName(fileName), templatePath);
+							if (File.Exists(templatePath))
 							{
-								oDocument = app.Application.NewProjectDocument(text2);
+								oDocument = app.Application.NewProjectDocument(templatePath);
 								CreateSharedParameters(app, FileName, GroupName, paramDefs, oDocument, true);
 								oDocument.Close(false);
 							}
@@ -261,21 +261,21 @@ namespace FenveRex.Extentions.Utilities
 
 		private static bool CheckBindings(Dictionary<string, Definition> paramDefs, Dictionary<string, Dictionary<int, ElementBinding>> pBindings, Dictionary<string, Dictionary<int, Autodesk.Revit.DB.Definition>> pDefs, Dictionary<string, CategorySet> pCatsBinded)
 		{
-			foreach (Definition value in paramDefs.Values)
+			foreach (Definition paramDef in paramDefs.Values)
 			{
-				if (pBindings[value.Name].Count > 0 && pDefs[value.Name][0].ParameterType == value.ParameterType)
+				if (pBindings[paramDef.Name].Count > 0 && pDefs[paramDef.Name][0].ParameterType == paramDef.ParameterType)
 				{
-					bool flag = false;
-					string text = "";
-					foreach (Category category in value.Categories)
+					bool categoriesMissing = false;
+					string missingCategoryNames = "";
+					foreach (Category category in paramDef.Categories)
 					{
-						if (!pCatsBinded[value.Name].Contains(category))
+						if (!pCatsBinded[paramDef.Name].Contains(category))
 						{
-							text = text + category.Name + "\r\n";
-							flag = true;
+							missingCategoryNames = missingCategoryNames + category.Name + "\r\n";
+							categoriesMissing = true;
 						}
 					}
-					if (flag)
+					if (categoriesMissing)
 					{
 						return false;
 					}
@@ -364,37 +364,37 @@ namespace FenveRex.Extentions.Utilities
 			}
 			else
 			{
-				bool flag = false;
+				bool inParameterRows = false;
 				StreamReader streamReader = new StreamReader(fileName);
-			    string text;
+			    string line;
 			    do
 				{
-					text = streamReader.ReadLine();
-					if (text == null)
+					line = streamReader.ReadLine();
+					if (line == null)
 					{
 						break;
 					}
 					// Only lines after the first line starting with *PARAM are treated as
 					// parameter rows.
-					if (flag)
+					if (inParameterRows)
 					{
-						string[] array = text.Split("\t".ToCharArray());
+						string[] fields = line.Split("\t".ToCharArray());
 						// Only rows with exactly seven tab-separated fields are checked; the name
 						// is field 2 and visibility field 6, where only 1 means visible.
-						if (array.Length == 7)
+						if (fields.Length == 7)
 						{
-							bool flag2 = false;
-							int num = Convert.ToInt32(array[6]);
-							if (num == 0)
+							bool visible = false;
+							int visibleValue = Convert.ToInt32(fields[6]);
+							if (visibleValue == 0)
 							{
-								flag2 = false;
+								visible = false;
 							}
-							else if (num == 1)
+							else if (visibleValue == 1)
 							{
-								flag2 = true;
+								visible = true;
 							}
-							string text2 = array[2];
-							if (!paramDefs.ContainsKey(text2) || flag2 == paramDefs[text2].Visible)
+							string parameterName = fields[2];
+							if (!paramDefs.ContainsKey(parameterName) || visible == paramDefs[parameterName].Visible)
 							{
 								continue;
 							}
@@ -406,12 +406,12 @@ namespace FenveRex.Extentions.Utilities
 							break;
 						}
 					}
-					if (text.Length >= 6 && text.Substring(0, 6).ToUpper() == "*PARAM")
+					if (line.Length >= 6 && line.Substring(0, 6).ToUpper() == "*PARAM")
 					{
-						flag = true;
+						inParameterRows = true;
 					}
 				}
-				while (text != null);
+				while (line != null);
 				streamReader.Close();
 			}
 			app.Application.SharedParametersFilename = fileName;

@@ -346,22 +346,21 @@ namespace FenveRex.Extentions.Utilities
                             }
                             if (paramInfo != null)
                             {
-                                // Despite their names, sameType and sameInstance are true when the
-                                // values DIFFER. sameType is true when the parameter types do not
-                                // match. sameInstance is true when the existing parameter is
+                                // typeDiffers is true when the parameter types do not match.
+                                // bindingKindDiffers is true when the existing parameter is
                                 // instance while the request is type binding, or the other way
                                 // round.
-                                bool sameType = false;
-                                bool sameInstance = false;
+                                bool typeDiffers = false;
+                                bool bindingKindDiffers = false;
                                 if (paramInfo.ParameterDefinition.ParameterType != def.Value.ParameterType)
                                 {
-                                    sameType = true;
+                                    typeDiffers = true;
                                 }
                                 if (paramInfo.isInstance != !def.Value.TypeBinded)
                                 {
-                                    sameInstance = true;
+                                    bindingKindDiffers = true;
                                 }
-                                if (sameInstance || sameType)
+                                if (bindingKindDiffers || typeDiffers)
                                 {
                                     string curType = string.Empty;
                                     string wantedType = string.Empty;
@@ -385,18 +384,18 @@ namespace FenveRex.Extentions.Utilities
                                         def.Value.ParameterType.ToString();
                                     }
 
-                                    if (sameInstance && !sameType)
+                                    if (bindingKindDiffers && !typeDiffers)
                                     {
                                         string message = Tallenex.Mui.Localization.GetString("messageSharedParameterExistsNotSameInstaceType");
                                         var instanceText = paramInfo.isInstance ? Tallenex.Mui.Localization.GetString("SortMark_ParameterPrefix_Instance") : Tallenex.Mui.Localization.GetString("SortMark_ParameterPrefix_Instance");
                                         MessageBox.Show(String.Format(message, paramInfo.ParameterDefinition.Name, instanceText), FenveRex.Extentions.Common.ConfigAppDomain.GetComponentName(), MessageBoxButtons.OK, MessageBoxIcon.Information);
                                     }
-                                    else if (!sameInstance && sameType)
+                                    else if (!bindingKindDiffers && typeDiffers)
                                     {
                                         string message = Tallenex.Mui.Localization.GetString("messageSharedParameterExistsNotSameType");
                                         MessageBox.Show(String.Format(message, paramInfo.ParameterDefinition.Name, curType), FenveRex.Extentions.Common.ConfigAppDomain.GetComponentName(), MessageBoxButtons.OK, MessageBoxIcon.Information);
                                     }
-                                    else if (sameInstance && sameType)
+                                    else if (bindingKindDiffers && typeDiffers)
                                     {
                                         string message = Tallenex.Mui.Localization.GetString("messageSharedParameterExistsNotSameTypeAndInstaceType");
                                         var instanceText = paramInfo.isInstance ? Tallenex.Mui.Localization.GetString("SortMark_ParameterPrefix_Instance") : Tallenex.Mui.Localization.GetString("SortMark_ParameterPrefix_Instance");
@@ -834,8 +833,8 @@ namespace FenveRex.Extentions.Utilities
                                                     var curBinding = AllBoundParams[def.Name].BindingType;
                                                     var curDef = AllBoundParams[def.Name].DefinitionInfo;
 
-                                                    TypeBinding curInBinding = (TypeBinding)curBinding;
-                                                    curInBinding.Categories.Insert(cat);
+                                                    TypeBinding curTyBinding = (TypeBinding)curBinding;
+                                                    curTyBinding.Categories.Insert(cat);
                                                     document.ParameterBindings.ReInsert(curDef, curBinding);
                                                     continue;
                                                 }
@@ -1018,13 +1017,13 @@ namespace FenveRex.Extentions.Utilities
                         }
                         // Categories are inserted into the set held by the existing binding, and
                         // the binding is then reinserted into the document map.
-                        var categorySet = existingParameter.BindingType as ElementBinding;
+                        var elementBinding = existingParameter.BindingType as ElementBinding;
                         foreach (var category in categories)
                         {
-                            if (!categorySet.Categories.Contains(category))
-                                categorySet.Categories.Insert(category);
+                            if (!elementBinding.Categories.Contains(category))
+                                elementBinding.Categories.Insert(category);
                         }
-                        document.ParameterBindings.ReInsert(existingParameter.DefinitionInfo, categorySet);
+                        document.ParameterBindings.ReInsert(existingParameter.DefinitionInfo, elementBinding);
 
                         return;
                     }
@@ -1062,8 +1061,8 @@ namespace FenveRex.Extentions.Utilities
                 {
 
 
-                    var infideationDefGroup = NordeMex.ElementUtils.SharedParameterUtils.GetOrCreateGroupDefinition(informationFile, groupName);
-                    if (infideationDefGroup != null)
+                    var definitionGroup = NordeMex.ElementUtils.SharedParameterUtils.GetOrCreateGroupDefinition(informationFile, groupName);
+                    if (definitionGroup != null)
                     {
                         ExternalDefinitonCreationOptions opt = new ExternalDefinitonCreationOptions(paramDef.Name, paramDef.ParameterType);
                         opt.UserModifiable = paramDef.UserModifiable;
@@ -1076,7 +1075,7 @@ namespace FenveRex.Extentions.Utilities
                         {
                             opt.Description = paramDef.Description;
                         }
-                        newDef = infideationDefGroup.Definitions.Create(opt);
+                        newDef = definitionGroup.Definitions.Create(opt);
                     }
                 }
             }
@@ -1341,10 +1340,10 @@ namespace FenveRex.Extentions.Utilities
         /// </summary>
         public static void CreateSharedWithFileRestore(Autodesk.Revit.UI.UIApplication uiApp, string fileName, bool deleteIfExixst, string groupName, string parameterName, ParameterType parameterType, bool parameterVisible, CategorySet categories)
         {
-            string temp = string.Empty;
+            string previousFileName = string.Empty;
             try
             {
-                temp = uiApp.Application.SharedParametersFilename;
+                previousFileName = uiApp.Application.SharedParametersFilename;
             }
             catch { }
 
@@ -1352,7 +1351,7 @@ namespace FenveRex.Extentions.Utilities
 
             try
             {
-                uiApp.Application.SharedParametersFilename = temp;
+                uiApp.Application.SharedParametersFilename = previousFileName;
             }
             catch { }
         }

@@ -118,26 +118,26 @@ namespace FenveRex.Extentions.VersionCheck
                             string updateBuildVersionStr = actualBuildVersion.Substring(5);
 
                             int actualBuildNumber = 0;
-                            object intVal2 = null;
+                            object intValActualBuildNumber = null;
 
                             if (int.TryParse(updateBuildVersionStr,
                                 out actualBuildNumber))
                             {
-                                intVal2 = updateMinorDefinitionVersion;
+                                intValActualBuildNumber = updateMinorDefinitionVersion;
                             }
 
                             string currentBuildVersionStr = updateBuildVersion.Substring(5);
 
                             int currentBuildVersion = 0;
-                            object intVal = null;
+                            object intValCurrentBuildVersion = null;
 
                             if (int.TryParse(currentBuildVersionStr,
                                 out currentBuildVersion))
                             {
-                                intVal = currentBuildVersion;
+                                intValCurrentBuildVersion = currentBuildVersion;
                             }
 
-                            if (intVal != null && intVal2 != null && actualBuildNumber > currentBuildVersion)
+                            if (intValCurrentBuildVersion != null && intValActualBuildNumber != null && actualBuildNumber > currentBuildVersion)
                             {
                                 res = true;
                             }

@@ -256,18 +256,18 @@ namespace FenveRex.Extentions.MappingUtilities.Persistance
             {
                 if (main[Code_FieldName].ToString() == CodeID)
                 {
-                    MappingInfo openeinInfo = null;
+                    MappingInfo mappingInfo = null;
                     try
                     {
                         if (!string.IsNullOrWhiteSpace(main[Value_FieldName].ToString()))
                         {
-                            openeinInfo = NordeMex.Utilities.SerializationUtils.Serializer.DeserializeXml(main[Value_FieldName].ToString(), typeof(MappingInfo)) as MappingInfo;
+                            mappingInfo = NordeMex.Utilities.SerializationUtils.Serializer.DeserializeXml(main[Value_FieldName].ToString(), typeof(MappingInfo)) as MappingInfo;
                         }
                     }
                     catch
                     {
                     }
-                    return openeinInfo;
+                    return mappingInfo;
                 }
             }
             return null;

@@ -89,13 +89,13 @@ namespace FenveRex.Extentions.Migrate2013.Schedules
         }
 
 
-        public static void CopyFieldsByParametersOnlyNonExistingRefactored(ref DataRow newDr2, List<ParameterInfo> nonExistingParameters)
+        public static void CopyFieldsByParametersOnlyNonExistingRefactored(ref DataRow dataRow, List<ParameterInfo> nonExistingParameters)
         {
             if (nonExistingParameters != null)
             {
                 foreach (var pi in nonExistingParameters)
                 {
-                    SetValueByParameterInfo(ref newDr2, pi);
+                    SetValueByParameterInfo(ref dataRow, pi);
                 }
             }
         }
@@ -105,7 +105,7 @@ namespace FenveRex.Extentions.Migrate2013.Schedules
         /// rather than the match. Any exception ends the loop silently, keeping cells already
         /// written.
         /// </summary>
-        public static void CopyFieldsByParametersOnlyNonExistingRefactored(ref DataRow newDr2, List<ParameterInfo> paramWithoutColumns, List<ParameterInfo> allExportParameters)
+        public static void CopyFieldsByParametersOnlyNonExistingRefactored(ref DataRow dataRow, List<ParameterInfo> paramWithoutColumns, List<ParameterInfo> allExportParameters)
         {
             try
             {
@@ -117,7 +117,7 @@ namespace FenveRex.Extentions.Migrate2013.Schedules
                         var p = allExportParameters.Find(x => ParameterInfo.GetParameterInfoName(x) == nonExistingName);
                         if (p != null)
                         {
-                            SetValueByParameterInfo(ref newDr2, nonExistP);
+                            SetValueByParameterInfo(ref dataRow, nonExistP);
                         }
                     }
                 }

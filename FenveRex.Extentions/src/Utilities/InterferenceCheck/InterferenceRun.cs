@@ -129,12 +129,12 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheck
                                     // The profile is extruded upward along the instance's own Z
                                     // direction, starting at the placement point. Anything below
                                     // that point is not covered.
-                                    Solid solid2  =  GeometryCreationUtilities.CreateExtrusionGeometry(curveLoopList, transform.BasisZ, height);
+                                    Solid proximitySolid  =  GeometryCreationUtilities.CreateExtrusionGeometry(curveLoopList, transform.BasisZ, height);
 
 
                                     FilteredElementCollector filteredElementCollector = new FilteredElementCollector(familyInstance.Document, roomConcerns);
                                     
-                                    List<ElementId> ignoringCategories = new List<ElementId>();
+                                    List<ElementId> ignoredElementIds = new List<ElementId>();
                                     
 
                                     // A failed host lookup is tolerated. Only the element itself
@@ -143,20 +143,20 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheck
                                     {
                                         ElementInfoCS elementInfoCS = ElementInfoCS.GetHostData(familyInstance);
                                         if (elementInfoCS != null && elementInfoCS.HostElement != null && elementInfoCS.HostElement.Id != null)
-                                             ignoringCategories.Add( elementInfoCS.HostElement.Id);
+                                             ignoredElementIds.Add( elementInfoCS.HostElement.Id);
                                     }
                                     catch
                                     {
                                     }
 
-                                    ignoringCategories.Add(familyInstance.Id);
+                                    ignoredElementIds.Add(familyInstance.Id);
 
                                     // Excluding the host stops the face or element the instance
                                     // sits on from always reporting as a clash.
-                                    filteredElementCollector.Excluding(ignoringCategories);
+                                    filteredElementCollector.Excluding(ignoredElementIds);
 
                                      
-                                    IList<Element> intersecting = filteredElementCollector.WherePasses(  new ElementIntersectsSolidFilter(solid2)).ToElements();
+                                    IList<Element> intersecting = filteredElementCollector.WherePasses(  new ElementIntersectsSolidFilter(proximitySolid)).ToElements();
 
                                    
                                     if (intersecting != null && intersecting.Count > 0)
@@ -249,13 +249,13 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheck
 
                                 // The host and the element itself are excluded from every
                                 // per-solid query.
-                                List<ElementId> ignoringCategories = new List<ElementId>();
+                                List<ElementId> ignoredElementIds = new List<ElementId>();
 
                                 if (elementInfoCS != null && elementInfoCS.HostElement != null && elementInfoCS.HostElement.Id != null)
                                 {
-                                    ignoringCategories.Add(elementInfoCS.HostElement.Id);
+                                    ignoredElementIds.Add(elementInfoCS.HostElement.Id);
                                 }
-                                ignoringCategories.Add(element.Id);
+                                ignoredElementIds.Add(element.Id);
 
 
                                 foreach (Solid primarySolid in primarySolids)
@@ -268,7 +268,7 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheck
                                         // filter.
                                         FilteredElementCollector filteredElementCollector = new FilteredElementCollector(element.Document, roomConcerns);
 
-                                        filteredElementCollector.Excluding(ignoringCategories);
+                                        filteredElementCollector.Excluding(ignoredElementIds);
 
                                         ElementIntersectsSolidFilter elementIntersectsSolidFilter = new ElementIntersectsSolidFilter(primarySolid);
 
@@ -416,22 +416,22 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheck
 
                                     FilteredElementCollector filteredElementCollector = new FilteredElementCollector(familyInstance.Document, roomConcerns);
 
-                                    List<ElementId> ignoringCategories = new List<ElementId>();
+                                    List<ElementId> ignoredElementIds = new List<ElementId>();
 
 
                                     try
                                     {
                                         ElementInfoCS elementInfoCS = ElementInfoCS.GetHostData(familyInstance);
                                         if (elementInfoCS != null && elementInfoCS.HostElement != null && elementInfoCS.HostElement.Id != null)
-                                            ignoringCategories.Add(elementInfoCS.HostElement.Id);
+                                            ignoredElementIds.Add(elementInfoCS.HostElement.Id);
                                     }
                                     catch
                                     {
                                     }
 
-                                    ignoringCategories.Add(familyInstance.Id);
+                                    ignoredElementIds.Add(familyInstance.Id);
 
-                                    filteredElementCollector.Excluding(ignoringCategories);
+                                    filteredElementCollector.Excluding(ignoredElementIds);
 
 
                                     IList<Element> intersecting = filteredElementCollector.WherePasses(new ElementIntersectsSolidFilter(proximitySolid)).ToElements();
@@ -492,12 +492,12 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheck
             HashSet<int> insertedElements = new HashSet<int>();
             try
             {
-                String category4AllCategories = interferenceController.GetKeyByRelatedCategory4AllCategories(element.Category.Id.IntegerValue);
+                String ruleKey = interferenceController.GetKeyByRelatedCategory4AllCategories(element.Category.Id.IntegerValue);
 
 
 
                 // A category with no configured key uses the element's own solids.
-                if (category4AllCategories == null)
+                if (ruleKey == null)
                 {
                     RunInterferenceCheckForElement(element, ref intersectingElements, elementSpaceDictionary, spaceElementsDictionary);
                     return;
@@ -505,16 +505,16 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheck
 
                 // When the controller's location check fails for this key, the element's own
                 // solids are used as well.
-                if (!interferenceController.CheckLocation(category4AllCategories, element))
+                if (!interferenceController.CheckLocation(ruleKey, element))
                 {
                     RunInterferenceCheckForElement(element, ref intersectingElements, elementSpaceDictionary, spaceElementsDictionary);
                     return;
                 }
 
-                Enums.SolidProfileShape shape = interferenceController.GetShape(category4AllCategories);
+                Enums.SolidProfileShape shape = interferenceController.GetShape(ruleKey);
 
 
-                FenveRex.Extentions.Common.Serializations.RuleParameters.RuleParameterSet ruleParameterList = interferenceController.GetRuleParameterSet(category4AllCategories);
+                FenveRex.Extentions.Common.Serializations.RuleParameters.RuleParameterSet ruleParameterList = interferenceController.GetRuleParameterSet(ruleKey);
 
 
                 Solid proximitySolid = null;
@@ -821,11 +821,11 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheck
                 // CreateRevolvedGeometry revolves around.
                 XYZ axis1 = VectorUtils.GetVectorOfCurve(line).Negate();
 
-                XYZ axis11 = arc.Evaluate(0.5,true);
+                XYZ arcMidPoint = arc.Evaluate(0.5,true);
                 // axis22 points from the center to the arc midpoint, so it is the profile's
                 // outward direction. It becomes the frame's X axis, where the revolution angle 0
                 // begins.
-                XYZ axis22 = VectorUtils.GetVector( arc.Center,axis11);
+                XYZ axis22 = VectorUtils.GetVector( arc.Center,arcMidPoint);
                 
 
                 // axis2 completes the frame as the third direction, perpendicular to both axis1
@@ -871,24 +871,24 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheck
         {
             FilteredElementCollector filteredElementCollector = new FilteredElementCollector(element.Document, elementIds);
 
-            List<ElementId> ignoringCategories = new List<ElementId>();
+            List<ElementId> ignoredElementIds = new List<ElementId>();
 
 
             try
             {
                 ElementInfoCS elementInfoCS = ElementInfoCS.GetHostData(element);
                 if (elementInfoCS != null && elementInfoCS.HostElement != null && elementInfoCS.HostElement.Id != null)
-                    ignoringCategories.Add(elementInfoCS.HostElement.Id);
+                    ignoredElementIds.Add(elementInfoCS.HostElement.Id);
             }
             catch
             {
             }
 
-            ignoringCategories.Add(element.Id);
+            ignoredElementIds.Add(element.Id);
 
             // The exclusion needs at least the element id, so the list is never empty even when
             // the host lookup fails.
-            filteredElementCollector.Excluding(ignoringCategories);
+            filteredElementCollector.Excluding(ignoredElementIds);
 
 
             IList<Element> intersecting = filteredElementCollector.WherePasses(new ElementIntersectsSolidFilter(proximitySolid)).ToElements();

@@ -204,7 +204,7 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheckInterferenceRun
 
                                         // Extruded away from the connector direction by the mount
                                         // height, giving the zone cylinder.
-                                        Solid solid2 = GeometryCreationUtilities.CreateExtrusionGeometry(curveLoops,-connector.CoordinateSystem.BasisZ, sprinklerMountHeight);
+                                        Solid proximitySolid = GeometryCreationUtilities.CreateExtrusionGeometry(curveLoops,-connector.CoordinateSystem.BasisZ, sprinklerMountHeight);
                                         FilteredElementCollector filteredElementCollector = new FilteredElementCollector(familyInstance.Document, roomElementIds);
                                         List<ElementId> excludingElementIds = new List<ElementId>();
                                         try
@@ -219,7 +219,7 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheckInterferenceRun
                                         excludingElementIds.Add(familyInstance.Id);
 
                                         filteredElementCollector.Excluding(excludingElementIds);
-                                        ElementIntersectsSolidFilter filter = new ElementIntersectsSolidFilter(solid2);
+                                        ElementIntersectsSolidFilter filter = new ElementIntersectsSolidFilter(proximitySolid);
                                         IList<Element> intersectedElements = filteredElementCollector.WherePasses(filter).ToElements();
                                         if (intersectedElements != null && intersectedElements.Count > 0)
                                         {

@@ -287,25 +287,25 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheckInterferenceRun
         /// </summary>
         private Solid GetProximilitySolidRound(RuleParameterSet ruleParameterSet, Element element)
         {
-            double value = ruleParameterSet.GetValueDouble1(InterferenceCheckConstants.Radius_ParameterName, 0);
+            double radius = ruleParameterSet.GetValueDouble1(InterferenceCheckConstants.Radius_ParameterName, 0);
             Line pipeCenterLine = LocationUtils.GetLocationCurveCurve(element) as Line;
             if (pipeCenterLine == null)
                 return null;
-            XYZ si =
+            XYZ startPoint =
                 CurveUtils.GetEndPoint(pipeCenterLine, 0);
-            XYZ xx =
+            XYZ direction =
                 VectorUtils.GetVectorOfCurve(pipeCenterLine);
 
             // The profile axes are perpendicular to the line. For a vertical line the cross
             // product with BasisZ is zero, so the axes are degenerate.
-            XYZ xBasisY = xx.CrossProduct(XYZ.BasisZ);
-            XYZ xBasisX = xx.CrossProduct(xBasisY);
+            XYZ xBasisY = direction.CrossProduct(XYZ.BasisZ);
+            XYZ xBasisX = direction.CrossProduct(xBasisY);
 
             List<CurveLoop> ruleProfile =
-                 CurveArrayUtils.GetCircle(element.Document.Application, si, value, xBasisY, xBasisX);
+                 CurveArrayUtils.GetCircle(element.Document.Application, startPoint, radius, xBasisY, xBasisX);
             // The extrusion covers exactly the line length, starting at end 0.
             Solid proximitySolid =
-                    GeometryCreationUtilities.CreateExtrusionGeometry(ruleProfile, xx, pipeCenterLine.Length);
+                    GeometryCreationUtilities.CreateExtrusionGeometry(ruleProfile, direction, pipeCenterLine.Length);
             return proximitySolid;
         }
 
@@ -316,8 +316,8 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheckInterferenceRun
         /// </summary>
         private static Solid GetProximilitySolidRound(RuleParameterSet ruleParameterSet, BoundingBoxXYZ eBBox, Element familyInstance, Transform instanceTransform)
         {
-            double vv1 = ruleParameterSet.GetValueDouble1(InterferenceCheckConstants.Radius_ParameterName, 0);
-            double vv2 = ruleParameterSet.GetValueDouble1(InterferenceCheckConstants.Height_ParameterName, 0);
+            double ruleRadius = ruleParameterSet.GetValueDouble1(InterferenceCheckConstants.Radius_ParameterName, 0);
+            double ruleHeight = ruleParameterSet.GetValueDouble1(InterferenceCheckConstants.Height_ParameterName, 0);
             // This throws if the element's Location is not a LocationPoint.
             XYZ eLocationPnt = (familyInstance.Location as LocationPoint).Point;
 
@@ -327,15 +327,15 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheckInterferenceRun
             XYZ p2 = new XYZ(p1bb.X, p1bb.Y, p0bb.Z);
             double radius = p2.DistanceTo(p0bb);
             radius = radius / 2;
-            if (radius < vv1)
+            if (radius < ruleRadius)
             {
-                radius = vv1;
+                radius = ruleRadius;
             }
             XYZ p3 = new XYZ(p0bb.X, p0bb.Y, p1bb.Z);
             double height = p3.DistanceTo(p0bb);
-            if (height < vv2)
+            if (height < ruleHeight)
             {
-                height = vv2;
+                height = ruleHeight;
             }
             #endregion
             List<CurveLoop> ruleProfile =

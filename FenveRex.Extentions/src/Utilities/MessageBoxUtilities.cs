@@ -89,15 +89,14 @@ namespace FenveRex.Extentions.Utilities
             return DialogResult.Cancel;
         }
         /// <summary>
-        /// The args are passed to the localized lookup as format arguments, so the array is cast to
-        /// object[] to spread them rather than pass one array argument.
+        /// The args are passed to the localized lookup as its format arguments.
         /// </summary>
         public static void ShowMessage(string messageCode, string[] args)
         {
             try
             {
                 Tallenex.Gui.Forms.Progress.Hide();
-                string message = Tallenex.Mui.Localization.GetString(messageCode, (object[])args);
+                string message = Tallenex.Mui.Localization.GetString(messageCode, args);
                 MessageBox.Show(message, ConfigAppDomain.GetComponentDisplayName(), MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
             catch (System.Exception ex)
@@ -114,7 +113,7 @@ namespace FenveRex.Extentions.Utilities
             try
             {
                 Tallenex.Gui.Forms.Progress.Hide();
-                string message = Tallenex.Mui.Localization.GetString(messageCode, (object[])args);
+                string message = Tallenex.Mui.Localization.GetString(messageCode, args);
                 return MessageBox.Show(message, ConfigAppDomain.GetComponentDisplayName(), MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
             }
             catch (System.Exception ex)

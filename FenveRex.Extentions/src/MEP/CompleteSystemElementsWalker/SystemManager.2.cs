@@ -95,7 +95,7 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                                     if ((cConnection.Owner) == null || visited.Contains(cConnection.Owner.Id))
                                         continue;
 
-                                    if ((cConnection.Owner) != null && ((ElementId)cConnection.Owner.Id) == ((ElementId)parentConnector.Owner.Id))
+                                    if ((cConnection.Owner) != null && cConnection.Owner.Id == parentConnector.Owner.Id)
                                         continue;
 
                                     // Pipes that are not range pipes are never followed, so the
@@ -211,7 +211,7 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                     {
                         foreach (Connector conn in c.AllRefs)
                         {
-                            if ((conn.Owner) != null && ((ElementId)conn.Owner.Id).IntegerValue != ((ElementId)c.Owner.Id).IntegerValue)
+                            if ((conn.Owner) != null && conn.Owner.Id.IntegerValue != c.Owner.Id.IntegerValue)
                             {
                                 if ((conn.Owner).Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeFitting)
                                 {

@@ -88,8 +88,8 @@ namespace FenveRex.Extentions.MEP.CompleteSystemElementsWalker
                         int inConnectors = 0;
                         // Angles are multiplied by 100 and truncated, so a right angle (1.5708
                         // rad) compares as 157 and a straight run compares as 0.
-                        double dirAngleIn = (double)((int)(te.ConnectorIn.Angle * 100));
-                        double dirAngleOut = (double)((int)(te.ConnectorOut.Angle * 100));
+                        double dirAngleIn = (int)(te.ConnectorIn.Angle * 100);
+                        double dirAngleOut = (int)(te.ConnectorOut.Angle * 100);
                         Parameter centerRadius = mfi.GetParameter(SystemGlobalParameters.CenterRadius_ParameterName);
                         Parameter nominalDiameter = mfi.GetParameter(SystemGlobalParameters.NominalDiameter_ParameterName);
                         // Only piping-domain connectors are counted. A tee whose connectors have

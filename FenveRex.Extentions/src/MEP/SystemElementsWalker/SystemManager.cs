@@ -762,7 +762,7 @@ namespace FenveRex.Extentions.MEP.SystemElementsWalker {
                 double mepLenght = 0;
                 if (e.Element is MEPCurve) {
                     MEPCurve mep = (MEPCurve)e.Element;
-                    LocationCurve c_mepCurve = ((Element)mep).Location as LocationCurve;
+                    LocationCurve c_mepCurve = mep.Location as LocationCurve;
                     mepLenght = c_mepCurve.Curve.Length;
                 }
 

@@ -60,7 +60,7 @@ namespace FenveRex.Extentions.UValue.Utils
                         if (null == doc) continue;
 
                         FilteredElementCollector col = new FilteredElementCollector(doc);
-                        if (categotyID != -1) col.OfCategoryId(new ElementId((int)categotyID));
+                        if (categotyID != -1) col.OfCategoryId(new ElementId(categotyID));
 
                         IList<Element> elements = null;
                         if (this._fromModelData)

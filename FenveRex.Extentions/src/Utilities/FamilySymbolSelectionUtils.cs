@@ -65,9 +65,7 @@ namespace FenveRex.Extentions.Utilities
             // opening naming controller and the given controller.
             CBW.buttonTypeNameConfigurationVisible(true);
 
-            OpeningsTypeNamingController o_tnc = new OpeningsTypeNamingController();
-
-            CBW.TypeNamingController = o_tnc;
+            CBW.TypeNamingController = new OpeningsTypeNamingController();
 
             Category cat = uiApp.ActiveUIDocument.Document.Settings.Categories.get_Item(category);
 

@@ -26,8 +26,7 @@ namespace FenveRex.Extentions.Utilities
             Process process = Process.GetCurrentProcess();
             // MainWindowHandle is zero when the process has no visible main window, giving an
             // ownerless dialog.
-            IntPtr hwnd = process.MainWindowHandle;
-            return hwnd;
+            return process.MainWindowHandle;
         }
 
         public IntPtr Handle

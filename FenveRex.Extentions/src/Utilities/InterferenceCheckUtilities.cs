@@ -560,8 +560,7 @@ namespace FenveRex.Extentions.Utilities
                 modifyForm.MinimizeFormOnAdjustView = true;
                 modifyForm.RefreshActiveViewAfterFormIsActivated = true;
 
-                Modify2CommonCommandsForInterference tempController = new Modify2CommonCommandsForInterference();
-                modifyForm.FormController = tempController;
+                modifyForm.FormController = new Modify2CommonCommandsForInterference();
 
 
                 Common.Controls.Modify2.Controllers.ModifyModlessFormControls.Modless_MulticonfigurationController modlessMultiConfigurationController = new Common.Controls.Modify2.Controllers.ModifyModlessFormControls.Modless_MulticonfigurationController("I_MC");

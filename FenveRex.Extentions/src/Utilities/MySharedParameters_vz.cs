@@ -320,7 +320,6 @@ namespace FenveRex.Extentions.Utilities
 
 		public static DefinitionFile AccessOrCreateExternalSharedParameterFile(Application app, string SharedParameterFileName)
 		{
-			DefinitionFile result = null;
 			string fileName = ApplicationData.GetFileName(SharedParameterFileName, false);
 			Computer computer = new Computer();
 			// Creates an empty Unicode file when none exists, so the host can open it as a shared
@@ -330,13 +329,11 @@ namespace FenveRex.Extentions.Utilities
 				computer.FileSystem.WriteAllText(fileName, string.Empty, false, Encoding.Unicode);
 			}
 			app.SharedParametersFilename = fileName;
-			result = app.OpenSharedParameterFile();
-			return result;
+			return app.OpenSharedParameterFile();
 		}
 
 		public static DefinitionFile AccessOrCreateExternalSharedParameterFile(UIApplication app, string SharedParameterFileName, bool DeleteIfExist)
 		{
-			DefinitionFile result = null;
 			string fileName = ApplicationData.GetFileName(SharedParameterFileName, DeleteIfExist);
 			Computer computer = new Computer();
 			if (!computer.FileSystem.FileExists(fileName))
@@ -344,8 +341,7 @@ namespace FenveRex.Extentions.Utilities
 				computer.FileSystem.WriteAllText(fileName, string.Empty, false, Encoding.Unicode);
 			}
 			app.Application.SharedParametersFilename = fileName;
-			result = app.Application.OpenSharedParameterFile();
-			return result;
+			return app.Application.OpenSharedParameterFile();
 		}
 
 		/// <summary>
@@ -355,7 +351,6 @@ namespace FenveRex.Extentions.Utilities
 		/// </summary>
 		public static DefinitionFile AccessOrCreateExternalSharedParameterFile(UIApplication app, string SharedParameterFileName, Dictionary<string, Definition> paramDefs)
 		{
-			DefinitionFile result = null;
 			string fileName = ApplicationData.GetFileName(SharedParameterFileName, false);
 			Computer computer = new Computer();
 			if (!computer.FileSystem.FileExists(fileName))
@@ -415,8 +410,7 @@ namespace FenveRex.Extentions.Utilities
 				streamReader.Close();
 			}
 			app.Application.SharedParametersFilename = fileName;
-			result = app.Application.OpenSharedParameterFile();
-			return result;
+			return app.Application.OpenSharedParameterFile();
 		}
 	}
  

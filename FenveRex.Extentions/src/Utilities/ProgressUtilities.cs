@@ -62,9 +62,7 @@ namespace FenveRex.Extentions.Utilities
             try
             {
 
-                string titleBarText = ConfigAppDomain.GetComponentDisplayName();
-
-                Progress.Show(titleBarText, true);
+                Progress.Show(ConfigAppDomain.GetComponentDisplayName(), true);
                 Progress.SetStatus(statusText);
             }
             catch (Exception ex)
@@ -80,9 +78,7 @@ namespace FenveRex.Extentions.Utilities
             {
                 // The code is turned into text here and then shown through Show(string), which
                 // also sets the flag again.
-                string statusText= TranslationUtilities.GetMessageText( statusTextCode);
-
-                ProgressUtilities.Show( statusText);
+                ProgressUtilities.Show(TranslationUtilities.GetMessageText( statusTextCode));
             }
             catch (Exception ex)
             {

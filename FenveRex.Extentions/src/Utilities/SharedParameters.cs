@@ -1119,8 +1119,6 @@ namespace FenveRex.Extentions.Utilities
         /// </summary>
         public static DefinitionFile AccessOrCreateExternalSharedParameterFile(Autodesk.Revit.ApplicationServices.Application application, string SharedParameterFileName, bool DeleteIfExist, bool UseCommonFileForTools = false, bool fileNameIsFullPath = false)
         {
-            DefinitionFile definitionFile = null;
-
             string pathToShared = "";
             if (fileNameIsFullPath)
             {
@@ -1145,9 +1143,7 @@ namespace FenveRex.Extentions.Utilities
             // for this call. CreateSharedWithFileRestore saves and restores it around its own call
             // to CreateShared.
             application.SharedParametersFilename = pathToShared;
-            definitionFile = application.OpenSharedParameterFile();
-
-            return definitionFile;
+            return application.OpenSharedParameterFile();
         }
 
         /// <summary>

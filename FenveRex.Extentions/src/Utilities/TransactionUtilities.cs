@@ -79,12 +79,10 @@ namespace FenveRex.Extentions.Utilities
 
         public static TransactionStatus GetStatus(Transaction transaction)
         {
-            TransactionStatus ts;
             try
             {
 
-                ts = transaction.GetStatus();
-                return ts;
+                return transaction.GetStatus();
             }
             catch (Exception ex)
             {

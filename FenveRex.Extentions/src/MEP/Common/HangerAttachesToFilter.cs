@@ -68,8 +68,7 @@ namespace FenveRex.Extentions.MEP.Common
         /// </summary>
         public string GetCategoryListAsString()
         {
-            string ret = "Roofs, Floors, Structural Foundations, Structural Framing, RefrecePlane";
-            return ret;
+            return "Roofs, Floors, Structural Foundations, Structural Framing, RefrecePlane";
         }
     }
 }

@@ -1450,8 +1450,7 @@ namespace FenveRex.Extentions.MEP.Common
                     return false;
                 }
 
-                XYZ nearestPoint1 = nearestPoint;
-                XYZ wallDirection = point.GetVector(nearestPoint1);
+                XYZ wallDirection = point.GetVector(nearestPoint);
                 wallDirection.AngleTo(familyInstance.FacingOrientation);
                 bool isFromType = false;
                 Parameter para = familyInstance.GetParameter_InstanceOrType(ConnectionRotated_ParameterName,

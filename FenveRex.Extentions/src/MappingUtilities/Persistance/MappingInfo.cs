@@ -202,11 +202,10 @@ namespace FenveRex.Extentions.MappingUtilities.Persistance
                 {
                     if (!string.IsNullOrWhiteSpace(SchemaUtils.GetEntityValueString(schema, document.ProjectInformation, Mapping_FieldName)))
                     {
-                        MappingProjectInfoPersistance save = MappingProjectInfoPersistance.InitPersistance(document,
+                        return MappingProjectInfoPersistance.InitPersistance(document,
                             Mapping_SchemaName,
                             Mapping_FieldName, Mapping_Documentation,
                             Mapping_Persistance_GUID);
-                        return save;
                     }
                 }
 

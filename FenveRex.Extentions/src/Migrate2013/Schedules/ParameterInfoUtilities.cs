@@ -67,8 +67,7 @@ namespace FenveRex.Extentions.Migrate2013.Schedules
                                     // Converts from the info's display unit to the found
                                     // parameter's display unit. If neither element has the
                                     // parameter, the parsed number is written unconverted.
-                                    var newValue = MyUnit.CovertBetweenValues(value, pi.DisplayUnitType, newParameter.DisplayUnitType);
-                                    value = newValue;
+                                    value = MyUnit.CovertBetweenValues(value, pi.DisplayUnitType, newParameter.DisplayUnitType);
                                 }
                             }
                             dr[columnName] = value;

@@ -633,9 +633,7 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheck
 
                 // Extruded from the start point along the curve direction for the full line
                 // length, so the sleeve covers the curve exactly end to end.
-                Solid solid1 = GeometryCreationUtilities.CreateExtrusionGeometry(curveLoopList, axis, locationCurve.Length);
-
-                return solid1;
+                return GeometryCreationUtilities.CreateExtrusionGeometry(curveLoopList, axis, locationCurve.Length);
             }
             catch (Exception e)
             {
@@ -716,10 +714,7 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheck
 
                 // The negated connector Z points the extrusion back from the connector into the
                 // instance side.
-                Solid buildingSolid = GeometryCreationUtilities.CreateExtrusionGeometry(curveLoopList, newAxis * -1, height);
-
-
-                return buildingSolid;
+                return GeometryCreationUtilities.CreateExtrusionGeometry(curveLoopList, newAxis * -1, height);
             }
             catch (Exception e)
             {
@@ -848,10 +843,7 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheck
                 }
                 // The revolution starts at the profile's own plane. For the half case it sweeps pi
                 // to the axis2 side only.
-                Solid solid1 = GeometryCreationUtilities.CreateRevolvedGeometry(frame,curveLoopList, 0, angle);
-
-
-                return solid1;
+                return GeometryCreationUtilities.CreateRevolvedGeometry(frame,curveLoopList, 0, angle);
             }
             catch (Exception e)
             {

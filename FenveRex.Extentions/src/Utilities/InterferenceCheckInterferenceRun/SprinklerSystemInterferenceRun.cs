@@ -304,9 +304,7 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheckInterferenceRun
             List<CurveLoop> ruleProfile =
                  CurveArrayUtils.GetCircle(element.Document.Application, startPoint, radius, xBasisY, xBasisX);
             // The extrusion covers exactly the line length, starting at end 0.
-            Solid proximitySolid =
-                    GeometryCreationUtilities.CreateExtrusionGeometry(ruleProfile, direction, pipeCenterLine.Length);
-            return proximitySolid;
+            return GeometryCreationUtilities.CreateExtrusionGeometry(ruleProfile, direction, pipeCenterLine.Length);
         }
 
         /// <summary>
@@ -340,9 +338,7 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheckInterferenceRun
             #endregion
             List<CurveLoop> ruleProfile =
             CurveArrayUtils.GetCircle(familyInstance.Document.Application, eLocationPnt, radius, instanceTransform.BasisX, instanceTransform.BasisY);
-            Solid proximitySolid =
-                    GeometryCreationUtilities.CreateExtrusionGeometry(ruleProfile, instanceTransform.BasisZ, height);
-            return proximitySolid;
+            return GeometryCreationUtilities.CreateExtrusionGeometry(ruleProfile, instanceTransform.BasisZ, height);
         }
 
         /// <summary>

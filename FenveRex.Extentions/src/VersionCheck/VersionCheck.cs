@@ -66,9 +66,9 @@ namespace FenveRex.Extentions.VersionCheck
                     // matches.
                     string pattern = "\\d\\d\\d\\d_\\d\\d\\d\\d\\d\\d\\d\\d";
 
-                    Regex regularreg = new Regex(pattern);
+                    Regex buildVersionRegex = new Regex(pattern);
 
-                    if (regularreg.IsMatch(actualBuildVersion))
+                    if (buildVersionRegex.IsMatch(actualBuildVersion))
                     {
                         int minorVersion = currentPackageVersionMinor;
                         string currentMinorVersion = string.Empty;

@@ -145,21 +145,21 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheckInterferenceRun
                                     {
                                         XYZ pointMin = bbXYZ.Min;
                                         XYZ pointMax = bbXYZ.Max;
-                                        XYZ pointMin1 = new XYZ(pointMax.X, pointMax.Y, pointMin.Z);
+                                        XYZ projectedPoint = new XYZ(pointMax.X, pointMax.Y, pointMin.Z);
                                         // Half the plan diagonal of the bounding box; e.g. a 0.4
                                         // by 0.3 box gives diagonal 0.5 and radius 0.25, then
                                         // raised to defaultRadius if smaller.
-                                        double radius = pointMin1.DistanceTo(pointMin);
+                                        double radius = projectedPoint.DistanceTo(pointMin);
                                         radius = radius / 2;
                                         if (radius < defaultRadius)
                                         {
                                             radius = defaultRadius;
                                         }
-                                        XYZ pointMin2 = new XYZ(pointMin.X, pointMin.Y, pointMax.Z);
+                                        XYZ maxProjected = new XYZ(pointMin.X, pointMin.Y, pointMax.Z);
 
                                         // Starts as the box height, used when no face qualifies
                                         // below.
-                                        double sprinklerMountHeight = pointMin2.DistanceTo(pointMin);
+                                        double sprinklerMountHeight = maxProjected.DistanceTo(pointMin);
                                         List<Face> faces = NordeMex.Geometry.FaceUtils.GetFacesAll(familyInstance);
                                         if (faces != null && faces.Count > 0)
                                         {

@@ -202,11 +202,10 @@ namespace FenveRex.Extentions.MappingUtilities.Persistance
                 {
                     if (!string.IsNullOrWhiteSpace(SchemaUtils.GetEntityValueString(schema, document.ProjectInformation, Mapping_FieldName)))
                     {
-                        MappingProjectInfoPersistance save = MappingProjectInfoPersistance.InitPersistance(document,
+                        return MappingProjectInfoPersistance.InitPersistance(document,
                             Mapping_SchemaName,
                             Mapping_FieldName, Mapping_Documentation,
                             Mapping_Persistance_GUID);
-                        return save;
                     }
                 }
 
@@ -256,18 +255,18 @@ namespace FenveRex.Extentions.MappingUtilities.Persistance
             {
                 if (main[Code_FieldName].ToString() == CodeID)
                 {
-                    MappingInfo openeinInfo = null;
+                    MappingInfo mappingInfo = null;
                     try
                     {
                         if (!string.IsNullOrWhiteSpace(main[Value_FieldName].ToString()))
                         {
-                            openeinInfo = NordeMex.Utilities.SerializationUtils.Serializer.DeserializeXml(main[Value_FieldName].ToString(), typeof(MappingInfo)) as MappingInfo;
+                            mappingInfo = NordeMex.Utilities.SerializationUtils.Serializer.DeserializeXml(main[Value_FieldName].ToString(), typeof(MappingInfo)) as MappingInfo;
                         }
                     }
                     catch
                     {
                     }
-                    return openeinInfo;
+                    return mappingInfo;
                 }
             }
             return null;

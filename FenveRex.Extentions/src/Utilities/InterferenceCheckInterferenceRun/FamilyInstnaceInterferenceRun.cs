@@ -145,21 +145,21 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheckInterferenceRun
                                     {
                                         XYZ pointMin = bbXYZ.Min;
                                         XYZ pointMax = bbXYZ.Max;
-                                        XYZ pointMin1 = new XYZ(pointMax.X, pointMax.Y, pointMin.Z);
+                                        XYZ projectedPoint = new XYZ(pointMax.X, pointMax.Y, pointMin.Z);
                                         // Half the plan diagonal of the bounding box; e.g. a 0.4
                                         // by 0.3 box gives diagonal 0.5 and radius 0.25, then
                                         // raised to defaultRadius if smaller.
-                                        double radius = pointMin1.DistanceTo(pointMin);
+                                        double radius = projectedPoint.DistanceTo(pointMin);
                                         radius = radius / 2;
                                         if (radius < defaultRadius)
                                         {
                                             radius = defaultRadius;
                                         }
-                                        XYZ pointMin2 = new XYZ(pointMin.X, pointMin.Y, pointMax.Z);
+                                        XYZ maxProjected = new XYZ(pointMin.X, pointMin.Y, pointMax.Z);
 
                                         // Starts as the box height, used when no face qualifies
                                         // below.
-                                        double sprinklerMountHeight = pointMin2.DistanceTo(pointMin);
+                                        double sprinklerMountHeight = maxProjected.DistanceTo(pointMin);
                                         List<Face> faces = NordeMex.Geometry.FaceUtils.GetFacesAll(familyInstance);
                                         if (faces != null && faces.Count > 0)
                                         {
@@ -204,7 +204,7 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheckInterferenceRun
 
                                         // Extruded away from the connector direction by the mount
                                         // height, giving the zone cylinder.
-                                        Solid solid2 = GeometryCreationUtilities.CreateExtrusionGeometry(curveLoops,-connector.CoordinateSystem.BasisZ, sprinklerMountHeight);
+                                        Solid proximitySolid = GeometryCreationUtilities.CreateExtrusionGeometry(curveLoops,-connector.CoordinateSystem.BasisZ, sprinklerMountHeight);
                                         FilteredElementCollector filteredElementCollector = new FilteredElementCollector(familyInstance.Document, roomElementIds);
                                         List<ElementId> excludingElementIds = new List<ElementId>();
                                         try
@@ -219,7 +219,7 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheckInterferenceRun
                                         excludingElementIds.Add(familyInstance.Id);
 
                                         filteredElementCollector.Excluding(excludingElementIds);
-                                        ElementIntersectsSolidFilter filter = new ElementIntersectsSolidFilter(solid2);
+                                        ElementIntersectsSolidFilter filter = new ElementIntersectsSolidFilter(proximitySolid);
                                         IList<Element> intersectedElements = filteredElementCollector.WherePasses(filter).ToElements();
                                         if (intersectedElements != null && intersectedElements.Count > 0)
                                         {

@@ -1441,7 +1441,7 @@ namespace NordeMex.ElementExtentions
         /// </summary>
         public static List<Element> GetHostedElements(Element hostElement)
         {
-            List<Element> rebars = new List<Element>();
+            List<Element> hostedElements = new List<Element>();
             try
             {
                 Outline o = BoundingBoxUtils.GetOutline(hostElement.get_BoundingBox(null));
@@ -1465,7 +1465,7 @@ namespace NordeMex.ElementExtentions
 							// for other kinds.
 							if (rb.GetHostId() == hostElement.Id)
 							{
-								SubComponentsUtils.GetAllLowestLevelSubcomonents(rb, ref rebars, true);
+								SubComponentsUtils.GetAllLowestLevelSubcomonents(rb, ref hostedElements, true);
 							}
 						}
 						else if (el is Autodesk.Revit.DB.FamilyInstance)
@@ -1477,10 +1477,10 @@ namespace NordeMex.ElementExtentions
 								{
 									var childs = new List<Element>();
 									SubComponentsUtils.GetAllLowestLevelSubcomonents(fi, ref childs, true);
-									rebars.AddRange(childs);
+									hostedElements.AddRange(childs);
 									// Recursion follows hosting downward. Each subcomponent
 									// contributes the elements it hosts.
-									childs.ForEach(x => rebars.AddRange(GetHostedElements(x)));
+									childs.ForEach(x => hostedElements.AddRange(GetHostedElements(x)));
 								}
 							}
 						}
@@ -1499,8 +1499,8 @@ namespace NordeMex.ElementExtentions
 										{
 											var childs = new List<Element>();
 											SubComponentsUtils.GetAllLowestLevelSubcomonents(el, ref childs, true);
-											rebars.AddRange(childs);
-											childs.ForEach(x => rebars.AddRange(GetHostedElements(x)));
+											hostedElements.AddRange(childs);
+											childs.ForEach(x => hostedElements.AddRange(GetHostedElements(x)));
 										}
 									}
 								}
@@ -1512,7 +1512,7 @@ namespace NordeMex.ElementExtentions
 			{
 
 			}
-			return rebars;
+			return hostedElements;
 		}
 
 		/// <summary>
@@ -1740,14 +1740,14 @@ namespace NordeMex.ElementExtentions
         /// internal units from the instance location, one along the facing orientation and one
         /// against it. Example: location (10,5,0) facing (0,1,0) probes (10,7,0) and (10,3,0).
         /// </summary>
-        static void SetSpaceByVector(ref Autodesk.Revit.DB.Mechanical.Space space, Element element1, List<DocumentInfo> linkedDocuments = null)
+        static void SetSpaceByVector(ref Autodesk.Revit.DB.Mechanical.Space space, Element element, List<DocumentInfo> linkedDocuments = null)
         {
             double val = 2.0;
-            Autodesk.Revit.DB.FamilyInstance fi = element1 as Autodesk.Revit.DB.FamilyInstance;
+            Autodesk.Revit.DB.FamilyInstance fi = element as Autodesk.Revit.DB.FamilyInstance;
 
             if (fi != null)
             {
-                XYZ locationPoint = LocationUtils.GetLocationPointPoint(element1);
+                XYZ locationPoint = LocationUtils.GetLocationPointPoint(element);
                 if (locationPoint == null)
                 {
                     return;
@@ -1766,35 +1766,35 @@ namespace NordeMex.ElementExtentions
 					// Clearing the element makes SetSpace search only the document passed in.
 					// Without this, SetSpace would go on to query the linked document with host
 					// coordinates whenever the first lookup fails.
-					element1 = null;
+					element = null;
 
 
 				}
 
 
-				Autodesk.Revit.DB.Mechanical.Space space1 = null;
-                Autodesk.Revit.DB.Mechanical.Space space2 = null;
+				Autodesk.Revit.DB.Mechanical.Space facingSpace = null;
+                Autodesk.Revit.DB.Mechanical.Space oppositeSpace = null;
 
                 XYZ facingOrientation = fi.FacingOrientation;
-                XYZ scaleVector = locationPoint + facingOrientation * val;
-                SetSpace(ref space1, element1, scaleVector, origin2Doc);
+                XYZ facingPoint = locationPoint + facingOrientation * val;
+                SetSpace(ref facingSpace, element, facingPoint, origin2Doc);
 
-                XYZ xyz2 = locationPoint + facingOrientation * -1.0 * val;
-                SetSpace(ref space2, element1, xyz2, origin2Doc);
+                XYZ oppositePoint = locationPoint + facingOrientation * -1.0 * val;
+                SetSpace(ref oppositeSpace, element, oppositePoint, origin2Doc);
             
 
                 // If only one side lies in a space, that space is used. If both sides do, windows
                 // take the side against the facing orientation and everything else takes the
                 // facing side. If neither does, the ref argument is left as it was.
-                if (space2 == null && space1 != null)
+                if (oppositeSpace == null && facingSpace != null)
                 {
-                    space = space1;
+                    space = facingSpace;
                 }
-                else if (space1 == null && space2 != null)
+                else if (facingSpace == null && oppositeSpace != null)
                 {
-                    space = space2;
+                    space = oppositeSpace;
                 }
-                else if (space1 != null && space2 != null)
+                else if (facingSpace != null && oppositeSpace != null)
                 {
                     if (fi != null)
                     {
@@ -1802,13 +1802,13 @@ namespace NordeMex.ElementExtentions
                         {
                             if (fi.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
                             {
-                                space = space2;
+                                space = oppositeSpace;
                                 return;
                             }
                         }
                     }
 
-                    space = space1;
+                    space = facingSpace;
                 }
             }
         }
@@ -2095,7 +2095,7 @@ namespace NordeMex.ElementExtentions
         /// </summary>
         public static List<ElementInfoCS> ConvertElementsToElementInfoCSList(Document currentDoc, List<Element> elements, bool full, Func<Element, bool> filterElementFunction = null, Action<ElementInfoCS> collectAdditionalInfoForElement = null)
         {
-			List<ElementInfoCS> ei = new List<ElementInfoCS>();
+			List<ElementInfoCS> elementInfos = new List<ElementInfoCS>();
 			try
 			{
 				if (elements != null && elements.Count > 0)
@@ -2137,7 +2137,7 @@ namespace NordeMex.ElementExtentions
                                 {
                                 }
 
-								ei.Add(eInfo);
+								elementInfos.Add(eInfo);
 							}
 							catch
 							{
@@ -2150,7 +2150,7 @@ namespace NordeMex.ElementExtentions
 			{
 				;
 			}
-			return ei;
+			return elementInfos;
 		}
 
         public static void GetCategoryPartialElementInfoCS(List<Document> documents, Category category, ref List<ElementInfoCS> list, ElementFieldGroups agregatedGroup)
@@ -2256,9 +2256,9 @@ namespace NordeMex.ElementExtentions
                     XYZ facingOrientation = fi.FacingOrientation;
                     XYZ point = pointLocation + facingOrientation * 2.0;
                     IList<SpatialElement> spatialElementsAtPoint = CollectorUtils.GetSpatialElementsAtPoint(fi.Document, point, 2.0);
-                    foreach (SpatialElement spatialElement2 in (IEnumerable<SpatialElement>)spatialElementsAtPoint)
+                    foreach (SpatialElement foundElement in (IEnumerable<SpatialElement>)spatialElementsAtPoint)
                     {
-                        if (spatialElement2.UniqueId == spatialElement.UniqueId)
+                        if (foundElement.UniqueId == spatialElement.UniqueId)
                         {
                             return facingOrientation;
                         }
@@ -2266,10 +2266,10 @@ namespace NordeMex.ElementExtentions
 
                     facingOrientation = fi.FacingOrientation * -1.0;
                     point = pointLocation + facingOrientation * 2.0;
-                    IList<SpatialElement> spatialElementsAtPoint2 = CollectorUtils.GetSpatialElementsAtPoint(fi.Document, point, 2.0);
-                    foreach (SpatialElement spatialElement3 in (IEnumerable<SpatialElement>)spatialElementsAtPoint2)
+                    IList<SpatialElement> spatialElementsAtOppositePoint = CollectorUtils.GetSpatialElementsAtPoint(fi.Document, point, 2.0);
+                    foreach (SpatialElement foundElement in (IEnumerable<SpatialElement>)spatialElementsAtOppositePoint)
                     {
-                        if (spatialElement3.UniqueId == spatialElement.UniqueId)
+                        if (foundElement.UniqueId == spatialElement.UniqueId)
                         {
                             return facingOrientation;
                         }

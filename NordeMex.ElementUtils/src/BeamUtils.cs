@@ -1109,7 +1109,7 @@ namespace NordeMex.ElementUtils
             double wallWidth = curtainWall.Width;
             double wallLength = ParameterUtils.GetParameter(curtainWall, "Length").AsDouble();
             double wallUnconnectedHeight = ParameterUtils.GetParameter(curtainWall, "Unconnected Height").AsDouble();
-            double oMakabyt = ParameterUtils.GetParameter(curtainWall, BuiltInParameter.WALL_BASE_OFFSET).AsDouble();
+            double baseOffset = ParameterUtils.GetParameter(curtainWall, BuiltInParameter.WALL_BASE_OFFSET).AsDouble();
 
             LocationCurve loc = (curtainWall.Location) as LocationCurve;
             Line line = loc.Curve as Line;
@@ -1120,7 +1120,7 @@ namespace NordeMex.ElementUtils
             Level level = LevelUtils.Level(curtainWall);
 
             puntoMedio = new XYZ(puntoMedio.X, puntoMedio.Y,
-                puntoMedio.Z + Height + GetBeamH(optimalCurtainBeam) + oMakabyt - level.Elevation);
+                puntoMedio.Z + Height + GetBeamH(optimalCurtainBeam) + baseOffset - level.Elevation);
 
             FamilyInstance fi = uiApp.ActiveUIDocument.Document.Create.NewFamilyInstance(puntoMedio, optimalCurtainBeam, level, StructuralType.Beam);
 
@@ -1184,8 +1184,8 @@ namespace NordeMex.ElementUtils
             }
             else
             {
-                XYZ tmp = new XYZ(-element.FacingOrientation.X, element.FacingOrientation.Y, 0);
-                ang = beam.FacingOrientation.AngleTo(-tmp);
+                XYZ mirroredFacing = new XYZ(-element.FacingOrientation.X, element.FacingOrientation.Y, 0);
+                ang = beam.FacingOrientation.AngleTo(-mirroredFacing);
             }
 
             Line axisR = LineUtils.NewLineBound(loc.Point, loc.Point - new XYZ(0, 0, 1));
@@ -1269,8 +1269,8 @@ namespace NordeMex.ElementUtils
             }
             else
             {
-                XYZ tmp = new XYZ(-curtainWall.Orientation.X, curtainWall.Orientation.Y, 0);
-                ang = beam.FacingOrientation.AngleTo(-tmp);
+                XYZ mirroredOrientation = new XYZ(-curtainWall.Orientation.X, curtainWall.Orientation.Y, 0);
+                ang = beam.FacingOrientation.AngleTo(-mirroredOrientation);
             }
 
             Line axisR = LineUtils.NewLineBound(puntoMedio, puntoMedio - new XYZ(0, 0, 1));
@@ -1291,7 +1291,7 @@ namespace NordeMex.ElementUtils
         public static void Insert(UIApplication uiApp, HashSet<Element> relatedElements, HashSet<FamilySymbol> family, string quantity, string SortOptimization, bool fixType)
         {
             List<FamilySymbol> unionBeams = new List<FamilySymbol>();
-            int q = System.Convert.ToInt16(quantity);
+            int beamCount = System.Convert.ToInt16(quantity);
             
             if(fixType)
             {
@@ -1330,18 +1330,18 @@ namespace NordeMex.ElementUtils
 
                         FamilySymbol familyOptimalBeam = null;
                         FamilySymbol[] optimalSet = new FamilySymbol[2];
-                        // optimalSet keeps the two empty slots it starts with unless q is 2. The
-                        // later q checks are therefore the only guard against using it.
-                        if (q == 1)
+                        // optimalSet keeps the two empty slots it starts with unless beamCount is 2. The
+                        // later beamCount checks are therefore the only guard against using it.
+                        if (beamCount == 1)
                         {
                             familyOptimalBeam = _FindOptimalBeam(uiApp, fi, unionBeams, SortOptimization);                        
                         }
-                        else if (q == 2)
+                        else if (beamCount == 2)
                         {
                             optimalSet = FindOptimalBeamSet(uiApp, fi, unionBeams, SortOptimization);
                         }
 
-                        if (q == 1 && familyOptimalBeam != null)
+                        if (beamCount == 1 && familyOptimalBeam != null)
                         {
                             FamilyInstance newBeam = _CreateBeam(uiApp, fi, familyOptimalBeam);
 
@@ -1354,7 +1354,7 @@ namespace NordeMex.ElementUtils
                             _RotateBeam(uiApp, fi, newBeam);
                             _MoveBeam(uiApp, fi, newBeam, 0);
                         }
-                        else if (q == 2)
+                        else if (beamCount == 2)
                         {
                             // A null second slot means no matching pair was found, so slot 0 holds
                             // the single-beam fallback.

@@ -93,20 +93,20 @@ namespace NordeMex.ElementUtils
                 Parameter parameter = ParameterUtils.GetParameter(element, BuiltInParameter.ELEM_TYPE_PARAM);
                 if (parameter != null)
                 {
-                    Parameter parameter2 = null;
+                    Parameter nameParameter = null;
                     ElementId typeId = parameter.AsElementId();
                     Element type = CollectorUtils.GetElement(element.Document, typeId);
                     if (type != null)
                     {
-                        parameter2 = ParameterUtils.GetParameter(type, BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM);
-                        if (parameter2 != null)
+                        nameParameter = ParameterUtils.GetParameter(type, BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM);
+                        if (nameParameter != null)
                         {
-                            familyName = parameter2.AsString();
+                            familyName = nameParameter.AsString();
                         }
-                        parameter2 = ParameterUtils.GetParameter(type, BuiltInParameter.SYMBOL_NAME_PARAM);
-                        if (parameter2 != null)
+                        nameParameter = ParameterUtils.GetParameter(type, BuiltInParameter.SYMBOL_NAME_PARAM);
+                        if (nameParameter != null)
                         {
-                            typeName = parameter2.AsString();
+                            typeName = nameParameter.AsString();
                         }
                     }
                     else
@@ -116,20 +116,20 @@ namespace NordeMex.ElementUtils
                         // the other.
                         try
                         {
-                            parameter2 = ParameterUtils.GetParameter(element, BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM);
-                            if (parameter2 != null)
+                            nameParameter = ParameterUtils.GetParameter(element, BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM);
+                            if (nameParameter != null)
                             {
-                                familyName = parameter2.AsString();
+                                familyName = nameParameter.AsString();
                             }
                         }
                         catch { }
 
                         try
                         {
-                            parameter2 = ParameterUtils.GetParameter(element, BuiltInParameter.SYMBOL_NAME_PARAM);
-                            if (parameter2 != null)
+                            nameParameter = ParameterUtils.GetParameter(element, BuiltInParameter.SYMBOL_NAME_PARAM);
+                            if (nameParameter != null)
                             {
-                                typeName = parameter2.AsString();                               
+                                typeName = nameParameter.AsString();                               
                             }
                         }
                         catch { }
@@ -176,20 +176,20 @@ namespace NordeMex.ElementUtils
                 Parameter parameter = ParameterUtils.GetParameter(element, BuiltInParameter.ELEM_TYPE_PARAM);
                 if (parameter != null)
                 {
-                    Parameter parameter2 = null;
+                    Parameter nameParameter = null;
                     ElementId typeId = parameter.AsElementId();
                     Element type = CollectorUtils.GetElement(element.Document, typeId);
                     if (type != null)
                     {
-                        parameter2 = ParameterUtils.GetParameter(type, BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM);
-                        if (parameter2 != null)
+                        nameParameter = ParameterUtils.GetParameter(type, BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM);
+                        if (nameParameter != null)
                         {
-                            familyName = parameter2.AsString();
+                            familyName = nameParameter.AsString();
                         }
-                        parameter2 = ParameterUtils.GetParameter(type, BuiltInParameter.SYMBOL_NAME_PARAM);
-                        if (parameter2 != null)
+                        nameParameter = ParameterUtils.GetParameter(type, BuiltInParameter.SYMBOL_NAME_PARAM);
+                        if (nameParameter != null)
                         {
-                            typeName = parameter2.AsString();
+                            typeName = nameParameter.AsString();
                         }
                         // Both parts must be non-empty; otherwise the combined name keeps its
                         // incoming value rather than showing a half-filled "Family : " form.
@@ -202,20 +202,20 @@ namespace NordeMex.ElementUtils
                     {
                         try
                         {
-                            parameter2 = ParameterUtils.GetParameter(element, BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM);
-                            if (parameter2 != null)
+                            nameParameter = ParameterUtils.GetParameter(element, BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM);
+                            if (nameParameter != null)
                             {
-                                familyName = parameter2.AsString();
+                                familyName = nameParameter.AsString();
                             }
                         }
                         catch { }
 
                         try
                         {
-                            parameter2 = ParameterUtils.GetParameter(element, BuiltInParameter.SYMBOL_NAME_PARAM);
-                            if (parameter2 != null)
+                            nameParameter = ParameterUtils.GetParameter(element, BuiltInParameter.SYMBOL_NAME_PARAM);
+                            if (nameParameter != null)
                             {
-                                typeName = parameter2.AsString();
+                                typeName = nameParameter.AsString();
                             }
                         }
                         catch { }
@@ -420,31 +420,31 @@ namespace NordeMex.ElementUtils
                     {
                         while (enumerator.MoveNext())
                         {
-                            GeometryObject current = enumerator.Current;
-                            Solid solid = current as Solid;
+                            GeometryObject geometryObject = enumerator.Current;
+                            Solid solid = geometryObject as Solid;
                             if (solid != null)
                             {
                                 result += solid.Volume;
                             }
                         }
                     }
-                    using (IEnumerator<GeometryObject> enumerator2 = geometryElement.GetEnumerator())
+                    using (IEnumerator<GeometryObject> enumerator = geometryElement.GetEnumerator())
                     {
-                        while (enumerator2.MoveNext())
+                        while (enumerator.MoveNext())
                         {
-                            GeometryObject current2 = enumerator2.Current;
-                            GeometryInstance geometryInstance = current2 as GeometryInstance;
+                            GeometryObject geometryObject = enumerator.Current;
+                            GeometryInstance geometryInstance = geometryObject as GeometryInstance;
                             if (geometryInstance != null && geometryInstance.SymbolGeometry != null && geometryInstance.SymbolGeometry != null)
                             {
                                 // Symbol geometry is in the family's own coordinates;
                                 // untransformed geometry keeps its volume, so no transform is
                                 // applied here.
-                                foreach (GeometryObject current3 in geometryInstance.SymbolGeometry)
+                                foreach (GeometryObject symbolObject in geometryInstance.SymbolGeometry)
                                 {
-                                    Solid solid2 = current3 as Solid;
-                                    if (solid2 != null)
+                                    Solid symbolSolid = symbolObject as Solid;
+                                    if (symbolSolid != null)
                                     {
-                                        result += solid2.Volume;
+                                        result += symbolSolid.Volume;
                                     }
                                 }
                             }
@@ -498,23 +498,23 @@ namespace NordeMex.ElementUtils
                         }
                         else
                         {
-                            Parameter parameter2 = ParameterUtils.GetParameter(element, BuiltInParameter.RBS_CURVE_SURFACE_AREA);
-                            Parameter parameter3 = ParameterUtils.GetParameter(element, BuiltInParameter.RBS_CURVE_LENGTH_PARAM);
-                            if (parameter2 != null && parameter3 != null)
+                            Parameter surfaceAreaParameter = ParameterUtils.GetParameter(element, BuiltInParameter.RBS_CURVE_SURFACE_AREA);
+                            Parameter lengthParameter = ParameterUtils.GetParameter(element, BuiltInParameter.RBS_CURVE_LENGTH_PARAM);
+                            if (surfaceAreaParameter != null && lengthParameter != null)
                             {
                                 // The surface parameter already holds the total outer area, so
                                 // it is used as given.
-                                result = parameter2.AsDouble();
+                                result = surfaceAreaParameter.AsDouble();
                             }
                             else
                             {
                                 if (type != null)
                                 {
-                                    parameter2 = ParameterUtils.GetParameter(type, BuiltInParameter.RBS_CURVE_SURFACE_AREA);
-                                    parameter3 = ParameterUtils.GetParameter(type, BuiltInParameter.RBS_CURVE_LENGTH_PARAM);
-                                    if (parameter2 != null && parameter3 != null)
+                                    surfaceAreaParameter = ParameterUtils.GetParameter(type, BuiltInParameter.RBS_CURVE_SURFACE_AREA);
+                                    lengthParameter = ParameterUtils.GetParameter(type, BuiltInParameter.RBS_CURVE_LENGTH_PARAM);
+                                    if (surfaceAreaParameter != null && lengthParameter != null)
                                     {
-                                        result = parameter2.AsDouble();
+                                        result = surfaceAreaParameter.AsDouble();
                                     }
                                 }
                             }
@@ -582,10 +582,10 @@ namespace NordeMex.ElementUtils
                 {
                     foreach (CompoundStructureLayer layer in layers)
                     {
-                        Element element2 = CollectorUtils.GetElement(element.Document, layer.MaterialId.IntegerValue);
-                        if (element2 is Material)
+                        Element layerElement = CollectorUtils.GetElement(element.Document, layer.MaterialId.IntegerValue);
+                        if (layerElement is Material)
                         {
-                            result = (element2 as Material);
+                            result = (layerElement as Material);
                             if (first)
                             {
                                 break;
@@ -708,12 +708,12 @@ namespace NordeMex.ElementUtils
             try
             {
                 Document document = element.Document;
-                ElementId elementId2 = element.ChangeTypeId(elementId);
-                if (elementId2.IntegerValue != -1)
+                ElementId newTypeId = element.ChangeTypeId(elementId);
+                if (newTypeId.IntegerValue != -1)
                 {
-                    element = CollectorUtils.GetElement(document, elementId2);
+                    element = CollectorUtils.GetElement(document, newTypeId);
                 }
-                return elementId2;
+                return newTypeId;
             }
             catch (Exception ex)
             {
@@ -731,12 +731,12 @@ namespace NordeMex.ElementUtils
             try
             {
                 Document document = element.Document;
-                ElementId elementId2 = element.ChangeTypeId(elementId);
-                if (elementId2.IntegerValue != -1)
+                ElementId newTypeId = element.ChangeTypeId(elementId);
+                if (newTypeId.IntegerValue != -1)
                 {
-                    element = CollectorUtils.GetElement(document, elementId2);
+                    element = CollectorUtils.GetElement(document, newTypeId);
                 }
-                return elementId2;
+                return newTypeId;
             }
             catch (Exception ex)
             {
@@ -842,10 +842,10 @@ namespace NordeMex.ElementUtils
                     {
                         try
                         {
-                            Element element2 = CollectorUtils.GetElement(element.Document, parameterValue as ElementId);
-                            if (element2 != null)
+                            Element systemType = CollectorUtils.GetElement(element.Document, parameterValue as ElementId);
+                            if (systemType != null)
                             {
-                                result = element2.Name;
+                                result = systemType.Name;
                             }
                         }
                         catch

@@ -1092,17 +1092,17 @@ namespace NordeMex.ElementUtils
         {
             try
             {
-                List<Parameter> temp = new List<Parameter>();
+                List<Parameter> parameters = new List<Parameter>();
                 foreach (Parameter item in ParameterUtils.ParametersSet(element))
                 {
                     // Parameters are returned in the element's ordered parameter sequence. If an
                     // exception occurs, null is returned instead of an empty list.
                     if (item.Definition.ParameterType == parameterType)
                     {
-                        temp.Add(item);
+                        parameters.Add(item);
                     }
                 }
-                return temp;
+                return parameters;
             }
             catch (Exception ev)
             {

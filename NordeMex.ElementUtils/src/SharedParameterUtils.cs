@@ -72,10 +72,10 @@ namespace NordeMex.ElementUtils
                                             {
                                                 foreach (Element e in elems)
                                                 {
-                                                    Autodesk.Revit.DB.Parameter tmp = ParameterUtils.GetParameter(e, parameterName);
-                                                    if (tmp != null && tmp.IsShared == true)
+                                                    Autodesk.Revit.DB.Parameter parameter = ParameterUtils.GetParameter(e, parameterName);
+                                                    if (parameter != null && parameter.IsShared == true)
                                                     {
-                                                        return tmp;
+                                                        return parameter;
                                                     }
                                                 }
                                             }

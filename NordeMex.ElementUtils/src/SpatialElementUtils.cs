@@ -1136,11 +1136,11 @@ namespace NordeMex.ElementUtils
                 // oFaces is always replaced, so any list passed in is discarded.
                 oFaces = new List<Autodesk.Revit.DB.Face>();
 
-                List<XYZ> temOfIntersecitons = new List<XYZ>();
+                List<XYZ> intersectionPoints = new List<XYZ>();
 
-                List<Autodesk.Revit.DB.Face> temOfFaces = GetClosedShellFaces(oElement);
+                List<Autodesk.Revit.DB.Face> shellFaces = GetClosedShellFaces(oElement);
 
-                foreach (Autodesk.Revit.DB.Face oFace in temOfFaces)
+                foreach (Autodesk.Revit.DB.Face oFace in shellFaces)
                 {
                     try
                     {
@@ -1160,13 +1160,13 @@ namespace NordeMex.ElementUtils
                                 {
                                     if (oResult is IntersectionResult)
                                     {
-                                        var res1 = ((IntersectionResult)oResult);
+                                        var intersectionResult = ((IntersectionResult)oResult);
 
-                                        if (res1.XYZPoint != null)
+                                        if (intersectionResult.XYZPoint != null)
                                         {
-                                            XYZ intresection = res1.XYZPoint;
+                                            XYZ intresection = intersectionResult.XYZPoint;
 
-                                            temOfIntersecitons.Add(intresection);
+                                            intersectionPoints.Add(intresection);
 
                                             oFaces.Add(oFace);
                                         }
@@ -1180,7 +1180,7 @@ namespace NordeMex.ElementUtils
 
                 }
 
-                return temOfIntersecitons;
+                return intersectionPoints;
 
             }
             catch(Exception ex)
@@ -1498,9 +1498,9 @@ namespace NordeMex.ElementUtils
                 double Z4 = curves.Max(x => CurveUtils.GetEndPoint(x, 1).Z);
 
                 double baseOffsetZ = new List<double>() { Z1 , Z2}.Min();
-                double upol = new List<double>() { Z3 , Z4}.Max();
+                double topZ = new List<double>() { Z3 , Z4}.Max();
 
-                double height = upol - baseOffsetZ;
+                double height = topZ - baseOffsetZ;
 
                 return height;
             }

@@ -234,14 +234,14 @@ namespace NordeMex.ElementUtils
                     Line horizontalNormalized = LineUtils.GetHorizontalLineFromStartPoint(relatedCurve);
                     XYZ vectorOfRelatedCurve = VectorUtils.GetVectorOfCurve(horizontalNormalized);
                     XYZ dirVector = VectorUtils.GetFamilyInstanceCrossProduct(familyInstance);
-                    Double angle2 = vectorOfRelatedCurve.AngleOnPlaneTo(familyInstance.HandOrientation, dirVector);
-                    Double angle3 = angle2 - angle;
+                    Double handAngle = vectorOfRelatedCurve.AngleOnPlaneTo(familyInstance.HandOrientation, dirVector);
+                    Double rotationAngle = handAngle - angle;
                     try
                     {
-                        if (Math.Abs(angle3) > 0.001)
+                        if (Math.Abs(rotationAngle) > 0.001)
                         {
                             Line axis = LineUtils.NewLineUnbound(point, dirVector * -1);
-                            RotateElement(uiApp.ActiveUIDocument.Document, familyInstance.Id, axis, angle3, true);
+                            RotateElement(uiApp.ActiveUIDocument.Document, familyInstance.Id, axis, rotationAngle, true);
                         }
 
                     }
@@ -276,11 +276,11 @@ namespace NordeMex.ElementUtils
                     // the document.
                     DocumentRefreshUtils.RegenerateWithRefreshActiveView(doc);
 
-                    var cl = CollectorUtils.GetElement(doc, ids[0]);
-                    if (cl != null)
+                    var copy = CollectorUtils.GetElement(doc, ids[0]);
+                    if (copy != null)
                     {
                         st.Commit();
-                        return cl;
+                        return copy;
                     }
                 }
             }
@@ -423,10 +423,10 @@ namespace NordeMex.ElementUtils
                 {
                     try
                     {
-                        Element elem2 = CollectorUtils.GetElement(document, id);
-                        if (elem2 != null)
+                        Element elem = CollectorUtils.GetElement(document, id);
+                        if (elem != null)
                         {
-                            newList.Insert(elem2);
+                            newList.Insert(elem);
                         }
                     }
                     catch
@@ -453,14 +453,14 @@ namespace NordeMex.ElementUtils
                 Document document = view.Document;
                 ICollection<ElementId> writtenElementsIds = LinearArray.ArrayElementWithoutAssociation(document, view, id, count, translationToAnchorMember, arrayAnchorMember);
 
-                foreach (ElementId id1 in writtenElementsIds)
+                foreach (ElementId writtenId in writtenElementsIds)
                 {
                     try
                     {
-                        Element elem2 = CollectorUtils.GetElement(document, id1);
-                        if (elem2 != null)
+                        Element elem = CollectorUtils.GetElement(document, writtenId);
+                        if (elem != null)
                         {
-                            newList.Insert(elem2);
+                            newList.Insert(elem);
                         }
                     }
                     catch

@@ -24,12 +24,12 @@ namespace NordeMex.ElementUtils
                         if (member != null)
                         {
                             Autodesk.Revit.DB.FamilyInstance inst = member as Autodesk.Revit.DB.FamilyInstance;
-                            System.Collections.Generic.List<Autodesk.Revit.DB.Element> smbs = 
+                            System.Collections.Generic.List<Autodesk.Revit.DB.Element> memberSubComponents = 
                                 NordeMex.ElementUtils.SubComponentsUtils.GetSubComponents(inst);
                             // A member is replaced by its lowest-level sub-components only when it
                             // is a family instance with at least one sub-component; otherwise the
                             // member itself is kept.
-                            if (inst != null && smbs != null && smbs.Count > 0)
+                            if (inst != null && memberSubComponents != null && memberSubComponents.Count > 0)
                             {
                                 NordeMex.ElementUtils.SubComponentsUtils.GetAllLowestLevelSubcomonents((Autodesk.Revit.DB.Element)inst, ref subComponents, false);
                             }

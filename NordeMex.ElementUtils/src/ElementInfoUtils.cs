@@ -464,9 +464,9 @@ namespace NordeMex.ElementUtils
         {
             Element type = GetObjectTypeAsElement(element);
             double result = 0.0;
-            // These two category ids are compared as raw integers; such instances use width times
-            // height from the beam helper rather than a stored area.
-            if (element is FamilyInstance && element.Category != null && (element.Category.Id.IntegerValue == -2000023 | element.Category.Id.IntegerValue == -2000014))
+            // Door and window instances use width times height from the beam helper rather than a
+            // stored area.
+            if (element is FamilyInstance && element.Category != null && (element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors | element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows))
             {
                 FamilyInstance familyInstance = element as FamilyInstance;
                 double width = 0.0;

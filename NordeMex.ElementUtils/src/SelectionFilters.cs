@@ -442,8 +442,8 @@ namespace NordeMex.ElementUtils
             {
                 if (elem!=null && elem.Category !=null)
                 {
-                    // Matches one extra category by its raw id, as well as doors and windows.
-                    if (elem.Category.Id.IntegerValue == -2001352 ||
+                    // Matches linked models as well as doors and windows.
+                    if (elem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_RvtLinks ||
                         elem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors||
                         elem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
                     {

@@ -1249,7 +1249,7 @@ namespace FenveRex.UnitUtilities
             // The 0.000001 nudges exact midpoints upward before the division. The result is cast
             // to int, so values above int.MaxValue overflow. An untill of 0 divides to infinity or
             // NaN, and the int cast then gives an undefined value, not an exception.
-            int a = (int)Math.Round((double)(d + 0.000001) / untill) * untill;
+            int a = (int)Math.Round((d + 0.000001) / untill) * untill;
             return Convert.ToDouble(a);
         }
 

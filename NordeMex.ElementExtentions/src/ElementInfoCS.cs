@@ -1983,7 +1983,7 @@ namespace NordeMex.ElementExtentions
                 System.Reflection.FieldInfo field = typeof(ElementInfoCS).GetField(ElementInfoCS.GetPropertyName(parameterName));
                 if (field != null)
                 {
-                    return field.GetValue((object)elementInfo).ToString();
+                    return field.GetValue(elementInfo).ToString();
                 }
 
                 Autodesk.Revit.DB.Parameter par = ParameterUtils.GetParameter(element, parameterName);
@@ -2256,7 +2256,7 @@ namespace NordeMex.ElementExtentions
                     XYZ facingOrientation = fi.FacingOrientation;
                     XYZ point = pointLocation + facingOrientation * 2.0;
                     IList<SpatialElement> spatialElementsAtPoint = CollectorUtils.GetSpatialElementsAtPoint(fi.Document, point, 2.0);
-                    foreach (SpatialElement foundElement in (IEnumerable<SpatialElement>)spatialElementsAtPoint)
+                    foreach (SpatialElement foundElement in spatialElementsAtPoint)
                     {
                         if (foundElement.UniqueId == spatialElement.UniqueId)
                         {
@@ -2267,7 +2267,7 @@ namespace NordeMex.ElementExtentions
                     facingOrientation = fi.FacingOrientation * -1.0;
                     point = pointLocation + facingOrientation * 2.0;
                     IList<SpatialElement> spatialElementsAtOppositePoint = CollectorUtils.GetSpatialElementsAtPoint(fi.Document, point, 2.0);
-                    foreach (SpatialElement foundElement in (IEnumerable<SpatialElement>)spatialElementsAtOppositePoint)
+                    foreach (SpatialElement foundElement in spatialElementsAtOppositePoint)
                     {
                         if (foundElement.UniqueId == spatialElement.UniqueId)
                         {
@@ -3603,7 +3603,7 @@ namespace NordeMex.ElementExtentions
 
         public override int GetHashCode()
         {
-            return (int)this.Id.GetHashCode();
+            return this.Id.GetHashCode();
         }
 
         /// <summary>

@@ -43,7 +43,7 @@ namespace NordeMex.ElementUtils.StorageClasses
 
         public Autodesk.Revit.DB.XYZ GetXYZ()
         {
-            return new XYZ((double)X, (double)Y, (double)Z);
+            return new XYZ(X, Y, Z);
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace NordeMex.ElementUtils.StorageClasses
         /// </summary>
         public Autodesk.Revit.DB.XYZ GetXYZWithZ(double z)
         {
-            return new XYZ((double)X, (double)Y, (double)z);
+            return new XYZ(X, Y, z);
         }
 
         /// <summary>

@@ -121,8 +121,7 @@ namespace FenveRex.UnitUtilities
                     // The 1E-15 nudge pushes values that sit just below a midpoint, such as
                     // 2.4999999999999996 from a binary ratio, over it before rounding. Math.Round
                     // uses banker's rounding, so an exact .5 still goes to the even digit.
-                    double retValue = Math.Round(value + 1E-15, decimalsToRound);
-                    return retValue;
+                    return Math.Round(value + 1E-15, decimalsToRound);
                 }
             }
             catch { }
@@ -929,8 +928,7 @@ namespace FenveRex.UnitUtilities
                     if (parameterDisplayUnitType != null)
                         parameterDisplayUnitType.Add(parameter.DisplayUnitType, decimalsToRound);
                 }
-                double retVal = Math.Round(value + 1E-15, decimalsToRound);
-                return retVal;
+                return Math.Round(value + 1E-15, decimalsToRound);
             }
             catch
             {
@@ -1094,9 +1092,8 @@ namespace FenveRex.UnitUtilities
         {
             // GetFormatOptions throws for unit types the project has none for. This overload has
             // no catch, so the exception reaches the caller.
-            int decimalsToRound = GetDispalyUnitRounding(
+            return GetDispalyUnitRounding(
             document.GetUnits().GetFormatOptions(ut).DisplayUnits, ut, document);
-            return decimalsToRound;
         }
 
         /// <summary>
@@ -1232,8 +1229,7 @@ namespace FenveRex.UnitUtilities
                         }
                     }
                     catch { }
-                    double retValue = Math.Round(value + 1E-15, decimalsToRound);
-                    return retValue;
+                    return Math.Round(value + 1E-15, decimalsToRound);
                 }
             }
             catch { }
@@ -1249,8 +1245,7 @@ namespace FenveRex.UnitUtilities
             // The 0.000001 nudges exact midpoints upward before the division. The result is cast
             // to int, so values above int.MaxValue overflow. An untill of 0 divides to infinity or
             // NaN, and the int cast then gives an undefined value, not an exception.
-            int a = (int)Math.Round((d + 0.000001) / untill) * untill;
-            return Convert.ToDouble(a);
+            return Convert.ToDouble((int)Math.Round((d + 0.000001) / untill) * untill);
         }
 
         /// <summary>

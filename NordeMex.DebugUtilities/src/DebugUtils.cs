@@ -42,9 +42,7 @@ namespace NordeMex.DebugUtilities
             // A new Process object is taken on every call because Process caches its figures until
             // Refresh; the size is in bytes.
             Process proc = Process.GetCurrentProcess();
-            long memorySize64 = proc.PrivateMemorySize64;
-
-            return memorySize64;
+            return proc.PrivateMemorySize64;
         }
         #endregion
     }

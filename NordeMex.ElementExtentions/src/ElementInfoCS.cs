@@ -1935,9 +1935,8 @@ namespace NordeMex.ElementExtentions
         /// </summary>
         public static SpatialElement GetSpatialElement(Element element, bool roomFirst)
         {
-            SpatialElement spatialElement = ElementInfoCS.GetSpatialElement(
+            return ElementInfoCS.GetSpatialElement(
                 new ElementInfoCS(element, false) { Space = GetSpace(element), Room = SpatialElementUtils.GetRoom(element) }, roomFirst);
-            return spatialElement;
         }
 
         public static List<string> GetCategories(List<ElementInfoCS> list)
@@ -2003,11 +2002,9 @@ namespace NordeMex.ElementExtentions
                     }
                 }
 
-                double _tempValue;
                 if (par.StorageType == StorageType.Double)
                 {
-                    _tempValue = MyUnit.CovertFromAPI(par.DisplayUnitType, par.AsDouble());
-                    return _tempValue.ToString();
+                    return MyUnit.CovertFromAPI(par.DisplayUnitType, par.AsDouble()).ToString();
                 }
 
                 return ParameterUtils.GetParameterValueString(element, parameterName);
@@ -2475,18 +2472,15 @@ namespace NordeMex.ElementExtentions
 				{
 					try
 					{
-						bool flag = this.Element is Autodesk.Revit.DB.FamilyInstance;
-						if (flag)
+						if (this.Element is Autodesk.Revit.DB.FamilyInstance)
 						{
 							Autodesk.Revit.DB.FamilyInstance familyInstance = (Autodesk.Revit.DB.FamilyInstance)this.Element;
-							bool flag2 = familyInstance.SuperComponent != null;
-							if (flag2)
+							if (familyInstance.SuperComponent != null)
 							{
 								// A nested family reports its parent component as host before its
 								// own Host.
 								Element element = familyInstance.SuperComponent;
-								bool flag3 = element is Autodesk.Revit.DB.FamilyInstance;
-								if (flag3)
+								if (element is Autodesk.Revit.DB.FamilyInstance)
 								{
 									this.HostID = element.Id.IntegerValue.ToString();
 									this.HostElement = element;
@@ -2570,8 +2564,7 @@ namespace NordeMex.ElementExtentions
 									}
 								}
 							}
-							bool flag7 = this.HostFamily == null && this.HostType == null && familyInstance.Host != null;
-							if (flag7)
+							if (this.HostFamily == null && this.HostType == null && familyInstance.Host != null)
 							{
 								this.HostID = familyInstance.Host.Id.IntegerValue.ToString();
 								this.HostElement = familyInstance.Host;

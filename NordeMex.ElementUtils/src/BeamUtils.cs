@@ -467,8 +467,7 @@ namespace NordeMex.ElementUtils
                 double coeffh = GetBeamTopZDirectionMoveCoef(element);
                 double coeffb = GetBeamSideMoveCoef(element);
 
-                XYZ finalPoint = RecalculatePointForBeamLocation(element, point, vectorX, vectorY, h, b, coeffh, coeffb);
-                return finalPoint;
+                return RecalculatePointForBeamLocation(element, point, vectorX, vectorY, h, b, coeffh, coeffb);
 
             }
             catch (Exception exc)
@@ -497,8 +496,7 @@ namespace NordeMex.ElementUtils
                 double coeffh = GetBeamBottomZDirectionMoveCoef(element);
                 double coeffb = GetBeamSideMoveCoef(element);
 
-                XYZ finalPoint = RecalculatePointForBeamLocation(element, point, vectorX, vectorY, h, b, coeffh, coeffb);
-                return finalPoint;
+                return RecalculatePointForBeamLocation(element, point, vectorX, vectorY, h, b, coeffh, coeffb);
 
             }
             catch (Exception exc)
@@ -534,9 +532,7 @@ namespace NordeMex.ElementUtils
             }
 
             XYZ firstPoint = point + vectorX * shiftOnX;
-            XYZ finalPoint = firstPoint + vectorY * shiftOnY;
-
-            return finalPoint;
+            return firstPoint + vectorY * shiftOnY;
         }
         #endregion
 
@@ -1091,9 +1087,7 @@ namespace NordeMex.ElementUtils
             Level level = LevelUtils.Level(element);
             XYZ puntoBeam = new XYZ(loc.Point.X, loc.Point.Y, loc.Point.Z + Height + GetBeamH(optimalBeam) - level.Elevation);
 
-            FamilyInstance fi = uiApp.ActiveUIDocument.Document.Create.NewFamilyInstance(puntoBeam, optimalBeam, level, StructuralType.Beam);
-
-            return fi;
+            return uiApp.ActiveUIDocument.Document.Create.NewFamilyInstance(puntoBeam, optimalBeam, level, StructuralType.Beam);
         }
 
         /// <summary>
@@ -1122,9 +1116,7 @@ namespace NordeMex.ElementUtils
             puntoMedio = new XYZ(puntoMedio.X, puntoMedio.Y,
                 puntoMedio.Z + Height + GetBeamH(optimalCurtainBeam) + baseOffset - level.Elevation);
 
-            FamilyInstance fi = uiApp.ActiveUIDocument.Document.Create.NewFamilyInstance(puntoMedio, optimalCurtainBeam, level, StructuralType.Beam);
-
-            return fi;
+            return uiApp.ActiveUIDocument.Document.Create.NewFamilyInstance(puntoMedio, optimalCurtainBeam, level, StructuralType.Beam);
         }
         #endregion
 
@@ -1297,8 +1289,7 @@ namespace NordeMex.ElementUtils
             {
                 foreach (FamilySymbol type in family)
                 {
-                    FamilySymbol type1 = type;
-                    unionBeams.Add(type1);
+                    unionBeams.Add(type);
                 }    
             }
             else

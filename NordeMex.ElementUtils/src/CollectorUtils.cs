@@ -165,8 +165,7 @@ namespace NordeMex.ElementUtils
         {
             try
             {
-                Element oElement = oDocument.GetElement(elementId);
-                return oElement;
+                return oDocument.GetElement(elementId);
             }
             catch
             {
@@ -191,8 +190,7 @@ namespace NordeMex.ElementUtils
             try
             {
                 ElementId elementId = new ElementId(id);
-                Element oElement = oDocument.GetElement(elementId);
-                return oElement;
+                return oDocument.GetElement(elementId);
             }
             catch (Exception ex)
             {
@@ -211,8 +209,7 @@ namespace NordeMex.ElementUtils
             try
             {
                 ElementId elementId = new ElementId(id);
-                Element oElement = GetElement(oDocument.Document, elementId);
-                return oElement;
+                return GetElement(oDocument.Document, elementId);
             }
             catch (Exception ex)
             {
@@ -237,8 +234,7 @@ namespace NordeMex.ElementUtils
         {
             try
             {
-                var e = document.GetElement(r);
-                return e;
+                return document.GetElement(r);
             }
             catch (Exception ex)
             {
@@ -280,8 +276,7 @@ namespace NordeMex.ElementUtils
         {
             try
             {
-                Element oElement = oDocument.GetElement(uid);
-                return oElement;
+                return oDocument.GetElement(uid);
             }
             catch (Exception ex)
             {
@@ -2125,8 +2120,7 @@ namespace NordeMex.ElementUtils
             try
             {
                 BuiltInCategory builtIn = GetBuiltInCategory(categoryId);
-                Category categoryFinal = (document.Settings.Categories).get_Item(builtIn);
-                return categoryFinal;
+                return (document.Settings.Categories).get_Item(builtIn);
             }
             catch
             { }

@@ -30,8 +30,7 @@ namespace NordeMex.ElementUtils
                     CompoundStructure cs = elementType.GetCompoundStructure();
                     if (cs != null)
                     {
-                        var layers = cs.GetLayers().ToList();
-                        return layers;
+                        return cs.GetLayers().ToList();
                     }
                 }
             }

@@ -216,9 +216,7 @@ namespace NordeMex.ElementUtils
             // categoryIds collection gives an empty filter list, which LogicalOrFilter rejects.
             List<ElementFilter> filters = GetCategoriesFilters(categoryIds);
 
-            LogicalOrFilter categoriesFilter = new LogicalOrFilter(filters);
-
-            return categoriesFilter;
+            return new LogicalOrFilter(filters);
         }
         #endregion // 多個範圍選取 add filter
 

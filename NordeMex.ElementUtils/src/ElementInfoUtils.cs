@@ -376,8 +376,7 @@ namespace NordeMex.ElementUtils
         /// </summary>
         public static ElementType GetObjectTypeAsElementType(this Element element)
         {
-            ElementType type = GetObjectTypeAsElement(element) as ElementType;
-            return type;
+            return GetObjectTypeAsElement(element) as ElementType;
         }
 
         /// <summary>
@@ -472,8 +471,7 @@ namespace NordeMex.ElementUtils
                 double width = 0.0;
                 double length = 0.0;
                 BeamUtils.GetWidthAndHeight(familyInstance, ref width, ref length);
-                double num = width * length;
-                result = num;
+                result = width * length;
             }
             else
             {

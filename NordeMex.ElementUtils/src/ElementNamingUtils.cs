@@ -141,8 +141,7 @@ namespace NordeMex.ElementUtils
                 return "";
             }
 
-            string earliestSymbol = symbolsList[loweSymbolIndex];
-            return earliestSymbol;
+            return symbolsList[loweSymbolIndex];
         }
 
         /// <summary>

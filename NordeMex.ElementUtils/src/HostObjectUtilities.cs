@@ -207,8 +207,7 @@ namespace NordeMex.ElementUtils
                     // XYZ.Zero is projected vertically onto the top face, so the origin is the
                     // point on the top face directly above or below the model origin in plan.
                     var vect = XYZ.Zero;
-                    var p = floor.GetVerticalProjectionPoint(vect, FloorFace.Top);
-                    return p;
+                    return floor.GetVerticalProjectionPoint(vect, FloorFace.Top);
                 }
             }
             catch
@@ -237,8 +236,7 @@ namespace NordeMex.ElementUtils
                 {
                     Floor floor = hostObject as Floor;
                     var vect = XYZ.Zero;
-                    var p = floor.GetVerticalProjectionPoint(vect, FloorFace.Top);
-                    return p;
+                    return floor.GetVerticalProjectionPoint(vect, FloorFace.Top);
                 }
                 else if (hostObject is Ceiling)
                 {
@@ -282,8 +280,7 @@ namespace NordeMex.ElementUtils
                     // Every non-wall lands here. A ceiling or roof gives a null cast that is
                     // passed to FloorUtils, so the result depends on how that method handles null
                     // or throws.
-                    XYZ returnedDirection = FloorUtils.GetFloorStartToEndDirection(frameHost as Floor);
-                    return returnedDirection;
+                    return FloorUtils.GetFloorStartToEndDirection(frameHost as Floor);
                 }
             }
             catch

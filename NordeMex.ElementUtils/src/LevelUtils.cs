@@ -454,8 +454,7 @@ namespace NordeMex.ElementUtils
         public static Level GetLevelByElevation(double elevation, bool lookForNearest, Document document, bool takeBotom = false)
         {
             List<Level> levelsList = GetAllLevels(document);
-            Level level = GetLevelByElevation(elevation, lookForNearest, takeBotom, ref levelsList);
-            return level;
+            return GetLevelByElevation(elevation, lookForNearest, takeBotom, ref levelsList);
         }
 
         /// <summary>

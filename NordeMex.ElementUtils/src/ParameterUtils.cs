@@ -825,8 +825,7 @@ namespace NordeMex.ElementUtils
                 // The unboxing cast throws for a missing parameter (null) or a non-int value,
                 // including a YesNo value boxed as bool. In each of these cases defaultValue is
                 // returned.
-                int integer = (int)ParameterUtils.GetParameterValue(p);
-                return integer;
+                return (int)ParameterUtils.GetParameterValue(p);
 
             }
             catch { }
@@ -847,8 +846,7 @@ namespace NordeMex.ElementUtils
                     return 0;
                 }
 
-                double d = Convert.ToDouble(paramObj);
-                return d;
+                return Convert.ToDouble(paramObj);
             }
             catch (Exception ev)
             {
@@ -870,8 +868,7 @@ namespace NordeMex.ElementUtils
             try
             {
                 Parameter p = element.get_Parameter(builtInParameter);
-                int integer = (int)ParameterUtils.GetParameterValue(p);
-                return integer;
+                return (int)ParameterUtils.GetParameterValue(p);
             }
             catch { }
             return defaultValue;
@@ -944,8 +941,7 @@ namespace NordeMex.ElementUtils
                 // Convert.ToBoolean treats any nonzero number as true. A string value must be
                 // "True" or "False", or it throws, and the method then returns false rather than
                 // null.
-                Boolean boolean = Convert.ToBoolean(paramObj);
-                return boolean;
+                return Convert.ToBoolean(paramObj);
             }
             catch (Exception ev)
             {
@@ -970,8 +966,7 @@ namespace NordeMex.ElementUtils
                     return null;
                 }
 
-                Boolean boolean = Convert.ToBoolean(paramObj);
-                return boolean;
+                return Convert.ToBoolean(paramObj);
             }
             catch (Exception ev)
             {
@@ -1018,8 +1013,7 @@ namespace NordeMex.ElementUtils
                     return null;
                 }
 
-                double d = Convert.ToDouble(paramObj);
-                return d;
+                return Convert.ToDouble(paramObj);
             }
             catch (Exception ev)
             {
@@ -1045,8 +1039,7 @@ namespace NordeMex.ElementUtils
                     return null;
                 }
 
-                double d = Convert.ToDouble(paramObj);
-                return d;
+                return Convert.ToDouble(paramObj);
             }
             catch (Exception ev)
             {
@@ -1071,8 +1064,7 @@ namespace NordeMex.ElementUtils
                     return null;
                 }
 
-                double d = Convert.ToDouble(paramObj);
-                return d;
+                return Convert.ToDouble(paramObj);
             }
             catch (Exception ev)
             {
@@ -2029,8 +2021,7 @@ namespace NordeMex.ElementUtils
                 {
                     return 0;
                 }
-                double d = Convert.ToDouble(paramObj);
-                return d;
+                return Convert.ToDouble(paramObj);
             }
             catch (Exception ev)
             {

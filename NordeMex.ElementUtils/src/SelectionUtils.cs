@@ -929,9 +929,7 @@ namespace NordeMex.ElementUtils
         {
             try
             {
-                Reference pickedObject = uiApp.ActiveUIDocument.Selection.PickObject(objectType, selectionFilter, statusPrompt); 
-
-                return pickedObject;
+                return uiApp.ActiveUIDocument.Selection.PickObject(objectType, selectionFilter, statusPrompt);
 
             }
             catch(Exception ex)
@@ -964,9 +962,7 @@ namespace NordeMex.ElementUtils
         {
             try
             {
-                Reference pickedObject = uiDocument.Selection.PickObject(objectType, selectionFilter, statusPrompt);
-
-                return pickedObject;
+                return uiDocument.Selection.PickObject(objectType, selectionFilter, statusPrompt);
 
             }
             catch(Autodesk.Revit.Exceptions.OperationCanceledException)

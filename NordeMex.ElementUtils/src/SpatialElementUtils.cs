@@ -1500,9 +1500,7 @@ namespace NordeMex.ElementUtils
                 double baseOffsetZ = new List<double>() { Z1 , Z2}.Min();
                 double topZ = new List<double>() { Z3 , Z4}.Max();
 
-                double height = topZ - baseOffsetZ;
-
-                return height;
+                return topZ - baseOffsetZ;
             }
             catch(Exception ex)
             {

@@ -143,8 +143,7 @@ namespace NordeMex.ElementUtils
                 FamilyInstance fi = element as FamilyInstance;
                 if (fi != null)
                 {
-                    int nestValue = GetNestLevelNext(fi, ref levelNest);
-                    return nestValue;
+                    return GetNestLevelNext(fi, ref levelNest);
                 }
             }
             catch { }

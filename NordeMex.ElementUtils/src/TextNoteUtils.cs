@@ -49,8 +49,7 @@ namespace NordeMex.ElementUtils
         {
             // Measures with Windows Forms text rendering, returning both width and height despite
             // the name.
-            System.Drawing.SizeF textSize = TextRenderer.MeasureText(text, font);
-            return textSize;
+            return TextRenderer.MeasureText(text, font);
         }
     }
 }

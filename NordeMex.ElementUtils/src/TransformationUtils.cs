@@ -299,8 +299,7 @@ namespace NordeMex.ElementUtils
         {
             try
             {
-                ElementSet newList = ArrayWithoutAssociate(elements, document, view, moveToLast, moveVec, number);
-                return newList;
+                return ArrayWithoutAssociate(elements, document, view, moveToLast, moveVec, number);
             }
             catch (Exception ex)
             {
@@ -316,8 +315,7 @@ namespace NordeMex.ElementUtils
         {
             try
             {
-                ElementSet newList = ArrayWithoutAssociate(elements, view.Document, view, moveToLast, moveVec, number);
-                return newList;
+                return ArrayWithoutAssociate(elements, view.Document, view, moveToLast, moveVec, number);
             }
             catch (Exception ex)
             {

@@ -20,8 +20,7 @@ namespace NordeMex.ElementUtils.ExtensibleStorageUtils
 
         public static Schema GetSchema(Guid guid)
         {
-            Schema sch = Schema.Lookup(guid);
-            return sch;
+            return Schema.Lookup(guid);
         }
 
         /// <summary>
@@ -58,8 +57,7 @@ namespace NordeMex.ElementUtils.ExtensibleStorageUtils
             scBuilder.SetSchemaName(SchemaName);
 
             // finalize the creation 
-            Schema schema = scBuilder.Finish();
-            return schema;
+            return scBuilder.Finish();
         }
 
 
@@ -90,9 +88,7 @@ namespace NordeMex.ElementUtils.ExtensibleStorageUtils
                 scBuilder.AddSimpleField(fieldName, typeof(string));
             }
             // finalize the creation 
-            Schema schema = scBuilder.Finish();
-
-            return schema;
+            return scBuilder.Finish();
         }
 
         /// <summary>
@@ -136,9 +132,7 @@ namespace NordeMex.ElementUtils.ExtensibleStorageUtils
 
 
             // finalize the creation 
-            Schema schema = scBuilder.Finish();
-
-            return schema;
+            return scBuilder.Finish();
         }
 
         /// <summary>
@@ -179,9 +173,7 @@ namespace NordeMex.ElementUtils.ExtensibleStorageUtils
 
 
             // finalize the creation 
-            Schema schema = scBuilder.Finish();
-
-            return schema;
+            return scBuilder.Finish();
         }
 
         public static Schema GetOrCreateSchema(string schemaName, Guid guid, string fieldName, string documentation)
@@ -583,8 +575,7 @@ namespace NordeMex.ElementUtils.ExtensibleStorageUtils
                 scBuilder.SetSchemaName(SchemaName);
 
             // finalize the creation 
-                Schema schema = scBuilder.Finish();
-                return schema;
+                return scBuilder.Finish();
             }
             catch (Exception ex)
             {
@@ -615,8 +606,7 @@ namespace NordeMex.ElementUtils.ExtensibleStorageUtils
                 scBuilder.SetSchemaName(SchemaName);
 
             // finalize the creation 
-                Schema schema = scBuilder.Finish();
-                return schema;
+                return scBuilder.Finish();
 
 
             }

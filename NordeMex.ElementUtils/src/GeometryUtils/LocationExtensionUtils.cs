@@ -29,8 +29,7 @@ namespace NordeMex.ElementUtils.GeometryUtils
                         var p1 = curve.GetEndPoint(0);
                         var p2 = curve.GetEndPoint(1);
                         // Example: ends at Z 0 and Z 2 with an elevation of 3 become Z 3 and Z 5.
-                        var line = LineUtils.NewLineBound(PointUtils.GetXYZWithZ(p1, p1.Z + height), PointUtils.GetXYZWithZ(p2, p2.Z + height));
-                        return line;
+                        return LineUtils.NewLineBound(PointUtils.GetXYZWithZ(p1, p1.Z + height), PointUtils.GetXYZWithZ(p2, p2.Z + height));
                     }
                     catch
                     {
@@ -73,8 +72,7 @@ namespace NordeMex.ElementUtils.GeometryUtils
                         var height = ParameterUtils.GetParameterValueAsDoubleNotNullable(element, BuiltInParameter.INSTANCE_ELEVATION_PARAM);
                         var p1 = curve.GetEndPoint(0);
                         var p2 = curve.GetEndPoint(1);
-                        var line = LineUtils.NewLineBound(PointUtils.GetXYZWithZ(p1, p1.Z + height), PointUtils.GetXYZWithZ(p2, p2.Z + height));
-                        return line;
+                        return LineUtils.NewLineBound(PointUtils.GetXYZWithZ(p1, p1.Z + height), PointUtils.GetXYZWithZ(p2, p2.Z + height));
                     }
                     catch
                     {

@@ -59,8 +59,7 @@ namespace NordeMex.ElementUtils.StorageClasses
         {
             IList<XYZ> xyzPoints = GetXYZArray();
             // The uiApp argument is not used; the spline is built only from the stored points.
-            HermiteSpline hermiteSpline = HermiteSpline.Create(xyzPoints, IsPeriodic);
-            return hermiteSpline;
+            return HermiteSpline.Create(xyzPoints, IsPeriodic);
         }
     }
 }

@@ -42,8 +42,7 @@ namespace NordeMex.ElementUtils.StorageClasses
         {
             try
             {
-                Line line = LineUtils.NewLine(P0.XYZ, P1.XYZ, true );
-                return line;
+                return LineUtils.NewLine(P0.XYZ, P1.XYZ, true );
             }
             catch
             {
@@ -54,8 +53,7 @@ namespace NordeMex.ElementUtils.StorageClasses
         {
             try
             {
-                Line line = LineUtils.NewLine(P0.XYZ, P1.XYZ, true);
-                return line;
+                return LineUtils.NewLine(P0.XYZ, P1.XYZ, true);
             }
             catch
             {

@@ -1127,9 +1127,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
       // finite.
       double memberLegl1 = (memberLegl2 / Math.Tan(memberDeviationAngle));
 
-      var res = memberLegl1;
-
-      return res;
+      return memberLegl1;
     }
 
     private static void AddAndIfNeededRecalulateSwage(double distanceFromStartAPI,
@@ -1232,9 +1230,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
 
       XYZ locationHalfPoint = intersectionPoint + vector * memberLocationHalfOfLenght;
 
-      XYZ projectedPoint = ProjectionUtils.GetPointProjected(connectedMemberLine, locationHalfPoint);
-
-      return projectedPoint;
+      return ProjectionUtils.GetPointProjected(connectedMemberLine, locationHalfPoint);
     }
 
     private static double GetMemberOffsetPointingToMinSlope(CNCElement member, XYZ midMember, Plane testPlane, Line connectedMemberLine)
@@ -1517,9 +1513,7 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
 
       // The angle is signed about the left normal and lies between 0 and 2π. Callers treat values
       // above π as the left end.
-      var val = member.InstanceElement.FacingOrientation.AngleOnPlaneTo(con1Vector, left);
-
-      return val;
+      return member.InstanceElement.FacingOrientation.AngleOnPlaneTo(con1Vector, left);
     }
 
     public string GetCncCommandCode(Func<NordeMex.ElementExtentions.StorageClasses.CNC.DataClasses.CncCommand, DataClasses.CncCommandInfo> GetCncCommandInfo)

@@ -12,12 +12,12 @@ namespace FenveRex.RatingControl
     {
       try
       {
-        var tmp = "Smart Browser 30 clicks from app store information";
-        tmp += Environment.NewLine + Environment.NewLine + Environment.NewLine + message;
+        var reviewText = "Smart Browser 30 clicks from app store information";
+        reviewText += Environment.NewLine + Environment.NewLine + Environment.NewLine + message;
 
         var review = new RaldeRaReviewSender.WebServiceMail();
 
-        review.SendReview(tmp);
+        review.SendReview(reviewText);
       }
       catch
       {

@@ -1237,15 +1237,15 @@ namespace FenveRex.UnitUtilities
         }
 
         /// <summary>
-        /// Rounds d to the nearest whole multiple of untill and always returns an integral value.
-        /// For example, with d = 23 and untill = 10 the result is 20.
+        /// Rounds d to the nearest whole multiple of step and always returns an integral value.
+        /// For example, with d = 23 and step = 10 the result is 20.
         /// </summary>
-        private static double RoundOff(double d, int untill)
+        private static double RoundOff(double d, int step)
         {
             // The 0.000001 nudges exact midpoints upward before the division. The result is cast
-            // to int, so values above int.MaxValue overflow. An untill of 0 divides to infinity or
+            // to int, so values above int.MaxValue overflow. A step of 0 divides to infinity or
             // NaN, and the int cast then gives an undefined value, not an exception.
-            return Convert.ToDouble((int)Math.Round((d + 0.000001) / untill) * untill);
+            return Convert.ToDouble((int)Math.Round((d + 0.000001) / step) * step);
         }
 
         /// <summary>

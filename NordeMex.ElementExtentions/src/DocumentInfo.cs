@@ -428,7 +428,7 @@ namespace NordeMex.ElementExtentions
         /// </summary>
         public static List<DocumentInfo> GetLinkedDocumentEPP(List<DocumentInfo> linkedDocuments, Document elementDocument)
         {
-            List<DocumentInfo> elemDocumentInfoInfo = new List<DocumentInfo>();
+            List<DocumentInfo> placements = new List<DocumentInfo>();
             try
             {
                 if (linkedDocuments == null && elementDocument == null) return null;
@@ -438,7 +438,7 @@ namespace NordeMex.ElementExtentions
                     // Compared by PathName, as in the single-result lookup.
                     if (linkedDocument.document.PathName == elementDocument.PathName)
                     {
-                        elemDocumentInfoInfo.Add(linkedDocument);
+                        placements.Add(linkedDocument);
                     }
                 }
             }
@@ -446,7 +446,7 @@ namespace NordeMex.ElementExtentions
             {
                 DebugUtils.WriteLine(" GetLinkedDocuments(List<LinkedDocumentInformation> linkedDocuments)  ", ex);
             }
-            return elemDocumentInfoInfo;
+            return placements;
         }
 
         public static List<DocumentInfo> GetLinkedDocumentEPP(List<DocumentInfo> linkedDocuments, Element element)

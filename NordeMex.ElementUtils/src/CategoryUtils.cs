@@ -411,7 +411,7 @@ namespace NordeMex.ElementUtils
         {
             List<Document> docs = DocumentUtils.GetAllDocuments(document);
             Dictionary<string, Category> dict = new Dictionary<string, Category>();
-            Dictionary<int, object> dict2 = new Dictionary<int, object>();
+            Dictionary<int, object> firstElementByCategoryId = new Dictionary<int, object>();
             Dictionary<string, Category> retrievedCategories = new Dictionary<string, Category>();
 
             #region Get Categories if Any Specified
@@ -579,7 +579,7 @@ namespace NordeMex.ElementUtils
                                                         dict.Add(element.Category.Name, element.Category);
                                                         // Keyed by category id, so two categories that share
                                                         // an id but have different names throw here.
-                                                        dict2.Add(element.Category.Id.IntegerValue, element);
+                                                        firstElementByCategoryId.Add(element.Category.Id.IntegerValue, element);
                                                     }
                                                 }
                                                 // Any element of a model category ends the scan of c
@@ -622,7 +622,7 @@ namespace NordeMex.ElementUtils
         {
             List<Document> docs = DocumentUtils.GetAllDocuments(document);
             Dictionary<string, Category> dict = new Dictionary<string, Category>();
-            Dictionary<int, object> dict2 = new Dictionary<int, object>();
+            Dictionary<int, object> firstElementByCategoryId = new Dictionary<int, object>();
 
             //Get those categories that have elements in any doc.
             foreach (Document doc in docs)
@@ -662,7 +662,7 @@ namespace NordeMex.ElementUtils
                                                 if (dict.ContainsKey(element.Category.Name) == false)
                                                 {
                                                     dict.Add(element.Category.Name, element.Category);
-                                                    dict2.Add(element.Category.Id.IntegerValue, element);
+                                                    firstElementByCategoryId.Add(element.Category.Id.IntegerValue, element);
                                                     // allElements must already be a list, since this
                                                     // only appends to it. It receives one element per
                                                     // newly found category name.

@@ -473,7 +473,7 @@ namespace NordeMex.ElementUtils
             FilteredElementCollector coll = new FilteredElementCollector(sheet.Document, sheet.Id);
             coll.OwnedByView(sheet.Id);
             IList<Element> viewPorts = coll.ToElements();
-            Parameter viewPortParam1 = ParameterUtils.GetParameter(view, BuiltInParameter.VIEWPORT_SHEET_NUMBER);
+            Parameter viewSheetNumber = ParameterUtils.GetParameter(view, BuiltInParameter.VIEWPORT_SHEET_NUMBER);
             foreach (Element el in viewPorts)
             {
 
@@ -484,7 +484,7 @@ namespace NordeMex.ElementUtils
                     Parameter vPort = ParameterUtils.GetParameter(el, BuiltInParameter.VIEW_NAME);
                     Parameter vPortSheetNumber = ParameterUtils.GetParameter(el, BuiltInParameter.VIEWPORT_SHEET_NUMBER);
 
-                    if (viewPortParam1.AsString() == vPortSheetNumber.AsString() && vPort.AsString() == view.Name)
+                    if (viewSheetNumber.AsString() == vPortSheetNumber.AsString() && vPort.AsString() == view.Name)
                     {
                         viewPort = el;
                         break;

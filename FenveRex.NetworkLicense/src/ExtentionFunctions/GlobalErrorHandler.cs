@@ -21,8 +21,8 @@ namespace FenveRex.NetworkLicense.ExtentionFunctions
 
             try
             {
-                TestSerialization a = new TestSerialization(DateTime.Now);
-                ApplicationData.SerializeXml(a, "_TestSerialization");
+                TestSerialization test = new TestSerialization(DateTime.Now);
+                ApplicationData.SerializeXml(test, "_TestSerialization");
                 ApplicationData.DeleteFile("_TestSerialization");
                 if ((DateTime.Now - LastSerializationError).Days > 0)
                 {

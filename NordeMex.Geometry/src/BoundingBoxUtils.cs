@@ -395,11 +395,11 @@ namespace NordeMex.Geometry
             }
             else
             {
-                var mp = (outline.MinimumPoint + outline.MaximumPoint) / 2.0;
-                var mo = mp + expandVector * dist;
+                var center = (outline.MinimumPoint + outline.MaximumPoint) / 2.0;
+                var probe = center + expandVector * dist;
                 // The corner closer to a point pushed along the vector from the centre is the one
                 // that moves.
-                if (outline.MinimumPoint.DistanceTo(mo) < outline.MaximumPoint.DistanceTo(mo))
+                if (outline.MinimumPoint.DistanceTo(probe) < outline.MaximumPoint.DistanceTo(probe))
                     outline.MinimumPoint = outline.MinimumPoint + expandVector * dist;
                 else
                     outline.MaximumPoint = outline.MaximumPoint + expandVector * dist;
@@ -422,10 +422,10 @@ namespace NordeMex.Geometry
         public static void ExpandBBox(Outline outline, XYZ expandVector, double lengthenDistance)
         {
 
-            var mp = (outline.MinimumPoint + outline.MaximumPoint) / 2.0;
+            var center = (outline.MinimumPoint + outline.MaximumPoint) / 2.0;
             // The probe 10 units from the centre picks which corner lies on the vector's side.
-            var mo = mp + expandVector * 10;
-            if (outline.MinimumPoint.DistanceTo(mo) < outline.MaximumPoint.DistanceTo(mo))
+            var probe = center + expandVector * 10;
+            if (outline.MinimumPoint.DistanceTo(probe) < outline.MaximumPoint.DistanceTo(probe))
                 outline.MinimumPoint = outline.MinimumPoint + expandVector * lengthenDistance;
             else
                 outline.MaximumPoint = outline.MaximumPoint + expandVector * lengthenDistance;
@@ -433,9 +433,9 @@ namespace NordeMex.Geometry
 
         public static void Expand(BoundingBoxXYZ bbox, XYZ expandVector, double lengthenDistance)
         {
-            var mp = (bbox.Min + bbox.Max) / 2.0;
-            var mo = mp + expandVector * 10;
-            if (bbox.Min.DistanceTo(mo) < bbox.Max.DistanceTo(mo))
+            var center = (bbox.Min + bbox.Max) / 2.0;
+            var probe = center + expandVector * 10;
+            if (bbox.Min.DistanceTo(probe) < bbox.Max.DistanceTo(probe))
                 bbox.Min = bbox.Min + expandVector * lengthenDistance;
             else
                 bbox.Max = bbox.Max + expandVector * lengthenDistance;
@@ -446,9 +446,9 @@ namespace NordeMex.Geometry
         /// </summary>
         public static void Expand(XYZ Min, XYZ Max, XYZ expandVector, double lengthenDistance)
         {
-            var mp = (Min + Max) / 2.0;
-            var mo = mp + expandVector * 10;
-            if (Min.DistanceTo(mo) < Max.DistanceTo(mo))
+            var center = (Min + Max) / 2.0;
+            var probe = center + expandVector * 10;
+            if (Min.DistanceTo(probe) < Max.DistanceTo(probe))
                 Min = Min + expandVector * lengthenDistance;
             else
                 Max = Max + expandVector * lengthenDistance;
@@ -461,9 +461,9 @@ namespace NordeMex.Geometry
         /// </summary>
         public static void Expand3(this BoundingBoxXYZ bbox, XYZ expandVector0, XYZ expandVector1, double lengthenDistance)
         {
-            var mp = (bbox.Min + bbox.Max) / 2.0;
-            var mo = mp + expandVector0 * 10;
-            if (bbox.Min.DistanceTo(mo) < bbox.Max.DistanceTo(mo))
+            var center = (bbox.Min + bbox.Max) / 2.0;
+            var probe = center + expandVector0 * 10;
+            if (bbox.Min.DistanceTo(probe) < bbox.Max.DistanceTo(probe))
             {
                 bbox.Min = bbox.Min + expandVector0 * lengthenDistance;
                 bbox.Max = bbox.Max + expandVector0.Negate() * lengthenDistance;
@@ -474,9 +474,9 @@ namespace NordeMex.Geometry
                 bbox.Max = bbox.Max + expandVector0 * lengthenDistance;
             }
             // The centre is recomputed because the first step may have moved it.
-            mp = (bbox.Min + bbox.Max) / 2.0;
-            mo = mp + expandVector1 * 10;
-            if (bbox.Max.DistanceTo(mo) < bbox.Min.DistanceTo(mo))
+            center = (bbox.Min + bbox.Max) / 2.0;
+            probe = center + expandVector1 * 10;
+            if (bbox.Max.DistanceTo(probe) < bbox.Min.DistanceTo(probe))
             {
                 bbox.Max = bbox.Max + expandVector1 * lengthenDistance;
                 bbox.Min = bbox.Min + expandVector1.Negate() * lengthenDistance;
@@ -513,11 +513,11 @@ namespace NordeMex.Geometry
 
         public static void Expand3(BoundingBoxXYZ bbox, double lengthenDistance)
         {
-            var mp = (bbox.Min + bbox.Max) / 2;
+            var center = (bbox.Min + bbox.Max) / 2;
             // Vectors from the centre to each corner; a box with Min equal to Max has no direction
             // to normalise.
-            var expandVector0 = (bbox.Min - mp).Normalize();
-            var expandVector1 = (bbox.Max - mp).Normalize();
+            var expandVector0 = (bbox.Min - center).Normalize();
+            var expandVector1 = (bbox.Max - center).Normalize();
             Expand3(bbox, expandVector0, expandVector1, lengthenDistance);
         }
 

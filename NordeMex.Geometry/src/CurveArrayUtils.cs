@@ -99,9 +99,9 @@ namespace NordeMex.Geometry
         /// </summary>
         public static List<Curve> MoveCurvesTessellated(Autodesk.Revit.ApplicationServices.Application app, List<Curve> curveList, XYZ vector, double distance)
         {
-            List<List<Curve>> tmp = new List<List<Curve>>();
-            tmp.Add(curveList);
-            List<List<Curve>> h = MoveCurvesTessellated(app, tmp, vector, distance);
+            List<List<Curve>> curveLists = new List<List<Curve>>();
+            curveLists.Add(curveList);
+            List<List<Curve>> h = MoveCurvesTessellated(app, curveLists, vector, distance);
             return h[0];
         }
 
@@ -149,15 +149,15 @@ namespace NordeMex.Geometry
                     cl.Append(C);
                 }
 
-                List<CurveLoop> tmp = new List<CurveLoop>();
-                tmp.Add(cl);
+                List<CurveLoop> loopList = new List<CurveLoop>();
+                loopList.Add(cl);
 
-                double tmpArea = Autodesk.Revit.DB.IFC.ExporterIFCUtils.ComputeAreaOfCurveLoops(tmp);
+                double area = Autodesk.Revit.DB.IFC.ExporterIFCUtils.ComputeAreaOfCurveLoops(loopList);
 
-                if (tmpArea > maxArea)
+                if (area > maxArea)
                 {
-                    resultCurveloopList = tmp;
-                    maxArea = tmpArea;
+                    resultCurveloopList = loopList;
+                    maxArea = area;
                 }
             }
 
@@ -518,18 +518,18 @@ namespace NordeMex.Geometry
         /// </summary>
         public static Autodesk.Revit.DB.EdgeArray GetLongestEdgeLoop(EdgeArrayArray edgeArrayArray)
         {
-            double maxadloeLength = -1;
+            double maxLoopLength = -1;
             EdgeArray longestloop = edgeArrayArray[0];
             foreach (EdgeArray edgeArray in edgeArrayArray)
             {
-                double tmpLength = 0;
+                double loopLength = 0;
                 foreach (Edge edge in edgeArray)
                 {
-                    tmpLength += edge.ApproximateLength;
+                    loopLength += edge.ApproximateLength;
                 }
-                if (tmpLength > maxadloeLength)
+                if (loopLength > maxLoopLength)
                 {
-                    maxadloeLength = tmpLength;
+                    maxLoopLength = loopLength;
                     longestloop = edgeArray;
                 }
             }
@@ -543,9 +543,9 @@ namespace NordeMex.Geometry
         {
             List<Line> linesTesselated = GetLinesTessellated(application, curveList);
 
-            ProceedLinesData l = new ProceedLinesData(application, linesTesselated);
+            ProceedLinesData linesData = new ProceedLinesData(application, linesTesselated);
 
-            var listCurves = l.GetLinesContinuos();
+            var listCurves = linesData.GetLinesContinuos();
             return listCurves[0];
         }
 
@@ -601,13 +601,13 @@ namespace NordeMex.Geometry
             foreach (Curve cv in profile)
             {
 
-                IntersectionResultArray unusedIntersectionResultArray = null;
+                IntersectionResultArray intersectionResults = null;
 
-                var testForIntersection = cv.Intersect(checkLine, out unusedIntersectionResultArray);
+                var testForIntersection = cv.Intersect(checkLine, out intersectionResults);
 
                 if (testForIntersection == SetComparisonResult.Overlap)
                 {
-                    foreach (IntersectionResult ir in unusedIntersectionResultArray)
+                    foreach (IntersectionResult ir in intersectionResults)
                     {
                         // A crossing at a curve's start point is skipped. Where the ray passes
                         // through a corner shared by two curves, it hits one curve's end and the

@@ -247,8 +247,8 @@ namespace NordeMex.Geometry
 
                 // Direction vectors at angle 0 or π within 0.001 radians are treated as collinear.
                 // This only tests direction, so parallel but offset curves also pass.
-                double tol = positionVector1.AngleTo(positionVector2);
-                if (Math.Abs(tol) < 0.001 || Math.Abs(Math.PI - tol) < 0.001)
+                double angle = positionVector1.AngleTo(positionVector2);
+                if (Math.Abs(angle) < 0.001 || Math.Abs(Math.PI - angle) < 0.001)
                 {
                     return true;
                 }

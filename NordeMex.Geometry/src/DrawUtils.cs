@@ -271,20 +271,20 @@ namespace NordeMex.Geometry
 		public static List<ModelLine> DrawPlane(Document oDocument, Plane plane, XYZ origin = null, XYZ normal = null)
 		{
 			var lines = new List<ModelLine>();
-			var o2 = plane.Origin;
-			var n2 = plane.Normal;
+			var planeOrigin = plane.Origin;
+			var planeNormal = plane.Normal;
 
 			if (origin is object)
 			{
-				o2 = origin;
+				planeOrigin = origin;
 			}
 			if (normal is object)
 			{
-				n2 = normal;
+				planeNormal = normal;
 			}
 
-			var normalTarget = o2 + n2 * 1;
-			var normalLine = DrawLine(oDocument, o2, normalTarget);
+			var normalTarget = planeOrigin + planeNormal * 1;
+			var normalLine = DrawLine(oDocument, planeOrigin, normalTarget);
 			lines.Add(normalLine);
 
 			return lines;
@@ -394,12 +394,12 @@ namespace NordeMex.Geometry
 		/// Draw a mesh.
 		/// </summary>
 		/// <param name="oDocument"></param>
-		/// <param name="m"></param>
-		private static List<ModelLine> DrawMesh(Document oDocument, Mesh m)
+		/// <param name="mesh"></param>
+		private static List<ModelLine> DrawMesh(Document oDocument, Mesh mesh)
 		{
 			var linesDrawn = new List<ModelLine>();
 
-			var vertices = m.Vertices;
+			var vertices = mesh.Vertices;
 			// Walks the vertex list in order, not by triangle, joining consecutive vertices and
 			// then closing back to the first one.
 			for (var j = 0; j < vertices.Count - 2; j++)
@@ -425,11 +425,11 @@ namespace NordeMex.Geometry
 
 		public static void DrawFaces(ExternalCommandData _commandData, List<Tuple<Face, XYZ>> intersectingFaces, Autodesk.Revit.DB.Transform tr)
 		{
-			foreach (var list in intersectingFaces)
+			foreach (var intersectingFace in intersectingFaces)
 			{
 				// The transform and the XYZ in each tuple are not used; faces are drawn in the
 				// active document as given.
-				DrawFaceEadges(_commandData.Application.ActiveUIDocument.Document, list.Item1);
+				DrawFaceEadges(_commandData.Application.ActiveUIDocument.Document, intersectingFace.Item1);
 			}
 		}
 

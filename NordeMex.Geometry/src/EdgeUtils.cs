@@ -86,9 +86,9 @@ namespace NordeMex.Geometry
 
 			try
 			{
-				foreach (Edge aa in ea)
+				foreach (Edge edge in ea)
 				{
-					edges.Add(aa);
+					edges.Add(edge);
 				}
 			}
 			catch (System.Exception e)

@@ -19,29 +19,29 @@ namespace NordeMex.Geometry
         /// Compare two Faces
         /// </summary>
         /// <param name="face"></param>
-        /// <param name="f"></param>
+        /// <param name="otherFace"></param>
         /// <returns></returns>
-        public static Boolean IsFacesEqual(Autodesk.Revit.DB.Face face, Autodesk.Revit.DB.Face f)
+        public static Boolean IsFacesEqual(Autodesk.Revit.DB.Face face, Autodesk.Revit.DB.Face otherFace)
         {
             // Equality is judged on the first edge loop only: both faces need the same number of
             // loops, and the curves of loop 0 are compared pairwise by index, so the same edges
             // listed from a different start edge count as different.
-            if (face.EdgeLoops != null && f.EdgeLoops != null && face.EdgeLoops.Size == f.EdgeLoops.Size)
+            if (face.EdgeLoops != null && otherFace.EdgeLoops != null && face.EdgeLoops.Size == otherFace.EdgeLoops.Size)
             {
                 // A face with no edge loops is never equal to anything, not even to itself.
                 if (!face.EdgeLoops.IsEmpty)
                 {
-                    var edgeArrayF = face.EdgeLoops.get_Item(0);
-                    var edgeArrayff = f.EdgeLoops.get_Item(0);
+                    var loop = face.EdgeLoops.get_Item(0);
+                    var otherLoop = otherFace.EdgeLoops.get_Item(0);
                     // The first loops must hold the same number of edges before they are
                     // compared edge by edge.
-                    if (edgeArrayF.Size != edgeArrayff.Size)
+                    if (loop.Size != otherLoop.Size)
                     {
                         return false;
                     }
-                    for (var i = 0; i < edgeArrayF.Size; i++)
+                    for (var i = 0; i < loop.Size; i++)
                     {
-                        if (!CurveUtils.IsCurvesEqual(edgeArrayF.get_Item(i).AsCurve(), edgeArrayff.get_Item(i).AsCurve()))
+                        if (!CurveUtils.IsCurvesEqual(loop.get_Item(i).AsCurve(), otherLoop.get_Item(i).AsCurve()))
                         {
                             return false;
                         }
@@ -597,30 +597,30 @@ namespace NordeMex.Geometry
         {
             try
             {
-                Autodesk.Revit.DB.Face fa = null;
+                Autodesk.Revit.DB.Face nearestFace = null;
 
                 // The unbound line made here is not kept.
                 LineUtils.NewLineUnbound(new Autodesk.Revit.DB.XYZ(oInsertionPoint.X, oInsertionPoint.Y, oInsertionPoint.Z), vector);
                 List<Autodesk.Revit.DB.Face> faceAll = null;
-                List<Autodesk.Revit.DB.XYZ> point = null;
+                List<Autodesk.Revit.DB.XYZ> points = null;
 
                 var distOld = double.MaxValue;
-                // point is null at this stage, so reading Count throws; the catch turns this into
+                // points is null at this stage, so reading Count throws; the catch turns this into
                 // a null result.
-                for (var k = 0; k <= point.Count - 1; k++)
+                for (var k = 0; k <= points.Count - 1; k++)
                 {
 
-                    var dist = roomPoint.DistanceTo(point[k]);
+                    var dist = roomPoint.DistanceTo(points[k]);
 
                     if (dist < distOld)
                     {
                         distOld = dist;
-                        oInsertionPoint = point[k];
-                        fa = faceAll[k];
+                        oInsertionPoint = points[k];
+                        nearestFace = faceAll[k];
                     }
                 }
 
-                return fa;
+                return nearestFace;
             }
             catch { }
             return null;
@@ -644,14 +644,14 @@ namespace NordeMex.Geometry
                 // give (2,1,0). Other shapes can give a point that is not at their centre, or even
                 // off the face.
                 var pPrew = listOfPoints[0];
-                var spw = listOfPoints.Select(item => new
+                var byDistance = listOfPoints.Select(item => new
                 {
                     item,
                     dist = pPrew.DistanceTo(item),
                 })
                     .OrderByDescending(a => a.dist)
                     .Select(a => a.item);
-                var pTo = spw.FirstOrDefault();
+                var pTo = byDistance.FirstOrDefault();
                 var pMiddle = PointUtils.GetMiddlePoint(pPrew, pTo);
                 return pMiddle;
             }

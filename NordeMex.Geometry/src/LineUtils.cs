@@ -362,9 +362,9 @@ namespace NordeMex.Geometry
                 // Squared cross product length of unit vectors equals sin squared of the angle;
                 // below 0.001 means about 1.8 degrees or less, and opposite directions count as
                 // parallel.
-                double dIsOK = Math.Pow(line1Vector.CrossProduct(line2Vector).GetLength(), 2);
+                double sineSquared = Math.Pow(line1Vector.CrossProduct(line2Vector).GetLength(), 2);
 
-                if (Math.Abs(dIsOK) < 0.001)
+                if (Math.Abs(sineSquared) < 0.001)
                 {
                     return true;
                 }
@@ -460,24 +460,24 @@ namespace NordeMex.Geometry
 
                 // Points are ordered by signed distance from the common point along line1, so the
                 // first and last are the outermost ends.
-                List<am<XYZ,double>> lstSortedPoints = lstPoints.Select(point => new am<XYZ, double>(point, VectorUtils.GetDistanceByVector(oCommonPoint, point, vector1, 0.0))).OrderBy(a=>a.dist).Select(a=> new am<XYZ, double>(a.point, a.dist)).ToList();
+                List<MeasuredPoint<XYZ,double>> lstSortedPoints = lstPoints.Select(point => new MeasuredPoint<XYZ, double>(point, VectorUtils.GetDistanceByVector(oCommonPoint, point, vector1, 0.0))).OrderBy(a=>a.dist).Select(a=> new MeasuredPoint<XYZ, double>(a.point, a.dist)).ToList();
                 XYZ nPoint1 = lstSortedPoints[0].point;
                 XYZ nPoint2 = lstSortedPoints[lstSortedPoints.Count-1].point;
 
-                Line newUnboundedLine = NewLineBound(nPoint1, nPoint2);
+                Line consolidatedLine = NewLineBound(nPoint1, nPoint2);
                 //check that all original points are on the new line
                 foreach (XYZ xYZ in lstPoints)
                 {
-                    XYZ newPoint = ProjectionUtils.GetPointProjected(newUnboundedLine, xYZ);
-                    double maxDistEditied = newPoint.DistanceTo(xYZ);
+                    XYZ newPoint = ProjectionUtils.GetPointProjected(consolidatedLine, xYZ);
+                    double offset = newPoint.DistanceTo(xYZ);
 
-                    if (maxDistEditied > 0.001)
+                    if (offset > 0.001)
                     {
                         return null;
                     }
                 }
 
-                return newUnboundedLine;
+                return consolidatedLine;
 
             }
             catch (Exception ex)
@@ -649,11 +649,11 @@ namespace NordeMex.Geometry
             XYZ p21 = GetEndPoint(oLine2, 0);
             XYZ p22 = GetEndPoint(oLine2, 1);
 
-            double maxDist = p11.DistanceTo(p21);
-            maxDist = Math.Min(maxDist, p11.DistanceTo(p22));
-            maxDist = Math.Min(maxDist, p12.DistanceTo(p21));
-            maxDist = Math.Min(maxDist, p12.DistanceTo(p22));
-            return maxDist;
+            double minDist = p11.DistanceTo(p21);
+            minDist = Math.Min(minDist, p11.DistanceTo(p22));
+            minDist = Math.Min(minDist, p12.DistanceTo(p21));
+            minDist = Math.Min(minDist, p12.DistanceTo(p22));
+            return minDist;
         }
 
         public static LineConection IsConectedOnEnd(Line mainLine, Line oLine2)
@@ -711,12 +711,12 @@ namespace NordeMex.Geometry
         /// </summary>
         public static void ConnectLines(ref Line oLine1, ref Line oLine2)
         {
-            Line tempLine1 = MakeLineUnbound(oLine1);
-            Line tempLine2 = MakeLineUnbound(oLine2);
+            Line unboundLine1 = MakeLineUnbound(oLine1);
+            Line unboundLine2 = MakeLineUnbound(oLine2);
 
             IntersectionResultArray iResArray = null;
 
-            var res = tempLine1.Intersect(tempLine2, out iResArray);
+            var res = unboundLine1.Intersect(unboundLine2, out iResArray);
 
 
             if (res == SetComparisonResult.Overlap)

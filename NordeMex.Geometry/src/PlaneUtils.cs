@@ -9,18 +9,18 @@ namespace NordeMex.Geometry
     {
         public static Autodesk.Revit.DB.SketchPlane NewSketchPlane(Autodesk.Revit.DB.Document doc, Autodesk.Revit.DB.Plane plane)
         {
-            Autodesk.Revit.DB.SketchPlane skecthPla = null;
+            Autodesk.Revit.DB.SketchPlane sketchPlane = null;
             try
             {
                 // Creation failures return null instead of throwing, so callers must check the
                 // result.
-                skecthPla = Autodesk.Revit.DB.SketchPlane.Create(doc, plane);
+                sketchPlane = Autodesk.Revit.DB.SketchPlane.Create(doc, plane);
             }
             catch
             {
-                skecthPla = null;
+                sketchPlane = null;
             }
-            return skecthPla;
+            return sketchPlane;
         }
 
         public static Autodesk.Revit.DB.Plane GetPlane(Autodesk.Revit.DB.CurveLoop curveLoop)

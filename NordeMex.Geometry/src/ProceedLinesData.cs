@@ -42,9 +42,9 @@ namespace NordeMex.Geometry
 
             // The first item always starts the first chain, and a copy is used so the stored line
             // is not shared. An empty line list throws here.
-            Line foundFirstLineEqualsToIt = (Line)((Curve)Data[0].Line).Clone();
-            XYZ newPoint = LineUtils.GetEndPoint(foundFirstLineEqualsToIt, 1);
-            sequence.Add(foundFirstLineEqualsToIt);
+            Line currentLine = (Line)((Curve)Data[0].Line).Clone();
+            XYZ newPoint = LineUtils.GetEndPoint(currentLine, 1);
+            sequence.Add(currentLine);
 
             Data[0].Proceeded = true;
 
@@ -101,9 +101,9 @@ namespace NordeMex.Geometry
                     foundDataSequences.Add(sequence);
 
                     sequence = new List<Curve>();
-                    foundFirstLineEqualsToIt = (Line)((Curve)next.item.Line).Clone();
-                    sequence.Add(foundFirstLineEqualsToIt);
-                    newPoint = LineUtils.GetEndPoint(foundFirstLineEqualsToIt, 1);
+                    currentLine = (Line)((Curve)next.item.Line).Clone();
+                    sequence.Add(currentLine);
+                    newPoint = LineUtils.GetEndPoint(currentLine, 1);
                     next.item.Proceeded = true;
 
                 }
@@ -112,9 +112,9 @@ namespace NordeMex.Geometry
                     // The segment is rebuilt from the exact current chain end to the far endpoint.
                     // This keeps each chain continuous and pointing one way even when the source
                     // line ran the opposite direction.
-                    foundFirstLineEqualsToIt = LineUtils.NewLineBound(newPoint, next.nextPoint);
-                    sequence.Add(foundFirstLineEqualsToIt);
-                    newPoint = LineUtils.GetEndPoint(foundFirstLineEqualsToIt, 1);
+                    currentLine = LineUtils.NewLineBound(newPoint, next.nextPoint);
+                    sequence.Add(currentLine);
+                    newPoint = LineUtils.GetEndPoint(currentLine, 1);
                     next.item.Proceeded = true;
 
                 }

@@ -104,11 +104,11 @@ namespace NordeMex.Geometry
 			{
 				if (solid != null)
 				{
-					foreach (Face oCdt in solid.Faces)
+					foreach (Face face in solid.Faces)
                     {
-						if (oCdt != null)
+						if (face != null)
 						{
-							results.Add(oCdt);
+							results.Add(face);
 						}
 					}
 				}

@@ -153,7 +153,7 @@ namespace NordeMex.Geometry
             XYZ norm = planeNormal.Normalize();
             XYZ look = lookDirection.Normalize();
 
-            XYZ center = (testPoint - fromPoint).Normalize();
+            XYZ toTestPoint = (testPoint - fromPoint).Normalize();
 
             Line ray = LineUtils.NewLine(fromPoint, look, false);
 
@@ -164,7 +164,7 @@ namespace NordeMex.Geometry
 
             // The angle is measured from the offset to the reversed look direction about the plane
             // normal. Under pi means False, pi or over means True.
-            double angle = center.AngleOnPlaneTo(norm, look * -1);
+            double angle = toTestPoint.AngleOnPlaneTo(norm, look * -1);
 
             if (angle < Math.PI)
                 return TriState.False;

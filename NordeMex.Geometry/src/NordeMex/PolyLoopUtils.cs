@@ -28,13 +28,13 @@ namespace NordeMex
                 public PolyloopCombinedLine GetCombinedLine(int index)
                 {
                     //  以索引搜尋
-                    foreach (var mycp in CombinedLines)
+                    foreach (var combinedLine in CombinedLines)
                     {
-                        foreach (var mycl in mycp.PolyloopLines)
+                        foreach (var polyloopLine in combinedLine.PolyloopLines)
                         {
-                            if (mycl.Index == index)
+                            if (polyloopLine.Index == index)
                             {
-                                return mycp;
+                                return combinedLine;
                             }
                         }
                     }
@@ -71,47 +71,47 @@ namespace NordeMex
                 var lines = GetLines(app, polyloop);
 
                 //  線段合線陣列
-                PolyloopCombinedLinesArray mycla = new PolyloopCombinedLinesArray();
-                mycla.CombinedLines = new List<PolyloopCombinedLine>();
+                PolyloopCombinedLinesArray combinedLines = new PolyloopCombinedLinesArray();
+                combinedLines.CombinedLines = new List<PolyloopCombinedLine>();
                 // True only while the current group was started by a short segment, so later short
                 // segments join it. Any segment longer than 1 ends the run.
                 bool isNewPolyloopCombinedLine = false;
 
-                PolyloopCombinedLine mycp = null;
+                PolyloopCombinedLine currentCombinedLine = null;
 
                 // Runs are not merged across the closing edge, so short segments at the end and
                 // start of the list stay in separate groups.
                 for (int i = 0; i < lines.Count; i++)
                 {
-                    var myline = lines[i];
+                    var line = lines[i];
                     // Each segment longer than 1 gets its own group. Consecutive segments of
                     // length 1 or less are pooled into one group.
-                    if (myline.Length > 1)
+                    if (line.Length > 1)
                     {
                         //  存線合線
-                        mycp = new PolyloopCombinedLine();
-                        mycla.CombinedLines.Add(mycp);
-                        mycp.PolyloopLines = new List<PolyloopLine>();
+                        currentCombinedLine = new PolyloopCombinedLine();
+                        combinedLines.CombinedLines.Add(currentCombinedLine);
+                        currentCombinedLine.PolyloopLines = new List<PolyloopLine>();
 
-                        var mycl = new PolyloopLine(i, myline);
-                        mycp.PolyloopLines.Add(mycl);
+                        var polyloopLine = new PolyloopLine(i, line);
+                        currentCombinedLine.PolyloopLines.Add(polyloopLine);
                         isNewPolyloopCombinedLine = false;
                     }
                     else {
                         if (isNewPolyloopCombinedLine)
                         {
-                            var mycl = new PolyloopLine(i, myline);
-                            mycp.PolyloopLines.Add(mycl);
+                            var polyloopLine = new PolyloopLine(i, line);
+                            currentCombinedLine.PolyloopLines.Add(polyloopLine);
                         }
                         else {
 
                             //  存線合線
-                            mycp = new PolyloopCombinedLine();
-                            mycla.CombinedLines.Add(mycp);
-                            mycp.PolyloopLines = new List<PolyloopLine>();
+                            currentCombinedLine = new PolyloopCombinedLine();
+                            combinedLines.CombinedLines.Add(currentCombinedLine);
+                            currentCombinedLine.PolyloopLines = new List<PolyloopLine>();
 
-                            var mycl = new PolyloopLine(i, myline);
-                            mycp.PolyloopLines.Add(mycl);
+                            var polyloopLine = new PolyloopLine(i, line);
+                            currentCombinedLine.PolyloopLines.Add(polyloopLine);
                             isNewPolyloopCombinedLine = true;
                         }
                     }
@@ -119,23 +119,23 @@ namespace NordeMex
 
                 // Both endpoints of every segment are listed, so a segment can rank as highest
                 // through either end.
-                var myap = new List<CurveData>();
+                var curveEnds = new List<CurveData>();
                 for (int i = 0; i < lines.Count; i++)
                 {
-                    var f = new CurveData(i, LineUtils.GetEndPoint(lines[i], 0), lines[i]);
-                    myap.Add(f);
+                    var startData = new CurveData(i, LineUtils.GetEndPoint(lines[i], 0), lines[i]);
+                    curveEnds.Add(startData);
 
 
 
-                    var t = new CurveData(i, LineUtils.GetEndPoint(lines[i], 1), lines[i]);
+                    var endData = new CurveData(i, LineUtils.GetEndPoint(lines[i], 1), lines[i]);
 
-                    myap.Add(t);
+                    curveEnds.Add(endData);
                 }
 
                 // Sorting is by rounded height first, then flatter segments, then lower index.
                 // Rounding to 5 places makes Z 10.000001 and 10.000004 both 10.00000, so the tie
                 // is broken by vertical span, not float noise.
-                var maxZLine = (from item in myap
+                var maxZLine = (from item in curveEnds
                                 let p = item.Point
                                 let curve = item.Curve
                                 let p0 = CurveUtils.GetEndPoint(curve, 0)
@@ -149,21 +149,21 @@ namespace NordeMex
                 // Takes the whole group of the top-ranked segment, so a run of short segments at
                 // the top becomes the upper edge together. This needs at least one point, or
                 // indexing [0] throws.
-                var combinedLine = mycla.GetCombinedLine(maxZLine[0].Index);
+                var combinedLine = combinedLines.GetCombinedLine(maxZLine[0].Index);
                 for (int i = 0; i < combinedLine.PolyloopLines.Count; i++)
                 {
-                    var myline = combinedLine.PolyloopLines[i];
-                    polyloopData.UpperCurves.Add(new CurveData(myline.Index, null, lines[myline.Index]));
+                    var polyloopLine = combinedLine.PolyloopLines[i];
+                    polyloopData.UpperCurves.Add(new CurveData(polyloopLine.Index, null, lines[polyloopLine.Index]));
                 }
 
                 for (int i = 0; i < lines.Count; i++)
                 {
-                    var myline = new CurveData(i, null, lines[i]);
+                    var curveData = new CurveData(i, null, lines[i]);
                     // Compares by index, because each CurveData built here is a new object and a
                     // reference check would never match.
-                    if (!polyloopData.UpperCurves.Contains(myline, new CurveDataIndexComparer()))
+                    if (!polyloopData.UpperCurves.Contains(curveData, new CurveDataIndexComparer()))
                     {
-                        polyloopData.OtherCurves.Add(myline);
+                        polyloopData.OtherCurves.Add(curveData);
                     }
                 }
 
@@ -175,7 +175,7 @@ namespace NordeMex
             //  封閉
             public static List<Line> GetLines(Application app, Polyloop polyloop)
             {
-                List<Line> g = new List<Line>();
+                List<Line> lines = new List<Line>();
 
                 var points = polyloop.GetPoints().ToList();
                 // Pairs each point with the next. The closing segment below joins the last point
@@ -183,13 +183,13 @@ namespace NordeMex
                 for (int i = 0; i < points.Count - 1; i++)
                 {
                     var curve = LineUtils.NewLineBound(points[i], points[i + 1]);
-                    g.Add(curve);
+                    lines.Add(curve);
                 }
 
                 var lastcurve = LineUtils.NewLineBound(points[points.Count - 1], points[0]);
-                g.Add(lastcurve);
+                lines.Add(lastcurve);
 
-                return g;
+                return lines;
             }
 
             public static double GetPerimeter(Polyloop polyloop)

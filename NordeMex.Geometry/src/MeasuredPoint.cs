@@ -4,12 +4,12 @@ namespace NordeMex.Geometry
     /// A point paired with a value measured for it (LineUtils sorts line end points by their
     /// distance along the line this way).
     /// </summary>
-    public class am<TPoint, TDist>
+    public class MeasuredPoint<TPoint, TDist>
     {
         public TPoint point;
         public TDist dist;
 
-        public am(TPoint point, TDist dist)
+        public MeasuredPoint(TPoint point, TDist dist)
         {
             this.point = point;
             this.dist = dist;

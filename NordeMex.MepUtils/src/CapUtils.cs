@@ -24,8 +24,8 @@ namespace NordeMex.MepUtils
             try
             {
                  // The -1 default covers a missing parameter, so it never matches 9.
-                 int a = ParameterUtils.GetParameterValueAsInteger(familyInstance.Symbol.Family, BuiltInParameter.FAMILY_CONTENT_PART_TYPE, -1);
-                 if (a==9)
+                 int partType = ParameterUtils.GetParameterValueAsInteger(familyInstance.Symbol.Family, BuiltInParameter.FAMILY_CONTENT_PART_TYPE, -1);
+                 if (partType==9)
                  {
                      return true;
                  }

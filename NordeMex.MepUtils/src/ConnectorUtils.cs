@@ -27,16 +27,16 @@ namespace NordeMex.MepUtils
         {
             try
             {
-                var l = new List<Connector>();
-                var con = GetConnectorsAtPoint(connector.Owner.Document, connector.Origin);
-                foreach (var c in con)
+                var otherConnectors = new List<Connector>();
+                var atPoint = GetConnectorsAtPoint(connector.Owner.Document, connector.Origin);
+                foreach (var c in atPoint)
                 {
                     if (c.Owner.UniqueId != connector.Owner.UniqueId)
                     {
-                        l.Add(c);
+                        otherConnectors.Add(c);
                     }
                 }
-                return l;
+                return otherConnectors;
             }
             catch (Exception ex)
             {
@@ -66,10 +66,10 @@ namespace NordeMex.MepUtils
         {
             try
             {
-                var xx = element as MEPCurve;
-                if (xx != null)
+                var mepCurve = element as MEPCurve;
+                if (mepCurve != null)
                 {
-                    return GetConnectors(xx.ConnectorManager.Connectors);
+                    return GetConnectors(mepCurve.ConnectorManager.Connectors);
                 }
 
                 var distribution = element as FamilyInstance;
@@ -102,15 +102,15 @@ namespace NordeMex.MepUtils
                         //From this connector manager connectors can be get.   
                         MEPModel mepcm = fi.MEPModel;
                         ConnectorManager cm = mepcm.ConnectorManager;
-                        var x = new List<Connector>();
+                        var connectors = new List<Connector>();
                         foreach (Connector con in cm.Connectors)
                         {
                             if (con != null)
                             {
-                                x.Add(con);
+                                connectors.Add(con);
                             }
                         }
-                        return x;
+                        return connectors;
                     }
                 }
                 catch
@@ -135,16 +135,16 @@ namespace NordeMex.MepUtils
                 {
                     //From this connector manager connectors can be get.   
                     ConnectorManager cm = element.MEPSystem.ConnectorManager;
-                    var x = new List<Connector>();
+                    var connectors = new List<Connector>();
 
                     foreach (Connector con in cm.Connectors)
                     {
                         if (con != null)
                         {
-                            x.Add(con);
+                            connectors.Add(con);
                         }
                     }
-                    return x;
+                    return connectors;
                 }
             }
             catch (Exception ex)
@@ -163,15 +163,15 @@ namespace NordeMex.MepUtils
             {
                 try
                 {
-                    var x = new List<Connector>();
+                    var connectors = new List<Connector>();
                     foreach (Connector con in connectorSet)
                     {
                         if (con != null)
                         {
-                            x.Add(con);
+                            connectors.Add(con);
                         }
                     }
-                    return x;
+                    return connectors;
                 }
                 catch (Exception ex)
                 {
@@ -191,30 +191,30 @@ namespace NordeMex.MepUtils
         {
             try
             {
-                var xx = new List<List<Connector>>();
+                var groups = new List<List<Connector>>();
 
                 List<Connector> lConnectors = GetConnectors(familyInstance);
                 if (lConnectors == null || lConnectors.Count == 0)
                 {
                     return null;
                 }
-                var ls = new List<Connector>();
-                ls.Add(lConnectors[0]);
-                xx.Add(ls);
+                var firstGroup = new List<Connector>();
+                firstGroup.Add(lConnectors[0]);
+                groups.Add(firstGroup);
                 // The first connector has already seeded group 0, so the loop starts at index 1.
                 for (int i = 1; i < lConnectors.Count; i++)
                 {
                     bool alreadyAdded = false;
                     Connector connector = lConnectors[i];
-                    for (int j = 0; j < xx.Count; j++)
+                    for (int j = 0; j < groups.Count; j++)
                     {
-                        var l = xx[j];
+                        var group = groups[j];
 
-                        foreach (Connector xY in l)
+                        foreach (Connector grouped in group)
                         {
-                            if (VectorUtils.IsCollinearVectors(xY.CoordinateSystem.BasisZ, connector.CoordinateSystem.BasisZ, 0.001))
+                            if (VectorUtils.IsCollinearVectors(grouped.CoordinateSystem.BasisZ, connector.CoordinateSystem.BasisZ, 0.001))
                             {
-                                l.Add(connector);
+                                group.Add(connector);
                                 alreadyAdded = true;
                             }
 
@@ -230,12 +230,12 @@ namespace NordeMex.MepUtils
                     }
                     if (!alreadyAdded)
                     {
-                        var l = new List<Connector>();
-                        l.Add(connector);
-                        xx.Add(l);
+                        var group = new List<Connector>();
+                        group.Add(connector);
+                        groups.Add(group);
                     }
                 }
-                return xx;
+                return groups;
             }
             catch (Exception ex)
             {
@@ -256,10 +256,10 @@ namespace NordeMex.MepUtils
                 List<Connector> conns = GetConnectors(element);
                 foreach (Connector conn in conns)
                 {
-                    List<Element> x = GetConnectedElements(conn, checkCategory);
-                    if (x != null && x.Count > 0)
+                    List<Element> connected = GetConnectedElements(conn, checkCategory);
+                    if (connected != null && connected.Count > 0)
                     {
-                        foreach (Element e in x)
+                        foreach (Element e in connected)
                         {
                             if (e != null)
                             {
@@ -337,21 +337,21 @@ namespace NordeMex.MepUtils
                     XYZ pointLocation = (fittingInstance.Location as LocationPoint).Point;
                     double dist1 = fittingConnectors[0].Origin.DistanceTo(pointLocation);
                     double dist2 = fittingConnectors[1].Origin.DistanceTo(pointLocation);
-                    XYZ xx = null;
-                    XYZ yy = null;
+                    XYZ toLocation0 = null;
+                    XYZ toLocation1 = null;
                     // A connector lying on the location point gives no direction, so only a
                     // connector farther than 0.0001 from it can decide the order.
                     if (dist1 > 0.0001)
                     {
-                        xx = (pointLocation - fittingConnectors[0].Origin).Normalize();
+                        toLocation0 = (pointLocation - fittingConnectors[0].Origin).Normalize();
                     }
                     if (dist2 > 0.0001)
                     {
-                        yy = (pointLocation - fittingConnectors[1].Origin).Normalize();
+                        toLocation1 = (pointLocation - fittingConnectors[1].Origin).Normalize();
                     }
-                    if (xx != null)
+                    if (toLocation0 != null)
                     {
-                        if (xx.IsAlmostEqualTo(fittingConnectors[0].CoordinateSystem.BasisZ))
+                        if (toLocation0.IsAlmostEqualTo(fittingConnectors[0].CoordinateSystem.BasisZ))
                         {
                             result.Add(0, fittingConnectors[0]);
                             result.Add(1, fittingConnectors[1]);
@@ -365,9 +365,9 @@ namespace NordeMex.MepUtils
                     }
                     // Used only when connector 0 lies on the location point. The test is then made
                     // on connector 1, so the outcome is mirrored.
-                    if (yy != null)
+                    if (toLocation1 != null)
                     {
-                        if (yy.IsAlmostEqualTo(fittingConnectors[1].CoordinateSystem.BasisZ))
+                        if (toLocation1.IsAlmostEqualTo(fittingConnectors[1].CoordinateSystem.BasisZ))
                         {
                             result.Add(0, fittingConnectors[1]);
                             result.Add(1, fittingConnectors[0]);
@@ -556,10 +556,10 @@ namespace NordeMex.MepUtils
                 {
                     try
                     {
-                        var x = (el as MEPCurve);
-                        if (x != null && x.ConnectorManager != null && x.ConnectorManager.Connectors != null)
+                        var mepCurve = (el as MEPCurve);
+                        if (mepCurve != null && mepCurve.ConnectorManager != null && mepCurve.ConnectorManager.Connectors != null)
                         {
-                            List<Connector> connectors = GetConnectors(x.ConnectorManager.Connectors);
+                            List<Connector> connectors = GetConnectors(mepCurve.ConnectorManager.Connectors);
                             if (connectors != null && connectors.Count > 0)
                             {
                                 foreach (Connector connector in connectors)
@@ -577,11 +577,11 @@ namespace NordeMex.MepUtils
                         }
                         else
                         {
-                            var x1 = (el as FamilyInstance);
-                            if (x1 != null && x1.MEPModel != null && x1.MEPModel.ConnectorManager != null
-                                && x1.MEPModel.ConnectorManager.Connectors != null)
+                            var familyInstance = (el as FamilyInstance);
+                            if (familyInstance != null && familyInstance.MEPModel != null && familyInstance.MEPModel.ConnectorManager != null
+                                && familyInstance.MEPModel.ConnectorManager.Connectors != null)
                             {
-                                List<Connector> connectors = GetConnectors(x1.MEPModel.ConnectorManager.Connectors);
+                                List<Connector> connectors = GetConnectors(familyInstance.MEPModel.ConnectorManager.Connectors);
                                 if (connectors != null && connectors.Count > 0)
                                 {
                                     foreach (Connector connector in connectors)
@@ -645,10 +645,10 @@ namespace NordeMex.MepUtils
         {
             try
             {
-                List<Connector> ls = GetConnectors(element);
-                if (ls != null && ls.Count == 1)
+                List<Connector> connectors = GetConnectors(element);
+                if (connectors != null && connectors.Count == 1)
                 {
-                    return ls[0];
+                    return connectors[0];
                 }
             }
             catch (Exception ex)
@@ -683,17 +683,17 @@ namespace NordeMex.MepUtils
         {
             try
             {
-                var eles = new List<FamilyInstance>();
-                List<Element> lis = GetConnectedElements(conn);
-                foreach (Element element in lis)
+                var familyInstances = new List<FamilyInstance>();
+                List<Element> connected = GetConnectedElements(conn);
+                foreach (Element element in connected)
                 {
                     var fi = element as FamilyInstance;
                     if (fi != null)
                     {
-                        eles.Add(fi);
+                        familyInstances.Add(fi);
                     }
                 }
-                return eles;
+                return familyInstances;
             }
             catch (Exception ex)
             {
@@ -740,10 +740,10 @@ namespace NordeMex.MepUtils
         {
             try
             {
-                List<Connector> c = GetConnectorsAtPoint(_document, point);
-                if (c.Count == 2)
+                List<Connector> connectors = GetConnectorsAtPoint(_document, point);
+                if (connectors.Count == 2)
                 {
-                    c[0].ConnectTo(c[1]);
+                    connectors[0].ConnectTo(connectors[1]);
                 }
             }
             catch (Exception ex)
@@ -759,7 +759,7 @@ namespace NordeMex.MepUtils
         /// </summary>
         public static List<Connector> GetConnectors(List<Element> elements, FlowDirectionType direction, bool onlyHorizontalConnectors)
         {
-            var coks = new List<Connector>();
+            var found = new List<Connector>();
             if (elements != null && elements.Count > 0)
             {
                 try
@@ -791,7 +791,7 @@ namespace NordeMex.MepUtils
                                                             continue;
                                                         }
                                                     }
-                                                    coks.Add(connector);
+                                                    found.Add(connector);
                                                 }
                                                 catch
                                                 {
@@ -808,33 +808,33 @@ namespace NordeMex.MepUtils
                 {
                 }
             }
-            return coks;
+            return found;
         }
 
         /// <summary>
         /// Returns only the first pair found: two connectors with different origins (more than
-        /// 0.00001 apart) and collinear BasisZ. Each pair is added as two entries, yy then xY. The
+        /// 0.00001 apart) and collinear BasisZ. Each pair is added as two entries, first then second. The
         /// list is empty when no pair exists.
         /// </summary>
         public static List<Connector> GetConnectorsCollinear2(Element element)
         {
             try
             {
-                var xx = new List<Connector>();
+                var pair = new List<Connector>();
                 List<Connector> lConnectors = GetConnectors(element);
 
-                foreach (Connector yy in lConnectors)
+                foreach (Connector first in lConnectors)
                 {
                     bool alreadyAdded = false;
-                    foreach (Connector xY in lConnectors)
+                    foreach (Connector second in lConnectors)
                     {
                         // The origin distance check keeps a connector from pairing with itself,
                         // because the inner loop walks the same list.
-                        if (yy.Origin.DistanceTo(xY.Origin) > 0.00001 &&
-                            VectorUtils.IsCollinearVectors(yy.CoordinateSystem.BasisZ, xY.CoordinateSystem.BasisZ, 0.001))
+                        if (first.Origin.DistanceTo(second.Origin) > 0.00001 &&
+                            VectorUtils.IsCollinearVectors(first.CoordinateSystem.BasisZ, second.CoordinateSystem.BasisZ, 0.001))
                         {
-                            xx.Add(yy);
-                            xx.Add(xY);
+                            pair.Add(first);
+                            pair.Add(second);
                             alreadyAdded = true;
                             break;
                         }
@@ -844,7 +844,7 @@ namespace NordeMex.MepUtils
                         break;
                     }
                 }
-                return xx;
+                return pair;
             }
             catch (Exception ex)
             {
@@ -860,10 +860,10 @@ namespace NordeMex.MepUtils
         {
             try
             {
-                List<Connector> cokxx = GetConnectors(mepInstance);
+                List<Connector> connectors = GetConnectors(mepInstance);
 
                 ConnectorProfileType? res = null;
-                foreach (Connector connector in cokxx)
+                foreach (Connector connector in connectors)
                 {
                     if (res == null)
                     {
@@ -893,10 +893,10 @@ namespace NordeMex.MepUtils
         {
             try
             {
-                List<Connector> cokxx = GetConnectors(mepCurve);
+                List<Connector> connectors = GetConnectors(mepCurve);
 
                 ConnectorProfileType? res = null;
-                foreach (Connector connector in cokxx)
+                foreach (Connector connector in connectors)
                 {
                     if (res == null)
                     {
@@ -931,20 +931,20 @@ namespace NordeMex.MepUtils
             try
             {
                 doc = familySymbol.Document.EditFamily(familySymbol.Family);
-                List<Element> xx = CollectorUtils.GetElementsOfCategory(doc, BuiltInCategory.OST_ConnectorElem);
-                if (xx != null && xx.Count > 0)
+                List<Element> connectorElements = CollectorUtils.GetElementsOfCategory(doc, BuiltInCategory.OST_ConnectorElem);
+                if (connectorElements != null && connectorElements.Count > 0)
                 {
                     ConnectorProfileType? res = null;
-                    foreach (Element element in xx)
+                    foreach (Element element in connectorElements)
                     {
-                        var connse = element as ConnectorElement;
-                        if (connse != null)
+                        var connectorElement = element as ConnectorElement;
+                        if (connectorElement != null)
                         {
                             if (res == null)
                             {
-                                res = connse.Shape;
+                                res = connectorElement.Shape;
                             }
-                            if (connse.Shape != res)
+                            if (connectorElement.Shape != res)
                             {
                                 result = ConnectorProfileType.Invalid;
                                 res = null;
@@ -987,8 +987,8 @@ namespace NordeMex.MepUtils
             {
                 try
                 {
-                    var x = element as MEPCurve;
-                    ConnectorManager cMgr = x.ConnectorManager;
+                    var mepCurve = element as MEPCurve;
+                    ConnectorManager cMgr = mepCurve.ConnectorManager;
                     double minDist = double.MaxValue;
                     if (cMgr != null)
                     {
@@ -1018,8 +1018,8 @@ namespace NordeMex.MepUtils
 
         public static void DisconnectElement(Element element, ref List<XYZ> points)
         {
-            var l = new List<ConnectorsPair>();
-            DisconnectElement(element, ref points, ref l);
+            var pairs = new List<ConnectorsPair>();
+            DisconnectElement(element, ref points, ref pairs);
         }
 
         /// <summary>
@@ -1040,17 +1040,17 @@ namespace NordeMex.MepUtils
                 List<Connector> conns = GetConnectors(element);
                 foreach (Connector conn in conns)
                 {
-                    List<Connector> cc = GetConnectorsAtPoint(doc, conn.Origin);
-                    if (cc != null && cc.Count == 2)
+                    List<Connector> atPoint = GetConnectorsAtPoint(doc, conn.Origin);
+                    if (atPoint != null && atPoint.Count == 2)
                     {
                         try
                         {
-                            cc[0].DisconnectFrom(cc[1]);
-                            XYZ dd = conn.Origin;
+                            atPoint[0].DisconnectFrom(atPoint[1]);
+                            XYZ origin = conn.Origin;
                             // A new XYZ is built from the coordinates so the stored point does not
                             // depend on the connector after the disconnect.
-                            points.Add(new XYZ(dd.X, dd.Y, dd.Z));
-                            conectedConnectors.Add(new ConnectorsPair(cc[0], cc[1]));
+                            points.Add(new XYZ(origin.X, origin.Y, origin.Z));
+                            conectedConnectors.Add(new ConnectorsPair(atPoint[0], atPoint[1]));
                         }
                         catch (Exception ex)
                         {
@@ -1079,8 +1079,8 @@ namespace NordeMex.MepUtils
                 List<Connector> conns = GetConnectors(element);
                 foreach (Connector conn in conns)
                 {
-                    List<Connector> eles = GetConnectorsAtOriginPoint(conn);
-                    foreach (Connector connector in eles)
+                    List<Connector> atOrigin = GetConnectorsAtOriginPoint(conn);
+                    foreach (Connector connector in atOrigin)
                     {
                         try
                         {
@@ -1111,7 +1111,7 @@ namespace NordeMex.MepUtils
         /// </summary>
         public static List<PointConnectorElement> GetConnectedElementsByPointConnectorElement(Element mepElement)
         {
-            var liss = new List<PointConnectorElement>();
+            var connected = new List<PointConnectorElement>();
             try
             {
                 List<Connector> conns = GetConnectors(mepElement);
@@ -1130,16 +1130,16 @@ namespace NordeMex.MepUtils
                                     {
                                         if (other is InsulationLiningBase)
                                         {
-                                            var iss = other as InsulationLiningBase;
+                                            var lining = other as InsulationLiningBase;
                                             // Only insulation whose host is this element is
                                             // skipped; insulation on other elements is still
                                             // listed.
-                                            if (iss != null && iss.HostElementId.IntegerValue == mepElement.Id.IntegerValue)
+                                            if (lining != null && lining.HostElementId.IntegerValue == mepElement.Id.IntegerValue)
                                             {
                                                 continue;
                                             }
                                         }
-                                        liss.Add(new PointConnectorElement(c, other));
+                                        connected.Add(new PointConnectorElement(c, other));
                                     }
                                 }
                             }
@@ -1150,7 +1150,7 @@ namespace NordeMex.MepUtils
             catch
             {
             }
-            return liss;
+            return connected;
         }
 
         /// <summary>
@@ -1160,17 +1160,17 @@ namespace NordeMex.MepUtils
         {
             try
             {
-                var lxx = new List<ConnectorsPair>();
+                var pairs = new List<ConnectorsPair>();
                 Element own = conn.Owner;
                 foreach (Connector c in conn.AllRefs)
                 {
                     Element other = c.Owner;
                     if (own.UniqueId != other.UniqueId)
                     {
-                        lxx.Add(new ConnectorsPair(conn, c));
+                        pairs.Add(new ConnectorsPair(conn, c));
                     }
                 }
-                return lxx;
+                return pairs;
             }
             catch (Exception ex)
             {
@@ -1204,12 +1204,12 @@ namespace NordeMex.MepUtils
                 List<Connector> conn = GetConnectors(el);
                 foreach (Connector connector in conn)
                 {
-                    List<Connector> c = GetConnectorsAtPoint(doc, connector.Origin);
-                    if (c.Count == 2)
+                    List<Connector> atPoint = GetConnectorsAtPoint(doc, connector.Origin);
+                    if (atPoint.Count == 2)
                     {
-                        ConnectTo(c[0], c[1]);
-                        cons.Add(c[0]);
-                        cons.Add(c[1]);
+                        ConnectTo(atPoint[0], atPoint[1]);
+                        cons.Add(atPoint[0]);
+                        cons.Add(atPoint[1]);
                     }
                 }
                 return cons;
@@ -1276,11 +1276,11 @@ namespace NordeMex.MepUtils
         {
             try
             {
-                IEnumerable<Connector> first = from Connector item in conns
+                IEnumerable<Connector> byDistance = from Connector item in conns
                                                let dist = point.DistanceTo(item.Origin)
                                                orderby dist
                                                select item;
-                return first.FirstOrDefault();
+                return byDistance.FirstOrDefault();
             }
             catch (Exception ex)
             {
@@ -1311,11 +1311,11 @@ namespace NordeMex.MepUtils
         {
             try
             {
-                IEnumerable<Connector> first = from Connector item in conns
+                IEnumerable<Connector> byDistance = from Connector item in conns
                                                let dist = point.DistanceTo(item.Origin)
                                                orderby dist
                                                select item;
-                return first.LastOrDefault();
+                return byDistance.LastOrDefault();
             }
             catch (Exception ex)
             {
@@ -1388,27 +1388,27 @@ namespace NordeMex.MepUtils
                 IEnumerable<Connector> first = null;
                 if (mostDistant)
                 {
-                    IEnumerable<KeyValuePair<Element, Connector>> xx = from element in elements
+                    IEnumerable<KeyValuePair<Element, Connector>> elementConnectors = from element in elements
                                                                        from connector in GetConnectors(element, true)
                                                                        select new KeyValuePair<Element, Connector>(element, connector);
 
-                    IEnumerable<KeyValuePair<Element, Connector>> vv = from c in xx
+                    IEnumerable<KeyValuePair<Element, Connector>> farthestFirst = from c in elementConnectors
                                                                               let dist = point.DistanceTo(c.Value.Origin)
                                                                               orderby dist descending
                                                                               select c;
-                    first = from c in vv select c.Value;
+                    first = from c in farthestFirst select c.Value;
                     return first.FirstOrDefault();
                 }
 
-                IEnumerable<KeyValuePair<Element, Connector>> x = from element in elements
+                IEnumerable<KeyValuePair<Element, Connector>> connectorsOfElements = from element in elements
                                                                   from connector in GetConnectors(element, true)
                                                                   select new KeyValuePair<Element, Connector>(element, connector);
 
-                IEnumerable<KeyValuePair<Element, Connector>> y = from c in x
+                IEnumerable<KeyValuePair<Element, Connector>> nearestFirst = from c in connectorsOfElements
                                                                          let dist = point.DistanceTo(c.Value.Origin)
                                                                          orderby dist
                                                                          select c;
-                first = from c in y select c.Value;
+                first = from c in nearestFirst select c.Value;
                 return first.FirstOrDefault();
             }
             catch (Exception ex)
@@ -1466,12 +1466,12 @@ namespace NordeMex.MepUtils
                     return null;
                 }
 
-                IEnumerable<KeyValuePair<double, XYZ>> xx = from item in lp
+                IEnumerable<KeyValuePair<double, XYZ>> byDistance = from item in lp
                                                             let dist = VectorUtils.GetDistanceByVector(startPoint, item, vector, 0.0)
                                                             orderby dist descending
                                                             select new KeyValuePair<double, XYZ>(dist, item);
 
-                KeyValuePair<double, XYZ> endPointPara = xx.FirstOrDefault();
+                KeyValuePair<double, XYZ> endPointPara = byDistance.FirstOrDefault();
 
                 if (endPointPara.Key > 0.001)
                 {
@@ -1514,7 +1514,7 @@ namespace NordeMex.MepUtils
         {
             try
             {
-                var xx = new List<Connector>();
+                var connected = new List<Connector>();
                 string id = connector.Owner.UniqueId;
                 foreach (Connector connector1 in connector.AllRefs)
                 {
@@ -1522,11 +1522,11 @@ namespace NordeMex.MepUtils
                     {
                         if (connector1.Owner.GetType() != excludeType)
                         {
-                            xx.Add(connector1);
+                            connected.Add(connector1);
                         }
                     }
                 }
-                return xx;
+                return connected;
             }
             catch (Exception ex)
             {
@@ -1542,19 +1542,19 @@ namespace NordeMex.MepUtils
         {
             try
             {
-                var xx = new List<Connector>();
+                var connectors = new List<Connector>();
                 foreach (Element element in elements)
                 {
-                    List<Connector> elements2 = GetConnectors(element);
-                    if (elements2 != null && elements2.Count > 0)
+                    List<Connector> elementConnectors = GetConnectors(element);
+                    if (elementConnectors != null && elementConnectors.Count > 0)
                     {
-                        foreach (Connector connector in elements2)
+                        foreach (Connector connector in elementConnectors)
                         {
-                            xx.Add(connector);
+                            connectors.Add(connector);
                         }
                     }
                 }
-                return xx;
+                return connectors;
             }
             catch (Exception ex)
             {
@@ -1570,10 +1570,10 @@ namespace NordeMex.MepUtils
         {
             try
             {
-                List<Connector> c = GetConnectorsAtPoint(connector.Owner.Document, connector.Origin);
-                if (c.Count == 2)
+                List<Connector> connectors = GetConnectorsAtPoint(connector.Owner.Document, connector.Origin);
+                if (connectors.Count == 2)
                 {
-                    c[0].ConnectTo(c[1]);
+                    connectors[0].ConnectTo(connectors[1]);
                 }
             }
             catch (Exception ex)
@@ -1591,31 +1591,31 @@ namespace NordeMex.MepUtils
         {
             try
             {
-                List<Connector> c = GetConnectorsAtPoint(connector.Owner.Document, connector.Origin);
-                if (c.Count == 2)
+                List<Connector> connectors = GetConnectorsAtPoint(connector.Owner.Document, connector.Origin);
+                if (connectors.Count == 2)
                 {
-                    Connector p = null;
-                    Connector r = null;
-                    foreach (Connector connector1 in c)
+                    Connector pipeConnector = null;
+                    Connector fittingConnector = null;
+                    foreach (Connector connector1 in connectors)
                     {
                         if (connector1.Owner is Pipe)
                         {
-                            p = connector1;
+                            pipeConnector = connector1;
                         }
                         if (connector1.Owner is FamilyInstance)
                         {
-                            r = connector1;
+                            fittingConnector = connector1;
                         }
                     }
-                    if (p != null && r != null)
+                    if (pipeConnector != null && fittingConnector != null)
                     {
                         // The fitting radius is written only when the two differ by more than
                         // 0.001, so equal sizes cause no change.
-                        if (Math.Abs(p.Radius - r.Radius) > 0.001)
+                        if (Math.Abs(pipeConnector.Radius - fittingConnector.Radius) > 0.001)
                         {
-                            r.Radius = p.Radius;
+                            fittingConnector.Radius = pipeConnector.Radius;
                         }
-                        p.ConnectTo(r);
+                        pipeConnector.ConnectTo(fittingConnector);
                     }
                 }
             }
@@ -1637,18 +1637,18 @@ namespace NordeMex.MepUtils
         {
             try
             {
-                List<Connector> c = GetConnectorsAtPoint(_document, point);
-                if (c.Count == 2)
+                List<Connector> connectors = GetConnectorsAtPoint(_document, point);
+                if (connectors.Count == 2)
                 {
-                    // An angle under 0.1 radian (about 5.7 degrees) means c[0] faces along the
+                    // An angle under 0.1 radian (about 5.7 degrees) means connectors[0] faces along the
                     // vector. The connectors are then passed in swapped order, so the fitting's
-                    // first connector is c[1].
-                    if (vector != null && Math.Abs(c[0].CoordinateSystem.BasisZ.AngleTo(vector)) < 0.1)
+                    // first connector is connectors[1].
+                    if (vector != null && Math.Abs(connectors[0].CoordinateSystem.BasisZ.AngleTo(vector)) < 0.1)
                     {
-                        return FittingUtils.NewTransitionFitting(_document, c[1], c[0]);
+                        return FittingUtils.NewTransitionFitting(_document, connectors[1], connectors[0]);
                     }
 
-                    return FittingUtils.NewTransitionFitting(_document, c[0], c[1]);
+                    return FittingUtils.NewTransitionFitting(_document, connectors[0], connectors[1]);
                 }
             }
             catch (Exception ex)
@@ -1662,20 +1662,20 @@ namespace NordeMex.MepUtils
         {
             try
             {
-                List<Connector> con = GetConnectorsAtPoint(document, point);
-                if (con != null && con.Count == 2)
+                List<Connector> connectors = GetConnectorsAtPoint(document, point);
+                if (connectors != null && connectors.Count == 2)
                 {
                     // PipingSystem is excluded because a system's connectors also appear in
                     // AllRefs. Without this, a linked system alone would make the pair look
                     // already connected.
-                    List<Connector> f = GetConnectedConnector(con[0], typeof(PipingSystem));
-                    if (f != null)
+                    List<Connector> connected = GetConnectedConnector(connectors[0], typeof(PipingSystem));
+                    if (connected != null)
                     {
-                        // Connects only when con[0] has no link to another element. A null result,
+                        // Connects only when connectors[0] has no link to another element. A null result,
                         // from an exception, also skips the connect.
-                        if (f.Count == 0)
+                        if (connected.Count == 0)
                         {
-                            ConnectTo(con[0], con[1]);
+                            ConnectTo(connectors[0], connectors[1]);
                         }
                     }
                 }

@@ -38,19 +38,19 @@ namespace NordeMex.MepUtils
                 {
                     return;
                 }
-                ConnectorsPair connectorsPair1 = null;
+                ConnectorsPair pair = null;
                 // Orders the pair so the curve's connector comes first, because SetDimentions
                 // copies size from Connector1 to Connector2.
                 if (connectors[0].Owner is MEPCurve)
                 {
-                    connectorsPair1 = new ConnectorsPair(connectors[0], connectors[1]);
+                    pair = new ConnectorsPair(connectors[0], connectors[1]);
                 }
                 else
                 {
-                    connectorsPair1 = new ConnectorsPair(connectors[1], connectors[0]);
+                    pair = new ConnectorsPair(connectors[1], connectors[0]);
                 }
                
-                if (connectorsPair1 != null) connectorsPair.Add(connectorsPair1);
+                if (pair != null) connectorsPair.Add(pair);
             }
             catch (Exception exception)
             {

@@ -57,8 +57,8 @@ namespace NordeMex.MepUtils
                     {
                         if (c != null)
                         {
-                            double result = c.Origin.DistanceTo(c1.Origin);
-                            if (result > 0.001)
+                            double distance = c.Origin.DistanceTo(c1.Origin);
+                            if (distance > 0.001)
                             {
                                 doc.Create.NewUnionFitting(c, c2);
                             }
@@ -415,10 +415,10 @@ namespace NordeMex.MepUtils
                             XYZ direction1 = VectorUtils.GetVectorOfCurve(location1);
                             XYZ direction2 = VectorUtils.GetVectorOfCurve(location2);
                             // The variable holds an angle in radians, not a dot product.
-                            double directionDotProduct = direction1.AngleTo(direction2);
+                            double directionAngle = direction1.AngleTo(direction2);
                             // Pipes within 0.01 rad of 90 degrees, for example an angle of 1.5658,
                             // get an elbow.
-                            if (Math.Abs(Math.PI / 2 - directionDotProduct) < 0.01)
+                            if (Math.Abs(Math.PI / 2 - directionAngle) < 0.01)
                             {
                                 fi = NewElbowFitting(_document, connectors[0], connectors[1]);
                                 DocumentRefreshUtils.RegenerateDocument(_document);
@@ -430,7 +430,7 @@ namespace NordeMex.MepUtils
                                 // Pipes that are parallel in the same direction (angle under
                                 // 0.001) with diameters differing by more than 0.001 get a
                                 // transition. Opposite directions (angle near PI) get nothing.
-                                if (Math.Abs(directionDotProduct) < 0.001 && Math.Abs(diameter1 - diameter2) > 0.001)
+                                if (Math.Abs(directionAngle) < 0.001 && Math.Abs(diameter1 - diameter2) > 0.001)
                                 {
                                     fi = NewTransitionFitting(_document, connectors[0], connectors[1]);
                                     DocumentRefreshUtils.RegenerateDocument(_document);

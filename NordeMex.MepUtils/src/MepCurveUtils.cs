@@ -668,23 +668,23 @@ namespace NordeMex.MepUtils
                                 if (elements[0] is Autodesk.Revit.DB.FamilyInstance)
                                 {
                                     //
-                                    List<Connector> connectors1 =
+                                    List<Connector> fittingConnectors =
                                         ConnectorUtils.GetConnectors(elements[0]);
 
                                     //
-                                    if (null != connectors1 && connectors1.Count == 2)
+                                    if (null != fittingConnectors && fittingConnectors.Count == 2)
                                     {
                                         //
-                                        Connector connector2 = ConnectorUtils.GetConnectorFarthest(
-                                            connectors1,
+                                        Connector farConnector = ConnectorUtils.GetConnectorFarthest(
+                                            fittingConnectors,
                                             c.Origin);
 
                                         //
-                                        if (null != connector2)
+                                        if (null != farConnector)
                                         {
                                             //
                                             List<Element> elems = ConnectorUtils.GetConnectedElements(
-                                                connector2,
+                                                farConnector,
                                                 new HashSet<string>() { damper.UniqueId });
 
                                             //
@@ -768,7 +768,7 @@ namespace NordeMex.MepUtils
                 XYZ xyz = CurveUtils.GetEndPoint(line, 0);
 
                 // 
-                var p1 = from item in mepCurves
+                var atStart = from item in mepCurves
                          let l1 = LocationUtils.GetLocationCurveCurve(item) as Line
                          let p10 = CurveUtils.GetEndPoint(l1, 0)
                          let p11 = CurveUtils.GetEndPoint(l1, 1)
@@ -779,7 +779,7 @@ namespace NordeMex.MepUtils
                          select item;
 
                 //
-                if (p1.Count() == 3)
+                if (atStart.Count() == 3)
                 {
                     // 为何点的时候 connector not found at location
                     List<Connector> connectorList =
@@ -800,7 +800,7 @@ namespace NordeMex.MepUtils
                     // end of pipe1 is shared by all three pipes.
                     XYZ xyz1 = CurveUtils.GetEndPoint(line, 1);
                     // 
-                    var p2 = from item in mepCurves
+                    var atEnd = from item in mepCurves
                              let l1 = LocationUtils.GetLocationCurveCurve(item) as Line
                              let p20 = CurveUtils.GetEndPoint(l1, 0)
                              let p21 = CurveUtils.GetEndPoint(l1, 1)
@@ -811,7 +811,7 @@ namespace NordeMex.MepUtils
                              select item;
 
                     //
-                    if (p2.Count() == 3)
+                    if (atEnd.Count() == 3)
                     {
                         // 为何点的时候 connector not found at location
                         List<Connector> connectorList =
@@ -917,13 +917,13 @@ namespace NordeMex.MepUtils
             try
             {
                 // 开始点、结束点在一条直线上的为一组管件
-                XYZ pPublic = null;
+                XYZ commonPoint = null;
                 List<MEPCurve> mepCurves = new List<MEPCurve>();
                 List<MEPCurve> mepCurves2 = new List<MEPCurve>();
 
                 // 
                 if (LocationUtils.IsCollinearLocationCurveCurves(pipe1, pipe2,
-                    ref pPublic))
+                    ref commonPoint))
                 {
                     mepCurves.Add(pipe1);
                     mepCurves.Add(pipe2);
@@ -931,7 +931,7 @@ namespace NordeMex.MepUtils
                     mepCurves2.Add(pipe4);
                 }
                 else if (LocationUtils.IsCollinearLocationCurveCurves(pipe1,
-                    pipe3, ref pPublic))
+                    pipe3, ref commonPoint))
                 {
                     mepCurves.Add(pipe1);
                     mepCurves.Add(pipe3);
@@ -939,7 +939,7 @@ namespace NordeMex.MepUtils
                     mepCurves2.Add(pipe4);
                 }
                 else if (LocationUtils.IsCollinearLocationCurveCurves(pipe1,
-                    pipe4, ref pPublic))
+                    pipe4, ref commonPoint))
                 {
                     // Only pairs that include pipe1 are tried. The other two pipes always form the
                     // second run of the cross.
@@ -951,9 +951,9 @@ namespace NordeMex.MepUtils
 
                 // 拿到十字的 4个connector
                 List<Connector> connectors =
-                    ConnectorUtils.GetConnectorsAtPoint(mepCurves, pPublic);
+                    ConnectorUtils.GetConnectorsAtPoint(mepCurves, commonPoint);
                 List<Connector> connectors2 =
-                    ConnectorUtils.GetConnectorsAtPoint(mepCurves2, pPublic);
+                    ConnectorUtils.GetConnectorsAtPoint(mepCurves2, commonPoint);
 
                 //
                 Document document = pipe1.Document;

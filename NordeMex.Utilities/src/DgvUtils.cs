@@ -235,12 +235,12 @@ namespace NordeMex.Utilities
                         {
                             if (dataGridViewCurrent.Rows[indexRow].Visible && dataGridViewCurrent.Rows[indexRow].Cells[strKeyFieldName].Value != null)
                             {
-                                string strKeyFieldValueThisShi =
+                                string keyFieldValue =
                                     (dataGridViewCurrent.Rows[indexRow].Cells[strKeyFieldName].Value.ToString()).ToUpper();
                                 // An empty key value throws at this index, and the catch ends the
                                 // search.
-                                char firstCharThisShi = strKeyFieldValueThisShi[0];
-                                if (firstCharThisShi == keyChar)
+                                char firstChar = keyFieldValue[0];
+                                if (firstChar == keyChar)
                                 {
                                     dataGridViewCurrent.CurrentCell =
                                         dataGridViewCurrent.Rows[indexRow].Cells[strKeyFieldName];
@@ -254,10 +254,10 @@ namespace NordeMex.Utilities
                         {
                             if (dataGridViewCurrent.Rows[indexRow].Visible && dataGridViewCurrent.Rows[indexRow].Cells[strKeyFieldName].Value != null)
                             {
-                                string strKeyFieldValueThisShi =
+                                string keyFieldValue =
                                     (dataGridViewCurrent.Rows[indexRow].Cells[strKeyFieldName].Value.ToString()).ToUpper();
-                                char firstCharThisShi = strKeyFieldValueThisShi[0];
-                                if (firstCharThisShi == keyChar)
+                                char firstChar = keyFieldValue[0];
+                                if (firstChar == keyChar)
                                 {
                                     dataGridViewCurrent.CurrentCell =
                                         dataGridViewCurrent.Rows[indexRow].Cells[strKeyFieldName];

@@ -57,14 +57,14 @@ namespace NordeMex.Utilities
         {
             if (control != null)
             {
-                foreach (System.Windows.Forms.Control control3 in control.Controls)
+                foreach (System.Windows.Forms.Control childControl in control.Controls)
                 {
                     try
                     {
-                        control3.Enabled = status;
-                        if ((control3.Controls != null) && (control3.Controls.Count > 0))
+                        childControl.Enabled = status;
+                        if ((childControl.Controls != null) && (childControl.Controls.Count > 0))
                         {
-                            EnableControlsInsideGivenControl(control3, status);
+                            EnableControlsInsideGivenControl(childControl, status);
                         }
                     }
                     catch { }

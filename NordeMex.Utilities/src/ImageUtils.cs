@@ -164,16 +164,16 @@ namespace NordeMex.Utilities
 
                 // Casting to int truncates, so a very small percentage can give 0 and the Bitmap
                 // constructor then throws.
-                int destWidth1 = (int)(sourceWidth * nPercent);
-                int destHeight2 = (int)(sourceHeight * nPercent);
+                int fitWidth = (int)(sourceWidth * nPercent);
+                int fitHeight = (int)(sourceHeight * nPercent);
 
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(destWidth1, destHeight2);
+                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(fitWidth, fitHeight);
 
                 {
                     using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap))
                     {
                         graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
-                        graphics.DrawImage(imgToResize, 0, 0, destWidth1, destHeight2);
+                        graphics.DrawImage(imgToResize, 0, 0, fitWidth, fitHeight);
                     }
                 }
                 return bitmap;
@@ -430,9 +430,9 @@ namespace NordeMex.Utilities
         {
             System.Drawing.Image image = ImageUtils.GetImage(sfd.FileName);
             image = ResizeImage(imageSizeSquare, imageSizeSquare, image);
-            int centerY = image.Height;
+            int imageHeight = image.Height;
             // Example: size 100 with resized height 50 gives offset 25.
-            int yPositionOfImageInCanvas = (int)((imageSizeSquare - centerY) / 2.0);
+            int yPositionOfImageInCanvas = (int)((imageSizeSquare - imageHeight) / 2.0);
             Bitmap bitmap = new Bitmap(imageSizeSquare, imageSizeSquare);
             using (Graphics graphics = Graphics.FromImage(bitmap))
             {
@@ -499,18 +499,18 @@ namespace NordeMex.Utilities
                 sFileName = StringUtils.PrepareFileName(sFileName);
                 path = System.IO.Path.Combine(productFolder, subProductFolder);
                 path = System.IO.Path.Combine(path, folderSpecific);
-                string MyDocumentsPath = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-                string retstr = System.IO.Path.Combine(MyDocumentsPath, path);
+                string appDataPath = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+                string folderPath = System.IO.Path.Combine(appDataPath, path);
 
-                if (!System.IO.Directory.Exists(retstr))
+                if (!System.IO.Directory.Exists(folderPath))
                 {
                     // Creates each level in turn by splitting on backslash, so the folder
                     // arguments must use backslash separators.
-                    string[] files = path.Split('\\');
-                    string parrentFolder = MyDocumentsPath;
-                    for (int i = 0; i <= files.Length - 1; i++)
+                    string[] folders = path.Split('\\');
+                    string parrentFolder = appDataPath;
+                    for (int i = 0; i <= folders.Length - 1; i++)
                     {
-                        parrentFolder = (parrentFolder + ("\\" + files[i]));
+                        parrentFolder = (parrentFolder + ("\\" + folders[i]));
                         if (!System.IO.Directory.Exists(parrentFolder))
                         {
                             System.IO.Directory.CreateDirectory(parrentFolder);
@@ -518,23 +518,23 @@ namespace NordeMex.Utilities
                     }
                 }
 
-                string FilePath = System.IO.Path.Combine(retstr, sFileName);
+                string FilePath = System.IO.Path.Combine(folderPath, sFileName);
 
                 if (System.IO.File.Exists(FilePath))
                 {
-                    bool bBool = false;
+                    bool freeNameFound = false;
                     int index = 0;
                     // A name clash is resolved by prefixing a counter, e.g. 0pic.jpg, then
                     // 1pic.jpg, until a free name turns up.
-                    while (!bBool)
+                    while (!freeNameFound)
                     {
                         string newFile;
                         newFile = index.ToString() + sFileName;
-                        FilePath = System.IO.Path.Combine(retstr, newFile);
+                        FilePath = System.IO.Path.Combine(folderPath, newFile);
                         index++;
                         if (!System.IO.File.Exists(FilePath))
                         {
-                            bBool = true;
+                            freeNameFound = true;
                         }
                     }
                 }

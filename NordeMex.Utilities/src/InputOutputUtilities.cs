@@ -72,16 +72,16 @@ namespace NordeMex.Utilities
         /// </summary>
         public static bool RemoveReadOnlyAtribute(string filePath)
         {
-            System.IO.FileInfo attributes = null;
+            System.IO.FileInfo fileInfo = null;
             if (!string.IsNullOrEmpty(filePath) && System.IO.File.Exists(filePath))
             {
 
-                attributes = new System.IO.FileInfo(filePath);
-                if (attributes.IsReadOnly)
+                fileInfo = new System.IO.FileInfo(filePath);
+                if (fileInfo.IsReadOnly)
                 {
                     try
                     {
-                        attributes.IsReadOnly = false;
+                        fileInfo.IsReadOnly = false;
                     }
                     catch { }
                     
@@ -91,10 +91,10 @@ namespace NordeMex.Utilities
                     return true;
                 }
             }
-            if (attributes != null)
+            if (fileInfo != null)
             {
-                attributes.Refresh();
-                if (!attributes.IsReadOnly)
+                fileInfo.Refresh();
+                if (!fileInfo.IsReadOnly)
                 {
                     return true;
                 }
@@ -155,16 +155,16 @@ namespace NordeMex.Utilities
                     string[] files = Directory.GetFiles(fullpath, "*.txt");
                     if (files != null && files.Count()>0)
                     {
-                        bool fileCreated = false;
+                        bool directoryCreated = false;
                         int index=1;
-                        while (!fileCreated)
+                        while (!directoryCreated)
                         {
-                            string fileNameToSvae = fullpath + "_" + (index).ToString();
-                            if (!Directory.Exists(fileNameToSvae))
+                            string numberedPath = fullpath + "_" + (index).ToString();
+                            if (!Directory.Exists(numberedPath))
                             {
-                                Directory.CreateDirectory(fileNameToSvae);
-                                fullpath = fileNameToSvae;
-                                fileCreated = true;
+                                Directory.CreateDirectory(numberedPath);
+                                fullpath = numberedPath;
+                                directoryCreated = true;
                             }
                             index++;
                         }

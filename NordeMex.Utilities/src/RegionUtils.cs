@@ -24,7 +24,7 @@ namespace NordeMex.Utilities
 
         public static string GetCurrentCultureInfoTwoLettersForLanguageSet()
         {
-            string twoLetetrCountryCode = "en";
+            string languageCode = "en";
             try
             {
 
@@ -33,15 +33,15 @@ namespace NordeMex.Utilities
                 // to their ISO language code, which is also "de".
                 if (info.IetfLanguageTag == "de-AT"|| info.IetfLanguageTag == "de-DE")
                 {
-                    twoLetetrCountryCode = "de";
+                    languageCode = "de";
                 }
                 else
                 {
-                    twoLetetrCountryCode = info.TwoLetterISOLanguageName.ToLower();
+                    languageCode = info.TwoLetterISOLanguageName.ToLower();
                 }
             }
             catch { }
-            return twoLetetrCountryCode;
+            return languageCode;
         }
 
         /// <summary>

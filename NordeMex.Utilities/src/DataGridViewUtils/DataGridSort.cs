@@ -67,7 +67,7 @@ namespace NordeMex.Utilities.DataGridViewUtils
                         IComparer<string> comparer = new AlphanumComparatorFast<string>();
                         // The clicked column index is used on the table, so it only matches when
                         // grid columns follow table column order.
-                        string coll = dataView.Table.Columns[columnIndex].ColumnName;
+                        string columnName = dataView.Table.Columns[columnIndex].ColumnName;
                         // Field<string> throws on non-string columns, leaving the grid unsorted
                         // with no message.
                         if (sortingOrder == SortOrder.Descending)
@@ -77,13 +77,13 @@ namespace NordeMex.Utilities.DataGridViewUtils
                                 // CopyToDataTable throws on an empty table, so an empty grid is
                                 // never re-sorted.
                                 dataView.Table =
-                                    dataView.Table.AsEnumerable().OrderByDescending(x => x.Field<string>(coll), comparer)
+                                    dataView.Table.AsEnumerable().OrderByDescending(x => x.Field<string>(columnName), comparer)
                                         .CopyToDataTable();
                             }
                             else
                             {
                                 dataGridView.DataSource =
-                                    dataView.Table.AsEnumerable().OrderByDescending(x => x.Field<string>(coll), comparer)
+                                    dataView.Table.AsEnumerable().OrderByDescending(x => x.Field<string>(columnName), comparer)
                                         .CopyToDataTable();
                             }
                         }
@@ -92,12 +92,12 @@ namespace NordeMex.Utilities.DataGridViewUtils
                             if (!isDataTable)
                             {
                                 dataView.Table =
-                                    dataView.Table.AsEnumerable().OrderBy(x => x.Field<string>(coll), comparer).CopyToDataTable();
+                                    dataView.Table.AsEnumerable().OrderBy(x => x.Field<string>(columnName), comparer).CopyToDataTable();
                             }
                             else
                             {
                                 dataGridView.DataSource =
-                                    dataView.Table.AsEnumerable().OrderBy(x => x.Field<string>(coll), comparer).CopyToDataTable();
+                                    dataView.Table.AsEnumerable().OrderBy(x => x.Field<string>(columnName), comparer).CopyToDataTable();
                             }
                         }
 
@@ -178,11 +178,11 @@ namespace NordeMex.Utilities.DataGridViewUtils
             {
                 return;
             }
-            string str = binding.Path.Path;
+            string columnName = binding.Path.Path;
             
             try
             {
-                dataView = GetSorted(dataView, this.direction, str);
+                dataView = GetSorted(dataView, this.direction, columnName);
             }
             catch (InvalidOperationException)
             {

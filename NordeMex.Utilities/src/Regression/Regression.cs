@@ -35,14 +35,14 @@ namespace NordeMex.Utilities.Regression
             avg_x /= Y_list.Length;
             avg_y /= Y_list.Length;
             //holders as we calculate
-            double pT1_holder = 0f;
-            double pB1_holder = 0f;
+            double numerator = 0f;
+            double denominator = 0f;
             for (int count = 0; count < Y_list.Length; count++)
             {
-                pT1_holder += (count - avg_x) * (Y_list[count] - avg_y);
-                pB1_holder += Math.Pow((count - avg_x), 2);
+                numerator += (count - avg_x) * (Y_list[count] - avg_y);
+                denominator += Math.Pow((count - avg_x), 2);
             }
-           double slope = pT1_holder / pB1_holder;
+           double slope = numerator / denominator;
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace NordeMex.Utilities.Regression
             double xSum = 0, ySum = 0, sumPXSquared = 0, sumPxPy = 0, nSumPXSquared = 0; ;
 
             // Calculate sum
-            RegressionPoint p = new RegressionPoint(0, 0);
+            RegressionPoint coefficients = new RegressionPoint(0, 0);
             for (i = 0; i < dataPoints.Count; i++)
             {
                 xSum += dataPoints[i].X;
@@ -66,18 +66,18 @@ namespace NordeMex.Utilities.Regression
             }
             // Calculate slope and y-intercept using above result
             nSumPXSquared = dataPoints.Count * sumPXSquared - xSum * xSum;
-            p.X = (ySum * sumPXSquared - sumPxPy * xSum) / nSumPXSquared;
-            p.Y = (dataPoints.Count * sumPxPy - ySum * xSum) / nSumPXSquared;
+            coefficients.X = (ySum * sumPXSquared - sumPxPy * xSum) / nSumPXSquared;
+            coefficients.Y = (dataPoints.Count * sumPxPy - ySum * xSum) / nSumPXSquared;
 
             // The division above has already happened; this check replaces the infinity or NaN
             // result.
             if (nSumPXSquared == 0)
             {
-                p.X = 0;
-                p.Y = 0;
+                coefficients.X = 0;
+                coefficients.Y = 0;
                 sucsessfullyCalculated = false;
             }
-            return p;
+            return coefficients;
         }
 
         /// <summary>

@@ -28,14 +28,14 @@ namespace NordeMex.Utilities.SerializationUtils
                 // Splits only on backslash, so a subProductFolder holding forward slashes is
                 // created as one segment per backslash piece.
                 string[] folders = folder.Split(new char[] { '\\' });
-                string f = appData;
+                string folderPath = appData;
                 // Creates each missing level in turn, walking down from the application-data root.
                 for (int i = 0; i <= folders.Length - 1; i++)
                 {
-                    f = f + "\\" + folders[i];
-                    if (Directory.Exists(f) == false)
+                    folderPath = folderPath + "\\" + folders[i];
+                    if (Directory.Exists(folderPath) == false)
                     {
-                        Directory.CreateDirectory(f);
+                        Directory.CreateDirectory(folderPath);
                     }
                 }
             }

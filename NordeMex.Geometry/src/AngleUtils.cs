@@ -146,8 +146,7 @@ namespace NordeMex.Geometry
         {
             try
             {
-                double retAngle = vector1.AngleTo(vector2);
-                return retAngle;
+                return vector1.AngleTo(vector2);
             }
             catch (Exception ex)
             {
@@ -166,8 +165,7 @@ namespace NordeMex.Geometry
         {
             try
             {
-                double retAngle = vector1.AngleTo(vector2);
-                return retAngle;
+                return vector1.AngleTo(vector2);
             }
             catch (Exception ex)
             {
@@ -190,8 +188,7 @@ namespace NordeMex.Geometry
                 return Math.PI / 2.0;
             }
             oVectorInXYPlane = oVectorInXYPlane.Normalize();
-            double angle = oVector1.AngleTo(oVectorInXYPlane);
-            return angle;// maybe exception
+            return oVector1.AngleTo(oVectorInXYPlane);// maybe exception
         }
 
         /// <summary>
@@ -335,8 +332,7 @@ namespace NordeMex.Geometry
             double angle4 = v2.Negate().AngleTo(v1);
             // Comparing against the reversed vector as well makes the result ignore line
             // direction, so it never exceeds π/2. Example: vectors at 150° give 30°.
-            double min = (new List<double> { angle1, angle2, angle3, angle4 }).Min();
-            return min;
+            return (new List<double> { angle1, angle2, angle3, angle4 }).Min();
         }
         /// <summary>
         /// >= 0°
@@ -352,8 +348,7 @@ namespace NordeMex.Geometry
             }
             double angle1 = v1.AngleTo(v2);
             double angle2 = v2.AngleTo(v1);
-            double min = (new List<double> { angle1, angle2 }).Min();
-            return min;
+            return (new List<double> { angle1, angle2 }).Min();
         }
         public static double GetFamilyRotateAngle(XYZ heightVector, FamilyInstance oFamilyInstance)
         {

@@ -75,10 +75,10 @@ namespace NordeMex.Geometry
             try
             {
                 var oBoundingBoxXYZ =
-                    element.get_BoundingBox((View)null);
+                    element.get_BoundingBox(null);
                 // The element may have no bounding box; the box overload then returns null instead
                 // of throwing.
-                return (XYZ)GetBoundingBoxMidPoint(oBoundingBoxXYZ);
+                return GetBoundingBoxMidPoint(oBoundingBoxXYZ);
             }
             catch (Exception e)
             {
@@ -97,7 +97,7 @@ namespace NordeMex.Geometry
             {
                 var points = new List<XYZ>();
                 var oBoundingBoxXYZ =
-                    element.get_BoundingBox((View)null);
+                    element.get_BoundingBox(null);
                 // Only the Min and Max corners are projected, so the list always has two entries,
                 // Min's projection first.
                 points.Add(
@@ -361,10 +361,7 @@ namespace NordeMex.Geometry
                 // The points are rearranged first so the Outline receives a lower and an upper
                 // corner.
                 ArrangePoints4Outline(document.Application, point0, point1, ref p0, ref p1);
-                var newp0 = p0;
-                var newp1 = p1;
-                var outline = new Outline(newp0, newp1);
-                return outline;
+                return new Outline(p0, p1);
             }
             catch (Exception e)
             {

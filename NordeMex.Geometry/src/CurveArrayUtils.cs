@@ -101,8 +101,7 @@ namespace NordeMex.Geometry
         {
             List<List<Curve>> curveLists = new List<List<Curve>>();
             curveLists.Add(curveList);
-            List<List<Curve>> h = MoveCurvesTessellated(app, curveLists, vector, distance);
-            return h[0];
+            return MoveCurvesTessellated(app, curveLists, vector, distance)[0];
         }
 
         public static List<List<Curve>> MoveCurvesTessellated(Autodesk.Revit.ApplicationServices.Application app, List<List<Curve>> curveList, XYZ vector, double distance)
@@ -330,8 +329,7 @@ namespace NordeMex.Geometry
 
             ProceedLinesData l = new ProceedLinesData(application, lineList);
 
-            var listCurves = l.GetLinesContinuos();
-            return listCurves;
+            return l.GetLinesContinuos();
         }
 
         /// <summary>

@@ -306,8 +306,7 @@ namespace NordeMex.Geometry
 				SketchPlane newSketchPlane = PlaneUtils.NewSketchPlane(doc, basePlane);
 
 				//Create model line line
-				ModelCurve areaBoundaryCurve = (ModelCurve)CreationDoc.NewAreaBoundaryLine(newSketchPlane, oCurve, oAreaView);
-				return areaBoundaryCurve;
+				return CreationDoc.NewAreaBoundaryLine(newSketchPlane, oCurve, oAreaView);
 			}
 			catch (Exception e)
 			{
@@ -386,8 +385,7 @@ namespace NordeMex.Geometry
 			// Triangulation replaces curved faces by flat triangles whose vertices are then
 			// joined.
 			Mesh mesh = face.Triangulate();
-			List<ModelLine> lines = DrawMesh(oDocument, mesh);
-			return lines;
+			return DrawMesh(oDocument, mesh);
 		}
 
 		/// <summary>

@@ -383,8 +383,7 @@ namespace NordeMex.Geometry
             // caller sees whatever CurveArrayUtils leaves in that list.
             var allLines = GetLinesTessellated(doc.Application, face);
             lines = allLines;
-            var crLoops = CurveArrayUtils.GetCurveLoopListWithReverse(doc, allLines, ref lines);
-            return crLoops;
+            return CurveArrayUtils.GetCurveLoopListWithReverse(doc, allLines, ref lines);
         }
 
 
@@ -652,8 +651,7 @@ namespace NordeMex.Geometry
                     .OrderByDescending(a => a.dist)
                     .Select(a => a.item);
                 var pTo = byDistance.FirstOrDefault();
-                var pMiddle = PointUtils.GetMiddlePoint(pPrew, pTo);
-                return pMiddle;
+                return PointUtils.GetMiddlePoint(pPrew, pTo);
             }
             catch (Exception ex)
             {

@@ -112,9 +112,7 @@ namespace NordeMex.Geometry
             XYZ pEnd = GetEndPoint(sourceLine, 1);
             LengthenLine(ref pStart, ref pEnd, lengthenStart, lengthenEnd);
 
-            Line newLine = NewLineBound(pStart, pEnd);
-
-            return newLine;
+            return NewLineBound(pStart, pEnd);
         }
         /// <summary>
         /// Replaces whichever end is nearer to oPoint, so the far end stays fixed; on a tie the end
@@ -149,16 +147,13 @@ namespace NordeMex.Geometry
 
             XYZ newStartPoint = CurveUtils.GetEndPoint(sourceline, 0) + dv;
             XYZ newEndPoint = CurveUtils.GetEndPoint(sourceline, 1) + dv;
-            Line newLine = NewLine(newStartPoint, newEndPoint, true);
-
-            return newLine;
+            return NewLine(newStartPoint, newEndPoint, true);
 
         }
 
         public static Line MoveLine(Line sourceline, double dx, double dy, double dz)
         {
-            XYZ dv1 = new XYZ(dx, dy, dz);
-            return MoveLine(sourceline, dv1);
+            return MoveLine(sourceline, new XYZ(dx, dy, dz));
 
 
 
@@ -220,9 +215,7 @@ namespace NordeMex.Geometry
             // result is null.
             XYZ p2New = new XYZ(p2.X, p2.Y, p1.Z);
 
-            Line newLine = NewLineBound(p1New, p2New);
-
-            return newLine;
+            return NewLineBound(p1New, p2New);
         }
 
         /// <summary>
@@ -419,9 +412,7 @@ namespace NordeMex.Geometry
             XYZ p1New = new XYZ(p1.X, p1.Y, 0);
             XYZ p2New = new XYZ(p2.X, p2.Y, 0);
 
-            Line newLine = NewLineBound(p1New, p2New);
-
-            return newLine;
+            return NewLineBound(p1New, p2New);
         }
 
 
@@ -626,8 +617,7 @@ namespace NordeMex.Geometry
                     XYZ p2 = GetEndPoint(line, 1);
 
                     //reverse vector
-                    Line newLine = NewLineBound(p2, p1);
-                    return newLine;
+                    return NewLineBound(p2, p1);
                 }
             }
             catch

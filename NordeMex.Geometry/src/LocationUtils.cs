@@ -42,8 +42,7 @@ namespace NordeMex.Geometry
 
                 if (element.Location is Autodesk.Revit.DB.LocationPoint)
                 {
-                    Autodesk.Revit.DB.LocationPoint lp = element.Location as Autodesk.Revit.DB.LocationPoint;
-                    return lp;
+                    return element.Location as Autodesk.Revit.DB.LocationPoint;
                 }
             }
             catch (Exception)

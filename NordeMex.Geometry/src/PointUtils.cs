@@ -97,8 +97,7 @@ namespace NordeMex.Geometry
             {
                 double oDist = point1.DistanceTo(point2);
                 XYZ vec = (point2 - point1).Normalize();
-                XYZ midPoint = point1 + vec * oDist / 2;
-                return midPoint;
+                return point1 + vec * oDist / 2;
             }
             catch (Exception ex)
             {

@@ -42,7 +42,7 @@ namespace NordeMex.Geometry
 
             // The first item always starts the first chain, and a copy is used so the stored line
             // is not shared. An empty line list throws here.
-            Line currentLine = (Line)((Curve)Data[0].Line).Clone();
+            Line currentLine = (Line)Data[0].Line.Clone();
             XYZ newPoint = LineUtils.GetEndPoint(currentLine, 1);
             sequence.Add(currentLine);
 
@@ -101,7 +101,7 @@ namespace NordeMex.Geometry
                     foundDataSequences.Add(sequence);
 
                     sequence = new List<Curve>();
-                    currentLine = (Line)((Curve)next.item.Line).Clone();
+                    currentLine = (Line)next.item.Line.Clone();
                     sequence.Add(currentLine);
                     newPoint = LineUtils.GetEndPoint(currentLine, 1);
                     next.item.Proceeded = true;

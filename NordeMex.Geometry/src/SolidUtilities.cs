@@ -82,8 +82,7 @@ namespace NordeMex.Geometry
 			try
 			{
 				List<CurveLoop> cll = CurveArrayUtils.GetCurveLoopList(application, curvesList);
-				Solid SolidExt = GeometryCreationUtilities.CreateExtrusionGeometry(cll, XYZ.BasisZ, extrusionDist);
-				return SolidExt;
+				return GeometryCreationUtilities.CreateExtrusionGeometry(cll, XYZ.BasisZ, extrusionDist);
 			}
             catch (Exception ex) {
                 #region Debug
@@ -235,8 +234,7 @@ namespace NordeMex.Geometry
                 curveLoop.Append(oArcEnd);
                 List<CurveLoop> curveLoops = new List<CurveLoop>();
                 curveLoops.Add(curveLoop);
-                Autodesk.Revit.DB.Solid oSolid = GeometryCreationUtilities.CreateExtrusionGeometry(curveLoops, directionVector != null ? directionVector : XYZ.BasisZ, height);
-                return oSolid;
+                return GeometryCreationUtilities.CreateExtrusionGeometry(curveLoops, directionVector != null ? directionVector : XYZ.BasisZ, height);
             }
             catch (Exception ex) {
                 #region Debug

@@ -48,8 +48,7 @@ namespace NordeMex.Geometry
             ptY = oX * rotX.Y + oY * rotY.Y + oZ * rotZ.Y + offset.Y;
             ptZ = oX * rotX.Z + oY * rotY.Z + oZ * rotZ.Z + offset.Z;
 
-            XYZ pt = new XYZ(ptX, ptY, ptZ);
-            return pt;
+            return new XYZ(ptX, ptY, ptZ);
         }
 
         public static Line GetLineTransformed(Document document, Transform transform, Line line) {
@@ -58,8 +57,7 @@ namespace NordeMex.Geometry
                 XYZ p2 = LineUtils.GetEndPoint(line, 1);
                 XYZ xyzTransformed1 = transform.OfPoint(p1);
                 XYZ xyzTransformed2 = transform.OfPoint(p2);
-                Line lineBound = LineUtils.NewLineBound(xyzTransformed1, xyzTransformed2);
-                return lineBound;
+                return LineUtils.NewLineBound(xyzTransformed1, xyzTransformed2);
             }
             catch (System.Exception ex) {
                 #region Debug
@@ -80,8 +78,7 @@ namespace NordeMex.Geometry
                 XYZ p2 = LineUtils.GetEndPoint(line, 1);
                 XYZ xyzTransformed1 = PointUtils.GetXYZWithZ(transform.OfPoint(p1), 0);
                 XYZ xyzTransformed2 = PointUtils.GetXYZWithZ(transform.OfPoint(p2), 0);
-                Line lineBound = LineUtils.NewLineBound(xyzTransformed1, xyzTransformed2);
-                return lineBound;
+                return LineUtils.NewLineBound(xyzTransformed1, xyzTransformed2);
             }
             catch (System.Exception ex)
             {
@@ -118,8 +115,7 @@ namespace NordeMex.Geometry
                         GeometryInstance oInstace = obj as GeometryInstance;
                         if (oInstace != null && oInstace.Transform != null)
                         {
-                            Transform oTransform = oInstace.Transform;
-                             return oTransform;
+                            return oInstace.Transform;
                         }
                     }
                 }
@@ -141,8 +137,7 @@ namespace NordeMex.Geometry
                         GeometryInstance oInstace = obj as GeometryInstance;
                         if (oInstace != null && oInstace.Transform != null)
                         {
-                            XYZ oTransform = oInstace.Transform.Origin;
-                            return oTransform;
+                            return oInstace.Transform.Origin;
                         }
                     }
                 }
@@ -157,8 +152,7 @@ namespace NordeMex.Geometry
         {           
             XYZ xyz1 = trans3.OfPoint(trans2.OfPoint(trans1.OfPoint(LineUtils.GetEndPoint(line, 0))));
             XYZ xyz2 = trans3.OfPoint(trans2.OfPoint(trans1.OfPoint(LineUtils.GetEndPoint(line, 1))));
-            Line oLine = LineUtils.NewLineBound(xyz1, xyz2);
-            return oLine;
+            return LineUtils.NewLineBound(xyz1, xyz2);
         }
 
         /// <summary>

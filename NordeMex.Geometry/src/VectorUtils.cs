@@ -44,9 +44,7 @@ namespace NordeMex.Geometry
                 {
                     XYZ p0 = CurveUtils.GetEndPoint(curve, 0);
                     XYZ p1 = CurveUtils.GetEndPoint(curve, 1);
-                    XYZ vector = (p1 - p0).Normalize();
-
-                    return vector;
+                    return (p1 - p0).Normalize();
                 }
             }
             catch (Exception ex)
@@ -225,11 +223,7 @@ namespace NordeMex.Geometry
         {
             try
             {
-                XYZ res = familyInstance.FacingOrientation.CrossProduct(familyInstance.HandOrientation);
-
-
-
-                return res;
+                return familyInstance.FacingOrientation.CrossProduct(familyInstance.HandOrientation);
             }
             catch (Exception ex)
             {
@@ -609,8 +603,7 @@ namespace NordeMex.Geometry
             // the slope. A level face gives a zero vector.
             Plane tspPlane = new Plane(faceNormal, XYZ.Zero);
             XYZ pp2 = ProjectionUtils.PointProjectionOnPlane(tspPlane, point + PointUtils.GetXYZWithZ(faceNormal, 0) * 10);
-            XYZ vSC = GetVector(pp2, ProjectionUtils.PointProjectionOnPlane(tspPlane, point));
-            return vSC;
+            return GetVector(pp2, ProjectionUtils.PointProjectionOnPlane(tspPlane, point));
         }
 
         public static XYZ CalculateFacingOrientation(Element el)

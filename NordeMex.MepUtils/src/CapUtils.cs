@@ -23,9 +23,9 @@ namespace NordeMex.MepUtils
             }
             try
             {
-                 // The -1 default covers a missing parameter, so it never matches 9.
+                 // The -1 default covers a missing parameter, so it never matches PartType.Cap.
                  int partType = ParameterUtils.GetParameterValueAsInteger(familyInstance.Symbol.Family, BuiltInParameter.FAMILY_CONTENT_PART_TYPE, -1);
-                 if (partType==9)
+                 if (partType==(int)PartType.Cap)
                  {
                      return true;
                  }

@@ -532,8 +532,7 @@ namespace NordeMex.MepUtils
                 FilteredElementCollector col = FilteredElementCollectorUtils.GetFilteredElementCollectorByPointCubic(_document,
                     point, 0.01);
                 var list = col.WhereElementIsNotElementType().ToList();
-                List<Connector> c = GetConnectorsAtPoint(list, point);
-                return c;
+                return GetConnectorsAtPoint(list, point);
             }
             catch (Exception ex)
             {

@@ -451,16 +451,14 @@ namespace NordeMex.Utilities
         public static List<DataGridViewRow> GetAllRows(DataGridView dataGridView)
         {
             // Rows of a DataGridView are already distinct, so Distinct does not change the result.
-            List<DataGridViewRow> lstAllRows = dataGridView.Rows.Cast<DataGridViewRow>().Select(row =>row).Distinct().ToList();
-            return lstAllRows;
+            return dataGridView.Rows.Cast<DataGridViewRow>().Select(row =>row).Distinct().ToList();
         }
 
         public static List<DataGridViewRow> GetSelectedRows(DataGridView dataGridView)
         {
             // One row per row that has any selected cell, in order of first appearance in
             // SelectedCells.
-            List<DataGridViewRow> lstSelectedRows = dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(cell => cell.OwningRow).Distinct().ToList();
-            return lstSelectedRows;
+            return dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(cell => cell.OwningRow).Distinct().ToList();
         }
 
         /// <summary>
@@ -496,14 +494,12 @@ namespace NordeMex.Utilities
 
         public static List<DataGridViewColumn> GetSelectedColumns(DataGridView dataGridView)
         {
-            List<DataGridViewColumn> lstSelectedColumns = dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(c => c.OwningColumn).Distinct().ToList();
-            return lstSelectedColumns;
+            return dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(c => c.OwningColumn).Distinct().ToList();
         }
 
         public static List<DataGridViewRow> GetSelectedRowsByCells(DataGridView dataGridView)
         {
-            List<DataGridViewRow> lstSelectedRows = dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(cell => cell.OwningRow).Distinct().ToList();
-            return lstSelectedRows;
+            return dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(cell => cell.OwningRow).Distinct().ToList();
         }
 
         public static void SetSortModeForColumns(ref DataGridView dataGridView, DataGridViewColumnSortMode sortMode)

@@ -33,8 +33,7 @@ namespace NordeMex.Utilities
         /// </summary>
         public static double InterpolateLinear(double x0, double y0, double x1, double y1, double x)
         {
-            var y = y0 * (x - x1) / (x0 - x1) + y1 * (x - x0) / (x1 - x0);
-            return y;
+            return y0 * (x - x1) / (x0 - x1) + y1 * (x - x0) / (x1 - x0);
         }
 
         /// <summary>

@@ -263,8 +263,7 @@ namespace NordeMex.Utilities
         public static System.Drawing.Image CropImage(System.Drawing.Image img, System.Drawing.Rectangle cropArea)
         {
             Bitmap bmpImage = new Bitmap(img);
-            Bitmap bmpCrop = bmpImage.Clone(cropArea, bmpImage.PixelFormat);
-            return bmpCrop;
+            return bmpImage.Clone(cropArea, bmpImage.PixelFormat);
         }
 
         /// <summary>

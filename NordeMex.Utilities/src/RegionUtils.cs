@@ -51,8 +51,7 @@ namespace NordeMex.Utilities
         public static CultureInfo GetOriginalCulture()
         {
             var job = new Thread(EmptyAsyncMethod);
-            var culture = job.CurrentCulture;
-            return culture;
+            return job.CurrentCulture;
         }
 
         private static void EmptyAsyncMethod()

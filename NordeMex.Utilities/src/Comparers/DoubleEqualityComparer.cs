@@ -22,8 +22,7 @@ namespace NordeMex.Utilities.Comparers
         /// </summary>
         public int GetHashCode(double p)
         {
-            int hCode = 0;
-            return hCode;
+            return 0;
         }
     }
 }

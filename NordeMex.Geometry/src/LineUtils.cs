@@ -112,9 +112,7 @@ namespace NordeMex.Geometry
             XYZ pEnd = GetEndPoint(sourceLine, 1);
             LengthenLine(ref pStart, ref pEnd, lengthenStart, lengthenEnd);
 
-            Line newLine = NewLineBound(pStart, pEnd);
-
-            return newLine;
+            return NewLineBound(pStart, pEnd);
         }
         /// <summary>
         /// Replaces whichever end is nearer to oPoint, so the far end stays fixed; on a tie the end
@@ -149,16 +147,13 @@ namespace NordeMex.Geometry
 
             XYZ newStartPoint = CurveUtils.GetEndPoint(sourceline, 0) + dv;
             XYZ newEndPoint = CurveUtils.GetEndPoint(sourceline, 1) + dv;
-            Line newLine = NewLine(newStartPoint, newEndPoint, true);
-
-            return newLine;
+            return NewLine(newStartPoint, newEndPoint, true);
 
         }
 
         public static Line MoveLine(Line sourceline, double dx, double dy, double dz)
         {
-            XYZ dv1 = new XYZ(dx, dy, dz);
-            return MoveLine(sourceline, dv1);
+            return MoveLine(sourceline, new XYZ(dx, dy, dz));
 
 
 
@@ -220,9 +215,7 @@ namespace NordeMex.Geometry
             // result is null.
             XYZ p2New = new XYZ(p2.X, p2.Y, p1.Z);
 
-            Line newLine = NewLineBound(p1New, p2New);
-
-            return newLine;
+            return NewLineBound(p1New, p2New);
         }
 
         /// <summary>
@@ -362,9 +355,9 @@ namespace NordeMex.Geometry
                 // Squared cross product length of unit vectors equals sin squared of the angle;
                 // below 0.001 means about 1.8 degrees or less, and opposite directions count as
                 // parallel.
-                double dIsOK = Math.Pow(line1Vector.CrossProduct(line2Vector).GetLength(), 2);
+                double sineSquared = Math.Pow(line1Vector.CrossProduct(line2Vector).GetLength(), 2);
 
-                if (Math.Abs(dIsOK) < 0.001)
+                if (Math.Abs(sineSquared) < 0.001)
                 {
                     return true;
                 }
@@ -419,9 +412,7 @@ namespace NordeMex.Geometry
             XYZ p1New = new XYZ(p1.X, p1.Y, 0);
             XYZ p2New = new XYZ(p2.X, p2.Y, 0);
 
-            Line newLine = NewLineBound(p1New, p2New);
-
-            return newLine;
+            return NewLineBound(p1New, p2New);
         }
 
 
@@ -460,24 +451,24 @@ namespace NordeMex.Geometry
 
                 // Points are ordered by signed distance from the common point along line1, so the
                 // first and last are the outermost ends.
-                List<am<XYZ,double>> lstSortedPoints = lstPoints.Select(point => new am<XYZ, double>(point, VectorUtils.GetDistanceByVector(oCommonPoint, point, vector1, 0.0))).OrderBy(a=>a.dist).Select(a=> new am<XYZ, double>(a.point, a.dist)).ToList();
+                List<MeasuredPoint<XYZ,double>> lstSortedPoints = lstPoints.Select(point => new MeasuredPoint<XYZ, double>(point, VectorUtils.GetDistanceByVector(oCommonPoint, point, vector1, 0.0))).OrderBy(a=>a.dist).Select(a=> new MeasuredPoint<XYZ, double>(a.point, a.dist)).ToList();
                 XYZ nPoint1 = lstSortedPoints[0].point;
                 XYZ nPoint2 = lstSortedPoints[lstSortedPoints.Count-1].point;
 
-                Line newUnboundedLine = NewLineBound(nPoint1, nPoint2);
+                Line consolidatedLine = NewLineBound(nPoint1, nPoint2);
                 //check that all original points are on the new line
                 foreach (XYZ xYZ in lstPoints)
                 {
-                    XYZ newPoint = ProjectionUtils.GetPointProjected(newUnboundedLine, xYZ);
-                    double maxDistEditied = newPoint.DistanceTo(xYZ);
+                    XYZ newPoint = ProjectionUtils.GetPointProjected(consolidatedLine, xYZ);
+                    double offset = newPoint.DistanceTo(xYZ);
 
-                    if (maxDistEditied > 0.001)
+                    if (offset > 0.001)
                     {
                         return null;
                     }
                 }
 
-                return newUnboundedLine;
+                return consolidatedLine;
 
             }
             catch (Exception ex)
@@ -626,8 +617,7 @@ namespace NordeMex.Geometry
                     XYZ p2 = GetEndPoint(line, 1);
 
                     //reverse vector
-                    Line newLine = NewLineBound(p2, p1);
-                    return newLine;
+                    return NewLineBound(p2, p1);
                 }
             }
             catch
@@ -649,11 +639,11 @@ namespace NordeMex.Geometry
             XYZ p21 = GetEndPoint(oLine2, 0);
             XYZ p22 = GetEndPoint(oLine2, 1);
 
-            double maxDist = p11.DistanceTo(p21);
-            maxDist = Math.Min(maxDist, p11.DistanceTo(p22));
-            maxDist = Math.Min(maxDist, p12.DistanceTo(p21));
-            maxDist = Math.Min(maxDist, p12.DistanceTo(p22));
-            return maxDist;
+            double minDist = p11.DistanceTo(p21);
+            minDist = Math.Min(minDist, p11.DistanceTo(p22));
+            minDist = Math.Min(minDist, p12.DistanceTo(p21));
+            minDist = Math.Min(minDist, p12.DistanceTo(p22));
+            return minDist;
         }
 
         public static LineConection IsConectedOnEnd(Line mainLine, Line oLine2)
@@ -711,12 +701,12 @@ namespace NordeMex.Geometry
         /// </summary>
         public static void ConnectLines(ref Line oLine1, ref Line oLine2)
         {
-            Line tempLine1 = MakeLineUnbound(oLine1);
-            Line tempLine2 = MakeLineUnbound(oLine2);
+            Line unboundLine1 = MakeLineUnbound(oLine1);
+            Line unboundLine2 = MakeLineUnbound(oLine2);
 
             IntersectionResultArray iResArray = null;
 
-            var res = tempLine1.Intersect(tempLine2, out iResArray);
+            var res = unboundLine1.Intersect(unboundLine2, out iResArray);
 
 
             if (res == SetComparisonResult.Overlap)

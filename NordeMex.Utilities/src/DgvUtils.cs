@@ -235,12 +235,12 @@ namespace NordeMex.Utilities
                         {
                             if (dataGridViewCurrent.Rows[indexRow].Visible && dataGridViewCurrent.Rows[indexRow].Cells[strKeyFieldName].Value != null)
                             {
-                                string strKeyFieldValueThisShi =
+                                string keyFieldValue =
                                     (dataGridViewCurrent.Rows[indexRow].Cells[strKeyFieldName].Value.ToString()).ToUpper();
                                 // An empty key value throws at this index, and the catch ends the
                                 // search.
-                                char firstCharThisShi = strKeyFieldValueThisShi[0];
-                                if (firstCharThisShi == keyChar)
+                                char firstChar = keyFieldValue[0];
+                                if (firstChar == keyChar)
                                 {
                                     dataGridViewCurrent.CurrentCell =
                                         dataGridViewCurrent.Rows[indexRow].Cells[strKeyFieldName];
@@ -254,10 +254,10 @@ namespace NordeMex.Utilities
                         {
                             if (dataGridViewCurrent.Rows[indexRow].Visible && dataGridViewCurrent.Rows[indexRow].Cells[strKeyFieldName].Value != null)
                             {
-                                string strKeyFieldValueThisShi =
+                                string keyFieldValue =
                                     (dataGridViewCurrent.Rows[indexRow].Cells[strKeyFieldName].Value.ToString()).ToUpper();
-                                char firstCharThisShi = strKeyFieldValueThisShi[0];
-                                if (firstCharThisShi == keyChar)
+                                char firstChar = keyFieldValue[0];
+                                if (firstChar == keyChar)
                                 {
                                     dataGridViewCurrent.CurrentCell =
                                         dataGridViewCurrent.Rows[indexRow].Cells[strKeyFieldName];
@@ -451,16 +451,14 @@ namespace NordeMex.Utilities
         public static List<DataGridViewRow> GetAllRows(DataGridView dataGridView)
         {
             // Rows of a DataGridView are already distinct, so Distinct does not change the result.
-            List<DataGridViewRow> lstAllRows = dataGridView.Rows.Cast<DataGridViewRow>().Select(row =>row).Distinct().ToList();
-            return lstAllRows;
+            return dataGridView.Rows.Cast<DataGridViewRow>().Select(row =>row).Distinct().ToList();
         }
 
         public static List<DataGridViewRow> GetSelectedRows(DataGridView dataGridView)
         {
             // One row per row that has any selected cell, in order of first appearance in
             // SelectedCells.
-            List<DataGridViewRow> lstSelectedRows = dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(cell => cell.OwningRow).Distinct().ToList();
-            return lstSelectedRows;
+            return dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(cell => cell.OwningRow).Distinct().ToList();
         }
 
         /// <summary>
@@ -496,14 +494,12 @@ namespace NordeMex.Utilities
 
         public static List<DataGridViewColumn> GetSelectedColumns(DataGridView dataGridView)
         {
-            List<DataGridViewColumn> lstSelectedColumns = dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(c => c.OwningColumn).Distinct().ToList();
-            return lstSelectedColumns;
+            return dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(c => c.OwningColumn).Distinct().ToList();
         }
 
         public static List<DataGridViewRow> GetSelectedRowsByCells(DataGridView dataGridView)
         {
-            List<DataGridViewRow> lstSelectedRows = dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(cell => cell.OwningRow).Distinct().ToList();
-            return lstSelectedRows;
+            return dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(cell => cell.OwningRow).Distinct().ToList();
         }
 
         public static void SetSortModeForColumns(ref DataGridView dataGridView, DataGridViewColumnSortMode sortMode)

@@ -10,7 +10,7 @@ namespace FenveRex.Extentions.Forms.Moddles.UniversalBrowser2
     /// <summary>
     /// The universal type browser's list of type images for the node chosen in its tree. The tree is category, custom
     /// grouping, second grouping, family, type (levels 0 to 4): a node lists the types at the tree's type level below it
-    /// (level 0 is addCategoryImagesToListView in the .5 piece).
+    /// (level 0 is addCategoryImagesToListView in MUniversalTypeBrowser.FamiliesAndCategoryImages.cs).
     /// </summary>
     public partial class MUniversalTypeBrowser
     {

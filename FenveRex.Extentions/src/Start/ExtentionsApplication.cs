@@ -21,16 +21,16 @@ namespace FenveRex.Extentions.Start
 
             AddButton(panel, assemblyPath, "Rate", "Rate", typeof(RateCommand), "Rate the add-in and send a review.");
 
-            // Step 7 (base): the log window and the extensible-storage admin.
+            // The log window and the extensible-storage admin.
             AddButton(panel, assemblyPath, "LogWindow", "Log", typeof(LogWindowCommand), "Write the picked elements to the log and show it; selecting rows selects their elements.");
             AddButton(panel, assemblyPath, "SchemaManager", "Schemas", typeof(SchemaManagerCommand), "List the extensible-storage schemas and erase the selected ones.");
 
-            // Step 7 (element browser): the orientation settings window (WPF).
+            // The element browser and the orientation settings window (WPF).
             AddButton(panel, assemblyPath, "OrientationSettings", "Orientation", typeof(OrientationSettingsCommand), "Set how the orientation commands write compass directions and angles.");
             AddButton(panel, assemblyPath, "ModifyElements", "Modify elements", typeof(ModifyElementsCommand), "Browse and edit the parameters of the selected elements (or of picked categories) in a grouped grid.");
             AddButton(panel, assemblyPath, "ModifyElementsModeless", "Modify (modeless)", typeof(ModifyElementsModelessCommand), "The element browser kept open beside the model; its changes run on the host's Idling.");
 
-            // Step 10 (issue 11): inserting elements, calculations, interference checks and the smaller tools.
+            // The update check, cost norms and the smaller tools: face-based families, openings, walls, thermal mass, centre of gravity.
             AddButton(panel, assemblyPath, "UpdateCheck", "Update check", typeof(UpdateCheckCommand), "Ask the software information service whether a newer build exists.");
             AddButton(panel, assemblyPath, "CostNorms", "Cost norms", typeof(CostNormsCommand), "Amount, work hours and price of each cost-norm job for the selected element.");
             AddButton(panel, assemblyPath, "WallBasedToFaceBased", "Face based", typeof(WallBasedToFaceBasedCommand), "Convert the selected wall-based families to face-based ones.");
@@ -41,10 +41,10 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "WallProfile", "Wall profile", typeof(WallProfileCommand), "Profile of the exterior face of each selected wall.");
             AddButton(panel, assemblyPath, "GravityPoint", "Centre of gravity", typeof(GravityPointCommand), "Place a centre-of-gravity marker at each selected element's mass-weighted centroid and write its weight and mass.");
 
-            // Step 11 (issue 12): family and type browsers, element filter, parameters from Excel, sort marks, room data.
+            // The element filter and the family type browser.
             AddButton(panel, assemblyPath, "ElementsFilter", "Filter elements", typeof(ElementsFilterCommand), "Filter the model's elements in a tree and select the checked ones.");
             AddButton(panel, assemblyPath, "FamilyTypeBrowser", "Family types", typeof(FamilyTypeBrowserCommand), "Browse, search, edit and place the family types of the document.");
-            // Step 11, branch s11forms: the assembly and universal type browsers, the window assembly updater, the shared
+            // The assembly and universal type browsers, the window assembly updater, the shared
             // parameter and filter dialogs, parameters from a spreadsheet and the parameter-definition library.
             AddButton(panel, assemblyPath, "AssemblyBrowser", "Window assemblies", typeof(AssemblyBrowserCommand), "Give the selected windows a type and an assembly chosen among the document's assemblies.");
             AddButton(panel, assemblyPath, "UniversalTypeBrowser", "All types", typeof(UniversalTypeBrowserCommand), "Browse the family types grouped by category, type mark and name; place the chosen one.");
@@ -64,7 +64,7 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, licensePath, "ReleaseLicense", "Release licence", typeof(CommandReleaseLicense), "Release the network licence this machine holds.");
             AddButton(panel, licensePath, "CheckForFreeLicense", "Free licence?", typeof(CommandCheckForFreeLicense), "Tell whether the network licence is free.");
 
-            // Step 8 (issue 9): the BID data form, quantities, schedules and formulas.
+            // Quantities, tables, schedules, formulas and the wall join tools.
             AddButton(panel, assemblyPath, "LevelSectionRows", "Rows by level", typeof(LevelSectionRowsCommand), "Split the quantity rows of the picked elements by the levels they reach.");
             AddButton(panel, assemblyPath, "DrawTable", "Draw table", typeof(DrawTableCommand), "Draw the picked elements' data as a table of lines and texts in the active view.");
             AddButton(panel, assemblyPath, "CalculateValue", "Calculate value", typeof(CalculateValueCommand), "Set a number parameter of the picked elements from a formula of their parameters.");
@@ -78,30 +78,30 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "WallJoinReverse", "Reverse wall join", typeof(WallJoinReverseCommand), "Turn the picked walls' shortened end into a lengthened one and back.");
             AddButton(panel, assemblyPath, "WallJoinGap", "Change wall gap", typeof(WallJoinGapCommand), "Set the gap of the picked walls' shortened ends to the configured gap.");
 
-            // Step 8 (issue 9, branch s8bidgui): the BID data form.
+            // The BID data form.
             AddButton(panel, assemblyPath, "BidData", "BID data", typeof(BidDataCommand), "The selected elements (or those of picked categories) grouped in a tree and listed in a grid; cell edits and menu commands change them.");
             AddButton(panel, assemblyPath, "BidDataModeless", "BID data (modeless)", typeof(BidDataModelessCommand), "The BID data form kept open beside the model; its changes run on the host's Idling.");
 
-            // Step 9 (issue 10): openings, cut openings, hangers, MEP system walks and IFC elements.
+            // IFC elements to native, MEP system walks, balancing and sprinkler ranges.
             AddButton(panel, assemblyPath, "IfcToNative", "IFC to native", typeof(IfcToNativeCommand), "Turn imported IFC ducts and pipes into native ducts and pipes of the same size and axis.");
             AddButton(panel, assemblyPath, "SystemWalk", "System walk", typeof(SystemWalkCommand), "Show the supply line tree of the picked element's system with the pressure drops.");
             AddButton(panel, assemblyPath, "SystemBalance", "System balance", typeof(SystemBalanceCommand), "Balance the supply and return systems from the two picked elements and write the balancing drops.");
             AddButton(panel, assemblyPath, "SprinklerRange", "Sprinkler range", typeof(SprinklerRangeCommand), "Analyse the sprinkler range of the picked range pipe from the picked point.");
-            // s7rest: the older browsers, the quantity analysis, the category picker and the type mapping.
+            // The older browsers, the quantity analysis, the category picker and the type mapping.
             AddButton(panel, assemblyPath, "AnalyseQuantities", "Analyse quantities", typeof(AnalyseQuantitiesCommand), "Group the selected elements by chosen parameters and sum their quantities.");
             AddButton(panel, assemblyPath, "SelectCategories", "Select by category", typeof(SelectCategoriesCommand), "Pick categories; their elements in the model become the selection.");
             AddButton(panel, assemblyPath, "ElementTypeMapping", "Type mapping", typeof(ElementTypeMappingCommand), "Map each selected element to a family type; the mapping is kept in the model.");
             AddButton(panel, assemblyPath, "UValueBrowser", "U-values", typeof(UValueBrowserCommand), "Browse the wall, ceiling and floor types of the picked categories; types placed in the model are tinted.");
             AddButton(panel, assemblyPath, "CompactBrowser", "Compact browser", typeof(CompactBrowserCommand), "The older element browser on the selected elements; its size and place are kept.");
-            // Step 11 (issue 12, branch s11marks): sort marks, room data and chart formulas.
+            // Sort marks, room data and chart formulas.
             AddButton(panel, assemblyPath, "SortMark", "Sort marks", typeof(SortMarkCommand), "Sort the selected elements by the chosen parameters (or a saved preset) and renumber their marks.");
             AddButton(panel, assemblyPath, "RoomData", "Room data", typeof(RoomDataCommand), "Show the wall finishing data of the selected rooms: each boundary segment's wall, finish, height and gross and net area, then floor and ceiling.");
             AddButton(panel, assemblyPath, "RoomDataSettings", "Room data settings", typeof(RoomDataSettingsCommand), "Choose the room and wall segment properties that the room data shows.");
             AddButton(panel, assemblyPath, "ChartFormulas", "Chart formulas", typeof(ChartFormulasCommand), "In a family document, read a pressure-drop chart from its image and write the a, b and pressure drop formulas to every type.");
-            // s9open (issue 10): window openings in structural walls from a linked model.
+            // Window openings in structural walls from a linked model.
             AddButton(panel, assemblyPath, "WindowOpenings", "Window openings", typeof(WindowOpeningsCommand), "Compare the wall openings with the windows and doors of the linked models and open the openings browser to insert, update, agree with or undo them.");
 
-            // Step 10 (issue 11, branch s10insert): virtual grid and hidden groups, insertion by rule.
+            // Virtual grid and hidden groups, insertion by rule.
             AddButton(panel, assemblyPath, "HiddenGroupInsert", "Virtual grid", typeof(HiddenGroupInsertCommand), "Place a family type on a grid over the picked room, along the picked wall, as a hidden group.");
             AddButton(panel, assemblyPath, "HiddenGroupOnWall", "Virtual grid on wall", typeof(HiddenGroupOnWallCommand), "Place a family type in a row along the picked wall as a hidden group.");
             AddButton(panel, assemblyPath, "HiddenGroupManage", "Manage virtual grid", typeof(HiddenGroupManageCommand), "Change the grid of the selected hidden group and update the group.");
@@ -112,14 +112,14 @@ namespace FenveRex.Extentions.Start
             AddButton(panel, assemblyPath, "SprinklersOnGrid", "Sprinklers on grid", typeof(SprinklersOnGridCommand), "Place a sprinkler type on the points of the picked virtual grid, bound to it.");
             AddButton(panel, assemblyPath, "InsertByRule", "Insert by rule", typeof(InsertByRuleCommand), "Insert family types by their rules at the selected elements (radiators under windows).");
 
-            // Step 10 (branch s10calc): calculations, interference check, replace type.
+            // Replace type, room calculations, interference check and radiator sizing.
             AddButton(panel, assemblyPath, "ReplaceType", "Replace type", typeof(ReplaceTypeCommand), "Replace the type of the selected family instances by the type chosen in the category browser.");
             AddButton(panel, assemblyPath, "AreasSettings", "Areas settings", typeof(AreasSettingsCommand), "Set which doors and windows count, how, and which room parameters take the opening areas and floor elevations.");
             AddButton(panel, assemblyPath, "RoomOpeningAreas", "Room opening areas", typeof(RoomOpeningAreasCommand), "Write the area of each room's doors and windows into the room.");
             AddButton(panel, assemblyPath, "FloorElevations", "Floor elevations", typeof(FloorElevationsCommand), "Write each room's floor elevation and rough floor elevation into the room.");
             AddButton(panel, assemblyPath, "InterferenceCheck", "Interference check", typeof(InterferenceCheckCommand), "Find what the selected family instances meet in their rooms, drop repeated pairs and show the clashes.");
             AddButton(panel, assemblyPath, "RadiatorSizing", "Radiator sizing", typeof(RadiatorSizingCommand), "Give each radiator the weakest type of its family that covers its share of the room's heating load.");
-            // Step 9 (branch s9cut): cut openings from a clash report, structural openings, smart hangers.
+            // Cut openings from a clash report, structural openings, smart hangers.
             AddButton(panel, assemblyPath, "CutOpenings", "Cut openings", typeof(CutOpeningsCommand), "Insert or update the openings of the element pairs of the chosen clash report and keep the pairs in the model.");
             AddButton(panel, assemblyPath, "StructuralCutOpenings", "Structural openings", typeof(StructuralCutOpeningsCommand), "Insert or update openings of the chosen type for the windows and doors (also of links) that stand in walls; keep the pairs.");
             AddButton(panel, assemblyPath, "SmartHangersPick", "Hangers to wall", typeof(SmartHangersPickCommand), "Pick hangers (or their pipe) and a wall: turn their connection to the wall and write the distance to it.");

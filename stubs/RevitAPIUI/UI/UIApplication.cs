@@ -26,7 +26,7 @@ namespace Autodesk.Revit.UI
 
         public event EventHandler<IdlingEventArgs> Idling;
 
-        // Raised before the host shows a dialog; a handler may answer it (step 9: the openings' modeless form).
+        // Raised before the host shows a dialog; a handler may answer it (the openings' modeless form does).
         public event EventHandler<DialogBoxShowingEventArgs> DialogBoxShowing;
 
         // Stand-in only: the host raises Idling (the example does so from its message loop while a

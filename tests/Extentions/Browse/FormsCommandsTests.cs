@@ -16,7 +16,7 @@ using static Tests.Extentions.Common.AddinHost;
 
 namespace Tests.Extentions.Browse
 {
-    /// <summary>The jobs of Forms (step 11, branch s11forms) through their commands, on example/models/forms.xml.</summary>
+    /// <summary>The jobs of Forms through their commands, on example/models/forms.xml.</summary>
     [Collection("WinForms")]
     public class FormsCommandsTests
     {

@@ -139,7 +139,7 @@ namespace FenveRex.Extentions.Common.Controls
             return GetDataRowUniqueID(additionalInfo, uniqueId);
         }
 
-        // Openings mode (step 9): the linked documents whose windows the openings are made for (null: the active
+        // Openings mode: the linked documents whose windows the openings are made for (null: the active
         // document's own windows), as InitOpenings gets them; the openings' commands hand them on.
         public List<DocumentInfo> SelectedLinkedDocumentInformationData;
 

@@ -59,7 +59,7 @@ namespace FenveRex.Extentions.Common.Controls
         }
 
         /// <summary>
-        /// Openings (step 9): prepares the form without showing it, as ShowDialogModless does, with the browser in
+        /// Openings: prepares the form without showing it, as ShowDialogModless does, with the browser in
         /// its openings mode (InitOpenings2) over the compared rows of the openings and their walls. False when
         /// there is nothing to show. refreshChanges is the openings' refresher (the form's controller has it).
         /// </summary>

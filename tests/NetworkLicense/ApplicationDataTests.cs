@@ -4,7 +4,7 @@ using System.IO;
 using FenveRex.Extentions.Common;
 using FenveRex.Extentions.Utilities;
 using Xunit;
-using static Tests.Extentions.Browser.S7Host;
+using static Tests.Extentions.Browser.BrowserHost;
 
 namespace Tests.NetworkLicense
 {
@@ -14,7 +14,7 @@ namespace Tests.NetworkLicense
     [Collection("006 licence")]
     public class ApplicationDataTests : IDisposable
     {
-        // The add-in's settings in a folder of the test's own (S7Host.Isolate), its root.
+        // The add-in's settings in a folder of the test's own (BrowserHost.Isolate), its root.
         private readonly string previous = Isolate(), root = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
 
         public void Dispose()

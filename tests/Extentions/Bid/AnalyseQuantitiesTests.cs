@@ -5,7 +5,7 @@ using Autodesk.Revit.UI;
 using FenveRex.Extentions.BID.AnalyzeQuantities;
 using Tests.Extentions.Common;
 using Xunit;
-using static Tests.Extentions.Browser.S7Host;
+using static Tests.Extentions.Browser.BrowserHost;
 using static Tests.Extentions.Common.AddinHost;
 
 namespace Tests.Extentions.Bid
@@ -23,7 +23,7 @@ namespace Tests.Extentions.Bid
         [Fact]
         public void TheSelectedElementsAreGroupedByLevelWithTheirCountAndCommonMark()
         {
-            var host = AddinHost.Start("s7rest.xml", 300, 301, 302);
+            var host = AddinHost.Start("browsers.xml", 300, 301, 302);
             List<string> rows = null;
             Run(host, "AnalyseQuantities", out Result result, f =>
             {

@@ -6,7 +6,7 @@ using FenveRex.Extentions.MappingUtilities.Forms;
 using FenveRex.Extentions.MappingUtilities.Persistance;
 using Tests.Extentions.Common;
 using Xunit;
-using static Tests.Extentions.Browser.S7Host;
+using static Tests.Extentions.Browser.BrowserHost;
 using static Tests.Extentions.Common.AddinHost;
 
 namespace Tests.Extentions.Bid
@@ -29,7 +29,7 @@ namespace Tests.Extentions.Bid
         [Fact]
         public void TheMappingIsStoredInTheModelAndShownAgain()
         {
-            var host = AddinHost.Start("s7rest.xml", 300, 301);
+            var host = AddinHost.Start("browsers.xml", 300, 301);
             Run(host, "ElementTypeMapping", out Result result, f =>
             {
                 if (!(f is MODIFY2_Mapping form)) return;
@@ -41,7 +41,7 @@ namespace Tests.Extentions.Bid
             Assert.Equal(Result.Succeeded, result);
 
             // The model saved and opened again: the second run, on both elements, finds the stored mapping.
-            string saved = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "s7rest-mapped.xml");
+            string saved = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "browsers-mapped.xml");
             host.Document.SaveAs(saved);
             host = AddinHost.Start(saved, 300, 301);
             object d1 = null, d2 = null;

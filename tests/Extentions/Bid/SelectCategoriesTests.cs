@@ -6,7 +6,7 @@ using FenveRex.Extentions.BID;
 using FenveRex.Extentions.Common.Forms;
 using Tests.Extentions.Common;
 using Xunit;
-using static Tests.Extentions.Browser.S7Host;
+using static Tests.Extentions.Browser.BrowserHost;
 using static Tests.Extentions.Common.AddinHost;
 
 namespace Tests.Extentions.Bid
@@ -22,7 +22,7 @@ namespace Tests.Extentions.Bid
         [Fact]
         public void TheTickedCategoriesElementsBecomeTheSelection()
         {
-            var host = AddinHost.Start("s7rest.xml");
+            var host = AddinHost.Start("browsers.xml");
             Run(host, "SelectCategories", out Result result, f =>
             {
                 if (!(f is FormShowData form)) return;
@@ -39,7 +39,7 @@ namespace Tests.Extentions.Bid
         [Fact]
         public void ShownThePickerKeepsItsCategoryColumnHidden()
         {
-            var host = AddinHost.Start("s7rest.xml");
+            var host = AddinHost.Start("browsers.xml");
             bool shown = true;
             Run(host, "SelectCategories", out _, f =>
             {
@@ -52,7 +52,7 @@ namespace Tests.Extentions.Bid
         [Fact]
         public void InSingleSelectionTheRowMadeCurrentIsTheOnlyOneTicked()
         {
-            var host = AddinHost.Start("s7rest.xml");
+            var host = AddinHost.Start("browsers.xml");
             var picker = new ModifyElementsCategories(host.UIApplication.ActiveUIDocument.Document);
             bool ok = false;
             using (var timer = new Timer { Interval = 100 })

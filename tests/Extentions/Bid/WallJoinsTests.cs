@@ -15,11 +15,11 @@ namespace Tests.Extentions.Bid
     [Collection("WinForms")]
     public class WallJoinsTests : System.IDisposable
     {
-        private readonly string previous = S7Host.Isolate();
+        private readonly string previous = BrowserHost.Isolate();
 
         public void Dispose()
         {
-            S7Host.Restore(previous);
+            BrowserHost.Restore(previous);
         }
 
         private static void SaveGap(Example.Host host, string millimetres, int type = 2)

@@ -12,11 +12,11 @@ namespace Tests.Extentions.Browse
     public class ElementsFilterTests : System.IDisposable
     {
         // No filter saved yet: the settings go to a folder of the test's own.
-        private readonly string settings = Tests.Extentions.Browser.S7Host.Isolate();
+        private readonly string settings = Tests.Extentions.Browser.BrowserHost.Isolate();
 
         public void Dispose()
         {
-            Tests.Extentions.Browser.S7Host.Restore(settings);
+            Tests.Extentions.Browser.BrowserHost.Restore(settings);
         }
 
         // The user checks a node's box: AfterCheck tells of a mouse action.

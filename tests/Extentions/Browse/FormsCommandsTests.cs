@@ -129,7 +129,7 @@ namespace Tests.Extentions.Browse
         [Fact]
         public void SharedParameterDialogBindsTheNewParameterToTheSelectedCategoriesInTheCommonFileWhereTheSettingsFileIsMissing()
         {
-            string previous = Browser.S7Host.Isolate();
+            string previous = Browser.BrowserHost.Isolate();
             string missing = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "Shared.txt");
             try
             {
@@ -150,7 +150,7 @@ namespace Tests.Extentions.Browse
             }
             finally
             {
-                Browser.S7Host.Restore(previous);
+                Browser.BrowserHost.Restore(previous);
             }
         }
 

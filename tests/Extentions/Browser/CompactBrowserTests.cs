@@ -7,7 +7,7 @@ using FenveRex.Extentions.Common.Controls;
 using FenveRex.Extentions.Forms;
 using Tests.Extentions.Common;
 using Xunit;
-using static Tests.Extentions.Browser.S7Host;
+using static Tests.Extentions.Browser.BrowserHost;
 using static Tests.Extentions.Common.AddinHost;
 
 namespace Tests.Extentions.Browser
@@ -104,7 +104,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void IsolateWorksInThePlanAProjectNamingNoViewOpensIn()
         {
-            var host = AddinHost.Start("s7rest.xml", 300, 301);
+            var host = AddinHost.Start("browsers.xml", 300, 301);
             int[] isolated = null;
             RunWith(host, form =>
             {

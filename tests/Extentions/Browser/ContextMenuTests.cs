@@ -6,13 +6,13 @@ using FenveRex.Extentions.Common.Controls;
 using Tests.Extentions.Common;
 using Xunit;
 using View = Autodesk.Revit.DB.View;
-using static Tests.Extentions.Browser.S7Host;
+using static Tests.Extentions.Browser.BrowserHost;
 using static Tests.Extentions.Common.AddinHost;
 
 namespace Tests.Extentions.Browser
 {
     /// <summary>
-    /// The element browser's context-menu commands with rules of their own, on s7menu.xml: doors D1 (300) and D2 (301, 3 ft up) in wall W1 (201), a 3D view active.
+    /// The element browser's context-menu commands with rules of their own, on contextmenu.xml: doors D1 (300) and D2 (301, 3 ft up) in wall W1 (201), a 3D view active.
     /// </summary>
     [Collection("WinForms")]
     public class ContextMenuTests : System.IDisposable
@@ -54,7 +54,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void HandFlipWritesWhetherEachDoorIsMirrored()
         {
-            var host = AddinHost.Start("s7menu.xml", 300, 301);
+            var host = AddinHost.Start("contextmenu.xml", 300, 301);
             ((FamilyInstance)Get(host, 301)).HandFlipped = true;
             RunWith(host, form => Click(form, "Mark", new[] { "D1", "D2" }, "menuItemWriteHandFlipOrientation"));
             Assert.Equal("globalCaptionNotFlippedMirrored", Get(host, 300).LookupParameter("Mark").AsString());
@@ -64,7 +64,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void WallJoinsAreDisallowedAtBothEnds()
         {
-            var host = AddinHost.Start("s7menu.xml", 201);
+            var host = AddinHost.Start("contextmenu.xml", 201);
             var wall = (Wall)Get(host, 201);
             bool[] disallowed = null;
             RunWith(host, form =>

@@ -6,7 +6,7 @@ using Autodesk.Revit.UI;
 using FenveRex.Extentions.Common.Controls;
 using Tests.Extentions.Common;
 using Xunit;
-using static Tests.Extentions.Browser.S7Host;
+using static Tests.Extentions.Browser.BrowserHost;
 using static Tests.Extentions.Common.AddinHost;
 
 namespace Tests.Extentions.Browser
@@ -36,7 +36,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void AnEditedCellWritesTheParameterInACommittedTransaction()
         {
-            var host = AddinHost.Start("s7rest.xml", 300, 301);
+            var host = AddinHost.Start("browsers.xml", 300, 301);
             Run(host, "ModifyElements", out _, f =>
             {
                 if (f is MODIFY2_TEST form) MarkOf(form, "D1").Value = "D7";
@@ -60,7 +60,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void ACopiedCellPastedOnAnotherWritesItsValue()
         {
-            var host = AddinHost.Start("s7rest.xml", 300, 301);
+            var host = AddinHost.Start("browsers.xml", 300, 301);
             Run(host, "ModifyElements", out _, f =>
             {
                 if (!(f is MODIFY2_TEST form)) return;
@@ -76,7 +76,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void TheCoordinatesCommandWritesEachElementsPointIntoTheSelectedColumn()
         {
-            var host = AddinHost.Start("s7rest.xml", 300, 301);
+            var host = AddinHost.Start("browsers.xml", 300, 301);
             Run(host, "ModifyElements", out _, f =>
             {
                 if (!(f is MODIFY2_TEST form)) return;
@@ -93,7 +93,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void SharedCoordinatesAreTakenFromTheModelsProjectPosition()
         {
-            var host = AddinHost.Start("s7rest.xml", 300, 301);
+            var host = AddinHost.Start("browsers.xml", 300, 301);
             Run(host, "ModifyElements", out _, f =>
             {
                 if (!(f is MODIFY2_TEST form)) return;

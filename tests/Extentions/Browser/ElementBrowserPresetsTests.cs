@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using FenveRex.Extentions.Common.Controls;
 using Tests.Extentions.Common;
 using Xunit;
-using static Tests.Extentions.Browser.S7Host;
+using static Tests.Extentions.Browser.BrowserHost;
 using static Tests.Extentions.Common.AddinHost;
 
 namespace Tests.Extentions.Browser
@@ -29,7 +29,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void APresetSavedUnderANameIsOfferedAgainNextTime()
         {
-            var host = AddinHost.Start("s7rest.xml", 300, 301);
+            var host = AddinHost.Start("browsers.xml", 300, 301);
             string[] first = null;
             Run(host, "ModifyElements", out _, f =>
             {

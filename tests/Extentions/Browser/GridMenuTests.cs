@@ -7,14 +7,14 @@ using FenveRex.Extentions.Common.Controls;
 using FenveRex.NetworkLicense.ExtentionFunctions;
 using Tests.Extentions.Common;
 using Xunit;
-using static Tests.Extentions.Browser.S7Host;
+using static Tests.Extentions.Browser.BrowserHost;
 using static Tests.Extentions.Browser.ContextMenuTests;
 
 namespace Tests.Extentions.Browser
 {
     /// <summary>
     /// The element browser's grid menu and buttons (BidBrowserModify2) and its own items (ElementBrowserModify2), on
-    /// s7grid.xml: doors D1 (300), D2 (301), D3 (302) in wall W1 (201); IsAlsoInHost is Yes on D1 and D3.
+    /// gridmenu.xml: doors D1 (300), D2 (301), D3 (302) in wall W1 (201); IsAlsoInHost is Yes on D1 and D3.
     /// </summary>
     [Collection("WinForms")]
     public class GridMenuTests : IDisposable
@@ -53,7 +53,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void ChangeValueWritesTheEnteredValueIntoEachSelectedCell()
         {
-            var host = AddinHost.Start("s7grid.xml", 300, 301, 302);
+            var host = AddinHost.Start("gridmenu.xml", 300, 301, 302);
             RunWith(host, new string[0], form => Click(form, "Mark", new[] { "D1", "D2" }, "menuItemChangeValue"), AddinHost.Answer<FormGetValue>(f =>
             {
                 f.tbValue.Text = "DX";
@@ -66,7 +66,7 @@ namespace Tests.Extentions.Browser
         // IsAlsoInHost is Yes; one selected row stands for the whole category.
         static string[] CopyValue(string[] marks)
         {
-            var host = AddinHost.Start("s7grid.xml", 300, 301, 302);
+            var host = AddinHost.Start("gridmenu.xml", 300, 301, 302);
             RunWith(host, new[] { "Comments", "IsAlsoInHost", "Note" }, form => Click(form, "Comments", marks, "menuItemCopyValue"), AddinHost.Answer<FenveRex.Extentions.Common.Forms.FormShowData>(f =>
             {
                 f.dataGrid.ClearSelection();
@@ -87,7 +87,7 @@ namespace Tests.Extentions.Browser
         // the whole category.
         static string[] CalculateValue(string[] marks)
         {
-            var host = AddinHost.Start("s7grid.xml", 300, 301, 302);
+            var host = AddinHost.Start("gridmenu.xml", 300, 301, 302);
             RunWith(host, new[] { "Comments" }, form => Click(form, "Comments", marks, "miCalculateValue"), AddinHost.Answer<FenveRex.Extentions.CalculateValue.CalculateValue>(f =>
             {
                 AddinHost.Find<TextBox>(f, "TextBoxParametersCalculateFormula").Text = "Mark + \"-\" + Comments";
@@ -106,7 +106,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void ANewSharedParameterIsBoundToTheSelectedCategoryAndShownAsAColumn()
         {
-            var host = AddinHost.Start("s7grid.xml", 300, 301, 302);
+            var host = AddinHost.Start("gridmenu.xml", 300, 301, 302);
             string[] columns = null;
             // The group of the new parameter: the component's name, as the licence's start sets it.
             ConfigAppDomain.InitAppDomain("en", "FenveRex", "Extentions", "", "Extentions");
@@ -137,7 +137,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void FilterBySelectedDataKeepsRowsMatchingEachColumnAndRemoveFilterShowsAllAgain()
         {
-            var host = AddinHost.Start("s7grid.xml", 300, 301, 302);
+            var host = AddinHost.Start("gridmenu.xml", 300, 301, 302);
             string[] oneColumn = null, removed = null, twoColumns = null;
             int selected = 0;
             RunWith(host, new[] { "Comments" }, form =>
@@ -165,7 +165,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void DistinctValuesOffersEachValueOnceAndFiltersByThePickedOne()
         {
-            var host = AddinHost.Start("s7grid.xml", 300, 301, 302);
+            var host = AddinHost.Start("gridmenu.xml", 300, 301, 302);
             string[] offered = null, rows = null;
             RunWith(host, new[] { "Comments" }, form =>
             {
@@ -187,7 +187,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void ConfiguredGroupingBuildsTheTreeAndANodeFiltersTheGrid()
         {
-            var host = AddinHost.Start("s7grid.xml", 300, 301, 302);
+            var host = AddinHost.Start("gridmenu.xml", 300, 301, 302);
             string[] levels = null, marks = null, rows = null;
             RunWith(host, new string[0], form =>
             {
@@ -213,7 +213,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void CopyToClipboardPutsTheSelectedCellsTextOnTheClipboard()
         {
-            var host = AddinHost.Start("s7grid.xml", 300, 301, 302);
+            var host = AddinHost.Start("gridmenu.xml", 300, 301, 302);
             string text = null;
             RunWith(host, new string[0], form =>
             {
@@ -226,7 +226,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void ExportToExcelWritesTheShownColumnsAndRows()
         {
-            var host = AddinHost.Start("s7grid.xml", 300, 301, 302);
+            var host = AddinHost.Start("gridmenu.xml", 300, 301, 302);
             string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "t007grid-" + Guid.NewGuid().ToString("N") + ".xlsx");
             RunWith(host, new[] { "Comments" }, form => AddinHost.Find<Button>(form, "buttonExport2Excel").PerformClick(), AddinHost.Open(file, "Save"));
             try

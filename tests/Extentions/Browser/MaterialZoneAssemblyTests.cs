@@ -12,14 +12,14 @@ using FenveRex.Extentions.Common.Forms;
 using Tests.Extentions.Common;
 using Xunit;
 using static Tests.Extentions.Browser.ContextMenuTests;
-using static Tests.Extentions.Browser.S7Host;
+using static Tests.Extentions.Browser.BrowserHost;
 using static Tests.Extentions.Common.AddinHost;
 
 namespace Tests.Extentions.Browser
 {
     /// <summary>
     /// The element browser's material, zone and assembly commands from the grid's context menu (and the BID data grid's
-    /// calculate areas), on s7mat.xml: doors D1 (300, 3 x 7 ft) and D2 (301, none set, no geometry) in wall W1 (201) with a
+    /// calculate areas), on materials.xml: doors D1 (300, 3 x 7 ft) and D2 (301, none set, no geometry) in wall W1 (201) with a
     /// frame material (Oak 700; Steel 701) and an opening area, D3 (302, 4 x 7 ft) in wall W2 (202), both walls rated EI60,
     /// spaces S1 (400) and S2 (401), zones A (500) and B (501).
     /// </summary>
@@ -58,7 +58,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void ChangeMaterialSetsTheChosenMaterialOnTheSelectedDoors()
         {
-            var host = AddinHost.Start("s7mat.xml", 300, 301);
+            var host = AddinHost.Start("materials.xml", 300, 301);
             RunWith(host, form => { Show(form, "Frame Material"); Click(form, "Frame Material", new[] { "D1", "D2" }, "menuItemChangeMaterial"); },
                 Answer<FormShowData>(f => Pick(f.dataGrid, f.buttonOK, "Steel")));
             Assert.Equal(new[] { 701, 701 }, new[] { 300, 301 }.Select(id => Get(host, id).LookupParameter("Frame Material").AsElementId().IntegerValue));
@@ -78,7 +78,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void ChangeMaterialIsOfferedOnAMaterialColumnAlone()
         {
-            var host = AddinHost.Start("s7mat.xml", 300, 301);
+            var host = AddinHost.Start("materials.xml", 300, 301);
             bool[] offered = null;
             RunWith(host, form => { Show(form, "Frame Material"); offered = new[] { Offered(form, "Frame Material", "D1", "menuItemChangeMaterial"), Offered(form, "Mark", "D1", "menuItemChangeMaterial") }; }, f => { });
             Assert.Equal(new[] { true, false }, offered);
@@ -102,7 +102,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void SetZoneMovesTheSelectedSpaceToTheChosenZone()
         {
-            var host = AddinHost.Start("s7mat.xml", 400, 401);
+            var host = AddinHost.Start("materials.xml", 400, 401);
             Zone(host, 500, 400, 401);
             RunWith(host, form => Click(form, "Mark", new[] { "S1" }, "menuItemSetZone"), Answer<FormListSelector>(f => PickItem(f.listItems, f.buttonOK, "Zone B")));
             Assert.Equal(new[] { 501, 500 }, new[] { 400, 401 }.Select(id => ((Space)Get(host, id)).Zone.Id.IntegerValue));
@@ -111,7 +111,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void CreateAssemblyGroupsTheSelectedDoorsWithTheirWallNamedByTheChosenParameter()
         {
-            var host = AddinHost.Start("s7mat.xml", 300, 301, 302);
+            var host = AddinHost.Start("materials.xml", 300, 301, 302);
             RunWith(host, form => Click(form, "Mark", new[] { "D1", "D2" }, "menuItemCreateAssembly"), Answer<SelectParameterListForm>(f => PickItem(f.listBoxItems, f.buttonOK, "Mark")));
             AssemblyInstance assembly = new FilteredElementCollector(host.UIApplication.ActiveUIDocument.Document).OfClass(typeof(AssemblyInstance)).Cast<AssemblyInstance>().Single();
             Assert.Equal("W1", assembly.AssemblyTypeName);
@@ -121,7 +121,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void ChangeMaterialOnAnUnsetMaterialOffersEveryMaterial()
         {
-            var host = AddinHost.Start("s7mat.xml", 300, 301);
+            var host = AddinHost.Start("materials.xml", 300, 301);
             RunWith(host, form => { Show(form, "Frame Material"); Click(form, "Frame Material", new[] { "D2" }, "menuItemChangeMaterial"); },
                 Answer<FormShowData>(f => Pick(f.dataGrid, f.buttonOK, "Oak")));
             Assert.Equal(700, Get(host, 301).LookupParameter("Frame Material").AsElementId().IntegerValue);
@@ -130,7 +130,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void SetZoneDeletesTheZoneItEmpties()
         {
-            var host = AddinHost.Start("s7mat.xml", 400, 401);
+            var host = AddinHost.Start("materials.xml", 400, 401);
             Zone(host, 500, 400, 401);
             RunWith(host, form => Click(form, "Mark", new[] { "S1", "S2" }, "menuItemSetZone"), Answer<FormListSelector>(f => PickItem(f.listItems, f.buttonOK, "Zone B")));
             Assert.Null(Get(host, 500));
@@ -140,7 +140,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void SetZoneToANewZoneCreatesItNamedOnTheSpacesLevel()
         {
-            var host = AddinHost.Start("s7mat.xml", 400, 401);
+            var host = AddinHost.Start("materials.xml", 400, 401);
             RunWith(host, form => Click(form, "Mark", new[] { "S1" }, "menuItemSetZone"), f =>
             {
                 if (f is FormListSelector selector)
@@ -158,7 +158,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void OneSelectedRowAssemblesEveryRowOneAssemblyPerHostWithTheNameMadeUnique()
         {
-            var host = AddinHost.Start("s7mat.xml", 300, 301, 302);
+            var host = AddinHost.Start("materials.xml", 300, 301, 302);
             RunWith(host, form => Click(form, "Mark", new[] { "D1" }, "menuItemCreateAssembly"), Answer<SelectParameterListForm>(f => PickItem(f.listBoxItems, f.buttonOK, "Fire Rating")));
             var assemblies = new FilteredElementCollector(host.UIApplication.ActiveUIDocument.Document).OfClass(typeof(AssemblyInstance)).Cast<AssemblyInstance>()
                 .Select(a => a.AssemblyTypeName + ":" + string.Join(",", a.GetMemberIds().Select(id => id.IntegerValue).OrderBy(i => i)));
@@ -168,7 +168,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void CalculateAreasOfTheBidDataGridWritesEachDoorsOpeningAreaFromOneSelectedRow()
         {
-            var host = AddinHost.Start("s7mat.xml", 300, 301, 302);
+            var host = AddinHost.Start("materials.xml", 300, 301, 302);
             Run(host, "BidData", out _, f =>
             {
                 if (f is FormBidData form)

@@ -11,13 +11,13 @@ using NordeMex.ElementExtentions;
 using NordeMex.GlobalConstants;
 using Tests.Extentions.Common;
 using Xunit;
-using static Tests.Extentions.Browser.S7Host;
+using static Tests.Extentions.Browser.BrowserHost;
 using static Tests.Extentions.Common.AddinHost;
 
 namespace Tests.Extentions.Browser
 {
     /// <summary>
-    /// The modeless element browser ("ModifyElementsModeless") on s7menu.xml: doors D1 (300) and D2 (301) in wall W1 (201).
+    /// The modeless element browser ("ModifyElementsModeless") on contextmenu.xml: doors D1 (300) and D2 (301) in wall W1 (201).
     /// The host's first Idling shows the prepared form owned by the host window, then registers the updater; under Mono
     /// Show(owner) throws (README "Known limits"), so the tests show it unowned and go on as that Idling handler does.
     /// </summary>
@@ -43,7 +43,7 @@ namespace Tests.Extentions.Browser
 
         private void Open(Action<Form> answer, params int[] selection)
         {
-            host = AddinHost.Start("s7menu.xml", selection);
+            host = AddinHost.Start("contextmenu.xml", selection);
             Run(host, "ModifyElementsModeless", out Result result, answer);
             Assert.Equal(Result.Succeeded, result);
             var idling = (Delegate)typeof(UIApplication).GetField("Idling", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host.UIApplication);

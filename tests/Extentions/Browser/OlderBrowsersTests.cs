@@ -9,7 +9,7 @@ using FenveRex.Extentions.UValue;
 using FenveRex.Extentions.Utilities;
 using Tests.Extentions.Common;
 using Xunit;
-using static Tests.Extentions.Browser.S7Host;
+using static Tests.Extentions.Browser.BrowserHost;
 using static Tests.Extentions.Common.AddinHost;
 
 namespace Tests.Extentions.Browser
@@ -27,7 +27,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void TheCompactBrowserShowsTheSelectionAndKeepsItsSize()
         {
-            var host = AddinHost.Start("s7rest.xml", 300, 301);
+            var host = AddinHost.Start("browsers.xml", 300, 301);
             int rows = -1;
             Run(host, "CompactBrowser", out Result result, f =>
             {
@@ -47,7 +47,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void TheUValueBrowserTintsTheWallTypesPlacedInTheModel()
         {
-            var host = AddinHost.Start("s7rest.xml");
+            var host = AddinHost.Start("browsers.xml");
             string[] tinted = null;
             int rows = 0;
             Run(host, "UValueBrowser", out Result result, f =>

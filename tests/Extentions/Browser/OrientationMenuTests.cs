@@ -7,13 +7,13 @@ using FenveRex.Extentions.Common.Forms;
 using Tests.Extentions.Common;
 using Xunit;
 using static Tests.Extentions.Browser.ContextMenuTests;
-using static Tests.Extentions.Browser.S7Host;
+using static Tests.Extentions.Browser.BrowserHost;
 
 namespace Tests.Extentions.Browser
 {
     /// <summary>
-    /// The element browser's swing direction, elevation from host level and orientation menu commands, on s7menu.xml and
-    /// s7orient.xml (doors facing north and west; hangers on a rising pipe).
+    /// The element browser's swing direction, elevation from host level and orientation menu commands, on contextmenu.xml and
+    /// orientation.xml (doors facing north and west; hangers on a rising pipe).
     /// </summary>
     [Collection("WinForms")]
     public class OrientationMenuTests : System.IDisposable
@@ -49,7 +49,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void SwingDirectionWritesEachDoorsSide()
         {
-            var host = AddinHost.Start("s7menu.xml", 300, 301);
+            var host = AddinHost.Start("contextmenu.xml", 300, 301);
             ((FamilyInstance)Get(host, 301)).HandFlipped = true;
             RunWith(host, form => Click(form, "Mark", new[] { "D1", "D2" }, "menuItemSetSwingDirection"));
             Assert.Equal("L", Mark(host, 300));
@@ -59,7 +59,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void ElevationIsTheHostsHeightAboveItsLevelAtTheElement()
         {
-            var host = AddinHost.Start("s7orient.xml", 500, 501);
+            var host = AddinHost.Start("orientation.xml", 500, 501);
             RunChoosing(host, new[] { "H1", "H2" }, "menuItemCalculateElevations", "Height");
             Assert.Equal(5.0, Get(host, 500).LookupParameter("Height").AsDouble(), 6);
             Assert.Equal(7.0, Get(host, 501).LookupParameter("Height").AsDouble(), 6);
@@ -68,7 +68,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void OrientationWritesTheCompassPointEachDoorFacesAsTheSavedSettingsSay()
         {
-            var host = AddinHost.Start("s7orient.xml", 300, 301);
+            var host = AddinHost.Start("orientation.xml", 300, 301);
             // Saved as the settings window's OK saves them (the window itself is WPF: it does not run here).
             var settings = CalculateOrientationConfig.GetConfiguration();
             settings.Compass = CompassType.c16Point;
@@ -83,7 +83,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void OrientationIsOfferedForAWallAndWritesTheCompassPointItFaces()
         {
-            var host = AddinHost.Start("s7menu.xml", 201);
+            var host = AddinHost.Start("contextmenu.xml", 201);
             bool offered = false;
             RunWith(host, form =>
             {
@@ -97,7 +97,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void OneSelectedDoorStandsForAllAndEachTypesOperationGivesItsSide()
         {
-            var host = AddinHost.Start("s7orient.xml", 302);
+            var host = AddinHost.Start("orientation.xml", 302);
             RunWith(host, form => Click(form, "Mark", new[] { "D3" }, "menuItemSetSwingDirection"));
             // No operation: left; a left swing is written as right; a double door has no side and keeps its value.
             Assert.Equal(new[] { "L", "L", "R", "D4" }, new[] { 300, 301, 302, 303 }.Select(i => Mark(host, i)));
@@ -106,7 +106,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void OneSelectedHangerStandsForTheOthersAndOneWithoutHostKeepsItsHeight()
         {
-            var host = AddinHost.Start("s7orient.xml", 500, 501, 502);
+            var host = AddinHost.Start("orientation.xml", 500, 501, 502);
             RunChoosing(host, new[] { "H1" }, "menuItemCalculateElevations", "Height");
             Assert.Equal(new[] { 5.0, 7.0, 2.0 }, new[] { 500, 501, 502 }.Select(i => System.Math.Round(Get(host, i).LookupParameter("Height").AsDouble(), 6)));
         }

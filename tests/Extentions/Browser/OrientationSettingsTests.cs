@@ -3,7 +3,7 @@ using System.IO;
 using FenveRex.Extentions.Common;
 using FenveRex.Extentions.Common.Controls.Modify2MenuCommands.OrientationForm;
 using Xunit;
-using static Tests.Extentions.Browser.S7Host;
+using static Tests.Extentions.Browser.BrowserHost;
 
 namespace Tests.Extentions.Browser
 {
@@ -13,7 +13,7 @@ namespace Tests.Extentions.Browser
     /// </summary>
     public class OrientationSettingsTests : IDisposable
     {
-        // The add-in's settings in a folder of the test's own (S7Host.Isolate), its root.
+        // The add-in's settings in a folder of the test's own (BrowserHost.Isolate), its root.
         private readonly string previous = Isolate(), root = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
 
         public OrientationSettingsTests()

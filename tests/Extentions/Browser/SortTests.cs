@@ -4,13 +4,13 @@ using FenveRex.Extentions.Common.Controls;
 using FenveRex.Extentions.Forms;
 using Tests.Extentions.Common;
 using Xunit;
-using static Tests.Extentions.Browser.S7Host;
+using static Tests.Extentions.Browser.BrowserHost;
 using static Tests.Extentions.Browser.ContextMenuTests;
 
 namespace Tests.Extentions.Browser
 {
     /// <summary>
-    /// The element browser's sort (grid menu), on s7grid.xml: doors D1 (300), D2 (301), D3 (302) whose Comments are
+    /// The element browser's sort (grid menu), on gridmenu.xml: doors D1 (300), D2 (301), D3 (302) whose Comments are
     /// north, south, north.
     /// </summary>
     [Collection("WinForms")]
@@ -27,7 +27,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void SortOrdersTheRowsByTheSelectedCellsColumn()
         {
-            var host = AddinHost.Start("s7grid.xml", 300, 301, 302);
+            var host = AddinHost.Start("gridmenu.xml", 300, 301, 302);
             string[] rows = null;
             RunWith(host, form =>
             {

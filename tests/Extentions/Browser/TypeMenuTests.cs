@@ -10,14 +10,14 @@ using FenveRex.Extentions.Forms;
 using Tests.Extentions.Common;
 using Xunit;
 using static Tests.Extentions.Browser.ContextMenuTests;
-using static Tests.Extentions.Browser.S7Host;
+using static Tests.Extentions.Browser.BrowserHost;
 using static Tests.Extentions.Common.AddinHost;
 
 namespace Tests.Extentions.Browser
 {
     /// <summary>
     /// The element browser's type commands (change type, replace element, door, window, curtain wall, replace nested type) from
-    /// the grid's context menu, on s7types.xml: doors D1 (300) and D2 (301) of type 900 x 2100 (30, family Single Door, also
+    /// the grid's context menu, on types.xml: doors D1 (300) and D2 (301) of type 900 x 2100 (30, family Single Door, also
     /// 1000 x 2100: 32; their family-type parameter Panel: Glass 50, also Solid 52), D3 (302) of Double Door's 1800 x 2100 (34),
     /// window N1 (400, Fixed 600 x 600: 40, also 900 x 1200: 42) and curtain wall C1 (211), all in wall W1 (201); skylight S1
     /// (410, Skylight 600: 44, also Skylight 900: 46) in a roof. The door types are as wide and high as their names say.
@@ -35,7 +35,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void ChangeTypeGivesTheSelectedDoorsTheChosenTypeOfTheirFamily()
         {
-            var host = AddinHost.Start("s7types.xml", 300, 301);
+            var host = AddinHost.Start("types.xml", 300, 301);
             string[] offered = null;
             RunWith(host, form => Click(form, "Mark", new[] { "D1", "D2" }, "menuItemChangeType"), Answer<FormShowData>(d =>
             {
@@ -88,7 +88,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void ReplaceElementGivesDoorsOfTwoFamiliesTheChosenType()
         {
-            var host = AddinHost.Start("s7types.xml", 300, 302);
+            var host = AddinHost.Start("types.xml", 300, 302);
             RunWith(host, form => Click(form, "Mark", new[] { "D1", "D3" }, "menuItemReplaceElement"), Pick(32));
             Assert.Equal(32, Get(host, 300).GetTypeId().IntegerValue);
             Assert.Equal(32, Get(host, 302).GetTypeId().IntegerValue);
@@ -99,15 +99,15 @@ namespace Tests.Extentions.Browser
         {
             // "Keep old dimensions" is ticked as the browser opens: each door takes a copy of the chosen type at its old size,
             // the doors of one size the same copy.
-            var doors = AddinHost.Start("s7types.xml", 300, 301, 302);
+            var doors = AddinHost.Start("types.xml", 300, 301, 302);
             RunWith(doors, form => Click(form, "Mark", new[] { "D1", "D2", "D3" }, "menuItemReplaceDoor"), Pick(32));
             Assert.Equal(new[] { "1000 x 2100 900x2100", "1000 x 2100 900x2100", "1000 x 2100 1800x2100" },
                 new[] { 300, 301, 302 }.Select(i => ((FamilyInstance)Get(doors, i)).Symbol.Name));
             Assert.Equal(5.905511811, ((FamilyInstance)Get(doors, 302)).Symbol.get_Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM).AsDouble(), 6);
             Assert.Equal(3.280839895, Get(doors, 32).get_Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM).AsDouble(), 6);
             // A window in a wall is offered the window families that are not roof-hosted, a skylight (in a roof) only those.
-            var window = AddinHost.Start("s7types.xml", 400);
-            var skylight = AddinHost.Start("s7types.xml", 410);
+            var window = AddinHost.Start("types.xml", 400);
+            var skylight = AddinHost.Start("types.xml", 410);
             Assert.Equal(new[] { "Fixed" }, ReplaceWindow(window, "N1", 42));
             Assert.Equal(new[] { "Skylight" }, ReplaceWindow(skylight, "S1", 46));
             Assert.Equal(42, Get(window, 400).GetTypeId().IntegerValue);
@@ -129,7 +129,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void ReplaceCurtainWallPutsAWindowOfTheChosenTypeInItsPlace()
         {
-            var host = AddinHost.Start("s7types.xml", 211);
+            var host = AddinHost.Start("types.xml", 211);
             RunWith(host, form => Click(form, "Mark", new[] { "C1" }, "menuItemReplaceCurtainWall"), Pick(42));
             Document document = host.UIApplication.ActiveUIDocument.Document;
             Assert.Null(Get(host, 211));
@@ -141,7 +141,7 @@ namespace Tests.Extentions.Browser
         [Fact]
         public void ReplaceNestedTypeWritesTheChosenTypeToTheSelectedColumn()
         {
-            var host = AddinHost.Start("s7types.xml", 300, 301);
+            var host = AddinHost.Start("types.xml", 300, 301);
             RunWith(host, form =>
             {
                 ShowColumn(form, "Panel");
@@ -154,19 +154,19 @@ namespace Tests.Extentions.Browser
         public void EachTypeCommandIsOfferedWhereTheSelectionAllowsIt()
         {
             string[] sameFamily = null, twoFamilies = null, nested = null, window = null, windowAndSkylight = null, walls = null;
-            RunWith(AddinHost.Start("s7types.xml", 300, 301, 302), form =>
+            RunWith(AddinHost.Start("types.xml", 300, 301, 302), form =>
             {
                 sameFamily = Offered(form, "Mark", "D1", "D2");
                 twoFamilies = Offered(form, "Mark", "D1", "D3");
                 ShowColumn(form, "Panel");
                 nested = Offered(form, "Panel", "D1");
             }, f => { });
-            RunWith(AddinHost.Start("s7types.xml", 400, 410), form =>
+            RunWith(AddinHost.Start("types.xml", 400, 410), form =>
             {
                 window = Offered(form, "Mark", "N1");
                 windowAndSkylight = Offered(form, "Mark", "N1", "S1");
             }, f => { });
-            RunWith(AddinHost.Start("s7types.xml", 201, 211), form => walls = Offered(form, "Mark", "W1", "C1"), f => { });
+            RunWith(AddinHost.Start("types.xml", 201, 211), form => walls = Offered(form, "Mark", "W1", "C1"), f => { });
             Assert.Equal(new[] { "ChangeType", "ReplaceElement", "ReplaceDoor" }, sameFamily);
             Assert.Equal(new[] { "ReplaceElement", "ReplaceDoor" }, twoFamilies);
             Assert.Equal(new[] { "ChangeType", "ReplaceElement", "ReplaceDoor", "ReplaceNestedType" }, nested);

@@ -7,7 +7,7 @@ using FenveRex.Extentions.Common.Controls;
 using Tests.Extentions.Common;
 using Xunit;
 using View = Autodesk.Revit.DB.View;
-using static Tests.Extentions.Browser.S7Host;
+using static Tests.Extentions.Browser.BrowserHost;
 using static Tests.Extentions.Common.AddinHost;
 
 namespace Tests.Extentions.Browser

@@ -16,11 +16,11 @@ namespace Tests.Extentions.Marks
     [Collection("WinForms")]
     public class RoomDataTests : System.IDisposable
     {
-        private readonly string previous = S7Host.Isolate();
+        private readonly string previous = BrowserHost.Isolate();
 
         public void Dispose()
         {
-            S7Host.Restore(previous);
+            BrowserHost.Restore(previous);
         }
 
         // RoomDataSettings: the room number, the segment's net area and its material chosen.

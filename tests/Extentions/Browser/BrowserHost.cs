@@ -7,14 +7,14 @@ using System.Windows.Forms;
 
 namespace Tests.Extentions.Browser
 {
-    /// <summary>Settings isolated per test and grid rows, for the tests on s7rest.xml (the host: Common.AddinHost).</summary>
-    static class S7Host
+    /// <summary>Settings isolated per test and grid rows, for the tests on browsers.xml (the host: Common.AddinHost).</summary>
+    static class BrowserHost
     {
         // The add-in's settings files go to a folder of the test's own (XDG_CONFIG_HOME); Restore ends that.
         public static string Isolate()
         {
             string previous = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "t007s7-" + Guid.NewGuid().ToString("N"))).FullName);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "t007browser-" + Guid.NewGuid().ToString("N"))).FullName);
             return previous;
         }
 

@@ -663,11 +663,11 @@ namespace FenveRex.Extentions.Calculate.Areas
             try
             {
 
-                var pfc1 = NordeMex.ElementUtils.CollectorUtils.GetElementsOfCategory(_document, BuiltInCategory.OST_Floors);
+                var floors = NordeMex.ElementUtils.CollectorUtils.GetElementsOfCategory(_document, BuiltInCategory.OST_Floors);
                 var molist = new List<Material>();
                 var idsL = new List<ElementId>();
 
-                foreach (var ele in pfc1)
+                foreach (var ele in floors)
                 {
                     var floor = ele as Autodesk.Revit.DB.Floor;
                     if (floor != null)
@@ -716,11 +716,11 @@ namespace FenveRex.Extentions.Calculate.Areas
             try
             {
 
-                var pfc1 = NordeMex.ElementUtils.CollectorUtils.GetElementsOfCategory(_document, builtInCategory);
+                var elements = NordeMex.ElementUtils.CollectorUtils.GetElementsOfCategory(_document, builtInCategory);
                 var molist = new List<Material>();
                 var idsL = new List<ElementId>();
 
-                foreach (var ele in pfc1)
+                foreach (var ele in elements)
                 {
                     var faces = NordeMex.Geometry.FaceUtils.GetFacesAll(ele);
                     foreach (var fac in faces)
@@ -1051,27 +1051,27 @@ namespace FenveRex.Extentions.Calculate.Areas
                         // match is the uppermost one. Ela is declared outside the rel loop and is
                         // never cleared, so faces from earlier floor lists for this room stay in
                         // the ordering.
-                        var ela1 = ela.Select(item => new { item, z = item.Point.Z }).OrderByDescending(a => a.z).Select(a => a.item);
-                        var d = new Dictionary<string, double>();
-                        if (ela1.Count() > 0)
+                        var facesFromTop = ela.Select(item => new { item, z = item.Point.Z }).OrderByDescending(a => a.z).Select(a => a.item);
+                        var handledFloors = new Dictionary<string, double>();
+                        if (facesFromTop.Count() > 0)
                         {
-                            var elaf = ela1.FirstOrDefault();
+                            var elaf = facesFromTop.FirstOrDefault();
                             var roomElevation = elaf.Point.Z;
                             var nRoomElevation = elaf.Point.Z;
                             var nRoomAdvance = 0.0;
                             var nRoomAdvances = new List<double>();
-                            foreach (var ele22 in ela1)
+                            foreach (var floorFace in facesFromTop)
                             {
-                                var floor = ele22.Element as Autodesk.Revit.DB.Floor;
+                                var floor = floorFace.Element as Autodesk.Revit.DB.Floor;
                                 // The dictionary stops a floor being handled twice when several of
                                 // its horizontal faces are in the list. Only the first, and so
                                 // highest, face of each floor is used.
-                                if (!d.ContainsKey(floor.UniqueId))
+                                if (!handledFloors.ContainsKey(floor.UniqueId))
                                 {
 
                                     nRoomAdvances = new List<double>();
-                                    nRoomElevation = ele22.Point.Z;
-                                    d.Add(floor.UniqueId, ele22.Point.Z);
+                                    nRoomElevation = floorFace.Point.Z;
+                                    handledFloors.Add(floor.UniqueId, floorFace.Point.Z);
                                     foreach (var mn in rpFloorMaterial.DataSource.ValueStrings)
                                     {
                                         var materil = rpFloorMaterial.DataSource.GetObjectValueByName(mn) as Material;
@@ -1274,46 +1274,46 @@ namespace FenveRex.Extentions.Calculate.Areas
                             // not linked to this room.
                             var fec = NordeMex.ElementUtils.FilteredElementCollectorUtils.GetFilteredElementCollectorByBoundingBoxXYZ(ele, true);
                             fec.OfCategory(BuiltInCategory.OST_Doors);
-                            var r1 = new FenveRex.Extentions.Common.StorageClasses.RelatedElementsList(room);
-                            r1.AdditionalObject = BuiltInCategory.OST_Doors;
+                            var doors = new FenveRex.Extentions.Common.StorageClasses.RelatedElementsList(room);
+                            doors.AdditionalObject = BuiltInCategory.OST_Doors;
 
                             foreach (var ele1 in fec)
                             {
                                 var el = ele1 as Autodesk.Revit.DB.FamilyInstance;
                                 if (el != null)
                                 {
-                                    r1.AddRelatedElement(ele1);
+                                    doors.AddRelatedElement(ele1);
                                 }
                             }
-                            if (r1.RelatedElements.Count > 0)
+                            if (doors.RelatedElements.Count > 0)
                             {
-                                rel.Add(r1);
+                                rel.Add(doors);
                             }
 
                             fec = NordeMex.ElementUtils.FilteredElementCollectorUtils.GetFilteredElementCollectorByBoundingBoxXYZ(ele, true);
                             fec.OfCategory(BuiltInCategory.OST_Windows);
-                            var r2 = new FenveRex.Extentions.Common.StorageClasses.RelatedElementsList(room);
-                            r2.AdditionalObject = BuiltInCategory.OST_Windows;
+                            var windows = new FenveRex.Extentions.Common.StorageClasses.RelatedElementsList(room);
+                            windows.AdditionalObject = BuiltInCategory.OST_Windows;
 
                             foreach (var ele1 in fec)
                             {
                                 var el = ele1 as Autodesk.Revit.DB.FamilyInstance;
                                 if (el != null)
                                 {
-                                    r2.AddRelatedElement(ele1);
+                                    windows.AddRelatedElement(ele1);
                                 }
                             }
-                            if (r2.RelatedElements.Count > 0)
+                            if (windows.RelatedElements.Count > 0)
                             {
-                                rel.Add(r2);
+                                rel.Add(windows);
                             }
                             // Floors search
-                            var pi1 = new Autodesk.Revit.DB.XYZ(lp.X, lp.Y, lp.Z - 3.5);
-                            var pf1 = new Autodesk.Revit.DB.XYZ(lp.X, lp.Y, lp.Z + 2);
-                            fec = NordeMex.ElementUtils.FilteredElementCollectorUtils.GetFilteredElementCollectorByBoundingBoxXYZ(_document, pi1, pf1, true);
+                            var boxMin = new Autodesk.Revit.DB.XYZ(lp.X, lp.Y, lp.Z - 3.5);
+                            var boxMax = new Autodesk.Revit.DB.XYZ(lp.X, lp.Y, lp.Z + 2);
+                            fec = NordeMex.ElementUtils.FilteredElementCollectorUtils.GetFilteredElementCollectorByBoundingBoxXYZ(_document, boxMin, boxMax, true);
                             fec.OfCategory(BuiltInCategory.OST_Floors).OfClass(typeof(Autodesk.Revit.DB.Floor));
-                            var r3 = new FenveRex.Extentions.Common.StorageClasses.RelatedElementsList(room);
-                            r3.AdditionalObject = BuiltInCategory.OST_Floors;
+                            var floors = new FenveRex.Extentions.Common.StorageClasses.RelatedElementsList(room);
+                            floors.AdditionalObject = BuiltInCategory.OST_Floors;
 
                             foreach (var ele1 in fec)
                             {
@@ -1332,14 +1332,14 @@ namespace FenveRex.Extentions.Calculate.Areas
                                         .Select(a => a.elevation.origin.face.item);
                                     if (fba.Count()  > 0)
                                     {
-                                        r3.AddRelatedElement(ele1);
+                                        floors.AddRelatedElement(ele1);
                                     }
                                 }
 
                             }
-                            if (r3.RelatedElements.Count > 0)
+                            if (floors.RelatedElements.Count > 0)
                             {
-                                rel.Add(r3);
+                                rel.Add(floors);
                             }
 
 

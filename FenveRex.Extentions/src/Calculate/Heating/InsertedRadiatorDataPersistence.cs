@@ -119,7 +119,7 @@ namespace FenveRex.Extentions.Calculate.Heating
             radiator = CollectorUtils.GetElement(_document, dr[Code_FieldName].ToString());
             instance = CollectorUtils.GetElement(_document, dr[Value_FieldName].ToString()) as Instance;
 
-            var document2 = _document;
+            var windowDocument = _document;
             string uid_Instance = null;
             if (instance != null)
             {
@@ -128,10 +128,10 @@ namespace FenveRex.Extentions.Calculate.Heating
             var documentInfo = DocumentInfo.GetLinkedDocument(LinkedDocumentInformationData, uid_Instance);
             if (documentInfo != null)
             {
-                document2 = documentInfo.document;
+                windowDocument = documentInfo.document;
             }
 
-            window = CollectorUtils.GetElement(document2, dr[_linkedElement_FieldName].ToString());
+            window = CollectorUtils.GetElement(windowDocument, dr[_linkedElement_FieldName].ToString());
         }
         
         /// <summary>
@@ -150,7 +150,7 @@ namespace FenveRex.Extentions.Calculate.Heating
                 radiator = CollectorUtils.GetElement(_document, dr[Code_FieldName].ToString());
                 instance = CollectorUtils.GetElement(_document, dr[Value_FieldName].ToString()) as Instance;
 
-                var document2 = _document;
+                var windowDocument = _document;
                 string uid_Instance = null;
                 if (instance != null)
                 {
@@ -159,10 +159,10 @@ namespace FenveRex.Extentions.Calculate.Heating
                 var documentInfo = DocumentInfo.GetLinkedDocument(LinkedDocumentInformationData, uid_Instance);
                 if (documentInfo != null)
                 {
-                    document2 = documentInfo.document;
+                    windowDocument = documentInfo.document;
                 }
 
-                window = CollectorUtils.GetElement(document2, dr[_linkedElement_FieldName].ToString());
+                window = CollectorUtils.GetElement(windowDocument, dr[_linkedElement_FieldName].ToString());
             }
         }
         /// <summary>
@@ -251,8 +251,8 @@ namespace FenveRex.Extentions.Calculate.Heating
                     var distanceTo = checkPoint.DistanceTo(lpRadiator);
                     if (distanceTo > 0.001)
                     {
-                        var xyz2 = checkPoint - lpRadiator;
-                        TransformationUtils.MoveElement(radiator, xyz2, true);
+                        var translation = checkPoint - lpRadiator;
+                        TransformationUtils.MoveElement(radiator, translation, true);
                     }
                 }
             }

@@ -220,8 +220,8 @@ namespace FenveRex.Extentions.Calculate.Heating
                     var distanceTo = checkPoint.DistanceTo(lpRadiator);
                     if (distanceTo > 0.001)
                     {
-                        var xyz2 = checkPoint - lpRadiator;
-                        TransformationUtils.MoveElement(radiator, xyz2, true);
+                        var translation = checkPoint - lpRadiator;
+                        TransformationUtils.MoveElement(radiator, translation, true);
                     }
                 }
             }

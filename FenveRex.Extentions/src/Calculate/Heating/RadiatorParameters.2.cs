@@ -271,19 +271,19 @@ namespace FenveRex.Extentions.Calculate.Heating
 
 									trueCount += 1;
 
-									Double? someValue1 = null;
+									Double? radiatorLoad = null;
 									Double? roomHeatingLoad = null;
-									Double? someValue2 = null;
+									Double? roomLoad = null;
 
 									GetData_LoadAndTemperature(allSpaces_WithLevelAndPhase, item.elementInfo, ref roomHeatingLoad, ref roomCurrentHeatingLoad);
 									if (roomHeatingLoad != null)
 									{
-										double k1 = (double)roomHeatingLoad;
+										double load = (double)roomHeatingLoad;
 										// A load within 0.001 of zero is treated as absent and the
 										// element is skipped.
-										if (Math.Abs(k1) > 0.001)
+										if (Math.Abs(load) > 0.001)
 										{
-											someValue2 = (double)roomHeatingLoad;
+											roomLoad = (double)roomHeatingLoad;
 										}
 									}
 
@@ -299,13 +299,13 @@ namespace FenveRex.Extentions.Calculate.Heating
 											continue;
 										}
 									}
-									if (someValue2 == null)
+									if (roomLoad == null)
 									{
 										continue;
 									}
 									// Rooms whose load is under 101 W, converted to internal
 									// units, get no radiator.
-									if (someValue2 <
+									if (roomLoad <
 										MyUnit.CovertToAPI(101, DisplayUnitType.DUT_WATTS))
 									{
 										continue;
@@ -313,29 +313,29 @@ namespace FenveRex.Extentions.Calculate.Heating
 
 									// The remaining load is what new radiators must cover; it can
 									// go negative when counted radiators exceed the room load.
-									someValue1 = someValue2 - totalPower_IncluedeInPowerCalculation;
+									radiatorLoad = roomLoad - totalPower_IncluedeInPowerCalculation;
 									if (!executeByWidth)
 									{
-										someValue1 = ((double)someValue1) / ((double)count);
+										radiatorLoad = ((double)radiatorLoad) / ((double)count);
 									}
 									else
 									{
 										// dA/(d1+d2)
-										someValue1 = ((double)someValue1) * widthDtata[trueCount].WidthFactor;
+										radiatorLoad = ((double)radiatorLoad) * widthDtata[trueCount].WidthFactor;
 									}
 
-									if (someValue1 == null)
+									if (radiatorLoad == null)
 									{
 										continue;
 									}
 
-									Double? someValue3 = null;
-									FamilySymbol familySymbol2 = null;
+									Double? radiatorPower = null;
+									FamilySymbol foundSymbol = null;
 									double dT = -1;
 
 									if (filterByWidth75)
 									{
-										Func<RadiatorSymbolInfo, bool> radiatorSymbolsPowerDataWhereAction7 = null;
+										Func<RadiatorSymbolInfo, bool> widerThanOpening = null;
 										double ww = 0;
 										double height = 0;
 										BeamUtils.GetWidthAndHeight(item.elementInfo.Element as FamilyInstance, ref ww, ref height);
@@ -365,17 +365,17 @@ namespace FenveRex.Extentions.Calculate.Heating
 										List<RadiatorSymbolInfo> newradiatorSymbols = radiatorSymbols;
 										if (filterByWidth100)
 										{
-											if (radiatorSymbolsPowerDataWhereAction7 == null)
+											if (widerThanOpening == null)
 											{
 												// With both filters on, the type must also be wider
 												// than the full opening width, on top of the
 												// percentage rule.
-												radiatorSymbolsPowerDataWhereAction7 = p => (ww < MyUnit.CovertToRevit(p.symbol.FamilyName));
+												widerThanOpening = p => (ww < MyUnit.CovertToRevit(p.symbol.FamilyName));
 											}
 											// Candidates are tried from lowest power upward, so
 											// the first type that passes is the smallest one that
 											// works.
-											newradiatorSymbols = radiatorSymbols.Where(radiatorSymbolsPowerDataWhereAction7)
+											newradiatorSymbols = radiatorSymbols.Where(widerThanOpening)
 												.OrderBy(p => (double)p.symbolPower)
 												.ToList();
 										}
@@ -383,14 +383,14 @@ namespace FenveRex.Extentions.Calculate.Heating
 										foreach (RadiatorSymbolInfo radiatorSymbol in newradiatorSymbols)
 										{
 											// The first type for which FindRecalculatedPower
-											// returns true is kept; someValue3, familySymbol2 and
+											// returns true is kept; radiatorPower, foundSymbol and
 											// dT hold its result.
 											if (FindRecalculatedPower(
 												radiatorSymbol.symbol,
-												ref familySymbol2,
+												ref foundSymbol,
 												roomCurrentHeatingLoad,
-												someValue1,
-												ref someValue3,
+												radiatorLoad,
+												ref radiatorPower,
 												ref dT) ==
 												true)
 											{
@@ -405,10 +405,10 @@ namespace FenveRex.Extentions.Calculate.Heating
 										{
 											if (FindRecalculatedPower(
 												radiatorSymbol.symbol,
-												ref familySymbol2,
+												ref foundSymbol,
 												roomCurrentHeatingLoad,
-												someValue1,
-												ref someValue3,
+												radiatorLoad,
+												ref radiatorPower,
 												ref dT) ==
 												true)
 											{
@@ -419,12 +419,12 @@ namespace FenveRex.Extentions.Calculate.Heating
 
 									// When no type fits, neither output is set and no entry is
 									// added for this opening.
-									if (someValue3 == null)
+									if (radiatorPower == null)
 									{
 										continue;
 									}
 
-									if (familySymbol2 == null)
+									if (foundSymbol == null)
 									{
 										continue;
 									}
@@ -432,9 +432,9 @@ namespace FenveRex.Extentions.Calculate.Heating
 									result.Add(
 										new InserRadiatorData(
 											item.element as Element,
-											familySymbol2 as Element,
+											foundSymbol as Element,
 											dT,
-											(double)someValue3,
+											(double)radiatorPower,
 											radiatorsData,
 											true));
 								}

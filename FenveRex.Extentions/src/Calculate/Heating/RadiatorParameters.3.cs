@@ -183,12 +183,12 @@ namespace FenveRex.Extentions.Calculate.Heating
                                 foreach (var item in allWindowsElementInfo)
                                 {
                                     index++;
-                                    var width100 = 0.0;
-                                    var width101 = 0.0;
+                                    var width = 0.0;
+                                    var height = 0.0;
                                     var w = item.Element as FamilyInstance;
-                                    BeamUtils.GetWidthAndHeight(w, ref width100, ref width101);
-                                    sumWidth += width100;
-                                    widthDatas.Add(new WidthDtata(index, width100));
+                                    BeamUtils.GetWidthAndHeight(w, ref width, ref height);
+                                    sumWidth += width;
+                                    widthDatas.Add(new WidthDtata(index, width));
                                 }
                             }
                             else
@@ -198,9 +198,9 @@ namespace FenveRex.Extentions.Calculate.Heating
                                 foreach (var item in changeType)
                                 {
                                     index++;
-                                    var width100 = 1.0;
-                                    sumWidth += width100;
-                                    widthDatas.Add(new WidthDtata(index, width100));
+                                    var width = 1.0;
+                                    sumWidth += width;
+                                    widthDatas.Add(new WidthDtata(index, width));
                                 }
                             }
                             foreach (var item in widthDatas)

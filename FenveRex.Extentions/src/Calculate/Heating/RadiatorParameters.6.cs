@@ -61,7 +61,7 @@ namespace FenveRex.Extentions.Calculate.Heating
 
                     // GetSpatialElement can return null here, so elements outside any room are
                     // dropped before e.se.Number is read.
-                    var allRadiators1 = multiCategoryCollector.Select(e => new { e, fi = e as FamilyInstance }).
+                    var allRadiators = multiCategoryCollector.Select(e => new { e, fi = e as FamilyInstance }).
                         Select(e => new { e, info = new ElementInfoCS(e.e, true) }).
                         Select(e => new { e, se = ElementInfoCS.GetSpatialElement(e.info, false) }).
                         Select(e => new { e, tc= FlatValue.GetPhysicalValues(e.e.e.e.Parameter("FactorTC").Value) }).
@@ -70,12 +70,12 @@ namespace FenveRex.Extentions.Calculate.Heating
 
 
                     // Получение списка помещений. Каждое помещение является группой радиаторов
-                    IEnumerable<string> listUniqueSpalialElement1 = allRadiators1.Select(e => e.el).Distinct();
-                    foreach (string name in listUniqueSpalialElement1)
+                    IEnumerable<string> roomNumbers = allRadiators.Select(e => e.el).Distinct();
+                    foreach (string name in roomNumbers)
                     {
                         // Each name comes from this same list, so FirstOrDefault always finds a
                         // match. Only the first radiator's spatial element stands for the room.
-                        Element room = allRadiators1.Where(e => e.el == name).FirstOrDefault().se;
+                        Element room = allRadiators.Where(e => e.el == name).FirstOrDefault().se;
                         roomsElements.Add(room);
 
                     }
@@ -130,21 +130,21 @@ namespace FenveRex.Extentions.Calculate.Heating
                                     MinimalRadiatorWidthPercent_Delta = percent_delta;
                                 }
 
-                                FilteredElementCollector collector1 = new FilteredElementCollector(_document);
-                                collector1.OfCategory(BuiltInCategory.OST_MechanicalEquipment).WhereElementIsNotElementType();
+                                FilteredElementCollector roomCollector = new FilteredElementCollector(_document);
+                                roomCollector.OfCategory(BuiltInCategory.OST_MechanicalEquipment).WhereElementIsNotElementType();
 
                                 
                                 // A fresh collector is built for each room because the first
                                 // collector has already been filtered and enumerated. Elements
                                 // without a room are dropped before the room number is compared.
-                                List<FamilyInstance> radiatorsInRoom1 = collector1.Select(e => new { e, info = new ElementInfoCS(e, true) }).
+                                List<FamilyInstance> radiatorsInRoom = roomCollector.Select(e => new { e, info = new ElementInfoCS(e, true) }).
                                     Select(e => new { e, se = ElementInfoCS.GetSpatialElement(e.info, false) }).
                                     Select(e => new { e, tc = e.se != null ? FlatValue.GetPhysicalValues(e.e.e.Parameter("FactorTC").Value) : null}).
                                     Select(e => new { e, fi = e.e.e.e as FamilyInstance }).
                                     Where(e => e.e.e.e.info.IsNameContains(ValveAndTermostat_FamilyName) && e.e.e.se != null && e.e.e.se.Number == roomNumber).
                                     Select(e => e.fi).ToList();
                                 
-                                foreach (Element arg in radiatorsInRoom1)
+                                foreach (Element arg in radiatorsInRoom)
                                 {
                                     var radiator = arg as FamilyInstance;
                                     windowsInRoom.Add(radiator);

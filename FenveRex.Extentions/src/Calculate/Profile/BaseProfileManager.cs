@@ -389,7 +389,7 @@ namespace FenveRex.Extentions.Calculate.Profile
             var lst = new List<XYZ>();
             try
             {
-                var maxY = double.MinValue;
+                var maxZ = double.MinValue;
                 var pointsAndFaces = new Dictionary<double, List<XYZ>>();
 
                 if (profile != null)
@@ -405,16 +405,16 @@ namespace FenveRex.Extentions.Calculate.Profile
                                 {
                                     if (point != null)
                                     {
-                                        if (point.Z > maxY)
+                                        if (point.Z > maxZ)
                                         {
-                                            maxY = point.Z;
+                                            maxZ = point.Z;
                                             // Each new maximum gets its own key, so the last entry
                                             // added holds the top Z. If the same point appears at
                                             // the end of one curve and the start of the next, it
                                             // is listed twice.
                                             pointsAndFaces.Add(point.Z, new List<XYZ> { point });
                                         }
-                                        else if (point.Z == maxY)
+                                        else if (point.Z == maxZ)
                                         {
                                             pointsAndFaces[point.Z].Add(point);
                                         }
@@ -449,7 +449,7 @@ namespace FenveRex.Extentions.Calculate.Profile
             var lst = new List<XYZ>();
             try
             {
-                var maxY = double.MinValue;
+                var maxZ = double.MinValue;
                 var pointsAndFaces = new Dictionary<double, List<XYZ>>();
 
                 if (profile != null)
@@ -466,12 +466,12 @@ namespace FenveRex.Extentions.Calculate.Profile
                                     if (point != null)
                                     {
                                         var iPoint = t.Inverse.OfPoint(point);
-                                        if (iPoint.Z > maxY)
+                                        if (iPoint.Z > maxZ)
                                         {
-                                            maxY = iPoint.Z;
+                                            maxZ = iPoint.Z;
                                             pointsAndFaces.Add(iPoint.Z, new List<XYZ> { iPoint });
                                         }
-                                        else if (iPoint.Z == maxY)
+                                        else if (iPoint.Z == maxZ)
                                         {
                                             pointsAndFaces[iPoint.Z].Add(iPoint);
                                         }

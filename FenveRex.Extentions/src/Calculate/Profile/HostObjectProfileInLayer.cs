@@ -126,20 +126,20 @@ namespace FenveRex.Extentions.Calculate.Profile
             width = 0.0;
             try
             {
-                var list = new List<CompoundStructureLayerInfo>();
+                var layers = new List<CompoundStructureLayerInfo>();
                 if (otherHostObject is Wall)
                 {
-                    list = GetCurrentLayers(otherHostObject as Wall);
+                    layers = GetCurrentLayers(otherHostObject as Wall);
                 }
                 else
                 {
-                    list = GetCurrentLayers(otherHostObject as Floor);
+                    layers = GetCurrentLayers(otherHostObject as Floor);
                 }
 
-                if (list != null && list.Count > 0 && list[0] != null)
+                if (layers != null && layers.Count > 0 && layers[0] != null)
                 {
-                    width = list[0].Layer.Width;
-                    return list[0].CenterCurve;
+                    width = layers[0].Layer.Width;
+                    return layers[0].CenterCurve;
                 }
             }
             catch
@@ -206,7 +206,7 @@ namespace FenveRex.Extentions.Calculate.Profile
         /// </summary>
         public List<CompoundStructureLayerInfo> GetCurrentLayers()
         {
-            var list = new List<CompoundStructureLayerInfo>();
+            var layers = new List<CompoundStructureLayerInfo>();
             try
             {
                 if (Host is Wall)
@@ -223,7 +223,7 @@ namespace FenveRex.Extentions.Calculate.Profile
             {
             }
 
-            return list;
+            return layers;
         }
 
         /// <summary>
@@ -232,28 +232,28 @@ namespace FenveRex.Extentions.Calculate.Profile
         /// </summary>
         public List<CompoundStructureLayerInfo> GetCurrentLayers(Wall wall)
         {
-            var list = new List<CompoundStructureLayerInfo>();
+            var layers = new List<CompoundStructureLayerInfo>();
             try
             {
                 var allLayers = HostObjectProfileUtilities.GetAllLayers(wall);
                 if (allLayers != null && allLayers.Count > 0)
                 {
-                    var num = 0.0;
+                    var widthBefore = 0.0;
                     var locationCurveCurve = LocationUtils.GetLocationCurveCurve(wall);
                     foreach (var compoundStructureLayerInfo in allLayers)
                     {
                         var width = compoundStructureLayerInfo.Layer.Width;
                         // e.g. wall width 0.5, earlier widths 0.1, this layer 0.2: 0.25 - 0.1 -
                         // 0.1 = 0.05 along the wall orientation.
-                        var num2 = (-0.5 * width) - num + (wall.Width / 2.0);
+                        var offset = (-0.5 * width) - widthBefore + (wall.Width / 2.0);
                         if (IsLayersEqual(compoundStructureLayerInfo, _neededLayer))
                         {
-                            var xyz = wall.Orientation * num2;
-                            var curve = LineUtils.NewLineBound(CurveUtils.GetEndPoint(locationCurveCurve, 0) + xyz, CurveUtils.GetEndPoint(locationCurveCurve, 1) + xyz);
-                            list.Add(new CompoundStructureLayerInfo(compoundStructureLayerInfo.Layer, curve, wall.Width, num, compoundStructureLayerInfo.IsInCoreBoundary, compoundStructureLayerInfo.IsExteriorFromCore));
+                            var shift = wall.Orientation * offset;
+                            var curve = LineUtils.NewLineBound(CurveUtils.GetEndPoint(locationCurveCurve, 0) + shift, CurveUtils.GetEndPoint(locationCurveCurve, 1) + shift);
+                            layers.Add(new CompoundStructureLayerInfo(compoundStructureLayerInfo.Layer, curve, wall.Width, widthBefore, compoundStructureLayerInfo.IsInCoreBoundary, compoundStructureLayerInfo.IsExteriorFromCore));
                         }
 
-                        num += width;
+                        widthBefore += width;
                     }
                 }
             }
@@ -263,23 +263,23 @@ namespace FenveRex.Extentions.Calculate.Profile
 
             // With no match, the core layers are used, so callers can get a layer other than the
             // needed one.
-            if (list.Count == 0 && _takeDefaultCoreIfNotFound)
+            if (layers.Count == 0 && _takeDefaultCoreIfNotFound)
             {
-                list = HostObjectProfileUtilities.GetCoreLayers(wall);
+                layers = HostObjectProfileUtilities.GetCoreLayers(wall);
             }
 
-            return list;
+            return layers;
         }
 
         public List<CompoundStructureLayerInfo> GetCurrentLayers(Floor floor)
         {
-            var list = new List<CompoundStructureLayerInfo>();
+            var layers = new List<CompoundStructureLayerInfo>();
             try
             {
                 var allLayers = HostObjectProfileUtilities.GetAllLayers(floor);
                 if (allLayers != null && allLayers.Count > 0)
                 {
-                    var num = 0.0;
+                    var widthBefore = 0.0;
                     var bottomFace = floor.GetGeometryObjectFromReference(HostObjectUtils.GetBottomFaces(floor)[0]) as Face;
                     var triangle = bottomFace.Triangulate().get_Triangle(0);
                     var xyz = (triangle.get_Vertex(0) + triangle.get_Vertex(1) + triangle.get_Vertex(2)) / 3.0;
@@ -298,15 +298,15 @@ namespace FenveRex.Extentions.Calculate.Profile
                         var width = compoundStructureLayerInfo.Layer.Width;
                         // Same stacking rule as walls, using the total layer thickness in place of
                         // the wall width.
-                        var num2 = (-0.5 * width) - num + (thicknessFromLayers / 2.0);
+                        var offset = (-0.5 * width) - widthBefore + (thicknessFromLayers / 2.0);
                         if (IsLayersEqual(compoundStructureLayerInfo, _neededLayer))
                         {
-                            var xyz2 = normalAtVerticalProjectionPoint.Negate() * num2;
-                            var curve2 = LineUtils.NewLineBound(CurveUtils.GetEndPoint(curve, 0) + xyz2, CurveUtils.GetEndPoint(curve, 1) + xyz2);
-                            list.Add(new CompoundStructureLayerInfo(compoundStructureLayerInfo.Layer, curve2, thicknessFromLayers, num, compoundStructureLayerInfo.IsInCoreBoundary, compoundStructureLayerInfo.IsExteriorFromCore));
+                            var shift = normalAtVerticalProjectionPoint.Negate() * offset;
+                            var layerCurve = LineUtils.NewLineBound(CurveUtils.GetEndPoint(curve, 0) + shift, CurveUtils.GetEndPoint(curve, 1) + shift);
+                            layers.Add(new CompoundStructureLayerInfo(compoundStructureLayerInfo.Layer, layerCurve, thicknessFromLayers, widthBefore, compoundStructureLayerInfo.IsInCoreBoundary, compoundStructureLayerInfo.IsExteriorFromCore));
                         }
 
-                        num += width;
+                        widthBefore += width;
                     }
                 }
             }
@@ -314,12 +314,12 @@ namespace FenveRex.Extentions.Calculate.Profile
             {
             }
 
-            if (list.Count == 0 && _takeDefaultCoreIfNotFound)
+            if (layers.Count == 0 && _takeDefaultCoreIfNotFound)
             {
-                list = HostObjectProfileUtilities.GetCoreLayers(floor);
+                layers = HostObjectProfileUtilities.GetCoreLayers(floor);
             }
 
-            return list;
+            return layers;
         }
 
         public List<CompoundStructureLayerInfo> GetAllLayers()
@@ -329,24 +329,24 @@ namespace FenveRex.Extentions.Calculate.Profile
 
         public double GetLowestProfileZ()
         {
-            var num = 0.0;
+            var lowestZ = 0.0;
             try
             {
                 // If the profile is empty this returns double.MaxValue; if it throws first it
                 // returns 0.
-                num = double.MaxValue;
+                lowestZ = double.MaxValue;
                 foreach (Curve curve in Profile)
                 {
                     var endPoint = CurveUtils.GetEndPoint(curve, 0);
                     var endPoint2 = CurveUtils.GetEndPoint(curve, 1);
-                    if (endPoint.Z < num)
+                    if (endPoint.Z < lowestZ)
                     {
-                        num = endPoint.Z;
+                        lowestZ = endPoint.Z;
                     }
 
-                    if (endPoint2.Z < num)
+                    if (endPoint2.Z < lowestZ)
                     {
-                        num = endPoint2.Z;
+                        lowestZ = endPoint2.Z;
                     }
                 }
             }
@@ -354,28 +354,28 @@ namespace FenveRex.Extentions.Calculate.Profile
             {
             }
 
-            return num;
+            return lowestZ;
         }
 
         public double GetHighestProfileZ()
         {
-            var num = 0.0;
+            var highestZ = 0.0;
             try
             {
                 // Empty profile gives double.MinValue.
-                num = double.MinValue;
+                highestZ = double.MinValue;
                 foreach (Curve curve in Profile)
                 {
                     var endPoint = CurveUtils.GetEndPoint(curve, 0);
                     var endPoint2 = CurveUtils.GetEndPoint(curve, 1);
-                    if (endPoint.Z > num)
+                    if (endPoint.Z > highestZ)
                     {
-                        num = endPoint.Z;
+                        highestZ = endPoint.Z;
                     }
 
-                    if (endPoint2.Z > num)
+                    if (endPoint2.Z > highestZ)
                     {
-                        num = endPoint2.Z;
+                        highestZ = endPoint2.Z;
                     }
                 }
             }
@@ -383,7 +383,7 @@ namespace FenveRex.Extentions.Calculate.Profile
             {
             }
 
-            return num;
+            return highestZ;
         }
 
         /// <summary>
@@ -431,10 +431,10 @@ namespace FenveRex.Extentions.Calculate.Profile
                 var currentLayers = GetCurrentLayers(wall);
                 if (currentLayers != null && currentLayers.Count > 0)
                 {
-                    var list = currentLayers.FindAll(x => x.Layer.Function == MaterialFunctionAssignment.Structure);
-                    if (list != null && list.Count > 0)
+                    var structureLayers = currentLayers.FindAll(x => x.Layer.Function == MaterialFunctionAssignment.Structure);
+                    if (structureLayers != null && structureLayers.Count > 0)
                     {
-                        if (list.Count == 1)
+                        if (structureLayers.Count == 1)
                         {
                             return true;
                         }
@@ -465,11 +465,11 @@ namespace FenveRex.Extentions.Calculate.Profile
         {
             try
             {
-                var num = 0;
+                var verticalCurves = 0;
                 foreach (Curve curve in Profile)
                 {
-                    // ++num runs only for vertical curves, because && short-circuits.
-                    if (CurveUtils.IsCurveVertical(curve) && ++num > 2)
+                    // ++verticalCurves runs only for vertical curves, because && short-circuits.
+                    if (CurveUtils.IsCurveVertical(curve) && ++verticalCurves > 2)
                     {
                         return false;
                     }

@@ -936,12 +936,12 @@ namespace FenveRex.Extentions.Calculate.Profile
         /// </summary>
         private static List<Curve> RecalculateProfileBottomCurves(HostObjectProfileInLayer wallsProfile, List<Curve> profileBottomCurves, Document doc)
         {
-            List<Curve> f = profileBottomCurves;
+            List<Curve> bottomCurves = profileBottomCurves;
             try
             {
                 if (wallsProfile.Profile.Size != wallsProfile.ProfileWithOpenings.Size)
                 {
-                    f = new List<Curve>();
+                    bottomCurves = new List<Curve>();
                     foreach (Curve profileC in wallsProfile.ProfileWithOpenings)
                     {
                         foreach (Curve bottomC in profileBottomCurves)
@@ -951,7 +951,7 @@ namespace FenveRex.Extentions.Calculate.Profile
                             // are dropped. A curve that matches two bottom curves is added twice.
                             if (result == SetComparisonResult.Equal)
                             {
-                                f.Add(profileC);
+                                bottomCurves.Add(profileC);
                             }
                         }
                     }
@@ -960,7 +960,7 @@ namespace FenveRex.Extentions.Calculate.Profile
             catch
             {
             }
-            return f;
+            return bottomCurves;
         }
 
         /// <summary>

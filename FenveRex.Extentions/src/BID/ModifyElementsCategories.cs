@@ -175,13 +175,13 @@ namespace FenveRex.Extentions.BID
                      {
 
                        
-                                    foreach (DataGridViewRow item3 in selectedRows)
+                                    foreach (DataGridViewRow selectedRow in selectedRows)
                                     {
                                         try
                                         {
                                             if (multiSelect)
                                             {
-                                                selectedCat = item3.Cells[CategoryElement_FieldName].Value as Category;
+                                                selectedCat = selectedRow.Cells[CategoryElement_FieldName].Value as Category;
 
                                                 // Categories are compared by Id, so selecting the
                                                 // same category twice adds it only once.
@@ -194,7 +194,7 @@ namespace FenveRex.Extentions.BID
                                             else
                                             {
 
-                                                selectedCat = item3.Cells[CategoryElement_FieldName].Value as Category;
+                                                selectedCat = selectedRow.Cells[CategoryElement_FieldName].Value as Category;
                                                 selectedCats.Add(selectedCat);
 
                                                 // Single select returns on the first highlighted row
@@ -478,14 +478,14 @@ namespace FenveRex.Extentions.BID
 
                         FormMultiConfigurationController.SetSavedConfiguration(SavedConfiguration, category);
 
-                        DataView view1 = SavedConfiguration.DataSource as DataView;
-                        if (view1 != null && view1.Count > 0)
+                        DataView configurations = SavedConfiguration.DataSource as DataView;
+                        if (configurations != null && configurations.Count > 0)
                         {
                             // The first combo entry is always relabelled as the get-all-data
                             // entry. AcceptChanges keeps the edit from showing up as a pending
                             // change.
-                            view1[0]["Files"] = Tallenex.Mui.Localization.GetString("globalCaptionGetAllData");
-                            view1.Table.AcceptChanges();
+                            configurations[0]["Files"] = Tallenex.Mui.Localization.GetString("globalCaptionGetAllData");
+                            configurations.Table.AcceptChanges();
                             SavedConfiguration.SelectedIndex = 0;
 
 
@@ -494,16 +494,16 @@ namespace FenveRex.Extentions.BID
                             // For example, prefix "X" and category "Walls" give
                             // "grouping_X_Walls.xml" only if the prefix ends in "_"; otherwise it
                             // is "grouping_XWalls.xml".
-                            var f = FenveRex.Extentions.Utilities.ApplicationData.DeserializeXml(typeof(FenveRex.Extentions.Common.Controls.DataSerializations.ElementFilterSelected), "grouping_" + FormMultiConfigurationController.FilePrefix + category.Name + ".xml") as FenveRex.Extentions.Common.Controls.DataSerializations.ElementFilterSelected;
+                            var savedSelection = FenveRex.Extentions.Utilities.ApplicationData.DeserializeXml(typeof(FenveRex.Extentions.Common.Controls.DataSerializations.ElementFilterSelected), "grouping_" + FormMultiConfigurationController.FilePrefix + category.Name + ".xml") as FenveRex.Extentions.Common.Controls.DataSerializations.ElementFilterSelected;
 
 
                             for (int i = 0; i < SavedConfiguration.Items.Count; i++)
                             {
                                 DataRowView view = SavedConfiguration.Items[i] as DataRowView;
 
-                                // If no file could be read, f is null and this throws; the catch
+                                // If no file could be read, savedSelection is null and this throws; the catch
                                 // then leaves index 0 selected.
-                                if (view[SavedConfiguration.DisplayMember].ToString() == f.ConfigurationName)
+                                if (view[SavedConfiguration.DisplayMember].ToString() == savedSelection.ConfigurationName)
                                 {
                                     SavedConfiguration.SelectedIndex = i;
                                     break;
@@ -545,9 +545,9 @@ namespace FenveRex.Extentions.BID
 
                         if (!this.multiSelect)
                         {
-                            foreach (DataGridViewRow item1 in dgv.Rows)
+                            foreach (DataGridViewRow row in dgv.Rows)
                             {
-                                item1.Cells[Selection_FieldName].Value = false;
+                                row.Cells[Selection_FieldName].Value = false;
                             }
 
                             if (setNewValue)
@@ -672,58 +672,58 @@ namespace FenveRex.Extentions.BID
                     || (analyticalModelCategories != null && analyticalModelCategories.Count > 0)
                     )
                 {
-                    DataTable table1 = null;
+                    DataTable modelTable = null;
                     if (modelCategories != null && modelCategories.Count > 0)
                     {
-                        table1 = new DataTable();
-                        table1.Columns.Add(CategoryElement_FieldName, typeof(Category));
-                        table1.Columns.Add(Selection_FieldName, typeof(bool));
-                        table1.Columns.Add(Category_FieldName);
+                        modelTable = new DataTable();
+                        modelTable.Columns.Add(CategoryElement_FieldName, typeof(Category));
+                        modelTable.Columns.Add(Selection_FieldName, typeof(bool));
+                        modelTable.Columns.Add(Category_FieldName);
 
 
                        
 
                         foreach (KeyValuePair<string, Category> pair in modelCategories)
                         {
-                            table1.Rows.Add(pair.Value, false, pair.Key);
+                            modelTable.Rows.Add(pair.Value, false, pair.Key);
                         }
 
-                        table1.DefaultView.Sort = Category_FieldName;
+                        modelTable.DefaultView.Sort = Category_FieldName;
 
                     }
 
-                    DataTable table2 = null;
+                    DataTable annotationTable = null;
                     if (annotationCategories != null && annotationCategories.Count > 0)
                     {
-                        table2 = new DataTable();
-                        table2.Columns.Add(CategoryElement_FieldName, typeof(Category));
-                        table2.Columns.Add(Selection_FieldName, typeof(bool));
-                        table2.Columns.Add(Category_FieldName);
+                        annotationTable = new DataTable();
+                        annotationTable.Columns.Add(CategoryElement_FieldName, typeof(Category));
+                        annotationTable.Columns.Add(Selection_FieldName, typeof(bool));
+                        annotationTable.Columns.Add(Category_FieldName);
 
                         foreach (KeyValuePair<string, Category> pair in annotationCategories)
                         {
-                            table2.Rows.Add(pair.Value, false, pair.Key);
+                            annotationTable.Rows.Add(pair.Value, false, pair.Key);
                         }
 
-                        table2.DefaultView.Sort = Category_FieldName;
+                        annotationTable.DefaultView.Sort = Category_FieldName;
                     }
 
-                    DataTable table3 = null;
+                    DataTable analyticalModelTable = null;
                     if (analyticalModelCategories != null && analyticalModelCategories.Count > 0)
                     {
-                        table3 = new DataTable();
-                        table3.Columns.Add(CategoryElement_FieldName, typeof(Category));
-                        table3.Columns.Add(Selection_FieldName, typeof(bool));
-                        table3.Columns.Add(Category_FieldName);
+                        analyticalModelTable = new DataTable();
+                        analyticalModelTable.Columns.Add(CategoryElement_FieldName, typeof(Category));
+                        analyticalModelTable.Columns.Add(Selection_FieldName, typeof(bool));
+                        analyticalModelTable.Columns.Add(Category_FieldName);
 
 
 
                         foreach (KeyValuePair<string, Category> pair in analyticalModelCategories)
                         {
-                            table3.Rows.Add(pair.Value, false, pair.Key);
+                            analyticalModelTable.Rows.Add(pair.Value, false, pair.Key);
                         }
 
-                        table3.DefaultView.Sort = Category_FieldName;
+                        analyticalModelTable.DefaultView.Sort = Category_FieldName;
 
                     }
 
@@ -742,17 +742,17 @@ namespace FenveRex.Extentions.BID
 
                     Dictionary<string, DataTable> tableDic = new Dictionary<string, DataTable>();
 
-                    if (table1 != null)
+                    if (modelTable != null)
                     {
-                        tableDic.Add(Tallenex.Mui.Localization.GetString("tabPageModelCategories"), table1);
+                        tableDic.Add(Tallenex.Mui.Localization.GetString("tabPageModelCategories"), modelTable);
                     }
-                    if (table2 != null)
+                    if (annotationTable != null)
                     {
-                        tableDic.Add(Tallenex.Mui.Localization.GetString("tabPageAnnotationCategories"), table2);
+                        tableDic.Add(Tallenex.Mui.Localization.GetString("tabPageAnnotationCategories"), annotationTable);
                     }
-                    if (table3 != null)
+                    if (analyticalModelTable != null)
                     {
-                        tableDic.Add(Tallenex.Mui.Localization.GetString("tabPageAnalyticalModelCategories"), table3);
+                        tableDic.Add(Tallenex.Mui.Localization.GetString("tabPageAnalyticalModelCategories"), analyticalModelTable);
 
                     }
 
@@ -877,15 +877,15 @@ namespace FenveRex.Extentions.BID
 
                                 if (dic.Value != null)
                                 {
-                                    foreach (DataRow item3 in dic.Value.Rows)
+                                    foreach (DataRow checkedRow in dic.Value.Rows)
                                     {
                                         try
                                         {
                                             // Catching here skips rows whose selection value is
                                             // not a bool instead of aborting the whole read.
-                                            if ((bool)item3[Selection_FieldName])
+                                            if ((bool)checkedRow[Selection_FieldName])
                                             {
-                                                selectedCategories.Add((Category)item3[CategoryElement_FieldName]);
+                                                selectedCategories.Add((Category)checkedRow[CategoryElement_FieldName]);
                                             }
 
                                         }
@@ -904,12 +904,12 @@ namespace FenveRex.Extentions.BID
                             // The cast to bool throws if any row holds a DBNull selection value;
                             // every row is created with false, so this relies on that initial
                             // value.
-                            var row = rows.Select(item => new { item, isSelected = (bool)item.Cells[Selection_FieldName].Value })
+                            var checkedRows = rows.Select(item => new { item, isSelected = (bool)item.Cells[Selection_FieldName].Value })
                                          .Where(a => a.isSelected == true).Select(a => a.item);
-                            if (row != null)
+                            if (checkedRows != null)
                             {
 
-                                foreach (DataGridViewRow item3 in row)
+                                foreach (DataGridViewRow checkedRow in checkedRows)
                                 {
 
                                     try
@@ -917,7 +917,7 @@ namespace FenveRex.Extentions.BID
 
 
 
-                                        selectedCat = item3.Cells[CategoryElement_FieldName].Value as Category;
+                                        selectedCat = checkedRow.Cells[CategoryElement_FieldName].Value as Category;
                                         selectedCategories.Add(selectedCat);
                                         // Single select takes the first checked row in grid order
                                         // and returns at once, leaving any other checked rows
@@ -951,7 +951,7 @@ namespace FenveRex.Extentions.BID
 
             {
 
-                bool notEqual = true;
+                bool sameAsPreselected = true;
                 foreach (Category c in selectedCategories)
                 {
                     if (preselectedCategories.Any(cP => cP.Id.IntegerValue == c.Id.IntegerValue))
@@ -961,13 +961,13 @@ namespace FenveRex.Extentions.BID
                     }
                     else
                     {
-                        notEqual = false;
+                        sameAsPreselected = false;
                         break;
                     }
 
                 }
 
-                if (notEqual)
+                if (sameAsPreselected)
                 {
                     // nothing changed
                     ProgressUtilities.Hide();
@@ -1182,21 +1182,21 @@ namespace FenveRex.Extentions.BID
 
                     List<DataGridViewRow> rows = NordeMex.Utilities.DgvUtils.GetDataGridViewRows(selectCategoryForm.dataGrid);
 
-                    var row = rows.Select(item => new { item, isSelected = (bool)item.Cells[Selection_FieldName].Value })
+                    var checkedRows = rows.Select(item => new { item, isSelected = (bool)item.Cells[Selection_FieldName].Value })
                                  .Where(a => a.isSelected == true).Select(a => a.item);
 
 
-                    if (row != null)
+                    if (checkedRows != null)
                     {
 
-                        foreach (DataGridViewRow item3 in row)
+                        foreach (DataGridViewRow checkedRow in checkedRows)
                         {
 
                             try
                             {
                                 if (multiSelect)
                                 {
-                                    selectedCat = item3.Cells[CategoryElement_FieldName].Value as Category;
+                                    selectedCat = checkedRow.Cells[CategoryElement_FieldName].Value as Category;
 
                                     if (!selectedCategories.Any(x => x.Id == selectedCat.Id))
                                     {
@@ -1207,7 +1207,7 @@ namespace FenveRex.Extentions.BID
                                 else
                                 {
 
-                                    selectedCat = item3.Cells[CategoryElement_FieldName].Value as Category;
+                                    selectedCat = checkedRow.Cells[CategoryElement_FieldName].Value as Category;
                                     selectedCategories.Add(selectedCat);
 
                                     return true;

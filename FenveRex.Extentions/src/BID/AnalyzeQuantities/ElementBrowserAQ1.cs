@@ -201,11 +201,11 @@ namespace FenveRex.Extentions.BID.AnalyzeQuantities
             commonParameters = new Dictionary<string, ParameterInfo>(allParameters);
             groupingParameters = new Dictionary<string, ParameterInfo>();
 
-            ElementsToDataTable topt = new ElementsToDataTable(false);
+            ElementsToDataTable tableBuilder = new ElementsToDataTable(false);
 
             GC.Collect();
 
-            _allElementsTable = topt.BuildTable(elements, hiddenColumns, ref allParameters, ref commonParameters, this._allDocuments, false, true, ref groupingParameters);
+            _allElementsTable = tableBuilder.BuildTable(elements, hiddenColumns, ref allParameters, ref commonParameters, this._allDocuments, false, true, ref groupingParameters);
             _allElementsTable.TableName = "Main";
             GC.Collect();
 
@@ -474,12 +474,12 @@ namespace FenveRex.Extentions.BID.AnalyzeQuantities
 
                 if (newlyAddedGroupInfoDict != ElementFieldGroups.None)
                 {
-                    ElementsToDataTable topt = new ElementsToDataTable(false);
+                    ElementsToDataTable tableBuilder = new ElementsToDataTable(false);
                     Dictionary<string, ParameterInfo> allParameters = new Dictionary<string, ParameterInfo>();
                     HashSet<string> hiddenColumns = new HashSet<string>();
                     Dictionary<string, ParameterInfo> commonParameters = new Dictionary<string, ParameterInfo>(allParameters);
 
-                    this._allElementsTable = topt.RefillDataTable(_allElements, hiddenColumns, ref allParameters, ref commonParameters, this._allDocuments, true, this._allElementsTable, newlyAddedGroupInfoDict, this._allDocuments);
+                    this._allElementsTable = tableBuilder.RefillDataTable(_allElements, hiddenColumns, ref allParameters, ref commonParameters, this._allDocuments, true, this._allElementsTable, newlyAddedGroupInfoDict, this._allDocuments);
                 }
                 Agregate(this._allElementsTable);
             }

@@ -43,9 +43,9 @@ namespace FenveRex.Extentions.BID.Controllers
             const int FramingCategoryId = (int)Autodesk.Revit.DB.BuiltInCategory.OST_StructuralFraming;
             // Compared against the raw category id. This value is kept as it stands and is not
             // derived here.
-            int floorCategory = -2000051;
+            int linesCategory = -2000051;
             bool enableFramingMenu = true;
-            bool enableFloorMenu = true;
+            bool enableAreaBoundariesMenu = true;
             menuItemDefineConnections.Visible = false;
             List<Element> selectedElements = _elementBrowser.GetSelectedElements();
             foreach (Element element in selectedElements)
@@ -53,7 +53,7 @@ namespace FenveRex.Extentions.BID.Controllers
                 if (element == null || element.Category == null)
                 {
                     enableFramingMenu = false;
-                    enableFloorMenu = false;
+                    enableAreaBoundariesMenu = false;
                     continue;
                 }
                 if (element.Category.Id.IntegerValue != FramingCategoryId)
@@ -61,14 +61,14 @@ namespace FenveRex.Extentions.BID.Controllers
                     enableFramingMenu = false;
                 }
 
-                if (element.Category.Id.IntegerValue != floorCategory)
+                if (element.Category.Id.IntegerValue != linesCategory)
                 {
-                    enableFloorMenu = false;
+                    enableAreaBoundariesMenu = false;
                 }
             }
 
             menuItemDefineConnections.Visible = enableFramingMenu;
-            menuItemDrawAreaBoundaries.Visible = enableFloorMenu;
+            menuItemDrawAreaBoundaries.Visible = enableAreaBoundariesMenu;
         }
 
         void InitalizeMenu()

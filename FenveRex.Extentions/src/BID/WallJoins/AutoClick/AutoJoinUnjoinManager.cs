@@ -210,12 +210,12 @@ namespace FenveRex.Extentions.BID.WallJoins.AutoClick
         /// </summary>
         private Reference GetWallEndFromSelection()
         {
-            bool x = false;
+            bool canceled = false;
             return NordeMex.ElementUtils.SelectionUtils.PromptUserToSelectInModelReference(
                 _uiApp.ActiveUIDocument,
                 ObjectType.Element,
                 new NordeMex.ElementUtils.SelectionFilter.ElementCategoryFilter(new BuiltInCategory[] { BuiltInCategory.OST_Walls }, false) as ISelectionFilter,
-                Localization.GetString("messageSelectWallEnd"), ref x);
+                Localization.GetString("messageSelectWallEnd"), ref canceled);
         } 
         #endregion
 

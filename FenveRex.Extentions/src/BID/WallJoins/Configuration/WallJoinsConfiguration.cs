@@ -78,16 +78,16 @@ namespace FenveRex.Extentions.BID.WallJoins.Configuration
 
             // The raw file is read here rather than through GetConfiguration, so the dialog can
             // tell a missing file apart and prefill explicit defaults.
-            var utt = ApplicationData.DeserializeXml(typeof(WallJoinsConfiguration), XmlFileName, true) as WallJoinsConfiguration;
+            var savedConfiguration = ApplicationData.DeserializeXml(typeof(WallJoinsConfiguration), XmlFileName, true) as WallJoinsConfiguration;
 
             var fo = uiApp.ActiveUIDocument.Document.GetUnits().GetFormatOptions(Autodesk.Revit.DB.UnitType.UT_Length);
 
-            if (utt != null)
+            if (savedConfiguration != null)
             {
                 // The gap is stored in feet and shown in the document's display length unit,
                 // rounded to 3 decimals.
-                fgv.tbValue.Text = Math.Round(UnitUtilities.MyUnit.CovertFromAPI(fo.DisplayUnits, utt.GapDistanceInFeet), 3).ToString();
-                fgv.comboBoxValues.SelectedValue = utt.ShorteringType;
+                fgv.tbValue.Text = Math.Round(UnitUtilities.MyUnit.CovertFromAPI(fo.DisplayUnits, savedConfiguration.GapDistanceInFeet), 3).ToString();
+                fgv.comboBoxValues.SelectedValue = savedConfiguration.ShorteringType;
             }
             else
             {

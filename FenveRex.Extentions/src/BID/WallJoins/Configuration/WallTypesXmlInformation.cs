@@ -206,12 +206,12 @@ namespace FenveRex.Extentions.BID.WallJoins.Configuration
         {
             if (_wallTypes != null)
             {
-                var p = e.GetParameter(BuiltInParameter.SYMBOL_NAME_PARAM);
-                var p2 = e.GetParameter(BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM);
+                var typeNameParameter = e.GetParameter(BuiltInParameter.SYMBOL_NAME_PARAM);
+                var familyNameParameter = e.GetParameter(BuiltInParameter.SYMBOL_FAMILY_NAME_PARAM);
 
-                if (p != null && p2 != null)
+                if (typeNameParameter != null && familyNameParameter != null)
                 {
-                    var wt = this.GetTypeInformation(p.AsString(), p2.AsString());
+                    var wt = this.GetTypeInformation(typeNameParameter.AsString(), familyNameParameter.AsString());
                     if (wt == null)
                     {
                         wt = FromElement(e);

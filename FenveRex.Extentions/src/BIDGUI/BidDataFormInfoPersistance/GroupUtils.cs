@@ -19,21 +19,21 @@ namespace FenveRex.Extentions.BIDGUI.BidDataFormInfoPersistance
             {
                 // Selected entries are compared with each field's localized caption, not its Name,
                 // so a selection saved under another language matches nothing.
-                foreach (string item in elementFilterSelected.Fields)
+                foreach (string selectedField in elementFilterSelected.Fields)
                 {
                     List<Field> fields = new List<Field>();
                     if (elementFilter.Fields != null)
                     {
-                        foreach (Field item2 in elementFilter.Fields)
+                        foreach (Field field in elementFilter.Fields)
                         {
-                            if (item2 != null && item2.mlCode != null)
+                            if (field != null && field.mlCode != null)
                             {
                                 try
                                 {
                                     // A caption lookup that throws only skips that field.
-                                    if (Localization.GetString(item2.mlCode) == item)
+                                    if (Localization.GetString(field.mlCode) == selectedField)
                                     {
-                                        fields.Add(item2);
+                                        fields.Add(field);
                                     }
                                 }
                                 catch
@@ -46,20 +46,20 @@ namespace FenveRex.Extentions.BIDGUI.BidDataFormInfoPersistance
                     // decide the group.
                     if (fields.Count != 0 && fields[0].GroupCollection != null && fields[0].GroupCollection.Count != 0)
                     {
-                        List<Group> list = new List<Group>();
-                        foreach (Group item3 in elementFilter.Groups)
+                        List<Group> matchingGroups = new List<Group>();
+                        foreach (Group group in elementFilter.Groups)
                         {
                             // Group matching uses Name, but the flag is chosen from the localized
                             // caption of the group's mlCode.
-                            if (item3 == null || item3.Name == null || (fields[0].GroupCollection[0] == null || (item3.mlCode == null || !(item3.Name == fields[0].GroupCollection[0]))))
+                            if (group == null || group.Name == null || (fields[0].GroupCollection[0] == null || (group.mlCode == null || !(group.Name == fields[0].GroupCollection[0]))))
                             {
                                 continue;
                             }
-                            list.Add(item3);
+                            matchingGroups.Add(group);
                         }
-                        if (list != null && list.Count != 0)
+                        if (matchingGroups != null && matchingGroups.Count != 0)
                         {
-                            string groupName = Localization.GetString(list[0].mlCode);
+                            string groupName = Localization.GetString(matchingGroups[0].mlCode);
                             GetAgregattedGroupFromGroupName(ref agregatedFieldGroup, groupName);
                         }
                     }

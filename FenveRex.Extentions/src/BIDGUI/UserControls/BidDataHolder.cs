@@ -546,7 +546,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
         public List<Element> GetAllElementsAsElementsForCategory(int catId)
         {
             #region some time
-            List<Element> pro = new List<Element>();
+            List<Element> categoryElements = new List<Element>();
             try
             {
                 foreach (ElementInfoCS eI in _allElements)
@@ -558,7 +558,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                             ElementId li = eI.Element.Id;
                             if (eI.Element.Category != null && eI.Element.Category.Id.IntegerValue == catId)
                             {
-                                pro.Add(eI.Element);
+                                categoryElements.Add(eI.Element);
                             }
                         }
                         catch
@@ -570,9 +570,9 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
             }
             catch
             {
-                pro = new List<Element>();
+                categoryElements = new List<Element>();
             }
-            return pro;
+            return categoryElements;
             #endregion
         }
         internal List<Element> GetAllCurtainWallsElements()

@@ -70,7 +70,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                 {
                     // The browser lists the window category, because curtain walls are replaced
                     // with window families here.
-                    ElementId CWCategoryId = new ElementId(BuiltInCategory.OST_Windows);
+                    ElementId categoryId = new ElementId(BuiltInCategory.OST_Windows);
 
                     // This bare form is passed to both the controller and the browser form as the
                     // datagrid form.
@@ -80,20 +80,20 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                     CategoryBrowserController controller = new CategoryBrowserController();
                     // The controller is initialized before its methods are registered as
                     // callbacks, so the OK callback works on these ids and this category.
-                    controller.Initialize(DocumentHolder.UiApp, CWCategoryId, elementIds, hidedDatagridForm);
+                    controller.Initialize(DocumentHolder.UiApp, categoryId, elementIds, hidedDatagridForm);
 
                     // OK runs the curtain-wall-to-window replacement. The keep-old-dimensions
                     // checkbox is routed to the same controller, so both act on one state.
                     browserForm.buttonOkCallBack(controller.replaceCurtainWallWithWindowCall);
                     browserForm.cbKeepOldDimensionsCallBack(controller.cbKeepOldDimensionsCheckedChanged);
                     /* This is the initialization of the Form */
-                    browserForm.Initialize(DocumentHolder.UiApp, CWCategoryId, elementIds, hidedDatagridForm, controller);
+                    browserForm.Initialize(DocumentHolder.UiApp, categoryId, elementIds, hidedDatagridForm, controller);
                     /* Remove Item is InPlace */
                     int StorageTypeElementId = (int)StorageType.ElementId;
                     // Families carrying ELEMENT_IS_CURTAINGRID_INPLACE are removed from the list.
                     // The skylight branch of the window command does the opposite and keeps only
                     // those families.
-                    browserForm.ExcludeCategoryFamilyHavingBuiltinParameter(CWCategoryId, BuiltInParameter.ELEMENT_IS_CURTAINGRID_INPLACE, StorageType.Integer, StorageTypeElementId);
+                    browserForm.ExcludeCategoryFamilyHavingBuiltinParameter(categoryId, BuiltInParameter.ELEMENT_IS_CURTAINGRID_INPLACE, StorageType.Integer, StorageTypeElementId);
                     browserForm.ShowKeepOldDimensionsCheckBox(true);
                     browserForm.buttonTypeNameConfigurationVisible(true);
                     browserForm.SetFormCaption(Tallenex.Mui.Localization.GetString("menuItemReplaceCurtainWallWithWindow"));
@@ -145,20 +145,19 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                     List<int> elementIds = NordeMex.ElementUtils.GeneralUtils.GetElementIds(elements);
                     if (elementIds != null && elementIds.Count > 0)
                     {
-                        // The door category drives the family list, even though the variable name
-                        // says curtain wall.
-                        ElementId CWCategoryId = new ElementId(BuiltInCategory.OST_Doors);
+                        // The door category drives the family list.
+                        ElementId categoryId = new ElementId(BuiltInCategory.OST_Doors);
 
                         System.Windows.Forms.Form hidedDatagridForm = new System.Windows.Forms.Form();
 
                         CategoryBrowserForm browserForm = new CategoryBrowserForm(null);
                         CategoryBrowserController controller = new CategoryBrowserController();
-                        controller.Initialize(DocumentHolder.UiApp, CWCategoryId, elementIds, hidedDatagridForm);
+                        controller.Initialize(DocumentHolder.UiApp, categoryId, elementIds, hidedDatagridForm);
 
                         browserForm.buttonOkCallBack(controller.replaceWithDoorCall);
                         browserForm.cbKeepOldDimensionsCallBack(controller.cbKeepOldDimensionsCheckedChanged);
                         /* This is the initialization of the Form */
-                        browserForm.Initialize(DocumentHolder.UiApp, CWCategoryId, elementIds, hidedDatagridForm, controller);
+                        browserForm.Initialize(DocumentHolder.UiApp, categoryId, elementIds, hidedDatagridForm, controller);
 
                         browserForm.ShowKeepOldDimensionsCheckBox(true);
 
@@ -206,7 +205,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                 List<int> elementIds = NordeMex.ElementUtils.GeneralUtils.GetElementIds(elements);
                 if (elementIds != null && elementIds.Count > 0)
                 {
-                    ElementId CWCategoryId = new ElementId(BuiltInCategory.OST_Windows);
+                    ElementId categoryId = new ElementId(BuiltInCategory.OST_Windows);
 
                     System.Windows.Forms.Form hidedDatagridForm = new System.Windows.Forms.Form();
 
@@ -216,7 +215,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                     if (NordeMex.ElementUtils.SelectionUtils.isAllSelectedSkylights(elementIds, DocumentHolder.UiApp))
                     {
                         CategoryBrowserController controller = new CategoryBrowserController();
-                        controller.Initialize(DocumentHolder.UiApp, CWCategoryId, elementIds, hidedDatagridForm);
+                        controller.Initialize(DocumentHolder.UiApp, categoryId, elementIds, hidedDatagridForm);
 
                         // OK runs the skylight replacement instead of the window replacement.
                         browserForm.buttonOkCallBack(controller.replaceWithSkylightCall);
@@ -224,27 +223,27 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 
                         browserForm.cbKeepOldDimensionsCallBack(controller.cbKeepOldDimensionsCheckedChanged);
                         /* This is the initialization of the Form */
-                        browserForm.Initialize(DocumentHolder.UiApp, CWCategoryId, elementIds, hidedDatagridForm, controller);
+                        browserForm.Initialize(DocumentHolder.UiApp, categoryId, elementIds, hidedDatagridForm, controller);
                         int StorageTypeElementId = (int)StorageType.ElementId;
 
                         // The skylight list keeps only families that have
                         // ELEMENT_IS_CURTAINGRID_INPLACE. This mirrors the exclusion used in the
                         // ordinary window branch.
-                        browserForm.IncludeOnlyCategoryFamilyHavingBuiltinParameter(CWCategoryId,
+                        browserForm.IncludeOnlyCategoryFamilyHavingBuiltinParameter(categoryId,
                             BuiltInParameter.ELEMENT_IS_CURTAINGRID_INPLACE, StorageType.Integer, StorageTypeElementId);
                     }
                     else
                     {
 
                         CategoryBrowserController controller = new CategoryBrowserController();
-                        controller.Initialize(DocumentHolder.UiApp, CWCategoryId, elementIds, hidedDatagridForm);
+                        controller.Initialize(DocumentHolder.UiApp, categoryId, elementIds, hidedDatagridForm);
 
                         browserForm.buttonOkCallBack(controller.replaceWithWindowCall);
 
 
                         browserForm.cbKeepOldDimensionsCallBack(controller.cbKeepOldDimensionsCheckedChanged);
                         /* This is the initialization of the Form */
-                        browserForm.Initialize(DocumentHolder.UiApp, CWCategoryId, elementIds, hidedDatagridForm, controller);
+                        browserForm.Initialize(DocumentHolder.UiApp, categoryId, elementIds, hidedDatagridForm, controller);
                         // The type-name configuration button is shown only for ordinary windows,
                         // not for skylights.
                         browserForm.buttonTypeNameConfigurationVisible(true);
@@ -252,7 +251,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                         int StorageTypeElementId = (int)StorageType.ElementId;
                         // In-place families are excluded, the same rule used by the curtain wall
                         // command.
-                        browserForm.ExcludeCategoryFamilyHavingBuiltinParameter(CWCategoryId, BuiltInParameter.ELEMENT_IS_CURTAINGRID_INPLACE, StorageType.Integer, StorageTypeElementId);
+                        browserForm.ExcludeCategoryFamilyHavingBuiltinParameter(categoryId, BuiltInParameter.ELEMENT_IS_CURTAINGRID_INPLACE, StorageType.Integer, StorageTypeElementId);
                     }
                     // The caption is set after either branch, so both share the same title.
                     browserForm.SetFormCaption(Tallenex.Mui.Localization.GetString("menuItemReplaceWindow"));

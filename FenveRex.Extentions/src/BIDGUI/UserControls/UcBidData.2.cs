@@ -45,12 +45,12 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                 {
                     if (rowIndex < this.dataGridView.Rows.Count)
                     {
-                        ElementAndParameterInfoList andReadParameters = BidDataUtils.GetElementAndReadParameters(this.dataGridView.Rows[rowIndex]);
-                        if (andReadParameters != null)
+                        ElementAndParameterInfoList elementAndParameters = BidDataUtils.GetElementAndReadParameters(this.dataGridView.Rows[rowIndex]);
+                        if (elementAndParameters != null)
                         {
-                            ParameterInfo parameterFromList = andReadParameters.GetParameterFromList(selectedCell.OwningColumn.Name, StorageType.None);
+                            ParameterInfo parameterFromList = elementAndParameters.GetParameterFromList(selectedCell.OwningColumn.Name, StorageType.None);
                             if (parameterFromList != null)
-                                elementsToModify.Add(new ElementParameterAndObject(andReadParameters.Element, parameterFromList.P, cellValue));
+                                elementsToModify.Add(new ElementParameterAndObject(elementAndParameters.Element, parameterFromList.P, cellValue));
                         }
                     }
                     // The row index advances even when a row is skipped (no element, or no
@@ -128,15 +128,15 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                     // These are the candidate source columns: every named grid column except the
                     // target parameter's own column, kept only when the first element resolves a
                     // parameter for that column name.
-                    List<KeyValuePair<string, Parameter>> list = this.dataGridView.Columns.Cast<DataGridViewColumn>().Where<DataGridViewColumn>((Func<DataGridViewColumn, bool>)(i => Operators.CompareString(i.Name, ((object)parameter).ToString(), false) != 0 && Operators.CompareString(i.Name, "", false) != 0)).Select(n => new
+                    List<KeyValuePair<string, Parameter>> sourceParameters = this.dataGridView.Columns.Cast<DataGridViewColumn>().Where<DataGridViewColumn>((Func<DataGridViewColumn, bool>)(i => Operators.CompareString(i.Name, ((object)parameter).ToString(), false) != 0 && Operators.CompareString(i.Name, "", false) != 0)).Select(n => new
                     {
                         key = n.Name,
                         parameter = ParameterSelectionUtils.GetParameterByColummName(n.Name, elements[0])
                     }).Where(i => i.parameter != (Parameter)null).Select(i => new KeyValuePair<string, Parameter>(i.key, i.parameter)).ToList<KeyValuePair<string, Parameter>>();
-                    DataTable dataTable = BidDataUtils.PrepareDataTable(list);
+                    DataTable dataTable = BidDataUtils.PrepareDataTable(sourceParameters);
                     string columnNameParameter = Localization.GetString("globalCaptionParameter");
-                    string str = Localization.GetString("globalCaptionSelectToWhatToCopy");
-                    FormShowData formShowData = new FormShowData(dataTable.DefaultView, str, DataGridViewSelectionMode.FullRowSelect, new bool[2]
+                    string caption = Localization.GetString("globalCaptionSelectToWhatToCopy");
+                    FormShowData formShowData = new FormShowData(dataTable.DefaultView, caption, DataGridViewSelectionMode.FullRowSelect, new bool[2]
                     {
             true,
             false
@@ -158,13 +158,13 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                             // The target column is added to the grid's parameter lists if it is
                             // missing, and the result is passed to the refresh so the grid can
                             // rebuild its columns.
-                            bool flag = this.AddToSelectedAndAllParametersIfNotExist(parameterName, elements);
+                            bool columnAdded = this.AddToSelectedAndAllParametersIfNotExist(parameterName, elements);
                             DataGridViewSelectedRowCollection selectedRows = formShowData.dataGrid.SelectedRows;
-                            List<Element> elementList1 = new List<Element>();
+                            List<Element> changedElements = new List<Element>();
                             this.StartTransaction(Localization.GetString("menuItemCopyValue"));
                             foreach (DataGridViewRow selectedRow in (IEnumerable)selectedRows)
                             {
-                                Parameter parameter1 = selectedRow.Cells[GlobalConstantsBid.ColumnName_Parameter].Value as Parameter;
+                                Parameter sourceParameter = selectedRow.Cells[GlobalConstantsBid.ColumnName_Parameter].Value as Parameter;
                                 foreach (Element element in elements)
                                 {
                                     try
@@ -172,8 +172,8 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                                         // Linked elements are skipped because they belong to
                                         // another document. A failure on one element is swallowed
                                         // so the rest still get copied.
-                                        if (element != null && !NordeMex.ElementUtils.DocumentUtils.IsElementLinked(element, this.DocumentHolder.CurrentProjectDocument) && NordeMex.ElementUtils.ParameterUtils.CopyParameterInstanceOrType(element, parameter1.Definition.Name, parameterName))
-                                            elementList1.Add(element);
+                                        if (element != null && !NordeMex.ElementUtils.DocumentUtils.IsElementLinked(element, this.DocumentHolder.CurrentProjectDocument) && NordeMex.ElementUtils.ParameterUtils.CopyParameterInstanceOrType(element, sourceParameter.Definition.Name, parameterName))
+                                            changedElements.Add(element);
                                     }
                                     catch
                                     {
@@ -183,10 +183,10 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                                 // the break makes that explicit.
                                 break;
                             }
-                            if (elementList1.Count > 0)
+                            if (changedElements.Count > 0)
                             {
                                 this.EndTransaction(false, false);
-                                this.RefreshDataLIGHT(elementList1, new List<string>() { parameterName }, flag);
+                                this.RefreshDataLIGHT(changedElements, new List<string>() { parameterName }, columnAdded);
                             }
                         }
                         else
@@ -227,13 +227,13 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                     List<DataGridViewColumn> selectedColumns = DgvUtils.GetSelectedColumns(this.dataGridView);
                     if (selectedColumns != null && selectedColumns.Count > 0)
                     {
-                        string parameterName1 = selectedColumns[0].Name;
+                        string parameterName = selectedColumns[0].Name;
                         // Parameters stored as ElementId cannot be entered as a typed value. They
                         // go to the material branch or the family-type branch below instead, and
                         // any other ElementId parameter gets no action at all.
-                        if (!ElementAndParameterInfoList.CheckIfListContainsElementIdParameterStorageType(selectedElementsAndReadParameters, parameterName1))
+                        if (!ElementAndParameterInfoList.CheckIfListContainsElementIdParameterStorageType(selectedElementsAndReadParameters, parameterName))
                         {
-                            ParameterInfo parameterFromList = selectedElementsAndReadParameters[0].GetParameterFromList(parameterName1, StorageType.None);
+                            ParameterInfo parameterFromList = selectedElementsAndReadParameters[0].GetParameterFromList(parameterName, StorageType.None);
                             if (parameterFromList != null)
                             {
                                 // The dialog is seeded from the first selected cell and the first
@@ -246,26 +246,26 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                                     // sender is the grid itself, whose text would not be a useful
                                     // undo label.
                                     this.StartTransaction(sender.ToString().ToLower().Contains("datagrid") ? Localization.GetString("menuItemChangeValue") : sender.ToString());
-                                    List<Element> elementList1 = new List<Element>();
-                                    List<string> source = new List<string>();
-                                    foreach (ElementAndParameterInfoList andParameterInfoList in selectedElementsAndReadParameters)
+                                    List<Element> changedElements = new List<Element>();
+                                    List<string> changedColumns = new List<string>();
+                                    foreach (ElementAndParameterInfoList elementAndParameters in selectedElementsAndReadParameters)
                                     {
                                         try
                                         {
-                                            if (andParameterInfoList.Element != null && !NordeMex.ElementUtils.DocumentUtils.IsElementLinked(andParameterInfoList.Element, this.DocumentHolder.CurrentProjectDocument))
+                                            if (elementAndParameters.Element != null && !NordeMex.ElementUtils.DocumentUtils.IsElementLinked(elementAndParameters.Element, this.DocumentHolder.CurrentProjectDocument))
                                             {
-                                                ParameterInfo parameterFromList1 = andParameterInfoList.GetParameterFromList(parameterName1, StorageType.None);
+                                                ParameterInfo rowParameter = elementAndParameters.GetParameterFromList(parameterName, StorageType.None);
                                                 // Read-only parameters are skipped one row at a
                                                 // time, so a mixed selection gets a partial update
                                                 // instead of failing as a whole.
-                                                if (parameterFromList1 != null && !parameterFromList1.IsReadOnly && NordeMex.ElementUtils.ParameterUtils.SetParameterValueNonApi(this.DocumentHolder.CurrentProjectDocument, parameterFromList1.P, formGetValue.ReturnValueObject))
+                                                if (rowParameter != null && !rowParameter.IsReadOnly && NordeMex.ElementUtils.ParameterUtils.SetParameterValueNonApi(this.DocumentHolder.CurrentProjectDocument, rowParameter.P, formGetValue.ReturnValueObject))
                                                 {
-                                                    elementList1.Add(andParameterInfoList.Element);
-                                                    List<string> stringList = source;
+                                                    changedElements.Add(elementAndParameters.Element);
+                                                    List<string> changedColumnNames = changedColumns;
                                                     // Only one column name is ever added here, so the
                                                     // check keeps the refresh list at a single entry.
-                                                    if (!stringList.Any<string>(i => i == parameterName1))
-                                                        source.Add(parameterName1);
+                                                    if (!changedColumnNames.Any<string>(i => i == parameterName))
+                                                        changedColumns.Add(parameterName);
                                                 }
                                             }
                                         }
@@ -273,26 +273,26 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                                         {
                                         }
                                     }
-                                    if (elementList1.Count > 0 && source.Count > 0)
+                                    if (changedElements.Count > 0 && changedColumns.Count > 0)
                                     {
                                         this.EndTransaction(false, false);
-                                        this.RefreshDataLIGHT(elementList1, source, false);
+                                        this.RefreshDataLIGHT(changedElements, changedColumns, false);
                                     }
                                 }
                             }
                         }
-                        else if (ElementAndParameterInfoList.CheckIfListContainsMaterialTypeParameter(selectedElementsAndReadParameters, parameterName1))
+                        else if (ElementAndParameterInfoList.CheckIfListContainsMaterialTypeParameter(selectedElementsAndReadParameters, parameterName))
                         {
                             this.StartTransaction(sender.ToString().ToLower().Contains("datagrid") ? Localization.GetString("menuItemChangeValue") : sender.ToString());
                             List<Element> proceedElements = new List<Element>();
-                            this.ChangeMaterial(parameterName1, selectedElementsAndReadParameters, ref proceedElements);
+                            this.ChangeMaterial(parameterName, selectedElementsAndReadParameters, ref proceedElements);
                             if (proceedElements != null && proceedElements.Count > 0)
                             {
                                 this.EndTransaction(false, false);
-                                this.RefreshDataLIGHT(proceedElements, new List<string>() { parameterName1 }, false);
+                                this.RefreshDataLIGHT(proceedElements, new List<string>() { parameterName }, false);
                             }
                         }
-                        else if (ElementAndParameterInfoList.CheckIfListContainsFamilyTypeParameterType(selectedElementsAndReadParameters, parameterName1))
+                        else if (ElementAndParameterInfoList.CheckIfListContainsFamilyTypeParameterType(selectedElementsAndReadParameters, parameterName))
                             this.menuItemReplaceNestedType_Click_Task(sender, e);
                     }
                 }
@@ -310,11 +310,11 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
         private string ChangeMaterial(string parameterName, List<ElementAndParameterInfoList> elementsToChange, ref List<Element> proceedElements)
         {
             proceedElements = new List<Element>();
-            string str = string.Empty;
+            string materialName = string.Empty;
             // The gate uses the first matching parameter across all rows. Every row is checked
             // again before it is set, because rows can differ.
-            ParameterInfo parInfo1 = ElementAndParameterInfoList.GetParameterFromList(elementsToChange, parameterName, StorageType.ElementId);
-            if (parInfo1 != null && parInfo1.StorageType == StorageType.ElementId && ((ParameterInfoBase)parInfo1).ParameterType == ParameterType.Material)
+            ParameterInfo firstParameterInfo = ElementAndParameterInfoList.GetParameterFromList(elementsToChange, parameterName, StorageType.ElementId);
+            if (firstParameterInfo != null && firstParameterInfo.StorageType == StorageType.ElementId && ((ParameterInfoBase)firstParameterInfo).ParameterType == ParameterType.Material)
             {
                 DataTable propertyDataTable = BidDataUtils.PrepareDataTAbleForChangeMaterial(this.DocumentHolder.CurrentProjectDocument);
                 if (propertyDataTable != null)
@@ -345,24 +345,24 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                         }
                         if (id != (ElementId)null)
                         {
-                            foreach (ElementAndParameterInfoList changeInfoList in elementsToChange)
+                            foreach (ElementAndParameterInfoList elementAndParameters in elementsToChange)
                             {
                                 try
                                 {
                                     // The material is looked up again in each element's own
                                     // document, so any row whose document cannot resolve the id is
                                     // skipped.
-                                    Element element = CollectorUtils.GetElement(changeInfoList.Element.Document, id);
+                                    Element element = CollectorUtils.GetElement(elementAndParameters.Element.Document, id);
                                     if (element != null)
                                     {
-                                        ParameterInfo parameterFromList = changeInfoList.GetParameterFromList(parameterName, StorageType.ElementId);
-                                        if (parameterFromList != null && parInfo1.P != null && !parameterFromList.IsReadOnly && parameterFromList.StorageType == StorageType.ElementId && ((ParameterInfoBase)parameterFromList).ParameterType == ParameterType.Material && parameterFromList.P.Set(id))
-                                            proceedElements.Add(changeInfoList.Element);
+                                        ParameterInfo parameterFromList = elementAndParameters.GetParameterFromList(parameterName, StorageType.ElementId);
+                                        if (parameterFromList != null && firstParameterInfo.P != null && !parameterFromList.IsReadOnly && parameterFromList.StorageType == StorageType.ElementId && ((ParameterInfoBase)parameterFromList).ParameterType == ParameterType.Material && parameterFromList.P.Set(id))
+                                            proceedElements.Add(elementAndParameters.Element);
                                         // The returned string is the name of the first resolved
                                         // material. It can be set even when no element's parameter
                                         // was changed.
-                                        if (string.IsNullOrWhiteSpace(str))
-                                            str = element.Name;
+                                        if (string.IsNullOrWhiteSpace(materialName))
+                                            materialName = element.Name;
                                     }
                                 }
                                 catch
@@ -373,7 +373,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                     }
                 }
             }
-            return str;
+            return materialName;
         }
         public void menuItemShowRoomDataLessWall_Click(object sender, EventArgs e)
         {
@@ -415,10 +415,10 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
         public void menuItemCalculateValue_Click_WithFormulasPersistance(object sender, EventArgs e)
         {
             string parameterName = (string)null;
-            Parameter parameter1 = (Parameter)null;
+            Parameter parameter = (Parameter)null;
             List<Element> elements = (List<Element>)null;
             Category category = (Category)null;
-            if (ParameterSelectionUtils.GetParameterNameFrom(this.dataGridView, this.DocumentHolder.CurrentProjectDocument, ref parameterName, ref parameter1, ref elements, ref category))
+            if (ParameterSelectionUtils.GetParameterNameFrom(this.dataGridView, this.DocumentHolder.CurrentProjectDocument, ref parameterName, ref parameter, ref elements, ref category))
             {
                 // As in the copy command, a single element widens the calculation to every element
                 // in the grid rows. This line does not check elements for null first; the check
@@ -512,23 +512,23 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
         }
         /// <summary>
         /// The result list must line up one-to-one with elements, by index. A shorter list makes
-        /// result[num] throw, and no catch here stops it.
+        /// result[index] throw, and no catch here stops it.
         /// </summary>
         private void AssignCalculatedValuesAndRefreshDataGrid(string parameterName, List<Element> elements, List<object> result)
         {
             this.StartTransaction(Localization.GetString("menuItemCalculateValue"));
-            List<Element> elementList1 = new List<Element>();
-            int num = 0;
+            List<Element> changedElements = new List<Element>();
+            int index = 0;
             try
             {
                 foreach (Element element in elements)
                 {
                     Parameter parameterInstanceOrType = NordeMex.ElementUtils.ParameterUtils.GetParameter_InstanceOrType(element, parameterName);
-                    if (parameterInstanceOrType != (Parameter)null && NordeMex.ElementUtils.ParameterUtils.SetParameterValue(parameterInstanceOrType, result[num]))
-                        elementList1.Add(element);
+                    if (parameterInstanceOrType != (Parameter)null && NordeMex.ElementUtils.ParameterUtils.SetParameterValue(parameterInstanceOrType, result[index]))
+                        changedElements.Add(element);
                     // The index moves forward for every element, including those with no parameter or
                     // a failed set, so the results stay aligned with their elements.
-                    ++num;
+                    ++index;
                 }
             }
             catch
@@ -536,10 +536,10 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                 this.EndTransaction(true, false);
                 throw;
             }
-            if (elementList1 != null && elementList1.Count > 0)
+            if (changedElements != null && changedElements.Count > 0)
             {
                 this.EndTransaction(false, false);
-                this.RefreshDataLIGHT(elementList1, new List<string>() { parameterName }, false);
+                this.RefreshDataLIGHT(changedElements, new List<string>() { parameterName }, false);
             }
             else
                 this.EndTransaction(true, false);

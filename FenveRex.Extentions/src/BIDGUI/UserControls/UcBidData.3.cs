@@ -106,10 +106,10 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                             string zoneParameterName = GlobalConstantsBid.ColumnName_Zone;
                             try
                             {
-                                string zoneParameterName1 = LabelUtils.GetLabelFor((BuiltInParameter)(-1114384));
-                                if (!string.IsNullOrWhiteSpace(zoneParameterName1))
+                                string zoneLabel = LabelUtils.GetLabelFor((BuiltInParameter)(-1114384));
+                                if (!string.IsNullOrWhiteSpace(zoneLabel))
                                 {
-                                    zoneParameterName = zoneParameterName1;
+                                    zoneParameterName = zoneLabel;
                                 }
                             }
                             catch
@@ -117,15 +117,15 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                                 // ignored
                             }
                             // Both columns are added when missing. If either one was new, the
-                            // refresh is told so through b1 || b2.
-                            bool b1 = this.AddToSelectedAndAllParametersIfNotExist(zoneParameterName, processedElements);
-                            bool b2 = this.AddToSelectedAndAllParametersIfNotExist(ParameterInfo.GetZoneNameParameterInfo());
+                            // refresh is told so through zoneColumnAdded || zoneNameColumnAdded.
+                            bool zoneColumnAdded = this.AddToSelectedAndAllParametersIfNotExist(zoneParameterName, processedElements);
+                            bool zoneNameColumnAdded = this.AddToSelectedAndAllParametersIfNotExist(ParameterInfo.GetZoneNameParameterInfo());
                             this.RefreshDataLIGHT(processedElements,
                                 new List<string>()
                                 {
                                     GlobalConstants.ParameterName_Zone_Name,
                                     zoneParameterName
-                                }, b1 || b2);
+                                }, zoneColumnAdded || zoneNameColumnAdded);
                         }
                     }
                 }
@@ -253,7 +253,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
         {
             if (selectedSpaces != null && selectedSpaces.Count > 0)
             {
-                ElementId levelId = null;
+                ElementId phaseId = null;
                 Space selectedSpace = null;
 
                 foreach (Space item in selectedSpaces)
@@ -262,9 +262,9 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                     {
                         if (item != null)
                         {
-                            // levelId briefly holds the space Id here. It is overwritten with the
+                            // phaseId briefly holds the space Id here. It is overwritten with the
                             // phase Id below before being used.
-                            levelId = item.Id;
+                            phaseId = item.Id;
                             selectedSpace = item;
                             if (selectedSpace != null)
                             {
@@ -279,8 +279,8 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 
                 if (selectedSpace != null)
                 {
-                    levelId = selectedSpace.GetParameter(BuiltInParameter.ROOM_PHASE_ID).AsElementId();
-                    Phase phase = CollectorUtils.GetElement(DocumentHolder.CurrentProjectDocument, levelId) as Phase;
+                    phaseId = selectedSpace.GetParameter(BuiltInParameter.ROOM_PHASE_ID).AsElementId();
+                    Phase phase = CollectorUtils.GetElement(DocumentHolder.CurrentProjectDocument, phaseId) as Phase;
                     // The zone is created before the name check below, so it exists in the
                     // document whatever that check decides.
                     var zone = DocumentHolder.CurrentProjectDocument.Create.NewZone(selectedSpace.Level, phase);
@@ -419,8 +419,8 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                             CalculateElevations.CalculateElevationss(code, elements, parameterName, DocumentHolder.UiApp);
 
                             EndTransaction(false);
-                            bool b = this.AddToSelectedAndAllParametersIfNotExist(parameterName, elements);
-                            this.RefreshDataLIGHT(elements, new List<string>() { parameterName }, b);
+                            bool parameterAdded = this.AddToSelectedAndAllParametersIfNotExist(parameterName, elements);
+                            this.RefreshDataLIGHT(elements, new List<string>() { parameterName }, parameterAdded);
                         }
                     }
                 }
@@ -567,8 +567,8 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                             if (processedElements != null && processedElements.Count > 0)
                             {
                                 EndTransaction(false);
-                                bool b = this.AddToSelectedAndAllParametersIfNotExist(parameterName, processedElements);
-                                this.RefreshDataLIGHT(processedElements, new List<string>() { parameterName }, b);
+                                bool parameterAdded = this.AddToSelectedAndAllParametersIfNotExist(parameterName, processedElements);
+                                this.RefreshDataLIGHT(processedElements, new List<string>() { parameterName }, parameterAdded);
                             }
                         }
                     }
@@ -668,8 +668,8 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                         if (processedElements != null && processedElements.Count > 0)
                         {
                             EndTransaction(false);
-                            bool b = this.AddToSelectedAndAllParametersIfNotExist(parameterName, processedElements);
-                            this.RefreshDataLIGHT(processedElements, new List<string>() { parameterName }, b);
+                            bool parameterAdded = this.AddToSelectedAndAllParametersIfNotExist(parameterName, processedElements);
+                            this.RefreshDataLIGHT(processedElements, new List<string>() { parameterName }, parameterAdded);
                         }
                     }
                 }

@@ -365,11 +365,11 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 					}
 					List<ElementId> selectedParameters = ParameterInfo.GetFieldsParametrIds(_groupFields, BidDataBidGroupingConstants.GetBidGroupingParameterInfos(true), BidDataHolder.SelectedParameters, BidDataHolder.AllParameters);
 
-					var selectedRow = treeView.SelectedNode;
+					var selectedNode = treeView.SelectedNode;
 					List<BidBrowserTreeViewTag> tags = new List<BidBrowserTreeViewTag>();
 					// The tree node's filter tags give the grouping key/value pairs that the
 					// schedule must reflect.
-					FilterAndSortControl.SetRowFilter(selectedRow, ref tags);
+					FilterAndSortControl.SetRowFilter(selectedNode, ref tags);
 
 					List<KeyValue> kvps = DataSetUtilities.GetKeyValueList4RowFilter(tags);
 
@@ -420,12 +420,12 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 						viewSchedule = ScheduleInfoDataPersistance.GetScheduleByExtendedDataScheduleInfo(DocumentHolder.CurrentProjectDocument, uid);
 					}
 
-					var sc = new ScheduleManager();
+					var scheduleManager = new ScheduleManager();
 					try
 					{
 						if (viewSchedule == null)
 						{
-							var createdViewSchedule = sc.CreateShedule(DocumentHolder.CurrentProjectDocument, catId, selectedParameters, elAndPar,
+							var createdViewSchedule = scheduleManager.CreateShedule(DocumentHolder.CurrentProjectDocument, catId, selectedParameters, elAndPar,
 																  configurationName, IsModeless);
 
 							if (!string.IsNullOrWhiteSpace(configurationName))
@@ -459,7 +459,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 						else
 						{
 							StartTransaction(Localization.GetString("menuItemCreateUpdateSchedule"));
-							sc.UpdateSchedule(DocumentHolder.CurrentProjectDocument, catId, selectedParameters, elAndPar, viewSchedule);
+							scheduleManager.UpdateSchedule(DocumentHolder.CurrentProjectDocument, catId, selectedParameters, elAndPar, viewSchedule);
 							DocumentRefreshUtils.RegenerateWithRefreshActiveView(DocumentHolder.CurrentProjectDocument);
 							EndTransaction();
 						}
@@ -485,12 +485,12 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 		private void GetElementsAndPars(
 			List<Element> selectedElements, List<KeyValue> kvps, List<ElementAndParameter> elAndPar)
 		{
-			foreach (var row in kvps)
+			foreach (var filterItem in kvps)
 			{
 				var contains = false;
 				foreach (var pi in BidDataBidGroupingConstants.GetBidGroupingParameterInfos(true))
 				{
-					if (row.Key == ParameterInfo.GetParameterInfoName(pi))
+					if (filterItem.Key == ParameterInfo.GetParameterInfoName(pi))
 					{
 						foreach (var el in selectedElements)
 						{
@@ -531,7 +531,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 				{
 					foreach (var pi in BidDataHolder.SelectedParameters)
 					{
-						if (ParameterInfo.GetParameterInfoName(pi) == row.Key)
+						if (ParameterInfo.GetParameterInfoName(pi) == filterItem.Key)
 						{
 							foreach (var el in selectedElements)
 							{

@@ -862,7 +862,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                             ? (this.dataGridView.DataSource as DataView).Table
                             : null);
 
-                    var changedToReadonly = new HashSet<string>();
+                    var unlockedColumns = new HashSet<string>();
 
                     // The grid's read-only columns are made writable for the duration of the
                     // refill, so new values can be written into the displayed table. Their names
@@ -872,7 +872,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                         if (c.ReadOnly)
                         {
                             c.ReadOnly = false;
-                            changedToReadonly.Add(c.ColumnName);
+                            unlockedColumns.Add(c.ColumnName);
                         }
                     }
                         
@@ -894,9 +894,9 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 
                     // Only the columns unlocked above are set back to read-only. Columns that were
                     // already writable stay writable.
-                    if (changedToReadonly != null && changedToReadonly.Count > 0)
+                    if (unlockedColumns != null && unlockedColumns.Count > 0)
                     {
-                        foreach (string name in changedToReadonly)
+                        foreach (string name in unlockedColumns)
                             dgvDataSource.Columns[name].ReadOnly = true;
                     }
                 }

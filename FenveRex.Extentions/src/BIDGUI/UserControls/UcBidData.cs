@@ -231,17 +231,17 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                         Gui.Forms.Progress.Show(Mui.Localization.GetString("messageBoxCaptionDeletingElements"), true);
                         Gui.Forms.Progress.ProgressMargue();
                         int count = rows.Count;
-                        int number2 = rows.Count;
+                        int total = rows.Count;
                         for (int i = 0; i < rows.Count; i++)
                         {
                             Gui.Forms.Progress.SetComment(string.Format(Mui.Localization.GetString("messageDeletingElement"), count.ToString(),
-                            number2));
+                            total));
                             // Each grid row maps to a second row in _newOldRows, and both are
                             // deleted. A selected row with no entry throws KeyNotFoundException
                             // here. The empty catch then ends the loop, and finally still runs.
-                            DataRow row2 = this._newOldRows[rows[i]];
+                            DataRow oldRow = this._newOldRows[rows[i]];
                             this._newOldRows.Remove(rows[i]);
-                            row2.Delete();
+                            oldRow.Delete();
                             rows[i].Delete();
                             // count equals rows.Count, so AfterDelete is raised inside the loop
                             // only after the last row. The finally block raises it once more, so
@@ -587,8 +587,8 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                             parameterName = GlobalConstants.ParameterName_Name;
                             try
                             {
-                                var strNum = LabelUtils.GetLabelFor(BuiltInParameter.DATUM_TEXT);
-                                if (!string.IsNullOrWhiteSpace(strNum)) parameterName = strNum;
+                                var datumTextLabel = LabelUtils.GetLabelFor(BuiltInParameter.DATUM_TEXT);
+                                if (!string.IsNullOrWhiteSpace(datumTextLabel)) parameterName = datumTextLabel;
                             }
                             catch { }
 

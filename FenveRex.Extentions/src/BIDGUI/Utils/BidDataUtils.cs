@@ -283,13 +283,13 @@ namespace FenveRex.Extentions.BIDGUI.Utils
 
                     // The cell must hold exactly a List<ParameterInfo>; any other collection type
                     // reads as null.
-                    var l = row.Cells[GlobalConstantsBid.BidBrowserField_ParameterInfoList].Value as List<ParameterInfo>;
+                    var parameterInfos = row.Cells[GlobalConstantsBid.BidBrowserField_ParameterInfoList].Value as List<ParameterInfo>;
 
                     // Rows whose parameter list is null or empty are skipped here.
                     // GetElementAndReadParameters and GetGridViewRowsElementsAndParameterInfoList
                     // accept an empty list and test only for null.
-                    if (e != null && !CollectionUtils.IsNullOrEmpty((System.Collections.ICollection)l))
-                        result.Add(new ElementAndParameterInfoList(e, l));
+                    if (e != null && !CollectionUtils.IsNullOrEmpty((System.Collections.ICollection)parameterInfos))
+                        result.Add(new ElementAndParameterInfoList(e, parameterInfos));
                 }
             }
             return result;
@@ -306,10 +306,10 @@ namespace FenveRex.Extentions.BIDGUI.Utils
                     && row.DataGridView.Columns.Contains(GlobalConstantsBid.BidBrowserField_ParameterInfoList))
                 {
                     var e = GetElementFromDataGridRow(row, null, false);
-                    var l = row.Cells[GlobalConstantsBid.BidBrowserField_ParameterInfoList].Value as List<ParameterInfo>;
+                    var parameterInfos = row.Cells[GlobalConstantsBid.BidBrowserField_ParameterInfoList].Value as List<ParameterInfo>;
 
-                    if (e != null && l != null)
-                        return new ElementAndParameterInfoList(e, l);
+                    if (e != null && parameterInfos != null)
+                        return new ElementAndParameterInfoList(e, parameterInfos);
                 }
             }
             catch
@@ -405,10 +405,10 @@ namespace FenveRex.Extentions.BIDGUI.Utils
                 // Unlike the selection helpers, this does not check that the column exists, so a
                 // grid without the parameter column throws here instead of returning an empty
                 // list.
-                var l = row.Cells[GlobalConstantsBid.BidBrowserField_ParameterInfoList].Value as List<ParameterInfo>;
+                var parameterInfos = row.Cells[GlobalConstantsBid.BidBrowserField_ParameterInfoList].Value as List<ParameterInfo>;
 
-                if (e != null && l != null)
-                    result.Add(new ElementAndParameterInfoList(e, l));
+                if (e != null && parameterInfos != null)
+                    result.Add(new ElementAndParameterInfoList(e, parameterInfos));
             }
             return result;
         }
@@ -485,27 +485,26 @@ namespace FenveRex.Extentions.BIDGUI.Utils
 
         public static DataTable PrepareDataTAbleForChangeMaterial(Document doc)
         {
-            // Despite the variable name, these are material elements; each row pairs a material
-            // name with its id. Returns null when the document has no materials, not an empty
-            // table.
-            var categories = CollectorUtils.GetElementsOfCategory(doc, BuiltInCategory.OST_Materials);
-            if (categories != null && categories.Count > 0)
+            // Each row pairs a material name with its id. Returns null when the document has no
+            // materials, not an empty table.
+            var materials = CollectorUtils.GetElementsOfCategory(doc, BuiltInCategory.OST_Materials);
+            if (materials != null && materials.Count > 0)
             {
 
 
-                var types = new DataTable();
-                types.Columns.Add("CategoryName", typeof(string));
-                types.Columns.Add("CategoryId", typeof(ElementId));
+                var materialTable = new DataTable();
+                materialTable.Columns.Add("CategoryName", typeof(string));
+                materialTable.Columns.Add("CategoryId", typeof(ElementId));
 
-                foreach (var cat in categories)
+                foreach (var material in materials)
                 {
-                    types.Rows.Add(cat.Name, cat.Id);
+                    materialTable.Rows.Add(material.Name, material.Id);
                 }
-                // As above, the order lives in DefaultView; iterating types.Rows directly gives
+                // As above, the order lives in DefaultView; iterating materialTable.Rows directly gives
                 // collector order.
-                types.DefaultView.Sort = "CategoryName";
+                materialTable.DefaultView.Sort = "CategoryName";
 
-                return types;
+                return materialTable;
             }
 
             return null;

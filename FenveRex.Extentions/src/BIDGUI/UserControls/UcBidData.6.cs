@@ -267,8 +267,8 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 
             if (ParameterData != null)
                 ParameterData.SetToolTips(ref dataGridView);
-            if (abi != null)
-                abi(dataGridView, new EventArgs());
+            if (_tableShown != null)
+                _tableShown(dataGridView, new EventArgs());
 
             // Coloring is applied after binding, because cell styles belong to the grid rows
             // created by the binding.
@@ -277,9 +277,9 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 
         private void buttonSelectCategories_Click(object sender, EventArgs e)
         {
-            if (abb!=null)
+            if (_selectCategoriesClick!=null)
             {
-                abb(sender,e);return;
+                _selectCategoriesClick(sender,e);return;
             }
             
             ModifyElementsCategories categorySelector
@@ -372,9 +372,9 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 
         private void buttonSelectParameters_Click(object sender, EventArgs e)
         {
-            if (abc!=null)
+            if (_selectParametersClick!=null)
             {
-                    abc(sender, e); return;
+                    _selectParametersClick(sender, e); return;
             }
             
             var frmSelectElements = new SelectElementsForm(ParameterSelectionUtils.ToDictionaryByName(BidDataHolder.AllParameters), ParameterSelectionUtils.ToDictionaryByName(BidDataHolder.CommonParameters), BidDataHolder.SelectedParameters);
@@ -387,8 +387,8 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                 // The selection is saved before it is applied, so it persists for later sessions.
                 FormContentController.SaveSelectedParameters(frmSelectElements.SelectedParameters);
                 BidDataHolder.SelectedParameters = frmSelectElements.SelectedParameters;
-                if (abg!=null)
-                    abg(null,null);
+                if (_afterSelectParameters!=null)
+                    _afterSelectParameters(null,null);
                 else{
                 // When no handler is set, the visible elements and UI state are stored, values for
                 // newly selected parameters are added, and the tree is rebuilt. The stored state
@@ -413,9 +413,9 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
         /// </summary>
         private void buttonDrawTable_Click(object sender, EventArgs e)
         {
-            if (abd!=null)
+            if (_drawTableClick!=null)
             {
-                abd(sender, e);
+                _drawTableClick(sender, e);
                 return;
             }
             
@@ -445,9 +445,9 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 
         private void buttonExport2Excel_Click(object sender, EventArgs e)
         {
-            if (abe != null)
+            if (_export2ExcelClick != null)
             {
-                abe(sender, e); return;
+                _export2ExcelClick(sender, e); return;
             }
 
             // Nothing is exported while the grid has no data source.
@@ -541,9 +541,9 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 
         private void buttonConfigureGrouping_Click(object sender, EventArgs e)
         {
-            if (abf!=null)
+            if (_configureGroupingClick!=null)
             {
-                        abf(sender, e); return;
+                        _configureGroupingClick(sender, e); return;
             }
            
             #region origin
@@ -572,20 +572,20 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 
         public void buttonOK_Click(object sender, EventArgs e)
         {
-            if (aay != null)
-                aay(sender, e); // Controlling the dialogresult, see ShowForm methods.
+            if (_okClick != null)
+                _okClick(sender, e); // Controlling the dialogresult, see ShowForm methods.
         }
 
         public void buttonRefreshClick(object sender, EventArgs e)
         {
-            if (aaz != null)
-                aaz(sender, e);
+            if (_refreshClick != null)
+                _refreshClick(sender, e);
         }
 
         private void buttonCancel_Click(object sender, EventArgs e)
         {
-            if (aba != null)
-                aba(sender, e);
+            if (_cancelClick != null)
+                _cancelClick(sender, e);
         }
 
         private void dataGridView_RowsAdded(object sender, DataGridViewRowsAddedEventArgs e)
@@ -600,9 +600,9 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
         
         private void dgvRowsChanged(object sender, EventArgs e)
         {
-            if (abh!=null)
+            if (_rowsChanged!=null)
             {
-                abh(sender, e);
+                _rowsChanged(sender, e);
             }
 
             // Exactly one row uses the singular caption. Any other count, including zero, is

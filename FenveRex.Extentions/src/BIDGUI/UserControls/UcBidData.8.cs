@@ -35,34 +35,34 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
         // The buttons' own events (OK, refresh, cancel) and the hooks that, when set, replace a
         // button's own work or follow it: select categories, select parameters, draw table, export,
         // configure grouping, after the parameters were selected, rows changed, table shown.
-        private EventHandler aay;
-        private EventHandler aaz;
-        private EventHandler aba;
-        private EventHandler abb;
-        private EventHandler abc;
-        private EventHandler abd;
-        private EventHandler abe;
-        private EventHandler abf;
-        private EventHandler abg;
-        private EventHandler abh;
-        private EventHandler abi;
+        private EventHandler _okClick;
+        private EventHandler _refreshClick;
+        private EventHandler _cancelClick;
+        private EventHandler _selectCategoriesClick;
+        private EventHandler _selectParametersClick;
+        private EventHandler _drawTableClick;
+        private EventHandler _export2ExcelClick;
+        private EventHandler _configureGroupingClick;
+        private EventHandler _afterSelectParameters;
+        private EventHandler _rowsChanged;
+        private EventHandler _tableShown;
 
         public event EventHandler OKClick
         {
-            add { aay += value; }
-            remove { aay -= value; }
+            add { _okClick += value; }
+            remove { _okClick -= value; }
         }
 
         public event EventHandler RefreshClick
         {
-            add { aaz += value; }
-            remove { aaz -= value; }
+            add { _refreshClick += value; }
+            remove { _refreshClick -= value; }
         }
 
         public event EventHandler CancelClick
         {
-            add { aba += value; }
-            remove { aba -= value; }
+            add { _cancelClick += value; }
+            remove { _cancelClick -= value; }
         }
 
         /// <summary>

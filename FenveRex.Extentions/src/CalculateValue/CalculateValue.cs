@@ -89,9 +89,9 @@ namespace FenveRex.Extentions.CalculateValue
                     {
                         // Appends the chosen parameter name at the end of the formula text rather
                         // than at the caret.
-                        TextBoxParametersCalculateFormula.Text += _items.ElementAt(_parameterNameIndexInItemDictionary[displayNames[selParam.SelectedId]]).Key as string;
+                        TextBoxParametersCalculateFormula.Text += _items.ElementAt(_parameterNameIndexInItemDictionary[displayNames[selParam.SelectedId]]).Key;
                         _lvItem = _items.ElementAt(_parameterNameIndexInItemDictionary[displayNames[selParam.SelectedId]]).Value;
-                        _lvItemText = _items.ElementAt(_parameterNameIndexInItemDictionary[displayNames[selParam.SelectedId]]).Key as string;
+                        _lvItemText = _items.ElementAt(_parameterNameIndexInItemDictionary[displayNames[selParam.SelectedId]]).Key;
                         TextBoxParametersCalculateFormula.Focus();
                         TextBoxParametersCalculateFormula.Select(TextBoxParametersCalculateFormula.Text.Length, 0);
                     }

@@ -450,7 +450,7 @@ namespace FenveRex.Extentions.BID.WallJoins
                                         if (ptProject != null)
                                         {
                                             dirVector = VectorUtils.GetVector(pt, ptProject);
-                                            wallVector = ((lc.Curve as Curve) as Line).Direction;
+                                            wallVector = (lc.Curve as Line).Direction;
 
                                             if (dirVector.IsAlmostEqualTo(wallVector) || dirVector.IsAlmostEqualTo(wallVector.Negate()))
                                             {

@@ -52,7 +52,7 @@ namespace FenveRex.Extentions.BIDGUI.BidDataFormInfoPersistance
                 // RowFilter throws and is caught, giving false.
                 foreach (var item in RowFilter)
                 {
-                    keyValue = item as KeyValue;
+                    keyValue = item;
                     // The element's value for the key is compared by exact, case-sensitive string
                     // equality against the stored value.
                     string value = ElementInfoCS.GetValueString(elementInfoA, keyValue.Key, null);

@@ -437,7 +437,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                         // to the selected rows of that category only.
                         if (elements != null && elements.Count == 0 && cat != null)
                         {
-                            elements = BIDGUI.Utils.BidDataUtils.GetSelectedElementsOfCategory(this.dataGridView, (int)cat.Id.IntegerValue);
+                            elements = BIDGUI.Utils.BidDataUtils.GetSelectedElementsOfCategory(this.dataGridView, cat.Id.IntegerValue);
                         }
                         // As in the other commands, a single row expands to every element of its
                         // category in BidDataHolder.
@@ -513,7 +513,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                     if (!String.IsNullOrWhiteSpace(parameterName)) {
                         if (elements != null && elements.Count == 0 && cat != null)
                         {
-                            elements = BIDGUI.Utils.BidDataUtils.GetSelectedElementsOfCategory(this.dataGridView, (int)cat.Id.IntegerValue);
+                            elements = BIDGUI.Utils.BidDataUtils.GetSelectedElementsOfCategory(this.dataGridView, cat.Id.IntegerValue);
                         }
                         if (elements != null && elements.Count == 1)
                         {
@@ -744,7 +744,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                                     // Elements for which the chosen type is not valid are skipped
                                     // silently.
                                     if (element.IsValidType(formCategoryBrowser.SelectedElementId)) {
-                                        if (((Autodesk.Revit.DB.Element)((Autodesk.Revit.DB.FamilyInstance)element as Autodesk.Revit.DB.FamilyInstance).Symbol).Id !=
+                                        if (((Autodesk.Revit.DB.FamilyInstance)element).Symbol.Id !=
                                              formCategoryBrowser.SelectedElementId) // NOT MODIFY if the SelectedElementID ist equal to the FamilySymbol aka Type
                                         {
                                             // The save happens before ChangeTypeId and the restore

@@ -62,10 +62,10 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                 // is started.
                 if (elementsToModify == null || elementsToModify.Count <= 0)
                     return;
-                TaskExecutor.ExecuteTaskModalOrModless((Action)(() =>
+                TaskExecutor.ExecuteTaskModalOrModless(() =>
                 {
                     this.SetValuesForElementsAndParameter_Task(selectedCell.OwningColumn.Name, elementsToModify);
-                }), this.ModelessDomainName);
+                }, this.ModelessDomainName);
             }
 
         }
@@ -109,30 +109,30 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 
         public void menuItemCopyValue_Click(object sender, EventArgs e)
         {
-            TaskExecutor.ExecuteTaskModalOrModless((Action)(() =>
+            TaskExecutor.ExecuteTaskModalOrModless(() =>
             {
                 this.menuItemCopyValue_ClickTask(sender, e);
-            }), this.ModelessDomainName);
+            }, this.ModelessDomainName);
         }
         public void menuItemCopyValue_ClickTask(object sender, EventArgs e)
         {
             this.ExecuteUpdater = false;
             try
             {
-                string parameterName = (string)null;
-                Parameter parameter = (Parameter)null;
-                List<Element> elements = (List<Element>)null;
-                Category category = (Category)null;
+                string parameterName = null;
+                Parameter parameter = null;
+                List<Element> elements = null;
+                Category category = null;
                 if (ParameterSelectionUtils.GetParameterNameFrom(this.dataGridView, this.DocumentHolder.CurrentProjectDocument, ref parameterName, ref parameter, ref elements, ref category) && elements != null && elements.Count > 0 && !string.IsNullOrWhiteSpace(parameterName))
                 {
                     // These are the candidate source columns: every named grid column except the
                     // target parameter's own column, kept only when the first element resolves a
                     // parameter for that column name.
-                    List<KeyValuePair<string, Parameter>> sourceParameters = this.dataGridView.Columns.Cast<DataGridViewColumn>().Where<DataGridViewColumn>((Func<DataGridViewColumn, bool>)(i => Operators.CompareString(i.Name, ((object)parameter).ToString(), false) != 0 && Operators.CompareString(i.Name, "", false) != 0)).Select(n => new
+                    List<KeyValuePair<string, Parameter>> sourceParameters = this.dataGridView.Columns.Cast<DataGridViewColumn>().Where<DataGridViewColumn>(i => Operators.CompareString(i.Name, parameter.ToString(), false) != 0 && Operators.CompareString(i.Name, "", false) != 0).Select(n => new
                     {
                         key = n.Name,
                         parameter = ParameterSelectionUtils.GetParameterByColummName(n.Name, elements[0])
-                    }).Where(i => i.parameter != (Parameter)null).Select(i => new KeyValuePair<string, Parameter>(i.key, i.parameter)).ToList<KeyValuePair<string, Parameter>>();
+                    }).Where(i => i.parameter != null).Select(i => new KeyValuePair<string, Parameter>(i.key, i.parameter)).ToList<KeyValuePair<string, Parameter>>();
                     DataTable dataTable = BidDataUtils.PrepareDataTable(sourceParameters);
                     string columnNameParameter = Localization.GetString("globalCaptionParameter");
                     string caption = Localization.GetString("globalCaptionSelectToWhatToCopy");
@@ -211,10 +211,10 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 
         public void menuItemChangeValue_Click(object sender, EventArgs e)
         {
-            TaskExecutor.ExecuteTaskModalOrModless((Action)(() =>
+            TaskExecutor.ExecuteTaskModalOrModless(() =>
             {
                 this.menuItemChangeValue_ClickTask(sender, e);
-            }), this.ModelessDomainName);
+            }, this.ModelessDomainName);
         }
         public virtual void menuItemChangeValue_ClickTask(object sender, EventArgs e)
         {
@@ -314,7 +314,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
             // The gate uses the first matching parameter across all rows. Every row is checked
             // again before it is set, because rows can differ.
             ParameterInfo firstParameterInfo = ElementAndParameterInfoList.GetParameterFromList(elementsToChange, parameterName, StorageType.ElementId);
-            if (firstParameterInfo != null && firstParameterInfo.StorageType == StorageType.ElementId && ((ParameterInfoBase)firstParameterInfo).ParameterType == ParameterType.Material)
+            if (firstParameterInfo != null && firstParameterInfo.StorageType == StorageType.ElementId && firstParameterInfo.ParameterType == ParameterType.Material)
             {
                 DataTable propertyDataTable = BidDataUtils.PrepareDataTAbleForChangeMaterial(this.DocumentHolder.CurrentProjectDocument);
                 if (propertyDataTable != null)
@@ -334,7 +334,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                     if (formShowData.ShowDialog() == DialogResult.OK)
                     {
                         DataGridViewSelectedRowCollection selectedRows = formShowData.dataGrid.SelectedRows;
-                        ElementId id = (ElementId)null;
+                        ElementId id = null;
                         foreach (DataGridViewRow selectedRow in (IEnumerable)selectedRows)
                         {
                             // The chosen material's id is read from the "CategoryId" column of the
@@ -343,7 +343,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                             id = (ElementId)selectedRow.Cells["CategoryId"].Value;
                             break;
                         }
-                        if (id != (ElementId)null)
+                        if (id != null)
                         {
                             foreach (ElementAndParameterInfoList elementAndParameters in elementsToChange)
                             {
@@ -356,7 +356,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                                     if (element != null)
                                     {
                                         ParameterInfo parameterFromList = elementAndParameters.GetParameterFromList(parameterName, StorageType.ElementId);
-                                        if (parameterFromList != null && firstParameterInfo.P != null && !parameterFromList.IsReadOnly && parameterFromList.StorageType == StorageType.ElementId && ((ParameterInfoBase)parameterFromList).ParameterType == ParameterType.Material && parameterFromList.P.Set(id))
+                                        if (parameterFromList != null && firstParameterInfo.P != null && !parameterFromList.IsReadOnly && parameterFromList.StorageType == StorageType.ElementId && parameterFromList.ParameterType == ParameterType.Material && parameterFromList.P.Set(id))
                                             proceedElements.Add(elementAndParameters.Element);
                                         // The returned string is the name of the first resolved
                                         // material. It can be set even when no element's parameter
@@ -414,10 +414,10 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
 
         public void menuItemCalculateValue_Click_WithFormulasPersistance(object sender, EventArgs e)
         {
-            string parameterName = (string)null;
-            Parameter parameter = (Parameter)null;
-            List<Element> elements = (List<Element>)null;
-            Category category = (Category)null;
+            string parameterName = null;
+            Parameter parameter = null;
+            List<Element> elements = null;
+            Category category = null;
             if (ParameterSelectionUtils.GetParameterNameFrom(this.dataGridView, this.DocumentHolder.CurrentProjectDocument, ref parameterName, ref parameter, ref elements, ref category))
             {
                 // As in the copy command, a single element widens the calculation to every element
@@ -443,10 +443,10 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                             }
                             else
                             {
-                                TaskExecutor.ExecuteTaskModalOrModless((Action)(() =>
+                                TaskExecutor.ExecuteTaskModalOrModless(() =>
                                 {
                                     this.CalculateValueWithFormulasForm(category, elements, parameterInfo);
-                                }), this.ModelessDomainName);
+                                }, this.ModelessDomainName);
                             }
                         }
                     }
@@ -461,7 +461,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
         private void CalculateValueWithFormulasForm(Category category, List<Element> elements, ParameterInfo selectedParameterInfo)
         {
             this.ExecuteUpdater = false;
-            ParameterFormulas formulasForParameter = (ParameterFormulas)null;
+            ParameterFormulas formulasForParameter = null;
             // Saved formulas are looked up only when the configuration controller has a non-empty
             // formula set. Otherwise the calculator opens with null formulas.
             if (this.FormMultiConfigurationController != null && this.FormMultiConfigurationController._formulasController != null && this.FormMultiConfigurationController._formulasController.AvailableFormulasForParameters.Formulas != null && this.FormMultiConfigurationController._formulasController.AvailableFormulasForParameters.Formulas.Count > 0)
@@ -493,7 +493,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                 List<object> selectedCalculatedValues = calculateValueWithFormulas.SelectedCalculatedValues;
                 try
                 {
-                    this.AssignCalculatedValuesAndRefreshDataGrid(((ParameterInfoBase)selectedParameterInfo).Name, calculateValueWithFormulas.ElementsAfterCalculation, selectedCalculatedValues);
+                    this.AssignCalculatedValuesAndRefreshDataGrid(selectedParameterInfo.Name, calculateValueWithFormulas.ElementsAfterCalculation, selectedCalculatedValues);
                 }
                 catch
                 {
@@ -524,7 +524,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                 foreach (Element element in elements)
                 {
                     Parameter parameterInstanceOrType = NordeMex.ElementUtils.ParameterUtils.GetParameter_InstanceOrType(element, parameterName);
-                    if (parameterInstanceOrType != (Parameter)null && NordeMex.ElementUtils.ParameterUtils.SetParameterValue(parameterInstanceOrType, result[index]))
+                    if (parameterInstanceOrType != null && NordeMex.ElementUtils.ParameterUtils.SetParameterValue(parameterInstanceOrType, result[index]))
                         changedElements.Add(element);
                     // The index moves forward for every element, including those with no parameter or
                     // a failed set, so the results stay aligned with their elements.
@@ -546,10 +546,10 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
         }
         public void menuItemSetZone_Click(object sender, EventArgs e)
         {
-            TaskExecutor.ExecuteTaskModalOrModless((Action)(() =>
+            TaskExecutor.ExecuteTaskModalOrModless(() =>
             {
                 this.menuItemSetZone_ClickTask(sender, e);
-            }), this.ModelessDomainName);
+            }, this.ModelessDomainName);
         }
     }
 }

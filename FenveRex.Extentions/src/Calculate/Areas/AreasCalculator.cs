@@ -943,7 +943,7 @@ namespace FenveRex.Extentions.Calculate.Areas
                 var isTo = true;
                 bool sideOne = true;
                 var roomnameL = rpRoomsNameExcluded.DataSource.ValueStrings;
-                string roomname = ParameterUtils.GetParameterValueString(room as Element, BuiltInParameter.ROOM_NAME);
+                string roomname = ParameterUtils.GetParameterValueString(room, BuiltInParameter.ROOM_NAME);
                 // A room whose own name is in the exclusion list never gets an opening area from
                 // here.
                 foreach (var rn in roomnameL)
@@ -974,7 +974,7 @@ namespace FenveRex.Extentions.Calculate.Areas
                 if (!isFrom) { return false; }
                 if (isTo)
                 {
-                    string roomNameFrom = ParameterUtils.GetParameterValueString(familyInstance.FromRoom as Element, BuiltInParameter.ROOM_NAME);
+                    string roomNameFrom = ParameterUtils.GetParameterValueString(familyInstance.FromRoom, BuiltInParameter.ROOM_NAME);
                     foreach (var rn in roomnameL)
                     {
                         if (rn == roomNameFrom)
@@ -986,7 +986,7 @@ namespace FenveRex.Extentions.Calculate.Areas
                 }
                 if (sideOne)
                 {
-                    string roomNameTo = ParameterUtils.GetParameterValueString(familyInstance.ToRoom as Element, BuiltInParameter.ROOM_NAME);
+                    string roomNameTo = ParameterUtils.GetParameterValueString(familyInstance.ToRoom, BuiltInParameter.ROOM_NAME);
                     foreach (var rn in roomnameL)
                     {
                         if (rn == roomNameTo)

@@ -317,7 +317,7 @@ namespace FenveRex.Extentions.Calculate.Heating
 
                     if (wall != null)
                     {
-                        wallOrientation = documentInfo.instance.GetTransform().OfVector(wall.Orientation) as XYZ;
+                        wallOrientation = documentInfo.instance.GetTransform().OfVector(wall.Orientation);
                     }
                 }
 

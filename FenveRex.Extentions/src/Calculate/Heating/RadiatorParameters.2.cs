@@ -316,7 +316,7 @@ namespace FenveRex.Extentions.Calculate.Heating
 									radiatorLoad = roomLoad - totalPower_IncluedeInPowerCalculation;
 									if (!executeByWidth)
 									{
-										radiatorLoad = ((double)radiatorLoad) / ((double)count);
+										radiatorLoad = ((double)radiatorLoad) / count;
 									}
 									else
 									{
@@ -431,8 +431,8 @@ namespace FenveRex.Extentions.Calculate.Heating
 
 									result.Add(
 										new InserRadiatorData(
-											item.element as Element,
-											foundSymbol as Element,
+											item.element,
+											foundSymbol,
 											dT,
 											(double)radiatorPower,
 											radiatorsData,

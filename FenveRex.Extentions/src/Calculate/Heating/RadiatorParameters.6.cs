@@ -218,7 +218,7 @@ namespace FenveRex.Extentions.Calculate.Heating
                             {
                             Element newElement = newFamilyInstance;
                             ElementInfoUtils.ChangeTypeId(ref newElement, item.FamilySymbol.Id);
-                            changedElements.Insert((Element)newFamilyInstance);
+                            changedElements.Insert(newFamilyInstance);
                         }
                         DocumentRefreshUtils.RegenerateDocument(_document);
                     }

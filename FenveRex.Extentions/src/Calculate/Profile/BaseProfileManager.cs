@@ -55,7 +55,7 @@ namespace FenveRex.Extentions.Calculate.Profile
                     // fail here, and the failure is ignored on purpose.
                     try
                     {
-                        var hostObjAttr = ElementInfoUtils.GetObjectTypeAsElement(hostObject as Element, null) as HostObjAttributes;
+                        var hostObjAttr = ElementInfoUtils.GetObjectTypeAsElement(hostObject, null) as HostObjAttributes;
                         var compoundStruc = CompoundStructureLayerUtils.GetCompoundStructure(hostObjAttr);
                         compoundStruc.ClearWallSweeps(WallSweepType.Sweep);
                         compoundStruc.ClearWallSweeps(WallSweepType.Reveal);
@@ -175,7 +175,7 @@ namespace FenveRex.Extentions.Calculate.Profile
                 {
                     try
                     {
-                        var hostObjAttr = ElementInfoUtils.GetObjectTypeAsElement(hostObject as Element, null) as HostObjAttributes;
+                        var hostObjAttr = ElementInfoUtils.GetObjectTypeAsElement(hostObject, null) as HostObjAttributes;
                         var compoundStruc = CompoundStructureLayerUtils.GetCompoundStructure(hostObjAttr);
                         compoundStruc.ClearWallSweeps(WallSweepType.Sweep);
                         compoundStruc.ClearWallSweeps(WallSweepType.Reveal);

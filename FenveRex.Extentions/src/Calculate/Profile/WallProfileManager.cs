@@ -52,7 +52,7 @@ namespace FenveRex.Extentions.Calculate.Profile
             {
                 //Get openings(doors or windows) in the wall. 
                 //They can interfere with CompoundStructureLayerindex if openings are not deleted
-                IList<ElementId> lstOfOpenIds = ((HostObject)wall).FindInserts(true, true, true, true);
+                IList<ElementId> lstOfOpenIds = wall.FindInserts(true, true, true, true);
 
                 // crvArr keeps its own copy of the edge curves so the merge step can work on it by
                 // ref without touching outputC.
@@ -310,7 +310,7 @@ namespace FenveRex.Extentions.Calculate.Profile
             {
                 //Get openings(doors or windows) in the wall. 
                 //They can interfere with CompoundStructureLayerindex if openings are not deleted
-                IList<ElementId> lstOfOpenIds = ((HostObject)wall).FindInserts(true, true, true, true);
+                IList<ElementId> lstOfOpenIds = wall.FindInserts(true, true, true, true);
 
                 CurveArray crvArr = new CurveArray();
 

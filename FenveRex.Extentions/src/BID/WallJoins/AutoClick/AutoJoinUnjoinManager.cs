@@ -214,7 +214,7 @@ namespace FenveRex.Extentions.BID.WallJoins.AutoClick
             return NordeMex.ElementUtils.SelectionUtils.PromptUserToSelectInModelReference(
                 _uiApp.ActiveUIDocument,
                 ObjectType.Element,
-                new NordeMex.ElementUtils.SelectionFilter.ElementCategoryFilter(new BuiltInCategory[] { BuiltInCategory.OST_Walls }, false) as ISelectionFilter,
+                new NordeMex.ElementUtils.SelectionFilter.ElementCategoryFilter(new BuiltInCategory[] { BuiltInCategory.OST_Walls }, false),
                 Localization.GetString("messageSelectWallEnd"), ref canceled);
         } 
         #endregion

@@ -740,8 +740,7 @@ namespace FenveRex.Extentions.BID.AnalyzeQuantities
         {
             // Each selected cell maps to its row, and Distinct turns several selected cells in one
             // row into a single entry.
-            var dgvrs = bidBrowser.dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(cell => cell.OwningRow).Distinct().ToList();
-            return dgvrs;
+            return bidBrowser.dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(cell => cell.OwningRow).Distinct().ToList();
         }
     }
 

@@ -89,8 +89,7 @@ namespace FenveRex.Extentions.BID.AnalyzeQuantities
 
         private List<ParameterInfo> GetSelectedParameters(ref ElementFilter filter, ref ElementFilterSelected filterSelected)
         {
-            object o = ApplicationData.DeserializeXml(typeof(List<ParameterInfo>), ParametersFileName);
-            List<ParameterInfo> parameters = (List<ParameterInfo>)o;
+            List<ParameterInfo> parameters = (List<ParameterInfo>)ApplicationData.DeserializeXml(typeof(List<ParameterInfo>), ParametersFileName);
             // A missing file and an empty list both count as first use. The defaults are saved so
             // the next call loads them instead.
             if (parameters != null && parameters.Count > 0)

@@ -428,9 +428,7 @@ namespace FenveRex.Extentions.BID.WallJoins
                         // direction, meaning the joined wall is straight ahead of this end.
                         if (dirVector.IsAlmostEqualTo(wallVector) || dirVector.IsAlmostEqualTo(wallVector.Negate()))
                         {
-                            double dd = GetGapDistanceBetweenWalls(wall, w, endType, iwet.EndType, uiApp);
-
-                            return dd;
+                            return GetGapDistanceBetweenWalls(wall, w, endType, iwet.EndType, uiApp);
                         }
                         else
                         {
@@ -454,9 +452,7 @@ namespace FenveRex.Extentions.BID.WallJoins
 
                                             if (dirVector.IsAlmostEqualTo(wallVector) || dirVector.IsAlmostEqualTo(wallVector.Negate()))
                                             {
-                                                double dd = GetGapDistanceBetweenWalls(wall, w, endType, iwet.EndType, uiApp);
-
-                                                return dd;
+                                                return GetGapDistanceBetweenWalls(wall, w, endType, iwet.EndType, uiApp);
                                             }
                                         }
                                     }

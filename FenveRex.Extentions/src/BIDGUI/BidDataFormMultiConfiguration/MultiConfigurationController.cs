@@ -753,10 +753,7 @@ namespace FenveRex.Extentions.BIDGUI.BidDataFormMultiConfiguration
         {
             try
             {
-                DataView s = _comboBoxSavedConfiguration.DataSource as
-                    DataView;
-
-                DataTable dataTable = s.Table;
+                DataTable dataTable = (_comboBoxSavedConfiguration.DataSource as DataView).Table;
                 DataRow row = dataTable.NewRow();
                 row["FullPath"] = FullPath;
                 row["Files"] = name;
@@ -1047,9 +1044,7 @@ namespace FenveRex.Extentions.BIDGUI.BidDataFormMultiConfiguration
                     SortFilterController.Delete(singleCategory, selectedJobName);
                 }
 
-                DataView s = _comboBoxSavedConfiguration.DataSource as DataView;
-
-                s.Delete(selectedFileIndex);
+                (_comboBoxSavedConfiguration.DataSource as DataView).Delete(selectedFileIndex);
             }
             catch (Exception ex)
             {

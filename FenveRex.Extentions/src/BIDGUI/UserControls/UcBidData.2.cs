@@ -261,10 +261,9 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                                                 if (rowParameter != null && !rowParameter.IsReadOnly && NordeMex.ElementUtils.ParameterUtils.SetParameterValueNonApi(this.DocumentHolder.CurrentProjectDocument, rowParameter.P, formGetValue.ReturnValueObject))
                                                 {
                                                     changedElements.Add(elementAndParameters.Element);
-                                                    List<string> changedColumnNames = changedColumns;
                                                     // Only one column name is ever added here, so the
                                                     // check keeps the refresh list at a single entry.
-                                                    if (!changedColumnNames.Any<string>(i => i == parameterName))
+                                                    if (!changedColumns.Any<string>(i => i == parameterName))
                                                         changedColumns.Add(parameterName);
                                                 }
                                             }
@@ -476,8 +475,7 @@ namespace FenveRex.Extentions.BIDGUI.UserControls
                 fileNameZip = GlobalConstantsBid.File_M_FormulaCheckFamily;
             string extractPath = Path.Combine(libraryLocation, fileNameZip);
             Dictionary<string, ParameterInfo> visibleParametersInfoForCalculateValue = InstaceTextParametersGetter.GetAllVisibleParametersInfoForCalculateValue(this.DocumentHolder.CurrentProjectDocument, category, selectedParameterInfo.StorageType, true);
-            Dictionary<string, ParameterInfo> parametersNameStorageType2 = visibleParametersInfoForCalculateValue;
-            CalculateValueWithFormulas calculateValueWithFormulas = new CalculateValueWithFormulas(this.DocumentHolder.CurrentProjectDocument, parametersNameStorageType2, elements, selectedParameterInfo, formulasForParameter);
+            CalculateValueWithFormulas calculateValueWithFormulas = new CalculateValueWithFormulas(this.DocumentHolder.CurrentProjectDocument, visibleParametersInfoForCalculateValue, elements, selectedParameterInfo, formulasForParameter);
             try
             {
                 // If the check family file is not found at the library path, an empty path is

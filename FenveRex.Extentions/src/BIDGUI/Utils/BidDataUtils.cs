@@ -437,10 +437,9 @@ namespace FenveRex.Extentions.BIDGUI.Utils
             {
                 dt.Rows.Add(param.Key, param.Value);
             }
-            var dv = dt.DefaultView;
             // The sort is set on DefaultView only, so dt.Rows keeps insertion order. Only views
             // that bind through DefaultView see rows ordered by name.
-            dv.Sort = GlobalConstantsBid.ColumnName_Parameter_Name;
+            dt.DefaultView.Sort = GlobalConstantsBid.ColumnName_Parameter_Name;
 
             return dt;
         }

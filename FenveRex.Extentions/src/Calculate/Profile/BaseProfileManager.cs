@@ -317,8 +317,7 @@ namespace FenveRex.Extentions.Calculate.Profile
                                         // The merged line runs from the first line's start to the
                                         // second line's end, and it becomes the new running
                                         // segment so that chains of more than two lines merge too.
-                                        var newLine = LineUtils.NewLine(CurveUtils.GetEndPoint(c_ant, 0), CurveUtils.GetEndPoint(c, 1), true);
-                                        c_ant = newLine;
+                                        c_ant = LineUtils.NewLine(CurveUtils.GetEndPoint(c_ant, 0), CurveUtils.GetEndPoint(c, 1), true);
                                     }
                                     else
                                     {
@@ -430,8 +429,7 @@ namespace FenveRex.Extentions.Calculate.Profile
                     {
                         // Last() depends on the Dictionary keeping insertion order when no keys
                         // are removed. This is not guaranteed by contract.
-                        var p = pointsAndFaces.Last();
-                        return p.Value;
+                        return pointsAndFaces.Last().Value;
                     }
                 }
             }
@@ -485,8 +483,7 @@ namespace FenveRex.Extentions.Calculate.Profile
 
                     if (pointsAndFaces.Count > 0)
                     {
-                        var p = pointsAndFaces.Last();
-                        return p.Value;
+                        return pointsAndFaces.Last().Value;
                     }
                 }
             }
@@ -523,8 +520,7 @@ namespace FenveRex.Extentions.Calculate.Profile
                 }
                 if (sumXYZ != null)
                 {
-                    var newXYZ2 = sumXYZ / count;
-                    return newXYZ2;
+                    return sumXYZ / count;
                 }
             }
             catch

@@ -973,8 +973,7 @@ namespace FenveRex.Extentions.Calculate.Profile
             {
                 if (c != null)
                 {
-                    double aaa = (CurveUtils.GetEndPoint(c, 0).Z + CurveUtils.GetEndPoint(c, 1).Z) / 2;
-                    return aaa;
+                    return (CurveUtils.GetEndPoint(c, 0).Z + CurveUtils.GetEndPoint(c, 1).Z) / 2;
                 }
             }
             catch { }

@@ -41,9 +41,7 @@ namespace FenveRex.Extentions.BID.Controllers
         private void Grid_Opening(object sender, System.EventArgs e)
         {
             const int FramingCategoryId = (int)Autodesk.Revit.DB.BuiltInCategory.OST_StructuralFraming;
-            // Compared against the raw category id. This value is kept as it stands and is not
-            // derived here.
-            int linesCategory = -2000051;
+            const int LinesCategoryId = (int)Autodesk.Revit.DB.BuiltInCategory.OST_Lines;
             bool enableFramingMenu = true;
             bool enableAreaBoundariesMenu = true;
             menuItemDefineConnections.Visible = false;
@@ -61,7 +59,7 @@ namespace FenveRex.Extentions.BID.Controllers
                     enableFramingMenu = false;
                 }
 
-                if (element.Category.Id.IntegerValue != linesCategory)
+                if (element.Category.Id.IntegerValue != LinesCategoryId)
                 {
                     enableAreaBoundariesMenu = false;
                 }

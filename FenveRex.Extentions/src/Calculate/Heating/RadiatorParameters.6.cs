@@ -194,14 +194,14 @@ namespace FenveRex.Extentions.Calculate.Heating
                 {
                     FamilyInstance newFamilyInstance = null;
 
-                    // An item whose room has no windows, or whose related element is in category
-                    // -2001140, takes that element's UniqueId as the radiator to retype. The null
+                    // An item whose room has no windows, or whose related element is mechanical
+                    // equipment, takes that element's UniqueId as the radiator to retype. The null
                     // check on RelatedElement guards only the second test, so an item without
                     // windows and without a related element throws here; the outer catch logs it
                     // and the loop moves on to the next item.
                     if (!item.RoomWithWindows
                          ||
-                        (item.RelatedElement != null && item.RelatedElement.Category != null && item.RelatedElement.Category.Id.IntegerValue == -2001140)
+                        (item.RelatedElement != null && item.RelatedElement.Category != null && item.RelatedElement.Category.Id.IntegerValue == iMechanicalEquipmentBuiltInCategory)
                        )
                         {
                             // Не было окна, но было присоединенное устройство..,

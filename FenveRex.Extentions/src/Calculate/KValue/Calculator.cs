@@ -98,22 +98,22 @@ namespace FenveRex.Extentions.Calculate.KValue
                 debug += " [no compound structure - exit]; ";
                 return false;
             }
-            IList<CompoundStructureLayer> list = oStructure.GetLayers();
+            IList<CompoundStructureLayer> layers = oStructure.GetLayers();
             // On an empty layer list the loop never runs, and C stays 0 with true returned.
-            for (int index = list.Count - 1; index >= 0; index--)
+            for (int index = layers.Count - 1; index >= 0; index--)
             {
-                CompoundStructureLayer element = list[index];
-                if (element.MaterialId == null)
+                CompoundStructureLayer layer = layers[index];
+                if (layer.MaterialId == null)
                 {
                     debug += " [no material - exit]; ";
                     return false;
                 }
-                if (element.Function != MaterialFunctionAssignment.Insulation)
+                if (layer.Function != MaterialFunctionAssignment.Insulation)
                 {
-                    double width = MyUnit.CovertFromAPI(DisplayUnitType.DUT_METERS, element.Width);
+                    double width = MyUnit.CovertFromAPI(DisplayUnitType.DUT_METERS, layer.Width);
                     double Csph_p_cm = 0;
                     double densityMaterial = 0d;
-                    Material material = CollectorUtils.GetElement(document, element.MaterialId) as Material;
+                    Material material = CollectorUtils.GetElement(document, layer.MaterialId) as Material;
                     if (material == null)
                     {
                         debug += " [no such material - exit]; ";
@@ -188,21 +188,21 @@ namespace FenveRex.Extentions.Calculate.KValue
                 debug += " [no compound structure - exit]; ";
                 return false;
             }
-            IList<CompoundStructureLayer> list = oStructure.GetLayers();
-            for (int index = 0; index < list.Count; index++)
+            IList<CompoundStructureLayer> layers = oStructure.GetLayers();
+            for (int index = 0; index < layers.Count; index++)
             {
-                CompoundStructureLayer element = list[index];
-                if (element.MaterialId == null)
+                CompoundStructureLayer layer = layers[index];
+                if (layer.MaterialId == null)
                 {
                     debug += " [no material - exit]; ";
                     return false;
                 }
-                if (element.Function != MaterialFunctionAssignment.Insulation)
+                if (layer.Function != MaterialFunctionAssignment.Insulation)
                 {
-                    double width = MyUnit.CovertFromAPI(DisplayUnitType.DUT_METERS, element.Width);
+                    double width = MyUnit.CovertFromAPI(DisplayUnitType.DUT_METERS, layer.Width);
                     double Csph_p_cm = 0;
                     double densityMaterial = 0d;
-                    Material material = CollectorUtils.GetElement(document, element.MaterialId) as Material;
+                    Material material = CollectorUtils.GetElement(document, layer.MaterialId) as Material;
                     if (material == null)
                     {
                         debug += " [no such material - exit]; ";

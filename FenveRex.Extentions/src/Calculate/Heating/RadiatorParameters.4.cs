@@ -165,8 +165,7 @@ namespace FenveRex.Extentions.Calculate.Heating
         {
             try
             {
-                string t = temperatureValues;
-                string[] v = t.Split(';');
+                string[] v = temperatureValues.Split(';');
                 return Double.Parse(v[2]);
             }
             catch (Exception e)

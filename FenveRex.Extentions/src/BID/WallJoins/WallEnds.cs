@@ -428,9 +428,7 @@ namespace FenveRex.Extentions.BID.WallJoins
                         // direction, meaning the joined wall is straight ahead of this end.
                         if (dirVector.IsAlmostEqualTo(wallVector) || dirVector.IsAlmostEqualTo(wallVector.Negate()))
                         {
-                            double dd = GetGapDistanceBetweenWalls(wall, w, endType, iwet.EndType, uiApp);
-
-                            return dd;
+                            return GetGapDistanceBetweenWalls(wall, w, endType, iwet.EndType, uiApp);
                         }
                         else
                         {
@@ -450,13 +448,11 @@ namespace FenveRex.Extentions.BID.WallJoins
                                         if (ptProject != null)
                                         {
                                             dirVector = VectorUtils.GetVector(pt, ptProject);
-                                            wallVector = ((lc.Curve as Curve) as Line).Direction;
+                                            wallVector = (lc.Curve as Line).Direction;
 
                                             if (dirVector.IsAlmostEqualTo(wallVector) || dirVector.IsAlmostEqualTo(wallVector.Negate()))
                                             {
-                                                double dd = GetGapDistanceBetweenWalls(wall, w, endType, iwet.EndType, uiApp);
-
-                                                return dd;
+                                                return GetGapDistanceBetweenWalls(wall, w, endType, iwet.EndType, uiApp);
                                             }
                                         }
                                     }

@@ -55,7 +55,7 @@ namespace FenveRex.Extentions.Calculate.Profile
                     // fail here, and the failure is ignored on purpose.
                     try
                     {
-                        var hostObjAttr = ElementInfoUtils.GetObjectTypeAsElement(hostObject as Element, null) as HostObjAttributes;
+                        var hostObjAttr = ElementInfoUtils.GetObjectTypeAsElement(hostObject, null) as HostObjAttributes;
                         var compoundStruc = CompoundStructureLayerUtils.GetCompoundStructure(hostObjAttr);
                         compoundStruc.ClearWallSweeps(WallSweepType.Sweep);
                         compoundStruc.ClearWallSweeps(WallSweepType.Reveal);
@@ -175,7 +175,7 @@ namespace FenveRex.Extentions.Calculate.Profile
                 {
                     try
                     {
-                        var hostObjAttr = ElementInfoUtils.GetObjectTypeAsElement(hostObject as Element, null) as HostObjAttributes;
+                        var hostObjAttr = ElementInfoUtils.GetObjectTypeAsElement(hostObject, null) as HostObjAttributes;
                         var compoundStruc = CompoundStructureLayerUtils.GetCompoundStructure(hostObjAttr);
                         compoundStruc.ClearWallSweeps(WallSweepType.Sweep);
                         compoundStruc.ClearWallSweeps(WallSweepType.Reveal);
@@ -317,8 +317,7 @@ namespace FenveRex.Extentions.Calculate.Profile
                                         // The merged line runs from the first line's start to the
                                         // second line's end, and it becomes the new running
                                         // segment so that chains of more than two lines merge too.
-                                        var newLine = LineUtils.NewLine(CurveUtils.GetEndPoint(c_ant, 0), CurveUtils.GetEndPoint(c, 1), true);
-                                        c_ant = newLine;
+                                        c_ant = LineUtils.NewLine(CurveUtils.GetEndPoint(c_ant, 0), CurveUtils.GetEndPoint(c, 1), true);
                                     }
                                     else
                                     {
@@ -389,7 +388,7 @@ namespace FenveRex.Extentions.Calculate.Profile
             var lst = new List<XYZ>();
             try
             {
-                var maxY = double.MinValue;
+                var maxZ = double.MinValue;
                 var pointsAndFaces = new Dictionary<double, List<XYZ>>();
 
                 if (profile != null)
@@ -405,16 +404,16 @@ namespace FenveRex.Extentions.Calculate.Profile
                                 {
                                     if (point != null)
                                     {
-                                        if (point.Z > maxY)
+                                        if (point.Z > maxZ)
                                         {
-                                            maxY = point.Z;
+                                            maxZ = point.Z;
                                             // Each new maximum gets its own key, so the last entry
                                             // added holds the top Z. If the same point appears at
                                             // the end of one curve and the start of the next, it
                                             // is listed twice.
                                             pointsAndFaces.Add(point.Z, new List<XYZ> { point });
                                         }
-                                        else if (point.Z == maxY)
+                                        else if (point.Z == maxZ)
                                         {
                                             pointsAndFaces[point.Z].Add(point);
                                         }
@@ -430,8 +429,7 @@ namespace FenveRex.Extentions.Calculate.Profile
                     {
                         // Last() depends on the Dictionary keeping insertion order when no keys
                         // are removed. This is not guaranteed by contract.
-                        var p = pointsAndFaces.Last();
-                        return p.Value;
+                        return pointsAndFaces.Last().Value;
                     }
                 }
             }
@@ -449,7 +447,7 @@ namespace FenveRex.Extentions.Calculate.Profile
             var lst = new List<XYZ>();
             try
             {
-                var maxY = double.MinValue;
+                var maxZ = double.MinValue;
                 var pointsAndFaces = new Dictionary<double, List<XYZ>>();
 
                 if (profile != null)
@@ -466,12 +464,12 @@ namespace FenveRex.Extentions.Calculate.Profile
                                     if (point != null)
                                     {
                                         var iPoint = t.Inverse.OfPoint(point);
-                                        if (iPoint.Z > maxY)
+                                        if (iPoint.Z > maxZ)
                                         {
-                                            maxY = iPoint.Z;
+                                            maxZ = iPoint.Z;
                                             pointsAndFaces.Add(iPoint.Z, new List<XYZ> { iPoint });
                                         }
-                                        else if (iPoint.Z == maxY)
+                                        else if (iPoint.Z == maxZ)
                                         {
                                             pointsAndFaces[iPoint.Z].Add(iPoint);
                                         }
@@ -485,8 +483,7 @@ namespace FenveRex.Extentions.Calculate.Profile
 
                     if (pointsAndFaces.Count > 0)
                     {
-                        var p = pointsAndFaces.Last();
-                        return p.Value;
+                        return pointsAndFaces.Last().Value;
                     }
                 }
             }
@@ -523,8 +520,7 @@ namespace FenveRex.Extentions.Calculate.Profile
                 }
                 if (sumXYZ != null)
                 {
-                    var newXYZ2 = sumXYZ / count;
-                    return newXYZ2;
+                    return sumXYZ / count;
                 }
             }
             catch

@@ -52,7 +52,7 @@ namespace FenveRex.Extentions.Calculate.Profile
             {
                 //Get openings(doors or windows) in the wall. 
                 //They can interfere with CompoundStructureLayerindex if openings are not deleted
-                IList<ElementId> lstOfOpenIds = ((HostObject)wall).FindInserts(true, true, true, true);
+                IList<ElementId> lstOfOpenIds = wall.FindInserts(true, true, true, true);
 
                 // crvArr keeps its own copy of the edge curves so the merge step can work on it by
                 // ref without touching outputC.
@@ -310,7 +310,7 @@ namespace FenveRex.Extentions.Calculate.Profile
             {
                 //Get openings(doors or windows) in the wall. 
                 //They can interfere with CompoundStructureLayerindex if openings are not deleted
-                IList<ElementId> lstOfOpenIds = ((HostObject)wall).FindInserts(true, true, true, true);
+                IList<ElementId> lstOfOpenIds = wall.FindInserts(true, true, true, true);
 
                 CurveArray crvArr = new CurveArray();
 
@@ -936,12 +936,12 @@ namespace FenveRex.Extentions.Calculate.Profile
         /// </summary>
         private static List<Curve> RecalculateProfileBottomCurves(HostObjectProfileInLayer wallsProfile, List<Curve> profileBottomCurves, Document doc)
         {
-            List<Curve> f = profileBottomCurves;
+            List<Curve> bottomCurves = profileBottomCurves;
             try
             {
                 if (wallsProfile.Profile.Size != wallsProfile.ProfileWithOpenings.Size)
                 {
-                    f = new List<Curve>();
+                    bottomCurves = new List<Curve>();
                     foreach (Curve profileC in wallsProfile.ProfileWithOpenings)
                     {
                         foreach (Curve bottomC in profileBottomCurves)
@@ -951,7 +951,7 @@ namespace FenveRex.Extentions.Calculate.Profile
                             // are dropped. A curve that matches two bottom curves is added twice.
                             if (result == SetComparisonResult.Equal)
                             {
-                                f.Add(profileC);
+                                bottomCurves.Add(profileC);
                             }
                         }
                     }
@@ -960,7 +960,7 @@ namespace FenveRex.Extentions.Calculate.Profile
             catch
             {
             }
-            return f;
+            return bottomCurves;
         }
 
         /// <summary>
@@ -973,8 +973,7 @@ namespace FenveRex.Extentions.Calculate.Profile
             {
                 if (c != null)
                 {
-                    double aaa = (CurveUtils.GetEndPoint(c, 0).Z + CurveUtils.GetEndPoint(c, 1).Z) / 2;
-                    return aaa;
+                    return (CurveUtils.GetEndPoint(c, 0).Z + CurveUtils.GetEndPoint(c, 1).Z) / 2;
                 }
             }
             catch { }

@@ -25,9 +25,9 @@ namespace FenveRex.Extentions.Common
         // The category the defaults are read for (SetCategoryData); -1 for none.
         private int _categoryId = -1;
 
-        public DefaultConfigurationControler(IMulticonfigurationController elementInfoControler, string folder)
+        public DefaultConfigurationControler(IMulticonfigurationController multiconfigurationController, string folder)
         {
-            _multiconfigurationController = elementInfoControler;
+            _multiconfigurationController = multiconfigurationController;
             _folder = folder;
         }
         /// <summary>

@@ -32,11 +32,11 @@ namespace FenveRex.Extentions.Common
       formShowData.InitGridContextMenuStrip(formShowData);
       // The delete item is added after the form is shown, presumably once the grid context menu
       // created by InitGridContextMenuStrip exists.
-      formShowData.ShowDataAfterShown += new System.EventHandler(CheckParametersValuesAll_ShowDataAfterShown);
+      formShowData.ShowDataAfterShown += new System.EventHandler(FormShowData_ShowDataAfterShown);
       formShowData.ShowDialog();
     }
 
-    private void CheckParametersValuesAll_ShowDataAfterShown(object sender, System.EventArgs e)
+    private void FormShowData_ShowDataAfterShown(object sender, System.EventArgs e)
     {
       var form = sender as FormShowData;
       if (form != null)

@@ -42,19 +42,19 @@ namespace FenveRex.Extentions.Common.Openings
                 }
                 else
                 {
-                    bool found = true;
+                    bool notFound = true;
 
                     foreach (var item in dElementPairs[oElementPair.CuttingElement.Id])
                     {
                         if (item == oElementPair.HostElement.Id)
                         {
                             elementsToDelete.Add(oElementPair);
-                            found = false;
+                            notFound = false;
                             break;
                         }
                     }
 
-                    if (found)
+                    if (notFound)
                     {
                         dElementPairs[oElementPair.CuttingElement.Id].Add(oElementPair.HostElement.Id);
                     }

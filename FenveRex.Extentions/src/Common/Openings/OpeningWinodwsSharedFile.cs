@@ -186,10 +186,10 @@ namespace FenveRex.Extentions.Common.Openings
                                         }
                                         // Window dimensions are converted to internal units before
                                         // being written as instance width and height.
-                                        double w1 = MyUnit.CovertToAPI(openingWdim, currentDocument, UnitType.UT_Length);
-                                        double w2 = MyUnit.CovertToAPI(openingHdim, currentDocument, UnitType.UT_Length);
-                                        ParameterUtils.SetParameterValue(createdOpening, BuiltInParameter.FAMILY_HEIGHT_PARAM, w2);
-                                        ParameterUtils.SetParameterValue(createdOpening, BuiltInParameter.FAMILY_WIDTH_PARAM, w1);
+                                        double width = MyUnit.CovertToAPI(openingWdim, currentDocument, UnitType.UT_Length);
+                                        double height = MyUnit.CovertToAPI(openingHdim, currentDocument, UnitType.UT_Length);
+                                        ParameterUtils.SetParameterValue(createdOpening, BuiltInParameter.FAMILY_HEIGHT_PARAM, height);
+                                        ParameterUtils.SetParameterValue(createdOpening, BuiltInParameter.FAMILY_WIDTH_PARAM, width);
                                         try
                                         {
                                             createdOpening.MoveElement(XYZ.Zero);
@@ -342,10 +342,10 @@ namespace FenveRex.Extentions.Common.Openings
                                     {
 
                                     }
-                                    double w1 = MyUnit.CovertToAPI(openingWdim, currentDocument, UnitType.UT_Length);
-                                    double w2 = MyUnit.CovertToAPI(openingHdim, currentDocument, UnitType.UT_Length);
-                                    ParameterUtils.SetParameterValue(createdOpening, BuiltInParameter.FAMILY_HEIGHT_PARAM, w2);
-                                    ParameterUtils.SetParameterValue(createdOpening, BuiltInParameter.FAMILY_WIDTH_PARAM, w1);
+                                    double width = MyUnit.CovertToAPI(openingWdim, currentDocument, UnitType.UT_Length);
+                                    double height = MyUnit.CovertToAPI(openingHdim, currentDocument, UnitType.UT_Length);
+                                    ParameterUtils.SetParameterValue(createdOpening, BuiltInParameter.FAMILY_HEIGHT_PARAM, height);
+                                    ParameterUtils.SetParameterValue(createdOpening, BuiltInParameter.FAMILY_WIDTH_PARAM, width);
                                     try
                                     {
                                         createdOpening.MoveElement(XYZ.Zero);
@@ -454,7 +454,7 @@ namespace FenveRex.Extentions.Common.Openings
                                         // none of the recorded openings for it still exist as
                                         // elements. A single surviving opening sets it false, and
                                         // the pair is not proposed again.
-                                        bool existsOpenings = true;
+                                        bool needsOpening = true;
                                         if (existingOpenings.Any(x => x.formOpeningFromUID == linkedWindow.UniqueId))
                                         {
                                             var fil = existingOpenings.FindAll(x => x.formOpeningFromUID == linkedWindow.UniqueId);
@@ -463,16 +463,16 @@ namespace FenveRex.Extentions.Common.Openings
                                                 var tt = NordeMex.ElementUtils.CollectorUtils.GetElement(currentDocument, t.openingUID);
                                                 if (tt != null)
                                                 {
-                                                    existsOpenings = false;
+                                                    needsOpening = false;
 
                                                     break;
                                                 }
                                             }
                                         }
                                         else
-                                            existsOpenings = true;
+                                            needsOpening = true;
 
-                                        if (existsOpenings)
+                                        if (needsOpening)
                                         {
                                             // A fresh Guid fills both the opening id and
                                             // newOpeningUID. The element id -1 marks an opening
@@ -561,7 +561,7 @@ namespace FenveRex.Extentions.Common.Openings
 
                                 try
                                 {
-                                    bool existsOpenings = true;
+                                    bool needsOpening = true;
                                     if (existingOpenings.Any(x => x.formOpeningFromUID == linkedWindow.UniqueId))
                                     {
                                         var fil = existingOpenings.FindAll(x => x.formOpeningFromUID == linkedWindow.UniqueId);
@@ -570,16 +570,16 @@ namespace FenveRex.Extentions.Common.Openings
                                             var tt = NordeMex.ElementUtils.CollectorUtils.GetElement(currentDocument, t.openingUID);
                                             if (tt != null)
                                             {
-                                                existsOpenings = false;
+                                                needsOpening = false;
 
                                                 break;
                                             }
                                         }
                                     }
                                     else
-                                        existsOpenings = true;
+                                        needsOpening = true;
 
-                                    if (existsOpenings)
+                                    if (needsOpening)
                                     {
                                         Guid myUuid = Guid.NewGuid();
                                         string myUuidAsString = myUuid.ToString();

@@ -97,7 +97,7 @@ namespace FenveRex.Extentions.Common.Openings
                 List<string> undoAdded = new List<string>();
 
                 //collect all alone standing openings from the current document
-                List<Element> OpeningInfos = new List<Element>();
+                List<Element> candidateWindows = new List<Element>();
                 FilteredElementCollector collector = new FilteredElementCollector(_currentDocument);
                 ElementMulticategoryFilter multiCategoryFilterOpening = new ElementMulticategoryFilter(new List<BuiltInCategory>()
                 {
@@ -108,10 +108,10 @@ namespace FenveRex.Extentions.Common.Openings
                     .WherePasses(multiCategoryFilterOpening)
                     .WhereElementIsNotElementType()
                     .ToList();
-                OpeningInfos.AddRange(standingOpenings);
+                candidateWindows.AddRange(standingOpenings);
                 // Nested windows are filtered out so that only standalone windows and doors count
                 // as candidates for new openings.
-                OpeningInfos = CommonOpening.FilterOutNestedWindows(OpeningInfos);
+                candidateWindows = CommonOpening.FilterOutNestedWindows(candidateWindows);
 
 
                 // With links selected, stored info comes from the linked documents. Without them
@@ -123,7 +123,7 @@ namespace FenveRex.Extentions.Common.Openings
                 }
                 else
                 {
-                    allOpenings = _openingsPersistance.GetAllOpeningInfo(OpeningInfos);
+                    allOpenings = _openingsPersistance.GetAllOpeningInfo(candidateWindows);
 
                     List<OpeningInfo> ListAllLocal = _openingsPersistance.GetAllOpeningInfoWithLocalWindow();
                     foreach (var opInfo in ListAllLocal)
@@ -198,7 +198,7 @@ namespace FenveRex.Extentions.Common.Openings
                     // These two rows replace the ones built above. Every column set on the earlier
                     // rows is set again here.
                     ElementInfoCS oppening = new ElementInfoCS(opening, true);
-                    ElementInfoCS window = new ElementInfoCS(wall, true);
+                    ElementInfoCS wallInfo = new ElementInfoCS(wall, true);
                     try
                     {
                         row = DataTableXml.NewRow();
@@ -309,7 +309,7 @@ namespace FenveRex.Extentions.Common.Openings
                                     // A window that already has a tracked opening is dropped from
                                     // the local candidate list, so it is not proposed again as a
                                     // new opening.
-                                    OpeningInfos.RemoveAll(x => x.Id == opening.Id);
+                                    candidateWindows.RemoveAll(x => x.Id == opening.Id);
                                 }
                                 catch
                                 {
@@ -394,15 +394,15 @@ namespace FenveRex.Extentions.Common.Openings
 
 
                         result.Add(new Tuple<ElementInfoCS, DataRow>(oppening, row));
-                        if (window != null && window.Element != null)
+                        if (wallInfo != null && wallInfo.Element != null)
                         {
                             ElementRelations.Rows.Add(item.openingUID, wall.UniqueId);
                             // Each wall gets only one row, even when it cuts several openings. The
                             // relation still records every opening for that wall.
                             if (!result.Any(x => x.Item1.Element.UniqueId == wall.UniqueId))
                             {
-                                rowOpeningCuttingFace[GlobalConstantsBid.ColumnName_UNIQUE_ID] = window.Element.UniqueId;
-                                result.Add(new Tuple<ElementInfoCS, DataRow>(window, rowOpeningCuttingFace));
+                                rowOpeningCuttingFace[GlobalConstantsBid.ColumnName_UNIQUE_ID] = wallInfo.Element.UniqueId;
+                                result.Add(new Tuple<ElementInfoCS, DataRow>(wallInfo, rowOpeningCuttingFace));
                             }
                         }
                     }
@@ -422,7 +422,7 @@ namespace FenveRex.Extentions.Common.Openings
                 }
                 else
                 {
-                    allCurrentlyUsedWindows = OpeningInfos;
+                    allCurrentlyUsedWindows = candidateWindows;
                     allCurrentlyUsedWindows = CommonOpening.FilterOutOpeningInfo(allCurrentlyUsedWindows, allOpenings);
                     allCurrentlyUsedWindows.AddRange(toRemoveOpenings);
                 }
@@ -457,19 +457,18 @@ namespace FenveRex.Extentions.Common.Openings
 
                     try
                     {
-                        bool isExisting = true;
-                        // The wall row is added only if no row for that wall exists yet. Despite
-                        // its name, isExisting is true when the wall is not already present.
+                        bool isNewWall = true;
+                        // The wall row is added only if no row for that wall exists yet.
                         foreach (var tuple in result)
                         {
                             if (tuple != null && tuple.Item1 != null && tuple.Item1.Element != null &&
                                 tuple.Item1.Element.UniqueId == cuttingFace.UniqueId)
                             {
-                                isExisting = false;
+                                isNewWall = false;
                             }
                         }
 
-                        if (isExisting)
+                        if (isNewWall)
                         {
                             result.Add(new Tuple<ElementInfoCS, DataRow>(new ElementInfoCS(cuttingFace, true), row));
                         }
@@ -579,10 +578,10 @@ namespace FenveRex.Extentions.Common.Openings
                         {
                             if (window != null)
                             {
-                                string errorInsetion = "";
+                                string lastSymbol = "";
                                 if (HasCorrectSizeInfo(window)) // new window with valid size info - insert opening
                                 {
-                                    FamilyInstance o = OpeningWinodwsSharedFile.InsertOpening(currentDoc, selectedLinkedDocumentInformationData, openingFs, null, ref errorInsetion,
+                                    FamilyInstance o = OpeningWinodwsSharedFile.InsertOpening(currentDoc, selectedLinkedDocumentInformationData, openingFs, null, ref lastSymbol,
                                         _openingsPersistance, window, ref oi);
                                     if (o != null)
                                     {
@@ -833,12 +832,12 @@ namespace FenveRex.Extentions.Common.Openings
 
                     // A true result means the size already matches, so FixDimension runs only on a
                     // mismatch.
-                    var isWrongDimension = CommonOpening.CheckIfExistsGoodOpening(window, new List<Element>() { opening });
+                    var isGoodDimension = CommonOpening.CheckIfExistsGoodOpening(window, new List<Element>() { opening });
                     Transaction t = new Transaction(currentDoc, "a");
                     t.Start();
                     try
                     {
-                        if (!isWrongDimension)
+                        if (!isGoodDimension)
                         {
                             FixDimension(opening, window);
                             DataRow r = elementBrowser.bidBrowser.GetAditionalInfoDataRowUniqueID(elementBrowser.bidBrowser.AdditionalInfo, oi.openingUID);
@@ -981,8 +980,8 @@ namespace FenveRex.Extentions.Common.Openings
                     {
                         if (window != null)
                         {
-                            string errorInsetion = "";
-                            FamilyInstance o = OpeningWinodwsSharedFile.InsertOpening(currentDoc, selectedLinkedDocumentInformationData, openingFs, null, ref errorInsetion, _openingsPersistance, window, ref oi);
+                            string lastSymbol = "";
+                            FamilyInstance o = OpeningWinodwsSharedFile.InsertOpening(currentDoc, selectedLinkedDocumentInformationData, openingFs, null, ref lastSymbol, _openingsPersistance, window, ref oi);
                             if (o != null)
                             {
                                 elementBrowser.bidBrowser.MAIN_DATATABLE_DeleteByID(oi.newOpeningUID);
@@ -1041,8 +1040,8 @@ namespace FenveRex.Extentions.Common.Openings
                     {
                         if (window != null)
                         {
-                            string errorInsetion = "";
-                            FamilyInstance o = OpeningWinodwsSharedFile.InsertOpening(currentDoc, selectedLinkedDocumentInformationData, openingFs, null, ref errorInsetion,
+                            string lastSymbol = "";
+                            FamilyInstance o = OpeningWinodwsSharedFile.InsertOpening(currentDoc, selectedLinkedDocumentInformationData, openingFs, null, ref lastSymbol,
                                 _openingsPersistance, window, ref oi);
                             if (o != null)
                             {
@@ -1247,8 +1246,8 @@ namespace FenveRex.Extentions.Common.Openings
                     symbol = CommonOpening.FindFamilySymbolInFamily(((FamilyInstance)opening).Symbol.Family, W, H, _currentDocument);
                     if (symbol == null)
                     {
-                        string errorMessageNewType = "";
-                        CommonOpening.CreateNewType(_currentDocument, ((FamilyInstance)opening).Symbol, null, ref errorMessageNewType,
+                        string lastSymbol = "";
+                        CommonOpening.CreateNewType(_currentDocument, ((FamilyInstance)opening).Symbol, null, ref lastSymbol,
                                   window, W, H, ref symbol);
                     }
                     if (symbol != null)

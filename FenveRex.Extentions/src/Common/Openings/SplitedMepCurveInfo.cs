@@ -80,7 +80,7 @@ namespace FenveRex.Extentions.Common.Openings
                     splitedMepCurvesInfo = new List<SplitedMepCurveInfo>();
                 }
 
-                var add = false;
+                var found = false;
 
                 foreach (var pipeInfo in splitedMepCurvesInfo)
                 {
@@ -89,12 +89,12 @@ namespace FenveRex.Extentions.Common.Openings
                                 pipeInfo.mainMepCurve.UniqueId == splitedMepCurveInfo.mainMepCurve.UniqueId)
                     {
                         pipeInfo.splitedParts = splitedMepCurveInfo.splitedParts;
-                        add = true;
+                        found = true;
                         break;
                     }
                 }
 
-                if (!add)
+                if (!found)
                 {
                     splitedMepCurvesInfo.Add(splitedMepCurveInfo);
                 }

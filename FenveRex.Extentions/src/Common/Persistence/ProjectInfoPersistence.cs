@@ -198,13 +198,13 @@ namespace FenveRex.Extentions.Common.Persistence
         /// drop its row later. The id is read before deletion because the element can't be used
         /// afterwards.
         /// </summary>
-        public void DeleteElement(Element radiator, ref List<string> deletedUids)
+        public void DeleteElement(Element element, ref List<string> deletedUids)
         {
             try
             {
 
-                string uid = radiator.UniqueId;
-                DocumentUtils.DeleteElement(radiator);
+                string uid = element.UniqueId;
+                DocumentUtils.DeleteElement(element);
                 deletedUids.Add(uid);
             }
             catch (Exception ex)

@@ -263,8 +263,8 @@ namespace FenveRex.Extentions.Common.Openings.Controllers
 
                 // Change types come from the grid's selected cells, so a row counts once however
                 // many of its cells are selected.
-                List<ElementChangeType> elementPairs = GetSelectedChangeTypes();
-                bool isChangeNeeded = IsChangeNeeded(elementPairs);
+                List<ElementChangeType> changeTypes = GetSelectedChangeTypes();
+                bool isChangeNeeded = IsChangeNeeded(changeTypes);
                 if (isChangeNeeded)
                 {
                     if (comparingNeededWithReal)
@@ -407,8 +407,8 @@ namespace FenveRex.Extentions.Common.Openings.Controllers
                             // throws on the cast, and the per-row catch drops just that row.
                             if (!(row.Cells[GlobalParametersOpenings.ChangeTypeOpeningFiledName].Value is System.DBNull))
                             {
-                                ElementChangeType elementPair = (ElementChangeType)row.Cells[GlobalParametersOpenings.ChangeTypeOpeningFiledName].Value;
-                                result.Add(elementPair);
+                                ElementChangeType changeType = (ElementChangeType)row.Cells[GlobalParametersOpenings.ChangeTypeOpeningFiledName].Value;
+                                result.Add(changeType);
                             }
                         }
 
@@ -424,14 +424,14 @@ namespace FenveRex.Extentions.Common.Openings.Controllers
         /// <summary>
         /// True as soon as any selected change type counts as changed. An empty list gives false.
         /// </summary>
-        private bool IsChangeNeeded(List<ElementChangeType> elementPairs)
+        private bool IsChangeNeeded(List<ElementChangeType> changeTypes)
         {
             bool result = false;
             try
             {
-                foreach (var elementPair in elementPairs)
+                foreach (var changeType in changeTypes)
                 {
-                    if (ElementChangeTypeUtils.IsChangedChangeType(elementPair))
+                    if (ElementChangeTypeUtils.IsChangedChangeType(changeType))
                     {
                         return true;
                     }

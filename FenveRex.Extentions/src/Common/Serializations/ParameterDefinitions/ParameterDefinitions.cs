@@ -365,9 +365,9 @@ namespace FenveRex.Extentions.Common.Serializations.ParameterDefinitions
                                     // Library values are given in ValueDUT and converted to
                                     // internal units. For example, 20 with DUT_CELSIUS is stored
                                     // as about 293.15 K.
-                                    var valueInt = Convert.ToDouble(o.Item2.Value);
+                                    var valueDouble = Convert.ToDouble(o.Item2.Value);
                                     var newValue = MyUnit
-                                        .CovertToAPI(valueInt, o.Item2.ValueDUT);
+                                        .CovertToAPI(valueDouble, o.Item2.ValueDUT);
                                     parameter.Set(newValue);
                                     break;
                             }

@@ -31,10 +31,10 @@ namespace FenveRex.Extentions.Common
                 {
                     if (tray.ConnectorManager != null)
                     {
-                        Autodesk.Revit.DB.ConnectorManager pipeConnetorManager = tray.ConnectorManager;
-                        if (pipeConnetorManager.Connectors != null && pipeConnetorManager.Connectors.Size > 0)
+                        Autodesk.Revit.DB.ConnectorManager connectorManager = tray.ConnectorManager;
+                        if (connectorManager.Connectors != null && connectorManager.Connectors.Size > 0)
                         {
-                            Autodesk.Revit.DB.ConnectorSet connectSet = pipeConnetorManager.Connectors;
+                            Autodesk.Revit.DB.ConnectorSet connectSet = connectorManager.Connectors;
                             foreach (Autodesk.Revit.DB.Connector conn in connectSet)
                             {
                                 if (conn != null)
@@ -55,10 +55,10 @@ namespace FenveRex.Extentions.Common
                 {
                     if (pipe.ConnectorManager != null)
                     {
-                        Autodesk.Revit.DB.ConnectorManager pipeConnetorManager = pipe.ConnectorManager;
-                        if (pipeConnetorManager.Connectors != null && pipeConnetorManager.Connectors.Size > 0)
+                        Autodesk.Revit.DB.ConnectorManager connectorManager = pipe.ConnectorManager;
+                        if (connectorManager.Connectors != null && connectorManager.Connectors.Size > 0)
                         {
-                            Autodesk.Revit.DB.ConnectorSet connectSet = pipeConnetorManager.Connectors;
+                            Autodesk.Revit.DB.ConnectorSet connectSet = connectorManager.Connectors;
                             if (connectSet != null)
                             {
                                 foreach (Autodesk.Revit.DB.Connector conn in connectSet)
@@ -82,10 +82,10 @@ namespace FenveRex.Extentions.Common
                 {
                     if (duct.ConnectorManager != null)
                     {
-                        Autodesk.Revit.DB.ConnectorManager pipeConnetorManager = duct.ConnectorManager;
-                        if (pipeConnetorManager != null && pipeConnetorManager.Connectors != null && pipeConnetorManager.Connectors.Size > 0)
+                        Autodesk.Revit.DB.ConnectorManager connectorManager = duct.ConnectorManager;
+                        if (connectorManager != null && connectorManager.Connectors != null && connectorManager.Connectors.Size > 0)
                         {
-                            Autodesk.Revit.DB.ConnectorSet connectSet = pipeConnetorManager.Connectors;
+                            Autodesk.Revit.DB.ConnectorSet connectSet = connectorManager.Connectors;
                             if (connectSet != null)
                             {
                                 foreach (Autodesk.Revit.DB.Connector conn in connectSet)

@@ -149,40 +149,40 @@ namespace FenveRex.Extentions.Common
             if (DataSourceType == DataSourceDataType.DataSet)
             {
                 //create dataSet of items maneger
-                var ds = new DataSet("Data");
+                var dataSet = new DataSet("Data");
 
                 //create dataset for avaiable items
-                var dt = dataTable.Copy();
+                var availableTable = dataTable.Copy();
 
                 //create dataset for selceted items only
-                var dt_ = dt.Clone();
-                dt_.TableName = Selected_TableName;
+                var selectedTable = availableTable.Clone();
+                selectedTable.TableName = Selected_TableName;
 
                 // Values with no matching row are skipped; matched rows move out of the available
                 // copy, so each one sits in only one of the two tables.
                 foreach (var s in ValueStrings)
                 {
                     //move rows of selected items
-                    var dr2 = DataSetUtilities.GetDataRow(dt, DisplayName, s);
+                    var selectedRow = DataSetUtilities.GetDataRow(availableTable, DisplayName, s);
 
-                    if (dr2 != null)
+                    if (selectedRow != null)
                     {
-                        DataSetUtilities.MoveDataRow(ref dr2, ref dt_);
+                        DataSetUtilities.MoveDataRow(ref selectedRow, ref selectedTable);
                     }
                 }
 
-                ds.Tables.Add(dt);
-                ds.Tables.Add(dt_);
+                dataSet.Tables.Add(availableTable);
+                dataSet.Tables.Add(selectedTable);
                 // Accepting changes makes the moved rows count as unchanged rows in the new data
                 // set.
-                ds.AcceptChanges();
-                DataSet = ds;
+                dataSet.AcceptChanges();
+                DataSet = dataSet;
 
                 try
                 {
                     if (!string.IsNullOrEmpty(SortName))
                     {
-                        dt.DefaultView.Sort = SortName;
+                        availableTable.DefaultView.Sort = SortName;
                     }
                 }
                 catch { }

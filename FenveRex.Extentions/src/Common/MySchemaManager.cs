@@ -23,9 +23,9 @@ namespace FenveRex.Extentions.Common
       dataTable.Columns.Add("WriteAccessLevel");
       // Typed as Guid so the delete handler reads the identifier back from this column by name.
       dataTable.Columns.Add("GUID", typeof(System.Guid));
-      foreach (Schema it in schemas)
+      foreach (Schema schema in schemas)
       {
-        dataTable.Rows.Add(it.SchemaName, it.Documentation, it.VendorId, it.WriteAccessLevel.ToString(), it.GUID);
+        dataTable.Rows.Add(schema.SchemaName, schema.Documentation, schema.VendorId, schema.WriteAccessLevel.ToString(), schema.GUID);
       }
       var formShowData = new FormShowData(dataTable.DefaultView, "Schema Manager", DataGridViewSelectionMode.FullRowSelect,
         null, null, null, -1, new System.Drawing.Size(550, 300));

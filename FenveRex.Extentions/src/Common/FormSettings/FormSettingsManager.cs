@@ -229,13 +229,13 @@ namespace FenveRex.Extentions.Common.FormSettings
             if (Y < 0) Y = 0;
 
             // set form size back
-            int w = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width;
-            int h = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height;
+            int screenWidth = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width;
+            int screenHeight = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height;
             //
-            if ((X + Width) > w)
-                X = w - Width;
-            if ((Y + Height) > h)
-                Y = h - Height;
+            if ((X + Width) > screenWidth)
+                X = screenWidth - Width;
+            if ((Y + Height) > screenHeight)
+                Y = screenHeight - Height;
 
             // change size
             form.SuspendLayout();

@@ -373,22 +373,22 @@ namespace FenveRex.Extentions.Common.Forms
                 SetStatisticsEvent(this, null);
                 return;
             }
-            int r = 0;
+            int selectedCount = 0;
             foreach (DataGridViewRow row in dataGrid.SelectedRows)
             {
                 if (row != null && row.Visible)
-                    r++;
+                    selectedCount++;
             }
             // With a required count the label shows how many rows are still missing, e.g.
             // _maxCount 3 and 1 selected shows "- 2"; it goes negative when more than required are
             // selected.
             if (_maxCount > 0)
             {
-                _msg.Text = _rowsLeft + " - " + (_maxCount - r).ToString();
+                _msg.Text = _rowsLeft + " - " + (_maxCount - selectedCount).ToString();
             }
             else
             {
-                _msg.Text = _rowsSelected + " - " + r.ToString();
+                _msg.Text = _rowsSelected + " - " + selectedCount.ToString();
             }
         }
 

@@ -194,12 +194,12 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
                         CalculateValue.CalculateValue calculateValue = new CalculateValue.CalculateValue(parameters, arguments, StorageType.Double);
                         calculateValue.TextBoxParametersCalculateFormula.Text = formulaData.Formula;
                         calculateValue.Calculate();
-                        List<object> pvl = calculateValue.SelectedCalculatedValues;
+                        List<object> calculatedValues = calculateValue.SelectedCalculatedValues;
                         // The parameter is written only when exactly one result comes back; zero
                         // or several results leave the element unchanged.
-                        if (pvl.Count == 1)
+                        if (calculatedValues.Count == 1)
                         {
-                            double pv = Convert.ToDouble(pvl[0]);
+                            double pv = Convert.ToDouble(calculatedValues[0]);
                             ParameterUtils.SetParameterValue(element, formulaData.ParameterName, pv);
                         }
                     }
@@ -485,30 +485,30 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
         /// item stays set when only one element stores a value for it.
         /// </summary>
         private void ResetTemplateFormulaData(ref FormulaData templateFormulaData, List<FormulaData> foundFormulaData) {
-            FormulaData ff = foundFormulaData[0];
-            foreach (NormativeDataItem nm in templateFormulaData.NormativeData.NormativeDataItems) {
-                NormativeDataItem ffItem = ff.GetItem(nm.Name);
+            FormulaData firstFormulaData = foundFormulaData[0];
+            foreach (NormativeDataItem templateItem in templateFormulaData.NormativeData.NormativeDataItems) {
+                NormativeDataItem foundItem = firstFormulaData.GetItem(templateItem.Name);
                 
-                if (ffItem != null) {
-                    nm.Value = ffItem.Value;
+                if (foundItem != null) {
+                    templateItem.Value = foundItem.Value;
                 }
             }
 
             // Starts at 1 because index 0 already filled the template above. The caller only calls
             // this when the list is not empty.
             for (int i = 1; i < foundFormulaData.Count; i++) {
-                foreach (NormativeDataItem nm in templateFormulaData.NormativeData.NormativeDataItems) {
-                    if (nm.Value.HasValue == false) {
+                foreach (NormativeDataItem templateItem in templateFormulaData.NormativeData.NormativeDataItems) {
+                    if (templateItem.Value.HasValue == false) {
                         continue;
                     }
 
-                    NormativeDataItem ffItem = foundFormulaData[i].GetItem(nm.Name);
-                    if (ffItem == null || ffItem.Value.HasValue == false) {
+                    NormativeDataItem foundItem = foundFormulaData[i].GetItem(templateItem.Name);
+                    if (foundItem == null || foundItem.Value.HasValue == false) {
                         continue;
                     }
 
-                    if (Math.Abs(nm.Value.Value - ffItem.Value.Value) > 0.001) {
-                        nm.Value = null;
+                    if (Math.Abs(templateItem.Value.Value - foundItem.Value.Value) > 0.001) {
+                        templateItem.Value = null;
                     }
                 }
             }
@@ -526,9 +526,9 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
             foreach (string source in sourceNames) {
                 List<NormativeDataItem> normativeDataItems = foundNormativeDataItems0.Where(item => item.Name == source).ToList();
                 if (normativeDataItems.Count > 0) {
-                    NormativeDataItem ff = normativeDataItems[0];
-                    NormativeDataItem itemNormativeData = templateFormulaData.GetItem(ff.Name);
-                    itemNormativeData.Value = ff.Value;
+                    NormativeDataItem firstItem = normativeDataItems[0];
+                    NormativeDataItem itemNormativeData = templateFormulaData.GetItem(firstItem.Name);
+                    itemNormativeData.Value = firstItem.Value;
 
                     for (int i = 1; i < normativeDataItems.Count; i++) {
                         NormativeDataItem itemNormativeData0 = normativeDataItems[i];

@@ -107,8 +107,8 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
       {
         return;
       }
-      FormulaData formulaData2 = formulaData[0];
-      string formulaDataParameterName = formulaData2.FormulaDataParameterName;
+      FormulaData definition = formulaData[0];
+      string formulaDataParameterName = definition.FormulaDataParameterName;
       // Each element carries its own serialized formula and normative values; the file entry
       // supplies only the parameter name to read them from.
       foreach (Element element in elements)
@@ -116,15 +116,15 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
         string parameterValueString = ParameterUtils.GetParameterValueString(element, formulaDataParameterName);
         if (!string.IsNullOrEmpty(parameterValueString))
         {
-          FormulaData formulaData3 = Serializer.DeserializeXml(parameterValueString, typeof (FormulaData)) as FormulaData;
-          if (formulaData3 != null)
+          FormulaData elementFormulaData = Serializer.DeserializeXml(parameterValueString, typeof (FormulaData)) as FormulaData;
+          if (elementFormulaData != null)
           {
             Dictionary<string, object> dictionary = new Dictionary<string, object>();
             List<List<object>> values = new List<List<object>>();
             // Each normative item becomes one formula variable with a single value, in item order.
             // A duplicate Name makes Dictionary.Add throw and stops the loop for all remaining
             // elements.
-            foreach (NormativeDataItem item in formulaData3.NormativeData.NormativeDataItems)
+            foreach (NormativeDataItem item in elementFormulaData.NormativeData.NormativeDataItems)
             {
               dictionary.Add(item.Name, null);
               List<object> list = new List<object>();
@@ -132,14 +132,14 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
               values.Add(list);
             }
             var calculateValue = new CalculateValue.CalculateValue(dictionary, values, StorageType.Double);
-            calculateValue.TextBoxParametersCalculateFormula.Text = formulaData3.Formula;
+            calculateValue.TextBoxParametersCalculateFormula.Text = elementFormulaData.Formula;
             calculateValue.Calculate();
             List<object> selectedCalculatedValues = calculateValue.SelectedCalculatedValues;
             // Writes back only when the calculation yields exactly one value.
             if (selectedCalculatedValues.Count == 1)
             {
               double num = System.Convert.ToDouble(selectedCalculatedValues[0]);
-              ParameterUtils.SetParameterValue(element, formulaData3.ParameterName, num);
+              ParameterUtils.SetParameterValue(element, elementFormulaData.ParameterName, num);
             }
           }
         }
@@ -154,11 +154,11 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
     {
       try
       {
-        foreach (var it in NormativeData.NormativeDataItems)
+        foreach (var item in NormativeData.NormativeDataItems)
         {
-          if (it.Name == name)
+          if (item.Name == name)
           {
-            return it;
+            return item;
           }
         }
       }

@@ -444,24 +444,24 @@ namespace FenveRex.Extentions.Common.Normatives
         /// Returns null unless the matching table exists and holds exactly one row, so
         /// GetMonthValue can always read Rows[0].
         /// </summary>
-        public static NormativeData Init_PV_A(UIApplication _uiApp, string _libraryLocation, string parameterName)
+        public static NormativeData Init_PV_A(UIApplication uiApp, string libraryLocation, string parameterName)
         {
             try
             {
-                NormativeData cs = new NormativeData(_uiApp, _libraryLocation);
-                cs._PV_A_ParameterName = parameterName;
-                cs._dt_PV_A = cs.GetDataTableByCalculationParameterName(PV_A_FileNamePrefix, cs._PV_A_ParameterName);
-                if (cs._dt_PV_A == null)
+                NormativeData normativeData = new NormativeData(uiApp, libraryLocation);
+                normativeData._PV_A_ParameterName = parameterName;
+                normativeData._dt_PV_A = normativeData.GetDataTableByCalculationParameterName(PV_A_FileNamePrefix, normativeData._PV_A_ParameterName);
+                if (normativeData._dt_PV_A == null)
                 {
                     return null;
                 }
 
-                if (cs._dt_PV_A.Rows.Count != 1)
+                if (normativeData._dt_PV_A.Rows.Count != 1)
                 {
                     return null;
                 }
 
-                return cs;
+                return normativeData;
             }
             catch (Exception ex)
             {

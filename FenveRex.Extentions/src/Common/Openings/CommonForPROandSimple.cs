@@ -129,10 +129,10 @@ namespace FenveRex.Extentions.Common.Openings
             List<Tuple<Face, XYZ>> iFaces = new List<Tuple<Face, XYZ>>();
             foreach (var oBeamFace in beamFaces)
             {
-                List<XYZ> l = IntersectionUtils.GetIntersections(oLine, oBeamFace);
-                if (l != null && l.Count == 1)
+                List<XYZ> points = IntersectionUtils.GetIntersections(oLine, oBeamFace);
+                if (points != null && points.Count == 1)
                 {
-                    iFaces.Add(new Tuple<Face, XYZ>(oBeamFace, l[0]));
+                    iFaces.Add(new Tuple<Face, XYZ>(oBeamFace, points[0]));
                 }
             }
 
@@ -207,18 +207,18 @@ namespace FenveRex.Extentions.Common.Openings
         public static void FindOpeningInsertionData(Element oHostElement,
             ref List<Face> lFace,
             Line oLine,
-            ref List<XYZ> l)
+            ref List<XYZ> points)
         {
-            HostObject ho = oHostElement as HostObject;
-            if (ho != null)
+            HostObject hostObject = oHostElement as HostObject;
+            if (hostObject != null)
             {
                 if (oHostElement is Wall)
                 {
-                    FindOpeningInsertionDataForWall(oHostElement, ref lFace, oLine, ref l, ho);
+                    FindOpeningInsertionDataForWall(oHostElement, ref lFace, oLine, ref points, hostObject);
                 }
                 else if (oHostElement is CeilingAndFloor || oHostElement is Autodesk.Revit.DB.Floor)
                 {
-                    FindOpeningInsertionDataForCeilingOrFloor(oHostElement, ref lFace, oLine, ref l, ho);
+                    FindOpeningInsertionDataForCeilingOrFloor(oHostElement, ref lFace, oLine, ref points, hostObject);
                 }
             }
         }
@@ -226,10 +226,10 @@ namespace FenveRex.Extentions.Common.Openings
         private static void FindOpeningInsertionDataForCeilingOrFloor(Element oHostElement, 
             ref List<Face> lFace,
             Line oLine,
-            ref List<XYZ> l, HostObject ho)
+            ref List<XYZ> points, HostObject hostObject)
         {
-            List<PlanarFace> sideFacesUp = FloorUtils.GetPlanarFaces(ho, FloorUtils.LayerType.Top);
-            List<PlanarFace> sideFacesDown = FloorUtils.GetPlanarFaces(ho, FloorUtils.LayerType.Bottom);
+            List<PlanarFace> sideFacesUp = FloorUtils.GetPlanarFaces(hostObject, FloorUtils.LayerType.Top);
+            List<PlanarFace> sideFacesDown = FloorUtils.GetPlanarFaces(hostObject, FloorUtils.LayerType.Bottom);
 
             PlanarFace oFaceUp = null;
             PlanarFace oFaceDown = null;
@@ -247,9 +247,9 @@ namespace FenveRex.Extentions.Common.Openings
 
             if (oFaceUp != null && oFaceDown != null)
             {
-                l = new List<XYZ>();
-                l.Add(pFaceUp);
-                l.Add(pFaceDown);
+                points = new List<XYZ>();
+                points.Add(pFaceUp);
+                points.Add(pFaceDown);
 
                 lFace = new List<Face>();
                 lFace.Add(oFaceUp);
@@ -262,10 +262,10 @@ namespace FenveRex.Extentions.Common.Openings
         private static void FindOpeningInsertionDataForWall(Element oHostElement,
             ref List<Face> lFace, 
             Line oLine,
-            ref List<XYZ> l, HostObject ho)
+            ref List<XYZ> points, HostObject hostObject)
         {
-            List<PlanarFace> sideFacesInt = FenveRex.Extentions.BID.WallJoins.WallUtilities.GetWallSidePlanarFaces(ho, ShellLayerType.Interior);
-            List<PlanarFace> sideFacesExt = FenveRex.Extentions.BID.WallJoins.WallUtilities.GetWallSidePlanarFaces(ho, ShellLayerType.Exterior);
+            List<PlanarFace> sideFacesInt = FenveRex.Extentions.BID.WallJoins.WallUtilities.GetWallSidePlanarFaces(hostObject, ShellLayerType.Interior);
+            List<PlanarFace> sideFacesExt = FenveRex.Extentions.BID.WallJoins.WallUtilities.GetWallSidePlanarFaces(hostObject, ShellLayerType.Exterior);
 
             PlanarFace oFaceInt = null;
             PlanarFace oFaceExt = null;
@@ -283,9 +283,9 @@ namespace FenveRex.Extentions.Common.Openings
 
             if (oFaceInt != null && oFaceExt != null)
             {
-                l = new List<XYZ>();
-                l.Add(pFaceExt);
-                l.Add(pFaceInt);
+                points = new List<XYZ>();
+                points.Add(pFaceExt);
+                points.Add(pFaceInt);
 
                 lFace = new List<Face>();
                 lFace.Add(oFaceExt);
@@ -377,16 +377,16 @@ namespace FenveRex.Extentions.Common.Openings
         /// also wall can be here
         /// as usual floor case only
         /// </summary>
-        public static Face GetPointAndFaceForRoofFloor(List<Face> lFace, List<XYZ> l, ref XYZ pTmp)
+        public static Face GetPointAndFaceForRoofFloor(List<Face> lFace, List<XYZ> points, ref XYZ pTmp)
         {
             Face oFace = lFace[0];
-            if (l[0].Z >= l[1].Z)
+            if (points[0].Z >= points[1].Z)
             {
-                pTmp = l[0];
+                pTmp = points[0];
             }
             else
             {
-                pTmp = l[1];
+                pTmp = points[1];
                 if (lFace.Count > 1)
                 {
                     oFace = lFace[1];

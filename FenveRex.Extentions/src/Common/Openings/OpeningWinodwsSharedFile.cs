@@ -457,11 +457,11 @@ namespace FenveRex.Extentions.Common.Openings
                                         bool needsOpening = true;
                                         if (existingOpenings.Any(x => x.formOpeningFromUID == linkedWindow.UniqueId))
                                         {
-                                            var fil = existingOpenings.FindAll(x => x.formOpeningFromUID == linkedWindow.UniqueId);
-                                            foreach (var t in fil)
+                                            var windowOpenings = existingOpenings.FindAll(x => x.formOpeningFromUID == linkedWindow.UniqueId);
+                                            foreach (var info in windowOpenings)
                                             {
-                                                var tt = NordeMex.ElementUtils.CollectorUtils.GetElement(currentDocument, t.openingUID);
-                                                if (tt != null)
+                                                var opening = NordeMex.ElementUtils.CollectorUtils.GetElement(currentDocument, info.openingUID);
+                                                if (opening != null)
                                                 {
                                                     needsOpening = false;
 
@@ -564,11 +564,11 @@ namespace FenveRex.Extentions.Common.Openings
                                     bool needsOpening = true;
                                     if (existingOpenings.Any(x => x.formOpeningFromUID == linkedWindow.UniqueId))
                                     {
-                                        var fil = existingOpenings.FindAll(x => x.formOpeningFromUID == linkedWindow.UniqueId);
-                                        foreach (var t in fil)
+                                        var windowOpenings = existingOpenings.FindAll(x => x.formOpeningFromUID == linkedWindow.UniqueId);
+                                        foreach (var info in windowOpenings)
                                         {
-                                            var tt = NordeMex.ElementUtils.CollectorUtils.GetElement(currentDocument, t.openingUID);
-                                            if (tt != null)
+                                            var opening = NordeMex.ElementUtils.CollectorUtils.GetElement(currentDocument, info.openingUID);
+                                            if (opening != null)
                                             {
                                                 needsOpening = false;
 

@@ -140,14 +140,14 @@ namespace FenveRex.Extentions.Common.Openings
                 foreach (OpeningInfo item in allOpenings)
                 {
                     Element opening = null;
-                    Instance trNO = null;
-                    Element e = null;
+                    Instance linkInstance = null;
+                    Element window = null;
                     Element wall = null;
 
-                    // For the stored info this resolves the host wall, the source window or door
-                    // (e), the opening instance, and the link instance whose transform maps linked
+                    // For the stored info this resolves the host wall, the source window or door,
+                    // the opening instance, and the link instance whose transform maps linked
                     // coordinates into this document. Any of the four may come back null.
-                    _openingsPersistance.GetElements(item, out wall, out e, out opening, out trNO);
+                    _openingsPersistance.GetElements(item, out wall, out window, out opening, out linkInstance);
                     DataRow row = DataTableXml.NewRow();
                     DataRow rowOpeningCuttingFace = DataTableXml.NewRow();
 
@@ -177,13 +177,13 @@ namespace FenveRex.Extentions.Common.Openings
                     // skipped. Its window, if it still exists, goes back into the candidate pool
                     // so a new opening can be proposed for it. A missing source with an opening
                     // present is marked Delete and still gets rows.
-                    if (e == null || opening == null)
+                    if (window == null || opening == null)
                     {
                         if (opening == null)
                         {
-                            if (e != null && opening == null)
+                            if (window != null && opening == null)
                             {
-                                toRemoveOpenings.Add(e);
+                                toRemoveOpenings.Add(window);
                             }
                             undoDeleted.Add(item.openingUID);
                             continue;
@@ -238,32 +238,32 @@ namespace FenveRex.Extentions.Common.Openings
 
                     try
                     {
-                        if (e != null)
+                        if (window != null)
                         {
                             // A false result marks the opening as ChangeDimension. The position
                             // and host checks that follow can overwrite this with a later change
                             // type.
-                            bool sizeStatus = CommonOpening.CheckIfExistsGoodOpening(e, new List<Element>() { opening });
+                            bool sizeStatus = CommonOpening.CheckIfExistsGoodOpening(window, new List<Element>() { opening });
                             if (!sizeStatus)
                             {
                                 row[GlobalParametersOpenings.ChangeTypeOpeningFiledName] = ElementChangeType.ChangeDimension;
                             }
 
-                            XYZ windowLoc = LocationUtils.GetLocationPointPoint(e);
+                            XYZ windowLoc = LocationUtils.GetLocationPointPoint(window);
                             XYZ windowLocationPoint = windowLoc;
                             // For a linked window, its point and bounding box are mapped through
                             // the link transform. After that the corners are reordered, because a
                             // rotated transform can swap min and max.
-                            if (trNO != null)
-                                windowLocationPoint = trNO.GetTransform().OfPoint(windowLoc);
-                            var sz = e.get_BoundingBox(null);
+                            if (linkInstance != null)
+                                windowLocationPoint = linkInstance.GetTransform().OfPoint(windowLoc);
+                            var sz = window.get_BoundingBox(null);
                             var mi = sz.Min;
                             var ma = sz.Max;
-                            var face = (e as FamilyInstance).FacingOrientation;
-                            if (trNO != null)
+                            var face = (window as FamilyInstance).FacingOrientation;
+                            if (linkInstance != null)
                             {
-                                mi = trNO.GetTransform().OfPoint(sz.Min);
-                                ma = trNO.GetTransform().OfPoint(sz.Max);
+                                mi = linkInstance.GetTransform().OfPoint(sz.Min);
+                                ma = linkInstance.GetTransform().OfPoint(sz.Max);
                                 BoundingBoxUtils.FixBBoxMinMax(ref mi, ref ma);
                             }
                             // If there is no stored wall, the walls near the window are searched.
@@ -272,12 +272,12 @@ namespace FenveRex.Extentions.Common.Openings
                             // cutting-wall UID.
                             if (wall == null)
                             {
-                                face = (e as FamilyInstance).FacingOrientation;
+                                face = (window as FamilyInstance).FacingOrientation;
                                 var box = new Outline(mi, ma);
                                 // The box is expanded toward the back of the window, opposite its
                                 // facing direction, so that walls touching the window's rear face
                                 // are found.
-                                BoundingBoxUtils.ExpandBBoxTwoTimes(ref box, face.Negate(),trNO);
+                                BoundingBoxUtils.ExpandBBoxTwoTimes(ref box, face.Negate(),linkInstance);
                                 var filter = new BoundingBoxIntersectsFilter(box);
                                 var fecw = new FilteredElementCollector(_currentDocument);
                                 IList<Wall> walls = fecw.OfCategory(BuiltInCategory.OST_Walls).WhereElementIsNotElementType()
@@ -285,11 +285,11 @@ namespace FenveRex.Extentions.Common.Openings
 
                                 if(SelectedLinkedDocumentInformationData != null)
                                 {
-                                    walls = CommonOpening.GetValidWallsForLinkedWindow(walls, trNO, e);
+                                    walls = CommonOpening.GetValidWallsForLinkedWindow(walls, linkInstance, window);
                                 }
                                 else
                                 {
-                                    walls = CommonOpening.GetValidWallsForLocalWindow(walls, e);
+                                    walls = CommonOpening.GetValidWallsForLocalWindow(walls, window);
                                 }
 
                                 foreach (var wall1 in walls)
@@ -335,9 +335,9 @@ namespace FenveRex.Extentions.Common.Openings
                                     ElementChangeType.ChangeHost;
                             }
 
-                            face = (e as FamilyInstance).FacingOrientation;
+                            face = (window as FamilyInstance).FacingOrientation;
                             var boxf = new Outline(mi, ma);
-                            BoundingBoxUtils.ExpandBBoxTwoTimes(ref boxf, face.Negate(),trNO);
+                            BoundingBoxUtils.ExpandBBoxTwoTimes(ref boxf, face.Negate(),linkInstance);
                             var filterf = new BoundingBoxIntersectsFilter(boxf);
                             var fecwf = new FilteredElementCollector(_currentDocument);
                             IList<Wall> wallf = fecwf.OfCategory(BuiltInCategory.OST_Walls).WhereElementIsNotElementType()
@@ -345,11 +345,11 @@ namespace FenveRex.Extentions.Common.Openings
 
                             if (SelectedLinkedDocumentInformationData != null)
                             {
-                                wallf = CommonOpening.GetValidWallsForLinkedWindow(wallf, trNO, e);
+                                wallf = CommonOpening.GetValidWallsForLinkedWindow(wallf, linkInstance, window);
                             }
                             else
                             {
-                                wallf = CommonOpening.GetValidWallsForLocalWindow(wallf, e);
+                                wallf = CommonOpening.GetValidWallsForLocalWindow(wallf, window);
                             }
 
 
@@ -446,10 +446,10 @@ namespace FenveRex.Extentions.Common.Openings
                     row[GlobalConstantsBid.ZALTEZARowVisible_ParameterName] = false;
 
                     Element opening = null;
-                    Instance trNO = null;
+                    Instance linkInstance = null;
                     Element window = null;
                     Element cuttingFace = null;
-                    _openingsPersistance.GetElements(item, out cuttingFace, out window, out opening, out trNO);
+                    _openingsPersistance.GetElements(item, out cuttingFace, out window, out opening, out linkInstance);
                     if (cuttingFace != null)
                     {
                         row[GlobalConstantsBid.ColumnName_UNIQUE_ID] = cuttingFace.UniqueId;
@@ -565,10 +565,10 @@ namespace FenveRex.Extentions.Common.Openings
                 {
                     OpeningInfo oi = item;
                     Element opening = null;
-                    Instance trNO = null;
+                    Instance linkInstance = null;
                     Element window = null;
                     Element cuttingFace = null;
-                    _openingsPersistance.GetElements(oi, out cuttingFace, out window, out opening, out trNO);
+                    _openingsPersistance.GetElements(oi, out cuttingFace, out window, out opening, out linkInstance);
                     // A missing opening with its window present means a new opening is needed. A
                     // missing window with its opening present means the opening is deleted and its
                     // stored info dropped.
@@ -620,23 +620,23 @@ namespace FenveRex.Extentions.Common.Openings
                     }
                     var lp = LocationUtils.GetLocationPointPoint(window);
                     var lpWindow = lp;
-                    if (trNO != null)
-                        lpWindow = trNO.GetTransform().OfPoint(lp);
+                    if (linkInstance != null)
+                        lpWindow = linkInstance.GetTransform().OfPoint(lp);
                     var sz = window.get_BoundingBox(null);
                     var minSz = sz.Min;
                     var maxSz = sz.Max;
-                    if (trNO != null)
+                    if (linkInstance != null)
                     {
-                        minSz = trNO.GetTransform().OfPoint(sz.Min);
-                        maxSz = trNO.GetTransform().OfPoint(sz.Max);
+                        minSz = linkInstance.GetTransform().OfPoint(sz.Min);
+                        maxSz = linkInstance.GetTransform().OfPoint(sz.Max);
                         BoundingBoxUtils.FixBBoxMinMax(ref minSz, ref maxSz);
                     }
-                    IList<Wall> wallss = null;
+                    IList<Wall> candidateWalls = null;
                     if (cuttingFace == null)
                     {
 
                         var box = new Outline(minSz, maxSz);
-                        BoundingBoxUtils.ExpandBBoxTwoTimes(ref box, ((FamilyInstance) window).FacingOrientation.Negate(),trNO);
+                        BoundingBoxUtils.ExpandBBoxTwoTimes(ref box, ((FamilyInstance) window).FacingOrientation.Negate(),linkInstance);
                         // The expanded box is discarded here. The filter uses the raw window box,
                         // unlike the wall searches elsewhere.
                         var filter = new BoundingBoxIntersectsFilter(new Outline(minSz, maxSz));
@@ -646,25 +646,25 @@ namespace FenveRex.Extentions.Common.Openings
 
                         if (selectedLinkedDocumentInformationData != null)
                         {
-                            walls = CommonOpening.GetValidWallsForLinkedWindow(walls, trNO, window);
+                            walls = CommonOpening.GetValidWallsForLinkedWindow(walls, linkInstance, window);
                         }
                         else
                         {
                             walls = CommonOpening.GetValidWallsForLocalWindow(walls, window);
                         }
 
-                        wallss = walls;
+                        candidateWalls = walls;
                     }
                     else
                     {
                         List<Wall> walls = new List<Wall>();
                         walls.Add(cuttingFace as Wall);
-                        wallss = walls;
+                        candidateWalls = walls;
                     }
 
                     // Rehosting is only tried when exactly one wall applies. With several walls,
                     // only the size and position steps below run.
-                    if (wallss.Count == 1)
+                    if (candidateWalls.Count == 1)
                     {
                         try
                         {
@@ -673,15 +673,15 @@ namespace FenveRex.Extentions.Common.Openings
                             var host = ElementInfoCS.GetHostData(opening);
                             if (host != null && host.HostElement != null)
                             {
-                                Element targetWall = wallss[0];
-                                if (host.HostElement.Id.IntegerValue !=wallss[0].Id.IntegerValue)
+                                Element targetWall = candidateWalls[0];
+                                if (host.HostElement.Id.IntegerValue !=candidateWalls[0].Id.IntegerValue)
                                 {
                                     FixLocationAndRotation = true;
                                 }
 
                                 var face = (window as FamilyInstance).FacingOrientation;
                                 var box = new Outline(minSz, maxSz);
-                                BoundingBoxUtils.ExpandBBoxTwoTimes(ref box, face.Negate(),trNO);
+                                BoundingBoxUtils.ExpandBBoxTwoTimes(ref box, face.Negate(),linkInstance);
                                 var filter = new BoundingBoxIntersectsFilter(box);
                                 var fecw = new FilteredElementCollector(_currentDocument);
                                 IList<Wall> walls = fecw.OfCategory(BuiltInCategory.OST_Walls).WhereElementIsNotElementType()
@@ -689,17 +689,17 @@ namespace FenveRex.Extentions.Common.Openings
 
                                 if (selectedLinkedDocumentInformationData != null)
                                 {
-                                    wallss = CommonOpening.GetValidWallsForLinkedWindow(walls, trNO, window);
+                                    candidateWalls = CommonOpening.GetValidWallsForLinkedWindow(walls, linkInstance, window);
                                 }
                                 else
                                 {
-                                    wallss = CommonOpening.GetValidWallsForLocalWindow(walls, window);
+                                    candidateWalls = CommonOpening.GetValidWallsForLocalWindow(walls, window);
                                 }
 
 
 
                                 bool hostChanged = true;
-                                foreach (var w in wallss)
+                                foreach (var w in candidateWalls)
                                 {
                                     if (w != null)
                                     {
@@ -740,10 +740,10 @@ namespace FenveRex.Extentions.Common.Openings
                                             try
                                             {
                                                 var lc = LocationUtils.GetLocationCurve(targetWall);
-                                                var reult = lc.Curve.Project(lpWindow);
-                                                if (reult != null && reult.XYZPoint != null)
+                                                var projection = lc.Curve.Project(lpWindow);
+                                                if (projection != null && projection.XYZPoint != null)
                                                 {
-                                                    l = new XYZ(reult.XYZPoint.X, reult.XYZPoint.Y, lpWindow.Z);
+                                                    l = new XYZ(projection.XYZPoint.X, projection.XYZPoint.Y, lpWindow.Z);
                                                 }
                                             }
                                             catch
@@ -843,7 +843,7 @@ namespace FenveRex.Extentions.Common.Openings
                             DataRow r = elementBrowser.bidBrowser.GetAditionalInfoDataRowUniqueID(elementBrowser.bidBrowser.AdditionalInfo, oi.openingUID);
                             r[GlobalParametersOpenings.ChangeTypeOpeningFiledName] = ElementChangeType.None;
                         }
-                        foreach (var wall1 in wallss)
+                        foreach (var wall1 in candidateWalls)
                         {
 
 
@@ -971,9 +971,9 @@ namespace FenveRex.Extentions.Common.Openings
             {
                 OpeningInfo oi = item;
                 Element opening = null;
-                Instance trNO = null;
+                Instance linkInstance = null;
                 Element window = null;
-                _openingsPersistance.GetElements(oi, out window, out opening, out trNO);
+                _openingsPersistance.GetElements(oi, out window, out opening, out linkInstance);
                 if (window == null || opening == null)
                 {
                     if (opening == null)
@@ -1031,9 +1031,9 @@ namespace FenveRex.Extentions.Common.Openings
             {
                 OpeningInfo oi = item;
                 Element opening = null;
-                Instance trNO = null;
+                Instance linkInstance = null;
                 Element window = null;
-                _openingsPersistance.GetElements(oi, out window, out opening, out trNO);
+                _openingsPersistance.GetElements(oi, out window, out opening, out linkInstance);
                 if (window == null || opening == null)
                 {
                     if (opening == null)

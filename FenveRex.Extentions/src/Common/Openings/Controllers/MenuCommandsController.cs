@@ -932,11 +932,11 @@ namespace FenveRex.Extentions.Common.Openings.Controllers
         /// Recurses through the whole subtree. Rows that are deleted or detached are excluded,
         /// because reading them would fail or give stale data.
         /// </summary>
-        private void ViewGridRows(List<DataRow> t, TreeNode node)
+        private void ViewGridRows(List<DataRow> rows, TreeNode node)
         {
             foreach (TreeNode item in node.Nodes)
             {
-                ViewGridRows(t, item);
+                ViewGridRows(rows, item);
             }
 
             if (_elementBrowser.bidBrowser._treeRows.ContainsKey(node))
@@ -945,7 +945,7 @@ namespace FenveRex.Extentions.Common.Openings.Controllers
                 {
                     if (row.RowState != DataRowState.Deleted && row.RowState != DataRowState.Detached)
                     {
-                        t.Add(row);
+                        rows.Add(row);
                     }
                 }
             }

@@ -373,12 +373,12 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                             {
                                 elPair.CuttingElement.oElement = element;
                                 elPair.CuttingElement.uId = element.UniqueId;
-                                bool elSide = false;
+                                bool isIfcElement = false;
                                 if (ElementChecker.IsElementIFCElement(element, elPair))
-                                    elSide = true;
+                                    isIfcElement = true;
                                 // Pairs judged to be IFC-side elements are excluded and later
                                 // removed from Elements.
-                                if (elSide)
+                                if (isIfcElement)
                                 {
                                     outListIFCExcluded.Add(elPair);
                                 }
@@ -512,10 +512,10 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                         else
                         {
                             elementPair.CuttingElement.uId = element.UniqueId;
-                            bool elSide = false;
+                            bool isIfcElement = false;
                             if (ElementChecker.IsElementIFCElement(element, elementPair))
-                                elSide = true;
-                            if (elSide)
+                                isIfcElement = true;
+                            if (isIfcElement)
                             {
                                 outListIFCExcluded.Add(elementPair);
                             }
@@ -1359,7 +1359,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         /// <param name="cuttingCategories">Cutted categories have number not ElementID.IntegerValue but INT value of built-in categories. Like a result of BuiltInCategory Enumeration</param>
         public void FilterCuttingElements(List<int> cuttingCategories, List<int> categoriesToCut)
         {
-            List<ElementPair> cT = new List<ElementPair>();
+            List<ElementPair> toRemove = new List<ElementPair>();
 
             foreach (ElementPair pelreLiaElementPair in Elements)
             {
@@ -1388,12 +1388,12 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
 
                     if (addToList)
                     {
-                        cT.Add(pelreLiaElementPair);
+                        toRemove.Add(pelreLiaElementPair);
                     }
                 }
             }
 
-            foreach (ElementPair elPair in cT)
+            foreach (ElementPair elPair in toRemove)
             {
                 if (elPair != null)
                 {
@@ -1407,7 +1407,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         /// </summary>
         public void FilterOutLinkedElements()
         {
-            List<ElementPair> cT = new List<ElementPair>();
+            List<ElementPair> toRemove = new List<ElementPair>();
 
             foreach (ElementPair pelreLiaElementPair in Elements)
             {
@@ -1419,12 +1419,12 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
 
                     if (CutDocumentsManager.IsElementLinked(el))
                     {
-                        cT.Add(pelreLiaElementPair);
+                        toRemove.Add(pelreLiaElementPair);
                     }
                 }
             }
 
-            foreach (ElementPair elPair in cT)
+            foreach (ElementPair elPair in toRemove)
             {
                 if (elPair != null)
                 {
@@ -1438,7 +1438,7 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
         /// </summary>
         public void FilterOutElementTypesByFamilyAndTypeName(List<string> supportedTypeNames)
         {
-            List<ElementPair> cT = new List<ElementPair>();
+            List<ElementPair> toRemove = new List<ElementPair>();
 
             foreach (ElementPair pelreLiaElementPair in Elements)
             {
@@ -1453,13 +1453,13 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                         //Missing loadable family types
                         if (!supportedTypeNames.Contains(findElementTypeName))
                         {
-                            cT.Add(pelreLiaElementPair);
+                            toRemove.Add(pelreLiaElementPair);
                         }
                     }
                 }
             }
 
-            foreach (ElementPair elPair in cT)
+            foreach (ElementPair elPair in toRemove)
             {
                 if (elPair != null)
                 {

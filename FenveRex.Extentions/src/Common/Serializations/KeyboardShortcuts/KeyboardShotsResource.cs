@@ -38,8 +38,8 @@ namespace FenveRex.Extentions.Common.Serializations.KeyboardShortcuts
                 // The keyboard-shortcut file is looked up under the user's application-data folder
                 // for the running version name.
                 string rpath = app.Product +"\\";
-                string role = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
-                string rootFolder = System.IO.Path.Combine(role, @"Autodesk\Revit");
+                string appDataFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
+                string rootFolder = System.IO.Path.Combine(appDataFolder, @"Autodesk\Revit");
                 string revitVersionFolder = System.IO.Path.Combine(rootFolder, app.VersionName);
                 string KeyboardShortcuts = System.IO.Path.Combine(revitVersionFolder, @"KeyboardShortcuts.xml");
 
@@ -83,7 +83,7 @@ namespace FenveRex.Extentions.Common.Serializations.KeyboardShortcuts
         public List<string> GetShortcuts(string commandId)
         {
 
-            List<string> xx = new List<string>();
+            List<string> shortcuts = new List<string>();
 
             try
             {
@@ -94,11 +94,11 @@ namespace FenveRex.Extentions.Common.Serializations.KeyboardShortcuts
                 {
                     if (item.CommandId == commandId)
                     {
-                        if (item.Shortcuts == null) { return xx; }
+                        if (item.Shortcuts == null) { return shortcuts; }
                         // Several shortcuts for one command are stored joined by '#', for example
                         // "A#B" gives ["A", "B"].
                         string[] items = item.Shortcuts.Split('#');
-                        xx = items.ToList();
+                        shortcuts = items.ToList();
                         break;
                     }
                 }
@@ -108,7 +108,7 @@ namespace FenveRex.Extentions.Common.Serializations.KeyboardShortcuts
             }
             catch (Exception ex) { DebugUtils.WriteLine(" GetShortcuts(string commandId)  ", ex); }
 
-            return xx;
+            return shortcuts;
 
         }
 

@@ -132,35 +132,35 @@ namespace FenveRex.Extentions.Common.Serializations.ParameterDefinitions
             {
                 return;
             }
-            bool CreateparameterTypeFinish = false;
+            bool parameterCreated = false;
             foreach (var element in elements)
             {
-                Parameter element1Parameter;
+                Parameter elementParameter;
                 // This loop runs at most twice per element. If the parameter is missing, it is
                 // created once for the whole category and read again after regeneration. Later
                 // elements skip creation because the flag is already set.
                 while (true)
                 {
-                    element1Parameter = element.GetParameter(parameterName);
-                    if (CreateparameterTypeFinish || (element1Parameter != null))
+                    elementParameter = element.GetParameter(parameterName);
+                    if (parameterCreated || (elementParameter != null))
                     {
                         break;
                     }
                     CreateParameter(parameterName, category, pt, pg);
                     _document.RegenerateDocument();
-                    CreateparameterTypeFinish = true;
+                    parameterCreated = true;
                 }
                 // If the parameter is still missing after it was created, the rest of the elements
                 // are left untouched.
-                if (element1Parameter == null)
+                if (elementParameter == null)
                 {
                     break;
                 }
                 // Only empty values get the default, so values already entered on an element are
                 // kept.
-                if (!element1Parameter.HasValue)
+                if (!elementParameter.HasValue)
                 {
-                    ParameterUtils.SetParameterValue(element1Parameter, value);
+                    ParameterUtils.SetParameterValue(elementParameter, value);
                 }
             }
             if (regenerate)
@@ -266,9 +266,9 @@ namespace FenveRex.Extentions.Common.Serializations.ParameterDefinitions
                     }
                 }
             }
-            catch (Exception eeee)
+            catch (Exception ex)
             {
-                DebugUtils.WriteLine(" aaaa  ", eeee);
+                DebugUtils.WriteLine(" aaaa  ", ex);
             }
             // The outer catch does not rethrow, so the progress window is always closed, even
             // after an error.
@@ -554,13 +554,13 @@ namespace FenveRex.Extentions.Common.Serializations.ParameterDefinitions
             return false;
         }
 
-        private void AddRow(ref DataTable notFoundData, ParameterDefinition pd, string categories1,
+        private void AddRow(ref DataTable notFoundData, ParameterDefinition pd, string categories,
             string NotFoundType)
         {
             DataRow notFoundDataRow = notFoundData.NewRow();
             notFoundDataRow["ParameterDefinition"] = pd;
             notFoundDataRow["Name"] = pd.Name;
-            notFoundDataRow["Categories"] = categories1;
+            notFoundDataRow["Categories"] = categories;
             notFoundDataRow["NotFoundType"] = NotFoundType;
             notFoundData.Rows.Add(notFoundDataRow);
         }

@@ -131,11 +131,11 @@ namespace FenveRex.Extentions.Common.Serializations.RuleParameters
 
 
 
-        public void SetValueDouble(Autodesk.Revit.DB.Document _document, Autodesk.Revit.DB.UnitType unitType, double valueDouble, bool useRevitRounding = false)
+        public void SetValueDouble(Autodesk.Revit.DB.Document document, Autodesk.Revit.DB.UnitType unitType, double valueDouble, bool useRevitRounding = false)
         {
             SetDataType(typeof(double));
 
-            double q = 0;
+            double displayValue = 0;
 
             if (useRevitRounding)
             {
@@ -143,24 +143,24 @@ namespace FenveRex.Extentions.Common.Serializations.RuleParameters
                 {
                     // If the conversion fails, the raw internal value is kept as the display
                     // string, with no unit conversion.
-                    q = FenveRex.UnitUtilities.MyUnit.ConvertFromApiWithRounding(valueDouble, _document.GetUnits().GetFormatOptions(unitType).DisplayUnits, unitType, _document);
+                    displayValue = FenveRex.UnitUtilities.MyUnit.ConvertFromApiWithRounding(valueDouble, document.GetUnits().GetFormatOptions(unitType).DisplayUnits, unitType, document);
                 }
-                catch { q = valueDouble; }
+                catch { displayValue = valueDouble; }
             }
             else
             {
                 try
                 {
-                    q = MyUnit.CovertFromAPI(_document, unitType, valueDouble);
+                    displayValue = MyUnit.CovertFromAPI(document, unitType, valueDouble);
                 }
                 catch
                 {
-                    q = valueDouble;
+                    displayValue = valueDouble;
                 }
             }
 
 
-            ValueString = Convert.ToString(q);
+            ValueString = Convert.ToString(displayValue);
             // ValueDouble always keeps the unconverted internal value, and only ValueString holds
             // the display-unit value.
             ValueDouble = valueDouble;
@@ -201,16 +201,16 @@ namespace FenveRex.Extentions.Common.Serializations.RuleParameters
             {
                 Autodesk.Revit.DB.UnitType unitType1 = UnitType.Value;
 
-                double q = ValueDouble;
+                double displayValue = ValueDouble;
                 try
                 {
-                    q = MyUnit.CovertFromAPI(document, unitType1, ValueDouble);
+                    displayValue = MyUnit.CovertFromAPI(document, unitType1, ValueDouble);
                 }
                 catch { }
 
                 // Rebuilds the display string from the stored internal value, rounded to 3
                 // decimals; if conversion fails, the internal value itself is rounded.
-                ValueString = Math.Round(q, 3).ToString();
+                ValueString = Math.Round(displayValue, 3).ToString();
             }
 
         }

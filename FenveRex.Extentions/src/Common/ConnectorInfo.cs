@@ -181,8 +181,7 @@ namespace FenveRex.Extentions.Common
         /// </summary>
         public static Autodesk.Revit.DB.Connector GetConnector(Autodesk.Revit.DB.Element element, Autodesk.Revit.DB.FlowDirectionType direction)
         {
-            ConnectorInfo cInfo = new ConnectorInfo(element);
-            return cInfo.GetConnector(direction);
+            return new ConnectorInfo(element).GetConnector(direction);
         }
 
         /// <summary>

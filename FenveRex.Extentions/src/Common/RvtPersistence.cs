@@ -168,8 +168,7 @@ namespace FenveRex.Extentions.Common
         private DataView GetDataView(string key, PersistenceTypes persistenceTypes)
         {
             string tableName = persistenceTypes.ToString();
-            var dataView = DataSetUtilities.GetDataView(_dataSet.Tables[tableName], "Key", key);
-            return dataView;
+            return DataSetUtilities.GetDataView(_dataSet.Tables[tableName], "Key", key);
         }
 
         public bool SetValue(string key, PersistenceTypes persistenceTypes, object value)

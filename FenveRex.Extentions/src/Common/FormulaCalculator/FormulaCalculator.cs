@@ -59,8 +59,7 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
         static private FormulaCalculator Init(string FileName) {
             try {
                 string pathFileName = ProgramData.GetFullPath(FileName);
-                FormulaCalculator formulaCalculator = Serializer.DeserializeXml(typeof(FormulaCalculator), pathFileName, false) as FormulaCalculator;
-                return (formulaCalculator);
+                return (Serializer.DeserializeXml(typeof(FormulaCalculator), pathFileName, false) as FormulaCalculator);
             }
             catch (Exception e) {
                 NordeMex.DebugUtilities.DebugUtils.WriteLine(" Init(string FileName)  ", e);
@@ -199,8 +198,7 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
                         // or several results leave the element unchanged.
                         if (calculatedValues.Count == 1)
                         {
-                            double pv = Convert.ToDouble(calculatedValues[0]);
-                            ParameterUtils.SetParameterValue(element, formulaData.ParameterName, pv);
+                            ParameterUtils.SetParameterValue(element, formulaData.ParameterName, Convert.ToDouble(calculatedValues[0]));
                         }
                     }
                 }
@@ -311,8 +309,7 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
         private double GetParameterValue(NormativeDataItem normativeDataItem, Element element) {
             try {
                 Parameter parameter = GetParameter(normativeDataItem, element);
-                double value = parameter.AsDouble();
-                return (value);
+                return (parameter.AsDouble());
             }
             catch(Exception e) {
                 DebugUtils.WriteLine(" GetParameterValue(NormativeDataItem normativeDataItem, Element element)  ", e);
@@ -409,8 +406,7 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
                 dataGridViewDataTable.Rows.Add(dataRow);
             }
 
-            string caption = miFormulaCalculatorSetNormatives_Name;
-            FormShowData formShowData = new FormShowData(dataGridViewDataTable.DefaultView, caption, DataGridViewSelectionMode.CellSelect,
+            FormShowData formShowData = new FormShowData(dataGridViewDataTable.DefaultView, miFormulaCalculatorSetNormatives_Name, DataGridViewSelectionMode.CellSelect,
                 new bool[] { false },
                 new int[] { 10 },
                 new string[] { NormativeDataItem_ColumnName, "Name", "CalculationUnit", "Source", "Value" });
@@ -521,7 +517,7 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
         /// elements is shown and one that varies is left blank.
         /// </summary>
         private void ResetTemplateFormulaData(ref FormulaData templateFormulaData, List<NormativeDataItem> foundNormativeDataItems) {
-            IEnumerable<NormativeDataItem> foundNormativeDataItems0 = foundNormativeDataItems.Cast<NormativeDataItem>();
+            IEnumerable<NormativeDataItem> foundNormativeDataItems0 = foundNormativeDataItems;
             List<string> sourceNames = foundNormativeDataItems0.Select(item => item.Name).Distinct().ToList();
             foreach (string source in sourceNames) {
                 List<NormativeDataItem> normativeDataItems = foundNormativeDataItems0.Where(item => item.Name == source).ToList();
@@ -700,8 +696,7 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
 
         public List<FormulaData> GetFormulaData(string parameterName)
         {
-            List<FormulaData> list = this.FormulaDataList.Where(item => item.ParameterName == parameterName).ToList();
-            return (list);
+            return (this.FormulaDataList.Where(item => item.ParameterName == parameterName).ToList());
         }
 
         /// <summary>

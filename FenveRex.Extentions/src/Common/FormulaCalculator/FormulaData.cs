@@ -54,8 +54,7 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
     {
       try
       {
-        string s = Utilities.Serializer.SerializeXml(this);
-        return ParameterUtils.SetParameterValue(element, FormulaDataParameterName, s);
+        return ParameterUtils.SetParameterValue(element, FormulaDataParameterName, Utilities.Serializer.SerializeXml(this));
       }
       catch (Exception exc)
       {
@@ -75,8 +74,7 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
         string parameterValueString = ParameterUtils.GetParameterValueString(element, parameterName);
         if (!string.IsNullOrEmpty(parameterValueString))
         {
-          FormulaData formulaData = Serializer.DeserializeXml(parameterValueString, typeof (FormulaData)) as FormulaData;
-          return formulaData;
+          return Serializer.DeserializeXml(parameterValueString, typeof (FormulaData)) as FormulaData;
         }
       }
       catch (Exception exc)
@@ -94,8 +92,7 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
     {
       string fullPath = Utilities.ProgramData.GetFullPath(assembly, document, FileName);
       FormulaCalculator formulaCalculator = Serializer.DeserializeXml(typeof (FormulaCalculator), fullPath, false) as FormulaCalculator;
-      List<FormulaData> result = formulaCalculator.FormulaDataList.Where(env => env.ParameterName == parameterName).ToList();
-      return result;
+      return formulaCalculator.FormulaDataList.Where(env => env.ParameterName == parameterName).ToList();
     }
 
     public static void Calculate(System.Reflection.Assembly assembly, Document document, string FileName, string parameterName, List<Element> elements)
@@ -138,8 +135,7 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
             // Writes back only when the calculation yields exactly one value.
             if (selectedCalculatedValues.Count == 1)
             {
-              double num = System.Convert.ToDouble(selectedCalculatedValues[0]);
-              ParameterUtils.SetParameterValue(element, elementFormulaData.ParameterName, num);
+              ParameterUtils.SetParameterValue(element, elementFormulaData.ParameterName, System.Convert.ToDouble(selectedCalculatedValues[0]));
             }
           }
         }

@@ -29,8 +29,7 @@ namespace FenveRex.Extentions.Common.Normatives
     {
       try
       {
-        string normativeLibraryPath = Path.Combine(libraryPath, _subFolder);
-        return normativeLibraryPath;
+        return Path.Combine(libraryPath, _subFolder);
       }
       catch (Exception exc)
       {

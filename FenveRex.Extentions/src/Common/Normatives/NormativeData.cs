@@ -429,9 +429,7 @@ namespace FenveRex.Extentions.Common.Normatives
                 string dirNorm = Path.Combine(libraryPathNormatives, eDirName);
                 // Only .txt files in the chosen standards folder are searched for the group prefix
                 // and parameter name.
-                string file = DataReaderData.FileNameInfoData.GetFileNameByCalculationParameterName(dirNorm, "*.txt", fileGroupPrefix, parameterName);
-
-                return file;
+                return DataReaderData.FileNameInfoData.GetFileNameByCalculationParameterName(dirNorm, "*.txt", fileGroupPrefix, parameterName);
             }
             catch (Exception ex)
             {
@@ -476,9 +474,7 @@ namespace FenveRex.Extentions.Common.Normatives
             // for parameter "T" reads column "T03". A month with no such column throws, and so
             // does a cell value that is not a boxed double.
             string colName = _PV_A_ParameterName + string.Format("{0:00}", month);
-            double value = (double)_dt_PV_A.Rows[0][colName];
-
-            return value;
+            return (double)_dt_PV_A.Rows[0][colName];
         }
 
         //----------------------

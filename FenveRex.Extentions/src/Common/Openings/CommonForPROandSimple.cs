@@ -329,11 +329,9 @@ namespace FenveRex.Extentions.Common.Openings
 
         public static double GetFamilyRotateAngle(FenveRex.Extentions.InsertElements.InsertElements.MepCurveWHVectors mepWH, Autodesk.Revit.DB.FamilyInstance oFamilyInstance)
         {
-            double rotateAngle;
             try
             {
-                rotateAngle = GetFamilyRotateAngle(mepWH.WidthVector, oFamilyInstance);
-                return rotateAngle;
+                return GetFamilyRotateAngle(mepWH.WidthVector, oFamilyInstance);
             }
             catch { }
             return 0d;
@@ -542,14 +540,10 @@ namespace FenveRex.Extentions.Common.Openings
                 r22 = _object_height;
 
             //set width
-            double ddim2 = 0;
-            ddim2 = r2 * 2 + _horizontal_delta;
-            width = ddim2;
+            width = r2 * 2 + _horizontal_delta;
 
             //set height
-            double ddim1 = 0;
-            ddim1 = r22 * 2 + _vertical_d;
-            height = ddim1;
+            height = r22 * 2 + _vertical_d;
         }
         #endregion dimentions
         #region validate

@@ -59,8 +59,7 @@ namespace FenveRex.Extentions.Common.Openings
                 mepCurveInitialUID = mepCurveInitial.UniqueId; mepCurveInitialID = mepCurveInitial.Id.IntegerValue;
             }
             insertedPosition = position;
-            var typId = oHostElement.GetTypeId();
-            hostTypeId = typId.IntegerValue;
+            hostTypeId = oHostElement.GetTypeId().IntegerValue;
         }
     }
 }

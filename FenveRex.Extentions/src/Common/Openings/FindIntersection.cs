@@ -45,8 +45,7 @@ namespace FenveRex.Extentions.Common.Openings
                                                 IntersectionResult iResult = (IntersectionResult)r;
                                                 if (iResult.XYZPoint != null)
                                                 {
-                                                    var tPoint = iResult.XYZPoint;
-                                                    oPoints.Add(tPoint);
+                                                    oPoints.Add(iResult.XYZPoint);
                                                     oFaces.Add(faceE);
                                                 }
                                             }
@@ -89,8 +88,7 @@ namespace FenveRex.Extentions.Common.Openings
                                                             IntersectionResult iResult = (IntersectionResult)r;
                                                             if (iResult.XYZPoint != null)
                                                             {
-                                                                var tPoint = iResult.XYZPoint;
-                                                                oPoints.Add(tPoint);
+                                                                oPoints.Add(iResult.XYZPoint);
                                                                 oFaces.Add(faceE);
                                                             }
                                                         }

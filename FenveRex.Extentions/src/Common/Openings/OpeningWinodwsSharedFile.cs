@@ -477,8 +477,7 @@ namespace FenveRex.Extentions.Common.Openings
                                             // A fresh Guid fills both the opening id and
                                             // newOpeningUID. The element id -1 marks an opening
                                             // that has not been created yet.
-                                            Guid myUuid = Guid.NewGuid();
-                                            string myUuidAsString = myUuid.ToString();
+                                            string myUuidAsString = Guid.NewGuid().ToString();
                                             bool hasWidthHeight= CommonOpening.HasValidBuiltinWidthAndHeigthParameters(linkedWindow);
                                             newOpenings.Add(new OpeningInfo(myUuidAsString, linkedWindow.UniqueId, docnfo.instance.UniqueId,
                                                         wallFilter.UniqueId, myUuidAsString, -1, hasWidthHeight));
@@ -581,8 +580,7 @@ namespace FenveRex.Extentions.Common.Openings
 
                                     if (needsOpening)
                                     {
-                                        Guid myUuid = Guid.NewGuid();
-                                        string myUuidAsString = myUuid.ToString();
+                                        string myUuidAsString = Guid.NewGuid().ToString();
                                         bool hasWidthHeight = CommonOpening.HasValidBuiltinWidthAndHeigthParameters(linkedWindow);
                                         // "-1" marks that there is no link instance for a window
                                         // in the current model.

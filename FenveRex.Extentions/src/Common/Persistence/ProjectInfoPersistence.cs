@@ -141,8 +141,7 @@ namespace FenveRex.Extentions.Common.Persistence
         {
             try
             {
-                DataView dataView = new DataView(_dataTable, DataSetUtilities.GetString4RowFilter(Code_FieldName, CodeId), "", DataViewRowState.CurrentRows);
-                return dataView;
+                return new DataView(_dataTable, DataSetUtilities.GetString4RowFilter(Code_FieldName, CodeId), "", DataViewRowState.CurrentRows);
             }
             catch (Exception ex)
             {

@@ -100,11 +100,10 @@ namespace FenveRex.Extentions.Common.StorageClasses
         {
             this.PartTypes = new List<PartType>();
 
-            System.Predicate<FamilySymbol> filter = (x) =>
+            AllowFamilySymbolFilter = (x) =>
             {
                 return true;
             };
-            AllowFamilySymbolFilter = filter;
         }
 
     }

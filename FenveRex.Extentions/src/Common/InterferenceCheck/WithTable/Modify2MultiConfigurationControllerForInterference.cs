@@ -64,7 +64,7 @@ namespace FenveRex.Extentions.Common.InterferenceCheck.WithTable
         {
             string fileName = null;
             FormGetValue fg = new FormGetValue(_buttonSaveAs.Text, typeof(string),
-                Localization.GetString("messageEnterConfigurationName").ToString());
+                Localization.GetString("messageEnterConfigurationName"));
 
             SetSelectedValue(ref fg);
 

@@ -97,8 +97,7 @@ namespace FenveRex.Extentions.Common.Serializations.KeyboardShortcuts
                         if (item.Shortcuts == null) { return shortcuts; }
                         // Several shortcuts for one command are stored joined by '#', for example
                         // "A#B" gives ["A", "B"].
-                        string[] items = item.Shortcuts.Split('#');
-                        shortcuts = items.ToList();
+                        shortcuts = item.Shortcuts.Split('#').ToList();
                         break;
                     }
                 }

@@ -597,7 +597,7 @@ namespace FenveRex.Extentions.Common.Openings
                         {
                             if (curentForm.elementBrowser.bidBrowser.GroupFields.Contains(DataGridView.Columns[e.ColumnIndex].Name))
                             {
-                                e.CellStyle.BackColor = Color.FromArgb(255, 243, 170, 11);
+                                e.CellStyle.BackColor = GlobalColorValues.Changed;
                             }
                         }
                         else

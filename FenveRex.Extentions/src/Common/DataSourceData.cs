@@ -47,7 +47,7 @@ namespace FenveRex.Extentions.Common
             string ObjectValueName)
         {
             this.DataSet = DataSet;
-            // The first table is copied, so lookups run on the copy and the sort on line 146
+            // The first table is copied, so lookups run on the copy and the sort set below
             // applies only to the data set's own table.
             DataTable = DataSet.Tables[0].Copy();
             DataTableName = DataTable.TableName;

@@ -337,14 +337,14 @@ namespace FenveRex.Extentions.Common.Openings
             return 0d;
         }
 
-        public static double GetFamilyRotateAngle(XYZ heightVector, FamilyInstance oFamilyInstance)
+        public static double GetFamilyRotateAngle(XYZ widthVector, FamilyInstance oFamilyInstance)
         {
             double fRotateAngle = 0d;
 
             try
             {
-                fRotateAngle = PointUtils.GetXYZWithZ(oFamilyInstance.HandOrientation, 0).AngleTo(PointUtils.GetXYZWithZ(heightVector, 0));
-                double fFacingAngle = PointUtils.GetXYZWithZ(oFamilyInstance.FacingOrientation, 0).AngleTo(PointUtils.GetXYZWithZ(heightVector, 0));
+                fRotateAngle = PointUtils.GetXYZWithZ(oFamilyInstance.HandOrientation, 0).AngleTo(PointUtils.GetXYZWithZ(widthVector, 0));
+                double fFacingAngle = PointUtils.GetXYZWithZ(oFamilyInstance.FacingOrientation, 0).AngleTo(PointUtils.GetXYZWithZ(widthVector, 0));
                 if (fFacingAngle <= Math.PI / 2)
                 {
                     fRotateAngle = 2 * Math.PI - fRotateAngle;

@@ -59,8 +59,7 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
         static private FormulaCalculator Init(string FileName) {
             try {
                 string pathFileName = ProgramData.GetFullPath(FileName);
-                FormulaCalculator formulaCalculator = Serializer.DeserializeXml(typeof(FormulaCalculator), pathFileName, false) as FormulaCalculator;
-                return (formulaCalculator);
+                return (Serializer.DeserializeXml(typeof(FormulaCalculator), pathFileName, false) as FormulaCalculator);
             }
             catch (Exception e) {
                 NordeMex.DebugUtilities.DebugUtils.WriteLine(" Init(string FileName)  ", e);
@@ -194,13 +193,12 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
                         CalculateValue.CalculateValue calculateValue = new CalculateValue.CalculateValue(parameters, arguments, StorageType.Double);
                         calculateValue.TextBoxParametersCalculateFormula.Text = formulaData.Formula;
                         calculateValue.Calculate();
-                        List<object> pvl = calculateValue.SelectedCalculatedValues;
+                        List<object> calculatedValues = calculateValue.SelectedCalculatedValues;
                         // The parameter is written only when exactly one result comes back; zero
                         // or several results leave the element unchanged.
-                        if (pvl.Count == 1)
+                        if (calculatedValues.Count == 1)
                         {
-                            double pv = Convert.ToDouble(pvl[0]);
-                            ParameterUtils.SetParameterValue(element, formulaData.ParameterName, pv);
+                            ParameterUtils.SetParameterValue(element, formulaData.ParameterName, Convert.ToDouble(calculatedValues[0]));
                         }
                     }
                 }
@@ -311,8 +309,7 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
         private double GetParameterValue(NormativeDataItem normativeDataItem, Element element) {
             try {
                 Parameter parameter = GetParameter(normativeDataItem, element);
-                double value = parameter.AsDouble();
-                return (value);
+                return (parameter.AsDouble());
             }
             catch(Exception e) {
                 DebugUtils.WriteLine(" GetParameterValue(NormativeDataItem normativeDataItem, Element element)  ", e);
@@ -409,8 +406,7 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
                 dataGridViewDataTable.Rows.Add(dataRow);
             }
 
-            string caption = miFormulaCalculatorSetNormatives_Name;
-            FormShowData formShowData = new FormShowData(dataGridViewDataTable.DefaultView, caption, DataGridViewSelectionMode.CellSelect,
+            FormShowData formShowData = new FormShowData(dataGridViewDataTable.DefaultView, miFormulaCalculatorSetNormatives_Name, DataGridViewSelectionMode.CellSelect,
                 new bool[] { false },
                 new int[] { 10 },
                 new string[] { NormativeDataItem_ColumnName, "Name", "CalculationUnit", "Source", "Value" });
@@ -485,30 +481,30 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
         /// item stays set when only one element stores a value for it.
         /// </summary>
         private void ResetTemplateFormulaData(ref FormulaData templateFormulaData, List<FormulaData> foundFormulaData) {
-            FormulaData ff = foundFormulaData[0];
-            foreach (NormativeDataItem nm in templateFormulaData.NormativeData.NormativeDataItems) {
-                NormativeDataItem ffItem = ff.GetItem(nm.Name);
+            FormulaData firstFormulaData = foundFormulaData[0];
+            foreach (NormativeDataItem templateItem in templateFormulaData.NormativeData.NormativeDataItems) {
+                NormativeDataItem foundItem = firstFormulaData.GetItem(templateItem.Name);
                 
-                if (ffItem != null) {
-                    nm.Value = ffItem.Value;
+                if (foundItem != null) {
+                    templateItem.Value = foundItem.Value;
                 }
             }
 
             // Starts at 1 because index 0 already filled the template above. The caller only calls
             // this when the list is not empty.
             for (int i = 1; i < foundFormulaData.Count; i++) {
-                foreach (NormativeDataItem nm in templateFormulaData.NormativeData.NormativeDataItems) {
-                    if (nm.Value.HasValue == false) {
+                foreach (NormativeDataItem templateItem in templateFormulaData.NormativeData.NormativeDataItems) {
+                    if (templateItem.Value.HasValue == false) {
                         continue;
                     }
 
-                    NormativeDataItem ffItem = foundFormulaData[i].GetItem(nm.Name);
-                    if (ffItem == null || ffItem.Value.HasValue == false) {
+                    NormativeDataItem foundItem = foundFormulaData[i].GetItem(templateItem.Name);
+                    if (foundItem == null || foundItem.Value.HasValue == false) {
                         continue;
                     }
 
-                    if (Math.Abs(nm.Value.Value - ffItem.Value.Value) > 0.001) {
-                        nm.Value = null;
+                    if (Math.Abs(templateItem.Value.Value - foundItem.Value.Value) > 0.001) {
+                        templateItem.Value = null;
                     }
                 }
             }
@@ -521,14 +517,14 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
         /// elements is shown and one that varies is left blank.
         /// </summary>
         private void ResetTemplateFormulaData(ref FormulaData templateFormulaData, List<NormativeDataItem> foundNormativeDataItems) {
-            IEnumerable<NormativeDataItem> foundNormativeDataItems0 = foundNormativeDataItems.Cast<NormativeDataItem>();
+            IEnumerable<NormativeDataItem> foundNormativeDataItems0 = foundNormativeDataItems;
             List<string> sourceNames = foundNormativeDataItems0.Select(item => item.Name).Distinct().ToList();
             foreach (string source in sourceNames) {
                 List<NormativeDataItem> normativeDataItems = foundNormativeDataItems0.Where(item => item.Name == source).ToList();
                 if (normativeDataItems.Count > 0) {
-                    NormativeDataItem ff = normativeDataItems[0];
-                    NormativeDataItem itemNormativeData = templateFormulaData.GetItem(ff.Name);
-                    itemNormativeData.Value = ff.Value;
+                    NormativeDataItem firstItem = normativeDataItems[0];
+                    NormativeDataItem itemNormativeData = templateFormulaData.GetItem(firstItem.Name);
+                    itemNormativeData.Value = firstItem.Value;
 
                     for (int i = 1; i < normativeDataItems.Count; i++) {
                         NormativeDataItem itemNormativeData0 = normativeDataItems[i];
@@ -700,8 +696,7 @@ namespace FenveRex.Extentions.Common.FormulaCalculator
 
         public List<FormulaData> GetFormulaData(string parameterName)
         {
-            List<FormulaData> list = this.FormulaDataList.Where(item => item.ParameterName == parameterName).ToList();
-            return (list);
+            return (this.FormulaDataList.Where(item => item.ParameterName == parameterName).ToList());
         }
 
         /// <summary>

@@ -429,9 +429,7 @@ namespace FenveRex.Extentions.Common.Normatives
                 string dirNorm = Path.Combine(libraryPathNormatives, eDirName);
                 // Only .txt files in the chosen standards folder are searched for the group prefix
                 // and parameter name.
-                string file = DataReaderData.FileNameInfoData.GetFileNameByCalculationParameterName(dirNorm, "*.txt", fileGroupPrefix, parameterName);
-
-                return file;
+                return DataReaderData.FileNameInfoData.GetFileNameByCalculationParameterName(dirNorm, "*.txt", fileGroupPrefix, parameterName);
             }
             catch (Exception ex)
             {
@@ -444,24 +442,24 @@ namespace FenveRex.Extentions.Common.Normatives
         /// Returns null unless the matching table exists and holds exactly one row, so
         /// GetMonthValue can always read Rows[0].
         /// </summary>
-        public static NormativeData Init_PV_A(UIApplication _uiApp, string _libraryLocation, string parameterName)
+        public static NormativeData Init_PV_A(UIApplication uiApp, string libraryLocation, string parameterName)
         {
             try
             {
-                NormativeData cs = new NormativeData(_uiApp, _libraryLocation);
-                cs._PV_A_ParameterName = parameterName;
-                cs._dt_PV_A = cs.GetDataTableByCalculationParameterName(PV_A_FileNamePrefix, cs._PV_A_ParameterName);
-                if (cs._dt_PV_A == null)
+                NormativeData normativeData = new NormativeData(uiApp, libraryLocation);
+                normativeData._PV_A_ParameterName = parameterName;
+                normativeData._dt_PV_A = normativeData.GetDataTableByCalculationParameterName(PV_A_FileNamePrefix, normativeData._PV_A_ParameterName);
+                if (normativeData._dt_PV_A == null)
                 {
                     return null;
                 }
 
-                if (cs._dt_PV_A.Rows.Count != 1)
+                if (normativeData._dt_PV_A.Rows.Count != 1)
                 {
                     return null;
                 }
 
-                return cs;
+                return normativeData;
             }
             catch (Exception ex)
             {
@@ -476,9 +474,7 @@ namespace FenveRex.Extentions.Common.Normatives
             // for parameter "T" reads column "T03". A month with no such column throws, and so
             // does a cell value that is not a boxed double.
             string colName = _PV_A_ParameterName + string.Format("{0:00}", month);
-            double value = (double)_dt_PV_A.Rows[0][colName];
-
-            return value;
+            return (double)_dt_PV_A.Rows[0][colName];
         }
 
         //----------------------

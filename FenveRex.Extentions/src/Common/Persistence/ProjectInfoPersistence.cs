@@ -141,8 +141,7 @@ namespace FenveRex.Extentions.Common.Persistence
         {
             try
             {
-                DataView dataView = new DataView(_dataTable, DataSetUtilities.GetString4RowFilter(Code_FieldName, CodeId), "", DataViewRowState.CurrentRows);
-                return dataView;
+                return new DataView(_dataTable, DataSetUtilities.GetString4RowFilter(Code_FieldName, CodeId), "", DataViewRowState.CurrentRows);
             }
             catch (Exception ex)
             {
@@ -198,13 +197,13 @@ namespace FenveRex.Extentions.Common.Persistence
         /// drop its row later. The id is read before deletion because the element can't be used
         /// afterwards.
         /// </summary>
-        public void DeleteElement(Element radiator, ref List<string> deletedUids)
+        public void DeleteElement(Element element, ref List<string> deletedUids)
         {
             try
             {
 
-                string uid = radiator.UniqueId;
-                DocumentUtils.DeleteElement(radiator);
+                string uid = element.UniqueId;
+                DocumentUtils.DeleteElement(element);
                 deletedUids.Add(uid);
             }
             catch (Exception ex)

@@ -263,8 +263,8 @@ namespace FenveRex.Extentions.Common.Openings.Controllers
 
                 // Change types come from the grid's selected cells, so a row counts once however
                 // many of its cells are selected.
-                List<ElementChangeType> elementPairs = GetSelectedChangeTypes();
-                bool isChangeNeeded = IsChangeNeeded(elementPairs);
+                List<ElementChangeType> changeTypes = GetSelectedChangeTypes();
+                bool isChangeNeeded = IsChangeNeeded(changeTypes);
                 if (isChangeNeeded)
                 {
                     if (comparingNeededWithReal)
@@ -407,8 +407,8 @@ namespace FenveRex.Extentions.Common.Openings.Controllers
                             // throws on the cast, and the per-row catch drops just that row.
                             if (!(row.Cells[GlobalParametersOpenings.ChangeTypeOpeningFiledName].Value is System.DBNull))
                             {
-                                ElementChangeType elementPair = (ElementChangeType)row.Cells[GlobalParametersOpenings.ChangeTypeOpeningFiledName].Value;
-                                result.Add(elementPair);
+                                ElementChangeType changeType = (ElementChangeType)row.Cells[GlobalParametersOpenings.ChangeTypeOpeningFiledName].Value;
+                                result.Add(changeType);
                             }
                         }
 
@@ -424,14 +424,14 @@ namespace FenveRex.Extentions.Common.Openings.Controllers
         /// <summary>
         /// True as soon as any selected change type counts as changed. An empty list gives false.
         /// </summary>
-        private bool IsChangeNeeded(List<ElementChangeType> elementPairs)
+        private bool IsChangeNeeded(List<ElementChangeType> changeTypes)
         {
             bool result = false;
             try
             {
-                foreach (var elementPair in elementPairs)
+                foreach (var changeType in changeTypes)
                 {
-                    if (ElementChangeTypeUtils.IsChangedChangeType(elementPair))
+                    if (ElementChangeTypeUtils.IsChangedChangeType(changeType))
                     {
                         return true;
                     }
@@ -932,11 +932,11 @@ namespace FenveRex.Extentions.Common.Openings.Controllers
         /// Recurses through the whole subtree. Rows that are deleted or detached are excluded,
         /// because reading them would fail or give stale data.
         /// </summary>
-        private void ViewGridRows(List<DataRow> t, TreeNode node)
+        private void ViewGridRows(List<DataRow> rows, TreeNode node)
         {
             foreach (TreeNode item in node.Nodes)
             {
-                ViewGridRows(t, item);
+                ViewGridRows(rows, item);
             }
 
             if (_elementBrowser.bidBrowser._treeRows.ContainsKey(node))
@@ -945,7 +945,7 @@ namespace FenveRex.Extentions.Common.Openings.Controllers
                 {
                     if (row.RowState != DataRowState.Deleted && row.RowState != DataRowState.Detached)
                     {
-                        t.Add(row);
+                        rows.Add(row);
                     }
                 }
             }

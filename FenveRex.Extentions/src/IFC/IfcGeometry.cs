@@ -87,14 +87,12 @@ namespace FenveRex.Extentions.IFC
 		/// </summary>
 		public static Common.StorageClasses.Shape GetShapeForFamilySymbol(FamilySymbol familySymbol)
 		{
-			bool flag = familySymbol != null;
-			if (flag)
+			if (familySymbol != null)
 			{
 				try
 				{
 					List<Face> facesAll = FaceUtils.GetFacesAll(familySymbol);
-					bool flag2 = facesAll != null && facesAll.Count > 0;
-					if (flag2)
+					if (facesAll != null && facesAll.Count > 0)
 					{
 						InsertElementData insertElementData = null;
 						if (facesAll.Count == 4)
@@ -103,8 +101,7 @@ namespace FenveRex.Extentions.IFC
 								let cil = item as CylindricalFace
 								where (GeometryObject)cil != (GeometryObject)null
 								select item;
-							bool flag3 = cylindricalFace.Count<Face>() == 2;
-							if (flag3)
+							if (cylindricalFace.Count<Face>() == 2)
 							{
 								insertElementData = IfcGeometry.GetShape_Round_Revit(familySymbol, facesAll);
 							}
@@ -112,16 +109,14 @@ namespace FenveRex.Extentions.IFC
 								let pf = item as PlanarFace
 								where (GeometryObject)pf != (GeometryObject)null
 								select item;
-							bool flag4 = rectangularFace.Count<Face>() == 4;
-							if (flag4)
+							if (rectangularFace.Count<Face>() == 4)
 							{
 								insertElementData = IfcGeometry.GetShape_Rectangular(familySymbol, facesAll);
 							}
 						}
 						else
 						{
-							bool flag5 = facesAll.Count == 6;
-							if (flag5)
+							if (facesAll.Count == 6)
 							{
 								insertElementData = IfcGeometry.GetShape_Rectangular(familySymbol, facesAll);
 							}
@@ -130,8 +125,7 @@ namespace FenveRex.Extentions.IFC
 								insertElementData = IfcGeometry.GetShape_Round(familySymbol, facesAll);
 							}
 						}
-						bool flag6 = insertElementData != null;
-						if (flag6)
+						if (insertElementData != null)
 						{
 							return insertElementData.Shape;
 						}
@@ -177,13 +171,11 @@ namespace FenveRex.Extentions.IFC
 		{
 			double num = 0.0;
 			// The parameter set is created lazily from this document the first time it is needed.
-			bool flag = ConstantsIfc.ParameterSet == null;
-			if (flag)
+			if (ConstantsIfc.ParameterSet == null)
 			{
 				ConstantsIfc.InitDefault(doc);
 			}
-			bool flag2 = result.Category == BuiltInCategory.OST_PipeCurves;
-			if (flag2)
+			if (result.Category == BuiltInCategory.OST_PipeCurves)
 			{
 				// The stored value is per side, so it is doubled to cover both sides. The default
 				// of -1 gives a negative total, which skips the subtraction below. For example, a
@@ -192,8 +184,7 @@ namespace FenveRex.Extentions.IFC
 			}
 			else
 			{
-				bool flag3 = result.Category == BuiltInCategory.OST_DuctCurves;
-				if (flag3)
+				if (result.Category == BuiltInCategory.OST_DuctCurves)
 				{
 					switch (result.Shape)
 					{
@@ -221,20 +212,17 @@ namespace FenveRex.Extentions.IFC
 			}
 			// A category or shape that sets no thickness leaves the total at 0, so the sizes are
 			// only rounded.
-			bool flag4 = num >= 0.0;
-			if (flag4)
+			if (num >= 0.0)
 			{
 				double num2 = result.Dimention0 - num;
 				// A subtraction is kept only if the result stays above 0.001. Thick insulation
 				// therefore never drives a size to zero or below; the size is left as it was.
-				bool flag5 = num2 > 0.001;
-				if (flag5)
+				if (num2 > 0.001)
 				{
 					result.Dimention0 = num2;
 				}
 				double num3 = result.Dimention1 - num;
-				bool flag6 = num3 > 0.001;
-				if (flag6)
+				if (num3 > 0.001)
 				{
 					result.Dimention1 = num3;
 				}
@@ -265,8 +253,7 @@ namespace FenveRex.Extentions.IFC
 							foreach (Edge item3 in item2)
 							{
 								List<XYZ> list2 = item3.Tessellate().ToList();
-								bool flag = list2.Count == 2;
-								if (flag)
+								if (list2.Count == 2)
 								{
 									list.Add(new PointsPair(list2[0], list2[1]));
 								}
@@ -284,9 +271,8 @@ namespace FenveRex.Extentions.IFC
 					let dist = item.GetDistance(3)
 					orderby dist descending
 					select dist).Distinct<double>().ToList<double>();
-				bool flag2 = distances.Count != 2;
 				InsertElementData result;
-				if (flag2)
+				if (distances.Count != 2)
 				{
 					result = null;
 				}
@@ -303,8 +289,7 @@ namespace FenveRex.Extentions.IFC
 					// along the axis. For example, with lengths 1.0 and 0.6, 1.0 - 0.6 < 0.6. In
 					// that case the axis is taken from the largest group of edges that share one
 					// direction.
-					bool flag3 = distances[0] - distances[1] < distances[1];
-					if (flag3)
+					if (distances[0] - distances[1] < distances[1])
 					{
 						// Grouping is by the collinear flag (true or false), so there are at most
 						// two groups. The bigger group is taken as the axis direction.
@@ -324,8 +309,7 @@ namespace FenveRex.Extentions.IFC
 								first
 							};
 						var largestGroup = source.FirstOrDefault();
-						bool flag4 = largestGroup != null && largestGroup.firstDist != distances[0];
-						if (flag4)
+						if (largestGroup != null && largestGroup.firstDist != distances[0])
 						{
 							pointsPair = largestGroup.first;
 							xyz = (pointsPair.Point1 - pointsPair.Point0).Normalize();
@@ -342,16 +326,14 @@ namespace FenveRex.Extentions.IFC
 						XYZ xyz3 = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point1);
 						XYZ xyz4 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point0);
 						XYZ xyz5 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point1);
-						bool flag5 = lineBoundPair.Point0.DistanceTo(xyz2) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz3) < 0.001;
-						if (flag5)
+						if (lineBoundPair.Point0.DistanceTo(xyz2) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz3) < 0.001)
 						{
 							planeData.AddItem(0, plane, lineBoundPair.Point0);
 							planeData.AddItem(0, plane, lineBoundPair.Point1);
 						}
 						else
 						{
-							bool flag6 = lineBoundPair.Point0.DistanceTo(xyz4) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz5) < 0.001;
-							if (flag6)
+							if (lineBoundPair.Point0.DistanceTo(xyz4) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz5) < 0.001)
 							{
 								planeData.AddItem(1, plane2, lineBoundPair.Point0);
 								planeData.AddItem(1, plane2, lineBoundPair.Point1);
@@ -400,8 +382,7 @@ namespace FenveRex.Extentions.IFC
 					let cil = item as CylindricalFace
 					where (GeometryObject)cil != (GeometryObject)null
 					select item;
-				bool flag = enumerable.Count<Face>() == 2;
-				if (flag)
+				if (enumerable.Count<Face>() == 2)
 				{
 					List<PointsPair> list = new List<PointsPair>();
 					foreach (Face item in enumerable)
@@ -411,8 +392,7 @@ namespace FenveRex.Extentions.IFC
 							foreach (Edge item3 in item2)
 							{
 								List<XYZ> list2 = item3.Tessellate().ToList();
-								bool flag2 = list2.Count == 2;
-								if (flag2)
+								if (list2.Count == 2)
 								{
 									list.Add(new PointsPair(list2[0], list2[1]));
 								}
@@ -435,8 +415,7 @@ namespace FenveRex.Extentions.IFC
 					let pf = item as PlanarFace
 					where (GeometryObject)pf != (GeometryObject)null
 					select item;
-				bool condition = enumerable2.Count<Face>() == 2;
-				if (condition)
+				if (enumerable2.Count<Face>() == 2)
 				{
 					List<PointsPair> list4 = new List<PointsPair>();
 					foreach (Face item4 in enumerable2)
@@ -449,8 +428,7 @@ namespace FenveRex.Extentions.IFC
 								// Cap edges are arcs that tessellate to more than two points. Each
 								// is reduced to its first and last point, so those chord ends can
 								// be tested against the end planes.
-								bool flag4 = list5.Count > 2;
-								if (flag4)
+								if (list5.Count > 2)
 								{
 									list4.Add(new PointsPair(list5[0], list5[list5.Count - 1]));
 								}
@@ -466,16 +444,14 @@ namespace FenveRex.Extentions.IFC
 						XYZ xyz3 = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point1);
 						XYZ xyz4 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point0);
 						XYZ xyz5 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point1);
-						bool flag5 = lineBoundPair.Point0.DistanceTo(xyz2) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz3) < 0.001;
-						if (flag5)
+						if (lineBoundPair.Point0.DistanceTo(xyz2) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz3) < 0.001)
 						{
 							planeData.AddItem(0, plane, lineBoundPair.Point0);
 							planeData.AddItem(0, plane, lineBoundPair.Point1);
 						}
 						else
 						{
-							bool flag6 = lineBoundPair.Point0.DistanceTo(xyz4) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz5) < 0.001;
-							if (flag6)
+							if (lineBoundPair.Point0.DistanceTo(xyz4) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz5) < 0.001)
 							{
 								planeData.AddItem(1, plane2, lineBoundPair.Point0);
 								planeData.AddItem(1, plane2, lineBoundPair.Point1);
@@ -529,8 +505,7 @@ namespace FenveRex.Extentions.IFC
 							foreach (Edge item3 in item2)
 							{
 								List<XYZ> list2 = item3.Tessellate().ToList();
-								bool flag = list2.Count == 2;
-								if (flag)
+								if (list2.Count == 2)
 								{
 									list.Add(new PointsPair(list2[0], list2[1]));
 								}
@@ -549,8 +524,7 @@ namespace FenveRex.Extentions.IFC
 				double left = 0.0;
 				double dim = 0.0;
 				PointsPair pointsPair = null;
-				bool flag2 = distances.Count == 3 || distances.Count == 2;
-				if (flag2)
+				if (distances.Count == 3 || distances.Count == 2)
 				{
 					List<PointsPair> list3 = (from item in list
 						let dist = item.GetDistance(3)
@@ -558,8 +532,7 @@ namespace FenveRex.Extentions.IFC
 						select item).ToList<PointsPair>();
 					pointsPair = list3[0];
 					XYZ vector = (pointsPair.Point1 - pointsPair.Point0).Normalize();
-					bool flag3 = xyz != null;
-					if (flag3)
+					if (xyz != null)
 					{
 						vector = xyz;
 						var source = (from item in list
@@ -579,8 +552,7 @@ namespace FenveRex.Extentions.IFC
 						double pairDistance = source[0].dist;
 						foreach (double num in distances)
 						{
-							bool flag4 = Math.Abs(num - pairDistance) < 0.001;
-							if (flag4)
+							if (Math.Abs(num - pairDistance) < 0.001)
 							{
 								distances.Remove(num);
 								break;
@@ -608,16 +580,14 @@ namespace FenveRex.Extentions.IFC
 						XYZ xyz3 = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point1);
 						XYZ xyz4 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point0);
 						XYZ xyz5 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point1);
-						bool flag5 = lineBoundPair.Point0.DistanceTo(xyz2) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz3) < 0.001;
-						if (flag5)
+						if (lineBoundPair.Point0.DistanceTo(xyz2) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz3) < 0.001)
 						{
 							planeData.AddItem(0, plane, lineBoundPair.Point0);
 							planeData.AddItem(0, plane, lineBoundPair.Point1);
 						}
 						else
 						{
-							bool flag6 = lineBoundPair.Point0.DistanceTo(xyz4) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz5) < 0.001;
-							if (flag6)
+							if (lineBoundPair.Point0.DistanceTo(xyz4) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz5) < 0.001)
 							{
 								planeData.AddItem(1, plane2, lineBoundPair.Point0);
 								planeData.AddItem(1, plane2, lineBoundPair.Point1);
@@ -627,8 +597,7 @@ namespace FenveRex.Extentions.IFC
 					List<XYZ> midlePoints = planeData.GetMidlePoints();
 					// Two lengths left means two different sides. One length left means a square,
 					// so both sizes take the same value.
-					bool flag7 = distances.Count == 2;
-					if (flag7)
+					if (distances.Count == 2)
 					{
 						List<PointsPair> list5 = (from item in list
 							let dist = item.GetDistance(3)
@@ -638,15 +607,13 @@ namespace FenveRex.Extentions.IFC
 					}
 					else
 					{
-						bool flag8 = left > 0.001;
-						if (flag8)
+						if (left > 0.001)
 						{
 							dim = left;
 						}
 						else
 						{
-							bool flag9 = dim > 0.001;
-							if (flag9)
+							if (dim > 0.001)
 							{
 								left = dim;
 							}
@@ -675,8 +642,7 @@ namespace FenveRex.Extentions.IFC
 		{
 			try
 			{
-				bool flag = faces.Count == 6;
-				if (flag)
+				if (faces.Count == 6)
 				{
 					// Six faces: a unit-length ray is cast from each face centre along its normal.
 					// A face counts as a connection face if some element near the bounding box is
@@ -690,8 +656,7 @@ namespace FenveRex.Extentions.IFC
 						{
 							Face face = enumerator.Current;
 							PlanarFace planarFace = face as PlanarFace;
-							bool flag2 = (GeometryObject)planarFace != (GeometryObject)null;
-							if (flag2)
+							if ((GeometryObject)planarFace != (GeometryObject)null)
 							{
 								XYZ normal = planarFace.Normal;
 								XYZ mp = FaceUtils.GetMiddlePointOfFace(face);
@@ -707,8 +672,7 @@ namespace FenveRex.Extentions.IFC
 											let dist = mp.DistanceTo(item)
 											where dist < 0.001
 											select item;
-										bool flag3 = enumerable.Count<XYZ>() > 0;
-										if (flag3)
+										if (enumerable.Count<XYZ>() > 0)
 										{
 											list.Add(planarFace);
 										}
@@ -727,8 +691,7 @@ namespace FenveRex.Extentions.IFC
 					}
 					// All connection faces must have parallel normals; if they do not, no
 					// direction is returned. With no connection faces, it also returns null.
-					bool flag4 = list.Count > 0;
-					if (flag4)
+					if (list.Count > 0)
 					{
 						XYZ normal2 = list[0].Normal;
 						List<PlanarFace>.Enumerator enumerator3 = list.GetEnumerator();
@@ -737,8 +700,7 @@ namespace FenveRex.Extentions.IFC
 							while (enumerator3.MoveNext())
 							{
 								PlanarFace normB = enumerator3.Current;
-								bool flag5 = !VectorUtils.IsCollinearVectors(normal2, normB.Normal, 0.001);
-								if (flag5)
+								if (!VectorUtils.IsCollinearVectors(normal2, normB.Normal, 0.001))
 								{
 									return null;
 								}
@@ -753,15 +715,13 @@ namespace FenveRex.Extentions.IFC
 				}
 				else
 				{
-					bool flag6 = faces.Count == 4;
-					if (flag6)
+					if (faces.Count == 4)
 					{
 						// Four faces: the first face's normal is crossed with the normal of a face
 						// at a right angle to it (1.5707963267948966 radians). The result is along
 						// the tube axis. This needs faces[0] to be planar.
 						PlanarFace facePlanar = faces[0] as PlanarFace;
-						bool flag7 = (GeometryObject)facePlanar != (GeometryObject)null;
-						if (flag7)
+						if ((GeometryObject)facePlanar != (GeometryObject)null)
 						{
 							XYZ faceVector = facePlanar.Normal;
 							var source = from item in faces
@@ -774,8 +734,7 @@ namespace FenveRex.Extentions.IFC
 									norm,
 									item
 								};
-							XYZ vector = source.First().norm.CrossProduct(faceVector);
-							return vector;
+							return source.First().norm.CrossProduct(faceVector);
 						}
 					}
 				}
@@ -805,8 +764,7 @@ namespace FenveRex.Extentions.IFC
 					// rounding, then converted back.
 					double num = MyUnit.CovertFromAPI(DisplayUnitType.DUT_MILLIMETERS, value);
 					double num2 = Math.Round(num, 0);
-					bool flag = category == BuiltInCategory.OST_DuctCurves;
-					if (flag)
+					if (category == BuiltInCategory.OST_DuctCurves)
 					{
 						num2 = DoubleUtilities.RoundOff(num, 10.0);
 					}
@@ -816,8 +774,7 @@ namespace FenveRex.Extentions.IFC
 				case DisplayUnit.IMPERIAL:
 				{
 					double num3 = MyUnit.CovertFromAPI(DisplayUnitType.DUT_DECIMAL_INCHES, value);
-					double num4 = Math.Round(num3, 0);
-					result = MyUnit.CovertToAPI(num4, DisplayUnitType.DUT_DECIMAL_INCHES);
+					result = MyUnit.CovertToAPI(Math.Round(num3, 0), DisplayUnitType.DUT_DECIMAL_INCHES);
 					break;
 				}
 			}
@@ -826,15 +783,13 @@ namespace FenveRex.Extentions.IFC
 		private static void GetWidthHeigt(Document document, ref double width, ref double heigt, PointsPair lbp)
 		{
 			Line line = lbp.ToLine(document);
-			bool flag = LineUtils.IsLineVertical(line) == TriState.True;
-			if (flag)
+			if (LineUtils.IsLineVertical(line) == TriState.True)
 			{
 				heigt = lbp.GetDistance(-1);
 			}
 			else
 			{
-				bool flag2 = CurveUtils.IsHorizontal(line);
-				if (flag2)
+				if (CurveUtils.IsHorizontal(line))
 				{
 					width = lbp.GetDistance(-1);
 				}
@@ -849,14 +804,12 @@ namespace FenveRex.Extentions.IFC
 		{
 			try
 			{
-				bool flag = element == null;
-				if (flag)
+				if (element == null)
 				{
 					return false;
 				}
 				InsertElementData insertElementData = IfcGeometry.GetInsertElementData(element, bic, false);
-				bool flag2 = insertElementData != null;
-				if (flag2)
+				if (insertElementData != null)
 				{
 					XYZ middlePoint = PointUtils.GetMiddlePoint(insertElementData.LocationPoints.Point0, insertElementData.LocationPoints.Point1);
 					// Only elements found at that point are checked, which keeps the search local.
@@ -866,14 +819,11 @@ namespace FenveRex.Extentions.IFC
 						while (enumerator.MoveNext())
 						{
 							Element current = enumerator.Current;
-							bool flag3 = current is MEPCurve && current.Category.Id.IntegerValue == (int)bic;
-							if (flag3)
+							if (current is MEPCurve && current.Category.Id.IntegerValue == (int)bic)
 							{
 								Curve locationCurveCurve = LocationUtils.GetLocationCurveCurve(current);
 								XYZ middlePointOfCurve = CurveUtils.GetMiddlePointOfCurve(locationCurveCurve);
-								double num = middlePoint.DistanceTo(middlePointOfCurve);
-								bool flag4 = num < 0.001;
-								if (flag4)
+								if (middlePoint.DistanceTo(middlePointOfCurve) < 0.001)
 								{
 									return true;
 								}

@@ -169,7 +169,7 @@ namespace FenveRex.Extentions.IFC
 		/// </summary>
 		private static void CorrectThickness(ref InsertElementData result, Document doc)
 		{
-			double num = 0.0;
+			double insulation = 0.0;
 			// The parameter set is created lazily from this document the first time it is needed.
 			if (ConstantsIfc.ParameterSet == null)
 			{
@@ -180,7 +180,7 @@ namespace FenveRex.Extentions.IFC
 				// The stored value is per side, so it is doubled to cover both sides. The default
 				// of -1 gives a negative total, which skips the subtraction below. For example, a
 				// size of 0.50 ft with 0.05 ft insulation becomes 0.40 ft.
-				num = ConstantsIfc.ParameterSet.GetValueDouble1(ConstantsIfc.PipeInsulationThickness_ParameterName, -1.0) * 2.0;
+				insulation = ConstantsIfc.ParameterSet.GetValueDouble1(ConstantsIfc.PipeInsulationThickness_ParameterName, -1.0) * 2.0;
 			}
 			else
 			{
@@ -190,17 +190,17 @@ namespace FenveRex.Extentions.IFC
 					{
 						case Common.StorageClasses.Shape.Rectangular:
 						{
-							num = ConstantsIfc.ParameterSet.GetValueDouble1(ConstantsIfc.DuctInsulationThicknessRectangular_ParameterName, -1.0) * 2.0;
+							insulation = ConstantsIfc.ParameterSet.GetValueDouble1(ConstantsIfc.DuctInsulationThicknessRectangular_ParameterName, -1.0) * 2.0;
 							break;
 						}
 						case Common.StorageClasses.Shape.Round:
 						{
-							num = ConstantsIfc.ParameterSet.GetValueDouble1(ConstantsIfc.DuctInsulationThicknessRound_ParameterName, -1.0) * 2.0;
+							insulation = ConstantsIfc.ParameterSet.GetValueDouble1(ConstantsIfc.DuctInsulationThicknessRound_ParameterName, -1.0) * 2.0;
 							break;
 						}
 						case Common.StorageClasses.Shape.Oval:
 						{
-							num = ConstantsIfc.ParameterSet.GetValueDouble1(ConstantsIfc.DuctInsulationThicknessOval_ParameterName, -1.0) * 2.0;
+							insulation = ConstantsIfc.ParameterSet.GetValueDouble1(ConstantsIfc.DuctInsulationThicknessOval_ParameterName, -1.0) * 2.0;
 							break;
 						}
 						default:
@@ -212,19 +212,19 @@ namespace FenveRex.Extentions.IFC
 			}
 			// A category or shape that sets no thickness leaves the total at 0, so the sizes are
 			// only rounded.
-			if (num >= 0.0)
+			if (insulation >= 0.0)
 			{
-				double num2 = result.Dimention0 - num;
+				double reducedDimention0 = result.Dimention0 - insulation;
 				// A subtraction is kept only if the result stays above 0.001. Thick insulation
 				// therefore never drives a size to zero or below; the size is left as it was.
-				if (num2 > 0.001)
+				if (reducedDimention0 > 0.001)
 				{
-					result.Dimention0 = num2;
+					result.Dimention0 = reducedDimention0;
 				}
-				double num3 = result.Dimention1 - num;
-				if (num3 > 0.001)
+				double reducedDimention1 = result.Dimention1 - insulation;
+				if (reducedDimention1 > 0.001)
 				{
-					result.Dimention1 = num3;
+					result.Dimention1 = reducedDimention1;
 				}
 			}
 			result.Dimention0 = IfcGeometry.RoundDimention(doc, result.Category, result.Dimention0);
@@ -241,21 +241,21 @@ namespace FenveRex.Extentions.IFC
 			{
 				InsertElementData insertElementData = new InsertElementData();
 				PlaneData planeData = new PlaneData();
-				List<PointsPair> list = new List<PointsPair>();
+				List<PointsPair> edges = new List<PointsPair>();
 				List<Face>.Enumerator enumerator = faces.GetEnumerator();
 				try
 				{
 					while (enumerator.MoveNext())
 					{
-						Face item = enumerator.Current;
-						foreach (EdgeArray item2 in item.EdgeLoops)
+						Face face = enumerator.Current;
+						foreach (EdgeArray edgeLoop in face.EdgeLoops)
 						{
-							foreach (Edge item3 in item2)
+							foreach (Edge edge in edgeLoop)
 							{
-								List<XYZ> list2 = item3.Tessellate().ToList();
-								if (list2.Count == 2)
+								List<XYZ> edgePoints = edge.Tessellate().ToList();
+								if (edgePoints.Count == 2)
 								{
-									list.Add(new PointsPair(list2[0], list2[1]));
+									edges.Add(new PointsPair(edgePoints[0], edgePoints[1]));
 								}
 							}
 						}
@@ -267,7 +267,7 @@ namespace FenveRex.Extentions.IFC
 				}
 				// Lengths are rounded to 3 decimals before Distinct, so small numeric noise does
 				// not create extra lengths. They are sorted longest first.
-				List<double> distances = (from item in list
+				List<double> distances = (from item in edges
 					let dist = item.GetDistance(3)
 					orderby dist descending
 					select dist).Distinct<double>().ToList<double>();
@@ -279,12 +279,12 @@ namespace FenveRex.Extentions.IFC
 				else
 				{
 					PointsPair pointsPair = null;
-					List<PointsPair> list3 = (from item in list
+					List<PointsPair> longestEdges = (from item in edges
 						let dist = item.GetDistance(3)
 						where dist == distances[0]
 						select item).ToList<PointsPair>();
-					pointsPair = list3[0];
-					XYZ xyz = (pointsPair.Point1 - pointsPair.Point0).Normalize();
+					pointsPair = longestEdges[0];
+					XYZ axis = (pointsPair.Point1 - pointsPair.Point0).Normalize();
 					// If the longest edge is less than twice the second length, it may not run
 					// along the axis. For example, with lengths 1.0 and 0.6, 1.0 - 0.6 < 0.6. In
 					// that case the axis is taken from the largest group of edges that share one
@@ -293,9 +293,9 @@ namespace FenveRex.Extentions.IFC
 					{
 						// Grouping is by the collinear flag (true or false), so there are at most
 						// two groups. The bigger group is taken as the axis direction.
-						var source = from item in list
+						var source = from item in edges
 							let vec = item.GetVector()
-							let collinear = VectorUtils.IsCollinearVectors(vec, xyz, 0.001)
+							let collinear = VectorUtils.IsCollinearVectors(vec, axis, 0.001)
 							group item by collinear into g
 							let first = g.FirstOrDefault<PointsPair>()
 							let firstDist = first.GetDistance(3)
@@ -312,28 +312,28 @@ namespace FenveRex.Extentions.IFC
 						if (largestGroup != null && largestGroup.firstDist != distances[0])
 						{
 							pointsPair = largestGroup.first;
-							xyz = (pointsPair.Point1 - pointsPair.Point0).Normalize();
+							axis = (pointsPair.Point1 - pointsPair.Point0).Normalize();
 						}
 					}
 					// These are the two end planes, normal to the axis and passing through each
 					// end of the chosen edge. Only edges that lie wholly in one plane count as cap
 					// edges for that end.
-					Plane plane = new Plane(xyz, pointsPair.Point0);
-					Plane plane2 = new Plane(xyz.Negate(), pointsPair.Point1);
-					foreach (PointsPair lineBoundPair in list)
+					Plane plane = new Plane(axis, pointsPair.Point0);
+					Plane plane2 = new Plane(axis.Negate(), pointsPair.Point1);
+					foreach (PointsPair lineBoundPair in edges)
 					{
-						XYZ xyz2 = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point0);
-						XYZ xyz3 = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point1);
-						XYZ xyz4 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point0);
-						XYZ xyz5 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point1);
-						if (lineBoundPair.Point0.DistanceTo(xyz2) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz3) < 0.001)
+						XYZ point0OnPlane = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point0);
+						XYZ point1OnPlane = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point1);
+						XYZ point0OnPlane2 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point0);
+						XYZ point1OnPlane2 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point1);
+						if (lineBoundPair.Point0.DistanceTo(point0OnPlane) < 0.001 && lineBoundPair.Point1.DistanceTo(point1OnPlane) < 0.001)
 						{
 							planeData.AddItem(0, plane, lineBoundPair.Point0);
 							planeData.AddItem(0, plane, lineBoundPair.Point1);
 						}
 						else
 						{
-							if (lineBoundPair.Point0.DistanceTo(xyz4) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz5) < 0.001)
+							if (lineBoundPair.Point0.DistanceTo(point0OnPlane2) < 0.001 && lineBoundPair.Point1.DistanceTo(point1OnPlane2) < 0.001)
 							{
 								planeData.AddItem(1, plane2, lineBoundPair.Point0);
 								planeData.AddItem(1, plane2, lineBoundPair.Point1);
@@ -378,80 +378,80 @@ namespace FenveRex.Extentions.IFC
 				InsertElementData insertElementData = new InsertElementData();
 				PlaneData planeData = new PlaneData();
 				PointsPair pointsPair = null;
-				IEnumerable<Face> enumerable = from item in faces
+				IEnumerable<Face> cylindricalFaces = from item in faces
 					let cil = item as CylindricalFace
 					where (GeometryObject)cil != (GeometryObject)null
 					select item;
-				if (enumerable.Count<Face>() == 2)
+				if (cylindricalFaces.Count<Face>() == 2)
 				{
-					List<PointsPair> list = new List<PointsPair>();
-					foreach (Face item in enumerable)
+					List<PointsPair> seamEdges = new List<PointsPair>();
+					foreach (Face face in cylindricalFaces)
 					{
-						foreach (EdgeArray item2 in item.EdgeLoops)
+						foreach (EdgeArray edgeLoop in face.EdgeLoops)
 						{
-							foreach (Edge item3 in item2)
+							foreach (Edge edge in edgeLoop)
 							{
-								List<XYZ> list2 = item3.Tessellate().ToList();
-								if (list2.Count == 2)
+								List<XYZ> edgePoints = edge.Tessellate().ToList();
+								if (edgePoints.Count == 2)
 								{
-									list.Add(new PointsPair(list2[0], list2[1]));
+									seamEdges.Add(new PointsPair(edgePoints[0], edgePoints[1]));
 								}
 							}
 						}
 					}
-					List<double> distances = (from item in list
+					List<double> distances = (from item in seamEdges
 						let dist = item.GetDistance(3)
 						orderby dist descending
 						select dist).Distinct<double>().ToList<double>();
 					// The longest straight seam edge is taken as the axis, on the assumption that
 					// it runs end to end.
-					List<PointsPair> list3 = (from item in list
+					List<PointsPair> longestEdges = (from item in seamEdges
 						let dist = item.GetDistance(3)
 						where dist == distances[0]
 						select item).ToList<PointsPair>();
-					pointsPair = list3[0];
+					pointsPair = longestEdges[0];
 				}
-				IEnumerable<Face> enumerable2 = from item in faces
+				IEnumerable<Face> planarFaces = from item in faces
 					let pf = item as PlanarFace
 					where (GeometryObject)pf != (GeometryObject)null
 					select item;
-				if (enumerable2.Count<Face>() == 2)
+				if (planarFaces.Count<Face>() == 2)
 				{
-					List<PointsPair> list4 = new List<PointsPair>();
-					foreach (Face item4 in enumerable2)
+					List<PointsPair> capChords = new List<PointsPair>();
+					foreach (Face face in planarFaces)
 					{
-						foreach (EdgeArray item5 in item4.EdgeLoops)
+						foreach (EdgeArray edgeLoop in face.EdgeLoops)
 						{
-							foreach (Edge item6 in item5)
+							foreach (Edge edge in edgeLoop)
 							{
-								List<XYZ> list5 = item6.Tessellate().ToList();
+								List<XYZ> capPoints = edge.Tessellate().ToList();
 								// Cap edges are arcs that tessellate to more than two points. Each
 								// is reduced to its first and last point, so those chord ends can
 								// be tested against the end planes.
-								if (list5.Count > 2)
+								if (capPoints.Count > 2)
 								{
-									list4.Add(new PointsPair(list5[0], list5[list5.Count - 1]));
+									capChords.Add(new PointsPair(capPoints[0], capPoints[capPoints.Count - 1]));
 								}
 							}
 						}
 					}
-					XYZ xyz = (pointsPair.Point1 - pointsPair.Point0).Normalize();
-					Plane plane = new Plane(xyz, pointsPair.Point0);
-					Plane plane2 = new Plane(xyz.Negate(), pointsPair.Point1);
-					foreach (PointsPair lineBoundPair in list4)
+					XYZ axis = (pointsPair.Point1 - pointsPair.Point0).Normalize();
+					Plane plane = new Plane(axis, pointsPair.Point0);
+					Plane plane2 = new Plane(axis.Negate(), pointsPair.Point1);
+					foreach (PointsPair lineBoundPair in capChords)
 					{
-						XYZ xyz2 = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point0);
-						XYZ xyz3 = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point1);
-						XYZ xyz4 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point0);
-						XYZ xyz5 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point1);
-						if (lineBoundPair.Point0.DistanceTo(xyz2) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz3) < 0.001)
+						XYZ point0OnPlane = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point0);
+						XYZ point1OnPlane = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point1);
+						XYZ point0OnPlane2 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point0);
+						XYZ point1OnPlane2 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point1);
+						if (lineBoundPair.Point0.DistanceTo(point0OnPlane) < 0.001 && lineBoundPair.Point1.DistanceTo(point1OnPlane) < 0.001)
 						{
 							planeData.AddItem(0, plane, lineBoundPair.Point0);
 							planeData.AddItem(0, plane, lineBoundPair.Point1);
 						}
 						else
 						{
-							if (lineBoundPair.Point0.DistanceTo(xyz4) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz5) < 0.001)
+							if (lineBoundPair.Point0.DistanceTo(point0OnPlane2) < 0.001 && lineBoundPair.Point1.DistanceTo(point1OnPlane2) < 0.001)
 							{
 								planeData.AddItem(1, plane2, lineBoundPair.Point0);
 								planeData.AddItem(1, plane2, lineBoundPair.Point1);
@@ -490,24 +490,24 @@ namespace FenveRex.Extentions.IFC
 				// A direction found from touching neighbours, or from face normals, takes priority
 				// over "longest edge is the axis". This matters for fittings shorter than their
 				// width.
-				XYZ xyz = IfcGeometry.GetEadgeVector(element, faces);
+				XYZ knownAxis = IfcGeometry.GetEadgeVector(element, faces);
 				PlaneData planeData = new PlaneData();
 				InsertElementData insertElementData = new InsertElementData();
-				List<PointsPair> list = new List<PointsPair>();
+				List<PointsPair> edges = new List<PointsPair>();
 				List<Face>.Enumerator enumerator = faces.GetEnumerator();
 				try
 				{
 					while (enumerator.MoveNext())
 					{
-						Face item = enumerator.Current;
-						foreach (EdgeArray item2 in item.EdgeLoops)
+						Face face = enumerator.Current;
+						foreach (EdgeArray edgeLoop in face.EdgeLoops)
 						{
-							foreach (Edge item3 in item2)
+							foreach (Edge edge in edgeLoop)
 							{
-								List<XYZ> list2 = item3.Tessellate().ToList();
-								if (list2.Count == 2)
+								List<XYZ> edgePoints = edge.Tessellate().ToList();
+								if (edgePoints.Count == 2)
 								{
-									list.Add(new PointsPair(list2[0], list2[1]));
+									edges.Add(new PointsPair(edgePoints[0], edgePoints[1]));
 								}
 							}
 						}
@@ -517,25 +517,25 @@ namespace FenveRex.Extentions.IFC
 				{
 					enumerator.Dispose();
 				}
-				List<double> distances = (from item in list
+				List<double> distances = (from item in edges
 					let dist = item.GetDistance(3)
 					orderby dist descending
 					select dist).Distinct<double>().ToList<double>();
-				double left = 0.0;
-				double dim = 0.0;
+				double dimention0 = 0.0;
+				double dimention1 = 0.0;
 				PointsPair pointsPair = null;
 				if (distances.Count == 3 || distances.Count == 2)
 				{
-					List<PointsPair> list3 = (from item in list
+					List<PointsPair> longestEdges = (from item in edges
 						let dist = item.GetDistance(3)
 						where dist == distances[0]
 						select item).ToList<PointsPair>();
-					pointsPair = list3[0];
+					pointsPair = longestEdges[0];
 					XYZ vector = (pointsPair.Point1 - pointsPair.Point0).Normalize();
-					if (xyz != null)
+					if (knownAxis != null)
 					{
-						vector = xyz;
-						var source = (from item in list
+						vector = knownAxis;
+						var source = (from item in edges
 							let vect = item.GetVector()
 							let dist = item.GetDistance(3)
 							where VectorUtils.IsCollinearVectors(vector, vect, 0.001)
@@ -550,11 +550,11 @@ namespace FenveRex.Extentions.IFC
 						pointsPair = source[0].item;
 						vector = (pointsPair.Point1 - pointsPair.Point0).Normalize();
 						double pairDistance = source[0].dist;
-						foreach (double num in distances)
+						foreach (double distance in distances)
 						{
-							if (Math.Abs(num - pairDistance) < 0.001)
+							if (Math.Abs(distance - pairDistance) < 0.001)
 							{
-								distances.Remove(num);
+								distances.Remove(distance);
 								break;
 							}
 						}
@@ -567,27 +567,27 @@ namespace FenveRex.Extentions.IFC
 					}
 					Plane plane = new Plane(vector, pointsPair.Point0);
 					Plane plane2 = new Plane(vector.Negate(), pointsPair.Point1);
-					List<PointsPair> list4 = (from item in list
+					List<PointsPair> sideEdges = (from item in edges
 						let dist = item.GetDistance(3)
 						where dist == distances[0]
 						select item).ToList<PointsPair>();
 					// The first remaining length gives one side. The end planes only find edges of
 					// that length lying on the ends.
-					left = list4[0].GetDistance(-1);
-					foreach (PointsPair lineBoundPair in list4)
+					dimention0 = sideEdges[0].GetDistance(-1);
+					foreach (PointsPair lineBoundPair in sideEdges)
 					{
-						XYZ xyz2 = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point0);
-						XYZ xyz3 = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point1);
-						XYZ xyz4 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point0);
-						XYZ xyz5 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point1);
-						if (lineBoundPair.Point0.DistanceTo(xyz2) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz3) < 0.001)
+						XYZ point0OnPlane = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point0);
+						XYZ point1OnPlane = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point1);
+						XYZ point0OnPlane2 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point0);
+						XYZ point1OnPlane2 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point1);
+						if (lineBoundPair.Point0.DistanceTo(point0OnPlane) < 0.001 && lineBoundPair.Point1.DistanceTo(point1OnPlane) < 0.001)
 						{
 							planeData.AddItem(0, plane, lineBoundPair.Point0);
 							planeData.AddItem(0, plane, lineBoundPair.Point1);
 						}
 						else
 						{
-							if (lineBoundPair.Point0.DistanceTo(xyz4) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz5) < 0.001)
+							if (lineBoundPair.Point0.DistanceTo(point0OnPlane2) < 0.001 && lineBoundPair.Point1.DistanceTo(point1OnPlane2) < 0.001)
 							{
 								planeData.AddItem(1, plane2, lineBoundPair.Point0);
 								planeData.AddItem(1, plane2, lineBoundPair.Point1);
@@ -599,29 +599,29 @@ namespace FenveRex.Extentions.IFC
 					// so both sizes take the same value.
 					if (distances.Count == 2)
 					{
-						List<PointsPair> list5 = (from item in list
+						List<PointsPair> otherSideEdges = (from item in edges
 							let dist = item.GetDistance(3)
 							where dist == distances[1]
 							select item).ToList<PointsPair>();
-						dim = list5[0].GetDistance(-1);
+						dimention1 = otherSideEdges[0].GetDistance(-1);
 					}
 					else
 					{
-						if (left > 0.001)
+						if (dimention0 > 0.001)
 						{
-							dim = left;
+							dimention1 = dimention0;
 						}
 						else
 						{
-							if (dim > 0.001)
+							if (dimention1 > 0.001)
 							{
-								left = dim;
+								dimention0 = dimention1;
 							}
 						}
 					}
 					insertElementData.LocationPoints = new PointsPair(midlePoints[0], midlePoints[1]);
-					insertElementData.Dimention0 = left;
-					insertElementData.Dimention1 = dim;
+					insertElementData.Dimention0 = dimention0;
+					insertElementData.Dimention1 = dimention1;
 					insertElementData.Shape = Common.StorageClasses.Shape.Rectangular;
 					insertElementData.Category = (BuiltInCategory)element.Category.Id.IntegerValue;
 					return insertElementData;
@@ -648,7 +648,7 @@ namespace FenveRex.Extentions.IFC
 					// A face counts as a connection face if some element near the bounding box is
 					// hit within 0.001 of that centre.
 					List<Element> elementsByBoundingBoxXYZ = CollectorUtils.GetElementsByBoundingBoxXYZ(element, true);
-					List<PlanarFace> list = new List<PlanarFace>(0);
+					List<PlanarFace> connectionFaces = new List<PlanarFace>(0);
 					List<Face>.Enumerator enumerator = faces.GetEnumerator();
 					try
 					{
@@ -666,15 +666,15 @@ namespace FenveRex.Extentions.IFC
 								{
 									while (enumerator2.MoveNext())
 									{
-										Element element2 = enumerator2.Current;
-										List<XYZ> list2 = IntersectionUtils.FindIntersectionsMethod(line, element2);
-										IEnumerable<XYZ> enumerable = from item in list2
+										Element nearbyElement = enumerator2.Current;
+										List<XYZ> intersections = IntersectionUtils.FindIntersectionsMethod(line, nearbyElement);
+										IEnumerable<XYZ> hitsAtCentre = from item in intersections
 											let dist = mp.DistanceTo(item)
 											where dist < 0.001
 											select item;
-										if (enumerable.Count<XYZ>() > 0)
+										if (hitsAtCentre.Count<XYZ>() > 0)
 										{
-											list.Add(planarFace);
+											connectionFaces.Add(planarFace);
 										}
 									}
 								}
@@ -691,16 +691,16 @@ namespace FenveRex.Extentions.IFC
 					}
 					// All connection faces must have parallel normals; if they do not, no
 					// direction is returned. With no connection faces, it also returns null.
-					if (list.Count > 0)
+					if (connectionFaces.Count > 0)
 					{
-						XYZ normal2 = list[0].Normal;
-						List<PlanarFace>.Enumerator enumerator3 = list.GetEnumerator();
+						XYZ firstNormal = connectionFaces[0].Normal;
+						List<PlanarFace>.Enumerator enumerator3 = connectionFaces.GetEnumerator();
 						try
 						{
 							while (enumerator3.MoveNext())
 							{
-								PlanarFace normB = enumerator3.Current;
-								if (!VectorUtils.IsCollinearVectors(normal2, normB.Normal, 0.001))
+								PlanarFace connectionFace = enumerator3.Current;
+								if (!VectorUtils.IsCollinearVectors(firstNormal, connectionFace.Normal, 0.001))
 								{
 									return null;
 								}
@@ -710,7 +710,7 @@ namespace FenveRex.Extentions.IFC
 						{
 							enumerator3.Dispose();
 						}
-						return normal2;
+						return firstNormal;
 					}
 				}
 				else
@@ -762,19 +762,19 @@ namespace FenveRex.Extentions.IFC
 				{
 					// Sizes are in internal units and are converted to display units before
 					// rounding, then converted back.
-					double num = MyUnit.CovertFromAPI(DisplayUnitType.DUT_MILLIMETERS, value);
-					double num2 = Math.Round(num, 0);
+					double millimeters = MyUnit.CovertFromAPI(DisplayUnitType.DUT_MILLIMETERS, value);
+					double roundedMillimeters = Math.Round(millimeters, 0);
 					if (category == BuiltInCategory.OST_DuctCurves)
 					{
-						num2 = DoubleUtilities.RoundOff(num, 10.0);
+						roundedMillimeters = DoubleUtilities.RoundOff(millimeters, 10.0);
 					}
-					result = MyUnit.CovertToAPI(num2, DisplayUnitType.DUT_MILLIMETERS);
+					result = MyUnit.CovertToAPI(roundedMillimeters, DisplayUnitType.DUT_MILLIMETERS);
 					break;
 				}
 				case DisplayUnit.IMPERIAL:
 				{
-					double num3 = MyUnit.CovertFromAPI(DisplayUnitType.DUT_DECIMAL_INCHES, value);
-					result = MyUnit.CovertToAPI(Math.Round(num3, 0), DisplayUnitType.DUT_DECIMAL_INCHES);
+					double inches = MyUnit.CovertFromAPI(DisplayUnitType.DUT_DECIMAL_INCHES, value);
+					result = MyUnit.CovertToAPI(Math.Round(inches, 0), DisplayUnitType.DUT_DECIMAL_INCHES);
 					break;
 				}
 			}

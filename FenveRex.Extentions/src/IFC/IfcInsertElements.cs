@@ -206,13 +206,13 @@ namespace FenveRex.Extentions.IFC
                 DuctType resultType = null;
                 foreach (Element e in ductTypes)
                 {
-                    DuctType pt = e as DuctType;
-                    if (pt != null)
+                    DuctType ductType = e as DuctType;
+                    if (ductType != null)
                     {
-                        Shape shapeType = GetMEPCurveTypeShape(pt);
+                        Shape shapeType = GetMEPCurveTypeShape(ductType);
                         if (shapeType == shape)
                         {
-                            resultType = pt;
+                            resultType = ductType;
                             break;
                         }
                     }
@@ -309,8 +309,8 @@ namespace FenveRex.Extentions.IFC
                         try
                         {
                             IfcFilter filter = new IfcFilter(new BuiltInCategory[] { category }, false);
-                            string s = Localization.GetString("globalCaptionSelectElement");
-                            Element selected = SelectionUtils.PromptUserToSelectInModel(_uiApp.ActiveUIDocument, ObjectType.Element, filter, s, true);
+                            string prompt = Localization.GetString("globalCaptionSelectElement");
+                            Element selected = SelectionUtils.PromptUserToSelectInModel(_uiApp.ActiveUIDocument, ObjectType.Element, filter, prompt, true);
                             if (selected == null)
                             {
                                 // Ending the pick loop rolls back the empty open transaction and
@@ -408,12 +408,12 @@ namespace FenveRex.Extentions.IFC
             try
             {
                 Transaction tr = new Transaction(_document, transactionName);
-                FailureHandlingOptions fO = tr.GetFailureHandlingOptions();
+                FailureHandlingOptions failureOptions = tr.GetFailureHandlingOptions();
                 // Every insert transaction routes failures through
                 // IfcInsertElementsFailuresPreprocessor and clears them after a rollback.
-                fO.SetFailuresPreprocessor(new IfcInsertElementsFailuresPreprocessor());
-                fO.SetClearAfterRollback(true);
-                tr.SetFailureHandlingOptions(fO);
+                failureOptions.SetFailuresPreprocessor(new IfcInsertElementsFailuresPreprocessor());
+                failureOptions.SetClearAfterRollback(true);
+                tr.SetFailureHandlingOptions(failureOptions);
                 tr.Start();
                 return tr;
             }
@@ -437,32 +437,31 @@ namespace FenveRex.Extentions.IFC
                 if (tr.GetStatus() == TransactionStatus.RolledBack)
                 {
                     Units units = _document.GetUnits();
-                    FormatOptions metersData = null;
-                    FormatOptions feetsData = null;
+                    FormatOptions pipeSizeFormat = null;
+                    FormatOptions ductSizeFormat = null;
                     try
                     {
-                        metersData = units.GetFormatOptions(UnitType.UT_PipeSize);
-                        feetsData = units.GetFormatOptions(UnitType.UT_HVAC_DuctSize);
+                        pipeSizeFormat = units.GetFormatOptions(UnitType.UT_PipeSize);
+                        ductSizeFormat = units.GetFormatOptions(UnitType.UT_HVAC_DuctSize);
                     }
                     catch { }
                     // Either format lookup failing gives the generic wrong-size message instead of
                     // the detailed unit check.
-                    if (metersData == null || feetsData == null)
+                    if (pipeSizeFormat == null || ductSizeFormat == null)
                     {
                         MessageBoxUtilities.ShowMessage1(ML.ML.GetString(ML.Ifc.messageWrongSize), System.Windows.Forms.MessageBoxIcon.Error, true);
                         return false;
                     }
                     string message = string.Empty;
-                    DisplayUnit metricAndImperial = _document.DisplayUnitSystem;
-                    switch (metricAndImperial)
+                    switch (_document.DisplayUnitSystem)
                     {
                         // Metric projects need millimetres for both pipe and duct size.
                         case DisplayUnit.METRIC:
-                            if (metersData.DisplayUnits != DisplayUnitType.DUT_MILLIMETERS)
+                            if (pipeSizeFormat.DisplayUnits != DisplayUnitType.DUT_MILLIMETERS)
                             {
                                 message += ML.ML.GetString(ML.Ifc.message005);
                             }
-                            if (feetsData.DisplayUnits != DisplayUnitType.DUT_MILLIMETERS)
+                            if (ductSizeFormat.DisplayUnits != DisplayUnitType.DUT_MILLIMETERS)
                             {
                                 message += ML.ML.GetString(ML.Ifc.message006);
                             }
@@ -470,11 +469,11 @@ namespace FenveRex.Extentions.IFC
                         // Imperial projects need fractional or decimal inches for pipe size, and
                         // millimetres or decimal inches for duct size.
                         case DisplayUnit.IMPERIAL:
-                            if (metersData.DisplayUnits != DisplayUnitType.DUT_FRACTIONAL_INCHES && metersData.DisplayUnits != DisplayUnitType.DUT_DECIMAL_INCHES)
+                            if (pipeSizeFormat.DisplayUnits != DisplayUnitType.DUT_FRACTIONAL_INCHES && pipeSizeFormat.DisplayUnits != DisplayUnitType.DUT_DECIMAL_INCHES)
                             {
                                 message += ML.ML.GetString(ML.Ifc.message007);
                             }
-                            if (feetsData.DisplayUnits != DisplayUnitType.DUT_MILLIMETERS && feetsData.DisplayUnits != DisplayUnitType.DUT_DECIMAL_INCHES)
+                            if (ductSizeFormat.DisplayUnits != DisplayUnitType.DUT_MILLIMETERS && ductSizeFormat.DisplayUnits != DisplayUnitType.DUT_DECIMAL_INCHES)
                             {
                                 message += ML.ML.GetString(ML.Ifc.message008);
                             }

@@ -208,7 +208,7 @@ namespace FenveRex.Extentions.CutOpening.HtmlParser
         /// <returns>false if the third column holds a host element, otherwise true.</returns>
         bool CheckForHTMLFormat(HtmlElementCollection htmlElems, ref bool htmlWasChecked)
         {
-            bool isValidHtml = true;
+            bool isReversed = true;
             foreach (var element in htmlElems)
             {
                 var htmlElement = (HtmlElement)element;
@@ -243,7 +243,7 @@ namespace FenveRex.Extentions.CutOpening.HtmlParser
                                         {
                                             if (CutDocuments.HostCategories.Contains(element2Check.Category.Id.IntegerValue))
                                             {
-                                                isValidHtml = false;
+                                                isReversed = false;
                                                 isValid = true;
                                                 htmlWasChecked = true;
                                                 break;
@@ -272,7 +272,7 @@ namespace FenveRex.Extentions.CutOpening.HtmlParser
                                                 {
                                                     if (CutDocuments.HostCategories.Contains(element2Check.Category.Id.IntegerValue))
                                                     {
-                                                        isValidHtml = false;
+                                                        isReversed = false;
                                                         isValid = true;
                                                         htmlWasChecked = true;
                                                         // This break leaves only the document loop; the
@@ -298,7 +298,7 @@ namespace FenveRex.Extentions.CutOpening.HtmlParser
                     catch { }
                 }
             }
-            return isValidHtml;
+            return isReversed;
         }
 
 

@@ -2093,7 +2093,7 @@ PointUtils.GetMiddlePoint(l0, l1));
         #region fixing position and dimension
         private bool FixPosition(CutDocumentManager cutDocumentManager)
         {
-            bool flag = false;
+            bool positionFixed = false;
             try
             {
                 Instance instance = null;
@@ -2114,26 +2114,26 @@ PointUtils.GetMiddlePoint(l0, l1));
                 XYZ transitionVector;
                 if (!IsValidPosition(oElement, newPosition, HostElement.oElement as Wall, out transitionVector))
                 {
-                    var translation = TransformationUtils.MoveElement(oElement, transitionVector, true);
-                    if (translation)
+                    var moved = TransformationUtils.MoveElement(oElement, transitionVector, true);
+                    if (moved)
                     {
-                        flag = true;
+                        positionFixed = true;
                     }
                 }
             }
             catch
             { }
-            return flag;
+            return positionFixed;
         }//end metoda
 
         /// <param name="opening"></param>
         /// <param name="window"></param>
         private bool FixDimension(Element opening, Element window)
         {
-            double r1 = 0, r2 = 0;
-            CommonOpening.GetDimensions(window, ref r1, ref r2, opening.Document);
-            double d1 = 0, d2 = 0;
-            CommonOpening.GetDimensions(opening, ref d1, ref d2, opening.Document);
+            double windowWidth = 0, windowHeight = 0;
+            CommonOpening.GetDimensions(window, ref windowWidth, ref windowHeight, opening.Document);
+            double openingWidth = 0, openingHeight = 0;
+            CommonOpening.GetDimensions(opening, ref openingWidth, ref openingHeight, opening.Document);
 
             FamilySymbol fs = null;
             // A family with instance-parameter sizes is resized in place, with the same crossing
@@ -2142,21 +2142,21 @@ PointUtils.GetMiddlePoint(l0, l1));
             if (CommonOpening.IsDimensionsTypeParam((opening as FamilyInstance).Symbol) == false)
             {
                 fs = (opening as FamilyInstance).Symbol;
-                double valueDim2 = MyUnit.CovertToAPI(r1, opening.Document, UnitType.UT_Length);
-                double valueDim1 = MyUnit.CovertToAPI(r2, opening.Document, UnitType.UT_Length);
+                double valueDim2 = MyUnit.CovertToAPI(windowWidth, opening.Document, UnitType.UT_Length);
+                double valueDim1 = MyUnit.CovertToAPI(windowHeight, opening.Document, UnitType.UT_Length);
                 ParameterUtils.SetParameterValue(opening, BuiltInParameter.DOOR_WIDTH, valueDim1);
                 ParameterUtils.SetParameterValue(opening, BuiltInParameter.DOOR_HEIGHT, valueDim2);
                 return true;
             }
             else
             {
-                if ((r1.IsDoublesEqual(d1)) && ((r2.IsDoublesEqual(d2))))
+                if ((windowWidth.IsDoublesEqual(openingWidth)) && ((windowHeight.IsDoublesEqual(openingHeight))))
                 {
                     return true;
                 }
                 else
                 {
-                    fs = CommonOpening.FindFamilySymbolInFamily((opening as FamilyInstance).Symbol.Family, r1, r2, opening.Document);
+                    fs = CommonOpening.FindFamilySymbolInFamily((opening as FamilyInstance).Symbol.Family, windowWidth, windowHeight, opening.Document);
                 }
             }//end else not param type
 
@@ -2164,7 +2164,7 @@ PointUtils.GetMiddlePoint(l0, l1));
             {
                 String lastSymbol = "";
                 CommonOpening.CreateNewType(opening.Document, (opening as FamilyInstance).Symbol, null, ref lastSymbol, window,
-                                            r1, r2, ref fs);
+                                            windowWidth, windowHeight, ref fs);
             }
             if (fs != null)
             {
@@ -2336,15 +2336,15 @@ PointUtils.GetMiddlePoint(l0, l1));
                                             // near-equal thicknesses share the first key added.
                                             if (!groupedByInsulationThinckness.Keys.Any(x => x.IsDoublesEqual(pair.JoinerySettings.InsulationThicknessByConfig)))
                                                 groupedByInsulationThinckness.Add(pair.JoinerySettings.InsulationThicknessByConfig, new Dictionary<ElementCategory, Dictionary<string, List<ElementPair>>>());
-                                            foreach (var opening_reading in groupedByInsulationThinckness)
+                                            foreach (var thicknessGroup in groupedByInsulationThinckness)
                                             {
-                                                if (pair.JoinerySettings.InsulationThicknessByConfig.IsDoublesEqual(opening_reading.Key))
+                                                if (pair.JoinerySettings.InsulationThicknessByConfig.IsDoublesEqual(thicknessGroup.Key))
                                                 {
-                                                    if (!opening_reading.Value.ContainsKey(elementKategoryNext.Key))
-                                                        opening_reading.Value.Add(pair.CuttingElement.ElementCategory, new Dictionary<string, List<ElementPair>>());
-                                                    if (!opening_reading.Value[elementKategoryNext.Key].ContainsKey(elementsGroupedByHost.Key))
-                                                        opening_reading.Value[elementKategoryNext.Key].Add(elementsGroupedByHost.Key, new List<ElementPair>());
-                                                    opening_reading.Value[elementKategoryNext.Key][elementsGroupedByHost.Key].Add(pair);
+                                                    if (!thicknessGroup.Value.ContainsKey(elementKategoryNext.Key))
+                                                        thicknessGroup.Value.Add(pair.CuttingElement.ElementCategory, new Dictionary<string, List<ElementPair>>());
+                                                    if (!thicknessGroup.Value[elementKategoryNext.Key].ContainsKey(elementsGroupedByHost.Key))
+                                                        thicknessGroup.Value[elementKategoryNext.Key].Add(elementsGroupedByHost.Key, new List<ElementPair>());
+                                                    thicknessGroup.Value[elementKategoryNext.Key][elementsGroupedByHost.Key].Add(pair);
                                                 }
                                             }
                                         }

@@ -261,18 +261,18 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                     // A joined opening is processed through its lowest-level sub-pairs. The outer
                     // pair itself is analyzed only when it is not joined, or when it has no
                     // sub-pairs.
-                    var worker = new List<ElementPair>() { oElementPair };
+                    var pairsToCheck = new List<ElementPair>() { oElementPair };
 
                     if (ElementPair.IsOpeningJoined(oElementPair))
                     {
                         var lowest = ElementPair.GetLowestLevelOpenings(oElementPair);
 
                         if(!CollectionUtils.IsNullOrEmpty(lowest))
-                            worker = lowest;
+                            pairsToCheck = lowest;
                     }
 
 
-                    foreach (var pair in worker)
+                    foreach (var pair in pairsToCheck)
                     {
                         var elementPair = pair;
                         Element cuttingElement = null;
@@ -343,7 +343,7 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
 
                             // Filled by the line analysis when a pair is excluded, and written to
                             // the log.
-                            var er = Common.Openings.GlobalParametersOpenings.ExcludeReason.NotExcluded;
+                            var excludeReason = Common.Openings.GlobalParametersOpenings.ExcludeReason.NotExcluded;
                             if (!elementPair.CuttingElement.IsIFCElement)
                             {
                                 // Only straight lines and Hermite splines get geometry. Elements
@@ -356,8 +356,8 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                                     {
                                         if (locationCurve.Curve is Line)
                                         {
-                                            found = AddData4LocationCurveLine((Line)locationCurve.Curve, elementPair, ref er);
-                                            CutOpeningLogUtility.WriteLineIfNeeded(er, cuttingElement);
+                                            found = AddData4LocationCurveLine((Line)locationCurve.Curve, elementPair, ref excludeReason);
+                                            CutOpeningLogUtility.WriteLineIfNeeded(excludeReason, cuttingElement);
                                         }
                                         else if (locationCurve.Curve is HermiteSpline)
                                         {
@@ -376,8 +376,8 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                                 var line = (elementPair.CuttingElement.IFCElementData.LocationPoints.ToLinePositiveZ(DocManager.CurrentProjectDocument));
                                 if (line != null)
                                 {
-                                    found = AddData4LocationCurveLine(line, elementPair, ref er);
-                                    CutOpeningLogUtility.WriteLineIfNeeded(er, cuttingElement);
+                                    found = AddData4LocationCurveLine(line, elementPair, ref excludeReason);
+                                    CutOpeningLogUtility.WriteLineIfNeeded(excludeReason, cuttingElement);
                                 }
                             }
                             if (!found)
@@ -957,15 +957,15 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                     {
                         if (elementPair.HostElement != null && elementPair.HostElement.oElement != null)
                         {
-                            var roundOpening = new ElementInfoCS(elementPair.HostElement.oElement);
-                            roundOpening.AdditionalData = elementPair;
-                            roundOpening.AdditionalElement = elementPair.HostElement;
+                            var hostInfo = new ElementInfoCS(elementPair.HostElement.oElement);
+                            hostInfo.AdditionalData = elementPair;
+                            hostInfo.AdditionalElement = elementPair.HostElement;
 
-                            var rectangularOpening = (elementPair.CuttingElement.oElement == null) ? new ElementInfoCS()  : new ElementInfoCS(elementPair.CuttingElement.oElement);
+                            var cuttingInfo = (elementPair.CuttingElement.oElement == null) ? new ElementInfoCS()  : new ElementInfoCS(elementPair.CuttingElement.oElement);
 
                             if (elementPair.CuttingElement.oElement == null)
                             {
-                                elementPair.CuttingElement.AssignBidGroupingParametersForElementInfoCS(rectangularOpening);
+                                elementPair.CuttingElement.AssignBidGroupingParametersForElementInfoCS(cuttingInfo);
                                 if (!CollectionUtils.IsNullOrEmpty(elementPair.CuttingElement.ExportParameters))
                                 {
                                     foreach (var exportedPI in elementPair.CuttingElement.ExportParameters)
@@ -996,13 +996,13 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                                 elementPair.ShapeParameter.SharedParametersFilePath = ApplicationData.GetFileName(GlobalParametersOpenings.File_T4R_Cut_Opening_SharedParameters, ApplicationData.FileExistsAction.None);
                             }
 
-                            rectangularOpening.AdditionalData = elementPair;
-                            rectangularOpening.AdditionalElement = elementPair.CuttingElement;
+                            cuttingInfo.AdditionalData = elementPair;
+                            cuttingInfo.AdditionalElement = elementPair.CuttingElement;
 
                             // The cutting entry is added before the host entry. Consumers of this
                             // list can rely on that order within each pair.
-                            allElementsToInsert.Add(rectangularOpening);
-                            allElementsToInsert.Add(roundOpening);
+                            allElementsToInsert.Add(cuttingInfo);
+                            allElementsToInsert.Add(hostInfo);
                         }
                     }
                 }
@@ -1121,10 +1121,10 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                     }
                     if (!CollectionUtils.IsNullOrEmptyIList(doorsWindows))
                     {
-                        var newStuff = ExtractNonExistingStructuralOpeningPairs(doorsWindows);
-                        if (!CollectionUtils.IsNullOrEmptyIList(newStuff))
+                        var newPairs = ExtractNonExistingStructuralOpeningPairs(doorsWindows);
+                        if (!CollectionUtils.IsNullOrEmptyIList(newPairs))
                         {
-                            existing.AddRange(newStuff);
+                            existing.AddRange(newPairs);
                         }
                     }
                 }
@@ -1318,7 +1318,7 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
         /// </summary>
         public static List<ElementAndDocumentInformation> FilterOutExistingOpeningInfo(List<ElementAndDocumentInformation> localFileWindowsDoors, List<ElementPair> existing)
         {
-            List<ElementAndDocumentInformation> temp = new List<ElementAndDocumentInformation>();
+            List<ElementAndDocumentInformation> remaining = new List<ElementAndDocumentInformation>();
 
             if (CollectionUtils.IsNullOrEmptyIList(existing))
             {
@@ -1336,25 +1336,25 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                             {
                                 if (!existing.Any(x => x.CuttingElement.GUID == el.oElement.UniqueId))
                                 {
-                                    temp.Add(el);
+                                    remaining.Add(el);
                                 }
                             }
                             else
                             {
                                 if (!existing.Any(x => x.CuttingElement.GUID == el.oElement.UniqueId && x.CuttingElement.LinkedDocInstancesGUID.ToLower() == el.DocInfo.instance.UniqueId.ToLower()))
                                 {
-                                    temp.Add(el);
+                                    remaining.Add(el);
                                 }
                             }
                         }
                         else
                         {
-                            temp.Add(el);
+                            remaining.Add(el);
                         }
                     }
                 }
             }
-            return temp;
+            return remaining;
 
         }
 

@@ -79,15 +79,15 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
         {
 
             // Read Pairs from doc
-            var doclist = ReadElementPairCollectionForDocument(doc);
+            var storedPairs = ReadElementPairCollectionForDocument(doc);
             // Update
-            UpdateElementPairEntries(elementPairs, ref doclist);
+            UpdateElementPairEntries(elementPairs, ref storedPairs);
             // Save
-            if (doclist != null)
+            if (storedPairs != null)
             {
                 // The merged list is written even when empty, so a merge that deletes
                 // every stored pair clears the stored data.
-                var openingFormworkPairCollection = new StructuralElementPairCollection(doclist);
+                var openingFormworkPairCollection = new StructuralElementPairCollection(storedPairs);
                 openingFormworkPairCollection.WriteElementPairCollectionForDocument(doc);
             }
         }
@@ -187,14 +187,14 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                 if (schemaEntity == null || !schemaEntity.IsValid()) { return null; }
                 // The whole collection is stored as one XML string in a single field of the
                 // entity.
-                var re = schemaEntity.Get<string>(FieldName);
+                var storedXml = schemaEntity.Get<string>(FieldName);
 
                 // A parse failure throws and is caught below, so corrupt or old-format XML reads
                 // as "no data" rather than stopping the save.
-                var resultXml = NordeMex.Utilities.SerializationUtils.Serializer.DeserializeXml(re.ToString(), typeof(StructuralElementPairCollection)) as StructuralElementPairCollection;
-                if (resultXml != null)
+                var collection = NordeMex.Utilities.SerializationUtils.Serializer.DeserializeXml(storedXml.ToString(), typeof(StructuralElementPairCollection)) as StructuralElementPairCollection;
+                if (collection != null)
                 {
-                    return resultXml.ElementPairs;
+                    return collection.ElementPairs;
                 }
             }
             catch

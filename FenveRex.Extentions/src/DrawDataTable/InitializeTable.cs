@@ -91,22 +91,22 @@ namespace FenveRex.Extentions.DrawDataTable
                 int _numberOfTables = (int)Math.Ceiling((double)(data.Count - 1) / (double)numberOfRowsPerTable);
 
                 // local helper vars
-                int _q = 0;
-                // _z indexes tableHeightArray. It is stepped back by one at the start of each
+                int _lineStep = 0;
+                // _heightIndex indexes tableHeightArray. It is stepped back by one at the start of each
                 // part, so the repeated header line does not use up a data row height.
-                int _z = 1;
+                int _heightIndex = 1;
                 List<double> _height = new List<double>(); //in feet
 
                 // loop for horizontal lines
                 for (int j = 0; j < _numberOfTables; j++)
                 {
-                    // For the first part this makes _z zero, so i == 0 uses the header height at
+                    // For the first part this makes _heightIndex zero, so i == 0 uses the header height at
                     // index 0.
-                    _z = _z - 1;
+                    _heightIndex = _heightIndex - 1;
 
-                    // _t sums this part's drawn height in feet; it sets the length of the vertical
+                    // _partHeight sums this part's drawn height in feet; it sets the length of the vertical
                     // lines and the footer position.
-                    double _t = 0; //in feet
+                    double _partHeight = 0; //in feet
 
                     // Top left XYZ point for detail curve.
                     XYZ _startPoint = new XYZ((tableDimensions.cellsWidthArray.Sum() * _scale + tableDimensions.tableHeightArray[0] * _scale) * j, 0, 0);
@@ -126,10 +126,10 @@ namespace FenveRex.Extentions.DrawDataTable
                     // Insert first detail curve in the Elementset.
                     _es.Insert(_curveStart);
 
-                    // _arr holds the copy just made. Its last element is the seed for the next
+                    // _copies holds the copy just made. Its last element is the seed for the next
                     // copy, so each line is stepped down from the previous one.
-                    ElementSet _arr = null;
-                    DetailCurve _res = null;
+                    ElementSet _copies = null;
+                    DetailCurve _lastCopy = null;
 
 
                     XYZ _moveVector = new XYZ(0, 0, 0);
@@ -140,7 +140,7 @@ namespace FenveRex.Extentions.DrawDataTable
                         // Line steps over all parts number data.Count + parts - 1, because every
                         // part after the first repeats the header. Example: data.Count 11 and 3
                         // parts stop after 13 steps.
-                        if (_q >= (data.Count + (_numberOfTables - 1)))
+                        if (_lineStep >= (data.Count + (_numberOfTables - 1)))
                         {
                             break;
                         }
@@ -148,59 +148,59 @@ namespace FenveRex.Extentions.DrawDataTable
                         {
                             _moveVector = new XYZ(0, -tableDimensions.tableHeightArray[0] * _scale, 0);
 
-                            _t = _t + tableDimensions.tableHeightArray[0] * _scale;
+                            _partHeight = _partHeight + tableDimensions.tableHeightArray[0] * _scale;
                         }
-                        else if (i != 0 && _q != (data.Count + _numberOfTables) - 2)
+                        else if (i != 0 && _lineStep != (data.Count + _numberOfTables) - 2)
                         {
                             // Body rows use the height at their own row index.
-                            _moveVector = new XYZ(0, -tableDimensions.tableHeightArray[_z] * _scale, 0);
-                            _t = _t + tableDimensions.tableHeightArray[_z] * _scale;
+                            _moveVector = new XYZ(0, -tableDimensions.tableHeightArray[_heightIndex] * _scale, 0);
+                            _partHeight = _partHeight + tableDimensions.tableHeightArray[_heightIndex] * _scale;
                         }
-                        else if (_q == data.Count + _numberOfTables - 2)
+                        else if (_lineStep == data.Count + _numberOfTables - 2)
                         {
                             // The last step overall is the footer row and takes the last height
                             // entry.
                             _moveVector = new XYZ(0, -tableDimensions.tableHeightArray.Last() * _scale, 0);
 
-                            _t = _t + tableDimensions.tableHeightArray.Last() * _scale;
+                            _partHeight = _partHeight + tableDimensions.tableHeightArray.Last() * _scale;
                         }
-                        if (_arr == null)
+                        if (_copies == null)
                         {
                             if (_curveStart != null && _doc != null && view != null && _moveVector != null)
                             {
                                 // The copy is offset by _moveVector with 2 as the count; the copy
                                 // it yields is collected into _es.
-                                _arr = TransformationUtils.ArrayWithoutAssociate(_curveStart, _doc, view, true, _moveVector, 2);
+                                _copies = TransformationUtils.ArrayWithoutAssociate(_curveStart, _doc, view, true, _moveVector, 2);
                             }
 
                         }
                         else
                         {
                             //Loop to get element from array.
-                            foreach (DetailCurve detailCurve in _arr)
+                            foreach (DetailCurve detailCurve in _copies)
                             {
-                                _res = detailCurve;
+                                _lastCopy = detailCurve;
                             }
-                            _es.Insert(_res);
+                            _es.Insert(_lastCopy);
 
-                            if (_res != null && _doc != null && view != null && _moveVector != null)
+                            if (_lastCopy != null && _doc != null && view != null && _moveVector != null)
                             {
-                                _arr = TransformationUtils.ArrayWithoutAssociate(_res, _doc, view, true, _moveVector, 2);
+                                _copies = TransformationUtils.ArrayWithoutAssociate(_lastCopy, _doc, view, true, _moveVector, 2);
                             }
 
                         }
-                        _q = _q + 1;
-                        _z = _z + 1;
+                        _lineStep = _lineStep + 1;
+                        _heightIndex = _heightIndex + 1;
                         //Loop to get element from array.
-                        foreach (DetailCurve detailCurve in _arr)
+                        foreach (DetailCurve detailCurve in _copies)
                         {
-                            _res = detailCurve;
+                            _lastCopy = detailCurve;
                         }
-                        _es.Insert(_res);
+                        _es.Insert(_lastCopy);
                         FormProgressThread.ProgressNext();
                     }
                     // One height per part, read by index j in the vertical and text loops.
-                    _height.Add(_t);// in feet
+                    _height.Add(_partHeight);// in feet
                 }
 
                 // The number of cells per row comes from the width array, not from the data. Every
@@ -227,8 +227,8 @@ namespace FenveRex.Extentions.DrawDataTable
                     _es.Insert(_curveStart);
 
 
-                    ElementSet _arr = null;
-                    DetailCurve _res = null;
+                    ElementSet _copies = null;
+                    DetailCurve _lastCopy = null;
                     XYZ _moveVector;
                     // Starting from the left border, each vertical line is copied right by the
                     // width of the next cell, so the last copy lands on the right border.
@@ -239,44 +239,44 @@ namespace FenveRex.Extentions.DrawDataTable
                         // have shorter lines.
                         _moveVector = new XYZ(tableDimensions.cellsWidthArray[i] * _scale, 0, 0);
 
-                        if (_arr == null)
+                        if (_copies == null)
                         {
                             if (_curveStart != null && _doc != null && view != null && _moveVector != null)
                             {
-                                _arr = TransformationUtils.ArrayWithoutAssociate(_curveStart, _doc, view, true, _moveVector, 2);
+                                _copies = TransformationUtils.ArrayWithoutAssociate(_curveStart, _doc, view, true, _moveVector, 2);
                             }
 
                         }
                         else
                         {
                             //Loop to get element from array.
-                            foreach (DetailCurve detailCurve in _arr)
+                            foreach (DetailCurve detailCurve in _copies)
                             {
-                                _res = detailCurve;
+                                _lastCopy = detailCurve;
                             }
-                            _es.Insert(_res);
+                            _es.Insert(_lastCopy);
 
-                            if (_res != null && _doc != null && view != null && _moveVector != null)
+                            if (_lastCopy != null && _doc != null && view != null && _moveVector != null)
                             {
-                                _arr = TransformationUtils.ArrayWithoutAssociate(_res, _doc, view, true, _moveVector, 2);
+                                _copies = TransformationUtils.ArrayWithoutAssociate(_lastCopy, _doc, view, true, _moveVector, 2);
                             }
 
                         }
                     }
                     //Loop to get element from array.
-                    foreach (DetailCurve detailCurve in _arr)
+                    foreach (DetailCurve detailCurve in _copies)
                     {
-                        _res = detailCurve;
+                        _lastCopy = detailCurve;
                     }
-                    _es.Insert(_res);
+                    _es.Insert(_lastCopy);
                     FormProgressThread.ProgressNext();
                 }
 
                 // HORIZONTAL AND VERTICAL LINES ARE DONE
                 int _counterRow = 0; ;
-                // _p is the data row index for text. Like _z, it is stepped back at each part
+                // _dataRow is the data row index for text. Like _heightIndex, it is stepped back at each part
                 // start so the repeated header does not skip a data row.
-                int _p = 1;
+                int _dataRow = 1;
                 // The text runs along +X. Header notes get the down vector (0,-1,0) as their up
                 // direction; body and footer notes get (0,1,0).
                 XYZ directionKonst = new XYZ(1, 0, 0);
@@ -285,7 +285,7 @@ namespace FenveRex.Extentions.DrawDataTable
                 // loop for text in cell
                 for (int j = 0; j < _numberOfTables; j++)
                 {
-                    _p = _p - 1;
+                    _dataRow = _dataRow - 1;
                     XYZ _rowCoord = new XYZ(0, 0, 0);
                     // Loop on row
                     for (int i = 0; i < numberOfRowsPerTable + 1; i++)
@@ -300,18 +300,18 @@ namespace FenveRex.Extentions.DrawDataTable
                         {
                             if (wrap)
                             {
-                                bool flagWrap = false;
-                                for (int ll = 0; ll < _counterCell; ll++)
+                                bool headerWraps = false;
+                                for (int column = 0; column < _counterCell; column++)
                                 {
                                     // A newline after position 0 in any header cell counts as a
                                     // wrapped header. The baseline then drops by two header font
                                     // sizes instead of one.
-                                    if (data[0][ll].IndexOf('\n') > 0)
+                                    if (data[0][column].IndexOf('\n') > 0)
                                     {
-                                        flagWrap = true;
+                                        headerWraps = true;
                                     }
                                 }
-                                if (flagWrap)
+                                if (headerWraps)
                                 {
                                     // Header Y centers the font in the header height, then adds
                                     // the padding. Example: size 0.01, height 0.03, padding 0.002
@@ -343,9 +343,9 @@ namespace FenveRex.Extentions.DrawDataTable
                         }
                         else
                         {
-                            // Later rows step down from the previous row's Y by the height at _p -
+                            // Later rows step down from the previous row's Y by the height at _dataRow -
                             // 1.
-                            _rowCoord = new XYZ((tableDimensions.cellsWidthArray.Sum() * _scale + tableDimensions.tableHeightArray[0] * _scale) * j, _rowCoord.Y - tableDimensions.tableHeightArray[_p - 1] * _scale, 0);
+                            _rowCoord = new XYZ((tableDimensions.cellsWidthArray.Sum() * _scale + tableDimensions.tableHeightArray[0] * _scale) * j, _rowCoord.Y - tableDimensions.tableHeightArray[_dataRow - 1] * _scale, 0);
                             _textType = tableTextTypes.textType;
                         }
                         for (int k = 0; k < _counterCell; k++)
@@ -370,7 +370,7 @@ namespace FenveRex.Extentions.DrawDataTable
                                 }
 
                                 // Blank or whitespace-only cells get no text note.
-                                if (!string.IsNullOrEmpty(data[_p][k]) && data[_p][k].Trim() != "")
+                                if (!string.IsNullOrEmpty(data[_dataRow][k]) && data[_dataRow][k].Trim() != "")
                                 {
                                     TextNote tn = null;
                                     if (i == 0)
@@ -381,7 +381,7 @@ namespace FenveRex.Extentions.DrawDataTable
                                     }
                                     else
                                     {
-                                        tn = _uidoc.Application.ActiveUIDocument.Document.Create.NewTextNote(view, _rowCoord, directionKonst, directionKonstRotateD, tableDimensions.dimensionsWidthArray[k] * _scale / _scale, TextAlignFlags.TEF_ALIGN_CENTER, data[_p][k]);
+                                        tn = _uidoc.Application.ActiveUIDocument.Document.Create.NewTextNote(view, _rowCoord, directionKonst, directionKonstRotateD, tableDimensions.dimensionsWidthArray[k] * _scale / _scale, TextAlignFlags.TEF_ALIGN_CENTER, data[_dataRow][k]);
                                     }
                                     if (_counterRow == (data.Count + _numberOfTables) - 2)
                                     {
@@ -423,7 +423,7 @@ namespace FenveRex.Extentions.DrawDataTable
                                     _rowCoord = new XYZ(_rowCoord.X + tableDimensions.cellsWidthArray[k] * _scale / 2 + tableDimensions.cellsWidthArray[k - 1] * _scale / 2, _rowCoord.Y, 0);
                                 }
                                 // Set text depend on switcher (center & text)
-                                if ((!string.IsNullOrEmpty(data[_p][k]) && data[_p][k].Trim() != "") || i == 0)
+                                if ((!string.IsNullOrEmpty(data[_dataRow][k]) && data[_dataRow][k].Trim() != "") || i == 0)
                                 {
                                     TextNote tn = null;
                                     if (i == 0)
@@ -433,7 +433,7 @@ namespace FenveRex.Extentions.DrawDataTable
                                     }
                                     else
                                     {
-                                        tn = _uidoc.Application.ActiveUIDocument.Document.Create.NewTextNote(view, _rowCoord, directionKonst, directionKonstRotateD, tableDimensions.dimensionsWidthArray[k] * _scale / _scale, TextAlignFlags.TEF_ALIGN_CENTER, data[_p][k]);
+                                        tn = _uidoc.Application.ActiveUIDocument.Document.Create.NewTextNote(view, _rowCoord, directionKonst, directionKonstRotateD, tableDimensions.dimensionsWidthArray[k] * _scale / _scale, TextAlignFlags.TEF_ALIGN_CENTER, data[_dataRow][k]);
                                         FormProgressThread.ProgressNext();
                                     }
 
@@ -460,7 +460,7 @@ namespace FenveRex.Extentions.DrawDataTable
                             }
                         }
                         _counterRow = _counterRow + 1;
-                        _p = _p + 1; // counter row to get data from array
+                        _dataRow = _dataRow + 1; // counter row to get data from array
                     }
                 }
                 // TEXT DONE

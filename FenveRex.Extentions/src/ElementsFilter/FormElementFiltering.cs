@@ -212,12 +212,12 @@ namespace FenveRex.Extentions.ElementsFilter
                 }
                 _filterFormSettings.FilterSettings = value;
                 // The order of the grouping fields defines the nesting order of the tree levels.
-                List<string> sgilterOrder = new List<string>();
-                foreach (string sgroup in CategoriesAndGroups.FilteringFields.Select(sgroup => sgroup.FieldName))
+                List<string> filterOrder = new List<string>();
+                foreach (string fieldName in CategoriesAndGroups.FilteringFields.Select(fieldName => fieldName.FieldName))
                 {
-                    sgilterOrder.Add(sgroup);
+                    filterOrder.Add(fieldName);
                 }
-                Filter = sgilterOrder;
+                Filter = filterOrder;
             }
         }
 
@@ -499,7 +499,7 @@ namespace FenveRex.Extentions.ElementsFilter
                         bool selectExpandedNodes = _filterFormSettings.ExpandedTreePaths != null && _filterFormSettings.ExpandedTreePaths.Count > 0;
                         SelectNodesByFilters(rootNode, _filterFormSettings.FilterSettings.dataFilters, selectExpandedNodes);
                     }
-                    SetElementInfoType();
+                    ShowSelectedElementCount();
                     // Expansion is applied after checking, so the stored paths win over any
                     // expansion done while selecting.
                     if (_filterFormSettings.ExpandedTreePaths != null)
@@ -536,14 +536,14 @@ namespace FenveRex.Extentions.ElementsFilter
                 e.Node.checkParents();
                 _selectedCategories = null;
                 _selectedElementsInfo = null;
-                SetElementInfoType();
+                ShowSelectedElementCount();
             }
         }
 
         /// <summary>
         /// Reading SelectedElementsInfo here recomputes the cache if it was cleared.
         /// </summary>
-        private void SetElementInfoType()
+        private void ShowSelectedElementCount()
         {
             labelElementCountNumber.Text = SelectedElementsInfo.Count().ToString();
         }
@@ -554,7 +554,7 @@ namespace FenveRex.Extentions.ElementsFilter
             rootNode.checkNodes();
             _selectedCategories = null;
             _selectedElementsInfo = null;
-            SetElementInfoType();
+            ShowSelectedElementCount();
         }
         private void checknoneButton_Click(object sender, EventArgs e)
         {

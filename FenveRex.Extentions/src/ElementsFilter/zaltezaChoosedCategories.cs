@@ -109,22 +109,22 @@ namespace FenveRex.Extentions.ElementsFilter
                 if (oGroupField.FieldName == GlobalConstants.Global_Id)
                 {
                     string tmpfilter = " AND ";
-                    object obj = oDataGridView.Rows[oCell.RowIndex]
+                    object cellValue = oDataGridView.Rows[oCell.RowIndex]
                         .Cells[oGroupField.FieldName].Value;
 
-                    if (obj is DBNull)
+                    if (cellValue is DBNull)
                     {
                         tmpfilter += "[" + oGroupField.FieldName + "] is null";
                     }
-                    else if (obj is string)
+                    else if (cellValue is string)
                     {
-                        string strValue = (string)obj;
+                        string strValue = (string)cellValue;
                         tmpfilter += "[" + oGroupField.FieldName + "]='" + strValue.Replace("'", "''") + "'";
                     }
                     else
                     {
                         tmpfilter += "[" + oGroupField.FieldName + "]="
-                            + Convert.ToString(obj, CultureInfo.InvariantCulture);
+                            + Convert.ToString(cellValue, CultureInfo.InvariantCulture);
                     }
 
                     rowFilter += tmpfilter;

@@ -11,7 +11,7 @@ namespace FenveRex.Extentions.ExplodeWall
     /// </summary>
     public class WallsToConnect
 	{
-        private WallConnectionType _wcc;
+        private WallConnectionType _connectionType;
         
         /// <summary>
         /// -1 means not assigned.
@@ -43,9 +43,9 @@ namespace FenveRex.Extentions.ExplodeWall
 
 		private XYZ orientation1;
 
-        public WallsToConnect(Wall wall0, Wall wall1, XYZ originalPoint, WallConnectionType wcc)
+        public WallsToConnect(Wall wall0, Wall wall1, XYZ originalPoint, WallConnectionType connectionType)
 		{
-            this._wcc = wcc;
+            this._connectionType = connectionType;
 			this.wall0Id = wall0.Id.IntegerValue;
 			this.wall1Id = wall1.Id.IntegerValue;
 			this.originalPoint = originalPoint;
@@ -68,8 +68,8 @@ namespace FenveRex.Extentions.ExplodeWall
         /// </summary>
         public WallConnectionType WallConenctionType
         {
-            get { return _wcc; }
-            set { _wcc = value; }
+            get { return _connectionType; }
+            set { _connectionType = value; }
         }
 
 

@@ -33,12 +33,12 @@ namespace FenveRex.Extentions.Export
 			return hours;
 		}
 
-		public double GetResourcePrice(double amount, int resource)
+		public double GetResourcePrice(double amount, int resourceType)
 		{
 			double prise = 0;
 			foreach (Resource r in Resources)
 			{
-				if (r.Type == resource)
+				if (r.Type == resourceType)
 				{
 					prise += r.Price*r.Norm * amount;
 				}

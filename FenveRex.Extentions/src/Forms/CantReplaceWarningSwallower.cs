@@ -15,7 +15,7 @@ namespace FenveRex.Extentions.Forms
             IList<FailureResolutionType> attemptedResolutions = new List<FailureResolutionType>();
             IList<FailureMessageAccessor> failureMessageAccessors = new List<FailureMessageAccessor>();
             failureMessageAccessors = failuresAccessor.GetFailureMessages();
-            var aliSfeTrasnName = failuresAccessor.GetTransactionName();
+            var transactionName = failuresAccessor.GetTransactionName();
             foreach (var failureMessageAccessor in failureMessageAccessors)
             {
                 attemptedResolutions = failuresAccessor.GetAttemptedResolutionTypes(failureMessageAccessor);
@@ -26,9 +26,9 @@ namespace FenveRex.Extentions.Forms
                     Autodesk.Revit.UI.TaskDialog.Show("Error", "Cannot resolve failures - transaction will be rolled back.");
                     return FailureProcessingResult.ProceedWithRollBack;
                 }
-                var eid = failureMessageAccessor.GetFailureDefinitionId();
+                var failureId = failureMessageAccessor.GetFailureDefinitionId();
                 // This failure is rolled back with no dialog, so the user sees nothing.
-                if (eid == BuiltInFailures.FamilyFailures.CannotMakeTypeCB)
+                if (failureId == BuiltInFailures.FamilyFailures.CannotMakeTypeCB)
                 {
                     return FailureProcessingResult.ProceedWithRollBack;
                 }

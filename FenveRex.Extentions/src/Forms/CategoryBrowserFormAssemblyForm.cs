@@ -510,8 +510,8 @@ namespace FenveRex.Extentions.Forms
         }
         private static void OpenFamily(object stateInfo)
         {
-            string motorsextractpath = (string)stateInfo;
-            System.Diagnostics.Process.Start(motorsextractpath);
+            string familyFilePath = (string)stateInfo;
+            System.Diagnostics.Process.Start(familyFilePath);
         }
         private void buttonClose_Click(object sender, EventArgs e)
         {

@@ -629,8 +629,8 @@ namespace FenveRex.Extentions.Forms
             }
 			try
 			{
-				TreeView lv = (TreeView)sender;
-				TreeNode tn = lv.SelectedNode;
+				TreeView tv = (TreeView)sender;
+				TreeNode tn = tv.SelectedNode;
 				TreeNodeTagInfo tni = (TreeNodeTagInfo)tn.Tag;
 				ElementId elementId = tni.TypeId;
                 if (elementId != null)

@@ -54,12 +54,12 @@ FillDataTableFamily( HashSet<ElementId> familiesHash, Func<string, string> getCu
             if( elements.Count == 0 )
                 return;
 
-            var q = from element in elements select new { Element = element, Symbol = element as FamilySymbol };
+            var elementsAndSymbols = from element in elements select new { Element = element, Symbol = element as FamilySymbol };
 
             // filter out where Category is null, where Element is not an ElementType or has no Family associated
-            var qq = q.Where( o => o.Element.Category != null && (o.Element is ElementType) && o.Symbol.Family != null );
+            var familySymbols = elementsAndSymbols.Where( o => o.Element.Category != null && (o.Element is ElementType) && o.Symbol.Family != null );
 
-            var reply = from o in qq group o.Symbol by o.Symbol.Family.Name into newGroup orderby newGroup.Key select newGroup;
+            var reply = from o in familySymbols group o.Symbol by o.Symbol.Family.Name into newGroup orderby newGroup.Key select newGroup;
 
             // The root node is named after the first collected element's category, so the ids are
             // expected to share one category.
@@ -149,7 +149,7 @@ ExcludeCategoryFamilyHavingBuiltinParameter( ElementId catId, BuiltInParameter p
             // formed.
             foreach( IGrouping<string, DataRow> dataRows in reply )
             {
-                Family ff = null;
+                Family family = null;
                 foreach( var dr in dataRows )
                 {
                     // DataTable column lookup falls back to a case-insensitive match, so "TypeId"
@@ -157,35 +157,35 @@ ExcludeCategoryFamilyHavingBuiltinParameter( ElementId catId, BuiltInParameter p
                     ElementId typeId = (ElementId)dr["TypeId"];
 
                     FamilySymbol fs = (FamilySymbol)(CollectorUtils.GetElement( _document, typeId ));
-                    ff = fs.Family;
+                    family = fs.Family;
                     break;
                 }
 
-                if( ff != null )
+                if( family != null )
                     switch( st )
                     {
                         case StorageType.Integer:
                             // This is an unboxing cast. parameterValue must box exactly the type
                             // named by st, or an InvalidCastException is thrown.
-                            var intValue = (int)ParameterUtils.GetParameterValue( ff, parameter);
+                            var intValue = (int)ParameterUtils.GetParameterValue( family, parameter);
                             if( intValue == (int)parameterValue )
-                                removeFamilyFormDataTable( ff );
+                                removeFamilyFormDataTable( family );
                             break;
 
                         case StorageType.Double:
-                            var doubleValue = (double)ParameterUtils.GetParameterValue( ff, parameter );
+                            var doubleValue = (double)ParameterUtils.GetParameterValue( family, parameter );
                             // This is an exact double comparison. A value that differs only by
                             // rounding does not count as equal.
                             if( doubleValue == (double)parameterValue )
-                                removeFamilyFormDataTable( ff );
+                                removeFamilyFormDataTable( family );
                             break;
 
                         case StorageType.String:
-                            var strValue = (string)ParameterUtils.GetParameterValue( ff, parameter );
+                            var strValue = (string)ParameterUtils.GetParameterValue( family, parameter );
                             // String == compares by value and is case-sensitive. Two nulls count
                             // as equal.
                             if( strValue == (string)parameterValue )
-                                removeFamilyFormDataTable( ff );
+                                removeFamilyFormDataTable( family );
                             break;
                         // ElementId-stored parameters never cause a removal.
                         case StorageType.ElementId:
@@ -205,35 +205,35 @@ IncludeOnlyCategoryFamilyHavingBuiltinParameter( ElementId catId, BuiltInParamet
 
             foreach( IGrouping<string, DataRow> dataRows in reply )
             {
-                Family ff = null;
+                Family family = null;
                 foreach( DataRow dr in dataRows )
                 {
                     ElementId typeId = (ElementId)dr["TypeId"];
                     Element ele = CollectorUtils.GetElement( _document, typeId );
                     FamilySymbol fs = (FamilySymbol)ele;
-                    ff = fs.Family;
+                    family = fs.Family;
                     break;
                 }
 
-                if( ff != null )
+                if( family != null )
                     switch( st )
                     {
                         case StorageType.Integer:
-                            var intValue = (int)ParameterUtils.GetParameterValue( ff, parameter );
+                            var intValue = (int)ParameterUtils.GetParameterValue( family, parameter );
                             if( intValue != (int)parameterValue )
-                                removeFamilyFormDataTable( ff );
+                                removeFamilyFormDataTable( family );
                             break;
 
                         case StorageType.Double:
-                            var doubleValue = (double)ParameterUtils.GetParameterValue( ff, parameter );
+                            var doubleValue = (double)ParameterUtils.GetParameterValue( family, parameter );
                             if( doubleValue != (double)parameterValue )
-                                removeFamilyFormDataTable( ff );
+                                removeFamilyFormDataTable( family );
                             break;
 
                         case StorageType.String:
-                            var strValue = (string)( ParameterUtils.GetParameterValue( ff, parameter ) );
+                            var strValue = (string)( ParameterUtils.GetParameterValue( family, parameter ) );
                             if( strValue != (string)parameterValue )
-                                removeFamilyFormDataTable( ff );
+                                removeFamilyFormDataTable( family );
                             break;
                         case StorageType.ElementId:
                             break;
@@ -389,12 +389,12 @@ removeFamilyFormDataTable( Family fam )
             FilteredElementCollector collector = new FilteredElementCollector( _document );
             IList<Element> typeElements =
                 collector.OfCategory( BuiltInCategory.OST_Windows ).WhereElementIsElementType().ToElements();
-            var q = from element in typeElements select new { Element = element, Symbol = element as FamilySymbol };
+            var elementsAndSymbols = from element in typeElements select new { Element = element, Symbol = element as FamilySymbol };
 
             // filter out where Category is null, where Element is not an ElementType or has no Family associated
-            var qq = q.Where( o => o.Element.Category != null && (o.Element is ElementType) && o.Symbol.Family != null );
+            var familySymbols = elementsAndSymbols.Where( o => o.Element.Category != null && (o.Element is ElementType) && o.Symbol.Family != null );
 
-            var reply = from o in qq group o.Symbol by o.Symbol.Family.Name into newGroup orderby newGroup.Key select newGroup;
+            var reply = from o in familySymbols group o.Symbol by o.Symbol.Family.Name into newGroup orderby newGroup.Key select newGroup;
             List<Family> result = new List<Family>();
 
             foreach( IGrouping<string, FamilySymbol> dataRows in reply )

@@ -418,23 +418,23 @@ namespace FenveRex.Extentions.GravityPoint
                     String familyAndTypeName = ElementInfoUtils.GetFamilyAndTypeName(data.Item2);
                     if (string.IsNullOrWhiteSpace(familyAndTypeName))
                     {
-                        string expl1 = string.Empty;
+                        string categoryName = string.Empty;
                         if (data.Item2.Category != null && !string.IsNullOrWhiteSpace(data.Item2.Category.Name))
                         {
-                            expl1 = data.Item2.Category.Name;
+                            categoryName = data.Item2.Category.Name;
                         }
-                        string expl2 = string.Empty;
+                        string typeName = string.Empty;
                         if (!string.IsNullOrWhiteSpace(data.Item2.Name))
                         {
-                            expl2 = data.Item2.Name;
+                            typeName = data.Item2.Name;
                         }
-                        if (!string.IsNullOrWhiteSpace(expl1) && !string.IsNullOrWhiteSpace(expl2))
+                        if (!string.IsNullOrWhiteSpace(categoryName) && !string.IsNullOrWhiteSpace(typeName))
                         {
-                            familyAndTypeName = expl1 + ":" + expl2;
+                            familyAndTypeName = categoryName + ":" + typeName;
                         }
                         else
                         {
-                            familyAndTypeName = expl1 + expl2;
+                            familyAndTypeName = categoryName + typeName;
                         }
                     }
                     r[0] = familyAndTypeName;
@@ -531,23 +531,23 @@ namespace FenveRex.Extentions.GravityPoint
             string familyAndTypeName = ElementInfoUtils.GetFamilyAndTypeName(data.Item2);
             if (string.IsNullOrWhiteSpace(familyAndTypeName))
             {
-                string expl1 = string.Empty;
+                string categoryName = string.Empty;
                 if (data.Item2.Category != null && !string.IsNullOrWhiteSpace(data.Item2.Category.Name))
                 {
-                    expl1 = data.Item2.Category.Name;
+                    categoryName = data.Item2.Category.Name;
                 }
-                string expl2 = string.Empty;
+                string typeName = string.Empty;
                 if (!string.IsNullOrWhiteSpace(data.Item2.Name))
                 {
-                    expl2 = data.Item2.Name;
+                    typeName = data.Item2.Name;
                 }
-                if (!string.IsNullOrWhiteSpace(expl1) && !string.IsNullOrWhiteSpace(expl2))
+                if (!string.IsNullOrWhiteSpace(categoryName) && !string.IsNullOrWhiteSpace(typeName))
                 {
-                    familyAndTypeName = expl1 + ":" + expl2;
+                    familyAndTypeName = categoryName + ":" + typeName;
                 }
                 else
                 {
-                    familyAndTypeName = expl1 + expl2;
+                    familyAndTypeName = categoryName + typeName;
                 }
             }
             r[0] = familyAndTypeName;
@@ -1748,15 +1748,15 @@ namespace FenveRex.Extentions.GravityPoint
             try
             {
                 //check id material.StructuralAssetId is valid...
-                ElementId materialId = layerMaterial.StructuralAssetId;
-                if (materialId != null && materialId != ElementId.InvalidElementId)
+                ElementId structuralAssetId = layerMaterial.StructuralAssetId;
+                if (structuralAssetId != null && structuralAssetId != ElementId.InvalidElementId)
                 {
-                    Element e1 = CollectorUtils.GetElement(document, materialId);
-                    if (e1 != null)
+                    Element assetElement = CollectorUtils.GetElement(document, structuralAssetId);
+                    if (assetElement != null)
                     {
-                        if (e1 is PropertySetElement)
+                        if (assetElement is PropertySetElement)
                         {
-                            densityParameter = (e1 as PropertySetElement).GetParameter(BuiltInParameter.STRUCTURAL_ASSET_PARAM_DENSITY);
+                            densityParameter = (assetElement as PropertySetElement).GetParameter(BuiltInParameter.STRUCTURAL_ASSET_PARAM_DENSITY);
                         }
                     }
                 }
@@ -1780,11 +1780,11 @@ namespace FenveRex.Extentions.GravityPoint
             try
             {
                 string libraryLocation = LibraryUtilities.GetLibraryLocation(uiApp.ActiveUIDocument.Document.DisplayUnitSystem, ConfigAppDomain.GetComponentLibaryPathToMetricOrImperial(), true);
-                GravityPointManager test1 = new GravityPointManager(uiApp, "", true, libraryLocation);
+                GravityPointManager manager = new GravityPointManager(uiApp, "", true, libraryLocation);
 
                 ElementId parentId = null;
                 Element parentElement = null;
-                List<Element> mainElementAssemblyElements = test1.GetAllAssemblyElements(assembly, ref parentId, ref parentElement);
+                List<Element> mainElementAssemblyElements = manager.GetAllAssemblyElements(assembly, ref parentId, ref parentElement);
 
                 try
                 {
@@ -1836,7 +1836,7 @@ namespace FenveRex.Extentions.GravityPoint
                 {
                 }
 
-                test1.AddToParentElementDictionay(mainElementAssemblyElements, parentId);
+                manager.AddToParentElementDictionay(mainElementAssemblyElements, parentId);
                 if (mainElementAssemblyElements != null && mainElementAssemblyElements.Count > 0)
                 {
                     XYZ gravityPoint = null;
@@ -1845,7 +1845,7 @@ namespace FenveRex.Extentions.GravityPoint
                     XYZ originLocation = XYZ.Zero;
                     List<Tuple<ElementId, Element, GravityPointMissinCommponent>> elementsWhichDoNotHaveUnitWeightOrMaterial = new List<Tuple<ElementId, Element, GravityPointMissinCommponent>>();
                     result = new Tuple<AssemblyInstance, List<Tuple<ElementId, Element, GravityPointMissinCommponent>>>(assembly, elementsWhichDoNotHaveUnitWeightOrMaterial);
-                    test1.ComputeOneGravityPointForAllElements(mainElementAssemblyElements, ref gravityPoint, originLocation, ref elementsWhichDoNotHaveUnitWeightOrMaterial, ref mass);
+                    manager.ComputeOneGravityPointForAllElements(mainElementAssemblyElements, ref gravityPoint, originLocation, ref elementsWhichDoNotHaveUnitWeightOrMaterial, ref mass);
                     foreach (Element g in mainElementAssemblyElements)
                     {
                         XYZ gravityPointElement = null;
@@ -1888,7 +1888,7 @@ namespace FenveRex.Extentions.GravityPoint
                             }
                         }
                         #endregion
-                        test1.SetWeightParameter(assembly, gd.GetWeight(), gd.Value, "", assemblyMassParameterName);
+                        manager.SetWeightParameter(assembly, gd.GetWeight(), gd.Value, "", assemblyMassParameterName);
                         return gd.GetWeight();
                     }
                 }

@@ -32,17 +32,17 @@ namespace FenveRex.Extentions.InsertElements.Grouping
 		{
 			try
 			{
-				GroupProjectInfoPersistence gKommunication = new GroupProjectInfoPersistence ();
+				GroupProjectInfoPersistence persistence = new GroupProjectInfoPersistence ();
 
-				gKommunication.InitData (document, GroupProjectInfoPersistence_SchemaName, new Guid (GroupProjectInfoPersistence_GUID), GroupProjectInfoPersistence_FieldName, GroupProjectInfoPersistence_Documentation);
+				persistence.InitData (document, GroupProjectInfoPersistence_SchemaName, new Guid (GroupProjectInfoPersistence_GUID), GroupProjectInfoPersistence_FieldName, GroupProjectInfoPersistence_Documentation);
 
-				if (!gKommunication._dataTable.Columns.Contains (_groupIds_FieldName))
-					gKommunication._dataTable.Columns.Add (_groupIds_FieldName, typeof (List<int>));
+				if (!persistence._dataTable.Columns.Contains (_groupIds_FieldName))
+					persistence._dataTable.Columns.Add (_groupIds_FieldName, typeof (List<int>));
 
-				if (!gKommunication._dataTable.Columns.Contains (_groupReferencePlaneId_FieldName))
-					gKommunication._dataTable.Columns.Add (_groupReferencePlaneId_FieldName, typeof (int));
+				if (!persistence._dataTable.Columns.Contains (_groupReferencePlaneId_FieldName))
+					persistence._dataTable.Columns.Add (_groupReferencePlaneId_FieldName, typeof (int));
 
-				return gKommunication;
+				return persistence;
 			}
 			catch (Exception exc)
 			{

@@ -472,10 +472,10 @@ namespace FenveRex.Extentions.InsertElements.HiddenGroup
                     ISelectionFilter sf = new VirtualGrid.HiddenGroupElementSelectionFilter();
                     foreach (int gid in groupIds)
                     {
-                        Element tem = CollectorUtils.GetElement(_doc, gid);
-                        if (sf.AllowElement(tem))
+                        Element groupMember = CollectorUtils.GetElement(_doc, gid);
+                        if (sf.AllowElement(groupMember))
                         {
-                            FamilyInstance fi = tem as FamilyInstance;
+                            FamilyInstance fi = groupMember as FamilyInstance;
                             if (fi != null)
                             {
                                 elList.Add(fi);
@@ -498,8 +498,8 @@ namespace FenveRex.Extentions.InsertElements.HiddenGroup
         {
             Document docRvt = uiApp.ActiveUIDocument.Document;
 
-            ISelectionFilter et = new VirtualGrid.HiddenGroupElementSelectionFilter();
-            FamilyInstance fi = HiddenGroupUtilities.GetHiddenGroupElementFromSelectionOrPrompt(docRvt, et);
+            ISelectionFilter filter = new VirtualGrid.HiddenGroupElementSelectionFilter();
+            FamilyInstance fi = HiddenGroupUtilities.GetHiddenGroupElementFromSelectionOrPrompt(docRvt, filter);
             List<FamilyInstance> fiList = new List<FamilyInstance>();
             if (fi != null)
             {
@@ -532,8 +532,8 @@ namespace FenveRex.Extentions.InsertElements.HiddenGroup
                     #region same virtual grid possitions
                     List<string> uniqueGroups = RvtGroup.GetUniqueGroupsFromElements(fiList);
 
-                    List<FamilyInstance> hggs = VirtualGridSubcomponent.GetAllVGSubcomponentsInSpatialElements(selectedSpatialElements, uniqueGroups, new List<int>() { fiList[0].Category.Id.IntegerValue }, et);
-                    NordeMex.ElementUtils.SelectionUtils.SelectElements(uiApp.ActiveUIDocument, hggs, true);
+                    List<FamilyInstance> subcomponents = VirtualGridSubcomponent.GetAllVGSubcomponentsInSpatialElements(selectedSpatialElements, uniqueGroups, new List<int>() { fiList[0].Category.Id.IntegerValue }, filter);
+                    NordeMex.ElementUtils.SelectionUtils.SelectElements(uiApp.ActiveUIDocument, subcomponents, true);
                     #endregion
                 }
                 else
@@ -553,8 +553,8 @@ namespace FenveRex.Extentions.InsertElements.HiddenGroup
         {
             Document docRvt = uiApp.ActiveUIDocument.Document;
 
-            ISelectionFilter et = new NordeMex.ElementUtils.SelectionFilter.FamilyInstanceFilter();
-            List<FamilyInstance> fiList = HiddenGroupUtilities.GetHiddenGroupElementFromSelectionOrPromptMulti(docRvt, et);
+            ISelectionFilter filter = new NordeMex.ElementUtils.SelectionFilter.FamilyInstanceFilter();
+            List<FamilyInstance> fiList = HiddenGroupUtilities.GetHiddenGroupElementFromSelectionOrPromptMulti(docRvt, filter);
 
             if (fiList.Count > 0)
             {
@@ -581,9 +581,9 @@ namespace FenveRex.Extentions.InsertElements.HiddenGroup
                     // Categories are read through item.Category, so an instance without a category
                     // throws here.
                     List<int> catIds = (from item in fiList where item != null select item.Category.Id.IntegerValue).Distinct().ToList();
-                    List<FamilyInstance> hggs = VirtualGridSubcomponent.GetAllVGSubcomponentsInSpatialElements(selectedSpatialElements, minMax, catIds, et);
+                    List<FamilyInstance> subcomponents = VirtualGridSubcomponent.GetAllVGSubcomponentsInSpatialElements(selectedSpatialElements, minMax, catIds, filter);
 
-                    NordeMex.ElementUtils.SelectionUtils.SelectElements(uiApp.ActiveUIDocument, hggs, true);
+                    NordeMex.ElementUtils.SelectionUtils.SelectElements(uiApp.ActiveUIDocument, subcomponents, true);
                     #endregion
                 }
                 else

@@ -226,7 +226,7 @@ namespace FenveRex.Extentions.InsertElements.InsertElements
                         {
                         }
 
-                        var costostylFamilyRotation = MyUnit.CovertFromAPI(DisplayUnitType.DUT_DECIMAL_DEGREES
+                        var rotationDegrees = MyUnit.CovertFromAPI(DisplayUnitType.DUT_DECIMAL_DEGREES
                             , familyRotation);
                         // Turns below 0.001 radians are skipped to avoid needless edits.
                         if (Math.Abs(familyRotation) > 0.001)
@@ -512,17 +512,17 @@ namespace FenveRex.Extentions.InsertElements.InsertElements
                 var orderedByZPoint = allSortedPoints.FirstOrDefault();
                 if (orderedByZPoint != null)
                 {
-                    var fpp = orderedByZPoint.item;
+                    var chosenPoint = orderedByZPoint.item;
 
                     if (top)
                     {
-                        fpp = allSortedPoints.Last().item;
+                        chosenPoint = allSortedPoints.Last().item;
                     }
 
-                    var pf = fpp.AdditionalData as PlanarFace;
+                    var pf = chosenPoint.AdditionalData as PlanarFace;
                     if (pf != null)
                     {
-                        var reference = fpp.Point;
+                        var reference = chosenPoint.Point;
                         return reference;
                     }
                 }
@@ -693,32 +693,32 @@ namespace FenveRex.Extentions.InsertElements.InsertElements
                 XYZ point2 = CurveUtils.GetEndPoint(oCurve, 1);
 
                 var dz = Math.Abs(point2.Z - point1.Z);
-                var slp = dz / oCurve.Length;
+                var slope = dz / oCurve.Length;
 
                 //dz / (dstx2 + dsty2)
-                slp = dz / PointUtils.GetXYZWithZ(point1, 0).DistanceTo(PointUtils.GetXYZWithZ(point2, 0));
+                slope = dz / PointUtils.GetXYZWithZ(point1, 0).DistanceTo(PointUtils.GetXYZWithZ(point2, 0));
 
                 // Orders the ends by the curve's plan direction vector, so the sign does not
                 // depend on how the curve was drawn.
                 if (!VectorUtils.GetVectorOfCurve(oCurve).IsAlmostEqualTo(vector1))
                 {
-                    var ppf = point1;
+                    var swap = point1;
                     point1 = point2;
-                    point2 = ppf;
+                    point2 = swap;
                 }
 
                 if (point2.Z > point1.Z)
                 {
-                    slp = slp;
+                    slope = slope;
                 }
                 else
                 {
                     // Positive when the curve rises along its plan direction, negative otherwise.
-                    slp *= -1;
+                    slope *= -1;
                 }
 
                 // Rounded to three decimals. Any exception yields 0.
-                return Math.Round(slp, 3);
+                return Math.Round(slope, 3);
             }
             catch
             {

@@ -158,8 +158,8 @@ namespace FenveRex.Extentions.InsertElements.InsertElements
                     Guid id = this.RulesSelection[ID];
                     for (int i = 0; i < _dataGridViewRules.Rows.Count; i++)
                     {
-                        var dGrr = _dataGridViewRules.Rows[i];
-                        var cellId = (Guid)dGrr.Cells["Id"].Value;
+                        var ruleRow = _dataGridViewRules.Rows[i];
+                        var cellId = (Guid)ruleRow.Cells["Id"].Value;
                         if (cellId == id)
                         {
                             this._dataGridViewRules.CurrentCell = this._dataGridViewRules.Rows[i].Cells["Name"];

@@ -1243,8 +1243,8 @@ namespace FenveRex.Extentions.InsertElements.VirtualGrid
                 {
 
 
-                    double wid = this.Length;
-                    double len = this.Width;
+                    double keptLength = this.Length;
+                    double keptWidth = this.Width;
 
                     //check that Z values are equal
                     if (!WallBased)
@@ -1252,8 +1252,8 @@ namespace FenveRex.Extentions.InsertElements.VirtualGrid
                         Origin = new XYZ(Origin.X, Origin.Y, Diffuser_Elevation);
                     }
 
-                    this.Width = len;
-                    this.Length = wid;
+                    this.Width = keptWidth;
+                    this.Length = keptLength;
 
                     vgManager.UpdateVirtualGridProxy(this, vgManager.VGridID, vgManager.Binding, true);
                     vgManager.CheckBinding(vgManager.Binding);

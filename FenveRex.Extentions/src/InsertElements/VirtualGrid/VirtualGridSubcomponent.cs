@@ -302,13 +302,13 @@ namespace FenveRex.Extentions.InsertElements.VirtualGrid
                 if (ent.IsValid())
                 {
                     string xml = ent.Get<string>("TypeName");
-                    MepSchemaSubclass msx = Serializer.DeserializeXml(xml, typeof(MepSchemaSubclass))
+                    MepSchemaSubclass mepSchema = Serializer.DeserializeXml(xml, typeof(MepSchemaSubclass))
                         as MepSchemaSubclass;
-                    if (msx != null)
+                    if (mepSchema != null)
                     {
                         // check that really the grouping is realated to virtual grid, might not be necessary, but who wants
                         // an null exception.
-                        GroupToGroupBinding hg = msx.binding;
+                        GroupToGroupBinding hg = mepSchema.binding;
                         if (hg != null)
                         {
                             // The grid is looked up among elements of the bound group in the same

@@ -323,8 +323,7 @@ namespace FenveRex.Extentions.ElementsFilter
                 oList.Add(oGroupField.FieldName);
             }
 
-            string[] names = oList.ToArray();
-            return names;
+            return oList.ToArray();
         }
         /// <summary>
         /// Query column header text for GroupingFields FieldNames
@@ -372,8 +371,7 @@ namespace FenveRex.Extentions.ElementsFilter
         public object CloneObject()
         {
             //Memberwise copy.
-            zaltezaChoosedCategories copy = this.Clone();
-            return copy;
+            return this.Clone();
         }
         /// <summary>
         /// Call CloneObject

@@ -89,8 +89,7 @@ namespace FenveRex.Extentions.InsertElements.ByCategory
             ref string selectedCategoriesName, ref string message, 
                                                         UIApplication uiApp = null, HashSet<int> categoryIds = null)
         {
-            string result = _selectedParameters_FileName;
-            return result;
+            return _selectedParameters_FileName;
         }
 
         public void SetRulesConfiguration(ref ElementInfoCS ei, FamilyHostingBehavior familyHostingBehavior)

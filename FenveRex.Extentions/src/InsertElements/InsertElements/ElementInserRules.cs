@@ -286,8 +286,7 @@ namespace FenveRex.Extentions.InsertElements.InsertElements
                      && parameter.Definition.ParameterType == ParameterType.YesNo)
                 {
                     // Yes/No parameters are stored as integers, and 1 means Yes.
-                    var jj = parameter.AsInteger();
-                    if (jj == 1)
+                    if (parameter.AsInteger() == 1)
                     {
                         return true;
                     }
@@ -522,8 +521,7 @@ namespace FenveRex.Extentions.InsertElements.InsertElements
                     var pf = chosenPoint.AdditionalData as PlanarFace;
                     if (pf != null)
                     {
-                        var reference = chosenPoint.Point;
-                        return reference;
+                        return chosenPoint.Point;
                     }
                 }
             }

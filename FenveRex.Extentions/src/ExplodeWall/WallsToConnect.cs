@@ -50,7 +50,7 @@ namespace FenveRex.Extentions.ExplodeWall
 			this.wall1Id = wall1.Id.IntegerValue;
 			this.originalPoint = originalPoint;
 			// True when the two walls have different wall types.
-			this.different = ((ElementType)wall0.WallType).Id != ((ElementType)wall1.WallType).Id;
+			this.different = wall0.WallType.Id != wall1.WallType.Id;
 			this.flipped0 = wall0.Flipped;
 			this.flipped1 = wall1.Flipped;
 			this.orientation0 = wall0.Orientation;

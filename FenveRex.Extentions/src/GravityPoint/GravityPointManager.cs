@@ -1809,7 +1809,7 @@ namespace FenveRex.Extentions.GravityPoint
                         {
                             if (x is FamilyInstance)
                             {
-                                if (((x as FamilyInstance).Symbol.Family as Family).Name == "I_Gravity_Center" || ((x as FamilyInstance).Symbol.Family as Family).Name == "M_Gravity_Center")
+                                if ((x as FamilyInstance).Symbol.Family.Name == "I_Gravity_Center" || (x as FamilyInstance).Symbol.Family.Name == "M_Gravity_Center")
                                 {
                                     gravityPoints2.Add(x);
                                 }
@@ -1827,7 +1827,7 @@ namespace FenveRex.Extentions.GravityPoint
                     }
 
                     assemblyMembers.RemoveAll(x => gravityPoints2.Any(y => y.Id == x.Id));
-                    List<Element> gravityPoints = mainElementAssemblyElements.FindAll(x => (x is FamilyInstance) && (((x as FamilyInstance).Symbol.Family as Family).Name == "I_Gravity_Center" || ((x as FamilyInstance).Symbol.Family as Family).Name == "M_Gravity_Center"));
+                    List<Element> gravityPoints = mainElementAssemblyElements.FindAll(x => (x is FamilyInstance) && ((x as FamilyInstance).Symbol.Family.Name == "I_Gravity_Center" || (x as FamilyInstance).Symbol.Family.Name == "M_Gravity_Center"));
                     mainElementAssemblyElements.RemoveAll(x => gravityPoints.Any(y => y.Id == x.Id));
                     NordeMex.ElementUtils.DocumentUtils.DeleteElements(gravityPoints, uiApp.ActiveUIDocument.Document);
                     NordeMex.ElementUtils.DocumentUtils.DeleteElements(gravityPoints2, uiApp.ActiveUIDocument.Document);

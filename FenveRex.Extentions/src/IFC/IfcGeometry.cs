@@ -38,7 +38,7 @@ namespace FenveRex.Extentions.IFC
 					{
 						IEnumerable<Face> cylindricalFace = from item in facesAll
 							let cil = item as CylindricalFace
-							where (GeometryObject)cil != (GeometryObject)null
+							where cil != null
 							select item;
 						if (cylindricalFace.Count<Face>() == 2)
 						{
@@ -46,7 +46,7 @@ namespace FenveRex.Extentions.IFC
 						}
 						IEnumerable<Face> rectangularFace = from item in facesAll
 							let pf = item as PlanarFace
-							where (GeometryObject)pf != (GeometryObject)null
+							where pf != null
 							select item;
 						if (rectangularFace.Count<Face>() == 4)
 						{
@@ -99,7 +99,7 @@ namespace FenveRex.Extentions.IFC
 						{
 							IEnumerable<Face> cylindricalFace = from item in facesAll
 								let cil = item as CylindricalFace
-								where (GeometryObject)cil != (GeometryObject)null
+								where cil != null
 								select item;
 							if (cylindricalFace.Count<Face>() == 2)
 							{
@@ -107,7 +107,7 @@ namespace FenveRex.Extentions.IFC
 							}
 							IEnumerable<Face> rectangularFace = from item in facesAll
 								let pf = item as PlanarFace
-								where (GeometryObject)pf != (GeometryObject)null
+								where pf != null
 								select item;
 							if (rectangularFace.Count<Face>() == 4)
 							{
@@ -380,7 +380,7 @@ namespace FenveRex.Extentions.IFC
 				PointsPair pointsPair = null;
 				IEnumerable<Face> cylindricalFaces = from item in faces
 					let cil = item as CylindricalFace
-					where (GeometryObject)cil != (GeometryObject)null
+					where cil != null
 					select item;
 				if (cylindricalFaces.Count<Face>() == 2)
 				{
@@ -413,7 +413,7 @@ namespace FenveRex.Extentions.IFC
 				}
 				IEnumerable<Face> planarFaces = from item in faces
 					let pf = item as PlanarFace
-					where (GeometryObject)pf != (GeometryObject)null
+					where pf != null
 					select item;
 				if (planarFaces.Count<Face>() == 2)
 				{
@@ -656,7 +656,7 @@ namespace FenveRex.Extentions.IFC
 						{
 							Face face = enumerator.Current;
 							PlanarFace planarFace = face as PlanarFace;
-							if ((GeometryObject)planarFace != (GeometryObject)null)
+							if (planarFace != null)
 							{
 								XYZ normal = planarFace.Normal;
 								XYZ mp = FaceUtils.GetMiddlePointOfFace(face);
@@ -721,13 +721,13 @@ namespace FenveRex.Extentions.IFC
 						// at a right angle to it (1.5707963267948966 radians). The result is along
 						// the tube axis. This needs faces[0] to be planar.
 						PlanarFace facePlanar = faces[0] as PlanarFace;
-						if ((GeometryObject)facePlanar != (GeometryObject)null)
+						if (facePlanar != null)
 						{
 							XYZ faceVector = facePlanar.Normal;
 							var source = from item in faces
 								let pff = item as PlanarFace
-								let norm = (GeometryObject)pff != (GeometryObject)null ? pff.Normal : null
-								let angle = (GeometryObject)pff != (GeometryObject)null ? faceVector.AngleTo(pff.Normal) : 0.0
+								let norm = pff != null ? pff.Normal : null
+								let angle = pff != null ? faceVector.AngleTo(pff.Normal) : 0.0
 								where norm != null && Math.Abs(1.5707963267948966 - angle) < 0.001
 								select new
 								{
@@ -813,7 +813,7 @@ namespace FenveRex.Extentions.IFC
 				{
 					XYZ middlePoint = PointUtils.GetMiddlePoint(insertElementData.LocationPoints.Point0, insertElementData.LocationPoints.Point1);
 					// Only elements found at that point are checked, which keeps the search local.
-					FilteredElementCollector filteredElementCollectorByPointContains = FilteredElementCollectorUtils.GetFilteredElementCollectorByPointContains(((Element)element).Document, middlePoint);
+					FilteredElementCollector filteredElementCollectorByPointContains = FilteredElementCollectorUtils.GetFilteredElementCollectorByPointContains(element.Document, middlePoint);
 					using (IEnumerator<Element> enumerator = filteredElementCollectorByPointContains.GetEnumerator())
 					{
 						while (enumerator.MoveNext())

@@ -661,7 +661,7 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                 {
                     if (entity == null || entity.IsValid())
                     {
-                        if (entity.SchemaGUID.ToString().ToLower() == Schema_GUID.ToString().ToLower())
+                        if (entity.SchemaGUID.ToString().ToLower() == Schema_GUID.ToLower())
                         {
                             return dataStorage;
                         }

@@ -1594,7 +1594,7 @@ PointUtils.GetMiddlePoint(l0, l1));
             DocumentRefreshUtils.RegenerateDocument(uiApp.ActiveUIDocument.Document);
             if ((oElement as FamilyInstance).Location != null && (oElement as FamilyInstance).Location is LocationPoint)
             {
-                var locationPoint = (((Element)(oElement as FamilyInstance))).Location as LocationPoint;
+                var locationPoint = (oElement as FamilyInstance).Location as LocationPoint;
                 var locationPointPoint = locationPoint.Point;
                 // Face-based placement can shift the instance off the requested point. It is moved
                 // back when the difference is more than 0.001.
@@ -2197,7 +2197,7 @@ PointUtils.GetMiddlePoint(l0, l1));
             translation = XYZ.Zero;
             if (CommonOpening.IsWallValid(wall))
             {
-                LocationCurve wallLocation = ((Element)wall).Location as LocationCurve;
+                LocationCurve wallLocation = wall.Location as LocationCurve;
 
                 IntersectionResult iResult = wallLocation.Curve.Project(lpWindow);
 

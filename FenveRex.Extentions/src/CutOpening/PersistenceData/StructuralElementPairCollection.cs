@@ -191,7 +191,7 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
 
                 // A parse failure throws and is caught below, so corrupt or old-format XML reads
                 // as "no data" rather than stopping the save.
-                var collection = NordeMex.Utilities.SerializationUtils.Serializer.DeserializeXml(storedXml.ToString(), typeof(StructuralElementPairCollection)) as StructuralElementPairCollection;
+                var collection = NordeMex.Utilities.SerializationUtils.Serializer.DeserializeXml(storedXml, typeof(StructuralElementPairCollection)) as StructuralElementPairCollection;
                 if (collection != null)
                 {
                     return collection.ElementPairs;
@@ -262,7 +262,7 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                         var schemaVersionGuid = schemaEntity.SchemaGUID;
 
                         // Found our SCHEMA version
-                        if (schemaVersionGuid.ToString().ToLower() == Schema_GUID.ToString().ToLower())
+                        if (schemaVersionGuid.ToString().ToLower() == Schema_GUID.ToLower())
                         {
                             // Return Item with our SCHEMA
                             return itemDs;

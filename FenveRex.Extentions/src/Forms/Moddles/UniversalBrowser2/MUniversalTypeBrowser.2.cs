@@ -46,7 +46,7 @@ namespace FenveRex.Extentions.Forms.Moddles.UniversalBrowser2
 
             foreach (var grouping in query)
             {
-                var familyNode = new TreeNode(grouping.Key.ToString());
+                var familyNode = new TreeNode(grouping.Key);
 
                 FamilySymbol firstFamilySymbol = null;
 
@@ -374,10 +374,10 @@ namespace FenveRex.Extentions.Forms.Moddles.UniversalBrowser2
                                             }
 
 
-                                            typeSubNode = FindCreateCustomGroupingNode(csubgrping.Key.ToString(), subsubgroup);
+                                            typeSubNode = FindCreateCustomGroupingNode(csubgrping.Key, subsubgroup);
                                             if (typeSubNode == null)
                                             {
-                                                typeSubNode = new TreeNode(csubgrping.Key.ToString());
+                                                typeSubNode = new TreeNode(csubgrping.Key);
                                             }
 
                                             TreeNode typeNode = new TreeNode(csiterm.Name);

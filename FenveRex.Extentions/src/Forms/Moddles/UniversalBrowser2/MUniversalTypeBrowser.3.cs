@@ -46,7 +46,7 @@ namespace FenveRex.Extentions.Forms.Moddles.UniversalBrowser2
                     from x in elementClassTypesSelection
                     where x is object
                     group x.Symbol by x.FamilyName into grp
-                    orderby (String)(String)grp.Key
+                    orderby grp.Key
                     select grp;
 
                     //First category node
@@ -64,7 +64,7 @@ namespace FenveRex.Extentions.Forms.Moddles.UniversalBrowser2
                     {
                         // The grouping is by family name, so families sharing a name share one
                         // node.
-                        TreeNode node2 = new TreeNode(group.Key.ToString());
+                        TreeNode node2 = new TreeNode(group.Key);
                         FamilySymbol familySymbol = null;
                         foreach (FamilySymbol fs in group)
                         {
@@ -416,7 +416,7 @@ namespace FenveRex.Extentions.Forms.Moddles.UniversalBrowser2
                     from x in elementClassTypesSelection
                     where x is object
                     group x.Symbol by x.FamilyName into grp
-                    orderby (String)grp.Key
+                    orderby grp.Key
                     select grp;
 
                     //fill Tree view
@@ -424,7 +424,7 @@ namespace FenveRex.Extentions.Forms.Moddles.UniversalBrowser2
                     node.Tag = new TreeNodeTagInfo(key, null, null);
                     foreach (var group in familySymbolsFound)
                     {
-                        TreeNode node2 = new TreeNode(group.Key.ToString());
+                        TreeNode node2 = new TreeNode(group.Key);
                         FamilySymbol familySymbol = null;
                         foreach (FamilySymbol fs in group)
                         {

@@ -67,7 +67,7 @@ FillDataTableFamily( HashSet<ElementId> familiesHash, Func<string, string> getCu
             rootNodeCatgories.Tag = new TreeNodeTagInfo( null, null, null );
             foreach( IGrouping<string, FamilySymbol> dataRows in reply )
             {
-                TreeNode rootNodeFamily = new TreeNode( dataRows.Key.ToString() );
+                TreeNode rootNodeFamily = new TreeNode( dataRows.Key );
                 // Each group holds at least one type, so fs is never null at the family node. The
                 // family node's tag carries the family id and no preview.
                 FamilySymbol fs = null;

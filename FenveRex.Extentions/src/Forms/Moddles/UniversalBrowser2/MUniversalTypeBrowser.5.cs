@@ -122,7 +122,7 @@ namespace FenveRex.Extentions.Forms.Moddles.UniversalBrowser2
 
             foreach (var ff in sappedCatFamilies)
             {
-                var familyNode = new TreeNode(ff.Key.ToString());
+                var familyNode = new TreeNode(ff.Key);
                 FamilySymbol tempHost = null;
                 bool next = false;
 
@@ -189,7 +189,7 @@ namespace FenveRex.Extentions.Forms.Moddles.UniversalBrowser2
 
                         foreach (var ff in sappedCatFamilies)
                         {
-                            var familyNode = new TreeNode(ff.Key.ToString());
+                            var familyNode = new TreeNode(ff.Key);
                             FamilySymbol tempHost = null;
 
                             foreach (var fs in ff)
@@ -234,7 +234,7 @@ namespace FenveRex.Extentions.Forms.Moddles.UniversalBrowser2
 
                 foreach (var ff in sappedCatFamilies)
                 {
-                    var familyNode = new TreeNode(ff.Key.ToString());
+                    var familyNode = new TreeNode(ff.Key);
                     FamilySymbol tempHost = null;
 
                     foreach (var fs in ff)

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Windows.Forms;
@@ -35,17 +37,18 @@ namespace Tests.RatingControl
             return (T)form.Controls.Find(name, true)[0];
         }
 
-        // Presses the form's Send button; a timer closes the dialog that it opens (thank-you or
+        // Presses the form's Send button; a timer closes the dialog that it opens (not a form left open before) (thank-you or
         // please-rate message) and records its text.
         static string Send(FormRate form)
         {
             string shown = null;
+            var open = new List<Form>(Application.OpenForms.Cast<Form>());
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
                 foreach (Form f in Application.OpenForms)
                 {
-                    if (f != form) { shown = f.Text; timer.Stop(); f.Close(); break; }
+                    if (!open.Contains(f)) { shown = f.Text; timer.Stop(); f.Close(); break; }
                 }
             };
             timer.Start();

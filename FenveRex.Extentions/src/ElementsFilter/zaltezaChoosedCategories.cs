@@ -109,22 +109,22 @@ namespace FenveRex.Extentions.ElementsFilter
                 if (oGroupField.FieldName == GlobalConstants.Global_Id)
                 {
                     string tmpfilter = " AND ";
-                    object obj = oDataGridView.Rows[oCell.RowIndex]
+                    object cellValue = oDataGridView.Rows[oCell.RowIndex]
                         .Cells[oGroupField.FieldName].Value;
 
-                    if (obj is DBNull)
+                    if (cellValue is DBNull)
                     {
                         tmpfilter += "[" + oGroupField.FieldName + "] is null";
                     }
-                    else if (obj is string)
+                    else if (cellValue is string)
                     {
-                        string strValue = (string)obj;
+                        string strValue = (string)cellValue;
                         tmpfilter += "[" + oGroupField.FieldName + "]='" + strValue.Replace("'", "''") + "'";
                     }
                     else
                     {
                         tmpfilter += "[" + oGroupField.FieldName + "]="
-                            + Convert.ToString(obj, CultureInfo.InvariantCulture);
+                            + Convert.ToString(cellValue, CultureInfo.InvariantCulture);
                     }
 
                     rowFilter += tmpfilter;
@@ -323,8 +323,7 @@ namespace FenveRex.Extentions.ElementsFilter
                 oList.Add(oGroupField.FieldName);
             }
 
-            string[] names = oList.ToArray();
-            return names;
+            return oList.ToArray();
         }
         /// <summary>
         /// Query column header text for GroupingFields FieldNames
@@ -372,8 +371,7 @@ namespace FenveRex.Extentions.ElementsFilter
         public object CloneObject()
         {
             //Memberwise copy.
-            zaltezaChoosedCategories copy = this.Clone();
-            return copy;
+            return this.Clone();
         }
         /// <summary>
         /// Call CloneObject

@@ -38,7 +38,7 @@ namespace FenveRex.Extentions.IFC
 					{
 						IEnumerable<Face> cylindricalFace = from item in facesAll
 							let cil = item as CylindricalFace
-							where (GeometryObject)cil != (GeometryObject)null
+							where cil != null
 							select item;
 						if (cylindricalFace.Count<Face>() == 2)
 						{
@@ -46,7 +46,7 @@ namespace FenveRex.Extentions.IFC
 						}
 						IEnumerable<Face> rectangularFace = from item in facesAll
 							let pf = item as PlanarFace
-							where (GeometryObject)pf != (GeometryObject)null
+							where pf != null
 							select item;
 						if (rectangularFace.Count<Face>() == 4)
 						{
@@ -87,41 +87,36 @@ namespace FenveRex.Extentions.IFC
 		/// </summary>
 		public static Common.StorageClasses.Shape GetShapeForFamilySymbol(FamilySymbol familySymbol)
 		{
-			bool flag = familySymbol != null;
-			if (flag)
+			if (familySymbol != null)
 			{
 				try
 				{
 					List<Face> facesAll = FaceUtils.GetFacesAll(familySymbol);
-					bool flag2 = facesAll != null && facesAll.Count > 0;
-					if (flag2)
+					if (facesAll != null && facesAll.Count > 0)
 					{
 						InsertElementData insertElementData = null;
 						if (facesAll.Count == 4)
 						{
 							IEnumerable<Face> cylindricalFace = from item in facesAll
 								let cil = item as CylindricalFace
-								where (GeometryObject)cil != (GeometryObject)null
+								where cil != null
 								select item;
-							bool flag3 = cylindricalFace.Count<Face>() == 2;
-							if (flag3)
+							if (cylindricalFace.Count<Face>() == 2)
 							{
 								insertElementData = IfcGeometry.GetShape_Round_Revit(familySymbol, facesAll);
 							}
 							IEnumerable<Face> rectangularFace = from item in facesAll
 								let pf = item as PlanarFace
-								where (GeometryObject)pf != (GeometryObject)null
+								where pf != null
 								select item;
-							bool flag4 = rectangularFace.Count<Face>() == 4;
-							if (flag4)
+							if (rectangularFace.Count<Face>() == 4)
 							{
 								insertElementData = IfcGeometry.GetShape_Rectangular(familySymbol, facesAll);
 							}
 						}
 						else
 						{
-							bool flag5 = facesAll.Count == 6;
-							if (flag5)
+							if (facesAll.Count == 6)
 							{
 								insertElementData = IfcGeometry.GetShape_Rectangular(familySymbol, facesAll);
 							}
@@ -130,8 +125,7 @@ namespace FenveRex.Extentions.IFC
 								insertElementData = IfcGeometry.GetShape_Round(familySymbol, facesAll);
 							}
 						}
-						bool flag6 = insertElementData != null;
-						if (flag6)
+						if (insertElementData != null)
 						{
 							return insertElementData.Shape;
 						}
@@ -175,41 +169,38 @@ namespace FenveRex.Extentions.IFC
 		/// </summary>
 		private static void CorrectThickness(ref InsertElementData result, Document doc)
 		{
-			double num = 0.0;
+			double insulation = 0.0;
 			// The parameter set is created lazily from this document the first time it is needed.
-			bool flag = ConstantsIfc.ParameterSet == null;
-			if (flag)
+			if (ConstantsIfc.ParameterSet == null)
 			{
 				ConstantsIfc.InitDefault(doc);
 			}
-			bool flag2 = result.Category == BuiltInCategory.OST_PipeCurves;
-			if (flag2)
+			if (result.Category == BuiltInCategory.OST_PipeCurves)
 			{
 				// The stored value is per side, so it is doubled to cover both sides. The default
 				// of -1 gives a negative total, which skips the subtraction below. For example, a
 				// size of 0.50 ft with 0.05 ft insulation becomes 0.40 ft.
-				num = ConstantsIfc.ParameterSet.GetValueDouble1(ConstantsIfc.PipeInsulationThickness_ParameterName, -1.0) * 2.0;
+				insulation = ConstantsIfc.ParameterSet.GetValueDouble1(ConstantsIfc.PipeInsulationThickness_ParameterName, -1.0) * 2.0;
 			}
 			else
 			{
-				bool flag3 = result.Category == BuiltInCategory.OST_DuctCurves;
-				if (flag3)
+				if (result.Category == BuiltInCategory.OST_DuctCurves)
 				{
 					switch (result.Shape)
 					{
 						case Common.StorageClasses.Shape.Rectangular:
 						{
-							num = ConstantsIfc.ParameterSet.GetValueDouble1(ConstantsIfc.DuctInsulationThicknessRectangular_ParameterName, -1.0) * 2.0;
+							insulation = ConstantsIfc.ParameterSet.GetValueDouble1(ConstantsIfc.DuctInsulationThicknessRectangular_ParameterName, -1.0) * 2.0;
 							break;
 						}
 						case Common.StorageClasses.Shape.Round:
 						{
-							num = ConstantsIfc.ParameterSet.GetValueDouble1(ConstantsIfc.DuctInsulationThicknessRound_ParameterName, -1.0) * 2.0;
+							insulation = ConstantsIfc.ParameterSet.GetValueDouble1(ConstantsIfc.DuctInsulationThicknessRound_ParameterName, -1.0) * 2.0;
 							break;
 						}
 						case Common.StorageClasses.Shape.Oval:
 						{
-							num = ConstantsIfc.ParameterSet.GetValueDouble1(ConstantsIfc.DuctInsulationThicknessOval_ParameterName, -1.0) * 2.0;
+							insulation = ConstantsIfc.ParameterSet.GetValueDouble1(ConstantsIfc.DuctInsulationThicknessOval_ParameterName, -1.0) * 2.0;
 							break;
 						}
 						default:
@@ -221,22 +212,19 @@ namespace FenveRex.Extentions.IFC
 			}
 			// A category or shape that sets no thickness leaves the total at 0, so the sizes are
 			// only rounded.
-			bool flag4 = num >= 0.0;
-			if (flag4)
+			if (insulation >= 0.0)
 			{
-				double num2 = result.Dimention0 - num;
+				double reducedDimention0 = result.Dimention0 - insulation;
 				// A subtraction is kept only if the result stays above 0.001. Thick insulation
 				// therefore never drives a size to zero or below; the size is left as it was.
-				bool flag5 = num2 > 0.001;
-				if (flag5)
+				if (reducedDimention0 > 0.001)
 				{
-					result.Dimention0 = num2;
+					result.Dimention0 = reducedDimention0;
 				}
-				double num3 = result.Dimention1 - num;
-				bool flag6 = num3 > 0.001;
-				if (flag6)
+				double reducedDimention1 = result.Dimention1 - insulation;
+				if (reducedDimention1 > 0.001)
 				{
-					result.Dimention1 = num3;
+					result.Dimention1 = reducedDimention1;
 				}
 			}
 			result.Dimention0 = IfcGeometry.RoundDimention(doc, result.Category, result.Dimention0);
@@ -253,22 +241,21 @@ namespace FenveRex.Extentions.IFC
 			{
 				InsertElementData insertElementData = new InsertElementData();
 				PlaneData planeData = new PlaneData();
-				List<PointsPair> list = new List<PointsPair>();
+				List<PointsPair> edges = new List<PointsPair>();
 				List<Face>.Enumerator enumerator = faces.GetEnumerator();
 				try
 				{
 					while (enumerator.MoveNext())
 					{
-						Face item = enumerator.Current;
-						foreach (EdgeArray item2 in item.EdgeLoops)
+						Face face = enumerator.Current;
+						foreach (EdgeArray edgeLoop in face.EdgeLoops)
 						{
-							foreach (Edge item3 in item2)
+							foreach (Edge edge in edgeLoop)
 							{
-								List<XYZ> list2 = item3.Tessellate().ToList();
-								bool flag = list2.Count == 2;
-								if (flag)
+								List<XYZ> edgePoints = edge.Tessellate().ToList();
+								if (edgePoints.Count == 2)
 								{
-									list.Add(new PointsPair(list2[0], list2[1]));
+									edges.Add(new PointsPair(edgePoints[0], edgePoints[1]));
 								}
 							}
 						}
@@ -280,37 +267,35 @@ namespace FenveRex.Extentions.IFC
 				}
 				// Lengths are rounded to 3 decimals before Distinct, so small numeric noise does
 				// not create extra lengths. They are sorted longest first.
-				List<double> distances = (from item in list
+				List<double> distances = (from item in edges
 					let dist = item.GetDistance(3)
 					orderby dist descending
 					select dist).Distinct<double>().ToList<double>();
-				bool flag2 = distances.Count != 2;
 				InsertElementData result;
-				if (flag2)
+				if (distances.Count != 2)
 				{
 					result = null;
 				}
 				else
 				{
 					PointsPair pointsPair = null;
-					List<PointsPair> list3 = (from item in list
+					List<PointsPair> longestEdges = (from item in edges
 						let dist = item.GetDistance(3)
 						where dist == distances[0]
 						select item).ToList<PointsPair>();
-					pointsPair = list3[0];
-					XYZ xyz = (pointsPair.Point1 - pointsPair.Point0).Normalize();
+					pointsPair = longestEdges[0];
+					XYZ axis = (pointsPair.Point1 - pointsPair.Point0).Normalize();
 					// If the longest edge is less than twice the second length, it may not run
 					// along the axis. For example, with lengths 1.0 and 0.6, 1.0 - 0.6 < 0.6. In
 					// that case the axis is taken from the largest group of edges that share one
 					// direction.
-					bool flag3 = distances[0] - distances[1] < distances[1];
-					if (flag3)
+					if (distances[0] - distances[1] < distances[1])
 					{
 						// Grouping is by the collinear flag (true or false), so there are at most
 						// two groups. The bigger group is taken as the axis direction.
-						var source = from item in list
+						var source = from item in edges
 							let vec = item.GetVector()
-							let collinear = VectorUtils.IsCollinearVectors(vec, xyz, 0.001)
+							let collinear = VectorUtils.IsCollinearVectors(vec, axis, 0.001)
 							group item by collinear into g
 							let first = g.FirstOrDefault<PointsPair>()
 							let firstDist = first.GetDistance(3)
@@ -324,34 +309,31 @@ namespace FenveRex.Extentions.IFC
 								first
 							};
 						var largestGroup = source.FirstOrDefault();
-						bool flag4 = largestGroup != null && largestGroup.firstDist != distances[0];
-						if (flag4)
+						if (largestGroup != null && largestGroup.firstDist != distances[0])
 						{
 							pointsPair = largestGroup.first;
-							xyz = (pointsPair.Point1 - pointsPair.Point0).Normalize();
+							axis = (pointsPair.Point1 - pointsPair.Point0).Normalize();
 						}
 					}
 					// These are the two end planes, normal to the axis and passing through each
 					// end of the chosen edge. Only edges that lie wholly in one plane count as cap
 					// edges for that end.
-					Plane plane = new Plane(xyz, pointsPair.Point0);
-					Plane plane2 = new Plane(xyz.Negate(), pointsPair.Point1);
-					foreach (PointsPair lineBoundPair in list)
+					Plane plane = new Plane(axis, pointsPair.Point0);
+					Plane plane2 = new Plane(axis.Negate(), pointsPair.Point1);
+					foreach (PointsPair lineBoundPair in edges)
 					{
-						XYZ xyz2 = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point0);
-						XYZ xyz3 = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point1);
-						XYZ xyz4 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point0);
-						XYZ xyz5 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point1);
-						bool flag5 = lineBoundPair.Point0.DistanceTo(xyz2) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz3) < 0.001;
-						if (flag5)
+						XYZ point0OnPlane = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point0);
+						XYZ point1OnPlane = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point1);
+						XYZ point0OnPlane2 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point0);
+						XYZ point1OnPlane2 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point1);
+						if (lineBoundPair.Point0.DistanceTo(point0OnPlane) < 0.001 && lineBoundPair.Point1.DistanceTo(point1OnPlane) < 0.001)
 						{
 							planeData.AddItem(0, plane, lineBoundPair.Point0);
 							planeData.AddItem(0, plane, lineBoundPair.Point1);
 						}
 						else
 						{
-							bool flag6 = lineBoundPair.Point0.DistanceTo(xyz4) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz5) < 0.001;
-							if (flag6)
+							if (lineBoundPair.Point0.DistanceTo(point0OnPlane2) < 0.001 && lineBoundPair.Point1.DistanceTo(point1OnPlane2) < 0.001)
 							{
 								planeData.AddItem(1, plane2, lineBoundPair.Point0);
 								planeData.AddItem(1, plane2, lineBoundPair.Point1);
@@ -396,86 +378,80 @@ namespace FenveRex.Extentions.IFC
 				InsertElementData insertElementData = new InsertElementData();
 				PlaneData planeData = new PlaneData();
 				PointsPair pointsPair = null;
-				IEnumerable<Face> enumerable = from item in faces
+				IEnumerable<Face> cylindricalFaces = from item in faces
 					let cil = item as CylindricalFace
-					where (GeometryObject)cil != (GeometryObject)null
+					where cil != null
 					select item;
-				bool flag = enumerable.Count<Face>() == 2;
-				if (flag)
+				if (cylindricalFaces.Count<Face>() == 2)
 				{
-					List<PointsPair> list = new List<PointsPair>();
-					foreach (Face item in enumerable)
+					List<PointsPair> seamEdges = new List<PointsPair>();
+					foreach (Face face in cylindricalFaces)
 					{
-						foreach (EdgeArray item2 in item.EdgeLoops)
+						foreach (EdgeArray edgeLoop in face.EdgeLoops)
 						{
-							foreach (Edge item3 in item2)
+							foreach (Edge edge in edgeLoop)
 							{
-								List<XYZ> list2 = item3.Tessellate().ToList();
-								bool flag2 = list2.Count == 2;
-								if (flag2)
+								List<XYZ> edgePoints = edge.Tessellate().ToList();
+								if (edgePoints.Count == 2)
 								{
-									list.Add(new PointsPair(list2[0], list2[1]));
+									seamEdges.Add(new PointsPair(edgePoints[0], edgePoints[1]));
 								}
 							}
 						}
 					}
-					List<double> distances = (from item in list
+					List<double> distances = (from item in seamEdges
 						let dist = item.GetDistance(3)
 						orderby dist descending
 						select dist).Distinct<double>().ToList<double>();
 					// The longest straight seam edge is taken as the axis, on the assumption that
 					// it runs end to end.
-					List<PointsPair> list3 = (from item in list
+					List<PointsPair> longestEdges = (from item in seamEdges
 						let dist = item.GetDistance(3)
 						where dist == distances[0]
 						select item).ToList<PointsPair>();
-					pointsPair = list3[0];
+					pointsPair = longestEdges[0];
 				}
-				IEnumerable<Face> enumerable2 = from item in faces
+				IEnumerable<Face> planarFaces = from item in faces
 					let pf = item as PlanarFace
-					where (GeometryObject)pf != (GeometryObject)null
+					where pf != null
 					select item;
-				bool condition = enumerable2.Count<Face>() == 2;
-				if (condition)
+				if (planarFaces.Count<Face>() == 2)
 				{
-					List<PointsPair> list4 = new List<PointsPair>();
-					foreach (Face item4 in enumerable2)
+					List<PointsPair> capChords = new List<PointsPair>();
+					foreach (Face face in planarFaces)
 					{
-						foreach (EdgeArray item5 in item4.EdgeLoops)
+						foreach (EdgeArray edgeLoop in face.EdgeLoops)
 						{
-							foreach (Edge item6 in item5)
+							foreach (Edge edge in edgeLoop)
 							{
-								List<XYZ> list5 = item6.Tessellate().ToList();
+								List<XYZ> capPoints = edge.Tessellate().ToList();
 								// Cap edges are arcs that tessellate to more than two points. Each
 								// is reduced to its first and last point, so those chord ends can
 								// be tested against the end planes.
-								bool flag4 = list5.Count > 2;
-								if (flag4)
+								if (capPoints.Count > 2)
 								{
-									list4.Add(new PointsPair(list5[0], list5[list5.Count - 1]));
+									capChords.Add(new PointsPair(capPoints[0], capPoints[capPoints.Count - 1]));
 								}
 							}
 						}
 					}
-					XYZ xyz = (pointsPair.Point1 - pointsPair.Point0).Normalize();
-					Plane plane = new Plane(xyz, pointsPair.Point0);
-					Plane plane2 = new Plane(xyz.Negate(), pointsPair.Point1);
-					foreach (PointsPair lineBoundPair in list4)
+					XYZ axis = (pointsPair.Point1 - pointsPair.Point0).Normalize();
+					Plane plane = new Plane(axis, pointsPair.Point0);
+					Plane plane2 = new Plane(axis.Negate(), pointsPair.Point1);
+					foreach (PointsPair lineBoundPair in capChords)
 					{
-						XYZ xyz2 = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point0);
-						XYZ xyz3 = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point1);
-						XYZ xyz4 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point0);
-						XYZ xyz5 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point1);
-						bool flag5 = lineBoundPair.Point0.DistanceTo(xyz2) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz3) < 0.001;
-						if (flag5)
+						XYZ point0OnPlane = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point0);
+						XYZ point1OnPlane = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point1);
+						XYZ point0OnPlane2 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point0);
+						XYZ point1OnPlane2 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point1);
+						if (lineBoundPair.Point0.DistanceTo(point0OnPlane) < 0.001 && lineBoundPair.Point1.DistanceTo(point1OnPlane) < 0.001)
 						{
 							planeData.AddItem(0, plane, lineBoundPair.Point0);
 							planeData.AddItem(0, plane, lineBoundPair.Point1);
 						}
 						else
 						{
-							bool flag6 = lineBoundPair.Point0.DistanceTo(xyz4) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz5) < 0.001;
-							if (flag6)
+							if (lineBoundPair.Point0.DistanceTo(point0OnPlane2) < 0.001 && lineBoundPair.Point1.DistanceTo(point1OnPlane2) < 0.001)
 							{
 								planeData.AddItem(1, plane2, lineBoundPair.Point0);
 								planeData.AddItem(1, plane2, lineBoundPair.Point1);
@@ -514,25 +490,24 @@ namespace FenveRex.Extentions.IFC
 				// A direction found from touching neighbours, or from face normals, takes priority
 				// over "longest edge is the axis". This matters for fittings shorter than their
 				// width.
-				XYZ xyz = IfcGeometry.GetEadgeVector(element, faces);
+				XYZ knownAxis = IfcGeometry.GetEadgeVector(element, faces);
 				PlaneData planeData = new PlaneData();
 				InsertElementData insertElementData = new InsertElementData();
-				List<PointsPair> list = new List<PointsPair>();
+				List<PointsPair> edges = new List<PointsPair>();
 				List<Face>.Enumerator enumerator = faces.GetEnumerator();
 				try
 				{
 					while (enumerator.MoveNext())
 					{
-						Face item = enumerator.Current;
-						foreach (EdgeArray item2 in item.EdgeLoops)
+						Face face = enumerator.Current;
+						foreach (EdgeArray edgeLoop in face.EdgeLoops)
 						{
-							foreach (Edge item3 in item2)
+							foreach (Edge edge in edgeLoop)
 							{
-								List<XYZ> list2 = item3.Tessellate().ToList();
-								bool flag = list2.Count == 2;
-								if (flag)
+								List<XYZ> edgePoints = edge.Tessellate().ToList();
+								if (edgePoints.Count == 2)
 								{
-									list.Add(new PointsPair(list2[0], list2[1]));
+									edges.Add(new PointsPair(edgePoints[0], edgePoints[1]));
 								}
 							}
 						}
@@ -542,27 +517,25 @@ namespace FenveRex.Extentions.IFC
 				{
 					enumerator.Dispose();
 				}
-				List<double> distances = (from item in list
+				List<double> distances = (from item in edges
 					let dist = item.GetDistance(3)
 					orderby dist descending
 					select dist).Distinct<double>().ToList<double>();
-				double left = 0.0;
-				double dim = 0.0;
+				double dimention0 = 0.0;
+				double dimention1 = 0.0;
 				PointsPair pointsPair = null;
-				bool flag2 = distances.Count == 3 || distances.Count == 2;
-				if (flag2)
+				if (distances.Count == 3 || distances.Count == 2)
 				{
-					List<PointsPair> list3 = (from item in list
+					List<PointsPair> longestEdges = (from item in edges
 						let dist = item.GetDistance(3)
 						where dist == distances[0]
 						select item).ToList<PointsPair>();
-					pointsPair = list3[0];
+					pointsPair = longestEdges[0];
 					XYZ vector = (pointsPair.Point1 - pointsPair.Point0).Normalize();
-					bool flag3 = xyz != null;
-					if (flag3)
+					if (knownAxis != null)
 					{
-						vector = xyz;
-						var source = (from item in list
+						vector = knownAxis;
+						var source = (from item in edges
 							let vect = item.GetVector()
 							let dist = item.GetDistance(3)
 							where VectorUtils.IsCollinearVectors(vector, vect, 0.001)
@@ -577,12 +550,11 @@ namespace FenveRex.Extentions.IFC
 						pointsPair = source[0].item;
 						vector = (pointsPair.Point1 - pointsPair.Point0).Normalize();
 						double pairDistance = source[0].dist;
-						foreach (double num in distances)
+						foreach (double distance in distances)
 						{
-							bool flag4 = Math.Abs(num - pairDistance) < 0.001;
-							if (flag4)
+							if (Math.Abs(distance - pairDistance) < 0.001)
 							{
-								distances.Remove(num);
+								distances.Remove(distance);
 								break;
 							}
 						}
@@ -595,29 +567,27 @@ namespace FenveRex.Extentions.IFC
 					}
 					Plane plane = new Plane(vector, pointsPair.Point0);
 					Plane plane2 = new Plane(vector.Negate(), pointsPair.Point1);
-					List<PointsPair> list4 = (from item in list
+					List<PointsPair> sideEdges = (from item in edges
 						let dist = item.GetDistance(3)
 						where dist == distances[0]
 						select item).ToList<PointsPair>();
 					// The first remaining length gives one side. The end planes only find edges of
 					// that length lying on the ends.
-					left = list4[0].GetDistance(-1);
-					foreach (PointsPair lineBoundPair in list4)
+					dimention0 = sideEdges[0].GetDistance(-1);
+					foreach (PointsPair lineBoundPair in sideEdges)
 					{
-						XYZ xyz2 = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point0);
-						XYZ xyz3 = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point1);
-						XYZ xyz4 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point0);
-						XYZ xyz5 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point1);
-						bool flag5 = lineBoundPair.Point0.DistanceTo(xyz2) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz3) < 0.001;
-						if (flag5)
+						XYZ point0OnPlane = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point0);
+						XYZ point1OnPlane = ProjectionUtils.PointProjectionOnPlane(plane, lineBoundPair.Point1);
+						XYZ point0OnPlane2 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point0);
+						XYZ point1OnPlane2 = ProjectionUtils.PointProjectionOnPlane(plane2, lineBoundPair.Point1);
+						if (lineBoundPair.Point0.DistanceTo(point0OnPlane) < 0.001 && lineBoundPair.Point1.DistanceTo(point1OnPlane) < 0.001)
 						{
 							planeData.AddItem(0, plane, lineBoundPair.Point0);
 							planeData.AddItem(0, plane, lineBoundPair.Point1);
 						}
 						else
 						{
-							bool flag6 = lineBoundPair.Point0.DistanceTo(xyz4) < 0.001 && lineBoundPair.Point1.DistanceTo(xyz5) < 0.001;
-							if (flag6)
+							if (lineBoundPair.Point0.DistanceTo(point0OnPlane2) < 0.001 && lineBoundPair.Point1.DistanceTo(point1OnPlane2) < 0.001)
 							{
 								planeData.AddItem(1, plane2, lineBoundPair.Point0);
 								planeData.AddItem(1, plane2, lineBoundPair.Point1);
@@ -627,34 +597,31 @@ namespace FenveRex.Extentions.IFC
 					List<XYZ> midlePoints = planeData.GetMidlePoints();
 					// Two lengths left means two different sides. One length left means a square,
 					// so both sizes take the same value.
-					bool flag7 = distances.Count == 2;
-					if (flag7)
+					if (distances.Count == 2)
 					{
-						List<PointsPair> list5 = (from item in list
+						List<PointsPair> otherSideEdges = (from item in edges
 							let dist = item.GetDistance(3)
 							where dist == distances[1]
 							select item).ToList<PointsPair>();
-						dim = list5[0].GetDistance(-1);
+						dimention1 = otherSideEdges[0].GetDistance(-1);
 					}
 					else
 					{
-						bool flag8 = left > 0.001;
-						if (flag8)
+						if (dimention0 > 0.001)
 						{
-							dim = left;
+							dimention1 = dimention0;
 						}
 						else
 						{
-							bool flag9 = dim > 0.001;
-							if (flag9)
+							if (dimention1 > 0.001)
 							{
-								left = dim;
+								dimention0 = dimention1;
 							}
 						}
 					}
 					insertElementData.LocationPoints = new PointsPair(midlePoints[0], midlePoints[1]);
-					insertElementData.Dimention0 = left;
-					insertElementData.Dimention1 = dim;
+					insertElementData.Dimention0 = dimention0;
+					insertElementData.Dimention1 = dimention1;
 					insertElementData.Shape = Common.StorageClasses.Shape.Rectangular;
 					insertElementData.Category = (BuiltInCategory)element.Category.Id.IntegerValue;
 					return insertElementData;
@@ -675,14 +642,13 @@ namespace FenveRex.Extentions.IFC
 		{
 			try
 			{
-				bool flag = faces.Count == 6;
-				if (flag)
+				if (faces.Count == 6)
 				{
 					// Six faces: a unit-length ray is cast from each face centre along its normal.
 					// A face counts as a connection face if some element near the bounding box is
 					// hit within 0.001 of that centre.
 					List<Element> elementsByBoundingBoxXYZ = CollectorUtils.GetElementsByBoundingBoxXYZ(element, true);
-					List<PlanarFace> list = new List<PlanarFace>(0);
+					List<PlanarFace> connectionFaces = new List<PlanarFace>(0);
 					List<Face>.Enumerator enumerator = faces.GetEnumerator();
 					try
 					{
@@ -690,8 +656,7 @@ namespace FenveRex.Extentions.IFC
 						{
 							Face face = enumerator.Current;
 							PlanarFace planarFace = face as PlanarFace;
-							bool flag2 = (GeometryObject)planarFace != (GeometryObject)null;
-							if (flag2)
+							if (planarFace != null)
 							{
 								XYZ normal = planarFace.Normal;
 								XYZ mp = FaceUtils.GetMiddlePointOfFace(face);
@@ -701,16 +666,15 @@ namespace FenveRex.Extentions.IFC
 								{
 									while (enumerator2.MoveNext())
 									{
-										Element element2 = enumerator2.Current;
-										List<XYZ> list2 = IntersectionUtils.FindIntersectionsMethod(line, element2);
-										IEnumerable<XYZ> enumerable = from item in list2
+										Element nearbyElement = enumerator2.Current;
+										List<XYZ> intersections = IntersectionUtils.FindIntersectionsMethod(line, nearbyElement);
+										IEnumerable<XYZ> hitsAtCentre = from item in intersections
 											let dist = mp.DistanceTo(item)
 											where dist < 0.001
 											select item;
-										bool flag3 = enumerable.Count<XYZ>() > 0;
-										if (flag3)
+										if (hitsAtCentre.Count<XYZ>() > 0)
 										{
-											list.Add(planarFace);
+											connectionFaces.Add(planarFace);
 										}
 									}
 								}
@@ -727,18 +691,16 @@ namespace FenveRex.Extentions.IFC
 					}
 					// All connection faces must have parallel normals; if they do not, no
 					// direction is returned. With no connection faces, it also returns null.
-					bool flag4 = list.Count > 0;
-					if (flag4)
+					if (connectionFaces.Count > 0)
 					{
-						XYZ normal2 = list[0].Normal;
-						List<PlanarFace>.Enumerator enumerator3 = list.GetEnumerator();
+						XYZ firstNormal = connectionFaces[0].Normal;
+						List<PlanarFace>.Enumerator enumerator3 = connectionFaces.GetEnumerator();
 						try
 						{
 							while (enumerator3.MoveNext())
 							{
-								PlanarFace normB = enumerator3.Current;
-								bool flag5 = !VectorUtils.IsCollinearVectors(normal2, normB.Normal, 0.001);
-								if (flag5)
+								PlanarFace connectionFace = enumerator3.Current;
+								if (!VectorUtils.IsCollinearVectors(firstNormal, connectionFace.Normal, 0.001))
 								{
 									return null;
 								}
@@ -748,34 +710,31 @@ namespace FenveRex.Extentions.IFC
 						{
 							enumerator3.Dispose();
 						}
-						return normal2;
+						return firstNormal;
 					}
 				}
 				else
 				{
-					bool flag6 = faces.Count == 4;
-					if (flag6)
+					if (faces.Count == 4)
 					{
 						// Four faces: the first face's normal is crossed with the normal of a face
 						// at a right angle to it (1.5707963267948966 radians). The result is along
 						// the tube axis. This needs faces[0] to be planar.
 						PlanarFace facePlanar = faces[0] as PlanarFace;
-						bool flag7 = (GeometryObject)facePlanar != (GeometryObject)null;
-						if (flag7)
+						if (facePlanar != null)
 						{
 							XYZ faceVector = facePlanar.Normal;
 							var source = from item in faces
 								let pff = item as PlanarFace
-								let norm = (GeometryObject)pff != (GeometryObject)null ? pff.Normal : null
-								let angle = (GeometryObject)pff != (GeometryObject)null ? faceVector.AngleTo(pff.Normal) : 0.0
+								let norm = pff != null ? pff.Normal : null
+								let angle = pff != null ? faceVector.AngleTo(pff.Normal) : 0.0
 								where norm != null && Math.Abs(1.5707963267948966 - angle) < 0.001
 								select new
 								{
 									norm,
 									item
 								};
-							XYZ vector = source.First().norm.CrossProduct(faceVector);
-							return vector;
+							return source.First().norm.CrossProduct(faceVector);
 						}
 					}
 				}
@@ -803,21 +762,19 @@ namespace FenveRex.Extentions.IFC
 				{
 					// Sizes are in internal units and are converted to display units before
 					// rounding, then converted back.
-					double num = MyUnit.CovertFromAPI(DisplayUnitType.DUT_MILLIMETERS, value);
-					double num2 = Math.Round(num, 0);
-					bool flag = category == BuiltInCategory.OST_DuctCurves;
-					if (flag)
+					double millimeters = MyUnit.CovertFromAPI(DisplayUnitType.DUT_MILLIMETERS, value);
+					double roundedMillimeters = Math.Round(millimeters, 0);
+					if (category == BuiltInCategory.OST_DuctCurves)
 					{
-						num2 = DoubleUtilities.RoundOff(num, 10.0);
+						roundedMillimeters = DoubleUtilities.RoundOff(millimeters, 10.0);
 					}
-					result = MyUnit.CovertToAPI(num2, DisplayUnitType.DUT_MILLIMETERS);
+					result = MyUnit.CovertToAPI(roundedMillimeters, DisplayUnitType.DUT_MILLIMETERS);
 					break;
 				}
 				case DisplayUnit.IMPERIAL:
 				{
-					double num3 = MyUnit.CovertFromAPI(DisplayUnitType.DUT_DECIMAL_INCHES, value);
-					double num4 = Math.Round(num3, 0);
-					result = MyUnit.CovertToAPI(num4, DisplayUnitType.DUT_DECIMAL_INCHES);
+					double inches = MyUnit.CovertFromAPI(DisplayUnitType.DUT_DECIMAL_INCHES, value);
+					result = MyUnit.CovertToAPI(Math.Round(inches, 0), DisplayUnitType.DUT_DECIMAL_INCHES);
 					break;
 				}
 			}
@@ -826,15 +783,13 @@ namespace FenveRex.Extentions.IFC
 		private static void GetWidthHeigt(Document document, ref double width, ref double heigt, PointsPair lbp)
 		{
 			Line line = lbp.ToLine(document);
-			bool flag = LineUtils.IsLineVertical(line) == TriState.True;
-			if (flag)
+			if (LineUtils.IsLineVertical(line) == TriState.True)
 			{
 				heigt = lbp.GetDistance(-1);
 			}
 			else
 			{
-				bool flag2 = CurveUtils.IsHorizontal(line);
-				if (flag2)
+				if (CurveUtils.IsHorizontal(line))
 				{
 					width = lbp.GetDistance(-1);
 				}
@@ -849,31 +804,26 @@ namespace FenveRex.Extentions.IFC
 		{
 			try
 			{
-				bool flag = element == null;
-				if (flag)
+				if (element == null)
 				{
 					return false;
 				}
 				InsertElementData insertElementData = IfcGeometry.GetInsertElementData(element, bic, false);
-				bool flag2 = insertElementData != null;
-				if (flag2)
+				if (insertElementData != null)
 				{
 					XYZ middlePoint = PointUtils.GetMiddlePoint(insertElementData.LocationPoints.Point0, insertElementData.LocationPoints.Point1);
 					// Only elements found at that point are checked, which keeps the search local.
-					FilteredElementCollector filteredElementCollectorByPointContains = FilteredElementCollectorUtils.GetFilteredElementCollectorByPointContains(((Element)element).Document, middlePoint);
+					FilteredElementCollector filteredElementCollectorByPointContains = FilteredElementCollectorUtils.GetFilteredElementCollectorByPointContains(element.Document, middlePoint);
 					using (IEnumerator<Element> enumerator = filteredElementCollectorByPointContains.GetEnumerator())
 					{
 						while (enumerator.MoveNext())
 						{
 							Element current = enumerator.Current;
-							bool flag3 = current is MEPCurve && current.Category.Id.IntegerValue == (int)bic;
-							if (flag3)
+							if (current is MEPCurve && current.Category.Id.IntegerValue == (int)bic)
 							{
 								Curve locationCurveCurve = LocationUtils.GetLocationCurveCurve(current);
 								XYZ middlePointOfCurve = CurveUtils.GetMiddlePointOfCurve(locationCurveCurve);
-								double num = middlePoint.DistanceTo(middlePointOfCurve);
-								bool flag4 = num < 0.001;
-								if (flag4)
+								if (middlePoint.DistanceTo(middlePointOfCurve) < 0.001)
 								{
 									return true;
 								}

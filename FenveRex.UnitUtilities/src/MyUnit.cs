@@ -937,8 +937,7 @@ namespace FenveRex.UnitUtilities
         }
 
         /// <summary>
-        /// Always converts through the project's length units, whatever ut is. The ut and
-        /// displayUnitType parameters only pick the rounding.
+        /// Converts through the project's units for ut; displayUnitType only picks the rounding.
         /// </summary>
         public static double CovertFromApiWithRounding(
             double number,
@@ -953,9 +952,7 @@ namespace FenveRex.UnitUtilities
             {
                 if (document != null)
                 {
-                    // The conversion uses UT_Length, not ut. Only the rounding lookup below uses
-                    // ut.
-                    value = CovertFromAPI(document, UnitType.UT_Length, number);
+                    value = CovertFromAPI(document, ut, number);
                     try
                     {
                         if (displayUnitType != DisplayUnitType.DUT_FEET_FRACTIONAL_INCHES 

@@ -1358,8 +1358,7 @@ namespace NordeMex.ElementUtils
         }
 
         /// <summary>
-        /// Returns the first reference plane with the given name. If none matches, it returns the
-        /// last plane visited, or null when the document has none.
+        /// Returns the first reference plane with the given name, or null when none matches.
         /// </summary>
         public static ReferencePlane GetRefPlaneByName(string name, Document doc)
         {
@@ -1375,11 +1374,11 @@ namespace NordeMex.ElementUtils
                 refPlane = iterator.Current as ReferencePlane;
                 if (refPlane.Name.Equals(name))
                 {
-                    break;
+                    return refPlane;
                 }
             }
 
-            return refPlane;
+            return null;
         }
 
         /// <summary>
@@ -2061,11 +2060,11 @@ namespace NordeMex.ElementUtils
                 refView = iterator.Current as View;
                 if (refView.Name.Equals(name))
                 {
-                    break;
+                    return refView;
                 }
             }
 
-            return refView;
+            return null;
         }
 
         /// <summary>

@@ -342,8 +342,8 @@ namespace NordeMex.ElementUtils
         }
 
         /// <summary>
-        /// Each root is already added by the call above, so an instance without sub-components is
-        /// added twice here.
+        /// Each root is already added by the call above; an instance without sub-components is
+        /// added here only where that call did not add it.
         /// </summary>
         public static List<Element> GetAllLowestLevelSubcomonents(List<FamilyInstance> superComponents)
         {
@@ -353,7 +353,7 @@ namespace NordeMex.ElementUtils
                 foreach (var item in superComponents)
                 {
                     SubComponentsUtils.GetAllLowestLevelSubcomonents(item, ref result, false);
-                    if (HasSubComponents(item) == false)
+                    if (HasSubComponents(item) == false && !result.Any(x => x.Id == item.Id))
                     {
                         result.Add(item);
                     }

@@ -534,7 +534,8 @@ namespace NordeMex.ElementUtils
         {
             Element viewPort = GetViewport(placedView, sheet);
 
-            CorrectPosition(desiredLocation, viewPort, sheet);
+            if (viewPort != null)
+                CorrectPosition(desiredLocation, viewPort, sheet);
         }
         /// <summary>
         /// Moves the element by the offset between its bounding box center in view and

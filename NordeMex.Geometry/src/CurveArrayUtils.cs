@@ -81,9 +81,26 @@ namespace NordeMex.Geometry
                 }
                 if (lineList == null)
                     return null;
-                if (lineDictionary.Count != lineList.Count)
+                // A closed contour has no free end: it starts at the first line as drawn. Each next
+                // line is the unused one touching the chain's end, turned to start there.
+                if (cidx == -1 && lineList.Count > 0)
+                    reversedLines.Add(cidx = 0, lineList[0]);
+                List<Line> orderedLines = reversedLines.Values.ToList();
+                while (orderedLines.Count > 0 && orderedLines.Count < lineList.Count)
+                {
+                    XYZ chainEnd = LineUtils.GetEndPoint(orderedLines.Last(), 1);
+                    KeyValuePair<int, Line> next = lineDictionary.FirstOrDefault(item => !reversedLines.ContainsKey(item.Key)
+                        && (LineUtils.GetEndPoint(item.Value, 0).DistanceTo(chainEnd) <= 0.001 || LineUtils.GetEndPoint(item.Value, 1).DistanceTo(chainEnd) <= 0.001));
+                    if (next.Value == null)
+                        break;
+                    Line line = LineUtils.GetEndPoint(next.Value, 0).DistanceTo(chainEnd) <= 0.001 ? next.Value
+                        : LineUtils.NewLine(LineUtils.GetEndPoint(next.Value, 1), LineUtils.GetEndPoint(next.Value, 0), true);
+                    reversedLines.Add(next.Key, line);
+                    orderedLines.Add(line);
+                }
+                if (orderedLines.Count != lineList.Count)
                     return null;
-                return lineList;
+                return orderedLines;
             }
             catch (Exception)
             {

@@ -18,5 +18,16 @@ namespace Tests.ElementUtils
 
             Assert.Equal(new[] { 10, 11 }, CollectorUtils.GetElementsOfCategory(doc, BuiltInCategory.OST_GenericModel).Select(e => e.Id.IntegerValue).OrderBy(i => i));
         }
+
+        [Fact]
+        public void AViewOrPlaneIsFoundByItsNameAndAnUnknownNameFindsNone()
+        {
+            var doc = Model.Open();
+            Assert.Equal(1, CollectorUtils.GetViewByName("3D", doc).Id.IntegerValue);
+            Assert.Null(CollectorUtils.GetViewByName("Level 2", doc));
+            doc.Change(() => doc.Create.NewReferencePlane(XYZ.Zero, XYZ.BasisX, XYZ.BasisZ, null).Name = "Centre");
+            Assert.Equal("Centre", CollectorUtils.GetRefPlaneByName("Centre", doc).Name);
+            Assert.Null(CollectorUtils.GetRefPlaneByName("Left", doc));
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using NordeMex.ElementUtils;
@@ -31,6 +32,14 @@ namespace Tests.ElementUtils
             doc.Change(() => group = GroupUtils.NewGroup(doc, members));
             Assert.Equal(new[] { 10, 11 }, GroupUtils.GetGroupElements(group).Select(e => e.Id.IntegerValue));
             Assert.Equal(group.Id, near.GroupId);
+        }
+
+        [Fact]
+        public void InstancesWithoutSubComponentsAreListedOnce()
+        {
+            var doc = Model.Open();
+            var instances = new List<FamilyInstance> { (FamilyInstance)doc.Get(10), (FamilyInstance)doc.Get(11) };
+            Assert.Equal(new[] { 10, 11 }, SubComponentsUtils.GetAllLowestLevelSubcomonents(instances).Select(e => e.Id.IntegerValue));
         }
     }
 }

@@ -46,5 +46,14 @@ namespace Tests.ElementUtils
             Assert.Same(made, doc.GetElement(made.Id));
             Assert.True(made.GetOrientation().ForwardDirection.IsAlmostEqualTo(new XYZ(0, 0, -1)));
         }
+
+        [Fact]
+        public void CorrectingAViewThatIsNotOnTheSheetMovesNothing()
+        {
+            var doc = Model.Open();
+            ViewSheet sheet = null;
+            doc.Change(() => sheet = ViewSheet.Create(doc, ElementId.InvalidElementId));
+            ViewUtils.CorrectPosition(new UV(1, 1), (View)doc.Get(1), sheet);
+        }
     }
 }

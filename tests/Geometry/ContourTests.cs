@@ -35,6 +35,14 @@ namespace Tests.Geometry
         }
 
         [Fact]
+        public void LinesAreOrderedAndTurnedIntoOneContourFromAFreeEnd()
+        {
+            var app = Model.Open("geometry.xml").Application;
+            List<Line> contour = CurveArrayUtils.GetContinuosContourLines(app, new List<Line> { L(1, 1, 1, 0), L(2, 1, 1, 1), L(0, 0, 1, 0) });
+            Assert.Equal("2,1>1,1 1,1>1,0 1,0>0,0", string.Join(" ", contour.Select(l => $"{l.GetEndPoint(0).X},{l.GetEndPoint(0).Y}>{l.GetEndPoint(1).X},{l.GetEndPoint(1).Y}")));
+        }
+
+        [Fact]
         public void CollinearPiecesAreConsolidated()
         {
             var app = Model.Open("geometry.xml").Application;

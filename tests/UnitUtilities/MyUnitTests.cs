@@ -74,6 +74,8 @@ namespace Tests.UnitUtilities
             // Fractional displays keep 2 places; without a document the internal value is only rounded.
             Assert.Equal(1.23, MyUnit.ConvertFromApiWithRounding(1.23456, DisplayUnitType.DUT_FEET_FRACTIONAL_INCHES, UnitType.UT_Length, Imperial()));
             Assert.Equal(1.23, MyUnit.ConvertFromApiWithRounding(1.23456, DisplayUnitType.DUT_MILLIMETERS, UnitType.UT_Length, null));
+            // An area is converted in the project's area units: 10 sq ft = 0.93 m2.
+            Assert.Equal(0.93, MyUnit.CovertFromApiWithRounding(10.0, DisplayUnitType.DUT_SQUARE_METERS, UnitType.UT_Area, Metric()));
         }
 
         [Fact]

@@ -138,6 +138,23 @@ namespace Tests.Extentions.Bid
         }
 
         [Fact]
+        public void AnAssembledDoorsRowHoldsItsAssemblysCategory()
+        {
+            var host = AddinHost.Start("biddata.xml");
+            using (var transaction = new Transaction(host.Document, "Assembly"))
+            {
+                transaction.Start();
+                AssemblyInstance.Create(host.Document, new[] { new ElementId(300) }, new ElementId(BuiltInCategory.OST_Doors)).Name = "A1";
+                transaction.Commit();
+            }
+            host.Document.GetElement(new ElementId(300)).AddParameter("Assembly Name", StorageType.String, "A1", BuiltInParameter.ASSEMBLY_NAME);
+            object category = null;
+            Run(host, bidData => category = bidData.BidDataHolder.DT.Rows.Cast<System.Data.DataRow>()
+                .Single(r => ((ElementInfoCS)r[GlobalConstantsBid.BidBrowserField_ZALTEZAElementHid]).Element.Id.IntegerValue == 300)[GlobalConstantsBid.ColumnName_Assembly_Category]);
+            Assert.Equal("Doors", category);
+        }
+
+        [Fact]
         public void CopiedValuesArePastedDownTheColumnAndChangeValueWritesEverySelectedRow()
         {
             var host = AddinHost.Start("biddata.xml");

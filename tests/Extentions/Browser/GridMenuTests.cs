@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Example;
 using FenveRex.Extentions.Common.Controls;
+using FenveRex.Extentions.Common.Controls.Modify2.Controllers;
 using FenveRex.NetworkLicense.ExtentionFunctions;
 using Tests.Extentions.Common;
 using Xunit;
@@ -101,6 +102,31 @@ namespace Tests.Extentions.Browser
         {
             Assert.Equal(new[] { "D1-north", "D2-south", "north" }, CalculateValue(new[] { "D1", "D2" }));
             Assert.Equal(new[] { "D1-north", "D2-south", "D3-north" }, CalculateValue(new[] { "D2" }));
+        }
+
+        // With formulas turned off, the plain calculation form gets each element's own value (none where it lacks one) and writes its results.
+        [Fact]
+        public void ThePlainCalculationWritesEachResultWithNoValueWhereAnElementLacksTheParameter()
+        {
+            var host = AddinHost.Start("gridmenu.xml", 300, 301, 302);
+            host.Document.GetElement(new ElementId(300)).AddParameter("Zone", StorageType.String, "z1");
+            object[] calculated = null;
+            MultiConfigurationController2.includeFormulasForCalculatingValue = false;
+            try
+            {
+                RunWith(host, new[] { "Comments" }, form => Click(form, "Comments", new[] { "D1", "D2" }, "miCalculateValue"), AddinHost.Answer<FenveRex.Extentions.CalculateValue.CalculateValue>(f =>
+                {
+                    AddinHost.Find<TextBox>(f, "TextBoxParametersCalculateFormula").Text = "Mark + \"-\" + Zone";
+                    AddinHost.Find<Button>(f, "buttonCalculateFormula").PerformClick();
+                    calculated = f.SelectedCalculatedValues.ToArray();
+                }));
+            }
+            finally
+            {
+                MultiConfigurationController2.includeFormulasForCalculatingValue = true;
+            }
+            Assert.Equal(new object[] { "D1-z1", "D2-" }, calculated);
+            Assert.Equal(new[] { "D1-z1", "D2-", "north" }, new[] { 300, 301, 302 }.Select(id => Param(host, id, "Comments")));
         }
 
         [Fact]

@@ -173,9 +173,7 @@ namespace FenveRex.Extentions.BIDGUI.BidDataTableBuilder
                 parameterInfos.Add(new ParameterInfo(GlobalConstantsBid.ColumnName_Host_Type_AssemblyDescription, StorageType.String, "globalCaptionAssemblyDescription"));
                 parameterInfos.Add(new ParameterInfo(GlobalConstantsBid.ColumnName_Host_Type_Manufacturer, StorageType.String, "globalCaptionHostTypeManufacturer"));
                 parameterInfos.Add(new ParameterInfo(GlobalConstantsBid.ParameterName_NestLevel, StorageType.Integer, "globalCaptionNestLevel"));
-                parameterInfos.Add(new ParameterInfo(GlobalConstantsBid.ParameterName_Assembly_Family, StorageType.String, "globalCaptionAssemblyCategory"));
-                // Assembly category and assembly family both use the Assembly_Family name, so two
-                // columns share one parameter name and differ only by caption.
+                parameterInfos.Add(new ParameterInfo(GlobalConstantsBid.ParameterName_Assembly_Category, StorageType.String, "globalCaptionAssemblyCategory"));
                 parameterInfos.Add(new ParameterInfo(GlobalConstantsBid.ParameterName_Assembly_Family, StorageType.String, "globalCaptionAssemblyFamily"));
                 parameterInfos.Add(new ParameterInfo(GlobalConstantsBid.ParameterName_Assembly_Type, StorageType.String, "globalCaptionAssemblyType"));
                 parameterInfos.Add(new ParameterInfo(GlobalConstantsBid.ParameterName_Assembly_Mark, StorageType.String, "globalCaptionAssemblyMark"));

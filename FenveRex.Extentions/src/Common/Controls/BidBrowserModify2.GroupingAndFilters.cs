@@ -493,7 +493,7 @@ namespace FenveRex.Extentions.Common.Controls
                     {
                         // The grid rows are also removed directly. Any failure here leaves the
                         // grid as it is, while the table has already been updated.
-                        foreach (DataGridViewRow item in dataGridView.Rows)
+                        foreach (DataGridViewRow item in dataGridView.Rows.Cast<DataGridViewRow>().ToList())
                         {
                             HashSet<DataGridViewRow> rowsForRemoval = new HashSet<DataGridViewRow>();
                             if (ElementIdsForRemove.Contains((int)item.Cells[GlobalConstantsBid.ColumnName_Id].Value) && !rowsForRemoval.Contains(item))

@@ -210,14 +210,14 @@ namespace FenveRex.Extentions.Common.Controls
         }
 
         /// <summary>
-        /// This follows the same transaction pattern as the copy command: a transaction is started
-        /// only for a modeless host form, and every path ends in a commit.
+        /// A transaction is started for a modeless host form, or when no transaction is open, and
+        /// every path ends in a commit.
         /// </summary>
         private void miCalculateValue_Click_NEW(object sender, EventArgs e) {
             bool isModeless = !(FindForm().Modal);
             Transaction transaction = null;
             try {
-                if (isModeless) {
+                if (isModeless || !uiApp.ActiveUIDocument.Document.IsModifiable) {
                     try {
                         transaction = new Transaction(uiApp.ActiveUIDocument.Document);
                         transaction.Start(Tallenex.Mui.Localization.GetString("menuItemCalculateValue"));
@@ -288,7 +288,7 @@ namespace FenveRex.Extentions.Common.Controls
             catch {}
             finally {
                 try {
-                if (isModeless) {
+                if (transaction != null) {
                     transaction.Commit();
                 }
                 }
@@ -326,8 +326,6 @@ namespace FenveRex.Extentions.Common.Controls
             }
 
 
-            object row = null;
-
             for (var parameterIndex = 0;
                 parameterIndex <= supportedParameterValuesFromParameters.Count - 1;
                 parameterIndex += 1)
@@ -337,6 +335,7 @@ namespace FenveRex.Extentions.Common.Controls
 
                 foreach (var currentElement in elements)
                 {
+                    object row = null;
                     selectedParameter =
                         ParameterUtils.GetParameter(currentElement,
                             supportedParameterValuesFromParameters[parameterIndex].Key);
@@ -351,7 +350,6 @@ namespace FenveRex.Extentions.Common.Controls
                                 supportedParameterValuesFromParameters[parameterIndex].Key);
                     }
 
-                    // A row that is not assigned here keeps the value from the previous element.
                     // Doubles are converted from internal API units with rounding before they are
                     // shown in the form.
                     if (selectedParameter != null)

@@ -2439,7 +2439,7 @@ namespace FenveRex.Extentions.Common.Controls
             paramValues.Add(GlobalConstantsBid.ParameterName_NestLevel, nestLevel);
 
 
-            var assemblyCategory_Name_pi = new ParameterInfo(GlobalConstantsBid.ParameterName_Assembly_Family, StorageType.String, "globalCaptionAssemblyCategory");
+            var assemblyCategory_Name_pi = new ParameterInfo(GlobalConstantsBid.ParameterName_Assembly_Category, StorageType.String, "globalCaptionAssemblyCategory");
             paramValues.Add(GlobalConstantsBid.ParameterName_Assembly_Category, assemblyCategory_Name_pi);
             var assemblyName_Name_pi = new ParameterInfo(GlobalConstantsBid.ParameterName_Assembly_Family, StorageType.String, "globalCaptionAssemblyFamily");
             paramValues.Add(GlobalConstantsBid.ParameterName_Assembly_Family, assemblyName_Name_pi);

@@ -75,6 +75,7 @@ namespace FenveRex.Extentions.UValue
         public DialogResult ShowDialog(UIApplication uiApp, List<Document> allDocuments, List<ElementInfoCS> elements, HashSet<ElementInfoCS> selectedElements, BuiltInCategory predefinedCategoty = BuiltInCategory.INVALID)
         {
             SelectCategoryInh selectCategory = new SelectCategoryInh(uiApp);
+            selectCategory.PredefinedCategory = predefinedCategoty;
             UValueElementInfoControler iControler = new UValueElementInfoControler();
 
             if (elementBrowser2.Init(uiApp, allDocuments, elements, selectedElements, selectCategory, iControler, false, true) == false)

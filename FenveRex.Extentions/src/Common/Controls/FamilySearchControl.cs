@@ -92,7 +92,7 @@ namespace FenveRex.Extentions.Common.Controls
             searchRequest.SearchText = textBoxSearch.Text;
             if (textBoxSearchAnd.Text.Length > 0)
             {
-                searchRequest.SearchTextAnd = comboBoxSearchTypeAnd.SelectedItem.ToString();
+                searchRequest.SearchTypeAnd = comboBoxSearchTypeAnd.SelectedItem.ToString();
                 searchRequest.SearchConditionAnd = comboBoxFilterTermAnd.SelectedItem.ToString();
                 searchRequest.SearchTextAnd = textBoxSearchAnd.Text;
             }

@@ -51,15 +51,14 @@ namespace FenveRex.Extentions.Common.Controls.Modify2MenuCommands.OrientationFor
         /// <returns>Corresponding enum value</returns>
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // value is ignored, so unchecking a radio button also writes the parameter's member
-            // back to the source, not just checking it.
+            // Only a checked radio button writes its member back; unchecking one leaves the source.
             string parameterString = parameter as string;
 
             if (parameterString == null)
                 return DependencyProperty.UnsetValue;
 
 
-            return Enum.Parse(targetType, parameterString);
+            return true.Equals(value) ? Enum.Parse(targetType, parameterString) : Binding.DoNothing;
         }
         #endregion
     }//class EnumBooleanConverter

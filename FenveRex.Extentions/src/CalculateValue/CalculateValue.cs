@@ -47,8 +47,8 @@ namespace FenveRex.Extentions.CalculateValue
             var index = 0;
             foreach (var item in _items)
             {
-                // Items with a null key are skipped and do not advance the index, so the stored
-                // index does not match the item's position in _items once a null key is skipped.
+                // Items with a null key are skipped but still advance the index, so the stored
+                // index is the item's position in _items.
                 if (item.Key != null)
                 {
                     var value = item.Key.ToString();
@@ -60,8 +60,8 @@ namespace FenveRex.Extentions.CalculateValue
                     {
                         _parameterNameIndexInItemDictionary.Add(value, index);
                     }
-                    index++;
                 }
+                index++;
             }
 
             _parametersValues = parametersValues;

@@ -17,7 +17,8 @@ namespace FenveRex.Extentions.DrawDataTable
         /// Draws the table as detail lines and text notes in the view, groups them, and on update
         /// puts the new group where the old one stood. All sizes in tableDimensions are multiplied
         /// by the view scale to get model feet. Row 0 of data is the header and is repeated at the
-        /// top of every part. Exceptions are swallowed; a started transaction is then rolled back.
+        /// top of every part. An exception is shown to the user; a started transaction is then
+        /// rolled back.
         /// </summary>
         public static void DrawDataTable(UIApplication _uiApp, bool update, Autodesk.Revit.DB.View view, string draftingName, List<List<string>> data, List<int> alignmentSet, List<int> alignmentTextSet, TableTextTypes tableTextTypes, bool wrap, double rowHeightFactor, int numberOfRowsPerTable, TableDimensions tableDimensions, List<DataFormattingSettings> formatingData, bool initTransaction4Modless = false)
         {
@@ -517,7 +518,7 @@ namespace FenveRex.Extentions.DrawDataTable
                     catch { }
                 }
             }
-            catch
+            catch (Exception ex)
             {
                 try
                 {
@@ -531,6 +532,7 @@ namespace FenveRex.Extentions.DrawDataTable
                     trans.RollBack();
                 }
                 catch { }
+                MessageBox.Show(ex.Message, ConfigAppDomain.GetComponentName(), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
     }

@@ -73,5 +73,18 @@ namespace Tests.Extentions.Bid
                 Assert.Null(form.SelectedCalculatedValues);
             }
         }
+
+        [Fact]
+        public void AnItemWithoutANameAheadOfTheOthersLeavesTheirValuesInPlace()
+        {
+            var items = new List<KeyValuePair<string, object>> { new KeyValuePair<string, object>(null, null), new KeyValuePair<string, object>("A", null) };
+            var values = new List<List<object>> { new List<object> { 5.0 }, new List<object> { 2.0 } };
+            using (var form = new FenveRex.Extentions.CalculateValue.CalculateValue(items, values, StorageType.Double))
+            {
+                form.TextBoxParametersCalculateFormula.Text = "A * 10";
+                form.Calculate();
+                Assert.Equal(new List<object> { 20.0 }, form.SelectedCalculatedValues);
+            }
+        }
     }
 }

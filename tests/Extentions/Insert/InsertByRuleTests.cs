@@ -2,9 +2,11 @@ using System;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Example;
+using FenveRex.Extentions.Calculate.Heating;
 using FenveRex.Extentions.InsertElements.ByCategory;
 using FenveRex.Extentions.InsertElements.ByCategory.RulesConfiguration;
 using FenveRex.Extentions.InsertElements.InsertElements;
+using NordeMex.ElementExtentions;
 using Tests.Extentions.Common;
 using Xunit;
 
@@ -63,6 +65,30 @@ namespace Tests.Extentions.Insert
             Assert.True(radiator.FacingOrientation.Y > 0);
         }
     
+
+        [Fact]
+        public void TheWidthLayoutTakesTheTypeWhoseNameIsWideEnoughForTheWindow()
+        {
+            Document document = AddinHost.Start("virtualgrid.xml").Document;
+            var window = (FamilyInstance)document.GetElement(new ElementId(70));
+            window.Symbol.AddParameter("Width", StorageType.Double, 3.0, BuiltInParameter.FAMILY_WIDTH_PARAM);
+            var narrow = (FamilySymbol)document.GetElement(new ElementId(81));
+            FamilySymbol wide;
+            using (var transaction = new Transaction(document, "types"))
+            {
+                transaction.Start();
+                wide = (FamilySymbol)narrow.Duplicate("4'-0\"");
+                narrow.Name = "2'-0\"";
+                transaction.Commit();
+            }
+            var radiators = new RadiatorParameters(document) { MinimalRadiatorWidthPercent = 0.75 };
+            radiators.LinkedDocumentInformationData = DocumentInfo.GetLinkedDocumentsInformation(document);
+            radiators.InsertedRadiatorDataPersistenceData = InsertedRadiatorDataPersistence.Init(document, radiators.LinkedDocumentInformationData, true);
+
+            var data = radiators.GetData(narrow, new System.Collections.Generic.List<Element> { window }, true, false);
+
+            Assert.Equal(wide.Id, Assert.Single(data).FamilySymbol.Id);
+        }
 
         [Fact]
         public void ARadiatorTypeAddedInTheInsertionBrowserGoesUnderTheSelectedWindowWithFlowAndPressureDrop()

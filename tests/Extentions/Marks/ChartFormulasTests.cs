@@ -56,6 +56,8 @@ namespace Tests.Extentions.Marks
             // b rises with the width: b = -5.3219 + 1.6610 * log(width in mm).
             Assert.StartsWith("-5.3219", manager.get_Parameter("b_formula").Formula);
             Assert.Contains(" + 1.6609", manager.get_Parameter("b_formula").Formula);
+            // The width is divided by a Length Help of 1 mm, the unit of the fit.
+            Assert.Equal(1 / 304.8, types[0].AsDouble(manager.get_Parameter("Length Help")).Value, 9);
             Assert.Equal("10 ^ (a * log(Air Flow / Flow Help) + b_formula) * Pressure Help", manager.get_Parameter("Air Pressure Drop").Formula);
             Assert.Contains("<XStart>10</XStart>", types[0].AsString(manager.get_Parameter("ChartReader_XML")));
         }

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Example;
+using FenveRex.Extentions.Common.ConfigurationFiles;
 using FenveRex.Extentions.Common.Controls.SortMark.Config;
 using FenveRex.Extentions.Common.Controls.SortMark.Controllers;
 using FenveRex.Extentions.Common.Controls.SortMark.Forms;
@@ -110,6 +111,22 @@ namespace Tests.Extentions.Marks
 
             Assert.True(copiedFirst);
             Assert.False(File.Exists(copied));
+            Directory.Delete(root, true);
+        }
+
+        [Fact]
+        public void APresetFileIsReadByItsPathInAnyCaseAndAMissingOneGivesNone()
+        {
+            var host = AddinHost.Start("marks.xml");
+            string root = Path.Combine(Path.GetTempPath(), "sortmark-" + Guid.NewGuid());
+            var repository = new SMConfigRepository(root, Furniture(host.Document), "Mark");
+            repository.ReLoad();
+            repository.New(repository.Configurations.First(), "First");
+            repository.New(repository.Configurations.First(), "Second");
+            string folder = Path.Combine(root, "OST_Furniture");
+
+            Assert.Equal("First", SerializedTypeProvider.GetObjectAndFileInfoFromFullPath<SMConfig>(Path.Combine(folder, "first.xml")).Item.ConfigurationName);
+            Assert.Null(SerializedTypeProvider.GetObjectAndFileInfoFromFullPath<SMConfig>(Path.Combine(folder, "Missing.xml")));
             Directory.Delete(root, true);
         }
 

@@ -341,7 +341,7 @@ namespace FenveRex.Extentions.Calculate.Heating
 										BeamUtils.GetWidthAndHeight(item.elementInfo.Element as FamilyInstance, ref ww, ref height);
 										// The radiator must be wider than this fraction of the
 										// opening width; type width is read by converting the
-										// family name to internal units.
+										// type name to internal units.
 										double minValue = ww * MinimalRadiatorWidthPercent;
 
 										List<RadiatorSymbolInfo> radiatorSymbols =
@@ -349,7 +349,7 @@ namespace FenveRex.Extentions.Calculate.Heating
 												.Select(f => new
 												{
 													f,
-													width = MyUnit.CovertToRevit(f.symbol.FamilyName),
+													width = MyUnit.CovertToRevit(f.symbol.Name),
 												})
 												.Select(f => new
 												{
@@ -370,7 +370,7 @@ namespace FenveRex.Extentions.Calculate.Heating
 												// With both filters on, the type must also be wider
 												// than the full opening width, on top of the
 												// percentage rule.
-												widerThanOpening = p => (ww < MyUnit.CovertToRevit(p.symbol.FamilyName));
+												widerThanOpening = p => (ww < MyUnit.CovertToRevit(p.symbol.Name));
 											}
 											// Candidates are tried from lowest power upward, so
 											// the first type that passes is the smallest one that

@@ -94,8 +94,8 @@ namespace FenveRex.Extentions.Common.ConfigurationFiles
         } //public List<DeserializedObjectFromFile<T>> GetObjectsAndFileInfoFromPath<T>()
 
         /// <summary>
-        /// Every *.xml file in the directory is deserialized until the exact path matches. If there
-        /// is no exact match, the last file that loaded is returned instead of null.
+        /// Every *.xml file in the directory is deserialized until the path matches. If no file
+        /// matches or the matching one does not load, null is returned.
         /// </summary>
         public static DeserializedObjectFromFile<T> GetObjectAndFileInfoFromFullPath<T>(string fullPath)
         {
@@ -117,14 +117,12 @@ namespace FenveRex.Extentions.Common.ConfigurationFiles
                             {
                                 T newObj = (T)ApplicationData.DeserializeXmlFromPath(typeof(T), currFilePath);
                                 
-                                if (newObj != null)
+                                // Paths are compared in full and ignoring case, so a path
+                                // differing only in case or separators still matches.
+                                if (newObj != null && string.Equals(Path.GetFullPath(currFilePath), Path.GetFullPath(fullPath), StringComparison.OrdinalIgnoreCase))
                                 {
                                     retObj = new DeserializedObjectFromFile<T>(newObj, currFilePath);
-
-                                    // This is an ordinal string comparison, so a path differing
-                                    // only in case or separators does not match.
-                                    if (currFilePath == fullPath)
-                                        return retObj;
+                                    return retObj;
                                 }
                             }
                             catch

@@ -261,7 +261,7 @@ namespace FenveRex.Extentions.Common.Controls.RoomData.Forms.ChartParser
                 {
                     double d = chartFamilyType.GetDiameter();
                     // Converted to millimetres so the regression matches a width divided by a
-                    // Length Help of 1, with Revit lengths in that unit.
+                    // Length Help of 1 mm.
                     double ductSizeDouble = MyUnit.CovertFromAPI(DisplayUnitType.DUT_MILLIMETERS, d);
                    double b = Math.Log10(chartFamilyType.TypePointForB.Y) - A * Math.Log10(chartFamilyType.TypePointForB.X);
 
@@ -347,8 +347,8 @@ namespace FenveRex.Extentions.Common.Controls.RoomData.Forms.ChartParser
 
         /// <summary>
         /// Adds each parameter that the b and pressure-drop formulas reference, if it is not
-        /// already present. Each help value is set to 1 only when its parameter is first created,
-        /// so existing values are kept.
+        /// already present. Each help value is set to 1 (Length Help to 1 mm) only when its
+        /// parameter is first created, so existing values are kept.
         /// </summary>
         public void CreateAllNeededParameters(Document doc)
         {
@@ -393,8 +393,9 @@ namespace FenveRex.Extentions.Common.Controls.RoomData.Forms.ChartParser
                         ParameterUtils.AddParameter(familyMgr, GlobalParameters.LengthHelpParameterName, BuiltInParameterGroup.INVALID
                             , ParameterType.Length
                             , false);
-                        // A Length Help of 1 makes log(Duct Width / Length Help) a plain number.
-                        WriteParameterToAllTypes(doc, GlobalParameters.LengthHelpParameterName, 1);
+                        // A Length Help of 1 mm makes log(Duct Width / Length Help) the log of the
+                        // width in millimetres, as the b regression uses.
+                        WriteParameterToAllTypes(doc, GlobalParameters.LengthHelpParameterName, MyUnit.CovertToAPI(1, DisplayUnitType.DUT_MILLIMETERS));
                     }
                     catch (Exception ex)
                     {

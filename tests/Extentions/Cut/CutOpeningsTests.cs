@@ -1,8 +1,10 @@
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
 using FenveRex.Extentions.CutOpening.PersistenceData;
+using FenveRex.Extentions.CutOpening.TableBuilderHelper;
 using Tests.Extentions.Common;
 using Xunit;
 using Result = Autodesk.Revit.UI.Result;
@@ -69,6 +71,35 @@ namespace Tests.Extentions.Cut
 
             Assert.Contains("messageElementPairsRead: 2", messages);
             Assert.Equal(2, new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)).Count());
+        }
+
+        [Fact]
+        public void WhenOnlyThePipeIsMissingTheTrayStillGetsItsOpening()
+        {
+            var host = AddinHost.Start("cutopenings.xml");
+            string pairs = Path.Combine(Path.GetTempPath(), "cutopenings-pipe-missing-pairs.xml");
+            File.WriteAllText(pairs, File.ReadAllText(Path.Combine(AddinHost.Folder, "data", "cutopenings-pairs.xml")).Replace("2001", "9999"));
+            var messages = new List<string>();
+
+            string shown = AddinHost.Run(host, "CutOpenings", out Result result, AddinHost.Open(pairs), messages, "OK");
+            Assert.True(result == Result.Succeeded, string.Join(" | ", messages));
+            Assert.Contains("messageSomeElementsMissing", messages);
+            Assert.Contains("1 openings inserted", shown);
+            Assert.Equal("Rectangular Opening", new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single().Symbol.Name);
+        }
+
+        [Fact]
+        public void ARowOfAnElementWithoutAPairGetsNoPairGuidAndTheOthersStillDo()
+        {
+            var host = AddinHost.Start("cutopenings.xml");
+            var table = new DataTable();
+            table.Columns.Add("ZALTEZAElementHid", typeof(object));
+            table.Rows.Add(host.Document.GetElement(new ElementId(2001)));
+            var pair = new NordeMex.ElementExtentions.ElementInfoCS(host.Document.GetElement(new ElementId(2002)), true) { AdditionalData = new ElementPair { PairGuid = "pair-2002" } };
+            table.Rows.Add(pair);
+
+            TableBuilderExtensions.AddStructuralOpeningsData(table, host.Document);
+            Assert.Equal(new object[] { System.DBNull.Value, "pair-2002" }, table.Rows.Cast<DataRow>().Select(r => r["columnPairGuid"]));
         }
     }
 }

@@ -6,6 +6,8 @@ using Autodesk.Revit.UI;
 using Example;
 using FenveRex.Extentions.Common.Forms;
 using FenveRex.Extentions.Forms;
+using FenveRex.Extentions.InsertElements;
+using FenveRex.Extentions.InsertElements.VirtualGrid;
 using Tests.Extentions.Common;
 using Xunit;
 using static Tests.Extentions.Common.AddinHost;
@@ -22,25 +24,28 @@ namespace Tests.Extentions.Insert
             AddinHost.Run(host, button, out Result result, f =>
             {
                 if (f is MCategoryBrowserForm browser)
-                {
-                    var list = Field<ListView>(browser.catBrowser, "ListViewImages");
-                    var tree = Field<TreeView>(browser.catBrowser, "familyTree");
-                    // The list shows the types of the node selected in the tree.
-                    foreach (TreeNode node in Nodes(tree.Nodes))
-                    {
-                        tree.SelectedNode = node;
-                        var item = list.Items.Cast<ListViewItem>().FirstOrDefault(i => ((ElementId)i.Tag).IntegerValue == typeId);
-                        if (item == null)
-                            continue;
-                        item.Selected = true;
-                        break;
-                    }
-                    Field<Button>(browser, "buttonOK").PerformClick();
-                }
+                    Choose(browser, typeId);
                 if (f is FormExtendedRuleParameters settings)
                     settings.buttonCancel.PerformClick();
             }, null, "OK");
             return result;
+        }
+
+        private static void Choose(MCategoryBrowserForm browser, int typeId)
+        {
+            var list = Field<ListView>(browser.catBrowser, "ListViewImages");
+            var tree = Field<TreeView>(browser.catBrowser, "familyTree");
+            // The list shows the types of the node selected in the tree.
+            foreach (TreeNode node in Nodes(tree.Nodes))
+            {
+                tree.SelectedNode = node;
+                var item = list.Items.Cast<ListViewItem>().FirstOrDefault(i => ((ElementId)i.Tag).IntegerValue == typeId);
+                if (item == null)
+                    continue;
+                item.Selected = true;
+                break;
+            }
+            Field<Button>(browser, "buttonOK").PerformClick();
         }
 
         private static System.Collections.Generic.IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes)
@@ -123,6 +128,36 @@ namespace Tests.Extentions.Insert
             // The diffusers form a group of their own, which the grid is bound to.
             var grid = new FenveRex.Extentions.InsertElements.VirtualGrid.VirtualGridManager(Instances(host, 31)[0], null, null);
             Assert.Equal(FenveRex.Extentions.InsertElements.Grouping.RvtGroup.GetGroup(diffusers[0]), grid.Binding.BindsToGroup);
+        }
+
+        [Fact]
+        public void DiffusersWithoutGroupingAreStillPlacedAtTheGridsPoints()
+        {
+            Host host = InsertGrid();
+            XYZ[] gridPoints = Instances(host, 31).Select(i => ((LocationPoint)i.Location).Point).ToArray();
+            host.QueuePicks(new[] { Instances(host, 31)[0].Id.IntegerValue });
+            using (var transaction = new Transaction(host.Document, "diffusers"))
+            using (var timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    var browser = Application.OpenForms.OfType<MCategoryBrowserForm>().FirstOrDefault(f => f.Visible);
+                    if (browser == null)
+                        return;
+                    timer.Stop();
+                    Choose(browser, 41);
+                };
+                timer.Start();
+                GlobalTransaction.Transaction = transaction;
+                transaction.Start();
+                new VGFamilyInstanceInsertionManager(host.UIApplication).InsertToVirtualGrid(host.Document, false, "Diffusers");
+                GlobalTransaction.CommitOnlyTransaction();
+                GlobalTransaction.Transaction = null;
+            }
+
+            FamilyInstance[] diffusers = Instances(host, 41);
+            Assert.Equal(4, diffusers.Length);
+            Assert.All(gridPoints, p => Assert.Contains(diffusers, d => ((LocationPoint)d.Location).Point.IsAlmostEqualTo(p)));
         }
     }
 }

@@ -218,8 +218,6 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                     }
                     else
                     {
-                        _itemsNotInModel = new List<ElementPair>();
-
                         message = string.Format(Localization.GetString("messageSomeElementsMissing"), _itemsNotInModel.Count);
 
                         MessageBox.Show(message, ConfigAppDomain.GetComponentName(), MessageBoxButtons.OK, MessageBoxIcon.Information);

@@ -39,11 +39,9 @@ namespace FenveRex.Extentions.CutOpening.TableBuilderHelper
                 // Each filled row gets a fresh pseudo id on every call, so running this twice
                 // gives different ids for the same row.
                 r[GlobalConstantsBid.ColumnName_COPseudoUID] = System.Guid.NewGuid().ToString();
-                // The cast with "as" yields null for any other AdditionalData type, and reading
-                // PairGuid off it then throws; rows reaching here are expected to carry an
-                // ElementPair.
+                // A row without an ElementPair keeps an empty pair guid.
                 r[Constants.ColumnName_PairGuid] =
-                    (data.AdditionalData as ElementPair).PairGuid;
+                    (data.AdditionalData as ElementPair)?.PairGuid;
             }
         }
 
@@ -63,7 +61,7 @@ namespace FenveRex.Extentions.CutOpening.TableBuilderHelper
                 if (data == null) continue;
                 r[GlobalConstantsBid.ColumnName_COPseudoUID] = System.Guid.NewGuid().ToString();
                 r[Constants.ColumnName_PairGuid] =
-                    (data.AdditionalData as ElementPair).PairGuid;
+                    (data.AdditionalData as ElementPair)?.PairGuid;
 
                 // Rows whose linked element is not a CuttingElement keep only the two ids and no
                 // opening data.
@@ -94,7 +92,7 @@ namespace FenveRex.Extentions.CutOpening.TableBuilderHelper
                 if (data == null) continue;
                 r[GlobalConstantsBid.ColumnName_COPseudoUID] = System.Guid.NewGuid().ToString();
                 r[Constants.ColumnName_PairGuid] =
-                    (data.AdditionalData as ElementPair).PairGuid;
+                    (data.AdditionalData as ElementPair)?.PairGuid;
 
                 if (!(data.AdditionalElement is CuttingElement)) continue;
 

@@ -55,8 +55,6 @@ namespace FenveRex.Extentions.InsertElements.VirtualGrid
                              FamilySymbolSelectionUtils.PromptUserToSelectFamilySymbol(_uiApp, BuiltInCategory.OST_DuctTerminal, formCaption);
                     if (symbol != null)
                     {
-                        if (!groupInsertedElements) return;
-
                         try
                         {
                             // The diffuser elevation is recomputed from the grid's location point.
@@ -98,35 +96,39 @@ namespace FenveRex.Extentions.InsertElements.VirtualGrid
                             spatEl,
                             null);
 
-                            // make group of these :
-                            GroupToGroupBinding binding_dummy
-                                = new GroupToGroupBinding(
-                                    GroupToGroupBindingType.ObjectToPalceHolder,
-                                    vg_man.VGridID);
+                            // Without grouping the instances are only placed.
+                            if (groupInsertedElements)
+                            {
+                                // make group of these :
+                                GroupToGroupBinding binding_dummy
+                                    = new GroupToGroupBinding(
+                                        GroupToGroupBindingType.ObjectToPalceHolder,
+                                        vg_man.VGridID);
 
-                            // This random key names the new group. The same string is passed to
-                            // MakeGroupXY, stored in the project info and bound to the grid, so
-                            // all three must use this one value.
-                            string temp_id = Guid.NewGuid().ToString();
+                                // This random key names the new group. The same string is passed to
+                                // MakeGroupXY, stored in the project info and bound to the grid, so
+                                // all three must use this one value.
+                                string temp_id = Guid.NewGuid().ToString();
 
-                            RvtGroup.MakeGroupXY(elements, spatEl, "--INVALID--", binding_dummy, temp_id,vg_man);
+                                RvtGroup.MakeGroupXY(elements, spatEl, "--INVALID--", binding_dummy, temp_id,vg_man);
 
-                            // add group ids to project GroupProjectInfoPersistence
-                            var g2gInfoPersistence
-                                = GroupProjectInfoPersistence.Init(doc, true);
-                            // The grid's own elements are stored under the grid id and serialized
-                            // first. The info is then initialised again for the new group's ids,
-                            // so each entry is written by its own Serialize call.
-                            g2gInfoPersistence.SetGroupIds
-                                (vg_man.VGridID, InsertedElement.ToElementIds(vg_man.VgElements));
-                            g2gInfoPersistence.Serialize(false);
+                                // add group ids to project GroupProjectInfoPersistence
+                                var g2gInfoPersistence
+                                    = GroupProjectInfoPersistence.Init(doc, true);
+                                // The grid's own elements are stored under the grid id and serialized
+                                // first. The info is then initialised again for the new group's ids,
+                                // so each entry is written by its own Serialize call.
+                                g2gInfoPersistence.SetGroupIds
+                                    (vg_man.VGridID, InsertedElement.ToElementIds(vg_man.VgElements));
+                                g2gInfoPersistence.Serialize(false);
 
-                            g2gInfoPersistence = GroupProjectInfoPersistence.Init(doc, true);
-                            g2gInfoPersistence.SetGroupIds(temp_id,
-                                InsertedElement.ToElementIds(elements));
-                            g2gInfoPersistence.Serialize(false);
+                                g2gInfoPersistence = GroupProjectInfoPersistence.Init(doc, true);
+                                g2gInfoPersistence.SetGroupIds(temp_id,
+                                    InsertedElement.ToElementIds(elements));
+                                g2gInfoPersistence.Serialize(false);
 
-                            vg_man.BindToGroup(temp_id);
+                                vg_man.BindToGroup(temp_id);
+                            }
 
 
                         }

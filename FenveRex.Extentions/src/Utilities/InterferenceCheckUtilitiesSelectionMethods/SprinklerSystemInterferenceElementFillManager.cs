@@ -82,12 +82,11 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheckUtilitiesSelectionMetho
 
                                 if (addElement)
                                 {
-                                    selectedElements.Add(itemElement);
                                     // Add throws on an element already mapped, for example one
-                                    // reached from two spaces; the catch swallows it, but the
-                                    // element was already appended to selectedElements, so the
-                                    // list can hold duplicates the dictionary lacks.
+                                    // reached from two spaces; the catch swallows it before the
+                                    // element reaches selectedElements.
                                     elementSpaceDictionary.Add(itemElement.Id.IntegerValue, spatialCategoryElement.Key);
+                                    selectedElements.Add(itemElement);
                                 }
                             }
                             catch { }

@@ -85,11 +85,10 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheckUtilitiesSelectionMetho
                                 }
                                 if (nextStep)
                                 {
-                                    selectedElements.Add(element);
-                                    // Add throws if the same element is found in a second space;
-                                    // the catch below then skips it, but it was already appended
-                                    // to selectedElements.
+                                    // Add throws if the same element is found in a second space,
+                                    // so the catch below skips it before it reaches selectedElements.
                                     elementSpaceDictionary.Add(element.Id.IntegerValue, spaceId);
+                                    selectedElements.Add(element);
                                 }
                             }
                             catch { }

@@ -63,16 +63,14 @@ namespace FenveRex.Extentions.Utilities.TrigerUpdater
 
         public void RegisterUpdater(Autodesk.Revit.DB.IUpdater updater)
         {
-            if (!UpdaterRegistry.IsUpdaterRegistered(updater.GetUpdaterId()))
-            {
-                UpdaterRegistry.RegisterUpdater(updater, true);
-
-                // Triggers are added only on first registration; if the updater is already
-                // registered, _document and elementIds set later get no triggers.
-                UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), _document, elementIds, Element.GetChangeTypeGeometry());
-                UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), _document, elementIds,
-                    ChangeType.ConcatenateChangeTypes(Element.GetChangeTypeElementDeletion(), Element.GetChangeTypeElementAddition()));
-            }
+            // An updater registered before (by the static method or for other elements) is
+            // replaced, so this instance gets the triggers for _document and elementIds.
+            if (UpdaterRegistry.IsUpdaterRegistered(updater.GetUpdaterId()))
+                UpdaterRegistry.UnregisterUpdater(updater.GetUpdaterId());
+            UpdaterRegistry.RegisterUpdater(updater, true);
+            UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), _document, elementIds, Element.GetChangeTypeGeometry());
+            UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), _document, elementIds,
+                ChangeType.ConcatenateChangeTypes(Element.GetChangeTypeElementDeletion(), Element.GetChangeTypeElementAddition()));
         }
         public static void UnregisterUpdater(AddInId addInId)
         {

@@ -60,5 +60,31 @@ namespace Tests.Extentions.Cut
             opening = new FilteredElementCollector(host.Document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single();
             Assert.True(((LocationPoint)opening.Location).Point.IsAlmostEqualTo(new XYZ(9, 0, 3), 1e-6), ((LocationPoint)opening.Location).Point.ToString());
         }
+
+        [Fact]
+        public void AWindowInTwoWallsGetsOneKeptOpeningInEach()
+        {
+            // A second wall, 21, against wall 20 on the side that the window faces away from.
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "structuralopenings-two-walls");
+            System.IO.Directory.CreateDirectory(folder);
+            System.IO.File.Copy(System.IO.Path.Combine(AddinHost.Folder, "data", "structuralopenings-architecture.xml"), System.IO.Path.Combine(folder, "structuralopenings-architecture.xml"), true);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "structuralopenings.xml"), System.IO.File.ReadAllText(System.IO.Path.Combine(AddinHost.Folder, "data", "structuralopenings.xml"))
+                .Replace("  <element id=\"30\"", "  <element id=\"21\" class=\"Wall\" category=\"OST_Walls\" name=\"Concrete 250\" type=\"10\" level=\"1\"><location start=\"0 -0.82 0\" end=\"20 -0.82 0\" /><box min=\"0 -1.23 0\" max=\"20 -0.41 10\" /></element>\n  <element id=\"30\""));
+            var host = AddinHost.Start(System.IO.Path.Combine(folder, "structuralopenings.xml"));
+            var messages = new List<string>();
+            Action<Form> chooseType = AddinHost.Answer<MCategoryBrowserForm>(browser =>
+            {
+                ListView list = AddinHost.Field<ListView>(browser.catBrowser, "ListViewImages");
+                list.Items.Cast<ListViewItem>().Single(i => ((ElementId)i.Tag).IntegerValue == 31).Selected = true;
+                ((Button)typeof(MCategoryBrowserForm).GetField("buttonOK", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(browser)).PerformClick();
+            });
+            string output = AddinHost.Run(host, "StructuralCutOpenings", out Result result, chooseType, messages, "OK");
+            Assert.True(result == Result.Succeeded, string.Join(" | ", messages));
+            Assert.Contains("2 openings inserted, 0 updated, 2 pairs", output);
+            // Each kept pair's opening stands in that pair's wall.
+            var pairs = StructuralElementPairCollection.ReadElementPairCollectionForDocument(host.Document);
+            Assert.Equal(new[] { 20, 21 }, pairs.Select(p => ((FamilyInstance)host.Document.GetElement(p.GUID)).Host.Id.IntegerValue).OrderBy(i => i));
+            Assert.All(pairs, p => Assert.Equal(p.HostElement.Id, ((FamilyInstance)host.Document.GetElement(p.GUID)).Host.Id.IntegerValue));
+        }
     }
 }

@@ -236,10 +236,12 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                         double heightOrOuterDiameter = 1;
                         CommonOpening.GetDimensions(CuttingElement.oElement, ref lengthOrDiameter, ref heightOrOuterDiameter, CuttingElement.oElement.Document);
 
-                        // Every valid wall gets its own instance, but only the last one created is
-                        // returned and stored.
+                        // Only the pair's own wall, where its host is known, gets an instance: the
+                        // window's other walls have pairs of their own.
                         foreach (var pointAndWall in lPointAndWalls)
                         {
+                            if (HostElement != null && HostElement.oElement != null && pointAndWall.Element.Id.IntegerValue != HostElement.oElement.Id.IntegerValue)
+                                continue;
                             try
                             {
                                 FamilySymbol openingSmb = null;

@@ -438,14 +438,15 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                     foreach (var docInfo in DocManager.AllDocumentsInfo)
                     {
                         // The first document that contains an element with the host's id provides
-                        // the transform. The transformedByLink == null check stops later documents
+                        // the transform (none for the current document's entry, which has no link
+                        // instance). The transformedByLink == null check stops later documents
                         // from overriding it.
                         if (oElementPair.HostElement != null && !string.IsNullOrEmpty(oElementPair.HostElement.RvtFileName) && docInfo.document != null && transformedByLink == null)
                         {
                             var hostElement = CollectorUtils.GetElement(docInfo.document, oElementPair.HostElement.Id);
                             if (hostElement != null)
                             {
-                                transformedByLink = docInfo.instance.GetTransform();
+                                transformedByLink = docInfo.instance?.GetTransform();
                             }
                         }
 
@@ -467,20 +468,20 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                 }
             }
 
-            // Order matters: points are first taken out of the host link's frame by the inverse,
-            // then into the cutting element's link frame. For a point on a pipe in link B near a
-            // host in link A, the result is B-transform(A-inverse(p)).
-            if (transformedByLink != null)
-            {
-                p0 = transformedByLink.Inverse.OfPoint(p0);
-                p1 = transformedByLink.Inverse.OfPoint(p1);
-            }
-
-
+            // Order matters: points are first taken out of the cutting element's link frame into
+            // the project, then into the host link's frame by the inverse. For a point on a pipe
+            // in link B near a host in link A, the result is A-inverse(B-transform(p)).
             if (transformInverseLink != null)
             {
                 p0 = transformInverseLink.OfPoint(p0);
                 p1 = transformInverseLink.OfPoint(p1);
+            }
+
+
+            if (transformedByLink != null)
+            {
+                p0 = transformedByLink.Inverse.OfPoint(p0);
+                p1 = transformedByLink.Inverse.OfPoint(p1);
             }
 
             oElementPair.CuttingElement.LocationLine = new LinePoints(p0, p1);                
@@ -495,16 +496,16 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                 {
                     // The direction vectors receive the same two transforms, in the same order, as
                     // the end points, so that they stay consistent with LocationLine.
-                    if (transformedByLink != null)
-                    {
-                        directions.WidthVector = transformedByLink.Inverse.OfVector(directions.WidthVector);
-                        directions.HeigthVector = transformedByLink.Inverse.OfVector(directions.HeigthVector);
-                    }
-
                     if (transformInverseLink != null)
                     {
                         directions.WidthVector = transformInverseLink.OfVector(directions.WidthVector);
                         directions.HeigthVector = transformInverseLink.OfVector(directions.HeigthVector);
+                    }
+
+                    if (transformedByLink != null)
+                    {
+                        directions.WidthVector = transformedByLink.Inverse.OfVector(directions.WidthVector);
+                        directions.HeigthVector = transformedByLink.Inverse.OfVector(directions.HeigthVector);
                     }
 
                     oElementPair.WidthVector = new XYZPoint(directions.WidthVector);
@@ -550,8 +551,8 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                     }
                     double? wall_thikness = ParameterUtils.GetParameterValue(oElementPair.CuttingElement.oElement, BuiltInParameter.RBS_PIPE_OUTER_DIAMETER) as double?;
                     // The third value is read from the pipe outer-diameter parameter. Rectangular
-                    // ducts generally lack it, so most of them go to the else branch, and only
-                    // cable trays are assigned a shape there.
+                    // ducts and cable trays lack it, so they go to the else branch and are
+                    // assigned a shape there with a thickness of 0.
                     if (rectangularWidth.HasValue && rectangularHeigth.HasValue && wall_thikness.HasValue)
                     {
                         oElementPair.ElementForm = OpeningShape.Rectangle;
@@ -560,7 +561,7 @@ namespace FenveRex.Extentions.CutOpening.PersistenceData
                     }
                     else
                     {
-                        if (rectangularWidth.HasValue && rectangularHeigth.HasValue && oElementPair.CuttingElement.oElement is CableTray)
+                        if (rectangularWidth.HasValue && rectangularHeigth.HasValue && (oElementPair.CuttingElement.oElement is CableTray || oElementPair.CuttingElement.oElement is Autodesk.Revit.DB.Mechanical.Duct))
                         {
                             oElementPair.ElementForm = OpeningShape.Rectangle;
                             oElementPair.CurrentElementForm = oElementPair.ElementForm;

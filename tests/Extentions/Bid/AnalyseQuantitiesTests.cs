@@ -36,5 +36,27 @@ namespace Tests.Extentions.Bid
             // Level 1 holds D1 and D2 (their marks vary), Level 2 the other D2.
             Assert.Equal(new[] { "Level 1|2|globalCaptionVaries", "Level 2|1|D2" }, rows.OrderBy(r => r));
         }
+
+        [Fact]
+        public void WithNothingSelectedTheCategoriesPickedAreAnalysed()
+        {
+            var host = AddinHost.Start("browsers.xml");
+            List<string> rows = null;
+            Run(host, "AnalyseQuantities", out _, f =>
+            {
+                if (f is FenveRex.Extentions.Common.Forms.FormShowData picker)
+                {
+                    picker.dataGrid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["Category"].Value == "Doors").Cells["Selection"].Value = true;
+                    picker.buttonOK.PerformClick();
+                }
+                else if (f is FormAnalyseQuantities1 form)
+                {
+                    rows = Rows(form.elementBrowser.bidBrowser.DataGridView);
+                    Find<Button>(form, "buttonCancel").PerformClick();
+                }
+            });
+
+            Assert.Equal(new[] { "Level 1|2|globalCaptionVaries", "Level 2|1|D2" }, rows.OrderBy(r => r));
+        }
     }
 }

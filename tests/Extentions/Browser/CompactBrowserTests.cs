@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
@@ -144,6 +145,26 @@ namespace Tests.Extentions.Browser
             });
             // From 1 below Level 2 to 1 below Level 3 above it.
             Assert.Equal("9..19", box);
+        }
+
+        [Fact]
+        public void ThePointsBoxOnATopLevelAbove100RunsFromItsLevelUp()
+        {
+            // levels.xml: Level 3 (102) the top one, here raised to 150, and a 3D view (110) made active.
+            var host = AddinHost.Start("levels.xml");
+            Document doc = host.UIApplication.ActiveUIDocument.Document;
+            var view = (View3D)doc.GetElement(new ElementId(110));
+            doc.ActiveView = view;
+            ((Level)doc.GetElement(new ElementId(102))).Elevation = 150;
+            var creator = new BidBrowserDynamicSectionBoxCreator(host.UIApplication.ActiveUIDocument);
+            using (var t = new Transaction(doc, "test"))
+            {
+                t.Start();
+                creator.BoxLevelsAndPointWithSelectedElement(new List<Element>(), null, new XYZ(0, 0, 150), doc);
+                t.Commit();
+            }
+            // From 1 below Level 3 to 99 above it.
+            Assert.Equal("149..249", view.GetSectionBox().Min.Z + ".." + view.GetSectionBox().Max.Z);
         }
 
         [Fact]

@@ -128,7 +128,7 @@ namespace FenveRex.Extentions.BID.AnalyzeQuantities
             if (dialogResult == true)
             {
                 // Any OK result returns true, even with no categories chosen. The element list is
-                // always replaced by an empty one, so callers have to fetch elements again.
+                // replaced by the elements of the chosen categories, empty when none is chosen.
                 List<Category> _selectedCategoriesTemp = f.selectedCategories;
 
                 this._selectedCategories = new List<Category>();
@@ -141,6 +141,7 @@ namespace FenveRex.Extentions.BID.AnalyzeQuantities
                         try
                         {
                             this._selectedCategories.Add(dgvr);
+                            ElementInfoCS.GetCategoryElementInfoCS(allDocuments, dgvr, ref elements);
                         }
                         catch
                         {
@@ -632,9 +633,10 @@ namespace FenveRex.Extentions.BID.AnalyzeQuantities
         public override void GenericButton1_Click(object sender, EventArgs e)
         {
             bidBrowser.CollectUiData();
-            // The stored element list is replaced with an empty one. Inside the analysis form, the
-            // categories are selected in the model and the form closes with RefreshData so that
-            // elements are reloaded. Without that form, the data is rebuilt here in place.
+            // The stored element list is replaced with the elements of the chosen categories.
+            // Inside the analysis form, the categories are selected in the model and the form
+            // closes with RefreshData so that elements are reloaded. Without that form, the data
+            // is rebuilt here in place.
             if (this.InitFromEmptySelection(this._allDocuments, ref _allElements) == true)
             {
                 FormAnalyseQuantities1 formA = this.FindForm() as FormAnalyseQuantities1;

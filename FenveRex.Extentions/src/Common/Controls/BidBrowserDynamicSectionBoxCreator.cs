@@ -277,7 +277,7 @@ namespace FenveRex.Extentions.Common.Controls
                         }
                         else
                         {
-                            max = 100;
+                            max = maxSelected < 100 ? 100 : maxSelected + 100;
                         }
 
                         min = min - 1;
@@ -440,8 +440,8 @@ namespace FenveRex.Extentions.Common.Controls
 
         /// <summary>
         /// Boxes a 6 by 6 plan square centred on the point. Z runs from 1 below the level found for
-        /// the point's elevation to 1 below the next level above it, or to 99 when there is none. A
-        /// host, when given, is then shown and selected.
+        /// the point's elevation to 1 below the next level above it, or to 99 when there is none (99
+        /// above the level when it is 100 or more). A host, when given, is then shown and selected.
         /// </summary>
         public void BoxLevelsAndPointWithSelectedElement(List<Element> elements, Element host, XYZ point, Document document)
         {
@@ -469,7 +469,7 @@ namespace FenveRex.Extentions.Common.Controls
                         }
                         else
                         {
-                            max = 100;
+                            max = maxSelected < 100 ? 100 : maxSelected + 100;
                         }
 
                         min = min - 1;

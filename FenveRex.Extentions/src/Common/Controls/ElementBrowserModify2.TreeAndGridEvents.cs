@@ -416,7 +416,12 @@ namespace FenveRex.Extentions.Common.Controls
         }
         catch (Exception)
         {
-          // do nothing
+          // The grid is reloaded from the model so it shows the stored value.
+          try
+          {
+            this.RefreshDataHEAVY(false, false);
+          }
+          catch { }
         }
       }
     }

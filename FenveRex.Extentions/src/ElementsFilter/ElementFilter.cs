@@ -284,11 +284,12 @@ namespace FenveRex.Extentions.ElementsFilter
                     currentNode.Name = filterDatum;
                     if (baseFilters != null && baseFilters.Count() > 0)
                     {
-                        // The node's own filter is crossed with the base filters; Single throws if
-                        // that yields zero or more than one filter, so it holds only when exactly
-                        // one base filter is compatible.
-                        currentNode.Tag = ExtendFilters(new ElementFilterInfo[] { filterData[filterDatum] }
-                            , baseFilters).Single();
+                        // The node's own filter is crossed with the base filters; where that yields
+                        // zero or more than one filter, the node keeps its own filter, since the
+                        // catalog already holds only elements that the base filters match.
+                        var extendedFilters = ExtendFilters(new ElementFilterInfo[] { filterData[filterDatum] }
+                            , baseFilters);
+                        currentNode.Tag = extendedFilters.Count() == 1 ? extendedFilters.Single() : filterData[filterDatum];
                     }
                     else
                     {

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using FenveRex.Extentions.ElementsFilter;
 using NordeMex.ElementExtentions;
 using Xunit;
@@ -36,6 +38,21 @@ namespace Tests.Extentions.Browse
             var extended = ElementFilter.ExtendFilters(new[] { new ElementFilterInfo { Category = "Doors" } }, current).ToList();
 
             Assert.Equal(new[] { new ElementFilterInfo { Level = "Level 1", Category = "Doors" } }, extended);
+        }
+
+        [Fact]
+        public void TwoBaseFiltersBuildTheTreeAndEachNodeKeepsOnlyTheFiltersItsElementsShare()
+        {
+            var baseFilters = new HashSet<ElementFilterInfo> { new ElementFilterInfo { Category = "Doors" }, new ElementFilterInfo { Category = "Walls" } };
+            var catalog = new[] { new ElementInfoCS { Id = 300, Category = "Doors", Level = "Level 1" }, new ElementInfoCS { Id = 301, Category = "Walls", Level = "Level 1" } };
+            var root = new TreeNode("All");
+
+            ElementFilter.FormFilterTree(root, ElementFilter.FormFilterList(new[] { "Level", "Category" }), catalog, baseFilters);
+
+            var level = (ElementFilterInfo)root.Nodes.Cast<TreeNode>().Single().Tag;
+            Assert.Equal("Level 1", level.Level);
+            Assert.Null(level.Category);
+            Assert.Equal(new[] { "Doors", "Walls" }, root.Nodes[0].Nodes.Cast<TreeNode>().Select(n => ((ElementFilterInfo)n.Tag).Category).OrderBy(c => c));
         }
     }
 }

@@ -75,6 +75,27 @@ namespace Tests.Extentions.Insert
         }
 
         [Fact]
+        public void ManageTakesAValueEditedAfterApplyOnOk()
+        {
+            Host host = InsertGrid();
+            Action<FormExtendedRuleParameters, string> elevation = (settings, value) =>
+            {
+                foreach (DataGridViewRow row in settings.dgData.Rows)
+                    if ((row.Cells["RuleParameter"].Value as FenveRex.Extentions.Common.Serializations.RuleParameters.RuleParameter)?.Name == "Diffuser_Elevation")
+                        row.Cells["Value"].Value = value;
+            };
+            Manage(host, settings =>
+            {
+                elevation(settings, "7");
+                settings.buttonApply.PerformClick();
+                elevation(settings, "8");
+            });
+            XYZ[] points = Points(host, 31);
+            Assert.NotEmpty(points);
+            Assert.All(points, p => Assert.Equal(8.0, Math.Round(p.Z, 3)));
+        }
+
+        [Fact]
         public void ManageWithNothingChangedKeepsTheDistribution()
         {
             Host host = InsertGrid();

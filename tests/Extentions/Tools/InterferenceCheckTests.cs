@@ -57,6 +57,31 @@ namespace Tests.Extentions.Tools
         }
 
         [Fact]
+        public void TheUpdaterRefreshesWhenAnElementIsAdded()
+        {
+            var host = AddinHost.Start("calc.xml");
+            AddInId addInId = host.UIApplication.ActiveAddInId;
+            int refreshes = 0;
+            var updater = new InterferenceCheckUpdater(addInId) { _document = host.Document, elementIds = new List<ElementId> { new ElementId(810) } };
+            try
+            {
+                updater.RegisterUpdater(updater);
+                updater.callbackRefresh = (s, e) => refreshes++;
+                using (var transaction = new Transaction(host.Document, "add"))
+                {
+                    transaction.Start();
+                    ElementTransformUtils.CopyElement(host.Document, new ElementId(811), new XYZ(0, 5, 0));
+                    transaction.Commit();
+                }
+                Assert.Equal(1, refreshes);
+            }
+            finally
+            {
+                InterferenceCheckUpdater.UnregisterUpdater(addInId);
+            }
+        }
+
+        [Fact]
         public void APipeReachingIntoTwoSpacesIsCheckedOnceForTheFirst()
         {
             string model = Path.GetTempFileName();
@@ -79,6 +104,25 @@ namespace Tests.Extentions.Tools
 
             Assert.Equal(new[] { 20 }, selected.Select(e => e.Id.IntegerValue));
             Assert.Equal(10, elementSpaces[20]);
+        }
+
+        [Fact]
+        public void ADeskListedInTwoSpacesIsSelectedOnceForTheFirst()
+        {
+            var host = AddinHost.Start("calc.xml");
+            Element[] desks = new[] { 810, 811, 812 }.Select(id => host.Document.GetElement(new ElementId(id))).ToArray();
+            int furniture = (int)BuiltInCategory.OST_Furniture;
+            var lists = new Dictionary<int, Dictionary<int, List<Element>>>
+            {
+                { 10, new Dictionary<int, List<Element>> { { furniture, new List<Element> { desks[0], desks[1] } } } },
+                { 11, new Dictionary<int, List<Element>> { { furniture, new List<Element> { desks[1], desks[2] } } } }
+            };
+            var selected = new List<Element>();
+            Dictionary<int, int> elementSpaces = null;
+            new StandartInterferenceElementFillManager().FillSpatialElementCategoriesList(lists, new Dictionary<int, SpatialElement>(), ref selected, ref elementSpaces);
+
+            Assert.Equal(new[] { 810, 811, 812 }, selected.Select(e => e.Id.IntegerValue));
+            Assert.Equal(10, elementSpaces[811]);
         }
 
         // A 10 x 10 ft space from x0 on level 1.

@@ -68,6 +68,8 @@ namespace FenveRex.Extentions.Common.Forms
             dgData.Columns["RuleParameter"].Visible = false;
             dgData.Columns["Caption"].ReadOnly = true;
             dgData.CellClick += dgData_CellClick;
+            // A value edited after an Apply is not applied yet, so OK reads the grid again.
+            dgData.CellValueChanged += (s, e) => applyPerformed = false;
 
             buttonOk.Text = "OK";
             buttonOk.Dock = DockStyle.Right;

@@ -492,7 +492,7 @@ namespace FenveRex.Extentions.InsertElements.VirtualGrid
                         DocumentUtils.DeleteElement(fiOrigin);
                     }
                     // After Apply the values are already in the grid, so OK only closes the
-                    // dialog.
+                    // dialog, unless a value was edited since.
                     if (!pForm.applyPerformed)
                     {
                         pForm.RefreshParameterSet();
@@ -1224,7 +1224,7 @@ namespace FenveRex.Extentions.InsertElements.VirtualGrid
         /// <summary>
         /// Apply handler. It commits the dialog values, updates the grid inside a transaction, then
         /// rebuilds and rebinds the form rows so the recalculated values show. It sets
-        /// applyPerformed so that a later OK returns false.
+        /// applyPerformed so that a later OK with no edit since returns false.
         /// </summary>
         void buttonApply_Click(object sender, EventArgs e)
         {

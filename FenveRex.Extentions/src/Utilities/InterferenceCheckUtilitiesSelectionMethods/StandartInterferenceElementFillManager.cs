@@ -32,10 +32,10 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheckUtilitiesSelectionMetho
                             {
                                 try
                                 {
-                                    selectedElements.Add(itemElement);
-                                    // A duplicate id throws after the list Add, leaving the
-                                    // element in selectedElements but not in the dictionary.
+                                    // A duplicate id throws before the list Add, so an element
+                                    // already mapped to another space is not selected twice.
                                     elementSpaceDictionary.Add(itemElement.Id.IntegerValue, spatialCategoryElement.Key);
+                                    selectedElements.Add(itemElement);
                                 }
                                 catch { }
                             }
@@ -84,8 +84,8 @@ namespace FenveRex.Extentions.Utilities.InterferenceCheckUtilitiesSelectionMetho
                                     }
 
 
-                                    selectedElements.Add(itemElement);
                                     elementSpaceDictionary.Add(itemElement.Id.IntegerValue, spatialCategoryElement.Key);
+                                    selectedElements.Add(itemElement);
                                 }
                                 catch { }
                             }

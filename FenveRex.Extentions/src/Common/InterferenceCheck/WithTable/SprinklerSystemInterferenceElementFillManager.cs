@@ -93,11 +93,11 @@ namespace FenveRex.Extentions.Common.InterferenceCheck.WithTable
 
                                 if (asAdd)
                                 {
-                                    selectedElements.Add(element);
                                     // Dictionary.Add throws on an element id already seen in an
-                                    // earlier space; the catch skips it, and since Add to the list
-                                    // ran first the element is still in selectedElements.
+                                    // earlier space, so the catch skips it before it reaches
+                                    // selectedElements.
                                     elementSpaceDictionary.Add(element.Id.IntegerValue, spaceElements.Key);
+                                    selectedElements.Add(element);
                                 }
                             }
                             catch

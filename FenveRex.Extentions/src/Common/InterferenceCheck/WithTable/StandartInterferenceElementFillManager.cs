@@ -36,11 +36,10 @@ namespace FenveRex.Extentions.Common.InterferenceCheck.WithTable
                             {
                                 try
                                 {
-                                    selectedElements.Add(element);
-                                    // Add throws on an id already mapped to another space; the
-                                    // catch skips the mapping, but the element has already been
-                                    // added to the list.
+                                    // Add throws on an id already mapped to another space, so
+                                    // the catch skips the element before it reaches the list.
                                     elementSpaceDictionary.Add(element.Id.IntegerValue, spaceElements.Key);
+                                    selectedElements.Add(element);
                                 }
                                 catch { }
                             }
@@ -57,8 +56,8 @@ namespace FenveRex.Extentions.Common.InterferenceCheck.WithTable
                                 {
                                     try
                                     {
-                                        selectedElements.Add(element);
                                         elementSpaceDictionary.Add(element.Id.IntegerValue, spaceElements.Key);
+                                        selectedElements.Add(element);
                                     }
                                     catch { }
                                 }

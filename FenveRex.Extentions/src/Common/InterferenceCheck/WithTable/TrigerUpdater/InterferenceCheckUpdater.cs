@@ -69,8 +69,10 @@ namespace FenveRex.Extentions.Utilities.TrigerUpdater
                 UpdaterRegistry.UnregisterUpdater(updater.GetUpdaterId());
             UpdaterRegistry.RegisterUpdater(updater, true);
             UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), _document, elementIds, Element.GetChangeTypeGeometry());
-            UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), _document, elementIds,
-                ChangeType.ConcatenateChangeTypes(Element.GetChangeTypeElementDeletion(), Element.GetChangeTypeElementAddition()));
+            UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), _document, elementIds, Element.GetChangeTypeElementDeletion());
+            // A new element has an id that elementIds cannot hold, so additions are watched over
+            // the document's elements.
+            UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), _document, new ElementIsElementTypeFilter(true), Element.GetChangeTypeElementAddition());
         }
         public static void UnregisterUpdater(AddInId addInId)
         {

@@ -205,11 +205,13 @@ namespace NordeMex.Geometry
 
             int fi = -1;
 
+            int revStop = 0;
+
             for (int i = incBegin; i < incEnd; i += incDir)
             {
-                // In the reverse pass, index 0 was already taken as the first segment of the
-                // chain, so reaching it again ends the walk.
-                if (revFound && i == 0)
+                // In the reverse pass, index revStop was already taken as the first segment of the
+                // loop that turned, so reaching it again ends the walk.
+                if (revFound && i == revStop)
                     break;
 
                 bool restart = true;
@@ -245,16 +247,17 @@ namespace NordeMex.Geometry
                         }
                         else
                         {
-                            // If the break comes at the second segment processed and no reverse
+                            // If the break comes at the second segment of a loop and no reverse
                             // pass has run yet, the walk restarts from the last segment and moves
-                            // backwards. That way a chain that ran past the start of the list can
-                            // be joined from the other side. fi is stepped back so the restarted
-                            // segment is counted again as the second one.
+                            // backwards down to the loop's first segment. That way a chain that ran
+                            // past the start of the loop can be joined from the other side. fi is
+                            // stepped back so the restarted segment is counted again as the second one.
                             if (!revFound)
                             {
                                 if (fi == 1)
                                 {
                                     revFound = true;
+                                    revStop = i - 1;
                                     fi = fi - 1;
                                     incDir = -1;
                                     i = incEnd - 1;
@@ -265,19 +268,20 @@ namespace NordeMex.Geometry
 
                             CurveLoop cloop = CurveLoop.Create(currCurves);
                             cloopListRet.Add(cloop);
-                            // After a loop is closed the walk goes forward again, and the next
-                            // break may once more switch to a reverse pass.
-                            revFound = false;
+                            // After a loop is closed the walk keeps its direction: forward, the
+                            // next break may once more switch to a reverse pass; in the reverse
+                            // pass the new loop is taken end to start, so that the segment before
+                            // it in the list can join its start.
                             fi = 0;
-                            incDir = 1;
 
 
                             lastCorner = null;
                             currCurves = new List<Curve>();
 
-                            p1 = PointUtils.CloneXYZ(pts[j]);
-                            p2 = PointUtils.CloneXYZ(pts[j + 1]);
-                            lastCorner = PointUtils.CloneXYZ(pts[j + 1]);
+                            int s = revFound ? 1 : 0;
+                            p1 = PointUtils.CloneXYZ(pts[j + s]);
+                            p2 = PointUtils.CloneXYZ(pts[j + 1 - s]);
+                            lastCorner = PointUtils.CloneXYZ(pts[j + 1 - s]);
                         }
 
                         Line l = LineUtils.NewLineBound(p1, p2);

@@ -66,10 +66,13 @@ namespace NordeMex.Utilities
                 // Get the data stream that is associated with the specified url.
                 if ((stream = res.GetResponseStream()) != null)
                 {
-                    // The bitmap is built from the response stream, which is closed in the finally
-                    // block below; GDI+ may need the source stream to stay open for the image's
-                    // lifetime.
-                    img = new System.Drawing.Bitmap(stream);
+                    // The response is copied to a memory stream that stays alive with the image,
+                    // since GDI+ may need the source stream for the image's lifetime and the
+                    // response stream is closed in the finally block below.
+                    MemoryStream ms = new MemoryStream();
+                    stream.CopyTo(ms);
+                    ms.Position = 0;
+                    img = new System.Drawing.Bitmap(ms);
                 }
             }
             catch

@@ -30,5 +30,23 @@ namespace Tests.ElementUtils
             Assert.Null(SchemaUtils.GetSchema(new Guid(guid)));
             Assert.False(storage.GetEntity(schema).IsValid());
         }
+
+        [Fact]
+        public void FloatingPointValuesAreStoredOnFieldsWithUnits()
+        {
+            var doc = Model.Open();
+            var storage = new DataStorage();
+            Schema flow = SchemaUtils.CreateSchema("Flow", Guid.NewGuid(), UnitType.UT_Length, "Flow", null, typeof(double));
+            Schema origin = SchemaUtils.CreateSchema("Origin", Guid.NewGuid(), UnitType.UT_Length, "Origin", null, typeof(XYZ));
+            doc.Change(() =>
+            {
+                doc.AddElement(storage);
+                SchemaUtils.SetSchemaEntity(flow, storage, "Flow", 2.5);
+                SchemaUtils.SetSchemaEntity(origin, storage, "Origin", new XYZ(1, 2, 3));
+            });
+
+            Assert.Equal(2.5, storage.GetEntity(flow).Get<double>("Flow"));
+            Assert.Equal(2, storage.GetEntity(origin).Get<XYZ>("Origin").Y);
+        }
     }
 }

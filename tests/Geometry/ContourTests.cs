@@ -35,6 +35,23 @@ namespace Tests.Geometry
         }
 
         [Fact]
+        public void FaceLinesWithAReversedFirstPieceAreChainedOnceEach()
+        {
+            Document doc = Model.Open("geometry.xml");
+            // A face's two loops, the second starting with a piece drawn the other way.
+            var lines = new List<Line> { L(0, 0, 1, 0), L(1, 0, 1, 1), L(1, 1, 0, 1), L(0, 1, 0, 0), L(6, 5, 5, 5), L(6, 5, 6, 6), L(6, 6, 5, 6), L(5, 6, 5, 5) };
+            List<CurveLoop> loops = CurveArrayUtils.GetCurveLoopListWithReverse(doc, lines, ref lines);
+            Assert.Equal(new[] { 4, 4 }, loops.Select(l => l.Count()));
+            Assert.All(loops, l => Assert.False(l.IsOpen()));
+
+            // The first piece drawn the other way, with a second loop after it in the list.
+            lines = new List<Line> { L(1, 0, 0, 0), L(1, 0, 1, 1), L(1, 1, 0, 1), L(0, 1, 0, 0), L(5, 5, 6, 5), L(6, 5, 6, 6), L(6, 6, 5, 6), L(5, 6, 5, 5) };
+            loops = CurveArrayUtils.GetCurveLoopListWithReverse(doc, lines, ref lines);
+            Assert.Equal(new[] { 1, 4, 3 }, loops.Select(l => l.Count()));
+            Assert.False(loops[1].IsOpen());
+        }
+
+        [Fact]
         public void LinesAreOrderedAndTurnedIntoOneContourFromAFreeEnd()
         {
             var app = Model.Open("geometry.xml").Application;

@@ -442,13 +442,13 @@ namespace NordeMex.ElementUtils.ExtensibleStorageUtils
                 }
                 else if (fieldData is double)
                 {
-                    // A double or float field that was given a unit type in the builder may need a
-                    // unit when it is set.
-                    propertiesPerElem.Set<double>(schemaField, (double)fieldData);
+                    // Floating-point fields carry the unit type given in the builder, so they are
+                    // set with the document's display unit for that unit type.
+                    propertiesPerElem.Set<double>(schemaField, (double)fieldData, FenveRex.UnitUtilities.MyUnit.GetDisplayUnitType(element.Document, fkfield.UnitType));
                 }
                 else if (fieldData is float)
                 {
-                    propertiesPerElem.Set<float>(schemaField, (float)fieldData);
+                    propertiesPerElem.Set<float>(schemaField, (float)fieldData, FenveRex.UnitUtilities.MyUnit.GetDisplayUnitType(element.Document, fkfield.UnitType));
                 }
                 else if (fieldData is bool)
                 {
@@ -468,11 +468,11 @@ namespace NordeMex.ElementUtils.ExtensibleStorageUtils
                 }
                 else if (fieldData is XYZ)
                 {
-                    propertiesPerElem.Set<XYZ>(schemaField, (XYZ)fieldData);
+                    propertiesPerElem.Set<XYZ>(schemaField, (XYZ)fieldData, FenveRex.UnitUtilities.MyUnit.GetDisplayUnitType(element.Document, fkfield.UnitType));
                 }
                 else if (fieldData is UV)
                 {
-                    propertiesPerElem.Set<UV>(schemaField, (UV)fieldData);
+                    propertiesPerElem.Set<UV>(schemaField, (UV)fieldData, FenveRex.UnitUtilities.MyUnit.GetDisplayUnitType(element.Document, fkfield.UnitType));
                 }
                 // Replaces any entity of the same schema already stored on the element.
                 element.SetEntity(propertiesPerElem);

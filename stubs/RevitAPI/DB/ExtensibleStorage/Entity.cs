@@ -27,16 +27,20 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             return Schema != null;
         }
 
+        // As in Revit, a field with a unit type (floating-point fields) is set only with a unit.
         public void Set<FieldType>(string fieldName, FieldType value)
         {
             Field field = GetCheckedField(fieldName, typeof(FieldType));
+            if (field.UnitType != UnitType.UT_Undefined)
+                throw new ArgumentException("The field " + fieldName + " has units: set it with a display unit.", nameof(fieldName));
             values[field.FieldName] = value;
         }
 
         // A value with a unit (lengths and the like): kept as given, in internal units.
         public void Set<FieldType>(string fieldName, FieldType value, DisplayUnitType unitType)
         {
-            Set(fieldName, value);
+            Field field = GetCheckedField(fieldName, typeof(FieldType));
+            values[field.FieldName] = value;
         }
 
         public FieldType Get<FieldType>(string fieldName)

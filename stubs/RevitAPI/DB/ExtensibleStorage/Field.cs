@@ -22,6 +22,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         internal string Documentation { get; }
 
-        internal UnitType UnitType { get; }
+        public UnitType UnitType { get; }
     }
 }

@@ -1260,6 +1260,7 @@ namespace NordeMex.ElementUtils
                                                     eleCollection = new List<Element>();
                                                 }
                                                 eleCollection.Add(e);
+                                                ids.Add(e.Id.IntegerValue);
                                             }
                                         }
                                     }

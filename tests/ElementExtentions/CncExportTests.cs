@@ -57,6 +57,9 @@ namespace Tests.ElementExtentions
                 // Exporting again to the same file writes the same file, with its header.
                 frame.ExportData(frame.AllTrussMembers, ref path, "Frames", CncType.Howick);
                 Assert.Equal(lines, File.ReadAllLines(path));
+                // A file that another program holds open is not written, and the export says so.
+                using (new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                    Assert.ThrowsAny<IOException>(() => frame.ExportData(frame.AllTrussMembers, ref path, "Frames", CncType.Howick));
             }
             finally
             {

@@ -29,5 +29,17 @@ namespace Tests.ElementUtils
             Assert.Equal("Centre", CollectorUtils.GetRefPlaneByName("Centre", doc).Name);
             Assert.Null(CollectorUtils.GetRefPlaneByName("Left", doc));
         }
+
+        [Fact]
+        public void AnElementShownInTwoSchedulesIsFoundOnce()
+        {
+            var doc = Model.Open();
+            doc.Change(() =>
+            {
+                ViewSchedule.CreateSchedule(doc, new ElementId(BuiltInCategory.OST_GenericModel));
+                ViewSchedule.CreateSchedule(doc, new ElementId(BuiltInCategory.OST_GenericModel)).Name = "Boxes";
+            });
+            Assert.Equal(new[] { 10, 11 }, CollectorUtils.GetElementsFromScheduleViews<FamilyInstance>(doc, typeof(FamilyInstance)).Select(e => e.Id.IntegerValue).OrderBy(i => i));
+        }
     }
 }

@@ -91,6 +91,29 @@ namespace Tests.Extentions.Insert
         }
 
         [Fact]
+        public void AWindowInARoomWithARadiatorWhoseFamilyHasATextFireRatingStillGetsARadiator()
+        {
+            Document document = AddinHost.Start("virtualgrid.xml").Document;
+            var window = (FamilyInstance)document.GetElement(new ElementId(70));
+            var symbol = (FamilySymbol)document.GetElement(new ElementId(81));
+            using (var transaction = new Transaction(document, "radiator"))
+            {
+                transaction.Start();
+                symbol.Family.AddParameter("Fire Rating", StorageType.String, "EI 30", BuiltInParameter.DOOR_FIRE_RATING);
+                document.Create.NewFamilyInstance(new XYZ(3, 1, 0.5), symbol, (Level)document.GetElement(new ElementId(3)), Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+                transaction.Commit();
+            }
+            var radiators = new RadiatorParameters(document) { JustPower = true };
+            radiators.LinkedDocumentInformationData = DocumentInfo.GetLinkedDocumentsInformation(document);
+            radiators.InsertedRadiatorDataPersistenceData = InsertedRadiatorDataPersistence.Init(document, radiators.LinkedDocumentInformationData, true);
+
+            // The radiator already in the space is of the same family: the fire ratings (text) match.
+            var data = radiators.GetData(symbol, new System.Collections.Generic.List<Element> { window });
+
+            Assert.Equal(symbol.Id, Assert.Single(data).FamilySymbol.Id);
+        }
+
+        [Fact]
         public void ARadiatorTypeAddedInTheInsertionBrowserGoesUnderTheSelectedWindowWithFlowAndPressureDrop()
         {
             Host host = AddinHost.Start("virtualgrid.xml", 70);

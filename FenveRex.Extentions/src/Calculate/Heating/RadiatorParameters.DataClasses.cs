@@ -344,8 +344,8 @@ namespace FenveRex.Extentions.Calculate.Heating
 
          /// <summary>
          /// When the radiator's family and the given family differ in the DOOR_FIRE_RATING value,
-         /// the radiator drops back to power-only. The casts throw if either value is not boxed as
-         /// an int.
+         /// the radiator drops back to power-only. The values are compared as stored (text or
+         /// number); a family without the parameter has no value.
          /// </summary>
          public void CheckBehavior(Family family)
             {
@@ -354,10 +354,10 @@ namespace FenveRex.Extentions.Calculate.Heating
                FamilyInstance _radiator = item.Radiator.Element as FamilyInstance;
                if (_radiator != null)
                   {
-                  int fireRatingShaft = (int)_radiator.Symbol.Family.GetParameterValue(BuiltInParameter.DOOR_FIRE_RATING);
-                  int fireRatingOpennibg = (int)family.GetParameterValue(BuiltInParameter.DOOR_FIRE_RATING);
+                  object fireRatingShaft = _radiator.Symbol.Family.GetParameterValue(BuiltInParameter.DOOR_FIRE_RATING);
+                  object fireRatingOpennibg = family.GetParameterValue(BuiltInParameter.DOOR_FIRE_RATING);
 
-                  if (fireRatingShaft != fireRatingOpennibg)
+                  if (!object.Equals(fireRatingShaft, fireRatingOpennibg))
                      {
                      item.Action = RadiatorAction.IncludeInPowerCalculation;
                      }

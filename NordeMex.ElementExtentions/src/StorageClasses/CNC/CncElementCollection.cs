@@ -1250,6 +1250,10 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
                     }
                 }
             }
+            catch (Exception e) when (e is UnauthorizedAccessException || e is IOException)
+            {
+                throw;
+            }
             catch
             {
             }
@@ -1324,9 +1328,9 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
                     }
                 }
             }
-            catch (UnauthorizedAccessException)
+            catch (Exception e) when (e is UnauthorizedAccessException || e is IOException)
             {
-
+                throw;
             }
             catch
             {
@@ -1451,8 +1455,9 @@ namespace NordeMex.ElementExtentions.StorageClasses.CNC
                     }
                 }
             }
-            catch (UnauthorizedAccessException)
+            catch (Exception e) when (e is UnauthorizedAccessException || e is IOException)
             {
+                throw;
             }
             catch
             {

@@ -711,14 +711,15 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                     foreach (var instInfo in CutDocumentsManager.AllDocumentsInfo)
                     {
                         // Only the first document that holds an element with the host's id
-                        // supplies the linked transform. The later `transfLinked == null` test
+                        // supplies the linked transform (none for the current document's entry,
+                        // which has no link instance). The later `transfLinked == null` test
                         // stops any further lookups.
                         if (oElementPair.HostElement != null && !String.IsNullOrEmpty(oElementPair.HostElement.RvtFileName) && instInfo.document != null && transfLinked == null)
                         {
                             Autodesk.Revit.DB.Element eementLinked = CollectorUtils.GetElement(instInfo.document, oElementPair.HostElement.Id);
                             if (eementLinked != null)
                             {
-                                transfLinked = instInfo.instance.GetTransform();
+                                transfLinked = instInfo.instance?.GetTransform();
                             }
                         }
 
@@ -743,18 +744,18 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                     }
                 }
             }
-            // The linked transform's inverse must be applied first, then the instance's global
-            // transform. Swapping the order places the points in the wrong frame whenever both
-            // transforms are set.
-            if (transfLinked != null)
-            {
-                cPoint = transfLinked.Inverse.OfPoint(cPoint);
-                cPoint2 = transfLinked.Inverse.OfPoint(cPoint2);
-            }
+            // The instance's global transform must be applied first, taking the points into the
+            // project, then the linked transform's inverse, taking them into the host's link.
+            // Swapping the order places the points in the wrong frame whenever both transforms are set.
             if (transfGlobal != null)
             {
                 cPoint = transfGlobal.OfPoint(cPoint);
                 cPoint2 = transfGlobal.OfPoint(cPoint2);
+            }
+            if (transfLinked != null)
+            {
+                cPoint = transfLinked.Inverse.OfPoint(cPoint);
+                cPoint2 = transfLinked.Inverse.OfPoint(cPoint2);
             }
 
             oElementPair.CuttingElement.LocationLine = new LinePoints(cPoint, cPoint2);
@@ -781,15 +782,15 @@ namespace FenveRex.Extentions.Common.Openings.Serialization
                     // The width and height vectors go through the same two transforms in the same
                     // order as the end points. This keeps them aligned with the stored location
                     // line.
-                    if (transfLinked != null)
-                    {
-                        mepCurveWHVectors.WidthVector = transfLinked.Inverse.OfVector(mepCurveWHVectors.WidthVector);
-                        mepCurveWHVectors.HeigthVector = transfLinked.Inverse.OfVector(mepCurveWHVectors.HeigthVector);
-                    }
                     if (transfGlobal != null)
                     {
                         mepCurveWHVectors.WidthVector = transfGlobal.OfVector(mepCurveWHVectors.WidthVector);
                         mepCurveWHVectors.HeigthVector = transfGlobal.OfVector(mepCurveWHVectors.HeigthVector);
+                    }
+                    if (transfLinked != null)
+                    {
+                        mepCurveWHVectors.WidthVector = transfLinked.Inverse.OfVector(mepCurveWHVectors.WidthVector);
+                        mepCurveWHVectors.HeigthVector = transfLinked.Inverse.OfVector(mepCurveWHVectors.HeigthVector);
                     }
                     oElementPair.WidthVector = new XYZPoint(mepCurveWHVectors.WidthVector);
                     oElementPair.HeightVector = new XYZPoint(mepCurveWHVectors.HeigthVector);
